@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using ETModel;
+
+namespace ETHotfix
+{
+    public partial class Api
+    {
+        public sealed class AreaRankApi: IRankApi
+        {
+            public override ETTask<bool> TryInsertAsync(Role role, int type, int subType, long score, long rankDate = 0, long joinTime = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask<bool> TryInsertAsync(int type, int subType, string guid, long score, long rankDate = 0, long joinTime = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask<bool> TryInsertAsync(int type, int subType, Dictionary<string, int> scores, long rankDate = 0, long joinTime = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask<bool> TryInsertAsync(int type, int subType, Dictionary<string, long> scores, long rankDate = 0, long joinTime = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask<bool> TryInsertAsync(int type, int subType, IList<string> guids, IList<int> scores, IList<int> joinTimes = null, long rankDate = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask TryInsertDistAsync(int type, int subType, string guid, long score, long rankDate = 0, long joinTime = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask TryInsertDistAsync(int type, int subType, Dictionary<int, Dictionary<string, int>> datas, long rankDate = 0, long joinTime = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask<long> TryIncrementAsync(int type, int subType, string guid, long score, long rankDate = 0, long joinTime = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<IEnumerable<IRankEntry>> QueryAroundAsync(int type, int subType, string guid, int above, int below, long rankDate = 0, bool withMember = false)
+            {
+                return AreaRankComponentSystem.QueryAroundAsync(SingleComponent<AreaRankComponent>.Instance, type, subType, guid, above, below, rankDate, withMember);
+            }
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<IRankEntry> QueryAsync(int type, int subType, string guid, long rankDate = 0, bool withMember = false)
+            {
+                return AreaRankComponentSystem.QueryAsync(SingleComponent<AreaRankComponent>.Instance, type, subType, guid, rankDate, withMember);
+            }
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<IRankEntry> QueryAsync(int type, int subType, int rank, long rankDate = 0, bool withMember = false)
+            {
+                return AreaRankComponentSystem.QueryAsync(SingleComponent<AreaRankComponent>.Instance, type, subType, rank, rankDate, withMember);
+            }
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<IEnumerable<IRankEntry>> QueryByScoreAsync(int type, int subType, long from, long to, long rankDate = 0, bool withMember = false)
+            {
+                return AreaRankComponentSystem.QueryByScoreAsync(SingleComponent<AreaRankComponent>.Instance, type, subType, from, to, rankDate, withMember);
+            }
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<IEnumerable<IRankEntry>> QueryRangeAsync(int type, int subType, int from, int count, long rankDate = 0, bool withMember = false)
+            {
+                return AreaRankComponentSystem.QueryRangeAsync(SingleComponent<AreaRankComponent>.Instance, type, subType, from, count, rankDate, withMember);
+            }
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<int> TruncateAsync(int type, int subType, int capacity, long rankDate = 0)
+            {
+                return AreaRankComponentSystem.TruncateAsync(SingleComponent<AreaRankComponent>.Instance, type, subType, capacity, rankDate);
+            }
+
+            public override ETTask<int> TryCopyAsync(int fromType, int fromSubType, long fromRankDate, int toType, int toSubType, long toRankDate, int count)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask<int> TryCopyDistAsync(int distId, int fromType, int fromSubType, long fromRankDate, int toType, int toSubType, long toRankDate, int count)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask<int> TryCopyDistsAsync(int fromType, int fromSubType, long fromRankDate, int toType, int toSubType, long toRankDate, int count)
+            {
+                throw new System.NotSupportedException();
+            }
+        }
+    }
+}

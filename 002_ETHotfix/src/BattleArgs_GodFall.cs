@@ -1,0 +1,30 @@
+using ETModel;
+
+namespace ETHotfix
+{
+    [BattleKind(BattleKind.GodFall)]
+    public class BattleArgs_GodFall : BaseBattleArgs
+    {
+        protected override bool PreCheck()
+        {
+            return base.PreCheck();
+        }
+
+        protected override BattleCheckKind GetCheckKind()
+        {
+            return BattleCheckKind.Battle;
+        }
+
+        protected override int GetMaxTime()
+        {
+            return 180;
+        }
+
+        protected override DData FillData(DData battleDb)
+        {
+            battleDb.SetData("eteam", args.QueryData("eteam"));
+           
+            return null;
+        }
+    }
+}

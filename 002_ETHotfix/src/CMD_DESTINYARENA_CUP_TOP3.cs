@@ -1,0 +1,21 @@
+using ETModel;
+using static Api;
+
+namespace ETHotfix
+{
+
+	/// <summary>
+	/// Passes the cup top-three query straight to the zone, with no unlock check.
+	/// </summary>
+	public class CMD_DESTINYARENA_CUP_TOP3 : LegionCommand
+	{
+		public override ushort GetMsgID() => 9466;
+
+		public override async ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			DData ret = await Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), DestinyArenaOpCode.CupTop3, DData.Empty);
+			return ret;
+		}
+	}
+
+}

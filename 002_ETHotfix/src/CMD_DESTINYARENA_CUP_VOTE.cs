@@ -1,0 +1,19 @@
+using ETModel;
+
+namespace ETHotfix
+{
+
+	/// <summary>
+	/// Forwards directly to the cup match system. No unlock check is made here.
+	/// </summary>
+	public class CMD_DESTINYARENA_CUP_VOTE : RoleCommand
+	{
+		public override ushort GetMsgID() => 9453;
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			return DestinyArenaCupMatchSystem.CMD_ZONE_DESTINYARENA_CUP_VOTE(SingleComponent<DestinyArenaCupMatchComponent>.Instance, role, args);
+		}
+	}
+
+}

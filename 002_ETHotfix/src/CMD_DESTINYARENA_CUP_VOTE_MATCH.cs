@@ -1,0 +1,19 @@
+using ETModel;
+
+namespace ETHotfix
+{
+
+	/// <summary>
+	/// Forwards directly to the cup match system. No unlock check is made here.
+	/// </summary>
+	public class CMD_DESTINYARENA_CUP_VOTE_MATCH : RoleCommand
+	{
+		public override ushort GetMsgID() => 9455;
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			return DestinyArenaCupMatchSystem.CMD_ZONE_DESTINYARENA_CUP_VOTE_MATCH(SingleComponent<DestinyArenaCupMatchComponent>.Instance, role, args);
+		}
+	}
+
+}

@@ -1,0 +1,34 @@
+namespace ETHotfix;
+
+using ETModel;
+
+public class CMD_HOLY_ITEM_ROLLBACK : RoleCommand
+{
+    
+    public override ushort GetMsgID()
+    {
+        return 6193;
+    }
+
+    public override async ETTask<DData> ProcessCommand(Player player, DData args)
+    {
+        var unitId = args.QueryInt("unitId");
+        var holyItemEns = player.GetHolyItem(unitId);
+        if ((holyItemEns?.Level ?? -1) == -1)
+        {
+            return ResponseUtil.CommonError(nameof(ErrCode.HolyItem_UnLock));
+        }
+
+        if (!player.Role.CheckCost(TokenID.Diamond, 200))
+        {
+            return ResponseUtil.CommonError(nameof(ErrCode.NotEnough_Diamond));
+        }
+        player.Role.Cost(TokenID.Diamond, 200, "圣物回退");
+        
+        player.RollbackHolyItem(unitId, "圣物回退");
+        player.AddExtraMessage(ExtraType.Holy, unitId);
+        
+        return ResponseUtil.Success;
+    }
+    
+}

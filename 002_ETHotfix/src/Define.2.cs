@@ -1,0 +1,6 @@
+using ETModel;
+using Timer = System.Timers.Timer;
+
+namespace ETHotfix
+{
+}

@@ -1,0 +1,7 @@
+using System.Timers;
+using ETModel;
+using Timer = System.Timers.Timer;
+
+namespace ETHotfix
+{
+}

@@ -1,0 +1,5 @@
+using NLog;
+
+namespace ETHotfix
+{
+}

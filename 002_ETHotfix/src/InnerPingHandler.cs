@@ -1,0 +1,14 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	[MessageHandler(AppType.AllServer)]
+	public class InnerPingHandler : AMHandler<InnerPing>
+	{
+		protected override async ETTask Run(Session session, InnerPing message)
+		{
+			session.Send(new InnerPing { Value = message.Value });
+            await ETTask.CompletedTask;
+        }
+	}
+}

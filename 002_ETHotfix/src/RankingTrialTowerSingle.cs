@@ -1,0 +1,9 @@
+namespace ETHotfix
+{
+    public class RankingTrialTowerSingle : ARankHandler
+    {
+        public override int Type => 25;
+
+        protected override int Period => 99;
+    }
+}

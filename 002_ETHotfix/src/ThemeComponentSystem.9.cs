@@ -1,0 +1,8 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	public static partial class ThemeComponentSystem
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace ETHotfix
+{
+	public  static partial class ThemeComponentSystem
+	{
+		
+	}
+}

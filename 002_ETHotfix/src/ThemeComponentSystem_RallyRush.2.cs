@@ -1,0 +1,6 @@
+namespace ETHotfix
+{
+	public static partial class ThemeComponentSystem
+	{
+	}
+}

@@ -1,0 +1,36 @@
+using System;
+using ETModel;
+
+namespace ETHotfix
+{
+	[Config(-1073741568)]
+	public class ThemeDisplayChapterConfig_6000Category : ThemeDisplayBaseChapterConfigCategory
+	{
+		public static ThemeDisplayChapterConfig_6000Category Instance;
+
+		public override Type ConfigType
+		{
+			get
+			{
+				return typeof(ThemeDisplayChapterConfig_6000);
+			}
+		}
+
+		public override string ConfigFile
+		{
+			get
+			{
+				return "Theme/ThemeDisplayChapterConfig_6000";
+			}
+		}
+		/// <summary>
+		/// Instance is assigned only after base.EndInit completes, so it stays null until this
+		/// category has finished loading.
+		/// </summary>
+		public override void EndInit()
+		{
+			base.EndInit();
+			Instance = this;
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using ETModel;
+using System;
+namespace ETHotfix
+{
+    /// <summary>
+    /// This category is typed directly as ACategory of ThemeRegionSurveyClueConfig instead of
+    /// deriving from a theme category base.
+    /// </summary>
+    [Config(-1073741568)]
+    public class ThemeRegionSurveyClueConfigCategory: ACategory<ThemeRegionSurveyClueConfig>
+    {
+        public static ThemeRegionSurveyClueConfigCategory Instance;
+
+        public override Type ConfigType => typeof(ThemeRegionSurveyClueConfig);
+
+        public override string ConfigFile => "Theme/ThemeRegionSurveyClueConfig";
+
+        public override void EndInit()
+        {
+            base.EndInit();
+            // Instance is set only after base.EndInit has completed. If the base throws, the
+            // previous Instance stays in place.
+            Instance = this;
+        }
+    }
+}

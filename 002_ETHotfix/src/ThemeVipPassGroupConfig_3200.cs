@@ -1,0 +1,210 @@
+using System;
+using ETModel;
+namespace ETHotfix
+{
+	/// <summary>
+	/// Category for "Theme/ThemeVipPassGroupConfig_3200", which loads ThemeVipPassGroupConfig_3200
+	/// rows.
+	/// </summary>
+	[ConfigAttribute(-1073741568)]
+	public class ThemeVipPassGroupConfig_3200Category : ThemeConfigCategory
+	{
+		
+		public static ThemeVipPassGroupConfig_3200Category Instance;
+	
+		public override Type ConfigType => typeof(ThemeVipPassGroupConfig_3200);
+		
+		public override string ConfigFile => "Theme/ThemeVipPassGroupConfig_3200";
+		
+		public override void EndInit()
+		{
+			base.EndInit();
+			// Assigned after base.EndInit finishes, so Instance stays null while the table is
+			// still loading.
+			Instance = this;
+		}
+	}
+	
+	/// <summary>
+	/// Pass group row for the _3200 table: loops, number, condition and three bonus item/amount
+	/// pairs.
+	/// </summary>
+	public class ThemeVipPassGroupConfig_3200 : ThemeConfig
+	{
+		protected int m_Loops;
+		
+		public override int Loops
+		{
+			get
+			{
+				// Lazy load on first read. The protected setters bypass Initialize, which avoids
+				// recursion while loading.
+				this.Initialize();
+				return m_Loops;
+			}
+
+			protected set
+			{
+				m_Loops = value;
+			}
+		}
+		
+		protected int m_No;
+		
+		public override int No
+		{
+			get
+			{
+				this.Initialize();
+				return m_No;
+			}
+
+			protected set
+			{
+				m_No = value;
+			}
+		}
+		
+		protected int m_Cond;
+		
+		public override int Cond
+		{
+			get
+			{
+				this.Initialize();
+				return m_Cond;
+			}
+
+			protected set
+			{
+				m_Cond = value;
+			}
+		}
+		
+		protected int m_BonusId1;
+		
+		/// <summary>
+		/// Slot N reward is BonusIdN with BonusNumN, for N from 1 to 3.
+		/// </summary>
+		public int BonusId1
+		{
+			get
+			{
+				this.Initialize();
+				return m_BonusId1;
+			}
+
+			protected set
+			{
+				m_BonusId1 = value;
+			}
+		}
+		
+		protected int m_BonusNum1;
+		
+		public int BonusNum1
+		{
+			get
+			{
+				this.Initialize();
+				return m_BonusNum1;
+			}
+
+			protected set
+			{
+				m_BonusNum1 = value;
+			}
+		}
+		
+		protected int m_BonusId2;
+		
+		public int BonusId2
+		{
+			get
+			{
+				this.Initialize();
+				return m_BonusId2;
+			}
+
+			protected set
+			{
+				m_BonusId2 = value;
+			}
+		}
+		
+		protected int m_BonusNum2;
+		
+		public int BonusNum2
+		{
+			get
+			{
+				this.Initialize();
+				return m_BonusNum2;
+			}
+
+			protected set
+			{
+				m_BonusNum2 = value;
+			}
+		}
+		
+		protected int m_BonusId3;
+		
+		public int BonusId3
+		{
+			get
+			{
+				this.Initialize();
+				return m_BonusId3;
+			}
+
+			protected set
+			{
+				m_BonusId3 = value;
+			}
+		}
+		
+		protected int m_BonusNum3;
+		
+		public int BonusNum3
+		{
+			get
+			{
+				this.Initialize();
+				return m_BonusNum3;
+			}
+
+			protected set
+			{
+				m_BonusNum3 = value;
+			}
+		}
+		
+		public ThemeVipPassGroupConfig_3200()
+		{
+			// Marks this row type as carrying bonus pairs.
+			m_HasBonus = true;
+		}
+		
+		/// <summary>
+		/// Idempotent: after the first run it returns false. Fields are set before base.Initialize
+		/// runs.
+		/// </summary>
+		public override bool Initialize()
+		{
+			if (m_Initialized)
+				return false;
+			
+			Loops = this.QueryInt("Loops");
+			No = this.QueryInt("No");
+			Cond = this.QueryInt("Cond");
+			BonusId1 = this.QueryInt("BonusId1");
+			BonusNum1 = this.QueryInt("BonusNum1");
+			BonusId2 = this.QueryInt("BonusId2");
+			BonusNum2 = this.QueryInt("BonusNum2");
+			BonusId3 = this.QueryInt("BonusId3");
+			BonusNum3 = this.QueryInt("BonusNum3");
+			return base.Initialize();
+		}
+	}
+}

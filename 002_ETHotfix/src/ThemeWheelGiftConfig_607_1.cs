@@ -1,0 +1,152 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// Table category for this sub-table of the period. It shares the attribute value with the
+	/// other theme wheel gift tables.
+	/// </summary>
+	[Config(-1073741568)] // 配置分类
+	public class ThemeWheelGiftConfig_607_1Category : ThemeConfigCategory
+	{
+		/// <summary>
+		/// Null until EndInit has run for this category.
+		/// </summary>
+		public static ThemeWheelGiftConfig_607_1Category Instance;
+
+		public override System.Type ConfigType
+		{ get { return typeof(ThemeWheelGiftConfig_607_1); } }
+
+		/// <summary>
+		/// Must match the exported data file name, including the suffix.
+		/// </summary>
+		public override string ConfigFile
+		{ get { return "Theme/ThemeWheelGiftConfig_607_1"; } } // 配置文件
+
+		public override void EndInit()
+		{
+			// Base setup comes before publishing Instance, so it is only visible once initialised.
+			// Each call replaces the previous Instance.
+			base.EndInit();
+			Instance = this; // 便于代码访问
+		}
+	}
+
+	/// <summary>
+	/// Row type for this sub-table. Properties load lazily on first read.
+	/// </summary>
+	public class ThemeWheelGiftConfig_607_1 : ThemeConfig
+	{
+		protected int m_Loops;
+
+		protected int m_No;
+
+		protected string m_Name;
+
+		protected int m_Reset;
+
+		protected int m_Cond;
+
+		protected string m_Product;
+
+		protected int m_Price;
+
+		protected string m_Icon;
+
+		protected int m_BonusId1;
+
+		protected int m_BonusNum1;
+
+		protected int m_BonusId2;
+
+		protected int m_BonusNum2;
+
+		protected int m_BonusId3;
+
+		protected int m_BonusNum3;
+
+		protected int m_BonusId4;
+
+		protected int m_BonusNum4;
+
+		public override int Loops
+		{ get { Initialize(); return m_Loops; } protected set { this.m_Loops = value;} }
+
+		public override int No
+		{ get { Initialize(); return m_No; } protected set { this.m_No = value;} }
+
+		public override string Name
+		{ get { Initialize(); return m_Name; } protected set { this.m_Name = value;} }
+
+		public override int Reset
+		{ get { Initialize(); return m_Reset; } protected set { this.m_Reset = value;} }
+
+		public override int Cond
+		{ get { Initialize(); return m_Cond; } protected set { this.m_Cond = value;} }
+
+		public override string Product
+		{ get { Initialize(); return m_Product; } protected set { this.m_Product = value;} }
+
+		public override int Price
+		{ get { Initialize(); return m_Price; } protected set { this.m_Price = value;} }
+
+		public override string Icon
+		{ get { Initialize(); return m_Icon; } protected set { this.m_Icon = value;} }
+
+		public int BonusId1
+		{ get { Initialize(); return m_BonusId1; } protected set { this.m_BonusId1 = value;} }
+
+		public int BonusNum1
+		{ get { Initialize(); return m_BonusNum1; } protected set { this.m_BonusNum1 = value;} }
+
+		public int BonusId2
+		{ get { Initialize(); return m_BonusId2; } protected set { this.m_BonusId2 = value;} }
+
+		public int BonusNum2
+		{ get { Initialize(); return m_BonusNum2; } protected set { this.m_BonusNum2 = value;} }
+
+		public int BonusId3
+		{ get { Initialize(); return m_BonusId3; } protected set { this.m_BonusId3 = value;} }
+
+		public int BonusNum3
+		{ get { Initialize(); return m_BonusNum3; } protected set { this.m_BonusNum3 = value;} }
+
+		public int BonusId4
+		{ get { Initialize(); return m_BonusId4; } protected set { this.m_BonusId4 = value;} }
+
+		public int BonusNum4
+		{ get { Initialize(); return m_BonusNum4; } protected set { this.m_BonusNum4 = value;} }
+
+		public ThemeWheelGiftConfig_607_1()
+		{
+			// Set before any lazy load can happen.
+			m_HasBonus = true;
+		}
+
+		public override bool Initialize()
+		{
+			// Returns false when already loaded. The setters bypass Initialize, so these
+			// assignments do not recurse.
+			if (m_Initialized) return false;
+			this.Loops = this.QueryInt("Loops");
+			this.No = this.QueryInt("No");
+			this.Name = this.QueryString("Name");
+			this.Reset = this.QueryInt("Reset");
+			this.Cond = this.QueryInt("Cond");
+			this.Product = this.QueryString("Product");
+			this.Price = this.QueryInt("Price");
+			this.Icon = this.QueryString("Icon");
+			// There are four fixed bonus id/count slots, read by column name.
+			this.BonusId1 = this.QueryInt("BonusId1");
+			this.BonusNum1 = this.QueryInt("BonusNum1");
+			this.BonusId2 = this.QueryInt("BonusId2");
+			this.BonusNum2 = this.QueryInt("BonusNum2");
+			this.BonusId3 = this.QueryInt("BonusId3");
+			this.BonusNum3 = this.QueryInt("BonusNum3");
+			this.BonusId4 = this.QueryInt("BonusId4");
+			this.BonusNum4 = this.QueryInt("BonusNum4");
+
+			return base.Initialize();
+		}
+	}
+}

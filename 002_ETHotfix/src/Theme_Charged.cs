@@ -1,0 +1,31 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	public class Theme_Charged : Theme_Expired
+	{
+		protected override void OnInitialized()
+		{
+			Game.EventSystem.Register<Role, int>(10002, RoleRecordCharged);
+		}
+
+		protected override void OnDispose()
+		{
+			Game.EventSystem.UnRegister(10002, new System.Action<Role, int>(RoleRecordCharged));
+		}
+
+		protected override void OnStep(Role role, Theme theme)
+		{
+			DoExpiredBonus(role, theme);
+		}
+
+		private void RoleRecordCharged(Role role, int amount)
+		{
+			var theme = role.GetTheme(ID);
+			if (theme != null)
+			{
+				theme.AddProgressValue(amount);
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class UnitResonateLimitConfig
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace ETHotfix
+{
+
+    /// <summary>
+    /// 节点信息
+    /// </summary>
+    [System.Serializable]
+    public class YummyNodeInfo : DiceMapNodeInfo
+    {
+    }
+}

@@ -1,0 +1,166 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// One reward band of a ranking table, with up to three bonus item and count pairs.
+	/// </summary>
+	public class ZoneDanRankBonusConfig : RankBonusConfig
+	{
+        #region 属性
+		protected int m_Max;
+
+		protected int m_Min;
+
+		protected int m_BonusId1;
+
+		protected int m_BonusNum1;
+
+		protected int m_BonusId2;
+
+		protected int m_BonusNum2;
+
+		protected int m_BonusId3;
+
+		protected int m_BonusNum3;
+
+        #endregion
+
+		/// <summary>
+		/// Max
+		/// </summary>
+		public override int Max 
+		{ 
+			// Every getter calls Initialize first, so the row is parsed from its source on the
+			// first property read.
+			get 
+			{
+				Initialize();
+				return m_Max;
+			}
+			protected set => m_Max = value; 
+		} 
+		
+		/// <summary>
+		/// Min
+		/// </summary>
+		public override int Min 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_Min;
+			}
+			protected set => m_Min = value; 
+		} 
+		
+		/// <summary>
+		/// BonusId1
+		/// </summary>
+		public int BonusId1 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusId1;
+			}
+			protected set => m_BonusId1 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusNum1
+		/// </summary>
+		public int BonusNum1 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusNum1;
+			}
+			protected set => m_BonusNum1 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusId2
+		/// </summary>
+		public int BonusId2 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusId2;
+			}
+			protected set => m_BonusId2 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusNum2
+		/// </summary>
+		public int BonusNum2 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusNum2;
+			}
+			protected set => m_BonusNum2 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusId3
+		/// </summary>
+		public int BonusId3 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusId3;
+			}
+			protected set => m_BonusId3 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusNum3
+		/// </summary>
+		public int BonusNum3 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusNum3;
+			}
+			protected set => m_BonusNum3 = value; 
+		} 
+		
+		/// <summary>
+		/// Flags the row as carrying bonus columns for the base config.
+		/// </summary>
+		public ZoneDanRankBonusConfig()
+		{
+			m_HasBonus = true;
+		}
+
+		/// <summary>
+		/// Returns false without reading anything once the row is initialized, so repeated getter
+		/// calls cost only the flag check.
+		/// </summary>
+		public override bool Initialize()
+		{
+			if (m_Initialized) return false;
+			// Each assignment goes through a protected setter that writes the backing field
+			// directly, so it does not call Initialize again.
+			Max = QueryInt("Max");
+			Min = QueryInt("Min");
+			BonusId1 = QueryInt("BonusId1");
+			BonusNum1 = QueryInt("BonusNum1");
+			BonusId2 = QueryInt("BonusId2");
+			BonusNum2 = QueryInt("BonusNum2");
+			BonusId3 = QueryInt("BonusId3");
+			BonusNum3 = QueryInt("BonusNum3");
+			// base.Initialize runs after all fields are filled, so any initialized flag it sets
+			// never marks a half-read row.
+			return base.Initialize();
+		}
+    }
+
+}

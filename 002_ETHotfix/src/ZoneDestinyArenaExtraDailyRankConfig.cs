@@ -1,0 +1,146 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// A plain IConfig that keeps only Min as a threshold, with no Max, followed by three bonus
+	/// pairs.
+	/// </summary>
+	public class ZoneDestinyArenaExtraDailyRankConfig : IConfig
+	{
+        #region 属性
+		protected int m_Min;
+
+		protected int m_BonusId1;
+
+		protected int m_BonusNum1;
+
+		protected int m_BonusId2;
+
+		protected int m_BonusNum2;
+
+		protected int m_BonusId3;
+
+		protected int m_BonusNum3;
+
+        #endregion
+
+		/// <summary>
+		/// Min
+		/// </summary>
+		public int Min 
+		{ 
+			// The first read parses the row.
+			get 
+			{
+				Initialize();
+				return m_Min;
+			}
+			protected set => m_Min = value; 
+		} 
+		
+		/// <summary>
+		/// BonusId1
+		/// </summary>
+		public int BonusId1 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusId1;
+			}
+			protected set => m_BonusId1 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusNum1
+		/// </summary>
+		public int BonusNum1 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusNum1;
+			}
+			protected set => m_BonusNum1 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusId2
+		/// </summary>
+		public int BonusId2 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusId2;
+			}
+			protected set => m_BonusId2 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusNum2
+		/// </summary>
+		public int BonusNum2 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusNum2;
+			}
+			protected set => m_BonusNum2 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusId3
+		/// </summary>
+		public int BonusId3 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusId3;
+			}
+			protected set => m_BonusId3 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusNum3
+		/// </summary>
+		public int BonusNum3 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusNum3;
+			}
+			protected set => m_BonusNum3 = value; 
+		} 
+		
+		/// <summary>
+		/// Marks the row as carrying bonus columns.
+		/// </summary>
+		public ZoneDestinyArenaExtraDailyRankConfig()
+		{
+			m_HasBonus = true;
+		}
+
+		/// <summary>
+		/// Returns false once loaded.
+		/// </summary>
+		public override bool Initialize()
+		{
+			if (m_Initialized) return false;
+			Min = QueryInt("Min");
+			BonusId1 = QueryInt("BonusId1");
+			BonusNum1 = QueryInt("BonusNum1");
+			BonusId2 = QueryInt("BonusId2");
+			BonusNum2 = QueryInt("BonusNum2");
+			BonusId3 = QueryInt("BonusId3");
+			BonusNum3 = QueryInt("BonusNum3");
+			// The base is called last.
+			return base.Initialize();
+		}
+    }
+
+}

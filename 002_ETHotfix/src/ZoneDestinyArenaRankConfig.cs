@@ -1,0 +1,194 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// One ranking reward band; unlike the other rank tables it has four bonus pairs.
+	/// </summary>
+	public class ZoneDestinyArenaRankConfig : RankBonusConfig
+	{
+        #region 属性
+		protected int m_Max;
+
+		protected int m_Min;
+
+		protected int m_BonusId1;
+
+		protected int m_BonusNum1;
+
+		protected int m_BonusId2;
+
+		protected int m_BonusNum2;
+
+		protected int m_BonusId3;
+
+		protected int m_BonusNum3;
+
+		protected int m_BonusId4;
+
+		protected int m_BonusNum4;
+
+        #endregion
+
+		/// <summary>
+		/// Max
+		/// </summary>
+		public override int Max 
+		{ 
+			// The first property read loads the whole row.
+			get 
+			{
+				Initialize();
+				return m_Max;
+			}
+			protected set => m_Max = value; 
+		} 
+		
+		/// <summary>
+		/// Min
+		/// </summary>
+		public override int Min 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_Min;
+			}
+			protected set => m_Min = value; 
+		} 
+		
+		/// <summary>
+		/// BonusId1
+		/// </summary>
+		public int BonusId1 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusId1;
+			}
+			protected set => m_BonusId1 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusNum1
+		/// </summary>
+		public int BonusNum1 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusNum1;
+			}
+			protected set => m_BonusNum1 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusId2
+		/// </summary>
+		public int BonusId2 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusId2;
+			}
+			protected set => m_BonusId2 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusNum2
+		/// </summary>
+		public int BonusNum2 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusNum2;
+			}
+			protected set => m_BonusNum2 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusId3
+		/// </summary>
+		public int BonusId3 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusId3;
+			}
+			protected set => m_BonusId3 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusNum3
+		/// </summary>
+		public int BonusNum3 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusNum3;
+			}
+			protected set => m_BonusNum3 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusId4
+		/// </summary>
+		public int BonusId4 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusId4;
+			}
+			protected set => m_BonusId4 = value; 
+		} 
+		
+		/// <summary>
+		/// BonusNum4
+		/// </summary>
+		public int BonusNum4 
+		{ 
+			get 
+			{
+				Initialize();
+				return m_BonusNum4;
+			}
+			protected set => m_BonusNum4 = value; 
+		} 
+		
+		/// <summary>
+		/// Marks the row as carrying bonus columns.
+		/// </summary>
+		public ZoneDestinyArenaRankConfig()
+		{
+			m_HasBonus = true;
+		}
+
+		/// <summary>
+		/// Returns false once initialized.
+		/// </summary>
+		public override bool Initialize()
+		{
+			if (m_Initialized) return false;
+			Max = QueryInt("Max");
+			Min = QueryInt("Min");
+			BonusId1 = QueryInt("BonusId1");
+			BonusNum1 = QueryInt("BonusNum1");
+			BonusId2 = QueryInt("BonusId2");
+			BonusNum2 = QueryInt("BonusNum2");
+			BonusId3 = QueryInt("BonusId3");
+			BonusNum3 = QueryInt("BonusNum3");
+			// The fourth bonus pair belongs to this table only.
+			BonusId4 = QueryInt("BonusId4");
+			BonusNum4 = QueryInt("BonusNum4");
+			// The base is called after all ten columns.
+			return base.Initialize();
+		}
+    }
+
+}
