@@ -1,0 +1,9 @@
+namespace ETModel
+{
+    /// <summary>
+    /// Components with this mark are saved with the entity that holds them.
+    /// </summary>
+    public interface ISerializeToEntity
+    {
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Threading;
+using ETModel;
+
+namespace App
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+
+            DllHelper.RegisterModelAssembly();
+            DllHelper.LoadAndRegisterHotfixAssembly();
+            Log.Info($"loaded {DllHelper.HotfixFile}");
+
+            Options options = Game.Scene.AddSingleton<OptionComponent, string[]>(args).Options;
+            Log.Info($"server start: appId {options.AppId}, appType {options.AppType}");
+
+            bool running = true;
+            Console.CancelKeyPress += (sender, e) =>
+            {
+                e.Cancel = true;
+                running = false;
+            };
+
+            while (running)
+            {
+                Thread.Sleep(1);
+                Game.Update();
+                Game.LateUpdate();
+                Game.FrameUpdate();
+            }
+
+            Game.Close();
+            Log.Info("server stopped");
+        }
+    }
+}
