@@ -7,7 +7,7 @@ namespace ETHotfix
 	{
 		protected override async ETTask Run(Session session, InnerPing message)
 		{
-			session.Send(new InnerPing { Value = message.Value });
+			session.Send(new InnerPong { Value = message.Value });
             await ETTask.CompletedTask;
         }
 	}

@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+
+namespace ETModel
+{
+    /// <summary>
+    /// One TCP connection of a session. A packet is its size (PacketSizeLength bytes, little
+    /// endian), the opcode (2 bytes) and the body. Reading, connecting and sending run on the
+    /// thread pool and report back through the network component's queue; everything else is
+    /// called on the frame thread.
+    /// </summary>
+    public sealed class TChannel : IDisposable
+    {
+        private readonly NetworkComponent network;
+        private readonly Socket socket;
+        private readonly List<byte[]> pending = new List<byte[]>();
+        private bool connected;
+        private bool sending;
+        private bool disposed;
+
+        public long SessionId { get; set; }
+
+        public IPEndPoint RemoteAddress { get; }
+
+        /// <summary>
+        /// An accepted connection, already connected.
+        /// </summary>
+        public TChannel(NetworkComponent network, Socket socket)
+        {
+            this.network = network;
+            this.socket = socket;
+            this.socket.NoDelay = true;
+            this.RemoteAddress = (IPEndPoint) socket.RemoteEndPoint;
+            this.connected = true;
+        }
+
+        /// <summary>
+        /// A connection out to the address; what is sent before it connects waits for it.
+        /// </summary>
+        public TChannel(NetworkComponent network, IPEndPoint remoteAddress)
+        {
+            this.network = network;
+            this.socket = new Socket(remoteAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp) { NoDelay = true };
+            this.RemoteAddress = remoteAddress;
+        }
+
+        public void Start()
+        {
+            if (this.connected)
+            {
+                this.ReadAsync();
+                return;
+            }
+
+            this.ConnectAsync();
+        }
+
+        private async void ConnectAsync()
+        {
+            try
+            {
+                await this.socket.ConnectAsync(this.RemoteAddress).ConfigureAwait(false);
+            }
+            catch (Exception e)
+            {
+                this.network.Post(() => this.OnError(ToError(e)));
+                return;
+            }
+
+            this.network.Post(() =>
+            {
+                this.connected = true;
+                this.Flush();
+            });
+            this.ReadAsync();
+        }
+
+        private async void ReadAsync()
+        {
+            int sizeLength = this.network.PacketSizeLength;
+            byte[] head = new byte[sizeLength];
+            try
+            {
+                while (true)
+                {
+                    await this.ReadExactly(head).ConfigureAwait(false);
+                    int size = sizeLength == 2 ? BitConverter.ToUInt16(head, 0) : BitConverter.ToInt32(head, 0);
+                    if (size < 2)
+                    {
+                        throw new SocketException((int) SocketError.ProtocolNotSupported);
+                    }
+
+                    byte[] packet = new byte[size];
+                    await this.ReadExactly(packet).ConfigureAwait(false);
+                    this.network.Post(() => this.network.OnRead(this.SessionId, packet));
+                }
+            }
+            catch (Exception e)
+            {
+                this.network.Post(() => this.OnError(ToError(e)));
+            }
+        }
+
+        private async Task ReadExactly(byte[] buffer)
+        {
+            int offset = 0;
+            while (offset < buffer.Length)
+            {
+                int n = await this.socket.ReceiveAsync(new ArraySegment<byte>(buffer, offset, buffer.Length - offset), SocketFlags.None).ConfigureAwait(false);
+                if (n == 0)
+                {
+                    throw new SocketException((int) SocketError.ConnectionReset);
+                }
+
+                offset += n;
+            }
+        }
+
+        /// <summary>
+        /// Queues a packet; with flush it goes out now, else at the network's next update.
+        /// </summary>
+        public void Send(ushort opcode, byte[] body, bool flush)
+        {
+            if (this.disposed)
+            {
+                return;
+            }
+
+            int sizeLength = this.network.PacketSizeLength;
+            int size = body.Length + 2;
+            if (sizeLength == 2 && size > ushort.MaxValue)
+            {
+                throw new Exception($"packet too large for a 2-byte size: {size}, opcode {opcode}");
+            }
+
+            byte[] packet = new byte[sizeLength + size];
+            if (sizeLength == 2)
+            {
+                BitConverter.TryWriteBytes(new Span<byte>(packet, 0, 2), (ushort) size);
+            }
+            else
+            {
+                BitConverter.TryWriteBytes(new Span<byte>(packet, 0, 4), size);
+            }
+
+            BitConverter.TryWriteBytes(new Span<byte>(packet, sizeLength, 2), opcode);
+            Array.Copy(body, 0, packet, sizeLength + 2, body.Length);
+            this.pending.Add(packet);
+
+            if (flush)
+            {
+                this.Flush();
+            }
+            else
+            {
+                this.network.NeedFlush(this);
+            }
+        }
+
+        public void Flush()
+        {
+            if (this.disposed || !this.connected || this.sending || this.pending.Count == 0)
+            {
+                return;
+            }
+
+            List<ArraySegment<byte>> buffers = new List<ArraySegment<byte>>(this.pending.Count);
+            foreach (byte[] packet in this.pending)
+            {
+                buffers.Add(new ArraySegment<byte>(packet));
+            }
+
+            this.pending.Clear();
+            this.sending = true;
+            this.SendAsync(buffers);
+        }
+
+        private async void SendAsync(List<ArraySegment<byte>> buffers)
+        {
+            try
+            {
+                // A socket sends the whole list before its task completes.
+                await this.socket.SendAsync(buffers, SocketFlags.None).ConfigureAwait(false);
+            }
+            catch (Exception e)
+            {
+                this.network.Post(() => this.OnError(ToError(e)));
+                return;
+            }
+
+            this.network.Post(() =>
+            {
+                this.sending = false;
+                this.Flush();
+            });
+        }
+
+        private void OnError(int error)
+        {
+            if (this.disposed)
+            {
+                return;
+            }
+
+            this.network.OnError(this.SessionId, error);
+        }
+
+        private static int ToError(Exception e)
+        {
+            return e is SocketException socketException ? (int) socketException.SocketErrorCode : (int) SocketError.SocketError;
+        }
+
+        public void Dispose()
+        {
+            if (this.disposed)
+            {
+                return;
+            }
+
+            this.disposed = true;
+            this.pending.Clear();
+            try
+            {
+                if (this.connected)
+                {
+                    this.socket.Shutdown(SocketShutdown.Both);
+                }
+            }
+            catch (Exception)
+            {
+                // the peer may be gone already
+            }
+
+            this.socket.Close();
+        }
+    }
+}
