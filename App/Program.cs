@@ -30,6 +30,7 @@ namespace App
                 Game.Update();
                 Game.LateUpdate();
                 Game.FrameUpdate();
+                DllHelper.UpdateHotfixUnload();
             }
 
             Game.Close();
