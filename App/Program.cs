@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Net;
 using System.Threading;
 using ETModel;
 
@@ -16,6 +18,13 @@ namespace App
 
             Options options = Game.Scene.AddSingleton<OptionComponent, string[]>(args).Options;
             Log.Info($"server start: appId {options.AppId}, appType {options.AppType}");
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(options.Config != "" ? options.Config : Path.Combine(AppContext.BaseDirectory, "Settings.json"));
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            AServerConfig config = ETModel.App.Config;
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(config.InnerIPPort);
+            if (config.OuterIPPort != null) Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
+            ETModel.App.IsReady = true;
+            Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 
             bool running = true;
             Console.CancelKeyPress += (sender, e) =>

@@ -1,9 +1,12 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 
 namespace ETModel
 {
     /// <summary>
-    /// This server process: its options from the command line and the components it runs on.
+    /// This server process: its options from the command line, its config from the settings
+    /// file, and the sessions it opens to the other servers.
     /// </summary>
     public static partial class App
     {
@@ -19,11 +22,48 @@ namespace ETModel
         public static bool IsReady { get; set; }
 
         /// <summary>
+        /// This server's config: its game config when it runs a dist.
+        /// </summary>
+        public static AServerConfig Config => ServerConfigComponent.Instance.Get(AppId);
+
+        public static GameServerConfig GameServerConfig => GetConfig<GameServerConfig>();
+
+        public static string Name => Config.Name;
+
+        /// <summary>
+        /// The dist this server runs, 0 when it runs none.
+        /// </summary>
+        public static int DistId => GameServerConfig?.DistId ?? 0;
+
+        public static string DistIdStr => DistId.ToString();
+
+        /// <summary>
+        /// The redis this server uses, by role name.
+        /// </summary>
+        public static Dictionary<string, RedisConfig> Redis => Config.Redis;
+
+        /// <summary>
+        /// This server's config of the role T, or null.
+        /// </summary>
+        public static T GetConfig<T>() where T : AServerConfig
+        {
+            return ServerConfigComponent.Instance.Get<T>(AppId);
+        }
+
+        /// <summary>
         /// The inner session to a server's address.
         /// </summary>
         public static Session GetSession(IPEndPoint ipEndPoint)
         {
             return Game.Scene.GetComponent<NetInnerComponent>().Get(ipEndPoint);
+        }
+
+        /// <summary>
+        /// The inner session to the first server that has the role.
+        /// </summary>
+        public static Session GetSession(AppType appType)
+        {
+            return GetSession(ServerConfigComponent.Instance.GetServers(appType).First().InnerIPPort);
         }
     }
 }

@@ -6,7 +6,7 @@ namespace ETModel
     /// The roles a server process can take; AllServer is every server role in one process.
     /// </summary>
     [Flags]
-    public enum AppType
+    public enum AppType : long
     {
         None = 0,
         Manager = 1,
@@ -20,8 +20,53 @@ namespace ETModel
         Robot = 1 << 11,
         Benchmark = 1 << 12,
         Client = 1 << 13,
+        ClientM = 1 << 5,
+        ClientH = 1 << 6,
+        Proxy = 1L << 14,
+        Region = 1L << 15,
+        Cross = 1L << 16,
+        Battle = 1L << 17,
+        Charge = 1L << 18,
+        Dist = 1L << 19,
+        Center = 1L << 20,
+        Ladder = 1L << 21,
+        Match = 1L << 22,
+        Theme = 1L << 23,
+        Area = 1L << 24,
+        AreaWeb = 1L << 25,
+        AreaSB = 1L << 26,
+        CampWarArea = 1L << 27,
+        XLRelayer = 1L << 28,
+        ZoneGate = 1L << 29,
+        GateManager = 1L << 30,
+        GameManager = 1L << 31,
+        GameRank = 1L << 32,
+        GameQuery = 1L << 33,
+        Title = 1L << 34,
+        Serv = 1L << 35,
+        Role = 1L << 36,
+        Player = 1L << 37,
+        Cluster = 1L << 38,
+        HttpVersion = 1L << 39,
+        HttpDist = 1L << 40,
+        WorldChargeServer = 1L << 41,
 
-        AllServer = Manager | Gate | Http | DB | Login | Game | Account | Zone,
+        AllServer = Manager | Gate | Http | DB | Login | Game | Account | Zone
+            | Proxy | Region | Cross | Battle | Charge | Dist
+            | Center | Ladder | Match | Theme | Area | AreaWeb
+            | AreaSB | CampWarArea | XLRelayer | ZoneGate | GateManager | GameManager
+            | GameRank | GameQuery | Title | Serv | Role | Player
+            | Cluster | HttpVersion | HttpDist | WorldChargeServer,
+        All = AllServer,
+
+        // the same roles under the names their server configs use
+        GameServer = Game,
+        ManagerServer = Manager,
+        RegionServer = Region,
+        ProxyServer = Proxy,
+        ChargeServer = Charge,
+        HTTPServer = Http,
+        Mongo = DB,
     }
 
     public static class AppTypeHelper

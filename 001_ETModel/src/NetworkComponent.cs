@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 
 namespace ETModel
 {
@@ -48,10 +49,10 @@ namespace ETModel
             this.acceptor.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             this.acceptor.Bind(ipEndPoint);
             this.acceptor.Listen(1000);
-            this.AcceptAsync(this.acceptor);
+            _ = this.AcceptAsync(this.acceptor);
         }
 
-        private async void AcceptAsync(Socket listener)
+        private async Task AcceptAsync(Socket listener)
         {
             while (true)
             {

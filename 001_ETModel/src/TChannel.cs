@@ -51,14 +51,14 @@ namespace ETModel
         {
             if (this.connected)
             {
-                this.ReadAsync();
+                _ = this.ReadAsync();
                 return;
             }
 
-            this.ConnectAsync();
+            _ = this.ConnectAsync();
         }
 
-        private async void ConnectAsync()
+        private async Task ConnectAsync()
         {
             try
             {
@@ -75,10 +75,10 @@ namespace ETModel
                 this.connected = true;
                 this.Flush();
             });
-            this.ReadAsync();
+            _ = this.ReadAsync();
         }
 
-        private async void ReadAsync()
+        private async Task ReadAsync()
         {
             int sizeLength = this.network.PacketSizeLength;
             byte[] head = new byte[sizeLength];
@@ -175,10 +175,10 @@ namespace ETModel
 
             this.pending.Clear();
             this.sending = true;
-            this.SendAsync(buffers);
+            _ = this.SendAsync(buffers);
         }
 
-        private async void SendAsync(List<ArraySegment<byte>> buffers)
+        private async Task SendAsync(List<ArraySegment<byte>> buffers)
         {
             try
             {

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+
+namespace ETModel
+{
+    /// <summary>
+    /// The game servers (one per dist), by dist and by group.
+    /// </summary>
+    public class GameServerConfigCategory : AServerConfigCategory<GameServerConfig>
+    {
+        public static GameServerConfigCategory Instance;
+
+        private readonly Dictionary<int, GameServerConfig> dists = new Dictionary<int, GameServerConfig>();
+        private readonly Dictionary<int, List<GameServerConfig>> groups = new Dictionary<int, List<GameServerConfig>>();
+
+        public override AppType AppType => AppType.Game;
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            foreach (GameServerConfig value in this.m_Values)
+            {
+                this.dists.Add(value.DistId, value);
+                if (!this.groups.TryGetValue(value.Group, out List<GameServerConfig> list))
+                {
+                    list = new List<GameServerConfig>();
+                    this.groups.Add(value.Group, list);
+                }
+
+                list.Add(value);
+            }
+
+            Instance = this;
+        }
+
+        /// <summary>
+        /// The game server of the dist, or null.
+        /// </summary>
+        public GameServerConfig GetDist(int distId)
+        {
+            this.dists.TryGetValue(distId, out GameServerConfig config);
+            return config;
+        }
+
+        /// <summary>
+        /// The game servers of the group, or null.
+        /// </summary>
+        public List<GameServerConfig> GetGroup(int group)
+        {
+            this.groups.TryGetValue(group, out List<GameServerConfig> list);
+            return list;
+        }
+    }
+
+    public class GameServerConfig : AServerConfig
+    {
+        /// <summary>
+        /// The dist (game zone) this server runs; Id when the entry names none.
+        /// </summary>
+        public int DistId { get; private set; }
+
+        public int Group { get; private set; }
+
+        protected override void OnInitialized()
+        {
+            this.DistId = (int?) this.Entry["DistId"] ?? this.Id;
+            this.Group = (int?) this.Entry["Group"] ?? 0;
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using ETHotfix;
+using ETModel;
+using Xunit;
+
+namespace Tests
+{
+    public class NetTests
+    {
+        private class ThrowingPingHandler : AMRpcHandler<M2A_Ping, A2M_Ping>
+        {
+            protected override async ETTask Run(Session session, M2A_Ping request, A2M_Ping response, Action reply)
+            {
+                await ETTask.CompletedTask;
+                throw new Exception("handler failed");
+            }
+        }
+
+        private class Recorder : IMessageDispatcher
+        {
+            public readonly List<object> Messages = new List<object>();
+
+            public void Dispatch(Session session, ushort opcode, object message) => this.Messages.Add(message);
+        }
+
+        /// <summary>
+        /// A fresh scene with the Model and Hotfix registered and the command line given.
+        /// </summary>
+        private static void Start(params string[] args)
+        {
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (InnerMessageDispatcher).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(args);
+        }
+
+        private static IPEndPoint FreeEndPoint()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            IPEndPoint endPoint = (IPEndPoint) listener.LocalEndpoint;
+            listener.Stop();
+            return endPoint;
+        }
+
+        private static void UpdateUntil(Func<bool> done)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
+                Game.Update();
+                Thread.Sleep(1);
+            }
+        }
+
+        [Fact]
+        public void RpcWhoseHandlerThrowsComesBackAsAnErrorReply()
+        {
+            Start("--appType", "Gate");
+            MessageDispatcherComponent dispatcher = Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            dispatcher.Handlers[OpcodeTypes.GetOpcode(typeof (M2A_Ping))] = new List<IMHandler> { new ThrowingPingHandler() };
+            IPEndPoint endPoint = FreeEndPoint();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(endPoint);
+
+            ETTask<IResponse> call = App.GetSession(endPoint).Call(new M2A_Ping());
+            UpdateUntil(() => call.IsCompleted);
+
+            IResponse response = call.GetResult();
+            Assert.IsType<A2M_Ping>(response);
+            Assert.Equal(ErrorCode.ERR_RpcFail, response.Error);
+            Assert.Contains("handler failed", response.Message);
+        }
+
+        [Fact]
+        public void HandlersOfAnotherAppTypeAreNotRegistered()
+        {
+            Start("--appType", "Zone");
+            MessageDispatcherComponent dispatcher = Game.Scene.AddSingleton<MessageDispatcherComponent>();
+
+            Assert.True(dispatcher.Handlers.ContainsKey(OpcodeTypes.GetOpcode(typeof (ZoneRelayMessage))));
+            Assert.True(dispatcher.Handlers.ContainsKey(OpcodeTypes.GetOpcode(typeof (InnerPing))));
+            Assert.False(dispatcher.Handlers.ContainsKey(OpcodeTypes.GetOpcode(typeof (RelayMessage))));
+        }
+
+        [Fact]
+        public void RelayMessageIsForwardedToTheGameServerOfItsDist()
+        {
+            IPEndPoint relayer = FreeEndPoint();
+            IPEndPoint game = FreeEndPoint();
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, $@"{{ ""Servers"": [
+                {{ ""AppId"": 1, ""AppType"": ""XLRelayer"", ""InnerAddress"": ""{relayer}"" }},
+                {{ ""AppId"": 2, ""AppType"": ""Game"", ""DistId"": 7, ""InnerAddress"": ""{game}"" }} ] }}");
+            Start("--appId", "1", "--appType", "XLRelayer");
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(App.Config.InnerIPPort);
+            NetInnerComponent gameServer = ComponentFactory.Create<NetInnerComponent, IPEndPoint>(game);
+            Recorder recorder = new Recorder();
+            gameServer.MessageDispatcher = recorder;
+
+            App.GetSession(relayer).Send(new RelayMessage { DistId = 7, MsgId = 5, Data = new byte[] { 1, 2, 3 } });
+            UpdateUntil(() =>
+            {
+                gameServer.Update();
+                return recorder.Messages.Count > 0;
+            });
+
+            InnerMessage forwarded = Assert.IsType<InnerMessage>(Assert.Single(recorder.Messages));
+            Assert.Equal(5, forwarded.MsgId);
+            Assert.Equal(new byte[] { 1, 2, 3 }, forwarded.Data);
+            gameServer.Dispose();
+            File.Delete(settings);
+        }
+    }
+}
