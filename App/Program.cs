@@ -16,6 +16,8 @@ namespace App
 
             Options options = Game.Scene.AddSingleton<OptionComponent, string[]>(args).Options;
             Log.Info($"server start: appId {options.AppId}, appType {options.AppType}");
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<CoroutineLockComponent>();
 
             bool running = true;
             Console.CancelKeyPress += (sender, e) =>

@@ -21,6 +21,7 @@ namespace ETModel
         private readonly Dictionary<Type, List<Type>> typesByAttribute = new Dictionary<Type, List<Type>>();
         private readonly Dictionary<Type, List<Type>> subclasses = new Dictionary<Type, List<Type>>();
         private readonly Dictionary<int, List<Delegate>> events = new Dictionary<int, List<Delegate>>();
+        private readonly Dictionary<object, List<object>> eventHandlers = new Dictionary<object, List<object>>();
 
         private readonly Dictionary<long, Component> allComponents = new Dictionary<long, Component>();
         private Queue<long> updates = new Queue<long>();
@@ -43,6 +44,7 @@ namespace ETModel
             this.updateSystems.Clear();
             this.lateUpdateSystems.Clear();
             this.destroySystems.Clear();
+            this.eventHandlers.Clear();
 
             foreach (Type type in this.GetTypes(typeof (ObjectSystemAttribute)))
             {
@@ -72,10 +74,21 @@ namespace ETModel
                 }
             }
 
+            // [Event] handlers by event name, [AsyncEvent] ones by the type of their argument.
+            foreach (Type type in this.GetTypes(typeof (EventAttribute)).Where(t => !t.IsAbstract))
+            {
+                AddTo(this.eventHandlers, type.GetCustomAttribute<EventAttribute>().Type, Activator.CreateInstance(type));
+            }
+
+            foreach (Type type in this.GetTypes(typeof (AsyncEventAttribute)).Where(t => !t.IsAbstract))
+            {
+                AddTo(this.eventHandlers, type.BaseType.GetGenericArguments()[0], Activator.CreateInstance(type));
+            }
+
             this.Load();
         }
 
-        private static void AddTo<T>(Dictionary<Type, List<T>> dictionary, Type type, T value)
+        private static void AddTo<K, T>(Dictionary<K, List<T>> dictionary, K type, T value)
         {
             if (!dictionary.TryGetValue(type, out List<T> list))
             {
@@ -84,6 +97,62 @@ namespace ETModel
             }
 
             list.Add(value);
+        }
+
+        private IEnumerable<T> EventHandlers<T>(object key)
+        {
+            return this.eventHandlers.TryGetValue(key, out List<object> list) ? list.OfType<T>().ToArray() : Array.Empty<T>();
+        }
+
+        /// <summary>
+        /// Runs the [Event(type)] handlers; one that throws is logged and the others still run.
+        /// </summary>
+        public void Run(string type)
+        {
+            foreach (AEvent handler in this.EventHandlers<AEvent>(type))
+            {
+                try
+                {
+                    handler.Run();
+                }
+                catch (Exception e)
+                {
+                    Log.Error(e);
+                }
+            }
+        }
+
+        public void Run<A, B>(string type, A a, B b)
+        {
+            foreach (AEvent<A, B> handler in this.EventHandlers<AEvent<A, B>>(type))
+            {
+                try
+                {
+                    handler.Run(a, b);
+                }
+                catch (Exception e)
+                {
+                    Log.Error(e);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Awaits the [AsyncEvent] handlers of the argument's type one after another.
+        /// </summary>
+        public async ETTask RunAsync<T>(T arg)
+        {
+            foreach (AAsyncEvent<T> handler in this.EventHandlers<AAsyncEvent<T>>(typeof (T)))
+            {
+                try
+                {
+                    await handler.Handle(arg);
+                }
+                catch (Exception e)
+                {
+                    Log.Error(e);
+                }
+            }
         }
 
         public Assembly Get(string name)

@@ -1,0 +1,12 @@
+namespace ETModel
+{
+    public enum CoroutineLockType
+    {
+        DB,
+        Account,
+        Login,
+        Player,
+        UserData,
+        Order,
+    }
+}
