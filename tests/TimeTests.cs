@@ -41,6 +41,38 @@ namespace Tests
         }
 
         [Fact]
+        public void AChainTimerPassesTheNodesGoneAtStartThenRunsEachNodeAfterItsOffset()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.Scene.AddSingleton<TimerComponent>();
+            List<int> states = new List<int>();
+            long start = DateMgr.Game.Now - (3 * 86400 + 12 * 3600) + 10; // the final race is 10 s away
+            ChainTimer timer = ETHotfix.ZoneDestinyArenaCupConfig.StartClient(t => states.Add(t.State), start);
+            try
+            {
+                Assert.Equal(ETHotfix.ZoneDestinyArenaCupState.FinalVote1, timer.State);
+                Assert.Equal(start + 3 * 86400 + 12 * 3600, timer.GetStateTime(ETHotfix.ZoneDestinyArenaCupState.FinalRace));
+
+                DateMgr.Game.AddShiftTimeValue(60_000); // the node has come, its 90 s offset not yet
+                Game.Update();
+                Assert.Empty(states);
+                DateMgr.Game.AddShiftTimeValue(60_000 + 8400_000); // past the offset and the first play
+                Game.Update();
+                Assert.Equal(new[] { ETHotfix.ZoneDestinyArenaCupState.FinalRace, ETHotfix.ZoneDestinyArenaCupState.FinalPlay1 }, states);
+
+                timer.Dispose();
+                DateMgr.Game.AddShiftTimeValue(86400_000);
+                Game.Update();
+                Assert.Equal(2, states.Count);
+            }
+            finally
+            {
+                timer.Dispose();
+                DateMgr.Game.SetShiftTimeValue(0);
+            }
+        }
+
+        [Fact]
         public void LockWaitersRunInOrderAndTheNextIsReleasedWhenTheHolderDisposes()
         {
             CoroutineLockComponent locks = Game.Scene.AddSingleton<CoroutineLockComponent>();

@@ -187,6 +187,47 @@ namespace ETModel
             return this.GetDate().Hour;
         }
 
+        /// <summary>The time count units after the given one.</summary>
+        public long GetOffsetTime(long time, int count, TimeUnitType unit)
+        {
+            switch (unit)
+            {
+                case TimeUnitType.Minute:
+                    return time + count * 60L;
+                case TimeUnitType.Hour:
+                    return time + count * 3600L;
+                case TimeUnitType.Weekly:
+                    return time + count * (long) WeekS;
+                case TimeUnitType.Monthly:
+                    return this.ToTime(this.GetDate(time).AddMonths(count));
+                default:
+                    return time + count * (long) DayS;
+            }
+        }
+
+        /// <summary>How many whole periods of interval units have passed from start to now.</summary>
+        public int GetPeriods(long start, int interval, TimeUnitType unit)
+        {
+            long now = this.Now;
+            if (interval <= 0 || now < start)
+            {
+                return 0;
+            }
+
+            if (unit != TimeUnitType.Monthly)
+            {
+                return (int) ((now - start) / this.GetOffsetTime(0, interval, unit));
+            }
+
+            int periods = 0;
+            while (this.GetOffsetTime(start, (periods + 1) * interval, unit) <= now)
+            {
+                periods++;
+            }
+
+            return periods;
+        }
+
         /// <summary>The day of the month, 1 to 31.</summary>
         public int GetMonthDay()
         {
