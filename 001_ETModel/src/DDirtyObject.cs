@@ -1,0 +1,168 @@
+using System.Collections.Generic;
+
+namespace ETModel
+{
+    /// <summary>
+    /// An object kept in a DData bag under an index: typed reads with defaults, and writes that mark
+    /// it dirty when they change something, so its owner knows what to save and send.
+    /// CompareSet stores only values other than the default and removes the key for the default.
+    /// </summary>
+    public class DDirtyObject
+    {
+        protected string m_Index;
+        protected DData m_Data;
+
+        public string Index => this.m_Index;
+
+        public bool IsDirty { get; private set; }
+
+        public DDirtyObject(string index, DData db, bool isDirty)
+        {
+            this.m_Index = index;
+            this.m_Data = db ?? new DData();
+            this.IsDirty = isDirty;
+        }
+
+        public static string KEY(int index)
+        {
+            return DData.KEY(index);
+        }
+
+        public virtual void SetDirty()
+        {
+            this.IsDirty = true;
+        }
+
+        /// <summary>
+        /// Called once the changes are saved and sent.
+        /// </summary>
+        public virtual void ClearDirty()
+        {
+            this.IsDirty = false;
+        }
+
+        /// <summary>
+        /// The live bag; change it only through the setters.
+        /// </summary>
+        public DData GetReadOnlyData()
+        {
+            return this.m_Data;
+        }
+
+        /// <summary>
+        /// A copy of the bag (nested values shared).
+        /// </summary>
+        public DData Export()
+        {
+            return new DData(this.m_Data);
+        }
+
+        public bool ContainsKey(string key) => this.m_Data.ContainsKey(key);
+        public object Get(string key) => this.m_Data.Query(key);
+        public int GetInt(string key, int defaultValue = 0) => this.m_Data.QueryInt(key, defaultValue);
+        public long GetLong(string key, long defaultValue = 0) => this.m_Data.QueryLong(key, defaultValue);
+        public bool GetBoolean(string key, bool defaultValue = false) => this.m_Data.QueryBoolean(key, defaultValue);
+        public string GetString(string key, string defaultValue = null) => this.m_Data.QueryString(key, defaultValue);
+        public DData GetData(string key) => this.m_Data.QueryData(key);
+        public List<int> GetIntList(string key) => this.m_Data.QueryIntList(key);
+        public int[] GetIntArray(string key) => this.m_Data.QueryIntArray(key);
+        public List<long> GetLongList(string key) => this.m_Data.QueryLongList(key);
+        public long[] GetLongArray(string key) => this.m_Data.QueryLongArray(key);
+        public List<string> GetStringList(string key) => this.m_Data.QueryStringList(key);
+        public string[] GetStringArray(string key) => this.m_Data.QueryStringArray(key);
+        public List<DData> GetDataList(string key) => this.m_Data.QueryDataList(key);
+        public DData[] GetDataArray(string key) => this.m_Data.QueryDataArray(key);
+
+        /// <summary>
+        /// Null removes the key.
+        /// </summary>
+        public void Set(string key, object value)
+        {
+            if (value == null)
+            {
+                this.TryRemove(key);
+                return;
+            }
+
+            this.m_Data[key] = value;
+            this.SetDirty();
+        }
+
+        public void SetInt(string key, int value)
+        {
+            if (!(this.m_Data.Query(key) is int old) || old != value)
+            {
+                this.Set(key, value);
+            }
+        }
+
+        public void SetLong(string key, long value)
+        {
+            if (!(this.m_Data.Query(key) is long old) || old != value)
+            {
+                this.Set(key, value);
+            }
+        }
+
+        public void SetBoolean(string key, bool value)
+        {
+            if (!(this.m_Data.Query(key) is bool old) || old != value)
+            {
+                this.Set(key, value);
+            }
+        }
+
+        public void SetString(string key, string value)
+        {
+            if (this.m_Data.Query(key) as string != value || (value != null && !this.m_Data.ContainsKey(key)))
+            {
+                this.Set(key, value);
+            }
+        }
+
+        public void SetData(string key, DData value)
+        {
+            this.Set(key, value);
+        }
+
+        public void CompareSetInt(string key, int value, int defaultValue = 0)
+        {
+            if (value == defaultValue) this.TryRemove(key);
+            else this.SetInt(key, value);
+        }
+
+        public void CompareSetLong(string key, long value, long defaultValue = 0)
+        {
+            if (value == defaultValue) this.TryRemove(key);
+            else this.SetLong(key, value);
+        }
+
+        public void CompareSetBoolean(string key, bool value, bool defaultValue = false)
+        {
+            if (value == defaultValue) this.TryRemove(key);
+            else this.SetBoolean(key, value);
+        }
+
+        public void CompareSetString(string key, string value, string defaultValue = null)
+        {
+            if (value == defaultValue) this.TryRemove(key);
+            else this.SetString(key, value);
+        }
+
+        public void Remove(string key)
+        {
+            this.TryRemove(key);
+        }
+
+        public bool TryRemove(string key)
+        {
+            if (!this.m_Data.Remove(key))
+            {
+                return false;
+            }
+
+            this.SetDirty();
+            return true;
+        }
+    }
+}

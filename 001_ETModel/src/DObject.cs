@@ -1,0 +1,42 @@
+namespace ETModel
+{
+    /// <summary>
+    /// One object of a domain, saved under its DataKey. Built from the domain's data (fromDomain: the
+    /// bag under DataKey) or from its own bag.
+    /// </summary>
+    public abstract class DObject : DDirtyObject
+    {
+        public DDomain Domain { get; }
+
+        public abstract string DataKey { get; }
+
+        protected DObject(DDomain domain, DData db, bool isDirty, bool fromDomain) : base(null, null, isDirty)
+        {
+            this.Domain = domain;
+            this.m_Index = this.DataKey;
+            this.m_Data = (fromDomain ? db?.QueryData(this.DataKey) : db) ?? new DData();
+        }
+
+        public override void SetDirty()
+        {
+            base.SetDirty();
+            this.Domain?.SetDirty(this);
+        }
+
+        /// <summary>
+        /// What the domain saves: the whole bag.
+        /// </summary>
+        public virtual DData ExportToDbase()
+        {
+            return this.m_Data;
+        }
+
+        /// <summary>
+        /// What the domain sends after a change: the whole bag.
+        /// </summary>
+        public virtual DData ExportToUpdate()
+        {
+            return this.m_Data;
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using ETModel;
+using Xunit;
+
+namespace Tests
+{
+    public class DataTests
+    {
+        [Fact]
+        public void BufferWriterAndReaderRoundTripEachKind()
+        {
+            BufferWriter writer = BufferWriter.Current;
+            writer.WriteVarLenInt32(-300);
+            writer.WriteVarLenInt32(int.MaxValue);
+            writer.WriteVarLenInt64(long.MinValue);
+            writer.WriteInt64(-2);
+            writer.WriteInt16(-1234);
+            writer.WriteInt8(-7);
+            writer.WriteBool(true);
+            writer.WriteString("名字");
+            writer.WriteString(null);
+            writer.WriteString("");
+            using BufferReader reader = BufferReader.GetInstance(writer.ToArray());
+            Assert.Equal(-300, reader.ReadVarLenInt32());
+            Assert.Equal(int.MaxValue, reader.ReadVarLenInt32());
+            Assert.Equal(long.MinValue, reader.ReadVarLenInt64());
+            Assert.Equal(-2, reader.ReadInt64());
+            Assert.Equal(-1234, reader.ReadInt16());
+            Assert.Equal(-7, reader.ReadInt8());
+            Assert.True(reader.ReadBool());
+            Assert.Equal("名字", reader.ReadString());
+            Assert.Null(reader.ReadString());
+            Assert.Equal("", reader.ReadString());
+            Assert.True(reader.IsEnd);
+        }
+
+        [Fact]
+        public void DDataKeepsTypesInBytesAndReadsJsonWithDefaults()
+        {
+            DData data = new DData("i", 5, "l", 1L << 40, "s", "x", "b", true, "n", null);
+            data.Set("ints", new[] { 1, 2 });
+            data.Set("list", new List<DData> { new DData("k", 1), null });
+            data.SetData("d", new DData("e", 2.5));
+
+            DData back = DData.FromBytes(data.ToBytes());
+            Assert.IsType<long>(back["l"]);
+            Assert.Equal(new[] { 1, 2 }, back["ints"]);
+            Assert.Null(back.QueryDataList("list")[1]);
+            Assert.Equal(1, back.QueryDataList("list")[0].QueryInt("k"));
+            Assert.True(back.ContainsKey("n"));
+
+            DData json = DData.RestoreJson(data.ToRedis());
+            Assert.Equal(1L << 40, json.QueryLong("l"));
+            Assert.Equal(2.5f, json.QueryData("d").QueryFloat("e"));
+            // A JSON array comes back as object[]; the list query converts it and keeps the result.
+            Assert.Equal(new List<int> { 1, 2 }, json.QueryIntList("ints"));
+            Assert.IsType<List<int>>(json["ints"]);
+            Assert.Null(json.QueryLongArray("s", false));
+            Assert.Equal(7, json.QueryInt("missing", 7));
+            Assert.Null(json.QueryString("missing"));
+            Assert.False(json.QueryBoolean("missing"));
+            Assert.Null(json.QueryDataList("missing"));
+            Assert.Null(DData.RestoreJson("{broken"));
+        }
+    }
+}
