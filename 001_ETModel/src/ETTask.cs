@@ -18,8 +18,8 @@ namespace ETModel
     [AsyncMethodBuilder(typeof (ETAsyncTaskMethodBuilder))]
     public class ETTask : ICriticalNotifyCompletion
     {
-        private AwaiterStatus state;
-        private ExceptionDispatchInfo exception;
+        private protected AwaiterStatus state;
+        private protected ExceptionDispatchInfo exception;
         private Action callback;
 
         public static ETTask CompletedTask => new ETTask { state = AwaiterStatus.Succeeded };
@@ -73,7 +73,7 @@ namespace ETModel
             this.Continue();
         }
 
-        private void Continue()
+        private protected void Continue()
         {
             Action c = this.callback;
             this.callback = null;
@@ -110,19 +110,17 @@ namespace ETModel
         }
     }
 
+    /// <summary>
+    /// A task with a result; it is an ETTask too, so tasks of any result type can wait in one table.
+    /// </summary>
     [AsyncMethodBuilder(typeof (ETAsyncTaskMethodBuilder<>))]
-    public class ETTask<T> : ICriticalNotifyCompletion
+    public class ETTask<T> : ETTask
     {
-        private AwaiterStatus state;
-        private ExceptionDispatchInfo exception;
         private T value;
-        private Action callback;
 
-        public ETTask<T> GetAwaiter() => this;
+        public new ETTask<T> GetAwaiter() => this;
 
-        public bool IsCompleted => this.state != AwaiterStatus.Pending;
-
-        public T GetResult()
+        public new T GetResult()
         {
             this.exception?.Throw();
             return this.value;
@@ -138,51 +136,6 @@ namespace ETModel
             this.state = AwaiterStatus.Succeeded;
             this.value = result;
             this.Continue();
-        }
-
-        public void SetException(Exception e)
-        {
-            if (this.state != AwaiterStatus.Pending)
-            {
-                throw new InvalidOperationException("TaskT_TransitionToFinal_AlreadyCompleted");
-            }
-
-            this.state = AwaiterStatus.Faulted;
-            this.exception = ExceptionDispatchInfo.Capture(e);
-            this.Continue();
-        }
-
-        private void Continue()
-        {
-            Action c = this.callback;
-            this.callback = null;
-            c?.Invoke();
-        }
-
-        public void OnCompleted(Action action)
-        {
-            this.UnsafeOnCompleted(action);
-        }
-
-        public void UnsafeOnCompleted(Action action)
-        {
-            if (this.state != AwaiterStatus.Pending)
-            {
-                action();
-                return;
-            }
-
-            this.callback += action;
-        }
-
-        public void Coroutine()
-        {
-            InnerCoroutine().Coroutine();
-        }
-
-        private async ETVoid InnerCoroutine()
-        {
-            await this;
         }
     }
 
