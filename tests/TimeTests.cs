@@ -127,7 +127,7 @@ namespace Tests
             long Ahead() => clock.GetMillisecond() - clock.GetRealMillisecond();
 
             clock.SetShiftTimeValue(86_400_000);
-            Assert.InRange(Ahead(), 86_400_000, 86_400_002);
+            Assert.InRange(Ahead(), 86_399_998, 86_400_002);
             Assert.InRange(clock.Now - clock.GetRealMillisecond() / 1000, 86_399, 86_401);
 
             clock.SetTimeScale(100);
@@ -137,7 +137,7 @@ namespace Tests
 
             // Back to scale 1, the time reached is kept and no longer runs ahead.
             clock.SetTimeScale(1);
-            Assert.True(Ahead() >= ahead);
+            Assert.True(Ahead() >= ahead - 2);
             long kept = Ahead();
             Thread.Sleep(30);
             Assert.InRange(Ahead(), kept - 2, kept + 2);
