@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using MongoDB.Driver;
 using ETModel;
-using Random = ETModel.Random;
 using Log = ETModel.Log;
 using NLog;
 using NLog.Config;
