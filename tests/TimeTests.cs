@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using ETModel;
 using Xunit;
@@ -96,6 +97,31 @@ namespace Tests
             other.GetResult().Dispose();
             Assert.True(locks.Get(CoroutineLockType.Player).Empty);
             Assert.Equal(0, locks.Get(CoroutineLockType.Player).Total);
+        }
+
+        [Fact]
+        public void SeededPicksRepeatAndWeightedPicksSkipZeroWeights()
+        {
+            int[] Draw(long seed)
+            {
+                using RandomX random = RandomX.Get(seed);
+                return new[] { random.Next(1000), random.Select(new[] { 0, 5, 0, 5 }), random.Select(1, 3) };
+            }
+
+            Assert.Equal(Draw(42), Draw(42));
+            HashSet<int> picked = new HashSet<int>();
+            HashSet<int> ranged = new HashSet<int>();
+            for (int i = 0; i < 200; i++)
+            {
+                picked.Add(RandomX.I.Select(new List<int> { 0, 5, 0, 5 }));
+                ranged.Add(RandomX.I.Select(1, 3));
+            }
+
+            Assert.Equal(new[] { 1, 3 }, picked.OrderBy(v => v));
+            Assert.Equal(new[] { 1, 2, 3 }, ranged.OrderBy(v => v));
+            Assert.Equal(-1, RandomX.I.Select(new[] { 0, 0 }, 10));
+            int[] some = RandomX.I.SelectNFromM(10, 4);
+            Assert.Equal(4, some.Distinct().Count(v => v >= 0 && v < 10));
         }
 
         [Fact]
