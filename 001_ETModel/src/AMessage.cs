@@ -53,8 +53,8 @@ namespace ETModel
 		/// Flags is a bit set, so a result can be neutral and occupied at once; test each bit and
 		/// do not compare Flags for equality.
 		/// </summary>
-		public bool IsNeutral => (Flags & CampWarAttackResultFlag.Neutral) != 0;
-		public bool IsOccupied => (Flags & CampWarAttackResultFlag.Occupied) != 0;
+		public bool IsNeutral => (Flags & CampWarAttackResultFlag.NeutralCity) != 0;
+		public bool IsOccupied => (Flags & CampWarAttackResultFlag.CityOccupied) != 0;
 
 		public override void Deserialize(BufferReader reader)
 		{

@@ -27,6 +27,7 @@ namespace ETModel
                 {
                     this.m_Entities[index] = entity;
                     this.OnAddEntity(entity, false);
+                    entity.Init();
                 }
             }
         }
@@ -35,7 +36,7 @@ namespace ETModel
 
         public IEnumerable<string> Keys => this.m_Entities.Keys;
 
-        public int Count => this.m_Entities.Count;
+        public bool IsEmpty => this.m_Entities.Count == 0;
 
         /// <summary>
         /// Builds the entity for a bag of this container.
@@ -57,6 +58,11 @@ namespace ETModel
             return index != null && this.m_Entities.TryGetValue(index, out DEntity entity) ? entity : null;
         }
 
+        public T Query<T>(string index) where T : DEntity
+        {
+            return this.Query(index) as T;
+        }
+
         /// <summary>
         /// Adds a new entity (replacing one under the same index) and marks it changed.
         /// </summary>
@@ -68,6 +74,7 @@ namespace ETModel
             this.m_Data[index] = db;
             this.m_Entities[index] = entity;
             this.OnAddEntity(entity, false);
+            entity.Init();
             this.SetDirty(index);
             return entity;
         }

@@ -28,6 +28,31 @@ namespace ETModel
             return DData.KEY(index);
         }
 
+        /// <summary>
+        /// Runs at the end of construction, once the bag is in place.
+        /// </summary>
+        protected virtual void OnCreated()
+        {
+        }
+
+        /// <summary>
+        /// Takes new data: merged key by key when incremental, else replacing the bag's content.
+        /// </summary>
+        public virtual void Refresh(DData data, bool incremental = false)
+        {
+            if (!incremental)
+            {
+                this.m_Data.Clear();
+            }
+
+            this.m_Data.Copy(data);
+            this.OnRefresh(data, incremental);
+        }
+
+        protected virtual void OnRefresh(DData data, bool incremental)
+        {
+        }
+
         public virtual void SetDirty()
         {
             this.IsDirty = true;
@@ -71,6 +96,8 @@ namespace ETModel
         public List<string> GetStringList(string key) => this.m_Data.QueryStringList(key);
         public string[] GetStringArray(string key) => this.m_Data.QueryStringArray(key);
         public List<DData> GetDataList(string key) => this.m_Data.QueryDataList(key);
+        public List<byte> GetByteList(string key) => this.m_Data.QueryList<byte>(key);
+        public T[] GetArray<T>(string key) => this.m_Data.QueryArray<T>(key);
         public DData[] GetDataArray(string key) => this.m_Data.QueryDataArray(key);
 
         /// <summary>

@@ -15,7 +15,10 @@ namespace ETModel
             this.OnCreated();
         }
 
-        protected virtual void OnCreated()
+        /// <summary>
+        /// Runs once the entity is in its container.
+        /// </summary>
+        public virtual void Init()
         {
         }
 

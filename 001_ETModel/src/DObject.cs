@@ -15,7 +15,10 @@ namespace ETModel
             this.Domain = domain;
             this.m_Index = this.DataKey;
             this.m_Data = (fromDomain ? db?.QueryData(this.DataKey) : db) ?? new DData();
+            this.OnCreated();
         }
+
+        public int Count => this.m_Data.Count;
 
         public override void SetDirty()
         {

@@ -1,0 +1,74 @@
+namespace ETModel
+{
+    /// <summary>
+    /// Counters of length bits by index, packed into long words (see PackedValue); a count is kept
+    /// between 0 and the largest the bits hold.
+    /// </summary>
+    public class FragmentValue : PackedValue
+    {
+        public FragmentValue(string encode, int length) : base(encode, length, 64)
+        {
+        }
+
+        protected FragmentValue(string encode, int length, int wordBits) : base(encode, length, wordBits)
+        {
+        }
+
+        public int Get(DDirtyObject holder, int index)
+        {
+            return (int) this.GetBits(holder, index);
+        }
+
+        public void Set(DDirtyObject holder, int index, int value)
+        {
+            this.SetBits(holder, index, System.Math.Clamp(value, 0, this.MaxValue));
+        }
+
+        public void Add(DDirtyObject holder, int index, int value = 1)
+        {
+            this.Set(holder, index, (int) System.Math.Min(this.Get(holder, index) + (long) value, int.MaxValue));
+        }
+
+        public void Sub(DDirtyObject holder, int index, int value = 1)
+        {
+            this.Set(holder, index, this.Get(holder, index) - value);
+        }
+
+        /// <summary>
+        /// Sets the counters 0 to maxNo back to 0.
+        /// </summary>
+        public void Reset(DDirtyObject holder, int maxNo)
+        {
+            for (int i = 0; i <= maxNo; i++)
+            {
+                this.SetBits(holder, i, 0);
+            }
+        }
+
+        public void Clear(DDirtyObject holder)
+        {
+            this.RemoveWords(holder);
+        }
+    }
+
+    /// <summary>
+    /// FragmentValue in int words, the layout FragmentArray32 shares.
+    /// </summary>
+    public class FragmentValue32 : FragmentValue
+    {
+        public FragmentValue32(string encode, int length) : base(encode, length, 32)
+        {
+        }
+
+        /// <summary>
+        /// Stores the array's words as this value's words.
+        /// </summary>
+        public void Copy(DDirtyObject holder, ref FragmentArray32 array)
+        {
+            for (int word = 0; word < array.WordCount; word++)
+            {
+                this.SetWord(holder, word, (uint) array.GetWord(word));
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ETModel
+{
+    /// <summary>
+    /// A set of attributes (Charater) that gives its pooled parts back on Dispose.
+    /// </summary>
+    public interface ICharater : IDisposable
+    {
+    }
+}
