@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+
+namespace ETModel
+{
+    public static class DictionaryExtensions
+    {
+        /// <summary>
+        /// Visits each pair; the action must not add or remove keys.
+        /// </summary>
+        public static void Foreach<K, V>(this Dictionary<K, V> dictionary, Action<K, V> action)
+        {
+            foreach (KeyValuePair<K, V> pair in dictionary)
+            {
+                action(pair.Key, pair.Value);
+            }
+        }
+    }
+}
