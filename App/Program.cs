@@ -18,6 +18,7 @@ namespace App
             Log.Info($"server start: appId {options.AppId}, appType {options.AppType}");
             Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<CoroutineLockComponent>();
+            Game.Scene.AddSingleton<ConfigComponent>();
 
             bool running = true;
             Console.CancelKeyPress += (sender, e) =>

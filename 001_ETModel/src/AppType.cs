@@ -20,6 +20,8 @@ namespace ETModel
         Robot = 1 << 11,
         Benchmark = 1 << 12,
         Client = 1 << 13,
+        ClientM = 1 << 14,
+        ClientH = 1 << 15,
 
         AllServer = Manager | Gate | Http | DB | Login | Game | Account | Zone,
     }

@@ -10,7 +10,7 @@ namespace ETHotfix
 	/// Table binding for this rank reward sheet; the category turns its rows into
 	/// BossRiseBattleRankConfig_2060 objects.
 	/// </summary>
-	[ConfigAttribute(MapType.Bit30)]
+	[ConfigAttribute(ETModel.ConfigType.ScriptGeneral)]
 	public class BossRiseBattleRankConfig_2060Category : RankGroupBonusConfigCategory
 	{
 		public static BossRiseBattleRankConfig_2060Category Instance;

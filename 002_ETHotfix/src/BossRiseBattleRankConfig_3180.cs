@@ -10,7 +10,7 @@ namespace ETHotfix
 	/// Table binding for this rank reward sheet; the category turns its rows into
 	/// BossRiseBattleRankConfig_3180 objects.
 	/// </summary>
-	[ConfigAttribute(MapType.Bit30)]
+	[ConfigAttribute(ETModel.ConfigType.ScriptGeneral)]
 	public class BossRiseBattleRankConfig_3180Category : RankGroupBonusConfigCategory
 	{
 		public static BossRiseBattleRankConfig_3180Category Instance;

@@ -10,7 +10,7 @@ namespace ETHotfix
 	/// Task table for the event. It uses MapType.Bit31, while the rank tables of the same event use
 	/// Bit30.
 	/// </summary>
-	[ConfigAttribute(MapType.Bit31)]
+	[ConfigAttribute(ETModel.ConfigType.Category)]
 	public class BossRiseBattleTaskConfigCategory : ThemeTaskConfigCategory
 	{
 		public static BossRiseBattleTaskConfigCategory Instance;

@@ -9,7 +9,7 @@ namespace ETHotfix
 	/// <summary>
 	/// Task table with the same columns as BossRiseBattleTaskConfig, loaded from its own file.
 	/// </summary>
-	[ConfigAttribute(MapType.Bit31)]
+	[ConfigAttribute(ETModel.ConfigType.Category)]
 	public class BossRiseBattleTaskConfig_3169Category : ThemeTaskConfigCategory
 	{
 		public static BossRiseBattleTaskConfig_3169Category Instance;

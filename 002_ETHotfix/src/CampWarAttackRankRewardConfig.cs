@@ -10,7 +10,7 @@ namespace ETHotfix
 	/// Faction war attack rank rewards. This uses RankBonusConfigCategory, not the group variant,
 	/// so the rows have no Group column.
 	/// </summary>
-	[ConfigAttribute(MapType.Bit31)]
+	[ConfigAttribute(ETModel.ConfigType.Category)]
 	public class CampWarAttackRankRewardConfigCategory : RankBonusConfigCategory
 	{
 		public static CampWarAttackRankRewardConfigCategory Instance;

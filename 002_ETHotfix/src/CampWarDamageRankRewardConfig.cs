@@ -9,7 +9,7 @@ namespace ETHotfix
 	/// <summary>
 	/// Faction war damage rank rewards, with the same columns as the attack rank table.
 	/// </summary>
-	[ConfigAttribute(MapType.Bit31)]
+	[ConfigAttribute(ETModel.ConfigType.Category)]
 	public class CampWarDamageRankRewardConfigCategory : RankBonusConfigCategory
 	{
 		public static CampWarDamageRankRewardConfigCategory Instance;

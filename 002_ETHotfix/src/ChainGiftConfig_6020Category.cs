@@ -363,7 +363,7 @@ namespace ETHotfix
 		}
 	}
 
-	[ConfigAttribute(AConfigType.CS)]
+	[ConfigAttribute(ETModel.ConfigType.CS)]
 	public class ChainGiftConfig_6020Category : ChainGiftConfigCategory
 	{
 		/// <summary>

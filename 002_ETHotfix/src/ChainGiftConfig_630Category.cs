@@ -343,7 +343,7 @@ namespace ETHotfix
 		}
 	}
 
-	[ConfigAttribute(AConfigType.CS)]
+	[ConfigAttribute(ETModel.ConfigType.CS)]
 	public class ChainGiftConfig_630Category : ChainGiftConfigCategory
 	{
 		/// <summary>

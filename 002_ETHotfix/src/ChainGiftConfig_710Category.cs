@@ -3,7 +3,7 @@ using ETModel;
 
 namespace ETHotfix
 {
-	[ConfigAttribute(AConfigType.CS)]
+	[ConfigAttribute(ETModel.ConfigType.CS)]
 	public class ChainGiftConfig_710Category : ChainGiftConfigCategory
 	{
 		public static ChainGiftConfig_710Category Instance;

@@ -9,7 +9,7 @@ namespace ETHotfix
 	/// <summary>
 	/// 装备突破
 	/// </summary>
-	[Config((int)CategoryType.GameData)]
+	[Config((int)ETModel.ConfigType.GameData)]
 	public partial class EquipAwakeConfigCategory : ACategory<EquipAwakeConfig>
 	{
 		/// <summary>

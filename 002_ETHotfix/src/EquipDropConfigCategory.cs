@@ -9,7 +9,7 @@ namespace ETHotfix
 	/// <summary>
 	/// 装备掉落
 	/// </summary>
-	[Config((int)CategoryType.GameData)]
+	[Config((int)ETModel.ConfigType.GameData)]
 	public partial class EquipDropConfigCategory : ACategory<EquipDropConfig>
 	{
 		//---data-start---

@@ -9,7 +9,7 @@ namespace ETHotfix
 	/// <summary>
 	/// 装备组合属性
 	/// </summary>
-	[Config((int)CategoryType.GameData)]
+	[Config((int)ETModel.ConfigType.GameData)]
 	public partial class EquipGroupAttrConfigCategory : ACategory<EquipGroupAttrConfig>
 	{
 		//---data-start---

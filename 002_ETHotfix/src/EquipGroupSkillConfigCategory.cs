@@ -9,7 +9,7 @@ namespace ETHotfix
 	/// <summary>
 	/// 装备组合技能
 	/// </summary>
-	[Config((int)CategoryType.GameData)]
+	[Config((int)ETModel.ConfigType.GameData)]
 	public partial class EquipGroupSkillConfigCategory : ACategory<EquipGroupSkillConfig>
 	{
 		//---data-start---

@@ -9,7 +9,7 @@ namespace ETHotfix
 	/// <summary>
 	/// 装备强化
 	/// </summary>
-	[Config((int)CategoryType.GameData)]
+	[Config((int)ETModel.ConfigType.GameData)]
 	public partial class EquipLevelConfigCategory : ACategory<EquipLevelConfig>
 	{
 		//---data-start---

@@ -8,7 +8,7 @@ namespace ETHotfix
 	/// <summary>
 	/// 装备精炼
 	/// </summary>
-	[Config((int)CategoryType.GameData)]
+	[Config((int)ETModel.ConfigType.GameData)]
 	public partial class EquipRefineConfigCategory : ACategory<EquipRefineConfig>
 	{
 		//---data-start---

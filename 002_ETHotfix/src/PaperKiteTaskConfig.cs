@@ -4,7 +4,7 @@ using ETModel;
 namespace ETHotfix
 {
 	/// <summary>活动任务配置</summary>
-	[ConfigAttribute((int)CoreRelated.Config)]
+	[ConfigAttribute((int)ETModel.ConfigType.Config)]
 	public class PaperKiteTaskConfigCategory: ThemeTaskConfigCategory
 	{
 		/// <summary>

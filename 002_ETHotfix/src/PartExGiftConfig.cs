@@ -4,7 +4,7 @@ using ETModel;
 namespace ETHotfix
 {
 	/// <summary>礼包配置</summary>
-	[ConfigAttribute((int)CoreRelated.Config)]
+	[ConfigAttribute((int)ETModel.ConfigType.Config)]
 	public class PartExGiftConfigCategory: ActivityConfigCategory
 	{
 		/// <summary>

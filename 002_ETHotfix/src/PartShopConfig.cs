@@ -4,7 +4,7 @@ using ETModel;
 namespace ETHotfix
 {
 	/// <summary>基地商城配置</summary>
-	[ConfigAttribute((int)CoreRelated.Config)]
+	[ConfigAttribute((int)ETModel.ConfigType.Config)]
 	public class PartShopConfigCategory: PlayShopConfigCategory
 	{
 		/// <summary>

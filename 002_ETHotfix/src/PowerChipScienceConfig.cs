@@ -3,7 +3,7 @@ using ETModel;
 
 namespace ETHotfix
 {
-	[ConfigAttribute((int)CoreRelated.Config)]
+	[ConfigAttribute((int)ETModel.ConfigType.Config)]
 	public class PowerChipScienceConfigCategory: ACategory<PowerChipScienceConfig>
 	{
 		/// <summary>

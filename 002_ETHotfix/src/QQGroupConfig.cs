@@ -7,7 +7,7 @@ namespace ETHotfix
 	/// Registered under the Cluster group rather than Config, and loaded from the cluster config
 	/// path.
 	/// </summary>
-	[ConfigAttribute((int)CoreRelated.Cluster)]
+	[ConfigAttribute((int)ETModel.ConfigType.Cluster)]
 	public class QQGroupConfigCategory: ACategory<QQGroupConfig>
 	{
 		/// <summary>

@@ -4,7 +4,7 @@ using ETModel;
 namespace ETHotfix
 {
 	/// <summary>抽卡商城配置</summary>
-	[ConfigAttribute((int)CoreRelated.Config)]
+	[ConfigAttribute((int)ETModel.ConfigType.Config)]
 	public class RaceDrawShopConfigCategory: PlayShopConfigCategory
 	{
 		/// <summary>

@@ -7,7 +7,7 @@ namespace ETHotfix
     /// Groups present rows by their Group column; Instance is set only in EndInit, so it stays null
     /// until loading has finished.
     /// </summary>
-    [Config((int)CategoryType.Client)]
+    [Config((int)ETModel.ConfigType.Client)]
     public class ThemePresentGroupConfigCategory: ACategory<ThemePresentGroupConfig>
     {
         private Dictionary<int, List<ThemePresentGroupConfig>> m_Groups;

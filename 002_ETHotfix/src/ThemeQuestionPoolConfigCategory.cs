@@ -8,7 +8,7 @@ namespace ETHotfix
     /// <summary>
     /// Question rows are indexed by Group and then by Index; Instance is set only in EndInit.
     /// </summary>
-    [Config((int)CategoryType.Client)]
+    [Config((int)ETModel.ConfigType.Client)]
     public class ThemeQuestionPoolConfigCategory: ACategory<ThemeQuestionPoolConfig>
     {
         // Group, Index, QConfig

@@ -7,7 +7,7 @@ namespace ETHotfix
     /// <summary>
     /// Builds every lookup from ThemesConfig in a single pass; Instance is set only in EndInit.
     /// </summary>
-    [Config((int)CategoryType.Client)]
+    [Config((int)ETModel.ConfigType.Client)]
     public class ThemesConfigCategory: ACategory<ThemesConfig>
     {
         private Dictionary<int, ThemeGroupConfig> m_Groups = null;

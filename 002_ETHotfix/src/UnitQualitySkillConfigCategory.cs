@@ -8,7 +8,7 @@ namespace ETHotfix
 	/// Indexes quality rows by the skill slot they upgrade. There are separate indexes for the
 	/// low-quality, Common-force and other-force skill columns.
 	/// </summary>
-	[Config(ConfigOcMask.Client)]
+	[Config(ETModel.ConfigType.Client)]
 	public class UnitQualitySkillConfigCategory: ACategory<UnitQualitySkillConfig>
 	{
 		public static UnitQualitySkillConfigCategory Instance;

@@ -4,7 +4,7 @@ namespace ETHotfix
 	using System;
 	using System.Collections.Generic;
 
-	[Config(ConfigOcMask.Client)]
+	[Config(ETModel.ConfigType.Client)]
 	public class UnitRaceBonusConfigCategory: ACategory<UnitRaceBonusConfig>
 	{
 		public static UnitRaceBonusConfigCategory Instance;

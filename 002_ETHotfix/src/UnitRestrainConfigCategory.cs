@@ -5,7 +5,7 @@ namespace ETHotfix
 	using ETModel;
 	using Property = System.Collections.Generic.Dictionary<string, string>;
 
-	[Config(ConfigOcMask.Client)]
+	[Config(ETModel.ConfigType.Client)]
 	public class UnitRestrainConfigCategory: ACategory<UnitRestrainConfig>
 	{
 		protected Dictionary<UnitRace, UnitRace> m_Restrain;

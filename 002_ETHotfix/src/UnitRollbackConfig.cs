@@ -8,7 +8,7 @@ namespace ETHotfix
     /// Holds the refund rules of a unit reset, indexed by faction and then by quality so a lookup
     /// needs no scan.
     /// </summary>
-    [Config((int)EConfigLoadPriority.High)]
+    [Config((int)ETModel.ConfigType.High)]
 	public class UnitRollbackConfigCategory : ACategory<UnitRollbackConfig>
 	{
         Dictionary<UnitForce, Dictionary<int, UnitRollbackConfig>> m_Sort2Force;

@@ -24,7 +24,7 @@ namespace ETHotfix
     /// <summary>
     /// Maps each concrete unit kind to the attributes it shows, sorted by Sort.
     /// </summary>
-    [Config((int)EConfigLoadPriority.High)]
+    [Config((int)ETModel.ConfigType.High)]
 	public class UnitShowAttrConfigCategory : ACategory<UnitShowAttrConfig>
 	{
         Dictionary<UnitType, List<UAttrInfo>> m_UnitAttrs;

@@ -1,0 +1,117 @@
+using System;
+
+namespace ETModel
+{
+    /// <summary>
+    /// One config row. Import keeps the row's data and reads its Id; the other columns are read by
+    /// the subclass's Initialize on the first getter, through the Query methods. Initialize of a
+    /// subclass sets its fields and ends with base.Initialize, which marks the row loaded, builds
+    /// the bonus when the row has one, then runs OnInitialized.
+    /// </summary>
+    public abstract class IConfig
+    {
+        protected DData m_Data;
+        protected bool m_Initialized;
+        protected bool m_HasBonus;
+
+        public int Id { get; protected set; }
+
+        public void Import(DData data)
+        {
+            m_Data = data;
+            Id = data.QueryInt("Id");
+        }
+
+        public virtual bool Initialize()
+        {
+            if (m_Initialized)
+            {
+                return false;
+            }
+
+            m_Initialized = true;
+            if (m_HasBonus)
+            {
+                BuildBonus();
+            }
+
+            OnInitialized();
+            return true;
+        }
+
+        protected virtual void BuildBonus()
+        {
+        }
+
+        protected virtual void OnInitialized()
+        {
+        }
+
+        public int QueryInt(string key)
+        {
+            return m_Data.QueryInt(key);
+        }
+
+        public long QueryLong(string key)
+        {
+            return m_Data.QueryLong(key);
+        }
+
+        public bool QueryBoolean(string key)
+        {
+            return m_Data.QueryBoolean(key);
+        }
+
+        public string QueryString(string key)
+        {
+            return m_Data.QueryString(key);
+        }
+
+        public float QueryFloat(string key)
+        {
+            return m_Data.QueryFloat(key);
+        }
+
+        public T QueryEnum<T>(string key) where T : struct, Enum
+        {
+            return m_Data.QueryEnum<T>(key);
+        }
+
+        public DData QueryData(string key)
+        {
+            return m_Data.QueryData(key);
+        }
+
+        // The S forms never give null: an empty cell reads as an empty array or data.
+
+        public DData QueryDataS(string key)
+        {
+            return m_Data.QueryData(key) ?? new DData();
+        }
+
+        public DData[] QueryDataArrayS(string key)
+        {
+            return m_Data.QueryDataArray(key) ?? Array.Empty<DData>();
+        }
+
+        public long[] QueryLongArrayS(string key)
+        {
+            return m_Data.QueryLongArray(key) ?? Array.Empty<long>();
+        }
+
+        public float[] QueryFloatArrayS(string key)
+        {
+            return m_Data.QueryArray<float>(key) ?? Array.Empty<float>();
+        }
+
+        public int[] QueryIntArrayS(string key)
+        {
+            return m_Data.QueryIntArray(key) ?? Array.Empty<int>();
+        }
+
+        public string[] QueryStringArrayS(string key)
+        {
+            return m_Data.QueryStringArray(key) ?? Array.Empty<string>();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// One equipment refine row.
+	/// </summary>
+	public class EquipRefineConfig : IConfig
+	{
+	}
+}

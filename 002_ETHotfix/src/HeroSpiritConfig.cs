@@ -1,0 +1,11 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// One hero spirit row.
+	/// </summary>
+	public class HeroSpiritConfig : IConfig
+	{
+	}
+}

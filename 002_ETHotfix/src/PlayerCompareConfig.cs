@@ -1,0 +1,11 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// One player comparison row.
+	/// </summary>
+	public class PlayerCompareConfig : IConfig
+	{
+	}
+}
