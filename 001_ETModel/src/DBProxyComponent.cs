@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Net;
 
 namespace ETModel
 {
@@ -8,7 +9,7 @@ namespace ETModel
     /// </summary>
     public class DBProxyComponent : SingleComponent<DBProxyComponent>
     {
-        public string Address;
+        public IPEndPoint Address;
         public long Cookie;
         public readonly Dictionary<long, ETTask> Tasks = new Dictionary<long, ETTask>();
     }
