@@ -1,4 +1,3 @@
-using Object = UnityEngine.Object;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,6 +1,5 @@
 using System;
 using ETModel;
-using Fix64 = global::Fix64;
 
 namespace ETHotfix
 {

@@ -1,5 +1,4 @@
 using ETModel;
-using FixMath;
 using System.Collections.Generic;
 using System;
 
