@@ -4,10 +4,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Base;
 using MongoDB.Bson;
 using ETModel;
-using Cysharp.Text;
 #pragma warning disable CS0162
 #pragma warning disable CS1998
 #pragma warning disable CS1587

@@ -1,5 +1,4 @@
 using ETModel;
-using Mirror.SmartEnum;
 
 namespace ETHotfix
 {

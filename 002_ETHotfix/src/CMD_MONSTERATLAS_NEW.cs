@@ -1,5 +1,4 @@
 using ETModel;
-using Model.Static.Configs;
 
 namespace ETHotfix
 {

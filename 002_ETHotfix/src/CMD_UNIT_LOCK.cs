@@ -1,4 +1,3 @@
-using DATA;
 using ETModel;
 using MongoDB.Bson;
 

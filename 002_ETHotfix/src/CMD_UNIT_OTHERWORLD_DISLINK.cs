@@ -1,5 +1,4 @@
 using System;
-using DATA;
 using ETModel;
 using MongoDB.Bson;
 

@@ -1,7 +1,6 @@
 using ETModel;
 using MongoDB.Driver;
 using MongoDB.Bson;
-using Model;
 
 namespace ETHotfix
 {

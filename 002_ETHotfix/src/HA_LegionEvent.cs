@@ -1,5 +1,4 @@
 using ETModel;
-using Model;
 using MongoDB.Bson;
 using MongoDB.Driver;
 

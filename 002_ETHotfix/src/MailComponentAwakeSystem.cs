@@ -1,6 +1,5 @@
 using ETModel;
 using ETModel.AddComponent;
-using ServiceStack;
 
 namespace ETHotfix
 {

@@ -1,6 +1,5 @@
 using System;
 using ETModel;
-using Api;
 using MongoDB.Bson;
 
 namespace ETHotfix

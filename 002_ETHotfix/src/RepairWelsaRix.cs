@@ -1,6 +1,5 @@
 using ETModel;
 using ETHotfix;
-using Supper.Core;
 
 namespace ETHotfix
 {

@@ -10,7 +10,6 @@ using Log = ETModel.Log;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
-using Model;
 
 namespace ETHotfix
 {

@@ -1,4 +1,3 @@
-using ETFramework;
 using ETModel;
 
 namespace ETHotfix

@@ -1,7 +1,6 @@
 using ETModel;
 using MongoDB.Bson;
 using MongoDB.Driver;
-using ServiceStack;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
