@@ -9,7 +9,6 @@ using Log = ETModel.Log;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
-using Model;
 
 namespace ETHotfix
 {
