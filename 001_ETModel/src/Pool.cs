@@ -7,13 +7,13 @@ namespace ETModel
     /// Base of the small pooled value objects: Take(true) reuses an idle instance, and Dispose puts
     /// an instance that came from the pool back into it.
     /// </summary>
-    public abstract class Pool<T> : IDisposable where T : Pool<T>, new()
+    public abstract class Pool<T> : IDisposable where T : class, new()
     {
         private static readonly Stack<T> s_Idle = new Stack<T>();
 
         private bool m_IsPool;
 
-        public static T Take(bool isPool)
+        public static T Take(bool isPool = false)
         {
             T value = null;
             if (isPool)
@@ -28,7 +28,11 @@ namespace ETModel
             }
 
             value ??= new T();
-            value.m_IsPool = isPool;
+            if (value is Pool<T> pooled)
+            {
+                pooled.m_IsPool = isPool;
+            }
+
             return value;
         }
 
@@ -44,7 +48,7 @@ namespace ETModel
             {
                 if (s_Idle.Count < Pools.PoolSize)
                 {
-                    s_Idle.Push((T) this);
+                    s_Idle.Push(this as T);
                 }
             }
         }
