@@ -21,6 +21,11 @@ namespace Tests
             Assert.Contains(Path.Combine(".hotfix", ""), DllHelper.HotfixFile);
             Assert.Null(DllHelper.GetLastContext());
 
+            // ConfigComponent's awake system lives in the Hotfix: found there by its attribute, it runs.
+            ConfigComponent config = ComponentFactory.Create<ConfigComponent>();
+            Assert.NotEmpty(config.AllConfig);
+            Assert.All(config.AllConfig.Values, category => Assert.Same(first, category.GetType().Assembly));
+
             DllHelper.LoadAndRegisterHotfixAssembly();
             Assembly second = Game.EventSystem.Get("ETHotfix");
             Assert.NotSame(first, second);
