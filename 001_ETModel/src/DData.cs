@@ -15,29 +15,34 @@ namespace ETModel
     /// is converted on query, and the list and array queries write the converted value back unless
     /// cache is false.
     /// </summary>
-    public partial class DData : Dictionary<string, object>
+    public partial class DData : Pool<DData>, IDictionary<string, object>
     {
         /// <summary>
         /// Shared empty bag for calls that carry no arguments; never write into it.
         /// </summary>
         public static readonly DData Empty = new DData();
 
+        private readonly Dictionary<string, object> m_Values;
+
         public DData()
         {
+            this.m_Values = new Dictionary<string, object>();
         }
 
-        public DData(int capacity) : base(capacity)
+        public DData(int capacity)
         {
+            this.m_Values = new Dictionary<string, object>(capacity);
         }
 
-        public DData(DData source) : base(source ?? Empty)
+        public DData(DData source)
         {
+            this.m_Values = new Dictionary<string, object>(source?.m_Values ?? Empty.m_Values);
         }
 
         /// <summary>
         /// Parses JSON text (a Redis value, an HTTP reply, a config column).
         /// </summary>
-        public DData(string json)
+        public DData(string json) : this()
         {
             this.ImportJson(json);
         }
@@ -45,13 +50,52 @@ namespace ETModel
         /// <summary>
         /// Key, value, key, value...
         /// </summary>
-        public DData(params object[] pairs) : base(pairs.Length / 2)
+        public DData(params object[] pairs) : this(pairs.Length / 2)
         {
             for (int i = 0; i + 1 < pairs.Length; i += 2)
             {
                 this[pairs[i].ToString()] = pairs[i + 1];
             }
         }
+
+        /// <summary>
+        /// Empties the bag; one taken from the pool goes back to it.
+        /// </summary>
+        public override void Dispose()
+        {
+            this.m_Values.Clear();
+            base.Dispose();
+        }
+
+        #region IDictionary
+
+        public object this[string key]
+        {
+            get => this.m_Values[key];
+            set => this.m_Values[key] = value;
+        }
+
+        public int Count => this.m_Values.Count;
+        public Dictionary<string, object>.KeyCollection Keys => this.m_Values.Keys;
+        public Dictionary<string, object>.ValueCollection Values => this.m_Values.Values;
+        ICollection<string> IDictionary<string, object>.Keys => this.m_Values.Keys;
+        ICollection<object> IDictionary<string, object>.Values => this.m_Values.Values;
+        bool ICollection<KeyValuePair<string, object>>.IsReadOnly => false;
+
+        public void Add(string key, object value) => this.m_Values.Add(key, value);
+        public bool ContainsKey(string key) => this.m_Values.ContainsKey(key);
+        public bool Remove(string key) => this.m_Values.Remove(key);
+        public bool TryGetValue(string key, out object value) => this.m_Values.TryGetValue(key, out value);
+        public void Clear() => this.m_Values.Clear();
+        public Dictionary<string, object>.Enumerator GetEnumerator() => this.m_Values.GetEnumerator();
+        IEnumerator<KeyValuePair<string, object>> IEnumerable<KeyValuePair<string, object>>.GetEnumerator() => this.m_Values.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => this.m_Values.GetEnumerator();
+        void ICollection<KeyValuePair<string, object>>.Add(KeyValuePair<string, object> item) => this.m_Values.Add(item.Key, item.Value);
+        bool ICollection<KeyValuePair<string, object>>.Contains(KeyValuePair<string, object> item) => ((ICollection<KeyValuePair<string, object>>) this.m_Values).Contains(item);
+        void ICollection<KeyValuePair<string, object>>.CopyTo(KeyValuePair<string, object>[] array, int index) => ((ICollection<KeyValuePair<string, object>>) this.m_Values).CopyTo(array, index);
+        bool ICollection<KeyValuePair<string, object>>.Remove(KeyValuePair<string, object> item) => ((ICollection<KeyValuePair<string, object>>) this.m_Values).Remove(item);
+
+        #endregion
 
         public static string KEY(int index)
         {
@@ -220,7 +264,7 @@ namespace ETModel
         public void SetString(string key, string value) => this[key] = value;
         public void SetData(string key, DData value) => this[key] = value;
 
-        public void AddInt(string key, int value)
+        public void AddInt(string key, int value = 1)
         {
             this[key] = this.QueryInt(key) + value;
         }

@@ -13,7 +13,7 @@ namespace ETModel
 
         private bool m_IsPool;
 
-        public static T Take(bool isPool)
+        public static T Take(bool isPool = true)
         {
             T value = null;
             if (isPool)
