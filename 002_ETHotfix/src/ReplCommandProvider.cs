@@ -5,12 +5,10 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using MongoDB.Driver;
 using ETModel;
-using Random = ETModel.Random;
 using Log = ETModel.Log;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
-using Model;
 
 namespace ETHotfix
 {
