@@ -31,7 +31,7 @@ namespace Tests
             Assert.Equal(Raw(1), Raw(3) * Fix64.inverse_1_4);
             Assert.Equal(Raw(1), Raw(5) * Fix64.inverse_1_4);
             // Past int range the value stays exact: 2147483647 * 4 = 8589934588.
-            Assert.Equal(8589934588L, (long)(Fix64.New(int.MaxValue) * 4));
+            Assert.Equal(Raw(8589934588L << 16), Fix64.New(int.MaxValue) * 4);
         }
 
         [Fact]

@@ -7,7 +7,7 @@ using System;
 /// float or double becomes the nearest raw step. Sits in no namespace, as its callers expect.
 /// </summary>
 [Serializable]
-public struct Fix64 : IEquatable<Fix64>, IComparable<Fix64>, IComparable
+public struct Fix64 : IEquatable<Fix64>, IComparable<Fix64>
 {
     private const int FRACTION_BITS = 16;
     private const long ONE = 1L << FRACTION_BITS;
@@ -234,17 +234,12 @@ public struct Fix64 : IEquatable<Fix64>, IComparable<Fix64>, IComparable
 
     public static implicit operator Fix64(int value) => New(value);
     public static implicit operator Fix64(float value) => New(value);
-    public static implicit operator Fix64(double value) => New(value);
     public static explicit operator int(Fix64 value) => value.int_value;
-    public static explicit operator long(Fix64 value) => value.internal_value / ONE;
-    public static explicit operator float(Fix64 value) => value.flt_value;
-    public static explicit operator double(Fix64 value) => (double)value.internal_value / ONE;
 
     public bool Equals(Fix64 other) => internal_value == other.internal_value;
     public override bool Equals(object obj) => obj is Fix64 other && Equals(other);
     public override int GetHashCode() => internal_value.GetHashCode();
     public int CompareTo(Fix64 other) => internal_value.CompareTo(other.internal_value);
-    public int CompareTo(object obj) => obj is Fix64 other ? CompareTo(other) : 1;
 
     /// <summary>
     /// At most the given number of decimals, worked out in decimal so the text is the same
