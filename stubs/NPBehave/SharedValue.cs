@@ -11,8 +11,6 @@ namespace NPBehave
     {
         public abstract Type ValueType { get; }
 
-        public abstract object GetObjectValue();
-
         public abstract void SetObjectValue(object value);
     }
 
@@ -24,11 +22,6 @@ namespace NPBehave
         public override Type ValueType => typeof(T);
 
         public T GetValue()
-        {
-            return Value;
-        }
-
-        public override object GetObjectValue()
         {
             return Value;
         }

@@ -21,10 +21,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y) : this(x, y, 0)
-        {
-        }
-
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 
         /// <summary>
