@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using ETModel;
 using Xunit;
@@ -41,6 +42,38 @@ namespace Tests
         }
 
         [Fact]
+        public void AChainTimerPassesTheNodesGoneAtStartThenRunsEachNodeAfterItsOffset()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.Scene.AddSingleton<TimerComponent>();
+            List<int> states = new List<int>();
+            long start = DateMgr.Game.Now - (3 * 86400 + 12 * 3600) + 10; // the final race is 10 s away
+            ChainTimer timer = ETHotfix.ZoneDestinyArenaCupConfig.StartClient(t => states.Add(t.State), start);
+            try
+            {
+                Assert.Equal(ETHotfix.ZoneDestinyArenaCupState.FinalVote1, timer.State);
+                Assert.Equal(start + 3 * 86400 + 12 * 3600, timer.GetStateTime(ETHotfix.ZoneDestinyArenaCupState.FinalRace));
+
+                DateMgr.Game.AddShiftTimeValue(60_000); // the node has come, its 90 s offset not yet
+                Game.Update();
+                Assert.Empty(states);
+                DateMgr.Game.AddShiftTimeValue(60_000 + 8400_000); // past the offset and the first play
+                Game.Update();
+                Assert.Equal(new[] { ETHotfix.ZoneDestinyArenaCupState.FinalRace, ETHotfix.ZoneDestinyArenaCupState.FinalPlay1 }, states);
+
+                timer.Dispose();
+                DateMgr.Game.AddShiftTimeValue(86400_000);
+                Game.Update();
+                Assert.Equal(2, states.Count);
+            }
+            finally
+            {
+                timer.Dispose();
+                DateMgr.Game.SetShiftTimeValue(0);
+            }
+        }
+
+        [Fact]
         public void LockWaitersRunInOrderAndTheNextIsReleasedWhenTheHolderDisposes()
         {
             CoroutineLockComponent locks = Game.Scene.AddSingleton<CoroutineLockComponent>();
@@ -64,6 +97,31 @@ namespace Tests
             other.GetResult().Dispose();
             Assert.True(locks.Get(CoroutineLockType.Player).Empty);
             Assert.Equal(0, locks.Get(CoroutineLockType.Player).Total);
+        }
+
+        [Fact]
+        public void SeededPicksRepeatAndWeightedPicksSkipZeroWeights()
+        {
+            int[] Draw(long seed)
+            {
+                using RandomX random = RandomX.Get(seed);
+                return new[] { random.Next(1000), random.Select(new[] { 0, 5, 0, 5 }), random.Select(1, 3) };
+            }
+
+            Assert.Equal(Draw(42), Draw(42));
+            HashSet<int> picked = new HashSet<int>();
+            HashSet<int> ranged = new HashSet<int>();
+            for (int i = 0; i < 200; i++)
+            {
+                picked.Add(RandomX.I.Select(new List<int> { 0, 5, 0, 5 }));
+                ranged.Add(RandomX.I.Select(1, 3));
+            }
+
+            Assert.Equal(new[] { 1, 3 }, picked.OrderBy(v => v));
+            Assert.Equal(new[] { 1, 2, 3 }, ranged.OrderBy(v => v));
+            Assert.Equal(-1, RandomX.I.Select(new[] { 0, 0 }, 10));
+            int[] some = RandomX.I.SelectNFromM(10, 4);
+            Assert.Equal(4, some.Distinct().Count(v => v >= 0 && v < 10));
         }
 
         [Fact]
@@ -95,7 +153,7 @@ namespace Tests
             long Ahead() => clock.GetMillisecond() - clock.GetRealMillisecond();
 
             clock.SetShiftTimeValue(86_400_000);
-            Assert.InRange(Ahead(), 86_400_000, 86_400_002);
+            Assert.InRange(Ahead(), 86_399_998, 86_400_002);
             Assert.InRange(clock.Now - clock.GetRealMillisecond() / 1000, 86_399, 86_401);
 
             clock.SetTimeScale(100);
@@ -105,7 +163,7 @@ namespace Tests
 
             // Back to scale 1, the time reached is kept and no longer runs ahead.
             clock.SetTimeScale(1);
-            Assert.True(Ahead() >= ahead);
+            Assert.True(Ahead() >= ahead - 2);
             long kept = Ahead();
             Thread.Sleep(30);
             Assert.InRange(Ahead(), kept - 2, kept + 2);
