@@ -18,6 +18,9 @@ namespace App
 
             Options options = Game.Scene.AddSingleton<OptionComponent, string[]>(args).Options;
             Log.Info($"server start: appId {options.AppId}, appType {options.AppType}");
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<CoroutineLockComponent>();
+            Game.Scene.AddSingleton<ConfigComponent>();
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(options.Config != "" ? options.Config : Path.Combine(AppContext.BaseDirectory, "Settings.json"));
             Game.Scene.AddSingleton<MessageDispatcherComponent>();
             AServerConfig config = ETModel.App.Config;
