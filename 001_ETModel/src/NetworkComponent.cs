@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 
 namespace ETModel
@@ -161,6 +163,16 @@ namespace ETModel
 
             session.Error = error;
             session.Dispose();
+        }
+
+        /// <summary>
+        /// Whether the checksum a session sent is the one of its id and time under the settings'
+        /// AuthKey: the lowercase hex MD5 of id, time and key written one after another.
+        /// </summary>
+        public bool Auth(int id, long time, string checksum)
+        {
+            byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes($"{id}{time}{App.Options.Settings?.AuthKey}"));
+            return string.Equals(Convert.ToHexStringLower(hash), checksum, StringComparison.Ordinal);
         }
 
         public void Update()

@@ -11,5 +11,10 @@ namespace ETModel
         public string DataAcquisitionUrl { get; set; }
 
         public bool DisableGooglePush { get; set; }
+
+        /// <summary>
+        /// The key a session's auth checksum is made with.
+        /// </summary>
+        public string AuthKey { get; set; }
     }
 }
