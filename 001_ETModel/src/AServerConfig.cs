@@ -42,15 +42,29 @@ namespace ETModel
         /// </summary>
         public JObject Entry { get; private set; }
 
+        /// <summary>
+        /// The same entry as DData.
+        /// </summary>
+        public DData DB { get; private set; }
+
         public virtual bool IsMaster => false;
 
         public virtual CrossServerConfig CrossServer { get; protected set; }
 
         public virtual MongoServerConfig MongoServer { get; protected set; }
 
+        public virtual RegionServerConfig RegionServer { get; protected set; }
+
+        public virtual ProxyServerConfig ProxyServer { get; protected set; }
+
+        public virtual DistServerConfig DistServer { get; protected set; }
+
+        public virtual BattleServerConfig BattleServer { get; protected set; }
+
         public void Initialize(JObject entry)
         {
             this.Entry = entry;
+            this.DB = DData.RestoreJson(entry.ToString());
             this.AppType = System.Enum.Parse<AppType>((string) entry["AppType"]);
             this.AppId = (int) entry["AppId"];
             this.Id = (int?) entry["Id"] ?? this.AppId % 1000000;
@@ -79,6 +93,10 @@ namespace ETModel
         {
             this.CrossServer = this.GetCategory<CrossServerConfigCategory>().Find(this);
             this.MongoServer = this.GetCategory<MongoServerConfigCategory>().Default;
+            this.RegionServer = this.GetCategory<RegionServerConfigCategory>().Default;
+            this.ProxyServer = this.GetCategory<ProxyServerConfigCategory>().Default;
+            this.DistServer = this.GetCategory<DistServerConfigCategory>().Select(this.Id);
+            this.BattleServer = this.GetCategory<BattleServerConfigCategory>().Select(this.Id);
         }
 
         public virtual void Validate()

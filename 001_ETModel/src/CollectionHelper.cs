@@ -19,5 +19,19 @@ namespace ETModel
         {
             return dictionary.TryGetValue(key1, out Dictionary<K2, V> inner) && inner.TryGetValue(key2, out V value) ? value : default;
         }
+
+        /// <summary>
+        /// Appends the value to the list under the key, starting the list on first use.
+        /// </summary>
+        public static void Add<K, V>(Dictionary<K, List<V>> dictionary, K key, V value)
+        {
+            if (!dictionary.TryGetValue(key, out List<V> list))
+            {
+                list = new List<V>();
+                dictionary.Add(key, list);
+            }
+
+            list.Add(value);
+        }
     }
 }

@@ -20,13 +20,7 @@ namespace ETModel
             foreach (GameServerConfig value in this.m_Values)
             {
                 this.dists.Add(value.DistId, value);
-                if (!this.groups.TryGetValue(value.Group, out List<GameServerConfig> list))
-                {
-                    list = new List<GameServerConfig>();
-                    this.groups.Add(value.Group, list);
-                }
-
-                list.Add(value);
+                CollectionHelper.Add(this.groups, value.Group, value);
             }
 
             Instance = this;
