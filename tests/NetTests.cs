@@ -61,6 +61,58 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// The program as the README starts it, on free ports; the ping goes to its inner port
+        /// until the outer one listens (its dispatcher waits on the player part).
+        /// </summary>
+        [Fact]
+        public void PingRoundTripAgainstTheStartedServer()
+        {
+            IPEndPoint inner = FreeEndPoint();
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""InnerAddress"": ""{inner}"", ""OuterAddress"": ""{FreeEndPoint()}"" }} ],
+                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Region"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", $"App.dll --config {settings}") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true };
+            using Process server = Process.Start(info);
+            server.OutputDataReceived += (sender, e) => { };
+            server.BeginOutputReadLine();
+            try
+            {
+                Start("--appType", "Client");
+                NetInnerComponent client = ComponentFactory.Create<NetInnerComponent>();
+                IResponse response = null;
+                Stopwatch watch = Stopwatch.StartNew();
+                while (response == null)
+                {
+                    Assert.True(watch.ElapsedMilliseconds < 60000, "the server never answered");
+                    ETTask<IResponse> call = client.Create(inner).Call(new C2G_Ping());
+                    UpdateUntil(() =>
+                    {
+                        client.Update();
+                        return call.IsCompleted;
+                    });
+                    try
+                    {
+                        response = call.GetResult();
+                    }
+                    catch (RpcException)
+                    {
+                        Thread.Sleep(200);
+                    }
+                }
+
+                G2C_Ping ping = Assert.IsType<G2C_Ping>(response);
+                Assert.Equal(ErrorCode.ERR_Success, ping.Error);
+                Assert.True(ping.Time > 0);
+                client.Dispose();
+            }
+            finally
+            {
+                server.Kill(true);
+                File.Delete(settings);
+            }
+        }
+
         [Fact]
         public void RpcWhoseHandlerThrowsComesBackAsAnErrorReply()
         {
@@ -70,7 +122,7 @@ namespace Tests
             IPEndPoint endPoint = FreeEndPoint();
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(endPoint);
 
-            ETTask<IResponse> call = App.GetSession(endPoint).Call(new M2A_Ping());
+            ETTask<IResponse> call = ETModel.App.GetSession(endPoint).Call(new M2A_Ping());
             UpdateUntil(() => call.IsCompleted);
 
             IResponse response = call.GetResult();
@@ -102,12 +154,12 @@ namespace Tests
             Start("--appId", "1", "--appType", "XLRelayer");
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
             Game.Scene.AddSingleton<MessageDispatcherComponent>();
-            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(App.Config.InnerIPPort);
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
             NetInnerComponent gameServer = ComponentFactory.Create<NetInnerComponent, IPEndPoint>(game);
             Recorder recorder = new Recorder();
             gameServer.MessageDispatcher = recorder;
 
-            App.GetSession(relayer).Send(new RelayMessage { DistId = 7, MsgId = 5, Data = new byte[] { 1, 2, 3 } });
+            ETModel.App.GetSession(relayer).Send(new RelayMessage { DistId = 7, MsgId = 5, Data = new byte[] { 1, 2, 3 } });
             UpdateUntil(() =>
             {
                 gameServer.Update();
