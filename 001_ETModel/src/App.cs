@@ -21,6 +21,25 @@ namespace ETModel
         /// </summary>
         public static bool IsReady { get; set; }
 
+        public static bool EnableAntiAddiction => Options.Settings.EnableAntiAddiction;
+
+        public static bool EnableDataAcquisition => Options.Settings.EnableDataAcquisition;
+
+        public static bool EnableWhiteDist => Options.Settings.EnableWhiteDist;
+
+        public static bool SupportVoucher => Options.Settings.SupportVoucher;
+
+        public static bool SupportSandbox => Options.Settings.SupportSandbox;
+
+        public static bool SupportFakeStore => Options.Settings.SupportFakeStore;
+
+        public static string TestIDCard => Options.Settings.TestIDCard;
+
+        /// <summary>
+        /// What players are told while the server is in maintenance; set by the admin.
+        /// </summary>
+        public static string MaintainTips { get; set; }
+
         /// <summary>
         /// This server's config: its game config when it runs a dist.
         /// </summary>
