@@ -62,5 +62,50 @@ namespace Tests
             Assert.Null(json.QueryDataList("missing"));
             Assert.Null(DData.RestoreJson("{broken"));
         }
+
+        [Fact]
+        public void JsonBinaryClassTravelsInsideDDataBytes()
+        {
+            AreaTrainRole role = new AreaTrainRole { ActorId = 90001, Icon = 3, Dist = -2, Power = 1L << 35, Name = "n", Double = true, Addition = Fix64.New(1.25), BuffTime = 7, Frame = 9 };
+            DData back = DData.FromBytes(new DData("role", role, "roles", new List<AreaTrainRole> { role }).ToBytes());
+
+            AreaTrainRole read = back.Query<AreaTrainRole>("role");
+            Assert.NotSame(role, read);
+            Assert.Equal((90001L, 3, -2, 1L << 35, "n", true, Fix64.New(1.25), 7L), (read.ActorId, read.Icon, read.Dist, read.Power, read.Name, read.Double, read.Addition, read.BuffTime));
+            // Frame is not part of the wire form.
+            Assert.Equal(0, read.Frame);
+            Assert.Equal(90001L, back.QueryList<AreaTrainRole>("roles")[0].ActorId);
+        }
+
+        private class Listener : IValueChangeListener
+        {
+            public int Calls;
+
+            public void OnValueChanged(object sender) => this.Calls++;
+        }
+
+        [Fact]
+        public void ModifierChainFollowsItsSourcesAndNotifies()
+        {
+            BaseAttr attr = BaseAttr.Create("Atk", Fix64.New(100), true);
+            Listener listener = new Listener();
+            ((IValueChangeSource) attr).AddValueChangeListener(listener);
+
+            PropertyValue bonus = PropertyValue.Create(Fix64.New(10));
+            attr.RefreshExtValue(bonus, true);
+            Assert.Equal(Fix64.New(110), attr.Value);
+            int calls = listener.Calls;
+            Assert.True(calls > 0);
+
+            bonus.Value = Fix64.New(20);
+            Assert.Equal(Fix64.New(120), attr.Value);
+            Assert.True(listener.Calls > calls);
+
+            // (initial x PlusTimes + ExtValue) x PlusTimes2: a x2 source doubles the sum.
+            attr.RefreshPlusValue(PropertyValue.Create(Fix64.New(2)));
+            Assert.Equal(Fix64.New(240), attr.Value);
+            Assert.Equal(Fix64.New(100), attr.Initial.Value);
+            attr.Dispose();
+        }
     }
 }

@@ -96,6 +96,11 @@ namespace ETModel
             return System.Buffers.Binary.BinaryPrimitives.ReadInt64LittleEndian(bytes);
         }
 
+        public Fix64 ReadFixed64()
+        {
+            return Fix64.New(this.ReadInt64());
+        }
+
         public float ReadFloat()
         {
             Span<byte> bytes = stackalloc byte[4];

@@ -76,6 +76,14 @@ namespace ETModel
             this.m_Stream.Write(bytes);
         }
 
+        /// <summary>
+        /// The raw value, fixed 8 bytes, so it comes back exactly.
+        /// </summary>
+        public void WriteFixed64(Fix64 value)
+        {
+            this.WriteInt64(value.internal_value);
+        }
+
         public void WriteFloat(float value)
         {
             Span<byte> bytes = stackalloc byte[4];

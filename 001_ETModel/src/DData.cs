@@ -155,6 +155,17 @@ namespace ETModel
             return value == null ? defaultValue : (bool) Convert(value, typeof (bool), defaultValue);
         }
 
+        public Fix64 QueryFix64(string key, Fix64 defaultValue = default)
+        {
+            object value = this.Query(key);
+            return value == null ? defaultValue : (Fix64) Convert(value, typeof (Fix64), defaultValue);
+        }
+
+        public Fix3 QueryFix3(string key)
+        {
+            return (Fix3) Convert(this.Query(key), typeof (Fix3), Fix3.zero);
+        }
+
         public string QueryString(string key, string defaultValue = null)
         {
             object value = this.Query(key);
@@ -200,6 +211,7 @@ namespace ETModel
         public string[] QueryStringArray(string key, bool cache = true) => this.QueryArray<string>(key, cache);
         public List<string> QueryStringList(string key, bool cache = true) => this.QueryList<string>(key, cache);
         public List<bool> QueryBooleanList(string key, bool cache = true) => this.QueryList<bool>(key, cache);
+        public Fix64[] QueryFix64Array(string key, bool cache = true) => this.QueryArray<Fix64>(key, cache);
 
         /// <summary>
         /// A byte array, or a base64 string of one.
@@ -263,6 +275,7 @@ namespace ETModel
         public void SetBoolean(string key, bool value) => this[key] = value;
         public void SetString(string key, string value) => this[key] = value;
         public void SetData(string key, DData value) => this[key] = value;
+        public void SetFix64(string key, Fix64 value) => this[key] = value;
 
         public void AddInt(string key, int value = 1)
         {
@@ -272,6 +285,19 @@ namespace ETModel
         public void AddLong(string key, long value)
         {
             this[key] = this.QueryLong(key) + value;
+        }
+
+        public void AddFix64(string key, Fix64 value)
+        {
+            this[key] = this.QueryFix64(key) + value;
+        }
+
+        /// <summary>
+        /// Adds to the stored number, as AddFix64.
+        /// </summary>
+        public void PlusFix64(string key, Fix64 value)
+        {
+            this.AddFix64(key, value);
         }
 
         /// <summary>
@@ -578,10 +604,34 @@ namespace ETModel
         }
 
         /// <summary>
-        /// Conversions of the other parts' value types (Fix64...); none yet.
+        /// Fix64 from and to numbers and text; Fix3 from a bag of x, y, z or a list of them.
         /// </summary>
         private static object ConvertOther(object value, Type type, object fallback)
         {
+            if (type == typeof (Fix64))
+            {
+                return value is string text ? Fix64.New(double.Parse(text, CultureInfo.InvariantCulture)) : Fix64.New(System.Convert.ToDouble(value, CultureInfo.InvariantCulture));
+            }
+
+            if (value is Fix64 number && typeof (IConvertible).IsAssignableFrom(type))
+            {
+                return System.Convert.ChangeType(type == typeof (double) || type == typeof (float) ? (double) number : (long) number, type, CultureInfo.InvariantCulture);
+            }
+
+            if (type == typeof (Fix3))
+            {
+                if (value is DData data)
+                {
+                    return Fix3.New(data.QueryFix64("x"), data.QueryFix64("y"), data.QueryFix64("z"));
+                }
+
+                if (value is IList list && list.Count >= 2)
+                {
+                    return Fix3.New((Fix64) Convert(list[0], typeof (Fix64), Fix64.zero), (Fix64) Convert(list[1], typeof (Fix64), Fix64.zero),
+                        list.Count > 2 ? (Fix64) Convert(list[2], typeof (Fix64), Fix64.zero) : Fix64.zero);
+                }
+            }
+
             return fallback;
         }
 

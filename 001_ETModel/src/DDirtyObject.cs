@@ -89,6 +89,11 @@ namespace ETModel
         public bool GetBoolean(string key, bool defaultValue = false) => this.m_Data.QueryBoolean(key, defaultValue);
         public string GetString(string key, string defaultValue = null) => this.m_Data.QueryString(key, defaultValue);
         public DData GetData(string key) => this.m_Data.QueryData(key);
+
+        /// <summary>
+        /// A number kept as a whole number scale times larger (100 keeps two decimals).
+        /// </summary>
+        public Fix64 GetFix64(string key, int scale = 1) => Fix64.New((double) this.m_Data.QueryLong(key) / scale);
         public List<int> GetIntList(string key) => this.m_Data.QueryIntList(key);
         public int[] GetIntArray(string key) => this.m_Data.QueryIntArray(key);
         public List<long> GetLongList(string key) => this.m_Data.QueryLongList(key);
@@ -150,6 +155,11 @@ namespace ETModel
         public void SetData(string key, DData value)
         {
             this.Set(key, value);
+        }
+
+        public void SetFix64(string key, Fix64 value, int scale = 1)
+        {
+            this.SetLong(key, (long) (value * scale));
         }
 
         public void CompareSetInt(string key, int value, int defaultValue = 0)

@@ -88,10 +88,43 @@ namespace ETModel
 
         public static class JsonText
         {
+            private static readonly List<JsonConverter> Converters = new List<JsonConverter> { new Fix64Converter(), new Fix3Converter() };
+
             /// <summary>
-            /// Other parts add converters for their value types here (Fix64...).
+            /// A Fix64 is written as its number.
             /// </summary>
-            public static readonly List<JsonConverter> Converters = new List<JsonConverter>();
+            private class Fix64Converter : JsonConverter<Fix64>
+            {
+                public override void WriteJson(JsonWriter writer, Fix64 value, JsonSerializer serializer)
+                {
+                    writer.WriteValue((double) value);
+                }
+
+                public override Fix64 ReadJson(JsonReader reader, Type objectType, Fix64 existingValue, bool hasExistingValue, JsonSerializer serializer)
+                {
+                    throw new NotSupportedException();
+                }
+            }
+
+            /// <summary>
+            /// A Fix3 is written as [x, y, z].
+            /// </summary>
+            private class Fix3Converter : JsonConverter<Fix3>
+            {
+                public override void WriteJson(JsonWriter writer, Fix3 value, JsonSerializer serializer)
+                {
+                    writer.WriteStartArray();
+                    writer.WriteValue((double) value.x);
+                    writer.WriteValue((double) value.y);
+                    writer.WriteValue((double) value.z);
+                    writer.WriteEndArray();
+                }
+
+                public override Fix3 ReadJson(JsonReader reader, Type objectType, Fix3 existingValue, bool hasExistingValue, JsonSerializer serializer)
+                {
+                    throw new NotSupportedException();
+                }
+            }
 
             public static string Serialize(object value, bool indented = false)
             {
@@ -176,13 +209,14 @@ namespace ETModel
         {
             private const byte Null = 0, Object = 1, Bool = 2, Int = 3, Long = 4, Float = 5, Double = 6, String = 7,
                     Data = 8, ArrayOf = 9, ListOf = 10, DictOf = 11, Custom = 12, Byte = 13, Short = 14, UShort = 15,
-                    UInt = 16, ULong = 17, SByte = 18;
+                    UInt = 16, ULong = 17, SByte = 18, Fixed = 19, Fixed3 = 20;
 
             private static readonly Dictionary<Type, byte> s_Plain = new Dictionary<Type, byte>
             {
                 { typeof (bool), Bool }, { typeof (int), Int }, { typeof (long), Long }, { typeof (float), Float },
                 { typeof (double), Double }, { typeof (string), String }, { typeof (byte), Byte }, { typeof (short), Short },
                 { typeof (ushort), UShort }, { typeof (uint), UInt }, { typeof (ulong), ULong }, { typeof (sbyte), SByte },
+                { typeof (Fix64), Fixed }, { typeof (Fix3), Fixed3 },
             };
 
             private static readonly Dictionary<byte, Type> s_PlainTypes = s_Plain.ToDictionary(p => p.Value, p => p.Key);
@@ -350,6 +384,14 @@ namespace ETModel
                     case ulong number:
                         writer.WriteVarLenUInt64(number);
                         return;
+                    case Fix64 number:
+                        writer.WriteVarLenInt64(number.internal_value);
+                        return;
+                    case Fix3 vector:
+                        writer.WriteVarLenInt64(vector.x.internal_value);
+                        writer.WriteVarLenInt64(vector.y.internal_value);
+                        writer.WriteVarLenInt64(vector.z.internal_value);
+                        return;
                     case DData data:
                         writer.WriteVarLenInt32(data.Count);
                         foreach (KeyValuePair<string, object> pair in data)
@@ -400,6 +442,18 @@ namespace ETModel
                     case TypeCode.UInt16: return (ushort) reader.ReadVarLenUInt64();
                     case TypeCode.UInt32: return (uint) reader.ReadVarLenUInt64();
                     case TypeCode.UInt64: return reader.ReadVarLenUInt64();
+                }
+
+                if (type == typeof (Fix64))
+                {
+                    return Fix64.New(reader.ReadVarLenInt64());
+                }
+
+                if (type == typeof (Fix3))
+                {
+                    Fix64 x = Fix64.New(reader.ReadVarLenInt64());
+                    Fix64 y = Fix64.New(reader.ReadVarLenInt64());
+                    return Fix3.New(x, y, Fix64.New(reader.ReadVarLenInt64()));
                 }
 
                 if (type == typeof (DData))
