@@ -20,7 +20,7 @@ namespace ETModel
             return this.GetBits(holder, index) != 0;
         }
 
-        public void Set(DDirtyObject holder, int index, bool flag)
+        public void Set(DDirtyObject holder, int index, bool flag = true)
         {
             this.SetBits(holder, index, flag ? 1 : 0);
         }
