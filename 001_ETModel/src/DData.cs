@@ -525,7 +525,7 @@ namespace ETModel
 
         public override string ToString()
         {
-            return SaveJson(this);
+            return Serializer.JsonText.SerializeText(this);
         }
 
         #endregion

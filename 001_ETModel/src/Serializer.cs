@@ -126,6 +126,8 @@ namespace ETModel
                 }
             }
 
+            private static readonly List<JsonConverter> TextConverters = new List<JsonConverter> { new Fix64Converter(), new Fix3Converter(), new ObjectTextConverter() };
+
             public static string Serialize(object value, bool indented = false)
             {
                 return JsonConvert.SerializeObject(value, new JsonSerializerSettings
@@ -133,6 +135,33 @@ namespace ETModel
                     Formatting = indented ? Formatting.Indented : Formatting.None,
                     Converters = Converters,
                 });
+            }
+
+            /// <summary>
+            /// The log form: data values as JSON, any other object (a unit, a delegate...) as its text.
+            /// </summary>
+            public static string SerializeText(object value)
+            {
+                return JsonConvert.SerializeObject(value, new JsonSerializerSettings { Converters = TextConverters });
+            }
+
+            private class ObjectTextConverter : JsonConverter
+            {
+                public override bool CanConvert(Type type)
+                {
+                    return !(type.IsPrimitive || type.IsEnum || type == typeof (string) || type == typeof (decimal) || typeof (IEnumerable).IsAssignableFrom(type)
+                        || typeof (IBufferFormatter).IsAssignableFrom(type) || Nullable.GetUnderlyingType(type) != null);
+                }
+
+                public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+                {
+                    writer.WriteValue(value.ToString());
+                }
+
+                public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+                {
+                    throw new NotSupportedException();
+                }
             }
 
             /// <summary>
