@@ -107,5 +107,70 @@ namespace Tests
             Assert.Equal(Fix64.New(100), attr.Initial.Value);
             attr.Dispose();
         }
+
+        private class Box : DEntity
+        {
+            public Box(DContainer container, string index, DData db, bool isDirty) : base(container, index, db, isDirty)
+            {
+            }
+        }
+
+        private class Boxes : DContainer
+        {
+            public Boxes(DDomain domain, DData db) : base(domain, db, false, true)
+            {
+            }
+
+            public override string DataKey => "p1";
+
+            protected override DEntity DefaultCreateChildEntity(string index, bool isDirty, DData entityDB) => new Box(this, index, entityDB, isDirty);
+        }
+
+        private class Store : DDomain
+        {
+            public Boxes Boxes;
+
+            public Store() : base("Store")
+            {
+            }
+
+            protected override void Import(DData data) => this.Boxes = this.AddDContainer(new Boxes(this, data));
+        }
+
+        [Fact]
+        public void DomainSendsChangedEntitiesAndPackedValuesKeepTheirNeighbours()
+        {
+            Store store = new Store();
+            store.Load(new DData("p1", new DData("a", new DData("n", 1))));
+            Assert.False(store.IsDirty);
+            Box a = store.Boxes.Query<Box>("a");
+            Assert.Equal(1, a.GetInt("n"));
+
+            a.SetInt("n", 1);
+            Assert.False(store.IsDirty);
+            FragmentValue32 counts = new FragmentValue32("0f", 10);
+            counts.Set(a, 2, 5);
+            counts.Add(a, 3, 1500);
+            counts.Sub(a, 1, 3);
+            Assert.Equal((0, 5, 1023), (counts.Get(a, 1), counts.Get(a, 2), counts.Get(a, 3)));
+            BitFlagValue32 flags = new BitFlagValue32("0b", 1);
+            flags.Set(a, 1);
+            flags.Set(a, 40);
+            flags.Clear(a, 31);
+            Assert.Equal((false, true, 41), (flags.Check(a, 1), flags.Check(a, 40), flags.FirstTrue(a, 63) + 1));
+            store.Boxes.New("b", new DData("n", 2));
+            store.Boxes.Remove("x");
+
+            DData update = store.ExportToUpdate().QueryData("p1");
+            Assert.Equal(new[] { "a", "b" }, update.Keys);
+            Assert.Same(a.GetReadOnlyData(), update["a"]);
+            Assert.False(store.IsDirty);
+
+            store.Boxes.Remove("a");
+            update = store.ExportToUpdate().QueryData("p1");
+            Assert.True(update.ContainsKey("a"));
+            Assert.Null(update["a"]);
+            Assert.Equal(new[] { "b" }, store.ExportToDbase().QueryData("p1").Keys);
+        }
     }
 }
