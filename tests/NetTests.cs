@@ -132,6 +132,22 @@ namespace Tests
         }
 
         [Fact]
+        public void PingOfAnInnerSessionIsAnsweredWithItsPong()
+        {
+            Start("--appType", "AllServer");
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            IPEndPoint endPoint = FreeEndPoint();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(endPoint);
+            Session session = ETModel.App.GetSession(endPoint);
+            PingInnerComponent ping = session.AddComponent<PingInnerComponent>();
+            ping.FailTimes = 2;
+
+            ping.Ping();
+            UpdateUntil(() => ping.FailTimes == 0);
+            Assert.Equal(1, ping.Value);
+        }
+
+        [Fact]
         public void HandlersOfAnotherAppTypeAreNotRegistered()
         {
             Start("--appType", "Zone");
