@@ -15,8 +15,7 @@ namespace ETModel
         public string Prompt = "";
 
         /// <summary>
-        /// Runs until the process ends. There is no exit condition, and the token is never
-        /// cancelled here.
+        /// Runs until the end of input or the process ends. The token is never cancelled here.
         /// </summary>
         public async ETVoid Start()
         {
@@ -29,12 +28,16 @@ namespace ETModel
                 try
                 {
                     // Reading on a worker task keeps a blocking ReadLine off the calling context.
-                    // At end of input, ReadLine returns null, and that null is passed on to Run.
+                    // At end of input (stdin closed), ReadLine returns null and reading stops.
                     string line = await Task.Factory.StartNew(() =>
                     {
                         Console.Write(this.Prompt + ">");
                         return Console.In.ReadLine();
                     }, this.CancellationTokenSource.Token);
+                    if (line == null)
+                    {
+                        break;
+                    }
 
                     await this.Context.Run(this.Options, line);
                 }

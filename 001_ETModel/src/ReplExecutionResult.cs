@@ -35,7 +35,7 @@ namespace ETModel
         }
 
         /// <summary>创建成功结果。</summary>
-        public static ReplExecutionResult Success(TimeSpan elapsed)
+        public static ReplExecutionResult Success(TimeSpan elapsed = default)
         {
             // A successful result carries no message and no exception, so the display layer must
             // not rely on Message here.
@@ -57,7 +57,7 @@ namespace ETModel
         }
 
         /// <summary>创建取消结果。</summary>
-        public static ReplExecutionResult Canceled(string message, TimeSpan elapsed, Exception exception = null)
+        public static ReplExecutionResult Canceled(string message, TimeSpan elapsed = default, Exception exception = null)
         {
             // Cancellation takes an explicit message because it may come from a token rather than
             // an exception; the exception is optional and may stay null.
@@ -65,7 +65,7 @@ namespace ETModel
         }
 
         /// <summary>创建提交拒绝结果。</summary>
-        public static ReplExecutionResult Rejected(string message, TimeSpan elapsed)
+        public static ReplExecutionResult Rejected(string message, TimeSpan elapsed = default)
         {
             // A rejection happens before execution, such as a full queue or a disabled session, so
             // it never holds an exception.

@@ -1,0 +1,11 @@
+namespace ETModel
+{
+    public enum ReplExecutionStatus
+    {
+        Success,
+        Failed,
+        TimedOut,
+        Canceled,
+        Rejected,
+    }
+}
