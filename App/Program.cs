@@ -19,11 +19,6 @@ namespace App
             Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<CoroutineLockComponent>();
             Game.Scene.AddSingleton<ConfigComponent>();
-            Game.Scene.AddComponent<ReplComponent>();
-            ConsoleComponent console = Game.Scene.AddComponent<ConsoleComponent>();
-            console.Context = ReplContext.Shared;
-            console.Options = new ReplOptions(new ReplConsoleWriter());
-            console.Start().Coroutine();
 
             bool running = true;
             Console.CancelKeyPress += (sender, e) =>
@@ -31,6 +26,12 @@ namespace App
                 e.Cancel = true;
                 running = false;
             };
+
+            Game.Scene.AddComponent<ReplComponent>();
+            ConsoleComponent console = Game.Scene.AddComponent<ConsoleComponent>();
+            console.Context = ReplContext.Shared;
+            console.Options = new ReplOptions(new ReplConsoleWriter());
+            console.Start().Coroutine();
 
             while (running)
             {
