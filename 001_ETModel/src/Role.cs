@@ -1,0 +1,70 @@
+using System;
+
+namespace ETModel
+{
+    /// <summary>
+    /// 角色数据: the saved whole of a player, built from the role's data (each object under its
+    /// DataKey). The Hotfix works on it through RoleExtension.
+    /// </summary>
+    public class Role : DDomain
+    {
+        /// <summary>
+        /// The daily/weekly/monthly refresh, bound by the Hotfix (RoleComponent.Load).
+        /// </summary>
+        public static Action<Role> Updater;
+
+        public Player Player { get; }
+
+        public string Guid => this.Player.Guid;
+
+        public long ActorId => this.Player.ActorId;
+
+        public AbyssInfo AbyssInfo { get; private set; }
+
+        public CampWarInfo CampWarInfo { get; private set; }
+
+        public CastlePeakInfo CastlePeakInfo { get; private set; }
+
+        public HolyVaultInfo HolyVaultInfo { get; private set; }
+
+        public HomeGuardInfo HomeGuardInfo { get; private set; }
+
+        public JobTrialInfo JobTrialInfo { get; private set; }
+
+        public LadderInfo LadderInfo { get; private set; }
+
+        public LegionCupRoleInfo LegionCupRoleInfo { get; private set; }
+
+        public MazeInfo MazeInfo { get; private set; }
+
+        public MonthlyData Monthly { get; private set; }
+
+        public OriginAltarInfo OriginAltarInfo { get; private set; }
+
+        public Role(Player player, DData data) : base(player.Guid)
+        {
+            this.Player = player;
+            this.Load(data);
+        }
+
+        protected override void Import(DData data)
+        {
+            this.AbyssInfo = this.AddDObject(new AbyssInfo(this, data));
+            this.CampWarInfo = this.AddDObject(new CampWarInfo(this, data));
+            this.CastlePeakInfo = this.AddDObject(new CastlePeakInfo(this, data));
+            this.HolyVaultInfo = this.AddDObject(new HolyVaultInfo(this, data));
+            this.HomeGuardInfo = this.AddDObject(new HomeGuardInfo(this, data));
+            this.JobTrialInfo = this.AddDObject(new JobTrialInfo(this, data));
+            this.LadderInfo = this.AddDObject(new LadderInfo(this, data));
+            this.LegionCupRoleInfo = this.AddDObject(new LegionCupRoleInfo(this, data));
+            this.MazeInfo = this.AddDObject(new MazeInfo(this, data));
+            this.Monthly = this.AddDObject(new MonthlyData(this, data));
+            this.OriginAltarInfo = this.AddDObject(new OriginAltarInfo(this, data));
+        }
+
+        public void Update()
+        {
+            Updater?.Invoke(this);
+        }
+    }
+}
