@@ -1,0 +1,69 @@
+using ETHotfix;
+using ETModel;
+using Xunit;
+
+namespace Tests
+{
+    public class PlayerTests
+    {
+        private static Player NewPlayer(string guid, DData data)
+        {
+            Player player = new Player { Id = guid.UID(), Guid = guid };
+            player.Role = new Role(player, data);
+            return player;
+        }
+
+        [Fact]
+        public void APlayerCommandIsFoundByItsMessageIdAndRunsOnThePlayer()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = NewPlayer("abc", new DData());
+
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(6074, ref command));
+            Assert.IsType<CMD_TASK_WEEKLY_REWARD>(command);
+            Assert.Equal("6074/CMD_TASK_WEEKLY_REWARD", commands.Names[6074]);
+            ETTask<DData> task = command.Execute(player, 6074, new DData());
+            Assert.True(task.IsCompleted);
+            Assert.NotNull(task.GetResult());
+
+            // A disabled command is unknown until the commands load again.
+            commands.Disable(6074);
+            Assert.False(commands.TryGetValue(6074, ref command));
+            Game.EventSystem.Load();
+            Assert.True(commands.TryGetValue(6074, ref command));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void ARoleBuildsItsObjectsFromItsDataAndSavesThemUnderTheirKeys()
+        {
+            DData data = new DData();
+            data["maze"] = new DData("p3", 4);
+            Player player = NewPlayer("k9", data);
+            Assert.Equal("k9", player.Role.Guid);
+            Assert.Same(player.Role, player.MazeInfo.Domain);
+            Assert.Equal(4, player.MazeInfo.BeatCount);
+
+            player.MazeInfo.BeatCount = 5;
+            Assert.True(player.Role.IsDirty);
+            Assert.Equal(5, player.Role.ExportToUpdate().QueryData("maze").QueryInt("p3"));
+            Assert.Equal(5, player.Role.ExportToDbase().QueryData("maze").QueryInt("p3"));
+        }
+
+        [Fact]
+        public void GuidsAreIdsInBase36()
+        {
+            Assert.Equal("2s", 100L.UID());
+            Assert.Equal(100L, "2S".UID());
+            Assert.Equal(long.MaxValue, long.MaxValue.UID().UID());
+            Assert.Equal(long.MinValue, long.MinValue.UID().UID());
+            Assert.False("a_b".IsUID());
+            Assert.Equal(0, "".UID());
+            Assert.True(RadixHelper.IsRobot(80000L.UID()));
+            Assert.False(RadixHelper.IsRobot(80001L.UID()));
+        }
+    }
+}
