@@ -172,5 +172,27 @@ namespace Tests
             Assert.Null(update["a"]);
             Assert.Equal(new[] { "b" }, store.ExportToDbase().QueryData("p1").Keys);
         }
+
+        [Fact]
+        public void CampWarResultKeepsItsFlagBitsAndPatchCarriesOnlyMaskedGroups()
+        {
+            CampWarAttackResultData result = new CampWarAttackResultData { Flags = CampWarAttackResultFlag.Lose | CampWarAttackResultFlag.NeutralCity, AttackTokenCost = 2, Honor = -5 };
+            CampWarAttackResultData read = Serializer.JsonBinary.Deserialize<CampWarAttackResultData>(Serializer.JsonBinary.Serialize(result));
+            Assert.Equal((result.Flags, true, false, 2, -5), (read.Flags, read.IsNeutral, read.IsOccupied, read.AttackTokenCost, read.Honor));
+
+            CampWarMemberSelfPatchData patch = new CampWarMemberSelfPatchData
+            {
+                Fields = CampWarMemberSelfPatchField.Position | CampWarMemberSelfPatchField.MoveToken,
+                CityId = 7, DefenseLayer = 2, AttackToken = 9, MoveToken = 4, LastMoveTokenRecoverTime = 1L << 40,
+            };
+            BufferWriter writer = BufferWriter.Current;
+            patch.Serialize(writer);
+            CampWarMemberSelfPatchData self = new CampWarMemberSelfPatchData { CityId = 1, AttackToken = 3, PaidAttackToken = 6 };
+            using BufferReader reader = BufferReader.GetInstance(writer.ToArray());
+            self.Deserialize(reader);
+            // The AttackToken group was neither written nor read: the reader ends and its values stay.
+            Assert.True(reader.IsEnd);
+            Assert.Equal((7, 2, 3, 6, 4, 1L << 40), (self.CityId, self.DefenseLayer, self.AttackToken, self.PaidAttackToken, self.MoveToken, self.LastMoveTokenRecoverTime));
+        }
     }
 }
