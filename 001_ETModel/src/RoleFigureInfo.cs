@@ -16,6 +16,14 @@ namespace ETModel
 		public int Title;
 		public long Power;
 
+		/// <summary>
+		/// The role under its guid; the rest is filled when its figure is resolved.
+		/// </summary>
+		public static RoleFigureInfo Create(string guid)
+		{
+			return new RoleFigureInfo { ActorId = guid.UID(), Guid = guid };
+		}
+
 		public override void Deserialize(BufferReader reader)
 		{
 			ActorId = reader.ReadInt64();
