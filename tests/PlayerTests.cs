@@ -25,9 +25,9 @@ namespace Tests
             Assert.True(commands.TryGetValue(6074, ref command));
             Assert.IsType<CMD_TASK_WEEKLY_REWARD>(command);
             Assert.Equal("6074/CMD_TASK_WEEKLY_REWARD", commands.Names[6074]);
-            ETTask<DData> task = command.Execute(player, 6074, new DData());
-            Assert.True(task.IsCompleted);
-            Assert.NotNull(task.GetResult());
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 6074, new DData()).GetResult()));
+            Assert.True(commands.TryGetValue(4102, ref command));
+            Assert.False(ErrType.IsSuccess(command.Execute(player, 4102, new DData()).GetResult()));
 
             // A disabled command is unknown until the commands load again.
             commands.Disable(6074);
@@ -51,6 +51,48 @@ namespace Tests
             Assert.True(player.Role.IsDirty);
             Assert.Equal(5, player.Role.ExportToUpdate().QueryData("maze").QueryInt("p3"));
             Assert.Equal(5, player.Role.ExportToDbase().QueryData("maze").QueryInt("p3"));
+        }
+
+        [Fact]
+        public void AnErrorReplyKeepsItsTextKeyAndArgumentsInTheClientBytes()
+        {
+            DData reply = DData.FromProtoBytes(ResponseUtil.CommonError("NotEnough_Item2", 5).ToProtoBytes());
+            Assert.False(ErrType.IsSuccess(reply));
+            Assert.Equal("NotEnough_Item2", ErrType.GetErrorDesc(reply));
+            Assert.Equal(new[] { "5" }, reply.QueryStringArray(ResponseUtil.ArgsKey));
+            Assert.Equal("Server_Maintain", ErrType.GetErrorDesc(DData.FromProtoBytes(ResponseUtil.Maintain)));
+            Assert.False(ErrType.IsSuccess(null));
+
+            // Success is a new bag each time, as callers fill it.
+            ResponseUtil.Success.Set("x", 1);
+            Assert.Empty(ResponseUtil.Success);
+        }
+
+        [Fact]
+        public void ASessionBindsThePlayerAndTellsWhenItsConnectionGoes()
+        {
+            DllHelper.RegisterModelAssembly();
+            PlayerSessionComponent sessions = ComponentFactory.Create<PlayerSessionComponent>();
+            Player player = NewPlayer("s1", new DData());
+            Session client = ComponentFactory.Create<Session>();
+            PlayerSession first = ComponentFactory.Create<PlayerSession>();
+            first.Bind(player, client);
+            sessions.Add(first);
+            Assert.Same(player, client.GetComponent<PlayerProxy>().Player);
+            Assert.True(player.IsConnected);
+
+            // A second login replaces the first; removing the first then leaves the second.
+            PlayerSession second = ComponentFactory.Create<PlayerSession>();
+            second.Bind(player, ComponentFactory.Create<Session>());
+            sessions.Add(second);
+            sessions.Remove(first);
+            Assert.Same(second, sessions.Get(player.ActorId));
+
+            PlayerSession lost = null;
+            PlayerSession.DisconnectProxy = s => lost = s;
+            second.Session.Dispose();
+            Assert.Same(second, lost);
+            sessions.Dispose();
         }
 
         [Fact]

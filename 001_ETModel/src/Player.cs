@@ -27,5 +27,55 @@ namespace ETModel
         /// When the last heartbeat came, in seconds (DateMgr.Game.Now).
         /// </summary>
         public int LastHeartBeatTime { get; set; }
+
+        /// <summary>
+        /// The session of the player's client while it is logged in.
+        /// </summary>
+        public PlayerSession Session { get; set; }
+
+        public bool IsConnected => this.Session?.Session != null;
+
+        private long lastCookie;
+        private DData lastResponse;
+
+        /// <summary>
+        /// 1 when the client retries the command it sent last, whose response is then sent again;
+        /// 0 for a command to run.
+        /// </summary>
+        public int HasRpcCommandProcessed(long cookie, bool retry)
+        {
+            return retry && cookie != 0 && cookie == this.lastCookie ? 1 : 0;
+        }
+
+        public void MarkCommandHasProcessed(long cookie, DData result)
+        {
+            this.lastCookie = cookie;
+            this.lastResponse = result;
+        }
+
+        public DData GetLastCommandResponse()
+        {
+            return this.lastResponse;
+        }
+
+        public void SendMessage(ushort opcode, DData data)
+        {
+            this.Session?.SendMessage(opcode, data);
+        }
+
+        public void LogInfo(string message)
+        {
+            Log.Info($"[{this.Guid}] {message}");
+        }
+
+        public void LogWarning(string message)
+        {
+            Log.Warning($"[{this.Guid}] {message}");
+        }
+
+        public void LogError(string message)
+        {
+            Log.Error($"[{this.Guid}] {message}");
+        }
     }
 }
