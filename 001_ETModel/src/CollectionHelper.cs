@@ -19,5 +19,20 @@ namespace ETModel
         {
             return dictionary.TryGetValue(key1, out Dictionary<K2, V> inner) && inner.TryGetValue(key2, out V value) ? value : default;
         }
+
+        /// <summary>
+        /// Adds to the value under the key, starting from 0 when the key is missing.
+        /// </summary>
+        public static void AddValue<K>(this Dictionary<K, int> dictionary, K key, int value)
+        {
+            dictionary.TryGetValue(key, out int old);
+            dictionary[key] = old + value;
+        }
+
+        public static void AddValue<K>(this Dictionary<K, Fix64> dictionary, K key, Fix64 value)
+        {
+            dictionary.TryGetValue(key, out Fix64 old);
+            dictionary[key] = old + value;
+        }
     }
 }

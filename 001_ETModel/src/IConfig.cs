@@ -72,6 +72,14 @@ namespace ETModel
             return m_Data.QueryFloat(key);
         }
 
+        /// <summary>
+        /// A decimal number in the cell, to the nearest fixed-point step.
+        /// </summary>
+        public Fix64 QueryFix64(string key)
+        {
+            return m_Data.QueryDouble(key);
+        }
+
         public T QueryEnum<T>(string key) where T : struct, Enum
         {
             return m_Data.QueryEnum<T>(key);
@@ -102,6 +110,12 @@ namespace ETModel
         public float[] QueryFloatArrayS(string key)
         {
             return m_Data.QueryArray<float>(key) ?? Array.Empty<float>();
+        }
+
+        public Fix64[] QueryFix64ArrayS(string key)
+        {
+            double[] values = m_Data.QueryArray<double>(key);
+            return values == null ? Array.Empty<Fix64>() : Array.ConvertAll(values, value => (Fix64) value);
         }
 
         public int[] QueryIntArrayS(string key)

@@ -42,6 +42,7 @@ namespace ETHotfix
 	{
 		public int Id { get; }
 		public List<IntGroupConfig> Configs { get; } = new List<IntGroupConfig>();
+		public int Count => Configs.Count;
 
 		public GroupConfig(int id)
 		{

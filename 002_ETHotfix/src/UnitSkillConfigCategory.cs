@@ -8,7 +8,7 @@ namespace ETHotfix
 	/// Skill rows, plus string keys used to fetch skills missing from the table from
 	/// BehaviourComponent.
 	/// </summary>
-	[Config((int)EConfigLoadPriority.High)]
+	[Config((int)ETModel.ConfigType.High)]
 	public class UnitSkillConfigCategory : ACategory<UnitSkillConfig>
 	{
 		public static UnitSkillConfigCategory Instance;

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// Fish attributes by level: a group's rows, in table order, are its levels 1, 2, ... The group
+	/// is a fish's quality, or the fish's own id above orange.
+	/// </summary>
+	[Config(-1073741568)]
+	public class FishQualityAttrConfigCategory : IntGroupConfigCategory
+	{
+		public static FishQualityAttrConfigCategory Instance;
+
+		public override Type ConfigType => typeof (FishQualityAttrConfig);
+
+		public override string ConfigFile => "Fish/FishQualityAttrConfig";
+
+		public override void EndInit()
+		{
+			base.EndInit();
+			Instance = this;
+		}
+	}
+
+	public class FishQualityAttrConfig : IntGroupMultiAttrConfigBase
+	{
+		protected int m_Group;
+
+		public override int Group { get { Initialize(); return m_Group; } protected set => m_Group = value; }
+
+		public void AppendAttrs(Dictionary<string, Fix64> attrs)
+		{
+			MultiAttrConfigHelper.AppendAttrs(this, attrs);
+		}
+
+		public override bool Initialize()
+		{
+			if (m_Initialized) return false;
+			Group = QueryInt("Group");
+			return base.Initialize();
+		}
+	}
+}
