@@ -34,5 +34,19 @@ namespace ETModel
             dictionary.TryGetValue(key, out Fix64 old);
             dictionary[key] = old + value;
         }
+
+        /// <summary>
+        /// Appends the value to the list under the key, starting the list on first use.
+        /// </summary>
+        public static void Add<K, V>(Dictionary<K, List<V>> dictionary, K key, V value)
+        {
+            if (!dictionary.TryGetValue(key, out List<V> list))
+            {
+                list = new List<V>();
+                dictionary.Add(key, list);
+            }
+
+            list.Add(value);
+        }
     }
 }

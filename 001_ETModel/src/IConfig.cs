@@ -72,12 +72,9 @@ namespace ETModel
             return m_Data.QueryFloat(key);
         }
 
-        /// <summary>
-        /// A decimal number in the cell, to the nearest fixed-point step.
-        /// </summary>
         public Fix64 QueryFix64(string key)
         {
-            return m_Data.QueryDouble(key);
+            return m_Data.QueryFix64(key);
         }
 
         public T QueryEnum<T>(string key) where T : struct, Enum
@@ -114,8 +111,7 @@ namespace ETModel
 
         public Fix64[] QueryFix64ArrayS(string key)
         {
-            double[] values = m_Data.QueryArray<double>(key);
-            return values == null ? Array.Empty<Fix64>() : Array.ConvertAll(values, value => (Fix64) value);
+            return m_Data.QueryFix64Array(key) ?? Array.Empty<Fix64>();
         }
 
         public int[] QueryIntArrayS(string key)
