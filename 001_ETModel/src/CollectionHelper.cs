@@ -21,6 +21,21 @@ namespace ETModel
         }
 
         /// <summary>
+        /// Adds to the value under the key, starting from 0 when the key is missing.
+        /// </summary>
+        public static void AddValue<K>(this Dictionary<K, int> dictionary, K key, int value)
+        {
+            dictionary.TryGetValue(key, out int old);
+            dictionary[key] = old + value;
+        }
+
+        public static void AddValue<K>(this Dictionary<K, Fix64> dictionary, K key, Fix64 value)
+        {
+            dictionary.TryGetValue(key, out Fix64 old);
+            dictionary[key] = old + value;
+        }
+
+        /// <summary>
         /// Appends the value to the list under the key, starting the list on first use.
         /// </summary>
         public static void Add<K, V>(Dictionary<K, List<V>> dictionary, K key, V value)
