@@ -26,6 +26,9 @@ namespace App
             AServerConfig config = ETModel.App.Config;
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(config.InnerIPPort);
             if (config.OuterIPPort != null) Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
+            Game.Scene.AddSingleton<RedisComponent>();
+            if (config.AppType.Is(AppType.DB) && config.MongoServer.Connection != null) Game.Scene.AddSingleton<DBComponent, string>(config.MongoServer.Connection);
+            if (config.MongoServer != null) Game.Scene.AddSingleton<DBProxyComponent>();
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 

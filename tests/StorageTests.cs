@@ -1,10 +1,12 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using ETHotfix;
 using ETModel;
+using MongoDB.Driver;
 using Xunit;
 
 namespace Tests
@@ -45,6 +47,24 @@ namespace Tests
         }
 
         /// <summary>
+        /// A fresh scene with the Model and Hotfix registered, as server 1 (DB) of a settings
+        /// file holding the servers and redis entries given.
+        /// </summary>
+        private static void Start(string servers, string redis = "")
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, $"{{ \"Servers\": [ {servers} ], \"Redis\": [ {redis} ] }}");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (DBComponentSystem).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "DB" });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+        }
+
+        /// <summary>
         /// Runs the task to its end, pumping the main-thread continuations as the frame loop does.
         /// </summary>
         private static T Run<T>(ETTask<T> task)
@@ -72,6 +92,62 @@ namespace Tests
         {
             public long Id { get; set; }
             public string Tag { get; set; }
+        }
+
+        [Fact]
+        public void ListMailKeepsTheNewestCapacityVersionsInRedis()
+        {
+            Start(@"{ ""AppId"": 1, ""AppType"": ""DB"" }", $@"{{ ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": {redisPort.Value} }}");
+            Game.Scene.AddSingleton<RedisComponent>();
+            try
+            {
+                RedisListMailComponent mail = ComponentFactory.Create<RedisListMailComponent, string, string, int>("User", "m", 3);
+                string box = "test:" + Guid.NewGuid().ToString("N");
+                for (int i = 1; i <= 5; ++i)
+                {
+                    Assert.Equal(i, Run(mail.WriteAsync(box, "mail" + i)));
+                }
+
+                Assert.Equal("mail5", Run(mail.ReadAsync(box, 5)));
+                Assert.Equal("mail3", Run(mail.ReadAsync(box, 3)));
+                Assert.Equal("", Run(mail.ReadAsync(box, 2)));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void DocumentWrittenThroughTheProxyComesBackFromTheDBServer()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string inner = probe.LocalEndpoint.ToString();
+            probe.Stop();
+            Start($@"{{ ""AppId"": 1, ""AppType"": ""DB"", ""InnerAddress"": ""{inner}"", ""Connection"": ""mongodb://127.0.0.1:{mongoPort.Value}"" }}");
+            AServerConfig config = ETModel.App.Config;
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(config.InnerIPPort);
+            Game.Scene.AddSingleton<DBComponent, string>(config.MongoServer.Connection);
+            Game.Scene.AddSingleton<DBProxyComponent>();
+            try
+            {
+                long id = IdGenerater.GenerateId();
+                string tag = Guid.NewGuid().ToString("N");
+                Run(Mongo.Common.InsertAsync(new StorageDoc { Id = id, Tag = tag }));
+                Assert.Equal(tag, Run(Mongo.Common.FindAsync<StorageDoc>(x => x.Id == id)).Tag);
+
+                Assert.Equal(1, Run(Mongo.Common.UpdateAsync<StorageDoc>(x => x.Id == id, Builders<StorageDoc>.Update.Set(x => x.Tag, tag + "!"))));
+                Assert.Equal(1, Run(Mongo.Common.CountAsync<StorageDoc>(x => x.Tag == tag + "!")));
+
+                Assert.Equal(1, Run(Mongo.Common.DeleteAsync<StorageDoc>(x => x.Id == id)));
+                Assert.Null(Run(Mongo.Common.FindAsync<StorageDoc>(x => x.Id == id)));
+            }
+            finally
+            {
+                Game.Close();
+            }
         }
 
         [Fact]

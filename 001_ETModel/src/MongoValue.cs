@@ -1,15 +1,17 @@
 using System.Collections.Generic;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
+using MongoDB.Bson.Serialization.Attributes;
 
 namespace ETModel
 {
     /// <summary>
     /// A value in BSON form for the DB messages: the value is wrapped in a document, so any T
-    /// (a document, an entity, null) makes the trip and comes back as the same type.
+    /// (a document, an entity; null is left out) makes the trip and comes back as the same type.
     /// </summary>
     public class MongoValue<T>
     {
+        [BsonIgnoreIfNull]
         public T Value;
 
         public static byte[] ToBson(T value) => new MongoValue<T> { Value = value }.ToBson();

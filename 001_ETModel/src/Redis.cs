@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+
+namespace ETModel
+{
+    /// <summary>
+    /// The Redis connections by role name, and the Lua scripts by class name. Roles whose configs
+    /// are equal (same host, port and db) share one connection.
+    /// </summary>
+    public static class Redis
+    {
+        private static readonly Dictionary<string, RedisProxyComponent> s_Connections = new Dictionary<string, RedisProxyComponent>();
+        private static readonly Dictionary<RedisConfig, RedisProxyComponent> s_Proxies = new Dictionary<RedisConfig, RedisProxyComponent>();
+        private static readonly Dictionary<string, ARedisLua> s_Scripts = new Dictionary<string, ARedisLua>();
+
+        public static RedisProxyComponent COMMON => GetConnection(RedisConst.DB_TYPE_COMMON);
+        public static RedisProxyComponent USER => GetConnection(RedisConst.DB_TYPE_USER);
+        public static RedisProxyComponent LOGIN => GetConnection(RedisConst.DB_TYPE_LOGIN);
+        public static RedisProxyComponent GLOBAL => GetConnection(RedisConst.DB_TYPE_GLOBAL);
+        public static RedisProxyComponent ACCOUNT => GetConnection(RedisConst.DB_TYPE_ACCOUNT);
+        public static RedisProxyComponent REGION => GetConnection(RedisConst.DB_TYPE_REGION);
+        public static RedisProxyComponent DIST => GetConnection(RedisConst.DB_TYPE_DIST);
+        public static RedisProxyComponent CROSS => GetConnection(RedisConst.DB_TYPE_CROSS);
+
+        /// <summary>
+        /// Connects the role (or joins the connection of an equal config) and registers the scripts
+        /// of the loaded assemblies.
+        /// </summary>
+        public static void Register(string type, RedisConfig config)
+        {
+            if (!s_Proxies.TryGetValue(config, out RedisProxyComponent proxy))
+            {
+                proxy = ComponentFactory.Create<RedisProxyComponent, RedisConfig>(config);
+                s_Proxies.Add(config, proxy);
+            }
+            s_Connections[type] = proxy;
+
+            foreach (Type scriptType in Game.EventSystem.GetTypes(typeof (RedisLuaAttribute)))
+            {
+                ARedisLua script = (ARedisLua) Activator.CreateInstance(scriptType);
+                s_Scripts[script.Name] = script;
+            }
+        }
+
+        public static RedisProxyComponent GetConnection(string type)
+        {
+            if (!s_Connections.TryGetValue(type, out RedisProxyComponent proxy))
+            {
+                throw new KeyNotFoundException($"redis {type} is not registered");
+            }
+            return proxy;
+        }
+
+        public static string GetScript(string name)
+        {
+            if (!s_Scripts.TryGetValue(name, out ARedisLua script))
+            {
+                throw new KeyNotFoundException($"redis lua {name} is not registered");
+            }
+            return script.Script;
+        }
+
+        /// <summary>
+        /// The text form of a stored value: JSON, so Deserialize gives back a number, string or DData.
+        /// </summary>
+        public static string Serialize(object value)
+        {
+            return Serializer.JsonText.Serialize(value);
+        }
+
+        public static T Deserialize<T>(string text)
+        {
+            return string.IsNullOrEmpty(text) ? default : (T) DData.Convert(Serializer.JsonText.Deserialize(text), typeof (T), default(T));
+        }
+
+        public static void Cleanup()
+        {
+            foreach (RedisProxyComponent proxy in s_Proxies.Values)
+            {
+                proxy.Dispose();
+            }
+            s_Proxies.Clear();
+            s_Connections.Clear();
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System.Threading.Tasks;
+using System.Collections.Generic;
+using System.Linq;
+using StackExchange.Redis;
+
+namespace ETModel
+{
+    [ObjectSystem]
+    public class RedisProxyComponentAwakeSystem : AwakeSystem<RedisProxyComponent, RedisConfig>
+    {
+        public override void Awake(RedisProxyComponent self, RedisConfig config)
+        {
+            self.Awake(config);
+        }
+    }
+
+    /// <summary>
+    /// One connection to a Redis server and db (StackExchange.Redis), with the calls the server makes on it.
+    /// </summary>
+    public class RedisProxyComponent : Component
+    {
+        public RedisConfig Config;
+        private ConnectionMultiplexer connection;
+        private IDatabase db;
+
+        public void Awake(RedisConfig config)
+        {
+            this.Config = config;
+            ConfigurationOptions options = new ConfigurationOptions { Password = config.Password, DefaultDatabase = config.DbNo, AbortOnConnectFail = false };
+            options.EndPoints.Add(config.Host, config.Port);
+            this.connection = ConnectionMultiplexer.Connect(options);
+            this.db = this.connection.GetDatabase();
+        }
+
+        protected override void OnDisposed()
+        {
+            base.OnDisposed();
+            this.connection?.Dispose();
+            this.connection = null;
+            this.db = null;
+        }
+
+        private Task<RedisResult> EvalAsync(string name, string[] keys, string[] args)
+        {
+            return this.db.ScriptEvaluateAsync(Redis.GetScript(name), keys?.Select(k => (RedisKey) k).ToArray(), args?.Select(a => (RedisValue) a).ToArray());
+        }
+
+        /// <summary>
+        /// The script's integer result; a script that returns nothing gives 0.
+        /// </summary>
+        public async ETTask<long> EvalAsIntAsync(string name, string[] keys, string[] args = null)
+        {
+            RedisResult result = await this.EvalAsync(name, keys, args);
+            return result.IsNull ? 0 : (long) result;
+        }
+
+        public async ETTask<string> EvalAsStringAsync(string name, string[] keys, string[] args = null)
+        {
+            return (string) await this.EvalAsync(name, keys, args);
+        }
+
+        public async ETTask<List<string>> EvalAsListAsync(string name, string[] keys, string[] args = null)
+        {
+            RedisResult result = await this.EvalAsync(name, keys, args);
+            return result.IsNull ? null : ((string[]) result).ToList();
+        }
+
+        public async ETTask<string> GetHashAsync(string hashId, string key)
+        {
+            return await this.db.HashGetAsync(hashId, key);
+        }
+
+        /// <summary>
+        /// Each bag is a hash: its keys are the fields, each value in Redis.Serialize form. Fields
+        /// not in the bag are kept.
+        /// </summary>
+        public async ETTask SaveDDataAsync(string[] keys, DData[] vals)
+        {
+            IBatch batch = this.db.CreateBatch();
+            List<Task> tasks = new List<Task>(keys.Length);
+            for (int i = 0; i < keys.Length; ++i)
+            {
+                if (vals[i] != null && vals[i].Count > 0)
+                {
+                    tasks.Add(batch.HashSetAsync(keys[i], vals[i].Select(kv => new HashEntry(kv.Key, Redis.Serialize(kv.Value))).ToArray()));
+                }
+            }
+            batch.Execute();
+            await Task.WhenAll(tasks);
+        }
+
+        /// <summary>
+        /// One bag a key, null where the hash does not exist.
+        /// </summary>
+        public async ETTask<DData[]> LoadDDatasAsync(string[] keys)
+        {
+            IBatch batch = this.db.CreateBatch();
+            Task<HashEntry[]>[] tasks = keys.Select(key => batch.HashGetAllAsync(key)).ToArray();
+            batch.Execute();
+            HashEntry[][] hashes = await Task.WhenAll(tasks);
+            DData[] datas = new DData[keys.Length];
+            for (int i = 0; i < keys.Length; ++i)
+            {
+                if (hashes[i].Length > 0)
+                {
+                    datas[i] = new DData(hashes[i].Length);
+                    foreach (HashEntry entry in hashes[i])
+                    {
+                        datas[i][entry.Name] = Serializer.JsonText.Deserialize(entry.Value);
+                    }
+                }
+            }
+            return datas;
+        }
+
+        public async ETTask RemoveKeysAsync(IEnumerable<string> keys)
+        {
+            await this.db.KeyDeleteAsync(keys.Select(k => (RedisKey) k).ToArray());
+        }
+    }
+}
