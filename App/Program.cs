@@ -39,6 +39,12 @@ namespace App
                 running = false;
             };
 
+            Game.Scene.AddComponent<ReplComponent>();
+            ConsoleComponent console = Game.Scene.AddComponent<ConsoleComponent>();
+            console.Context = ReplContext.Shared;
+            console.Options = new ReplOptions(new ReplConsoleWriter());
+            console.Start().Coroutine();
+
             while (running)
             {
                 Thread.Sleep(1);

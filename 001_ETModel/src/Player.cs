@@ -1,0 +1,81 @@
+namespace ETModel
+{
+    /// <summary>
+    /// 玩家: a loaded role, kept by PlayerComponent under its ActorId (the Id, the guid's number).
+    /// </summary>
+    public class Player : Entity
+    {
+        public string Guid { get; set; }
+
+        public long ActorId => this.Id;
+
+        public Role Role { get; set; }
+
+        public AbyssInfo AbyssInfo => this.Role.AbyssInfo;
+
+        public HomeGuardInfo HomeGuardInfo => this.Role.HomeGuardInfo;
+
+        public JobTrialInfo JobTrialInfo => this.Role.JobTrialInfo;
+
+        public LadderInfo LadderInfo => this.Role.LadderInfo;
+
+        public MazeInfo MazeInfo => this.Role.MazeInfo;
+
+        public bool Initialized { get; set; }
+
+        /// <summary>
+        /// When the last heartbeat came, in seconds (DateMgr.Game.Now).
+        /// </summary>
+        public int LastHeartBeatTime { get; set; }
+
+        /// <summary>
+        /// The session of the player's client while it is logged in.
+        /// </summary>
+        public PlayerSession Session { get; set; }
+
+        public bool IsConnected => this.Session?.Session != null;
+
+        private long lastCookie;
+        private DData lastResponse;
+
+        /// <summary>
+        /// 1 when the client retries the command it sent last, whose response is then sent again;
+        /// 0 for a command to run.
+        /// </summary>
+        public int HasRpcCommandProcessed(long cookie, bool retry)
+        {
+            return retry && cookie != 0 && cookie == this.lastCookie ? 1 : 0;
+        }
+
+        public void MarkCommandHasProcessed(long cookie, DData result)
+        {
+            this.lastCookie = cookie;
+            this.lastResponse = result;
+        }
+
+        public DData GetLastCommandResponse()
+        {
+            return this.lastResponse;
+        }
+
+        public void SendMessage(ushort opcode, DData data)
+        {
+            this.Session?.SendMessage(opcode, data);
+        }
+
+        public void LogInfo(string message)
+        {
+            Log.Info($"[{this.Guid}] {message}");
+        }
+
+        public void LogWarning(string message)
+        {
+            Log.Warning($"[{this.Guid}] {message}");
+        }
+
+        public void LogError(string message)
+        {
+            Log.Error($"[{this.Guid}] {message}");
+        }
+    }
+}
