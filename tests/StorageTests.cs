@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -111,6 +112,29 @@ namespace Tests
                 Assert.Equal("mail5", Run(mail.ReadAsync(box, 5)));
                 Assert.Equal("mail3", Run(mail.ReadAsync(box, 3)));
                 Assert.Equal("", Run(mail.ReadAsync(box, 2)));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void DistsSavedAsBagsAreReadBackAndByAHotfixScript()
+        {
+            Start(@"{ ""AppId"": 1, ""AppType"": ""DB"" }", $@"{{ ""AppId"": 1, ""Type"": ""Dist"", ""Host"": ""127.0.0.1"", ""Port"": {redisPort.Value}, ""DbNo"": 1 }}");
+            Game.Scene.AddSingleton<RedisComponent>();
+            try
+            {
+                string id = IdGenerater.GenerateId().ToString();
+                Run(Redis.SaveDists(new DData(id, new DData("s", 1, "r", 3))));
+
+                Dictionary<string, DData> dists = Run(Redis.GetDists(new[] { id, "missing" + id }));
+                Assert.Equal(3, dists[id].QueryInt("r"));
+                Assert.Null(dists["missing" + id]);
+                string[] keys = { ETModel.App.LOGIN_DIST() };
+                Assert.Equal(RedisLua_DistCheckLogin.CODE_SUCC, Run(Redis.DIST.EvalAsIntAsync(nameof(RedisLua_DistCheckLogin), keys, new[] { ETModel.App.LOGIN_HISTORY("a"), id, "10" })));
+                Assert.Equal(RedisLua_DistCheckLogin.CODE_FULL, Run(Redis.DIST.EvalAsIntAsync(nameof(RedisLua_DistCheckLogin), keys, new[] { ETModel.App.LOGIN_HISTORY("a"), id, "3" })));
             }
             finally
             {

@@ -61,6 +61,41 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The dists an account has logged in to (dist id: time), from the Dist redis.
+        /// </summary>
+        public static ETTask<DData> GetHistory(string account)
+        {
+            return DIST.LoadDDataAsync(App.LOGIN_HISTORY(account));
+        }
+
+        /// <summary>
+        /// Every dist's state (dist id: its data), from the Dist redis.
+        /// </summary>
+        public static ETTask<DData> GetDists()
+        {
+            return DIST.LoadDDataAsync(App.LOGIN_DIST());
+        }
+
+        /// <summary>
+        /// The state of each dist asked, null for a dist never saved.
+        /// </summary>
+        public static async ETTask<Dictionary<string, DData>> GetDists(string[] distIds)
+        {
+            string[] texts = await DIST.GetMultiHashAsync(App.LOGIN_DIST(), distIds);
+            Dictionary<string, DData> dists = new Dictionary<string, DData>(distIds.Length);
+            for (int i = 0; i < distIds.Length; ++i)
+            {
+                dists[distIds[i]] = Deserialize<DData>(texts[i]);
+            }
+            return dists;
+        }
+
+        public static ETTask SaveDists(DData dists)
+        {
+            return DIST.SaveDDataAsync(App.LOGIN_DIST(), dists);
+        }
+
+        /// <summary>
         /// The text form of a stored value: JSON, so Deserialize gives back a number, string or DData.
         /// </summary>
         public static string Serialize(object value)

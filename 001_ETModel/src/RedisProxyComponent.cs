@@ -113,6 +113,25 @@ namespace ETModel
             return datas;
         }
 
+        public ETTask SaveDDataAsync(string key, DData data)
+        {
+            return this.SaveDDataAsync(new[] { key }, new[] { data });
+        }
+
+        public async ETTask<DData> LoadDDataAsync(string key)
+        {
+            return (await this.LoadDDatasAsync(new[] { key }))[0];
+        }
+
+        /// <summary>
+        /// The fields' texts in the order asked, null where a field is missing.
+        /// </summary>
+        public async ETTask<string[]> GetMultiHashAsync(string hashId, string[] keys)
+        {
+            RedisValue[] values = await this.db.HashGetAsync(hashId, keys.Select(k => (RedisValue) k).ToArray());
+            return values.Select(v => (string) v).ToArray();
+        }
+
         public async ETTask RemoveKeysAsync(IEnumerable<string> keys)
         {
             await this.db.KeyDeleteAsync(keys.Select(k => (RedisKey) k).ToArray());
