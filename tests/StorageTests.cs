@@ -71,6 +71,7 @@ namespace Tests
         private static T Run<T>(ETTask<T> task)
         {
             Run((ETTask) task, 10000);
+            Assert.True(task.IsCompleted, "timed out");
             return task.GetResult();
         }
 
