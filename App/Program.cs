@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Net;
 using System.Threading;
 using ETModel;
 
@@ -19,6 +21,13 @@ namespace App
             Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<CoroutineLockComponent>();
             Game.Scene.AddSingleton<ConfigComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(options.Config != "" ? options.Config : Path.Combine(AppContext.BaseDirectory, "Settings.json"));
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            AServerConfig config = ETModel.App.Config;
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(config.InnerIPPort);
+            if (config.OuterIPPort != null) Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
+            ETModel.App.IsReady = true;
+            Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 
             bool running = true;
             Console.CancelKeyPress += (sender, e) =>

@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
 
 namespace ETModel
 {
@@ -48,10 +51,10 @@ namespace ETModel
             this.acceptor.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             this.acceptor.Bind(ipEndPoint);
             this.acceptor.Listen(1000);
-            this.AcceptAsync(this.acceptor);
+            _ = this.AcceptAsync(this.acceptor);
         }
 
-        private async void AcceptAsync(Socket listener)
+        private async Task AcceptAsync(Socket listener)
         {
             while (true)
             {
@@ -160,6 +163,16 @@ namespace ETModel
 
             session.Error = error;
             session.Dispose();
+        }
+
+        /// <summary>
+        /// Whether the checksum a session sent is the one of its id and time under the settings'
+        /// AuthKey: the lowercase hex MD5 of id, time and key written one after another.
+        /// </summary>
+        public bool Auth(int id, long time, string checksum)
+        {
+            byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes($"{id}{time}{App.Options.Settings?.AuthKey}"));
+            return string.Equals(Convert.ToHexStringLower(hash), checksum, StringComparison.Ordinal);
         }
 
         public void Update()
