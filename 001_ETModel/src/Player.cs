@@ -21,6 +21,14 @@ namespace ETModel
 
         public MazeInfo MazeInfo => this.Role.MazeInfo;
 
+        public ResonanceInfo ResonanceInfo => this.Role.ResonanceInfo;
+
+        public GloryJourneyInfo GloryJourneyInfo => this.Role.GloryJourneyInfo;
+
+        public ChallengeDungeonInfo ChallengeDungeonInfo => this.Role.ChallengeDungeonInfo;
+
+        public HeroSpiritInfo HeroSpiritInfo => this.Role.HeroSpiritInfo;
+
         public bool Initialized { get; set; }
 
         /// <summary>

@@ -41,6 +41,14 @@ namespace ETModel
 
         public OriginAltarInfo OriginAltarInfo { get; private set; }
 
+        public ResonanceInfo ResonanceInfo { get; private set; }
+
+        public GloryJourneyInfo GloryJourneyInfo { get; private set; }
+
+        public ChallengeDungeonInfo ChallengeDungeonInfo { get; private set; }
+
+        public HeroSpiritInfo HeroSpiritInfo { get; private set; }
+
         public Role(Player player, DData data) : base(player.Guid)
         {
             this.Player = player;
@@ -60,6 +68,10 @@ namespace ETModel
             this.MazeInfo = this.AddDObject(new MazeInfo(this, data));
             this.Monthly = this.AddDObject(new MonthlyData(this, data));
             this.OriginAltarInfo = this.AddDObject(new OriginAltarInfo(this, data));
+            this.ResonanceInfo = this.AddDObject(new ResonanceInfo(this, data));
+            this.GloryJourneyInfo = this.AddDObject(new GloryJourneyInfo(this, data));
+            this.ChallengeDungeonInfo = this.AddDObject(new ChallengeDungeonInfo(this, data));
+            this.HeroSpiritInfo = this.AddDObject(new HeroSpiritInfo(this, data));
         }
 
         public void Update()
