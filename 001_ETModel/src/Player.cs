@@ -29,6 +29,14 @@ namespace ETModel
 
         public HeroSpiritInfo HeroSpiritInfo => this.Role.HeroSpiritInfo;
 
+        public DailyBossInfo DailyBossInfo => this.Role.DailyBossInfo;
+
+        public FishingInfo FishingInfo => this.Role.FishingInfo;
+
+        public TohnoInfo TohnoInfo => this.Role.TohnoInfo;
+
+        public TrialTowerInfo TrialTowerInfo => this.Role.TrialTowerInfo;
+
         public bool Initialized { get; set; }
 
         /// <summary>

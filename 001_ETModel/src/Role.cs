@@ -49,6 +49,14 @@ namespace ETModel
 
         public HeroSpiritInfo HeroSpiritInfo { get; private set; }
 
+        public DailyBossInfo DailyBossInfo { get; private set; }
+
+        public FishingInfo FishingInfo { get; private set; }
+
+        public TohnoInfo TohnoInfo { get; private set; }
+
+        public TrialTowerInfo TrialTowerInfo { get; private set; }
+
         public Role(Player player, DData data) : base(player.Guid)
         {
             this.Player = player;
@@ -72,6 +80,10 @@ namespace ETModel
             this.GloryJourneyInfo = this.AddDObject(new GloryJourneyInfo(this, data));
             this.ChallengeDungeonInfo = this.AddDObject(new ChallengeDungeonInfo(this, data));
             this.HeroSpiritInfo = this.AddDObject(new HeroSpiritInfo(this, data));
+            this.DailyBossInfo = this.AddDObject(new DailyBossInfo(this, data));
+            this.FishingInfo = this.AddDObject(new FishingInfo(this, data));
+            this.TohnoInfo = this.AddDObject(new TohnoInfo(this, data));
+            this.TrialTowerInfo = this.AddDObject(new TrialTowerInfo(this, data));
         }
 
         public void Update()
