@@ -26,6 +26,7 @@ namespace App
             AServerConfig config = ETModel.App.Config;
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(config.InnerIPPort);
             if (config.OuterIPPort != null) Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
+            if (config.OuterIPPort != null) Game.Scene.AddSingleton<ActorLocationSenderComponent>();
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 

@@ -62,15 +62,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// The program as the README starts it, on free ports; the ping goes to its inner port
-        /// until the outer one listens (its dispatcher waits on the player part).
+        /// The program as the README starts it, on free ports; a client pings its outer port in
+        /// protobuf with 2-byte packet sizes.
         /// </summary>
         [Fact]
         public void PingRoundTripAgainstTheStartedServer()
         {
-            IPEndPoint inner = FreeEndPoint();
+            IPEndPoint outer = FreeEndPoint();
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""InnerAddress"": ""{inner}"", ""OuterAddress"": ""{FreeEndPoint()}"" }} ],
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"" }} ],
                 ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Region"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
             ProcessStartInfo info = new ProcessStartInfo("dotnet", $"App.dll --config {settings}") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true };
             using Process server = Process.Start(info);
@@ -79,13 +79,15 @@ namespace Tests
             try
             {
                 Start("--appType", "Client");
-                NetInnerComponent client = ComponentFactory.Create<NetInnerComponent>();
+                NetOuterComponent client = ComponentFactory.Create<NetOuterComponent>();
+                client.MessagePacker = new ProtobufPacker();
+                client.Awake(NetworkProtocol.TCP, 2);
                 IResponse response = null;
                 Stopwatch watch = Stopwatch.StartNew();
                 while (response == null)
                 {
                     Assert.True(watch.ElapsedMilliseconds < 60000, "the server never answered");
-                    ETTask<IResponse> call = client.Create(inner).Call(new C2G_Ping());
+                    ETTask<IResponse> call = client.Create(outer).Call(new C2G_Ping());
                     UpdateUntil(() =>
                     {
                         client.Update();
