@@ -38,6 +38,16 @@ namespace ETModel
             this.actions.Remove(callback);
         }
 
+        public void Register(IAction callback)
+        {
+            this.Register(callback.Invoke);
+        }
+
+        public void Remove(IAction callback, bool all = false)
+        {
+            this.Remove(callback.Invoke, all);
+        }
+
         public bool IsCancel()
         {
             return this.cancelled || this.actions == null;

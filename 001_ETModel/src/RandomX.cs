@@ -58,6 +58,24 @@ namespace ETModel
             return this.random.Next(precision) * max / precision;
         }
 
+        /// <summary>One of precision steps of max/precision below max, in fixed point.</summary>
+        public Fix64 Next(Fix64 max, int precision)
+        {
+            return max * this.random.Next(precision) / precision;
+        }
+
+        /// <summary>A fixed-point value from 0 up to max (exclusive).</summary>
+        public Fix64 Next(Fix64 max)
+        {
+            return this.Next(Fix64.zero, max);
+        }
+
+        /// <summary>A fixed-point value from min up to max (exclusive).</summary>
+        public Fix64 Next(Fix64 min, Fix64 max)
+        {
+            return Fix64.New(min.internal_value + this.random.NextInt64(max.internal_value - min.internal_value));
+        }
+
         public bool True(int prop, int precision)
         {
             return this.random.Next(precision) < prop;

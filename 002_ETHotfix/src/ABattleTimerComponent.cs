@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ETModel;
-using ETModel.Extension;
 
 namespace ETHotfix
 {

@@ -63,6 +63,42 @@ namespace ETHotfix
 	{
 		None, 
 		Against,
+		Normal,
+		Fight,
+		Abyss,
+		BossRelay,
+		BossRise,
+		CampWar,
+		CastlePeak,
+		CastleTrainCamp,
+		Challenge,
+		Challenge_Single,
+		DiamondAdv,
+		GloryJourney,
+		GodFall,
+		GodRegion_Field,
+		GodRegion_Link,
+		HeroPoetry,
+		Hg_Endless,
+		Hg_Main,
+		HolyVault,
+		JobTrial,
+		LegionCup,
+		Maze,
+		RallyMatch,
+		Rift,
+		ThemeBoss,
+		TrialTower_All,
+		TrialTower_Single,
+		VoidClash,
+		ZoneCup,
+		ZoneDan,
+		ZoneDestinyArena,
+		ZoneDestinyArenaCup,
+		/// <summary>
+		/// Kinds from Max (100) on are level battles.
+		/// </summary>
+		Max = 100,
 		/// <summary>
 		/// Starts at 100, so AbyssTotems is 101 and Boss is 102.
 		/// </summary>
