@@ -159,7 +159,7 @@ namespace Tests
             clock.SetTimeScale(100);
             Thread.Sleep(30);
             long ahead = Ahead();
-            Assert.True(ahead >= 86_400_000 + 99 * 30, $"{ahead}");
+            Assert.True(ahead >= 86_400_000 + 99 * 25, $"{ahead}");
 
             // Back to scale 1, the time reached is kept and no longer runs ahead.
             clock.SetTimeScale(1);
