@@ -14,6 +14,11 @@ namespace ETModel
 
         public override AppType AppType => AppType.Game;
 
+        /// <summary>
+        /// The game servers by dist.
+        /// </summary>
+        public IReadOnlyDictionary<int, GameServerConfig> Dists => this.dists;
+
         public override void Initialize()
         {
             base.Initialize();
@@ -42,6 +47,14 @@ namespace ETModel
         {
             this.groups.TryGetValue(group, out List<GameServerConfig> list);
             return list;
+        }
+
+        /// <summary>
+        /// The number of game servers in the group.
+        /// </summary>
+        public int GetGroupNum(int group)
+        {
+            return this.GetGroup(group)?.Count ?? 0;
         }
     }
 
