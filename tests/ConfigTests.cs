@@ -49,5 +49,16 @@ namespace Tests
             Assert.Equal(new[] { "q3" }, category.GetConfigs(2).ConvertAll(c => c.Question));
             Assert.Null(category.GetConfigs(3));
         }
+
+        [Fact]
+        public void AttributesAreIndexedByTheirFirstKeyedRow()
+        {
+            AttrConfigCategory category = LoadConfigs().GetCategory<AttrConfigCategory>("AttrConfig");
+            Assert.Same(category, AttrConfigCategory.Instance);
+            Assert.Equal(1, category.GetConfig("Atk").Id);
+            Assert.True(category.GetConfig("Atk").IsPlus);
+            Assert.Null(category.GetConfig("Def"));
+            Assert.Null(category.GetConfig(null));
+        }
     }
 }
