@@ -22,6 +22,13 @@ namespace Tests
             }
         }
 
+        private class DoubleCommand : AInnerCommand
+        {
+            public override ushort MsgID => 65000;
+
+            public override ETTask<DData> Handle(DData args) => ETTask.FromResult(new DData("y", args.QueryInt("x") * 2));
+        }
+
         private class Recorder : IMessageDispatcher
         {
             public readonly List<object> Messages = new List<object>();
@@ -147,6 +154,25 @@ namespace Tests
             ping.Ping();
             UpdateUntil(() => ping.FailTimes == 0);
             Assert.Equal(1, ping.Value);
+        }
+
+        [Fact]
+        public void InnerCommandIsAnsweredByItsHandlerAndAnUnknownOneAsMissing()
+        {
+            Start("--appType", "AllServer");
+            Game.EventSystem.Add("Tests", typeof (NetTests).Assembly);
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<InnerCommandComponent>();
+            IPEndPoint endPoint = FreeEndPoint();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(endPoint);
+            ETModel.App.IsReady = true;
+
+            ETTask<DData> known = InnerCommand.Send(endPoint, 65000, new DData("x", 21));
+            ETTask<DData> missing = InnerCommand.Send(endPoint, 65001, new DData());
+            UpdateUntil(() => known.IsCompleted && missing.IsCompleted);
+
+            Assert.Equal(42, known.GetResult().QueryInt("y"));
+            Assert.Equal("Server_Command_Missing", missing.GetResult().QueryString(ResponseUtil.ErrorKey));
         }
 
         [Fact]
