@@ -11,6 +11,12 @@ namespace ETModel
 
         public Role Role { get; set; }
 
+        public string Name => this.Role.Name;
+
+        public int Level => this.Role.Level;
+
+        public long MaxPower => this.Role.MaxPower;
+
         public AbyssInfo AbyssInfo => this.Role.AbyssInfo;
 
         public HomeGuardInfo HomeGuardInfo => this.Role.HomeGuardInfo;
@@ -36,6 +42,8 @@ namespace ETModel
         public TohnoInfo TohnoInfo => this.Role.TohnoInfo;
 
         public TrialTowerInfo TrialTowerInfo => this.Role.TrialTowerInfo;
+
+        public FigureInfo Figure => this.Role.Figure;
 
         public bool Initialized { get; set; }
 

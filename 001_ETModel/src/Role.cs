@@ -19,6 +19,26 @@ namespace ETModel
 
         public long ActorId => this.Player.ActorId;
 
+        public string Name => this.Figure.Name;
+
+        public int Level => this.Figure.Level;
+
+        public long MaxPower => this.Figure.MaxPower;
+
+        public int DistId => this.Figure.DistId;
+
+        public long CreateTime
+        {
+            get => this.Figure.CreateTime;
+            set => this.Figure.CreateTime = value;
+        }
+
+        public int Icon => this.Figure.Icon;
+
+        public int Frame => this.Figure.Frame;
+
+        public int Title => this.Figure.Title;
+
         public AbyssInfo AbyssInfo { get; private set; }
 
         public CampWarInfo CampWarInfo { get; private set; }
@@ -57,6 +77,10 @@ namespace ETModel
 
         public TrialTowerInfo TrialTowerInfo { get; private set; }
 
+        public FigureInfo Figure { get; private set; }
+
+        public SerProfileInfo SerProfile { get; private set; }
+
         public Role(Player player, DData data) : base(player.Guid)
         {
             this.Player = player;
@@ -84,6 +108,8 @@ namespace ETModel
             this.FishingInfo = this.AddDObject(new FishingInfo(this, data));
             this.TohnoInfo = this.AddDObject(new TohnoInfo(this, data));
             this.TrialTowerInfo = this.AddDObject(new TrialTowerInfo(this, data));
+            this.Figure = this.AddDObject(new FigureInfo(this, data));
+            this.SerProfile = this.AddDObject(new SerProfileInfo(this, data));
         }
 
         public void Update()
