@@ -72,6 +72,11 @@ namespace ETModel
             return m_Data.QueryFloat(key);
         }
 
+        public Fix64 QueryFix64(string key)
+        {
+            return m_Data.QueryFix64(key);
+        }
+
         public T QueryEnum<T>(string key) where T : struct, Enum
         {
             return m_Data.QueryEnum<T>(key);
@@ -102,6 +107,11 @@ namespace ETModel
         public float[] QueryFloatArrayS(string key)
         {
             return m_Data.QueryArray<float>(key) ?? Array.Empty<float>();
+        }
+
+        public Fix64[] QueryFix64ArrayS(string key)
+        {
+            return m_Data.QueryFix64Array(key) ?? Array.Empty<Fix64>();
         }
 
         public int[] QueryIntArrayS(string key)
