@@ -21,6 +21,22 @@ namespace ETModel
 
         public MazeInfo MazeInfo => this.Role.MazeInfo;
 
+        public ResonanceInfo ResonanceInfo => this.Role.ResonanceInfo;
+
+        public GloryJourneyInfo GloryJourneyInfo => this.Role.GloryJourneyInfo;
+
+        public ChallengeDungeonInfo ChallengeDungeonInfo => this.Role.ChallengeDungeonInfo;
+
+        public HeroSpiritInfo HeroSpiritInfo => this.Role.HeroSpiritInfo;
+
+        public DailyBossInfo DailyBossInfo => this.Role.DailyBossInfo;
+
+        public FishingInfo FishingInfo => this.Role.FishingInfo;
+
+        public TohnoInfo TohnoInfo => this.Role.TohnoInfo;
+
+        public TrialTowerInfo TrialTowerInfo => this.Role.TrialTowerInfo;
+
         public bool Initialized { get; set; }
 
         /// <summary>
