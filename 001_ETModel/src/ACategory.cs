@@ -60,6 +60,16 @@ namespace ETModel
         public ICollection<T> Values => dict.Values;
 
         /// <summary>
+        /// The Ids in load order, as a new array.
+        /// </summary>
+        public int[] GetKeys()
+        {
+            int[] keys = new int[dict.Count];
+            dict.Keys.CopyTo(keys, 0);
+            return keys;
+        }
+
+        /// <summary>
         /// A missing data file leaves the table empty; a repeated Id throws.
         /// </summary>
         public override void BeginInit()

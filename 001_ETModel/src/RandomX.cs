@@ -76,6 +76,12 @@ namespace ETModel
             return Fix64.New(min.internal_value + this.random.NextInt64(max.internal_value - min.internal_value));
         }
 
+        /// <summary>One of precision + 1 steps from min to max (both inclusive), in fixed point.</summary>
+        public Fix64 Next(Fix64 min, Fix64 max, int precision)
+        {
+            return min + (max - min) * this.random.Next(precision + 1) / precision;
+        }
+
         public bool True(int prop, int precision)
         {
             return this.random.Next(precision) < prop;
