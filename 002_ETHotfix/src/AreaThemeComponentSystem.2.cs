@@ -75,7 +75,7 @@ namespace ETHotfix
         {
             return self.Handlers.GetValue(id);
         }
-        public static T GetHandler<T>(this AreaThemeComponent self, int id) where T : class, IAreaThemeHandler
+        public static T GetHandler<T>(this AreaThemeComponent self, int id) where T : IAreaThemeHandler
         {
             return self.Handlers.GetValue(id) as T;
         }
