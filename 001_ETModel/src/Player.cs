@@ -45,6 +45,8 @@ namespace ETModel
 
         public FigureInfo Figure => this.Role.Figure;
 
+        public EngramForgeInfo EngramForgeInfo => this.Role.EngramForgeInfo;
+
         public bool Initialized { get; set; }
 
         /// <summary>

@@ -81,6 +81,8 @@ namespace ETModel
 
         public SerProfileInfo SerProfile { get; private set; }
 
+        public EngramForgeInfo EngramForgeInfo { get; private set; }
+
         public Role(Player player, DData data) : base(player.Guid)
         {
             this.Player = player;
@@ -110,6 +112,7 @@ namespace ETModel
             this.TrialTowerInfo = this.AddDObject(new TrialTowerInfo(this, data));
             this.Figure = this.AddDObject(new FigureInfo(this, data));
             this.SerProfile = this.AddDObject(new SerProfileInfo(this, data));
+            this.EngramForgeInfo = this.AddDObject(new EngramForgeInfo(this, data));
         }
 
         public void Update()

@@ -1079,7 +1079,7 @@ namespace ETHotfix
             return pool[poolIndex];
         }
 
-        public static List<DData> GetEquipDatas(EngramForgeInfo info, TeamType teamType = 0)
+        public static List<DData> GetEquipDatas(this EngramForgeInfo info, TeamType teamType = 0)
         {
             List<DData> datas = new List<DData>();
             if (((IRoleObject)info)?.Domain == null) return datas;
@@ -1104,7 +1104,7 @@ namespace ETHotfix
             return datas;
         }
 
-        public static DData GetEquipSkillDatas(EngramForgeInfo info, TeamType teamType = 0)
+        public static DData GetEquipSkillDatas(this EngramForgeInfo info, TeamType teamType = 0)
         {
             DData skillData = new DData();
             List<DData> skillList = new List<DData>();

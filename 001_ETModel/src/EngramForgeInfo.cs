@@ -1,0 +1,45 @@
+namespace ETModel
+{
+    /// <summary>
+    /// 机甲锻造厂: the role's engram forge (forge level and experience, battle level, draws since the last guaranteed one and the guarantee).
+    /// </summary>
+    public class EngramForgeInfo : IRoleObject
+    {
+        public override string DataKey
+        {
+            get { return "engramforge"; }
+        }
+
+        public EngramForgeInfo(DDomain domain, DData db) : base(domain, db, true, true) { }
+
+        public int ForgeLevel
+        {
+            get { return GetInt("p1", 0); }
+            set { SetInt("p1", value); }
+        }
+
+        public int ForgeExp
+        {
+            get { return GetInt("p2", 0); }
+            set { SetInt("p2", value); }
+        }
+
+        public int BattleLevel
+        {
+            get { return GetInt("p3", 0); }
+            set { SetInt("p3", value); }
+        }
+
+        public int DrawNum
+        {
+            get { return GetInt("p4", 0); }
+            set { SetInt("p4", value); }
+        }
+
+        public int Guarantee
+        {
+            get { return GetInt("p5", 0); }
+            set { SetInt("p5", value); }
+        }
+    }
+}
