@@ -96,6 +96,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ALoginParameterIsFoundByItsCookieUntilItExpires()
+        {
+            LoginComponent logins = ComponentFactory.Create<LoginComponent>();
+            logins.Add(new LoginParameter(new DData("cookie", 7L, "account", "a1", "guid", "k9", "reconnect", true)), 60000);
+            logins.Add(new LoginParameter(new DData("cookie", 8L, "account", "a2", "guid", "k8")), 0);
+
+            LoginParameter parameter = logins.Get(7);
+            Assert.Equal("a1", parameter.Account);
+            Assert.Equal("k9".UID(), parameter.ActorId);
+            Assert.True(parameter.IsReconnect);
+            Assert.Null(logins.Get(8));
+            Assert.Null(logins.Get(9));
+            logins.Dispose();
+        }
+
+        [Fact]
         public void GuidsAreIdsInBase36()
         {
             Assert.Equal("2s", 100L.UID());
