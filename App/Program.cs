@@ -28,6 +28,7 @@ namespace App
             if (config.OuterIPPort != null) Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
             if (config.OuterIPPort != null) Game.Scene.AddSingleton<ActorLocationSenderComponent>();
             Game.Scene.AddSingleton<RedisComponent>();
+            if (config.HttpAddress != null) Game.Scene.AddSingleton<HttpComponent, string>(config.HttpAddress);
             if (config.AppType.Is(AppType.DB) && config.MongoServer.Connection != null) Game.Scene.AddSingleton<DBComponent, string>(config.MongoServer.Connection);
             if (config.MongoServer != null) Game.Scene.AddSingleton<DBProxyComponent>();
             ETModel.App.IsReady = true;

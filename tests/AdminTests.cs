@@ -1,5 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using ETModel;
 using Xunit;
 
@@ -64,6 +70,88 @@ namespace Tests
             Assert.Contains("REPL工作模式仅支持0、1、2", output);
             Assert.Contains("不支持的Hotfix ALC操作：bogus", output);
             Assert.Contains("当前REPL上下文中不存在名称：Nothing", output);
+        }
+
+        [HttpHandler(AppType.Manager, "/echo/")]
+        public class EchoHandler : AHttpHandler
+        {
+            [Get("hello")]
+            [Post("hello")]
+            public DData Hello(HttpListenerRequest request, CpuProfiler profiler) => new DData("name", this.GetRequestData(request).QueryString("name"));
+
+            [Post("api/")]
+            public async ETTask<string> Api(string api, HttpListenerRequest request)
+            {
+                await ETTask.CompletedTask;
+                return api == "boom" ? throw new InvalidOperationException(api) : "api " + api;
+            }
+        }
+
+        [HttpHandler(AppType.Gate, "/gate/")]
+        public class GateHandler : AHttpHandler
+        {
+            [Get("hello")]
+            public string Hello() => "gate";
+        }
+
+        /// <summary>Sends requests to an HttpComponent started for a Manager on a free 127.0.0.1 port, pumping the frame loop meanwhile.</summary>
+        private static void WithHttp(Action<Func<HttpRequestMessage, (HttpStatusCode, string)>, string> requests)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string address = $"http://127.0.0.1:{((IPEndPoint) probe.LocalEndpoint).Port}";
+            probe.Stop();
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("Tests", typeof (AdminTests).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appType", "Manager" });
+            Game.Scene.AddSingleton<HttpComponent, string>(address);
+            using HttpClient client = new HttpClient();
+            try
+            {
+                requests(message =>
+                {
+                    Task<HttpResponseMessage> task = Task.Run(() => client.SendAsync(message));
+                    Stopwatch watch = Stopwatch.StartNew();
+                    while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
+                    {
+                        Game.Update();
+                        Thread.Sleep(1);
+                    }
+                    return (task.Result.StatusCode, task.Result.Content.ReadAsStringAsync().Result);
+                }, address);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void AnHttpRequestIsAnsweredByTheGetOrPostMethodOfItsPath()
+        {
+            WithHttp((send, address) =>
+            {
+                Assert.Equal((HttpStatusCode.OK, "{\"name\":\"a b\"}"), send(new HttpRequestMessage(HttpMethod.Get, address + "/echo/hello?name=a%20b")));
+                Assert.Equal((HttpStatusCode.OK, "{\"name\":\"c\"}"), send(new HttpRequestMessage(HttpMethod.Post, address + "/echo/hello") { Content = new StringContent("name=c") }));
+                Assert.Equal((HttpStatusCode.OK, "{\"name\":\"d\"}"), send(new HttpRequestMessage(HttpMethod.Post, address + "/echo/hello") { Content = new StringContent("{\"name\":\"d\"}") }));
+                Assert.Equal((HttpStatusCode.OK, "api x/y"), send(new HttpRequestMessage(HttpMethod.Post, address + "/echo/api/x/y")));
+            });
+        }
+
+        [Fact]
+        public void HttpRequestsNoMethodTakesAre404AndAFailingMethodIs500()
+        {
+            WithHttp((send, address) =>
+            {
+                Assert.Equal(HttpStatusCode.NotFound, send(new HttpRequestMessage(HttpMethod.Get, address + "/echo/api/x")).Item1);
+                Assert.Equal(HttpStatusCode.NotFound, send(new HttpRequestMessage(HttpMethod.Get, address + "/echo/nothing")).Item1);
+                // a handler of another app type is not served
+                Assert.Equal(HttpStatusCode.NotFound, send(new HttpRequestMessage(HttpMethod.Get, address + "/gate/hello")).Item1);
+                Assert.Equal(HttpStatusCode.InternalServerError, send(new HttpRequestMessage(HttpMethod.Post, address + "/echo/api/boom")).Item1);
+            });
         }
     }
 }

@@ -33,6 +33,11 @@ namespace ETModel
         public IPEndPoint OuterIPPort { get; protected set; }
 
         /// <summary>
+        /// The base URL of this server's HTTP server (HttpComponent), "http://host:port".
+        /// </summary>
+        public string HttpAddress { get; protected set; }
+
+        /// <summary>
         /// The redis this server uses, by its role name (Dist, Region, ...).
         /// </summary>
         public readonly Dictionary<string, RedisConfig> Redis = new Dictionary<string, RedisConfig>();
@@ -73,6 +78,7 @@ namespace ETModel
             this.InnerIPPort = this.InnerAddress == null ? null : IPEndPoint.Parse(this.InnerAddress);
             this.OuterAddress = (string) entry["OuterAddress"];
             this.OuterIPPort = this.OuterAddress == null ? null : IPEndPoint.Parse(this.OuterAddress);
+            this.HttpAddress = (string) entry["HttpAddress"];
             foreach (RedisConfig redis in ServerConfigComponent.Instance.GetRedisOf(this.AppId))
             {
                 this.Redis[redis.Type] = redis;
