@@ -23,6 +23,7 @@ namespace App
             Game.Scene.AddSingleton<ConfigComponent>();
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(options.Config != "" ? options.Config : Path.Combine(AppContext.BaseDirectory, "Settings.json"));
             Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<InnerCommandComponent>();
             AServerConfig config = ETModel.App.Config;
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(config.InnerIPPort);
             if (config.OuterIPPort != null) Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);

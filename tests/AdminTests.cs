@@ -153,5 +153,27 @@ namespace Tests
                 Assert.Equal(HttpStatusCode.InternalServerError, send(new HttpRequestMessage(HttpMethod.Post, address + "/echo/api/boom")).Item1);
             });
         }
+
+        [Fact]
+        public void GMCommandsAreRegisteredByClassNameAndRunThroughTheRegistry()
+        {
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.gma_oper).Assembly);
+            DebugComponent debug = Game.Scene.AddSingleton<DebugComponent>();
+            try
+            {
+                Assert.True(debug.TryGetValue("gmb_oper", out IGMCommand command));
+                Assert.Equal(2, command.Level);
+                ETTask<DData> task = command.Handle(null, new DData("type", "x"));
+                Assert.Contains("未支持的操作类型(x)", task.GetResult().ToString());
+                Assert.False(debug.TryGetValue("nosuch_oper", out _));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }
