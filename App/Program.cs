@@ -32,6 +32,7 @@ namespace App
             if (config.HttpAddress != null) Game.Scene.AddSingleton<HttpComponent, string>(config.HttpAddress);
             if (config.AppType.Is(AppType.DB) && config.MongoServer.Connection != null) Game.Scene.AddSingleton<DBComponent, string>(config.MongoServer.Connection);
             if (config.MongoServer != null) Game.Scene.AddSingleton<DBProxyComponent>();
+            if (config.AppType.Is(AppType.Dist)) Game.Scene.AddSingleton<DistServerComponent>();
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 
