@@ -78,7 +78,7 @@ namespace Tests
             IPEndPoint outer = FreeEndPoint();
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"" }} ],
-                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Region"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
+                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Region"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }}, {{ ""AppId"": 1, ""Type"": ""Dist"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
             ProcessStartInfo info = new ProcessStartInfo("dotnet", $"App.dll --config {settings}") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true };
             using Process server = Process.Start(info);
             server.OutputDataReceived += (sender, e) => { };
