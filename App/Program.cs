@@ -23,13 +23,16 @@ namespace App
             Game.Scene.AddSingleton<ConfigComponent>();
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(options.Config != "" ? options.Config : Path.Combine(AppContext.BaseDirectory, "Settings.json"));
             Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<InnerCommandComponent>();
             AServerConfig config = ETModel.App.Config;
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(config.InnerIPPort);
             if (config.OuterIPPort != null) Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
             if (config.OuterIPPort != null) Game.Scene.AddSingleton<ActorLocationSenderComponent>();
             Game.Scene.AddSingleton<RedisComponent>();
+            if (config.HttpAddress != null) Game.Scene.AddSingleton<HttpComponent, string>(config.HttpAddress);
             if (config.AppType.Is(AppType.DB) && config.MongoServer.Connection != null) Game.Scene.AddSingleton<DBComponent, string>(config.MongoServer.Connection);
             if (config.MongoServer != null) Game.Scene.AddSingleton<DBProxyComponent>();
+            if (config.AppType.Is(AppType.Dist)) Game.Scene.AddSingleton<DistServerComponent>();
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 
