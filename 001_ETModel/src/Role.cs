@@ -57,7 +57,11 @@ namespace ETModel
 
         public MazeInfo MazeInfo { get; private set; }
 
+        public DailyData Daily { get; private set; }
+
         public MonthlyData Monthly { get; private set; }
+
+        public DrawInfo DrawInfo { get; private set; }
 
         public OriginAltarInfo OriginAltarInfo { get; private set; }
 
@@ -100,7 +104,9 @@ namespace ETModel
             this.LadderInfo = this.AddDObject(new LadderInfo(this, data));
             this.LegionCupRoleInfo = this.AddDObject(new LegionCupRoleInfo(this, data));
             this.MazeInfo = this.AddDObject(new MazeInfo(this, data));
+            this.Daily = this.AddDObject(new DailyData(this, data));
             this.Monthly = this.AddDObject(new MonthlyData(this, data));
+            this.DrawInfo = this.AddDObject(new DrawInfo(this, data));
             this.OriginAltarInfo = this.AddDObject(new OriginAltarInfo(this, data));
             this.ResonanceInfo = this.AddDObject(new ResonanceInfo(this, data));
             this.GloryJourneyInfo = this.AddDObject(new GloryJourneyInfo(this, data));
