@@ -1,7 +1,4 @@
 using System.Security.Cryptography;
-using ETHotfix;
-using ETModel.ET;
-using ETModel.ET.Client;
 using MongoDB.Bson.Serialization.Attributes;
 using MongoDB.Driver;
 

@@ -1,5 +1,5 @@
 using ETModel;
-using static Api;
+using static ETHotfix.Api;
 
 namespace ETHotfix
 {

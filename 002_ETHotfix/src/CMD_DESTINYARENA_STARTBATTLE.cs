@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ETModel;
-using static Api;
+using static ETHotfix.Api;
 
 namespace ETHotfix
 {

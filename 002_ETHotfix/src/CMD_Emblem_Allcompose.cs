@@ -1,5 +1,4 @@
 using ETModel;
-using Mirror.SmartEnum;
 using System;
 using System.Collections.Generic;
 using System.Linq;

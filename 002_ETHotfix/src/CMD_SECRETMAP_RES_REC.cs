@@ -1,5 +1,4 @@
 using ETModel;
-using ETModel.Message;
 using UnityEngine;
 
 namespace ETHotfix

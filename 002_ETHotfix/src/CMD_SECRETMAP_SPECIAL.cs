@@ -1,6 +1,5 @@
 using System;
 using ETModel;
-using ETModel.Message;
 using System.Collections.Generic;
 using UnityEngine;
 

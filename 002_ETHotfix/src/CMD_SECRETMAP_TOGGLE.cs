@@ -1,6 +1,5 @@
 using System;
 using ETModel;
-using ETModel.Message;
 using UnityEngine;
 
 namespace ETHotfix

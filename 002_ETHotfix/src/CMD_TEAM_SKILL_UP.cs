@@ -1,5 +1,4 @@
 using ETModel;
-using BM;
 
 namespace ETHotfix
 {

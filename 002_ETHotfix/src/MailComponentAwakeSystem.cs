@@ -1,5 +1,4 @@
 using ETModel;
-using ETModel.AddComponent;
 
 namespace ETHotfix
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using ETHotfix.UnitExtension;
 using ETModel;
-using ETModel.command;
-using LockStep;
 using Newtonsoft.Json;
 
 namespace ETHotfix

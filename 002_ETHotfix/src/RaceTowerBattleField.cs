@@ -1,4 +1,3 @@
-using ETHotfix.LoadTask;
 
 namespace ETHotfix
 {

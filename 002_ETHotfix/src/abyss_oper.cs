@@ -1,6 +1,5 @@
 using System;
 using ETModel;
-using Api;
 using System.Collections.Generic;
 
 namespace ETHotfix
