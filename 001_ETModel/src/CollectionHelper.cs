@@ -38,7 +38,7 @@ namespace ETModel
         /// <summary>
         /// Appends the value to the list under the key, starting the list on first use.
         /// </summary>
-        public static void Add<K, V>(Dictionary<K, List<V>> dictionary, K key, V value)
+        public static void Add<K, V>(this Dictionary<K, List<V>> dictionary, K key, V value)
         {
             if (!dictionary.TryGetValue(key, out List<V> list))
             {

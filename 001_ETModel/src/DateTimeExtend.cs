@@ -1,0 +1,7 @@
+namespace ETModel
+{
+    public static class DateTimeExtend
+    {
+        public const int SecondsPerDay = DateMgr.DayS;
+    }
+}
