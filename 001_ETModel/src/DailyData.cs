@@ -18,5 +18,12 @@ namespace ETModel
             get { return GetInt("day", 0); }
             set { SetInt("day", value); }
         }
+
+        //开服天数
+        public int ServerDay
+        {
+            get { return GetInt("serverDay", 0); }
+            set { SetInt("serverDay", value); }
+        }
     }
 }
