@@ -20,8 +20,8 @@ namespace ETHotfix
             foreach(var c in dict.Values)
             {
                 m_Products.Add(c.ProductId, c);
-                // This passes a single config where the dictionary value is a list.
-                m_Type2Config.Add(c.Type, c);
+                if (!m_Type2Config.TryGetValue(c.Type, out var list)) m_Type2Config.Add(c.Type, list = new List<EmallConfig>());
+                list.Add(c);
             }
         }
 
