@@ -26,8 +26,11 @@ namespace App
             Game.Scene.AddSingleton<InnerCommandComponent>();
             AServerConfig config = ETModel.App.Config;
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(config.InnerIPPort);
-            if (config.OuterIPPort != null) Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
-            if (config.OuterIPPort != null) Game.Scene.AddSingleton<ActorLocationSenderComponent>();
+            if (config.OuterIPPort != null)
+            {
+                Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
+                Game.Scene.AddSingleton<ActorLocationSenderComponent>();
+            }
             Game.Scene.AddSingleton<RedisComponent>();
             if (config.HttpAddress != null) Game.Scene.AddSingleton<HttpComponent, string>(config.HttpAddress);
             if (config.AppType.Is(AppType.DB) && config.MongoServer.Connection != null) Game.Scene.AddSingleton<DBComponent, string>(config.MongoServer.Connection);
