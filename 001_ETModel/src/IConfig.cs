@@ -16,6 +16,11 @@ namespace ETModel
 
         public int Id { get; protected set; }
 
+        /// <summary>
+        /// The row's data as imported, for a subclass that reads its columns by pattern.
+        /// </summary>
+        public DData DB => m_Data;
+
         public void Import(DData data)
         {
             m_Data = data;

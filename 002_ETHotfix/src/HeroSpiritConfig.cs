@@ -1,11 +1,69 @@
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
 {
 	/// <summary>
-	/// One hero spirit row.
+	/// One hero spirit row: a card of a chapter, opened with the items in Needs and raised up to
+	/// Star stars; or, when its Skill column names a skill, one of the chapter's skill nodes.
 	/// </summary>
 	public class HeroSpiritConfig : IConfig
 	{
+		protected bool m_Disable;
+		protected int m_Chapter;
+		protected int[] m_Needs;
+		protected int m_Skill;
+		protected int m_Star;
+		protected int m_Achieve;
+		protected int m_StarAchieve;
+		protected IReadOnlyDictionary<string, Fix64> m_Attrs;
+		protected IReadOnlyDictionary<string, Fix64> m_StarAttrs;
+
+		public bool Disable { get { Initialize(); return m_Disable; } protected set { m_Disable = value; } }
+		public int Chapter { get { Initialize(); return m_Chapter; } protected set { m_Chapter = value; } }
+		public int[] Needs { get { Initialize(); return m_Needs; } protected set { m_Needs = value; } }
+		public int Star { get { Initialize(); return m_Star; } protected set { m_Star = value; } }
+		/// <summary>
+		/// Achievement for opening the card; each star adds StarAchieve.
+		/// </summary>
+		public int Achieve { get { Initialize(); return m_Achieve; } protected set { m_Achieve = value; } }
+		public int StarAchieve { get { Initialize(); return m_StarAchieve; } protected set { m_StarAchieve = value; } }
+		public IReadOnlyDictionary<string, Fix64> Attrs { get { Initialize(); return m_Attrs; } }
+		public IReadOnlyDictionary<string, Fix64> StarAttrs { get { Initialize(); return m_StarAttrs; } }
+
+		public bool IsSkill()
+		{
+			Initialize();
+			return m_Skill > 0;
+		}
+
+		/// <summary>
+		/// The achievement of the card opened and at its top star.
+		/// </summary>
+		public int GetMaxAchieve()
+		{
+			return Achieve + StarAchieve * Star;
+		}
+
+		public override bool Initialize()
+		{
+			if (m_Initialized)
+				return false;
+			Disable = QueryBoolean("Disable");
+			Chapter = QueryInt("Chapter");
+			Needs = QueryIntArrayS("Needs");
+			m_Skill = QueryInt("Skill");
+			Star = QueryInt("Star");
+			Achieve = QueryInt("Achieve");
+			StarAchieve = QueryInt("StarAchieve");
+			return base.Initialize();
+		}
+
+		protected override void OnInitialized()
+		{
+			base.OnInitialized();
+			m_Attrs = MultiAttrConfigHelper.BuildReadOnlyMulti(this);
+			m_StarAttrs = MultiAttrConfigHelper.BuildReadOnlyMulti(this, "StarAttr", "StarAttrValue");
+		}
 	}
 }
