@@ -29,4 +29,28 @@ namespace ETHotfix
 		Soldier = 22,
 		Guardian = 23,
 	}
+
+	public static class UnitTypeHelper
+	{
+		public static bool Is(this UnitType a, UnitType b)
+		{
+			return a == b;
+		}
+
+		/// <summary>
+		/// Guards and chargers are the heroes.
+		/// </summary>
+		public static bool IsHero(this UnitType self)
+		{
+			return self == UnitType.Guard || self == UnitType.Charger;
+		}
+
+		/// <summary>
+		/// The parts: armies, turrets and armors.
+		/// </summary>
+		public static bool IsPart(this UnitType self)
+		{
+			return self == UnitType.Army || self == UnitType.Turret || self == UnitType.Armor;
+		}
+	}
 }
