@@ -1,5 +1,6 @@
 using ETHotfix;
 using ETModel;
+using System.Linq;
 using Xunit;
 
 namespace Tests
@@ -59,6 +60,26 @@ namespace Tests
             Assert.True(category.GetConfig("Atk").IsPlus);
             Assert.Null(category.GetConfig("Def"));
             Assert.Null(category.GetConfig(null));
+        }
+
+        [Fact]
+        public void HeroSpiritChaptersCountOnlyEnabledCardsAndKeepSkillsApart()
+        {
+            HeroSpiritConfigCategory category = LoadConfigs().GetCategory<HeroSpiritConfigCategory>("HeroSpiritConfig");
+            // A card gives its Achieve when opened and StarAchieve for each of its Star stars.
+            Assert.Equal(10 + 5 * 3 + 4 + 3 * 2, category.GetMaxAchieveByChapter(1));
+            // The skill row of chapter 2 adds nothing, and sets no item index.
+            Assert.Equal(8 + 2, category.GetMaxAchieveByChapter(2));
+            Assert.Equal(2, category.MaxChapter);
+            Assert.Equal(new[] { 1001, 1002 }, category.GetConfigsByItemId(502).ConvertAll(c => c.Id));
+            Assert.Equal(new[] { 1001 }, category.GetConfigsByItemId(501).ConvertAll(c => c.Id));
+            Assert.Null(category.GetConfigsByItemId(5));
+            Assert.Equal(2001, category.GetSkill(2, 1).Id);
+            Assert.Null(category.GetSkill(1, 1));
+            Assert.Equal(new[] { 2001, 2003 }, category.GetConfigsByChapter(2, true).ConvertAll(c => c.Id));
+            Assert.Equal(new[] { 2003 }, category.GetConfigsByChapter(2).ConvertAll(c => c.Id));
+            // Attributes and star attributes of the enabled cards, not of the disabled one.
+            Assert.Equal(new[] { "Atk", "Hp" }, category.AttrsList.OrderBy(a => a));
         }
     }
 }
