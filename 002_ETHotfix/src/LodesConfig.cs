@@ -1,0 +1,38 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// The lodes: how many receipts of a lode are free and how many paid, before the role's own
+	/// additions.
+	/// </summary>
+	[Config((int)ETModel.ConfigType.Config)]
+	public class LodesConfigCategory : ACategory<LodesConfig>
+	{
+		public static LodesConfigCategory Instance;
+
+		public override void EndInit()
+		{
+			base.EndInit();
+			Instance = this;
+		}
+	}
+
+	public class LodesConfig : IConfig
+	{
+		protected int m_Free;
+		protected int m_Pay;
+
+		public int Free { get { Initialize(); return m_Free; } protected set { m_Free = value; } }
+		public int Pay { get { Initialize(); return m_Pay; } protected set { m_Pay = value; } }
+
+		public override bool Initialize()
+		{
+			if (m_Initialized)
+				return false;
+			Free = QueryInt("Free");
+			Pay = QueryInt("Pay");
+			return base.Initialize();
+		}
+	}
+}
