@@ -66,6 +66,8 @@ namespace ETModel
 
         public virtual BattleServerConfig BattleServer { get; protected set; }
 
+        public virtual ManagerServerConfig ManagerServer { get; protected set; }
+
         public void Initialize(JObject entry)
         {
             this.Entry = entry;
@@ -103,6 +105,7 @@ namespace ETModel
             this.ProxyServer = this.GetCategory<ProxyServerConfigCategory>().Default;
             this.DistServer = this.GetCategory<DistServerConfigCategory>().Select(this.Id);
             this.BattleServer = this.GetCategory<BattleServerConfigCategory>().Select(this.Id);
+            this.ManagerServer = this.GetCategory<ManagerServerConfigCategory>().Default;
         }
 
         public virtual void Validate()

@@ -12,5 +12,21 @@ namespace ETModel
         protected abstract void Setup();
 
         protected abstract void OnStep(TimeScheduler scheduler);
+
+        /// <summary>
+        /// Makes the scheduler, lets Setup set it and starts it; a task whose Setup sets no time never runs.
+        /// </summary>
+        public void Start()
+        {
+            this.m_Scheduler = TimeScheduler.Create(this.Name).AddStepEvent(this.OnStep);
+            this.Setup();
+            this.m_Scheduler.Start(false);
+        }
+
+        public void Stop()
+        {
+            this.m_Scheduler?.Dispose();
+            this.m_Scheduler = null;
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using NPBehave;
 #pragma warning disable IDE1006
 namespace ETHotfix
