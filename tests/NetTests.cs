@@ -216,5 +216,70 @@ namespace Tests
             gameServer.Dispose();
             File.Delete(settings);
         }
+
+        /// <summary>
+        /// The manager started for its app type pings every server of the settings: one that
+        /// answers is open, one that stops answering is reported crashed; a dist disabled in the
+        /// Dist redis is reported disabled.
+        /// </summary>
+        [Fact]
+        public void ManagerPingsItsServersAndReportsTheDeadOnesAndTheDisabledDists()
+        {
+            IPEndPoint manager = FreeEndPoint(), game = FreeEndPoint(), gate = FreeEndPoint();
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, $@"{{ ""Servers"": [
+                {{ ""AppId"": 1, ""AppType"": ""Manager"", ""InnerAddress"": ""{manager}"" }},
+                {{ ""AppId"": 2, ""AppType"": ""Game"", ""DistId"": 7, ""Name"": ""S7"", ""InnerAddress"": ""{game}"" }},
+                {{ ""AppId"": 3, ""AppType"": ""Gate"", ""InnerAddress"": ""{gate}"" }} ],
+                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Dist"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 12 }} ] }}");
+            Start("--appId", "1", "--appType", "Manager");
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<ServerStateComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(manager);
+            Game.Scene.AddSingleton<RedisComponent>();
+            // The game and gate servers answer M2A_Ping with this process's ServerStateComponent.
+            NetInnerComponent gameServer = ComponentFactory.Create<NetInnerComponent, IPEndPoint>(game);
+            NetInnerComponent gateServer = ComponentFactory.Create<NetInnerComponent, IPEndPoint>(gate);
+            ManagerServerComponent self = Game.Scene.AddSingleton<ManagerServerComponent>();
+            try
+            {
+                Assert.IsType<DistCfg>(self.Get("2"));
+                Assert.Equal(ServerState.CRASH, self.Get("3").State);
+                DateMgr.Game.AddShiftTimeValue(ManagerServerSystem.ScanInterval);
+                UpdateUntil(() =>
+                {
+                    gameServer.Update();
+                    gateServer.Update();
+                    return self.Get("2").State == ServerState.OPENED && self.Get("3").State == ServerState.OPENED;
+                });
+
+                gateServer.Dispose();
+                DateMgr.Game.AddShiftTimeValue(ManagerServerSystem.ScanInterval);
+                UpdateUntil(() =>
+                {
+                    gameServer.Update();
+                    return self.Get("3").State == ServerState.CRASH;
+                });
+                Assert.Equal(ServerState.OPENED, self.Get("2").State);
+
+                ETTask save = Redis.SaveDists(new DData("7", new DData("s", 1, "d", true)));
+                ETTask<DData> failed = self.GetFailServers();
+                ETTask<DData> disabled = self.GetDisableDists();
+                UpdateUntil(() => save.IsCompleted && failed.IsCompleted && disabled.IsCompleted);
+                Assert.Equal(new KeyValuePair<string, object>("Gate:3", "crash"), Assert.Single(failed.GetResult()));
+                Assert.Equal("S7", disabled.GetResult().QueryString("7"));
+            }
+            finally
+            {
+                ETTask clean = Redis.DIST.RemoveKeysAsync(new[] { ETModel.App.LOGIN_DIST() });
+                UpdateUntil(() => clean.IsCompleted);
+                DateMgr.Game.SetShiftTimeValue(0);
+                gameServer.Dispose();
+                Game.Close();
+            }
+        }
     }
 }

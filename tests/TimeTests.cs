@@ -8,6 +8,70 @@ namespace Tests
 {
     public class TimeTests
     {
+        private static readonly List<string> events = new List<string>();
+
+        [Event("Hourly")]
+        private class HourlyRecorder : AEvent<long, int>
+        {
+            public override void Run(long now, int hour) => events.Add($"hour {hour}");
+        }
+
+        [Event("Daily")]
+        private class DailyRecorder : AEvent
+        {
+            public override void Run() => events.Add("day");
+        }
+
+        [TimeTask(AppType.Zone)]
+        private class ZoneTask : ATimeTask
+        {
+            public override string Name => nameof(ZoneTask);
+
+            protected override void Setup() => this.m_Scheduler.SetTime(DateMgr.Game.GetDayStartTime()).SetStep(1, TimeUnitType.Minute);
+
+            protected override void OnStep(TimeScheduler scheduler) => events.Add("zone");
+        }
+
+        /// <summary>
+        /// The time tasks of the server's app type start with it: each hour of the game clock runs
+        /// the Hourly event, the first hour of a new day the Daily one too; a task of another app
+        /// type never runs.
+        /// </summary>
+        [Fact]
+        public void HourlyAndDailyEventsRunOnTheGameClockAndOtherAppTypesTasksDoNot()
+        {
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.HourlyEventTask).Assembly);
+            Game.EventSystem.Add("Tests", typeof (TimeTests).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appType", "Game" });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<TimeTaskComponent>();
+            events.Clear();
+            try
+            {
+                int day = DateMgr.Game.GetLocalDay();
+                DateMgr.Game.AddShiftTimeValue(3600_000);
+                Game.Update();
+                List<string> first = new List<string> { $"hour {DateMgr.Game.GetHourOfDay()}" };
+                if (DateMgr.Game.GetLocalDay() != day)
+                {
+                    first.Add("day");
+                }
+                Assert.Equal(first, events);
+
+                DateMgr.Game.AddShiftTimeValue(86400_000);
+                Game.Update();
+                Assert.Equal(first.Concat(new[] { $"hour {DateMgr.Game.GetHourOfDay()}", "day" }), events);
+            }
+            finally
+            {
+                DateMgr.Game.SetShiftTimeValue(0);
+                Game.Close();
+            }
+        }
+
         [Fact]
         public void TimersFireInOrderOfTheirTimeOnTheGameClock()
         {
