@@ -24,6 +24,7 @@ namespace App
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(options.Config != "" ? options.Config : Path.Combine(AppContext.BaseDirectory, "Settings.json"));
             Game.Scene.AddSingleton<MessageDispatcherComponent>();
             Game.Scene.AddSingleton<InnerCommandComponent>();
+            Game.Scene.AddSingleton<ServerStateComponent>();
             AServerConfig config = ETModel.App.Config;
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(config.InnerIPPort);
             if (config.OuterIPPort != null)
