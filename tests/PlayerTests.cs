@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using ETHotfix;
 using ETModel;
 using Xunit;
@@ -122,6 +124,33 @@ namespace Tests
             Assert.Equal(0, "".UID());
             Assert.True(RadixHelper.IsRobot(80000L.UID()));
             Assert.False(RadixHelper.IsRobot(80001L.UID()));
+        }
+        [Fact]
+        public void AChatKeepsItsFieldsThroughRedisTextAndItsListForm()
+        {
+            Chat chat = new Chat
+            {
+                Id = 5_000_000_000L, Channel = 3, Message = "hi", Payloads = new[] { 1, -2, 300 }, ActorId = 42, Name = "k9",
+                Legion = new LegionFigure { Guid = "l1", Level = 7, NeedAuth = true }, Relics = new[] { 9 },
+            };
+            Chat copy = new Chat();
+            copy.FromRedisText(chat.ToRedisText());
+            Assert.Equal(5_000_000_000L, copy.Id);
+            Assert.Equal(3, copy.Channel);
+            Assert.Equal("hi", copy.Message);
+            Assert.Equal(new[] { 1, -2, 300 }, copy.Payloads);
+            Assert.Equal("k9", copy.Name);
+            Assert.Equal("l1", copy.Legion.Guid);
+            Assert.Equal(7, copy.Legion.Level);
+            Assert.True(copy.Legion.NeedAuth);
+            Assert.Equal(new[] { 9 }, copy.Relics);
+            Assert.Equal(0, copy.Type);
+
+            // The list form carries no length prefix; each record reads back in order.
+            List<Chat> list = Chat.ToList(Chat.ToString(new List<Chat> { chat, new Chat { Id = 6, Message = "" } }));
+            Assert.Equal(new long[] { 5_000_000_000L, 6 }, list.Select(c => c.Id));
+            Assert.Equal("", list[1].Message);
+            Assert.Null(list[1].Legion);
         }
     }
 }
