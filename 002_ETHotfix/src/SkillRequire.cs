@@ -1,0 +1,51 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// A condition a skill target must meet. Numbered in order: a guess, nothing in the code shows the numbers.
+    /// </summary>
+    public enum SkillRequire
+    {
+        None = 0,
+        AdvanceMutiny = 1,
+        AdvanceMutinyEx = 2,
+        AllFire = 3,
+        AttractBoss = 4,
+        BelowHpPercent = 5,
+        CanInRelive = 6,
+        CanRelive = 7,
+        ContainBuff = 8,
+        ContainBuffFirst = 9,
+        ExcludeAdvMonster = 10,
+        ExcludeAllComp = 11,
+        ExcludeArmor = 12,
+        ExcludeBossAndCastle = 13,
+        ExcludeClose = 14,
+        ExcludeComp = 15,
+        ExcludeElectric = 16,
+        ExcludeGuard = 17,
+        ExcludeSelf = 18,
+        ExistActive = 19,
+        ForceRange = 20,
+        Front = 21,
+        Guard = 22,
+        HasMainSkill = 23,
+        Hero = 24,
+        InFloor3 = 25,
+        InMove = 26,
+        LRArcher = 27,
+        LRMage = 28,
+        LRStarSpirit = 29,
+        Leader = 30,
+        LowHpPercent = 31,
+        Magic = 32,
+        MaxHp = 33,
+        MinHp = 34,
+        Monster = 35,
+        Mutiny = 36,
+        NoRace = 37,
+        Orchin = 38,
+        Physics = 39,
+        SelfSummon = 40,
+        Summon = 41,
+    }
+}

@@ -1,0 +1,52 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// Which units a skill may pick. Land 1 + Air 2 = All 3 and Castle 4 as UnitData.Site counts them; Summoner to Guardian in a row as SkillHelper2 maps them to UnitJob 1 to 4; the rest numbered in order: a guess.
+    /// </summary>
+    public enum SkillSite
+    {
+        None = 0,
+        Land = 1,
+        Air = 2,
+        All = 3,
+        Castle = 4,
+        Summoner = 5,
+        Mage = 6,
+        Archer = 7,
+        Guardian = 8,
+        AllSameUnit = 9,
+        BindUnit = 10,
+        BottomPart = 11,
+        ChildArmy = 12,
+        ColumnOne = 13,
+        ColumnThree = 14,
+        ColumnTwo = 15,
+        Comp = 16,
+        FloorNone = 17,
+        FloorOne = 18,
+        FloorThree = 19,
+        FloorTwo = 20,
+        Guard = 21,
+        Hero = 22,
+        LandTarget = 23,
+        Leader = 24,
+        Magic = 25,
+        MagicGuard = 26,
+        MagicHero = 27,
+        MainArmy = 28,
+        Master = 29,
+        Physics = 30,
+        PhysicsGuard = 31,
+        PhysicsHero = 32,
+        RealFloor1 = 33,
+        RealFloor2 = 34,
+        RealFloor3 = 35,
+        Self = 36,
+        SelfAndBindUnit = 37,
+        SelfAndSummon = 38,
+        SelfSummons = 39,
+        SkillBindUnit = 40,
+        Summon = 41,
+        Target = 42,
+    }
+}
