@@ -89,6 +89,15 @@ namespace ETModel
                 return;
             }
 
+            this.DoDispose();
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// The disposal work before the entity itself goes: by default its components are disposed.
+        /// </summary>
+        protected virtual void DoDispose()
+        {
             foreach (Component component in this.componentDict.Values)
             {
                 try
@@ -103,7 +112,6 @@ namespace ETModel
 
             this.componentDict.Clear();
             this.components.Clear();
-            base.Dispose();
         }
     }
 }

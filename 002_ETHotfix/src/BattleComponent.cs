@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using ETModel;
+
+namespace ETHotfix
+{
+    /// <summary>
+    /// A part of a battle: knows its battle field (a battle field is its own), is made from the
+    /// pool under a parent, gets OnAwake once its battle field is set, and takes its message
+    /// subscriptions (BattleMsgExtend) off when disposed. Its components are made the same way.
+    /// </summary>
+    public class BattleComponent : Entity
+    {
+        private BaseBattleField m_BattleField;
+
+        public BaseBattleField BattleField
+        {
+            get { return m_BattleField ?? this as BaseBattleField; }
+            set { m_BattleField = value; }
+        }
+
+        private List<KeyValuePair<string, Delegate>> m_Subscriptions;
+        private Dictionary<long, KeyValuePair<string, Delegate>> m_KeyedSubscriptions;
+
+        public static T Create<T>(BaseBattleField battleField, Component parent = null) where T : BattleComponent, new()
+        {
+            T component = Game.ObjectPool.Fetch<T>();
+            component.Parent = parent;
+            component.BattleField = battleField;
+            Game.EventSystem.Add(component);
+            component.OnAwake();
+            Game.EventSystem.Awake(component);
+            return component;
+        }
+
+        public new K AddComponent<K>() where K : Component, new()
+        {
+            Type type = typeof(K);
+            if (this.componentDict.ContainsKey(type))
+            {
+                throw new Exception($"AddComponent, component already exist, id: {this.Id}, component: {type.Name}");
+            }
+            K component = this.IsFromPool ? Game.ObjectPool.Fetch<K>() : new K();
+            component.Parent = this;
+            this.componentDict.Add(type, component);
+            BattleComponent battleComponent = component as BattleComponent;
+            if (battleComponent != null)
+            {
+                battleComponent.BattleField = this.BattleField;
+            }
+            Game.EventSystem.Add(component);
+            battleComponent?.OnAwake();
+            Game.EventSystem.Awake(component);
+            return component;
+        }
+
+        protected virtual void OnAwake()
+        {
+        }
+
+        protected override void DoDispose()
+        {
+            this.ClearComponents();
+        }
+
+        protected virtual void ClearComponents()
+        {
+            base.DoDispose();
+        }
+
+        protected override void OnDisposed()
+        {
+            base.OnDisposed();
+            if (m_Subscriptions != null)
+            {
+                MsgManager msg = BattleField?.MsgManager;
+                foreach (var e in m_Subscriptions)
+                {
+                    msg?.Unsubscribe(e.Key, e.Value);
+                }
+                m_Subscriptions.Clear();
+            }
+            m_KeyedSubscriptions?.Clear();
+            m_BattleField = null;
+        }
+
+        internal void AddSubscription(string name, Delegate handler)
+        {
+            (m_Subscriptions ??= new List<KeyValuePair<string, Delegate>>()).Add(new KeyValuePair<string, Delegate>(name, handler));
+        }
+
+        internal void RemoveSubscription(string name, Delegate handler)
+        {
+            m_Subscriptions?.Remove(new KeyValuePair<string, Delegate>(name, handler));
+        }
+
+        internal void SetKeyedSubscription(long key, string name, Delegate handler)
+        {
+            (m_KeyedSubscriptions ??= new Dictionary<long, KeyValuePair<string, Delegate>>())[key] = new KeyValuePair<string, Delegate>(name, handler);
+        }
+
+        internal bool TakeKeyedSubscription(long key, out string name, out Delegate handler)
+        {
+            name = null;
+            handler = null;
+            if (m_KeyedSubscriptions == null || !m_KeyedSubscriptions.Remove(key, out var e))
+            {
+                return false;
+            }
+            name = e.Key;
+            handler = e.Value;
+            return true;
+        }
+    }
+}
