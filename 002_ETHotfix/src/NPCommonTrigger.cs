@@ -7,12 +7,12 @@ namespace ETHotfix
     /// Runs the base trigger check. On a pass it sets CanExecute and IsAuto on the blackboard for
     /// later nodes.
     /// </summary>
-    [Serializable]
+    [System.Serializable]
     public class NPCommonTrigger : ANPActionData
     {
         public string Type;
         public int Value;
-        public override Func<bool, Action.Result> GetFunc2ToBeDone()
+        public override System.Func<bool, Action.Result> GetFunc2ToBeDone()
         {
             Func2 = OnFunc2;
             return Func2;
@@ -40,10 +40,10 @@ namespace ETHotfix
         }
     }
 
-    [Serializable]
+    [System.Serializable]
     public class NPNeedTrigger : ANPActionData
     {
-        public override Func<bool, Action.Result> GetFunc2ToBeDone()
+        public override System.Func<bool, Action.Result> GetFunc2ToBeDone()
         {
             Func2 = OnFunc2;
             return Func2;

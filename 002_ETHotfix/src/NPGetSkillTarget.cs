@@ -12,7 +12,7 @@ namespace ETHotfix
     /// camp, scope, selection, sort, requirement, count, area, guard filtering, dead-unit selection
     /// and single-target mode.
     /// </summary>
-    [Serializable]
+    [System.Serializable]
     [NodeMenuLabel("获取技能目标")]
     public class NPGetSkillTarget : NPImpactData
     {
@@ -128,7 +128,7 @@ namespace ETHotfix
         /// </summary>
         protected override bool IsChangeTargets => !CacheTargets;
         private void OnTypeSelected(int from, int to) { }
-        public override Func<bool, Action.Result> GetFunc2ToBeDone()
+        public override System.Func<bool, Action.Result> GetFunc2ToBeDone()
         {
             Func2 = OnFunc2;
             return Func2;
