@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ETModel;
 using UnityEngine;
 using NPBehave;
+using Action = System.Action;
 
 namespace ETHotfix
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using ETModel;
 using AttrType = ETModel.AttrType;
-using Ability = ETModel.Ability.Ability;
+using Ability = ETModel.Ability;
 
 namespace ETHotfix
 {

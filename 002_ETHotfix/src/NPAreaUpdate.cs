@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ETModel;
 using NPBehave;
+using Action = System.Action;
 
 namespace ETHotfix
 {

@@ -1,6 +1,7 @@
 using ETModel;
 using MongoDB.Bson.Serialization.Attributes;
 using NPBehave;
+using Action = System.Action;
 using System;
 using System.Collections.Generic;
 
