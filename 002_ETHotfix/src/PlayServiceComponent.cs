@@ -177,8 +177,7 @@ namespace ETHotfix
 		{
 			if (!self.Services.TryGetValue(serviceId, out IPlayService service))
 			{
-				var fight = new T();
-				fight.Id = serviceId;
+				var fight = new T { Id = serviceId };
 				service = fight;
 				self.Services[serviceId] = service;
 			}
