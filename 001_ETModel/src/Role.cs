@@ -63,6 +63,10 @@ namespace ETModel
 
         public DrawInfo DrawInfo { get; private set; }
 
+        public ThemeContainer Themes { get; private set; }
+
+        public ActivityContainer Activities { get; private set; }
+
         public OriginAltarInfo OriginAltarInfo { get; private set; }
 
         public ResonanceInfo ResonanceInfo { get; private set; }
@@ -107,6 +111,8 @@ namespace ETModel
             this.Daily = this.AddDObject(new DailyData(this, data));
             this.Monthly = this.AddDObject(new MonthlyData(this, data));
             this.DrawInfo = this.AddDObject(new DrawInfo(this, data));
+            this.Themes = this.AddDContainer(new ThemeContainer(this, data));
+            this.Activities = this.AddDContainer(new ActivityContainer(this, data));
             this.OriginAltarInfo = this.AddDObject(new OriginAltarInfo(this, data));
             this.ResonanceInfo = this.AddDObject(new ResonanceInfo(this, data));
             this.GloryJourneyInfo = this.AddDObject(new GloryJourneyInfo(this, data));

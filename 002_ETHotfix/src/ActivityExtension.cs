@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using ETModel;
+using Activity = ETModel.Activity;
 
 namespace ETHotfix
 {
