@@ -36,6 +36,7 @@ namespace App
             if (config.AppType.Is(AppType.DB) && config.MongoServer.Connection != null) Game.Scene.AddSingleton<DBComponent, string>(config.MongoServer.Connection);
             if (config.MongoServer != null) Game.Scene.AddSingleton<DBProxyComponent>();
             if (config.AppType.Is(AppType.Dist)) Game.Scene.AddSingleton<DistServerComponent>();
+            if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<WebAdminComponent>();
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 

@@ -154,6 +154,67 @@ namespace Tests
             });
         }
 
+        /// <summary>
+        /// A Manager (settings: 127.0.0.1 HTTP and the global redis) with the Hotfix, its HttpComponent and
+        /// the WebAdminComponent, as the start adds them; an admin account is stored in redis first.
+        /// </summary>
+        [Fact]
+        public void AdminLoginAnswersATokenForTheStoredPasswordAndLogoutEndsIt()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string address = $"http://127.0.0.1:{((IPEndPoint) probe.LocalEndpoint).Port}";
+            probe.Stop();
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Manager"", ""HttpAddress"": ""{address}"" }} ],
+                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.WebAdminSystem).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Manager" });
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<RedisComponent>();
+            Game.Scene.AddSingleton<HttpComponent, string>(address);
+            WebAdminComponent admin = Game.Scene.AddSingleton<WebAdminComponent>();
+            using HttpClient client = new HttpClient();
+            string Send(HttpRequestMessage message)
+            {
+                Task<HttpResponseMessage> task = Task.Run(() => client.SendAsync(message));
+                Stopwatch watch = Stopwatch.StartNew();
+                while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
+                {
+                    Game.Update();
+                    Thread.Sleep(1);
+                }
+                return task.Result.Content.ReadAsStringAsync().Result;
+            }
+            try
+            {
+                string account = "t" + IdGenerater.GenerateId();
+                ETTask stored = Redis.GLOBAL.SetHashAsync("admin", account, AdminUser.Create(account, "cHcxMjM0NTY3", 5, 1, "tester").ToRedis());
+                SpinWait.SpinUntil(() => { Game.Update(); return stored.IsCompleted; }, 10000);
+                DData reply = new DData(Send(new HttpRequestMessage(HttpMethod.Post, address + "/admin/login") { Content = new StringContent($"account={account}&password=cHcxMjM0NTY3") }));
+                Assert.Equal(0, reply.QueryInt("code", -1));
+                string token = reply.QueryData("data").QueryString("token");
+                Assert.Same(admin.Users[account], ETHotfix.WebAdminSystem.GetUserByToken(admin, token));
+
+                Assert.Contains("\"code\":2003", Send(new HttpRequestMessage(HttpMethod.Post, address + "/admin/login") { Content = new StringContent($"account={account}&password=bad") }));
+                Assert.Contains("\"code\":2002", Send(new HttpRequestMessage(HttpMethod.Post, address + "/admin/login") { Content = new StringContent("account=nobody&password=x") }));
+
+                HttpRequestMessage logout = new HttpRequestMessage(HttpMethod.Post, address + "/admin/logout");
+                logout.Headers.Add("Authorization", "Bearer " + token);
+                Assert.Equal("{\"code\":0}", Send(logout));
+                Assert.Null(ETHotfix.WebAdminSystem.GetUserByToken(admin, token));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
         [Fact]
         public void GMCommandsAreRegisteredByClassNameAndRunThroughTheRegistry()
         {

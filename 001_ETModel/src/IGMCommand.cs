@@ -29,5 +29,7 @@ namespace ETModel
         public virtual ETTask<DData> ProcessDist(DData args) => throw new NotSupportedException($"{this.GetType().Name}.{nameof (ProcessDist)}");
 
         public virtual ETTask<DData> ProcessZone(DData args) => throw new NotSupportedException($"{this.GetType().Name}.{nameof (ProcessZone)}");
+
+        public virtual ETTask<DData> ProcessArea(PlayServiceConfig service, DData args) => throw new NotSupportedException($"{this.GetType().Name}.{nameof (ProcessArea)}");
     }
 }

@@ -70,6 +70,11 @@ namespace ETModel
             return await this.db.HashGetAsync(hashId, key);
         }
 
+        public async ETTask SetHashAsync(string hashId, string key, string value)
+        {
+            await this.db.HashSetAsync(hashId, key, value);
+        }
+
         /// <summary>
         /// Each bag is a hash: its keys are the fields, each value in Redis.Serialize form. Fields
         /// not in the bag are kept.

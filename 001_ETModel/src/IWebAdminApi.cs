@@ -1,0 +1,13 @@
+namespace ETModel
+{
+    /// <summary>
+    /// The web admin commands of the loaded code, run by name: as the root user (no checks) or as
+    /// a user (permission, frequency and audit).
+    /// </summary>
+    public interface IWebAdminApi
+    {
+        ETTask<DData> Execute(string cmd, DData args);
+
+        ETTask<DData> Execute(AdminUser user, string cmd, DData args);
+    }
+}
