@@ -39,6 +39,7 @@ namespace App
             if (config.AppType.Is(AppType.Dist)) Game.Scene.AddSingleton<DistServerComponent>();
             if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<ManagerServerComponent>();
             Game.Scene.AddSingleton<TimeTaskComponent>();
+            if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<WebAdminComponent>();
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 
