@@ -13,6 +13,7 @@ namespace ETHotfix
 		protected bool m_Disable;
 		protected long m_OpenTime;
 		protected UnitRace m_UnitRace;
+		protected MonsterType m_MonsterType;
 		protected UnitJob m_UnitJob;
 		protected ExQuality m_ExQuality;
 		protected bool m_Atlas;
@@ -24,6 +25,7 @@ namespace ETHotfix
 
 		public bool Disable { get { Initialize(); return m_Disable; } protected set { m_Disable = value; } }
 		public UnitRace UnitRace { get { Initialize(); return m_UnitRace; } protected set { m_UnitRace = value; } }
+		public MonsterType MonsterType { get { Initialize(); return m_MonsterType; } protected set { m_MonsterType = value; } }
 		public UnitJob UnitJob { get { Initialize(); return m_UnitJob; } protected set { m_UnitJob = value; } }
 		public ExQuality ExQuality { get { Initialize(); return m_ExQuality; } protected set { m_ExQuality = value; } }
 		/// <summary>
@@ -108,6 +110,7 @@ namespace ETHotfix
 			this.Disable = this.QueryBoolean("Disable");
 			this.m_OpenTime = this.QueryLong("OpenTime");
 			this.UnitRace = this.QueryEnum<UnitRace>("UnitRace");
+			this.MonsterType = this.QueryEnum<MonsterType>("MonsterType");
 			this.UnitJob = this.QueryEnum<UnitJob>("UnitJob");
 			this.ExQuality = this.QueryEnum<ExQuality>("ExQuality");
 			this.Atlas = this.QueryBoolean("Atlas");

@@ -1,0 +1,40 @@
+namespace ETModel
+{
+	/// <summary>
+	/// The zone's (cross server's) own profile: the day start of its first and of its last opened
+	/// server.
+	/// </summary>
+	public class ZoneWorldProfile : AServerObject
+	{
+		public override string DataKey => "p2";
+
+		public int ZoneFirstTime
+		{
+			get => GetInt("p1");
+			set => CompareSetInt("p1", value);
+		}
+
+		public int ZoneLastTime
+		{
+			get => GetInt("p2");
+			set => CompareSetInt("p2", value);
+		}
+
+		public ZoneWorldProfile(DDomain domain, DData db = null) : base(domain, db, false)
+		{
+		}
+
+		/// <summary>
+		/// Days the zone's last server has been open at time (now when negative), its opening day
+		/// being day 1; 0 while that is unknown or still to come.
+		/// </summary>
+		public int GetZoneLastDays(long time = -1)
+		{
+			int t = ZoneLastTime;
+			if (t == 0) return 0;
+			int day = DateMgr.Game.GetDayStartTime(time < 0 ? DateMgr.Game.Now : time);
+			if (day < t) return 0;
+			return (day - t) / DateTimeExtend.SecondsPerDay + 1;
+		}
+	}
+}
