@@ -12,5 +12,9 @@ namespace ETHotfix
 		Milestone, //里程碑广告 观看起止位依赖手动触发		
 		PrivilegeDaily, //特权每日广告
 		DailyFree, //每日免费次数服务端计算
+		/// <summary>
+		/// The category's name for Watch.
+		/// </summary>
+		WatchReward = Watch,
 	}
 }
