@@ -20,5 +20,10 @@ namespace ETHotfix
 		public virtual int Cond { get; protected set; }
 		public virtual int TaskId { get; protected set; }
 		public virtual int TaskArg { get; protected set; }
+
+		/// <summary>
+		/// The pool row of this task's TaskId.
+		/// </summary>
+		public ThemeTaskPoolConfig Task => ThemeTaskPoolConfigCategory.Instance.Get(TaskId);
 	}
 }
