@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using ETHotfix;
 using ETModel;
 using Xunit;
@@ -151,6 +154,68 @@ namespace Tests
             Assert.Equal(new long[] { 5_000_000_000L, 6 }, list.Select(c => c.Id));
             Assert.Equal("", list[1].Message);
             Assert.Null(list[1].Legion);
+        }
+        private static T Run<T>(ETTask<T> task)
+        {
+            Run((ETTask) task);
+            return task.GetResult();
+        }
+
+        private static void Run(ETTask task)
+        {
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
+            {
+                Thread.Sleep(1);
+                Game.Update();
+            }
+            task.GetResult();
+        }
+
+        [Fact]
+        public void AMailPostedToARoleMailboxIsReadWithItsAttachmentAndDeletedAside()
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "DB" });
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<RedisComponent>();
+            try
+            {
+                RedisHashMailComponent mailbox = ComponentFactory.Create<RedisHashMailComponent, string, string>("User", "m");
+                string box = "test:" + System.Guid.NewGuid().ToString("N");
+                Assert.Equal(0, Run(mailbox.ReadRangeAsync(box, 0)).Version);
+
+                string mail = Mail.Personal.Create("t", "c").SetAttach(BonusInfo.Build(1002, 5), "GM", true).Export().ToRedis();
+                Assert.Equal(1, Run(mailbox.WriteAsync(box, mail)));
+                Assert.Equal(3, Run(mailbox.WriteMultiAsync(box, new[] { "b", "c" })));
+                RedisMailData all = Run(mailbox.ReadRangeAsync(box, 0));
+                Assert.Equal(3, all.Version);
+                Assert.Equal(new[] { "1", "2", "3" }, all.Datas.Keys.OrderBy(k => k));
+                Assert.Null(Run(mailbox.ReadRangeAsync(box, 3)).Datas);
+
+                MailData read = MailData.Restore(1, all.Datas["1"]);
+                Assert.Equal("t", read.Title);
+                Assert.True(read.IsImportant);
+                Assert.False(read.IsAttachRead);
+                BonusInfo bonus = BonusInfo.Restore(read.Attach).Single();
+                Assert.Equal((1002, 5), (bonus.ClassId, bonus.Amount));
+
+                Run(mailbox.UpdateAsync(box, 3, "c2"));
+                Run(mailbox.DeleteMultiAsync(box, new List<int> { 1 }));
+                Assert.Equal(new[] { null, "b", "c2" }, Run(mailbox.ReadMultiAsync(box, new List<int> { 1, 2, 3 })));
+                Assert.Equal(mail, Run(mailbox.Redis.GetHashAsync(RedisMailBox.GetHashId(box, "m") + ":bak", "1")));
+                Assert.Equal(3, Run(mailbox.GetVersionAsync(box)));
+            }
+            finally
+            {
+                Game.Close();
+            }
         }
     }
 }
