@@ -24,6 +24,7 @@ namespace App
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(options.Config != "" ? options.Config : Path.Combine(AppContext.BaseDirectory, "Settings.json"));
             Game.Scene.AddSingleton<MessageDispatcherComponent>();
             Game.Scene.AddSingleton<InnerCommandComponent>();
+            Game.Scene.AddSingleton<ServerStateComponent>();
             AServerConfig config = ETModel.App.Config;
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(config.InnerIPPort);
             if (config.OuterIPPort != null)
@@ -36,6 +37,9 @@ namespace App
             if (config.AppType.Is(AppType.DB) && config.MongoServer.Connection != null) Game.Scene.AddSingleton<DBComponent, string>(config.MongoServer.Connection);
             if (config.MongoServer != null) Game.Scene.AddSingleton<DBProxyComponent>();
             if (config.AppType.Is(AppType.Dist)) Game.Scene.AddSingleton<DistServerComponent>();
+            if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<ManagerServerComponent>();
+            Game.Scene.AddSingleton<TimeTaskComponent>();
+            if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<WebAdminComponent>();
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 
