@@ -217,5 +217,54 @@ namespace Tests
                 Game.Close();
             }
         }
+        [Fact]
+        public void AMinorsOnlineTimeIsCountedByDayAndStopsPlayAtTheLimitAndAtNight()
+        {
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Account" });
+            ETModel.App.Options.Settings = new Settings { EnableAntiAddiction = true };
+            Game.Scene.AddSingleton<TimerComponent>();
+            AntiAddictionComponent anti = Game.Scene.AddSingleton<AntiAddictionComponent>();
+            AccountUserComponent accounts = Game.Scene.AddSingleton<AccountUserComponent>();
+            void At(int hour) => DateMgr.Game.SetShiftTimeValue(0L + (DateMgr.Local.GetDayStartTime() + hour * 3600 - DateMgr.Local.Now) * 1000L);
+            try
+            {
+                At(10);
+                User minor = new User("none:m", new DData("account", "m", "idCard", "110101201501010011"));
+                User adult = new User("none:a", new DData("account", "a", "idCard", "110101199001010011"));
+                User unverified = new User("none:u", new DData("account", "u"));
+                long t0 = DateMgr.Game.Now;
+                long day = DateMgr.Game.GetDayStartTime();
+
+                // Logged in at t0 (the first update is offline), then online for an hour and a half.
+                accounts.UpdateOnline(minor, t0);
+                minor.LoginPlayer = 7;
+                accounts.UpdateOnline(minor, t0 + 3600);
+                Assert.Null(anti.CheckAntiAddiction(minor, day));
+                accounts.UpdateOnline(minor, t0 + 5400);
+                Assert.Equal(5400, minor.DailyOnline);
+                Assert.Equal("Anti_GameTime_Overload_W", anti.CheckAntiAddiction(minor, day));
+                Assert.Null(anti.CheckAntiAddiction(adult, day));
+                Assert.Null(anti.CheckAntiAddiction(unverified, day));
+
+                // Logged out, the next day starts from nothing.
+                minor.LoginPlayer = 0;
+                accounts.UpdateOnline(minor, t0 + 86400);
+                Assert.Equal(0, minor.DailyOnline);
+                Assert.Null(anti.CheckAntiAddiction(minor, day + 86400));
+
+                At(23);
+                Assert.Equal("Anti_ForbidTime_CheckFailed", anti.CheckAntiAddiction(minor, day));
+                Assert.Null(anti.CheckAntiAddiction(adult, day));
+            }
+            finally
+            {
+                DateMgr.Game.SetShiftTimeValue(0);
+                Game.Close();
+            }
+        }
     }
 }

@@ -141,5 +141,28 @@ namespace ETModel
         {
             await this.db.KeyDeleteAsync(keys.Select(k => (RedisKey) k).ToArray());
         }
+
+        /// <summary>
+        /// Sets the field only when the hash does not hold it yet; whether it was set.
+        /// </summary>
+        public async ETTask<bool> SetHashIfNotExistsAsync(string hashId, string key, string value)
+        {
+            return await this.db.HashSetAsync(hashId, key, value, When.NotExists);
+        }
+
+        /// <summary>
+        /// As SaveDDataAsync, but a failing connection is logged, not thrown.
+        /// </summary>
+        public async ETTask SafeSaveDDataAsync(string key, DData data)
+        {
+            try
+            {
+                await this.SaveDDataAsync(key, data);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis save {key}: {e.Message}");
+            }
+        }
     }
 }

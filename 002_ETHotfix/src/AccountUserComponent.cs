@@ -15,7 +15,7 @@ namespace ETHotfix
         }
     }
     
-    public static class AccountUserComponentSystem
+    public static partial class AccountUserComponentSystem
     {
         /// <summary>
         /// Queues an unload for every cached user and waits until all of them finish, so callers
