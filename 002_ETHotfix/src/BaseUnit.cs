@@ -21,7 +21,7 @@ namespace ETHotfix
 
         public BattleData BattleData { get; protected set; }
 
-        public UnitAttr UnitAttr { get; protected set; }
+        public CharacterAttr UnitAttr { get; protected set; }
 
         public BattleType BattleType { get; protected set; }
 
