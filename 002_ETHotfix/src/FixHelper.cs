@@ -10,6 +10,15 @@ namespace ETHotfix
     /// </summary>
     public static class FixHelper
     {
+        public const int IntZero = 0;
+        public const int IntOne = 1;
+        public const int IntTwo = 2;
+        public const int TenInt = 10;
+        public const int HundredInt = 100;
+        public const float OneF = 1f;
+        public static readonly Fix64 Zero = Fix64.zero;
+        public static readonly Fix64 One = Fix64.one;
+
         public static Int32 MicroSec(this Single value)
         {
             return Fix64.New(value).MicroSec();
