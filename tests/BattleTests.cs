@@ -1,4 +1,5 @@
 using System;
+using ETHotfix;
 using ETModel;
 using Xunit;
 
@@ -49,6 +50,30 @@ namespace Tests
 
             Assert.Equal(1, calls);
             Assert.Equal(9, seen);
+        }
+
+        private class HookStore : DDomain
+        {
+            public HookStore() : base("HookStore")
+            {
+            }
+
+            protected override void Import(DData data)
+            {
+            }
+        }
+
+        [Fact]
+        public void HookBattleOfATypeIsMadeOnceUnderItsTypeAndFoundAgain()
+        {
+            var hookBattles = new HookBattleContainer(new HookStore(), new DData());
+
+            HookBattleEns first = hookBattles.TryGet(7);
+
+            Assert.Equal(7, first.Type);
+            Assert.Same(first, hookBattles.TryGet(7));
+            Assert.Same(first, hookBattles.Get(7));
+            Assert.Null(hookBattles.Get(8));
         }
     }
 }
