@@ -5,7 +5,7 @@ namespace ETModel
     /// </summary>
     public abstract class AServerObject : DObject
     {
-        protected AServerObject(DDomain domain, DData db, bool isDirty) : base(domain, db, isDirty, true)
+        protected AServerObject(DDomain domain, DData db, bool isDirty = false) : base(domain, db, isDirty, true)
         {
         }
     }

@@ -53,6 +53,11 @@ namespace ETModel
         {
         }
 
+        public bool Contains(string index)
+        {
+            return index != null && this.m_Entities.ContainsKey(index);
+        }
+
         public DEntity Query(string index)
         {
             return index != null && this.m_Entities.TryGetValue(index, out DEntity entity) ? entity : null;

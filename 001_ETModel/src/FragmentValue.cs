@@ -29,9 +29,10 @@ namespace ETModel
             this.Set(holder, index, (int) System.Math.Min(this.Get(holder, index) + (long) value, int.MaxValue));
         }
 
-        public void Sub(DDirtyObject holder, int index, int value = 1)
+        public int Sub(DDirtyObject holder, int index, int value = 1)
         {
             this.Set(holder, index, this.Get(holder, index) - value);
+            return this.Get(holder, index);
         }
 
         /// <summary>

@@ -3,13 +3,16 @@ namespace ETModel
     /// <summary>
     /// The data of one play (a camp war, a training, a red packet pool...): a domain whose objects
     /// are kept in one Redis hash, each object under its DataKey field. The hash is named after the
-    /// domain, with the service id when there is one ("AreaTrain:11001").
+    /// domain, with the service id when there is one ("AreaTrain:11001"), in the Redis of the
+    /// servers that share the play (Area: the region's, Zone: the cross server's, Dist: the dist's).
     /// </summary>
     public abstract class GameplayDomain : DDomain
     {
         public int Id { get; private set; }
 
         public string Key => this.Id == 0? this.Name : $"{this.Name}:{this.Id}";
+
+        protected virtual RedisProxyComponent DB => Redis.COMMON;
 
         protected GameplayDomain(string name) : base(name)
         {
@@ -21,7 +24,7 @@ namespace ETModel
         public static async ETTask<T> Create<T>(int id = 0) where T : GameplayDomain, new()
         {
             T domain = new T { Id = id };
-            domain.Load(await Redis.COMMON.LoadDDataAsync(domain.Key));
+            domain.Load(await domain.DB.LoadDDataAsync(domain.Key));
             return domain;
         }
 
@@ -36,7 +39,7 @@ namespace ETModel
             }
 
             this.ExportToUpdate();
-            await Redis.COMMON.SaveDDataAsync(this.Key, this.ExportToDbase());
+            await this.DB.SaveDDataAsync(this.Key, this.ExportToDbase());
         }
     }
 }

@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+
+namespace ETModel
+{
+    /// <summary>
+    /// Sorts lists in place by a key or a comparison: ascending (true) in the order given, or the
+    /// reverse of it (false).
+    /// </summary>
+    public static partial class SortHelper
+    {
+        public static void SortQ<T>(IList<T> list, Func<T, ulong> key, bool ascending)
+        {
+            SortQ(list, (lhs, rhs) => key(lhs).CompareTo(key(rhs)), ascending);
+        }
+
+        public static void SortQ<T>(IList<T> list, Comparison<T> comparison, bool ascending)
+        {
+            T[] array = new T[list.Count];
+            list.CopyTo(array, 0);
+            Array.Sort(array, ascending? comparison : (lhs, rhs) => comparison(rhs, lhs));
+            for (int i = 0; i < array.Length; ++i)
+            {
+                list[i] = array[i];
+            }
+        }
+    }
+}

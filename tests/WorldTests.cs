@@ -1,0 +1,81 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using ETHotfix;
+using ETModel;
+using Xunit;
+
+namespace Tests
+{
+    public class WorldTests
+    {
+        /// <summary>
+        /// A fresh scene with the Model and Hotfix registered, as server 1 of the role given, with
+        /// every redis role on the local redis (.ci/run starts it on 6379).
+        /// </summary>
+        private static void Start(string appType)
+        {
+            string settings = Path.GetTempFileName();
+            string redis = string.Join(", ", Array.ConvertAll(new[] { "Common", "Dist", "Region", "Cross" }, type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 9 }}"));
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (MathTeamSystem).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", appType });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            Game.Scene.AddSingleton<RedisComponent>();
+            File.Delete(settings);
+        }
+
+        /// <summary>
+        /// Runs the task to its end, pumping the main-thread continuations as the frame loop does.
+        /// </summary>
+        private static void Run(ETTask task)
+        {
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
+            {
+                Thread.Sleep(1);
+                Game.Update();
+            }
+            Assert.True(task.IsCompleted, "timed out");
+            task.GetResult();
+        }
+
+        [Fact]
+        public void MatchTeamsAreAddedReplacedAndKeptInRedis()
+        {
+            Start("Game");
+            try
+            {
+                MatchTeamComponent component = Game.Scene.AddSingleton<MatchTeamComponent>();
+                Run(component.Init());
+                string index = "t" + IdGenerater.GenerateId();
+                MatchTeamEntity entity = component.Add(new DData("power", 10), index);
+                entity.Power = 10;
+                // Add refuses to overwrite; AddOrReplace replaces the team of the same entity.
+                Assert.Same(entity, component.Add(new DData("power", 20), index));
+                Assert.Equal(10, component.GetTeam(index).QueryInt("power"));
+                Assert.Same(entity, component.AddOrReplace(new DData("power", 30), index));
+                Assert.Equal(30, component.GetTeam(index).QueryInt("power"));
+                Assert.Equal(new[] { 30, -1 }, component.GetTeams(new() { index, "missing" }).ConvertAll(t => t?.QueryInt("power") ?? -1).ToArray());
+
+                Run(component.Data.SaveAsync());
+                Run(component.Init());
+                Assert.NotSame(entity, component.Get(index));
+                Assert.Equal(30, component.GetTeam(index).QueryInt("power"));
+                Assert.Equal(10, component.Get(index).Power);
+                component.Remove(index);
+                Assert.Null(component.Get(index));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+    }
+}
