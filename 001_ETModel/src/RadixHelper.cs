@@ -76,6 +76,19 @@ namespace ETModel
             return true;
         }
 
+        /// <summary>
+        /// The server (app id) an id was made on: its top 16 bits.
+        /// </summary>
+        public static int AppId(this long id)
+        {
+            return (int)(id >> 48);
+        }
+
+        public static int AppId(this string uid)
+        {
+            return AppId(UID(uid));
+        }
+
         public static bool IsRobot(string guid)
         {
             return UID(guid) <= MaxRobotId;

@@ -8,12 +8,15 @@ namespace ETModel
 {
     /// <summary>
     /// The cluster as the settings file describes it: "Servers" lists every server process (its
-    /// AppId, app type and addresses), "Redis" the redis each one uses. A server gets a config in
+    /// AppId, app type and addresses), "Redis" the redis each one uses, "Services" the play services
+    /// (each a "service" type, its "area" and the "rule" of the dists it serves). A server gets a config in
     /// every role category its app type has; the configs of one AppId are its roles.
     /// </summary>
     public class ServerConfigComponent : SingleComponent<ServerConfigComponent>
     {
         public string File { get; private set; }
+
+        public PlayServiceCategory Services { get; private set; }
 
         private readonly Dictionary<Type, IServerConfigCategory> categories = new Dictionary<Type, IServerConfigCategory>();
         private readonly Dictionary<int, AServerConfig> servers = new Dictionary<int, AServerConfig>();
@@ -70,6 +73,8 @@ namespace ETModel
             {
                 config.Validate();
             }
+
+            this.Services = new PlayServiceCategory(settings["Services"]?.Select(entry => new DData(entry.ToString())).ToArray());
         }
 
         public T GetCategory<T>() where T : class

@@ -47,5 +47,8 @@ namespace ETHotfix
 
 		// 英魂碎片数，按品质
 		public static int[] HeroSpiritCompNum => Row.QueryIntArrayS(nameof (HeroSpiritCompNum));
+
+		// 区域训练各服务的等级线，每期开始时记下
+		public static int[] AreaTrainLevel => Row.QueryIntArrayS(nameof (AreaTrainLevel));
 	}
 }

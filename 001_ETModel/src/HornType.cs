@@ -1,0 +1,10 @@
+namespace ETModel
+{
+    /// <summary>
+    /// Kind of a horn (a broadcast to a server or a zone). Only the name so far: the player part
+    /// gives its values.
+    /// </summary>
+    public enum HornType
+    {
+    }
+}
