@@ -1,4 +1,6 @@
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using ETModel;
 using Xunit;
 
@@ -55,6 +57,60 @@ namespace Tests
             Assert.Equal(1234567890123, restored.GetValue(3, 500).Damage);
             Assert.Null(restored.GetWorking(3));
             Directory.Delete(ThemeModule.DataPath, true);
+        }
+            private static void Run(ETTask task)
+        {
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
+            {
+                Thread.Sleep(1);
+                Game.Update();
+            }
+            task.GetResult();
+        }
+
+        [Fact]
+        public void AZoneThemePlayLoadsOnceFromItsRedisHashAndDrawnCodesLeaveTheTable()
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""Common"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 1 } ] }");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "DB" });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<RedisComponent>();
+            try
+            {
+                int id = (int) (IdGenerater.GenerateId() % 1000000000);
+                ETTask<ZoneLuckyCode> creating = GameplayDomain.Create<ZoneLuckyCode>(id);
+                Run(creating);
+                ZoneLuckyCode play = creating.GetResult();
+                play.Table.AddRole(++play.Profile.IdGenerator, "a");
+                play.Table.AddRole(++play.Profile.IdGenerator, "b");
+                play.Table.AddRole(ZoneLuckyCodeTable.RowSize + 1, "c");
+                Assert.Equal("b", play.Table.Take(2));
+                play.Prize.Codes = new[] { 2 };
+                Run(play.SaveAsync());
+
+                var zone = Game.Scene.AddSingleton<ZoneThemeComponent>();
+                Run(zone.LoadDataAsync<ZoneLuckyCode>(id));
+                ZoneLuckyCode loaded = zone.GetData<ZoneLuckyCode>(id);
+                Assert.Equal(2, loaded.Profile.IdGenerator);
+                Assert.Equal(new[] { "a", null }, loaded.Table.GetRow(0));
+                Assert.Equal("c", loaded.Table.GetRole(ZoneLuckyCodeTable.RowSize + 1));
+                Assert.Null(loaded.Table.GetRow(2));
+                Assert.Equal(new[] { 2 }, loaded.Prize.Codes);
+                Assert.Null(zone.GetData<ZoneLuckyCode>(id + 1));
+                Assert.ThrowsAny<System.ArgumentException>(() => Run(zone.LoadDataAsync<ZoneLuckyCode>(id)));
+            }
+            finally
+            {
+                Game.Close();
+            }
         }
     }
 }
