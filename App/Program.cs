@@ -37,6 +37,7 @@ namespace App
             if (config.MongoServer != null) Game.Scene.AddSingleton<DBProxyComponent>();
             if (config.AppType.Is(AppType.Dist)) Game.Scene.AddSingleton<DistServerComponent>();
             if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<WebAdminComponent>();
+            if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<DataCenterServerComponent>();
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 

@@ -155,8 +155,36 @@ namespace Tests
         }
 
         /// <summary>
-        /// A Manager (settings: 127.0.0.1 HTTP and the global redis) with the Hotfix, its HttpComponent and
-        /// the WebAdminComponent, as the start adds them; an admin account is stored in redis first.
+        /// A fresh scene with the Model and Hotfix, as server 1 of the role given (settings: its 127.0.0.1
+        /// HTTP address when given, the global redis) with its redis connections.
+        /// </summary>
+        private static void StartWithRedis(string appType, string httpAddress = null)
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""HttpAddress"": {(httpAddress == null ? "null" : $@"""{httpAddress}""")} }} ],
+                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.WebAdminSystem).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", appType });
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<RedisComponent>();
+        }
+
+        private static ETTask Run(ETTask task)
+        {
+            Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return task.IsCompleted; }, 10000));
+            return task;
+        }
+
+        private static T Run<T>(ETTask<T> task) => ((ETTask<T>) Run((ETTask) task)).GetResult();
+
+        /// <summary>
+        /// A Manager with its HttpComponent and the WebAdminComponent, as the start adds them; an admin
+        /// account is stored in redis first.
         /// </summary>
         [Fact]
         public void AdminLoginAnswersATokenForTheStoredPasswordAndLogoutEndsIt()
@@ -165,18 +193,7 @@ namespace Tests
             probe.Start();
             string address = $"http://127.0.0.1:{((IPEndPoint) probe.LocalEndpoint).Port}";
             probe.Stop();
-            string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Manager"", ""HttpAddress"": ""{address}"" }} ],
-                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
-            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
-            _ = Game.Scene;
-            Game.Close();
-            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
-            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.WebAdminSystem).Assembly);
-            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Manager" });
-            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
-            File.Delete(settings);
-            Game.Scene.AddSingleton<RedisComponent>();
+            StartWithRedis("Manager", address);
             Game.Scene.AddSingleton<HttpComponent, string>(address);
             WebAdminComponent admin = Game.Scene.AddSingleton<WebAdminComponent>();
             using HttpClient client = new HttpClient();
@@ -194,8 +211,7 @@ namespace Tests
             try
             {
                 string account = "t" + IdGenerater.GenerateId();
-                ETTask stored = Redis.GLOBAL.SetHashAsync("admin", account, AdminUser.Create(account, "cHcxMjM0NTY3", 5, 1, "tester").ToRedis());
-                SpinWait.SpinUntil(() => { Game.Update(); return stored.IsCompleted; }, 10000);
+                Run(Redis.GLOBAL.SetHashAsync("admin", account, AdminUser.Create(account, "cHcxMjM0NTY3", 5, 1, "tester").ToRedis()));
                 DData reply = new DData(Send(new HttpRequestMessage(HttpMethod.Post, address + "/admin/login") { Content = new StringContent($"account={account}&password=cHcxMjM0NTY3") }));
                 Assert.Equal(0, reply.QueryInt("code", -1));
                 string token = reply.QueryData("data").QueryString("token");
@@ -208,6 +224,34 @@ namespace Tests
                 logout.Headers.Add("Authorization", "Bearer " + token);
                 Assert.Equal("{\"code\":0}", Send(logout));
                 Assert.Null(ETHotfix.WebAdminSystem.GetUserByToken(admin, token));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
+        /// The Login role's name registry, through inner commands 6001 and 6002 as InnerCommandComponent
+        /// dispatches them.
+        /// </summary>
+        [Fact]
+        public void NameRegistryCommandsSetAUniqueNameAndLookItUpBothWays()
+        {
+            StartWithRedis("Login");
+            Game.Scene.AddSingleton<InnerCommandComponent>();
+            Game.Scene.AddSingleton<DataCenterServerComponent>();
+            try
+            {
+                Assert.True(InnerCommandComponent.Instance.TryGetValue(6001, out AInnerCommand set));
+                Assert.True(InnerCommandComponent.Instance.TryGetValue(6002, out AInnerCommand query));
+                string id = IdGenerater.GenerateId().ToString();
+                Assert.True(ETHotfix.ErrType.IsSuccess(Run(set.Handle(new DData("guid", "g" + id, "name", "n" + id)))));
+                Assert.Equal("Name_Repeat", ETHotfix.ErrType.GetErrorDesc(Run(set.Handle(new DData("guid", "h" + id, "name", "n" + id)))));
+                Assert.Equal("g" + id, Run(query.Handle(new DData("name", "n" + id))).QueryString("result"));
+                Assert.Equal("n" + id, Run(query.Handle(new DData("guid", "g" + id))).QueryString("result"));
+                Assert.Null(Run(query.Handle(new DData("guid", "h" + id))).QueryString("result"));
+                Assert.Equal("Data_Error", ETHotfix.ErrType.GetErrorDesc(Run(query.Handle(new DData()))));
             }
             finally
             {

@@ -61,6 +61,22 @@ namespace ETModel
         }
 
         /// <summary>
+        /// A role's name in the global name registry (the guid2name hash of the Global redis), null for none.
+        /// </summary>
+        public static ETTask<string> GetNameByGuid(string guid)
+        {
+            return GLOBAL.GetHashAsync("guid2name", guid);
+        }
+
+        /// <summary>
+        /// The role holding a name in the global name registry (name2guid), null for none.
+        /// </summary>
+        public static ETTask<string> GetGuidByName(string name)
+        {
+            return GLOBAL.GetHashAsync("name2guid", name);
+        }
+
+        /// <summary>
         /// The dists an account has logged in to (dist id: time), from the Dist redis.
         /// </summary>
         public static ETTask<DData> GetHistory(string account)

@@ -54,6 +54,22 @@ namespace ETModel
             return result.IsNull ? 0 : (long) result;
         }
 
+        /// <summary>
+        /// As EvalAsIntAsync, but a failing script or connection is logged and gives -1.
+        /// </summary>
+        public async ETTask<long> SafeEvalAsIntAsync(string name, string[] keys, string[] args = null)
+        {
+            try
+            {
+                return await this.EvalAsIntAsync(name, keys, args);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis {name}: {e.Message}");
+                return -1;
+            }
+        }
+
         public async ETTask<string> EvalAsStringAsync(string name, string[] keys, string[] args = null)
         {
             return (string) await this.EvalAsync(name, keys, args);
