@@ -232,6 +232,39 @@ namespace Tests
         }
 
         /// <summary>
+        /// The audit platform's requests to a Manager's /audit/ handler are refused before any admin
+        /// command runs: a missing argument, a bad sign, an expired timestamp.
+        /// </summary>
+        [Fact]
+        public void AuditRequestsNeedTheirArgumentsAFreshTimestampAndTheirSign()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string address = $"http://127.0.0.1:{((IPEndPoint) probe.LocalEndpoint).Port}";
+            probe.Stop();
+            StartWithRedis("Manager", address);
+            Game.Scene.AddSingleton<HttpComponent, string>(address);
+            using HttpClient client = new HttpClient();
+            string Msg(string form)
+            {
+                Task<HttpResponseMessage> task = Task.Run(() => client.PostAsync(address + "/audit/name", new StringContent(form)));
+                SpinWait.SpinUntil(() => { Game.Update(); return task.IsCompleted; }, 10000);
+                return new DData(task.Result.Content.ReadAsStringAsync().Result).QueryString("msg");
+            }
+            try
+            {
+                string sign = Security.MD5(ETHotfix.HttpAuditServer.AppSecret + "playerId=pplayerName=xtimestamp=1");
+                Assert.Equal("参数不匹配", Msg("serverId=1&playerId=p&playerName=x&timestamp=1"));
+                Assert.Equal("签名不匹配", Msg("serverId=1&playerId=p&playerName=y&timestamp=1&sign=" + sign));
+                Assert.Equal("请求已过期", Msg("serverId=1&playerId=p&playerName=x&timestamp=1&sign=" + sign));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
         /// The Login role's name registry, through inner commands 6001 and 6002 as InnerCommandComponent
         /// dispatches them.
         /// </summary>
