@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace ETModel
 {
@@ -13,6 +14,7 @@ namespace ETModel
         protected DData m_Data;
         protected bool m_Initialized;
         protected bool m_HasBonus;
+        protected List<BonusInfo> m_BonusList;
 
         public int Id { get; protected set; }
 
@@ -44,8 +46,37 @@ namespace ETModel
             return true;
         }
 
+        /// <summary>
+        /// The row's rewards from its BonusId1/BonusNum1, BonusId2/BonusNum2, ... columns, up to
+        /// the first BonusIdn the row does not hold; a pair with no id or amount is left out.
+        /// </summary>
         protected virtual void BuildBonus()
         {
+            m_BonusList = new List<BonusInfo>();
+            for (int i = 1; m_Data.ContainsKey("BonusId" + i); ++i)
+            {
+                int classId = m_Data.QueryInt("BonusId" + i);
+                int amount = m_Data.QueryInt("BonusNum" + i);
+                if (classId > 0 && amount > 0)
+                {
+                    m_BonusList.Add(BonusInfo.Build(classId, amount));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The rewards of a row that has them (empty for one that has none).
+        /// </summary>
+        public List<BonusInfo> GetBonusInfos()
+        {
+            Initialize();
+            return m_BonusList ??= new List<BonusInfo>();
+        }
+
+        public BonusInfo GetFirstBonus()
+        {
+            List<BonusInfo> list = GetBonusInfos();
+            return list.Count > 0 ? list[0] : null;
         }
 
         protected virtual void OnInitialized()

@@ -4,17 +4,17 @@ using System.Collections.Generic;
 namespace ETModel
 {
     /// <summary>
-    /// Sorts lists in place by a key or a comparison: ascending (true) in the order given, or the
-    /// reverse of it (false).
+    /// Sorts lists in place by a key or a comparison: ascending (true, the default) in the order
+    /// given, or the reverse of it (false).
     /// </summary>
     public static partial class SortHelper
     {
-        public static void SortQ<T>(IList<T> list, Func<T, ulong> key, bool ascending)
+        public static void SortQ<T>(this IList<T> list, Func<T, ulong> key, bool ascending = true)
         {
             SortQ(list, (lhs, rhs) => key(lhs).CompareTo(key(rhs)), ascending);
         }
 
-        public static void SortQ<T>(IList<T> list, Comparison<T> comparison, bool ascending)
+        public static void SortQ<T>(this IList<T> list, Comparison<T> comparison, bool ascending = true)
         {
             T[] array = new T[list.Count];
             list.CopyTo(array, 0);

@@ -1,0 +1,41 @@
+namespace ETModel
+{
+    /// <summary>
+    /// Sort keys packed in a ulong: a field of count bits from bit start holds a value (clamped to
+    /// the field), or its complement where reverse is set, so that an ascending sort of the keys
+    /// puts the larger values first; a flag sets one bit.
+    /// </summary>
+    public static partial class SortHelper
+    {
+        public static void SetSortValueBits(this ref ulong self, int start, int count, long value, bool reverse = false)
+        {
+            if (count <= 0 || start < 0 || start >= 64)
+            {
+                return;
+            }
+            if (count > 64 - start)
+            {
+                count = 64 - start;
+            }
+            ulong mask = count == 64 ? ulong.MaxValue : (1UL << count) - 1;
+            ulong field = value <= 0 ? 0 : (ulong)value > mask ? mask : (ulong)value;
+            if (reverse)
+            {
+                field = mask - field;
+            }
+            self = (self & ~(mask << start)) | (field << start);
+        }
+
+        public static void SetSortValueBits(this ref ulong self, int bit, bool flag)
+        {
+            if (flag)
+            {
+                self |= 1UL << bit;
+            }
+            else
+            {
+                self &= ~(1UL << bit);
+            }
+        }
+    }
+}
