@@ -61,6 +61,18 @@ namespace ETModel
 
         public MonthlyData Monthly { get; private set; }
 
+        public WeeklyData Weekly { get; private set; }
+
+        /// <summary>
+        /// What the role got in the action now running, sent with its result.
+        /// </summary>
+        public RewardInfos Rewards { get; } = new RewardInfos();
+
+        /// <summary>
+        /// What the bag could not take, mailed to the role (MailComponentSystem.FlushBagMail).
+        /// </summary>
+        public RewardInfos OverflowItems { get; } = new RewardInfos();
+
         public DrawInfo DrawInfo { get; private set; }
 
         public ThemeContainer Themes { get; private set; }
@@ -110,6 +122,7 @@ namespace ETModel
             this.MazeInfo = this.AddDObject(new MazeInfo(this, data));
             this.Daily = this.AddDObject(new DailyData(this, data));
             this.Monthly = this.AddDObject(new MonthlyData(this, data));
+            this.Weekly = this.AddDObject(new WeeklyData(this, data));
             this.DrawInfo = this.AddDObject(new DrawInfo(this, data));
             this.Themes = this.AddDContainer(new ThemeContainer(this, data));
             this.Activities = this.AddDContainer(new ActivityContainer(this, data));

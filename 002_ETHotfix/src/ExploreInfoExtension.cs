@@ -261,11 +261,11 @@ namespace ETHotfix
             foreach (var item in rewards.Rewards.Values)
             {
                 // The Num of each reward is cast to int, so amounts above int range wrap.
-                self.GiveBonus(item.Id, (int)item.Num, logFrom, item.MagicType, item.IID);
+                self.GiveBonus(item.Id, (int)item.Num, logFrom, item.Magic, item.IID);
             }
             foreach (var item in rewards.ExtRewards.Values)
             {
-                self.GiveBonus(item.Id, (int)item.Num, logFrom, item.MagicType, item.IID);
+                self.GiveBonus(item.Id, (int)item.Num, logFrom, item.Magic, item.IID);
             }
         }
 

@@ -2127,22 +2127,22 @@ namespace ETHotfix
             switch (reward.Id)
             {
                 case ItemConstId.Gold:
-                    role.AddGold(reward.Num, logFrom, reward.MagicType);
+                    role.AddGold(reward.Num, logFrom, reward.Magic);
                     break;
                 case ItemConstId.UnitExp:
-                    role.AddUnitExp(reward.Num, logFrom, reward.MagicType);
+                    role.AddUnitExp(reward.Num, logFrom, reward.Magic);
                     break;
                 case ItemConstId.Exp:
-                    role.AddExp(reward.Num, logFrom, reward.MagicType);
+                    role.AddExp(reward.Num, logFrom, reward.Magic);
                     break;
                 case ItemConstId.Diamond:
-                    role.AddDiamond(reward.Num, logFrom, reward.MagicType);
+                    role.AddDiamond(reward.Num, logFrom, reward.Magic);
                     break;
                 default:
                     // Items other than currencies carry an int amount, so Convert.ToInt32 throws
                     // OverflowException on a reward above int.MaxValue.
                     var amount = Convert.ToInt32(reward.Num);
-                    role.GiveBonus(reward.Id, amount, logFrom, reward.MagicType, seed);
+                    role.GiveBonus(reward.Id, amount, logFrom, reward.Magic, seed);
                     break;
             }
         }
