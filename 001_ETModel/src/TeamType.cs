@@ -2,9 +2,9 @@ namespace ETModel
 {
     /// <summary>
     /// 阵容类型: the kind of a role's team (its key among the role's teams and in battles).
-    /// Only Main = 1 (GloryJourneyBattleField's team) and TeamType_109 are shown by the code (battle fields also cast 101, 104, 105, 111 and 128, left unnamed); the
-    /// other numbers are a guess, given in order, with the types a client may create
-    /// (CMD_TEAM_CREATE refuses any below Guard) last.
+    /// The code shows only TeamType_109; battle fields also cast 1, 101, 104, 105, 111 and 128
+    /// (1 is taken as Main, the others left unnamed). The other numbers are a guess, given in
+    /// order, with the types a client may create (CMD_TEAM_CREATE refuses any below Guard) last.
     /// </summary>
     public enum TeamType
     {
