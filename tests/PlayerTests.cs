@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -263,6 +264,42 @@ namespace Tests
             finally
             {
                 DateMgr.Game.SetShiftTimeValue(0);
+                Game.Close();
+            }
+        }
+        [Fact]
+        public void ALogoutClosesThePlayersSessionInItsTurnButNotFromAnOlderSession()
+        {
+            _ = Game.Scene;
+            Game.Close();
+            DllHelper.RegisterModelAssembly();
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<CoroutineLockComponent>();
+            Game.Scene.AddSingleton<PlayerComponent>();
+            Func<PlayerSession, ETTask> closeProxy = PlayerSession.CloseProxy;
+            List<PlayerSession> closed = new List<PlayerSession>();
+            PlayerSession.CloseProxy = s => { closed.Add(s); return ETTask.CompletedTask; };
+            try
+            {
+                Player player = NewPlayer("lo", new DData());
+                Session old = ComponentFactory.Create<Session>();
+                ComponentFactory.Create<PlayerSession>().Bind(player, old);
+                Session client = ComponentFactory.Create<Session>();
+                PlayerSession current = ComponentFactory.Create<PlayerSession>();
+                current.Bind(player, client);
+
+                new C2G_LogoutHandler().Handle(old, new C2G_Logout());
+                Run(PlayerComponent.Instance.Dispatch(player.ActorId, () => ETTask.CompletedTask, "after"));
+                Assert.Empty(closed);
+
+                new C2G_LogoutHandler().Handle(client, new C2G_Logout());
+                Run(PlayerComponent.Instance.Dispatch(player.ActorId, () => ETTask.CompletedTask, "after"));
+                Assert.Equal(new[] { current }, closed);
+                Assert.Equal(ErrorCode.ERR_LoginOutRemoveSession, client.Error);
+            }
+            finally
+            {
+                PlayerSession.CloseProxy = closeProxy;
                 Game.Close();
             }
         }
