@@ -75,5 +75,18 @@ namespace Tests
             Assert.Same(first, hookBattles.Get(7));
             Assert.Null(hookBattles.Get(8));
         }
+        [Fact]
+        public void DamageRecordSplitsATeamsCombinedUnitIdBackIntoCampAndUnit()
+        {
+            var second = new DamageInfo(DamageInfo.GetCombineId(2, 1234), 1, 5, 3, "m");
+            Assert.Equal(20001234, DamageInfo.GetCombineId(2, 1234));
+            Assert.Equal(2, second.CampNo);
+            Assert.Equal(1234, second.UnitId);
+
+            // The main team (camp number 0) keeps the plain unit id.
+            var main = new DamageInfo(DamageInfo.GetCombineId(0, 1234), 1, 5, 3, "m");
+            Assert.Equal(0, main.CampNo);
+            Assert.Equal(1234, main.UnitId);
+        }
     }
 }

@@ -1,0 +1,50 @@
+using ETModel;
+
+namespace ETHotfix
+{
+    /// <summary>
+    /// Small integer and geometry helpers of the battle.
+    /// </summary>
+    public static class MathUtil
+    {
+        /// <summary>
+        /// 10 to the power n (n from 0 to 9).
+        /// </summary>
+        public static int Pow(int n)
+        {
+            int result = 1;
+            for (int i = 0; i < n; i++)
+            {
+                result *= 10;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 2 to the power n: the bit of flag n.
+        /// </summary>
+        public static int Pow2(int n)
+        {
+            return 1 << n;
+        }
+
+        /// <summary>
+        /// The long as an int, held to the int range.
+        /// </summary>
+        public static int Long2Int(long value)
+        {
+            if (value > int.MaxValue) return int.MaxValue;
+            if (value < int.MinValue) return int.MinValue;
+            return (int)value;
+        }
+
+        /// <summary>
+        /// Whether two rectangles, each given by its lower-left and upper-right corners, share any
+        /// point (touching edges count).
+        /// </summary>
+        public static bool IsOverlapping(Fix64 left1, Fix64 bottom1, Fix64 right1, Fix64 top1, Fix64 left2, Fix64 bottom2, Fix64 right2, Fix64 top2)
+        {
+            return left1 <= right2 && left2 <= right1 && bottom1 <= top2 && bottom2 <= top1;
+        }
+    }
+}
