@@ -1,4 +1,9 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using ETHotfix;
 using ETModel;
 using Xunit;
@@ -87,6 +92,70 @@ namespace Tests
             var main = new DamageInfo(DamageInfo.GetCombineId(0, 1234), 1, 5, 3, "m");
             Assert.Equal(0, main.CampNo);
             Assert.Equal(1234, main.UnitId);
+        }
+        [Fact]
+        public void BattleLogGoesToTheLogDatabaseAndComesBackWithoutItsStats()
+        {
+            // The MongoDB stand-in that .ci/run starts, or one of our own.
+            int mongoPort;
+            try
+            {
+                using TcpClient client = new TcpClient();
+                client.Connect(IPAddress.Loopback, 27017);
+                mongoPort = 27017;
+            }
+            catch (SocketException)
+            {
+                mongoPort = ((IPEndPoint) MongoServer.Program.Start(0).LocalEndpoint).Port;
+            }
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string inner = probe.LocalEndpoint.ToString();
+            probe.Stop();
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""DB"", ""InnerAddress"": ""{inner}"", ""Connection"": ""mongodb://127.0.0.1:{mongoPort}"" }} ], ""Redis"": [ ] }}");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (DBComponentSystem).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "DB" });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
+            Game.Scene.AddSingleton<DBComponent, string>(ETModel.App.Config.MongoServer.Connection);
+            Game.Scene.AddSingleton<DBProxyComponent>();
+            try
+            {
+                var logs = Game.Scene.AddSingleton<BattleLogDataComponent>();
+                DData log = new DData("seed", 42L, "stat", new DData("self", 1));
+
+                string index = Pump(logs.AddLogAsync(log));
+                DData stored = Pump(logs.GetLogAsync(index));
+
+                Assert.Equal(42L, stored.QueryLong("seed"));
+                Assert.False(stored.ContainsKey("stat"));
+                // The caller's log keeps its stats.
+                Assert.True(log.ContainsKey("stat"));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        private static T Pump<T>(ETTask<T> task)
+        {
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
+            {
+                Thread.Sleep(1);
+                Game.Update();
+            }
+            Assert.True(task.IsCompleted, "timed out");
+            return task.GetResult();
         }
     }
 }
