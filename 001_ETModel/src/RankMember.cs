@@ -5,6 +5,11 @@ namespace ETModel
     /// </summary>
     public class RankMember : RankRecord
     {
+        /// <summary>
+        /// The entry of a board nobody is on.
+        /// </summary>
+        public static readonly RankMember Null = new RankMember();
+
         public string Name { get; set; }
         public int Icon { get; set; }
         public long Frame { get; set; }
