@@ -46,6 +46,12 @@ namespace Tests
             task.GetResult();
         }
 
+        private static T RunGet<T>(ETTask<T> task)
+        {
+            Run(task);
+            return task.GetResult();
+        }
+
         [Fact]
         public void MatchTeamsAreAddedReplacedAndKeptInRedis()
         {
@@ -71,6 +77,40 @@ namespace Tests
                 Assert.Equal(10, component.Get(index).Power);
                 component.Remove(index);
                 Assert.Null(component.Get(index));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+            [Fact]
+        public void AreaTrainIsRebuiltFromRedisWithCampsSeatsAndTrainingOrder()
+        {
+            Start("Area");
+            try
+            {
+                int id = (int) (IdGenerater.GenerateId() % 1000000) + 11000000;
+                AreaTrain train = RunGet(GameplayDomain.Create<AreaTrain>(id));
+                string early = IdGenerater.GenerateId().UID(), late = IdGenerater.GenerateId().UID(), idle = IdGenerater.GenerateId().UID();
+                AreaTrainMember member = train.Members.NewMember(late, 1);
+                member.Time = 200;
+                member.Seat = 3;
+                member = train.Members.NewMember(early, 2);
+                member.Time = 100;
+                member.OverTime = 150;
+                train.Members.NewMember(idle, 2);
+                train.Members.NewRobotMember(RadixHelper.UID(7), 1).Time = 50;
+                Run(train.SaveAsync());
+
+                train = RunGet(GameplayDomain.Create<AreaTrain>(id));
+                // Robots count in no camp; members train when Time is set, earliest (OverTime before Time) first.
+                Assert.Equal(1, train.Members.GetCampNum(1));
+                Assert.Equal(2, train.Members.GetCampNum(2));
+                Assert.Equal(3, train.Members.GetNextCamp());
+                Assert.Equal(new[] { early, late }, train.Members.TrainList.ConvertAll(m => m.Guid).ToArray());
+                Assert.Single(train.Members.RobotList);
+                Assert.Equal(late, train.Members.GetMember(1, 3).Guid);
+                Assert.Null(train.Members.GetMember(2, 3));
             }
             finally
             {

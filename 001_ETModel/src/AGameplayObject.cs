@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace ETModel
 {
     /// <summary>
@@ -7,6 +9,17 @@ namespace ETModel
     {
         protected AGameplayObject(DDomain domain, DData db) : base(domain, db, false, true)
         {
+        }
+
+        /// <summary>
+        /// Removes every field (a new season starts from nothing).
+        /// </summary>
+        public void Clear()
+        {
+            foreach (string key in new List<string>(this.m_Data.Keys))
+            {
+                this.TryRemove(key);
+            }
         }
     }
 }
