@@ -1,12 +1,14 @@
 namespace ETModel
 {
-	/// <summary>
-	/// 区域玩法数据（一个区域服务的玩法，按服务ID保存）
-	/// </summary>
-	public abstract class AreaGameplayDomain : GameplayDomain
-	{
-		protected AreaGameplayDomain(string name) : base(name)
-		{
-		}
-	}
+    /// <summary>
+    /// The data of a play shared by a region's area servers.
+    /// </summary>
+    public abstract class AreaGameplayDomain : GameplayDomain
+    {
+        protected override RedisProxyComponent DB => Redis.REGION;
+
+        protected AreaGameplayDomain(string name) : base(name)
+        {
+        }
+    }
 }

@@ -54,6 +54,22 @@ namespace ETModel
             return result.IsNull ? 0 : (long) result;
         }
 
+        /// <summary>
+        /// As EvalAsIntAsync, but a failing script or connection is logged and gives -1.
+        /// </summary>
+        public async ETTask<long> SafeEvalAsIntAsync(string name, string[] keys, string[] args = null)
+        {
+            try
+            {
+                return await this.EvalAsIntAsync(name, keys, args);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis {name}: {e.Message}");
+                return -1;
+            }
+        }
+
         public async ETTask<string> EvalAsStringAsync(string name, string[] keys, string[] args = null)
         {
             return (string) await this.EvalAsync(name, keys, args);
@@ -140,6 +156,29 @@ namespace ETModel
         public async ETTask RemoveKeysAsync(IEnumerable<string> keys)
         {
             await this.db.KeyDeleteAsync(keys.Select(k => (RedisKey) k).ToArray());
+        }
+
+        /// <summary>
+        /// Sets the field only when the hash does not hold it yet; whether it was set.
+        /// </summary>
+        public async ETTask<bool> SetHashIfNotExistsAsync(string hashId, string key, string value)
+        {
+            return await this.db.HashSetAsync(hashId, key, value, When.NotExists);
+        }
+
+        /// <summary>
+        /// As SaveDDataAsync, but a failing connection is logged, not thrown.
+        /// </summary>
+        public async ETTask SafeSaveDDataAsync(string key, DData data)
+        {
+            try
+            {
+                await this.SaveDDataAsync(key, data);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis save {key}: {e.Message}");
+            }
         }
     }
 }
