@@ -74,7 +74,7 @@ namespace Tests
         public void AZoneThemePlayLoadsOnceFromItsRedisHashAndDrawnCodesLeaveTheTable()
         {
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""Common"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 1 } ] }");
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""Cross"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 1 } ] }");
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
