@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using ETHotfix;
 using ETModel;
 using Xunit;
 
@@ -224,6 +227,64 @@ namespace Tests
                 logout.Headers.Add("Authorization", "Bearer " + token);
                 Assert.Equal("{\"code\":0}", Send(logout));
                 Assert.Null(ETHotfix.WebAdminSystem.GetUserByToken(admin, token));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
+        /// Runs a due task as WebAdminApi.Execute(AdminTask) does: counts the run, then has it saved or dropped.
+        /// </summary>
+        private class TaskApi : IWebAdminApi
+        {
+            public readonly List<(long, long)> Runs = new List<(long, long)>();
+
+            public ETTask<DData> Execute(string cmd, DData args) => throw new NotSupportedException();
+
+            public ETTask<DData> Execute(AdminUser user, string cmd, DData args) => throw new NotSupportedException();
+
+            public void Execute(AdminTask task)
+            {
+                task.Times++;
+                this.Runs.Add((task.Id, task.NextTime));
+                ETHotfix.WebAdminSystem.UpdateTaskAsync(WebAdminComponent.Instance, task).Coroutine();
+            }
+        }
+
+        [Fact]
+        public void TimedAdminTasksRunWhenDueAreKeptInRedisAndEndAfterTheirLimit()
+        {
+            StartWithRedis("Manager");
+            WebAdminComponent admin = Game.Scene.AddSingleton<WebAdminComponent>();
+            TaskApi api = new TaskApi();
+            admin.Api = api;
+            try
+            {
+                int now = DateMgr.Game.Now;
+                Assert.Equal(AdminResult.Code.BadTaskLimit, AdminResult.GetCode(Run(admin.AddTaskAsync(AdminTask.Create<AdminHornTask>("t", 0, 60, 0)))));
+                Assert.Equal(AdminResult.Code.BadTaskInterval, AdminResult.GetCode(Run(admin.AddTaskAsync(AdminTask.Create<AdminHornTask>("t", 0, 0, 2)))));
+                AdminHornTask task = AdminTask.Create<AdminHornTask>("t", now - 10, 60, 2);
+                Assert.True(AdminResult.IsSuccess(Run(admin.AddTaskAsync(task))));
+                Assert.Same(task, Assert.Single(admin.ExportTasks<AdminHornTask>(), t => t.Id == task.Id));
+
+                Game.Update();
+                Game.Update();
+                Assert.Equal(new[] { (task.Id, (long) now + 50) }, api.Runs.Where(r => r.Item1 == task.Id));
+
+                // a new component loads the saved task, run once
+                admin = ComponentFactory.Create<WebAdminComponent>();
+                admin.Api = api;
+                Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return admin.Tasks.ContainsKey(task.Id); }, 10000));
+                Assert.Equal((1, now + 50), (admin.Tasks[task.Id].Times, admin.Tasks[task.Id].NextTime));
+                Assert.Equal(AdminResult.Code.Argument, AdminResult.GetCode(Run(admin.DelTaskAsync<AdminDistMailTask>(task.Id))));
+
+                // the second and last run drops it
+                admin.Tasks[task.Id].NextTime = now;
+                Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return !admin.Tasks.ContainsKey(task.Id); }, 10000));
+                Assert.Equal(2, api.Runs.Count(r => r.Item1 == task.Id));
+                Assert.Null(Run(Redis.GLOBAL.GetHashAsync("admin_task:AdminHornTask", task.Id.ToString())));
             }
             finally
             {

@@ -65,6 +65,8 @@ namespace ETModel
         /// </summary>
         public int DistId { get; private set; }
 
+        public string DistIdStr => this.DistId.ToString();
+
         public int Group { get; private set; }
 
         protected override void OnInitialized()

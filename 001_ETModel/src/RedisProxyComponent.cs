@@ -92,6 +92,43 @@ namespace ETModel
         }
 
         /// <summary>
+        /// Sets the field only when the hash lacks it; true when it was set.
+        /// </summary>
+        public async ETTask<bool> SetHashIfNotExistsAsync(string hashId, string key, string value)
+        {
+            return await this.db.HashSetAsync(hashId, key, value, When.NotExists);
+        }
+
+        /// <summary>
+        /// Every field of the hash with its text (empty when there is no hash).
+        /// </summary>
+        public async ETTask<Dictionary<string, string>> GetHashAllAsync(string hashId)
+        {
+            HashEntry[] entries = await this.db.HashGetAllAsync(hashId);
+            return entries.ToDictionary(e => (string) e.Name, e => (string) e.Value);
+        }
+
+        public async ETTask RemoveHashAsync(string hashId, string key)
+        {
+            await this.db.HashDeleteAsync(hashId, key);
+        }
+
+        /// <summary>
+        /// As RemoveHashAsync, but a failing connection is logged instead of thrown.
+        /// </summary>
+        public async ETTask SafeRemoveHashAsync(string hashId, string key)
+        {
+            try
+            {
+                await this.RemoveHashAsync(hashId, key);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis remove {hashId} {key}: {e.Message}");
+            }
+        }
+
+        /// <summary>
         /// Each bag is a hash: its keys are the fields, each value in Redis.Serialize form. Fields
         /// not in the bag are kept.
         /// </summary>

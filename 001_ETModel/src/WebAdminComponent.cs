@@ -5,7 +5,7 @@ namespace ETModel
     /// <summary>
     /// The manager's web admin: Api is rebuilt on each hotfix load; Root runs internal calls,
     /// Agent the calls of the admin site; Users holds the accounts loaded so far, Tokens the
-    /// logged-in ones by their token.
+    /// logged-in ones by their token, Tasks the timed tasks by id.
     /// </summary>
     public class WebAdminComponent : SingleComponent<WebAdminComponent>
     {
@@ -14,5 +14,6 @@ namespace ETModel
         public AdminUser Agent;
         public readonly Dictionary<string, AdminUser> Users = new Dictionary<string, AdminUser>();
         public readonly Dictionary<string, AdminUser> Tokens = new Dictionary<string, AdminUser>();
+        public readonly Dictionary<long, AdminTask> Tasks = new Dictionary<long, AdminTask>();
     }
 }

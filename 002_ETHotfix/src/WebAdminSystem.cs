@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using ETModel;
+using Newtonsoft.Json;
 
 namespace ETHotfix
 {
@@ -22,19 +25,31 @@ namespace ETHotfix
         }
     }
 
+    [ObjectSystem]
+    public class WebAdminUpdateSystem : UpdateSystem<WebAdminComponent>
+    {
+        public override void Update(WebAdminComponent self)
+        {
+            WebAdminSystem.Update(self);
+        }
+    }
+
     /// <summary>
     /// Web admin accounts (stored in the global Redis hash WebAdminApi.HASH_KEY), their login
-    /// tokens, and the running of admin commands through the loaded IWebAdminApi.
+    /// tokens, the running of admin commands through the loaded IWebAdminApi, and the timed tasks
+    /// (kept in the global Redis hash TASK_KEY + their class name, run when due).
     /// </summary>
     public static class WebAdminSystem
     {
         private const string HASH_KEY = "admin";
+        private const string TASK_KEY = "admin_task:";
 
         public static void Awake(this WebAdminComponent self)
         {
             self.Root = AdminUser.Create("root", null, 100, long.MaxValue, "root");
             self.Agent = AdminUser.Create("agent", null, 99, long.MaxValue, "agent");
             self.Load();
+            self.LoadTasksAsync().Coroutine();
         }
 
         /// <summary>
@@ -161,6 +176,85 @@ namespace ETHotfix
         private static ETTask Save(AdminUser user)
         {
             return Redis.GLOBAL.SetHashAsync(HASH_KEY, user.Account, user.ToRedis());
+        }
+
+        private static async ETTask LoadTasksAsync(this WebAdminComponent self)
+        {
+            foreach (Type type in Game.EventSystem.GetSubclass(typeof (AdminTask)))
+            {
+                foreach (string text in (await Redis.GLOBAL.GetHashAllAsync(TASK_KEY + type.Name)).Values)
+                {
+                    AdminTask task = (AdminTask) JsonConvert.DeserializeObject(text, type);
+                    self.Tasks[task.Id] = task;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Hands each due task to the API, its NextTime moved on first (so a run saves and reads the
+        /// next scheduled time).
+        /// </summary>
+        public static void Update(this WebAdminComponent self)
+        {
+            if (self.Tasks.Count == 0 || self.Api == null)
+                return;
+
+            int now = DateMgr.Game.Now;
+            foreach (AdminTask task in self.Tasks.Values.Where(t => t.Times < t.Limit && t.NextTime <= now).ToList())
+            {
+                task.NextTime = Math.Max(task.NextTime + task.Interval, now + 1);
+                self.Api.Execute(task);
+            }
+        }
+
+        /// <summary>
+        /// A task runs at least once; one that runs more often needs an interval.
+        /// </summary>
+        public static async ETTask<DData> AddTaskAsync(this WebAdminComponent self, AdminTask task)
+        {
+            if (task.Limit <= 0)
+                return AdminResult.Error(AdminResult.Code.BadTaskLimit);
+            if (task.Limit > 1 && task.Interval <= 0)
+                return AdminResult.Error(AdminResult.Code.BadTaskInterval);
+
+            await SaveTask(task);
+            self.Tasks[task.Id] = task;
+            return AdminResult.Success(new DData("id", task.Id));
+        }
+
+        public static async ETTask<DData> DelTaskAsync<T>(this WebAdminComponent self, long id) where T : AdminTask
+        {
+            if (!self.Tasks.TryGetValue(id, out AdminTask task) || !(task is T))
+                return AdminResult.Argument;
+
+            self.Tasks.Remove(id);
+            await Redis.GLOBAL.RemoveHashAsync(TASK_KEY + typeof (T).Name, id.ToString());
+            return AdminResult.Success();
+        }
+
+        public static List<T> ExportTasks<T>(this WebAdminComponent self) where T : AdminTask
+        {
+            return self.Tasks.Values.OfType<T>().ToList();
+        }
+
+        /// <summary>
+        /// After a run: a task that has run Limit times is dropped, any other saved as it is now.
+        /// </summary>
+        public static async ETTask UpdateTaskAsync(this WebAdminComponent self, AdminTask task)
+        {
+            if (task.Times < task.Limit)
+            {
+                await SaveTask(task);
+                return;
+            }
+
+            self.Tasks.Remove(task.Id);
+            await Redis.GLOBAL.RemoveHashAsync(TASK_KEY + task.GetType().Name, task.Id.ToString());
+        }
+
+        private static ETTask SaveTask(AdminTask task)
+        {
+            return Redis.GLOBAL.SetHashAsync(TASK_KEY + task.GetType().Name, task.Id.ToString(), Serializer.JsonText.Serialize(task));
         }
     }
 }
