@@ -92,14 +92,6 @@ namespace ETModel
         }
 
         /// <summary>
-        /// Sets the field only when the hash lacks it; true when it was set.
-        /// </summary>
-        public async ETTask<bool> SetHashIfNotExistsAsync(string hashId, string key, string value)
-        {
-            return await this.db.HashSetAsync(hashId, key, value, When.NotExists);
-        }
-
-        /// <summary>
         /// Every field of the hash with its text (empty when there is no hash).
         /// </summary>
         public async ETTask<Dictionary<string, string>> GetHashAllAsync(string hashId)
