@@ -58,7 +58,23 @@ namespace Tests
             Assert.Null(restored.GetWorking(3));
             Directory.Delete(ThemeModule.DataPath, true);
         }
-            private static void Run(ETTask task)
+            [Fact]
+        public void BonusInfosMergeByKindAndItemButKeepSeededUnitsApart()
+        {
+            var infos = BonusInfos.Create();
+            Assert.True(infos.IsEmpty);
+            infos.AddToType(ItemType.Diamond, 10).AddToClass(ItemType.Items, 1001, 2).AddToType(ItemType.Diamond, 5);
+            infos.AddToClass(ItemType.Items, 1001, 3).AddToClass(ItemType.Heroes, 3001, 1, 77).AddToClass(ItemType.Heroes, 3001, 1, 78);
+
+            var list = infos.Export();
+            Assert.Equal(4, infos.Count);
+            Assert.Equal((ItemType.Diamond, 15), (list[0].Type, list[0].Amount));
+            Assert.Equal((1001, 5), (list[1].ClassId, list[1].Amount));
+            Assert.Equal(new long[] { 77, 78 }, new[] { list[2].Seed, list[3].Seed });
+            Assert.Equal(5, infos.ToArray()[1].QueryInt("num"));
+        }
+
+        private static void Run(ETTask task)
         {
             SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             Stopwatch watch = Stopwatch.StartNew();
