@@ -303,5 +303,48 @@ namespace Tests
                 Game.Close();
             }
         }
+        [Fact]
+        public void AnAccountIsRegisteredOnceLogsInWithATokenAndGivesItsRealNameWithThatToken()
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Account"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""Account"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Account" });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<CoroutineLockComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<RedisComponent>();
+            Game.Scene.AddSingleton<AntiAddictionComponent>();
+            Game.Scene.AddSingleton<AccountUserComponent>();
+            AccountServerComponent server = Game.Scene.AddSingleton<AccountServerComponent>();
+            try
+            {
+                string account = "t" + System.Guid.NewGuid().ToString("N");
+                Assert.True(ErrType.IsSuccess(Run(server.Register(account, "pw"))));
+                Assert.Equal("User_Account_Registed", ErrType.GetErrorDesc(Run(server.Register(account, "other"))));
+                Assert.Equal("User_Password_Wrong", ErrType.GetErrorDesc(Run(server.Login(account, "other"))));
+                Assert.Equal("User_Account_Null", ErrType.GetErrorDesc(Run(server.Login("missing" + account, "pw"))));
+
+                DData user = Run(server.Login(account, "pw")).QueryData("user");
+                string userId = user.QueryString("userId"), token = user.QueryString("token");
+                Assert.False(string.IsNullOrEmpty(token));
+                Assert.Equal("User_Wrong_Token", ErrType.GetErrorDesc(Run(server.AuthRealName(account, userId, "x", "110101200001010010", "张三"))));
+                Assert.Equal("Anti_IDCard_CheckFailed", ErrType.GetErrorDesc(Run(server.AuthRealName(account, userId, token, "11010120000101001X", "张三"))));
+                Assert.True(ErrType.IsSuccess(Run(server.AuthRealName(account, userId, token, "110101200001010010", "张三"))));
+
+                // What a game server gets for the login: the account, not its password.
+                DData verified = Run(server.VerifyLogin(ChannelHelper.FormatAccount(account, GameChannel.None), userId, token)).QueryData("user");
+                Assert.Equal("110101200001010010", verified.QueryString("idCard"));
+                Assert.Null(verified.QueryString("password"));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }

@@ -18,6 +18,15 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The MD5 of the values' texts one after the other, the last usually a secret key; the
+        /// same values give the same checksum.
+        /// </summary>
+        public static string MakeChecksum(params object[] values)
+        {
+            return MD5(string.Concat(values));
+        }
+
+        /// <summary>
         /// The UTF-8 text of a base64 string.
         /// </summary>
         public static string FromBase64(string text)
