@@ -14,11 +14,11 @@ namespace Tests
         /// A fresh scene with the Model and Hotfix registered, as server 1 of the role given, with
         /// every redis role on the local redis (.ci/run starts it on 6379).
         /// </summary>
-        private static void Start(string appType)
+        private static void Start(string appType, string servers = "", string services = "")
         {
             string settings = Path.GetTempFileName();
-            string redis = string.Join(", ", Array.ConvertAll(new[] { "Common", "Dist", "Region", "Cross" }, type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 9 }}"));
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
+            string redis = string.Join(", ", Array.ConvertAll(new[] { "Common", "Dist", "Region", "Cross" }, type => $@"{{ ""AppId"": {(servers == "" ? 1 : 100)}, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 9 }}"));
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""DistId"": 1 }}{servers} ], ""Redis"": [ {redis} ], ""Services"": [ {services} ] }}");
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
@@ -26,7 +26,10 @@ namespace Tests
             Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", appType });
             Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
-            Game.Scene.AddSingleton<RedisComponent>();
+            if (servers == "")
+            {
+                Game.Scene.AddSingleton<RedisComponent>();
+            }
             File.Delete(settings);
         }
 
@@ -50,6 +53,32 @@ namespace Tests
         {
             Run(task);
             return task.GetResult();
+        }
+
+        [Fact]
+        public void PlayServicesOfTheSettingsServeTheDistsTheirRulesName()
+        {
+            const string servers = @", { ""AppId"": 2, ""AppType"": ""Game"", ""DistId"": 2, ""Group"": 1 }, { ""AppId"": 3, ""AppType"": ""Game"", ""DistId"": 3, ""Group"": 2 }, { ""AppId"": 4, ""AppType"": ""Game"", ""DistId"": 4, ""Group"": 2 }, { ""AppId"": 100, ""AppType"": ""Region"" }";
+            Start("Game", servers, @"{ ""service"": 11, ""area"": 100, ""rule"": ""1-2"" }, { ""service"": 11, ""area"": 100, ""rule"": ""*"" }, { ""service"": 51, ""area"": 100, ""rule"": ""2*"" }, { ""service"": 51, ""area"": 200, ""rule"": ""1, 9"" }");
+            try
+            {
+                PlayServiceCategory services = ServerConfigComponent.Instance.Services;
+                // A dist goes to the first config of its service type that names it; "*" takes the rest.
+                Assert.Equal(11001, services.GetGameService(11, 2).Id);
+                Assert.Equal(11002, services.GetGameService(11, 4).Id);
+                Assert.Equal(new[] { 3, 4 }, new System.Collections.Generic.List<int>(services.GetGameService(51, 4).DistKeys).ToArray());
+                Assert.Null(services.GetGameService(51, 2));
+                Assert.True(services.Get(51001).IsFirstDist(3));
+                // An unknown area disables a config and keeps it out of every area's services.
+                Assert.True(services.Get(51002).Disable);
+                Assert.Equal(new[] { 11001, 11002, 51001 }, new System.Collections.Generic.List<PlayServiceConfig>(services.GetAreaServices(100)).ConvertAll(c => c.Id).ToArray());
+            }
+            finally
+            {
+                Game.Close();
+            }
+            Assert.Throws<FormatException>(() => Start("Game", servers, @"{ ""service"": 11, ""area"": 100, ""rule"": ""3-"" }"));
+            Game.Close();
         }
 
         [Fact]
