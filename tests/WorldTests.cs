@@ -12,7 +12,8 @@ namespace Tests
     {
         /// <summary>
         /// A fresh scene with the Model and Hotfix registered, as server 1 of the role given, with
-        /// every redis role on the local redis (.ci/run starts it on 6379).
+        /// every redis role on the local redis (.ci/run starts it on 6379); with other servers
+        /// given, redis goes to the region server 100 among them and is not started.
         /// </summary>
         private static void Start(string appType, string servers = "", string services = "")
         {
