@@ -1,3 +1,5 @@
+using System;
+
 namespace ETModel
 {
     /// <summary>
@@ -6,7 +8,7 @@ namespace ETModel
     /// domain, with the service id when there is one ("AreaTrain:11001"), in the Redis of the
     /// servers that share the play (Area: the region's, Zone: the cross server's, Dist: the dist's).
     /// </summary>
-    public abstract class GameplayDomain : DDomain
+    public abstract class GameplayDomain : DDomain, IDisposable
     {
         public int Id { get; private set; }
 
@@ -40,6 +42,14 @@ namespace ETModel
 
             this.ExportToUpdate();
             await this.DB.SaveDDataAsync(this.Key, this.ExportToDbase());
+        }
+
+        /// <summary>
+        /// Drops the objects the domain holds (its owner is going away).
+        /// </summary>
+        public void Dispose()
+        {
+            this.Clear();
         }
     }
 }
