@@ -41,6 +41,7 @@ namespace App
             Game.Scene.AddSingleton<TimeTaskComponent>();
             if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<WebAdminComponent>();
             if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<DataCenterServerComponent>();
+            if (config.AppType.Is(AppType.Account)) { Game.Scene.AddSingleton<AntiAddictionComponent>(); Game.Scene.AddSingleton<AccountUserComponent>(); Game.Scene.AddSingleton<AccountServerComponent>(); }
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 
