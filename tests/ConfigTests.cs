@@ -81,5 +81,31 @@ namespace Tests
             // Attributes and star attributes of the enabled cards, not of the disabled one.
             Assert.Equal(new[] { "Atk", "Hp" }, category.AttrsList.OrderBy(a => a));
         }
+
+        [Fact]
+        public void ADanIsTheLastReachedByScoreAndASpecialDanNeedsItsRank()
+        {
+            ZoneDanConfigCategory category = LoadConfigs().GetCategory<ZoneDanConfigCategory>("ZoneDanConfig");
+            Assert.Equal(1, category.GetRank(-5, 1));
+            Assert.Equal(2, category.GetRank(100, 1));
+            Assert.Equal(2, category.GetRank(199, 1));
+            Assert.Equal(4, category.GetRank(350, 10));
+            // Too low a rank for dan 4 falls to dan 3, then to the first dan that is not special.
+            Assert.Equal(3, category.GetRank(350, 30));
+            Assert.Equal(2, category.GetRank(350, 100));
+        }
+
+        [Fact]
+        public void ARowsRewardsAreItsBonusPairsUpToTheFirstMissingOne()
+        {
+            FeatureCardConfig card = new FeatureCardConfig();
+            card.Import(new DData("Id", 1, "BonusId1", 1001, "BonusNum1", 5, "BonusId2", 0, "BonusNum2", 3, "BonusId3", 1003, "BonusNum3", 2, "BonusNum5", 9));
+            DData[] bonus = card.GetBonusList();
+            // The pair without an id is left out; no BonusId4 ends the list.
+            Assert.Equal(new[] { 1001, 1003 }, bonus.Select(b => b.QueryInt("id")));
+            Assert.Equal(new[] { 5, 2 }, bonus.Select(b => b.QueryInt("num")));
+            Assert.True(card.HasDailyBonus);
+            Assert.Equal(1001, card.GetFirstBonus().ClassId);
+        }
     }
 }
