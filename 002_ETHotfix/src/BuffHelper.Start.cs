@@ -372,7 +372,7 @@ namespace ETHotfix
                 int ejection = buffData.Other.QueryInt("Ejection");
                 int damageFloat = buffData.Other.QueryInt("Damage");
                 int resDamage = (int)(buffData.Unit.UnitData.Attack * damageFloat / 100.0f);
-                Random random = buffData.Unit.Random;
+                RandomX random = buffData.Unit.Random;
                 long unitId = buffData.Unit.Id;    
                 // Nothing fires until the ref counter reaches Count. The counter is reset only
                 // after a volley is actually fired.
