@@ -1,0 +1,12 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// Battle message names. Each is its own name, as other files read and write the same keys by their literal names.
+    /// </summary>
+    public static class MsgKeys
+    {
+        public const string AddBattleUpdateAction = "AddBattleUpdateAction";
+        public const string RefreshArmor = "RefreshArmor";
+        public const string RemoveBattleUpdateAction = "RemoveBattleUpdateAction";
+    }
+}
