@@ -239,6 +239,7 @@ namespace Tests
                 User unverified = new User("none:u", new DData("account", "u"));
                 long t0 = DateMgr.Game.Now;
                 long day = DateMgr.Game.GetDayStartTime();
+                long monday = day - ((int) DateMgr.Game.GetDate(day).DayOfWeek + 6) % 7 * 86400L;
 
                 // Logged in at t0 (the first update is offline), then online for an hour and a half.
                 accounts.UpdateOnline(minor, t0);
@@ -247,7 +248,8 @@ namespace Tests
                 Assert.Null(anti.CheckAntiAddiction(minor, day));
                 accounts.UpdateOnline(minor, t0 + 5400);
                 Assert.Equal(5400, minor.DailyOnline);
-                Assert.Equal("Anti_GameTime_Overload_W", anti.CheckAntiAddiction(minor, day));
+                Assert.Equal("Anti_GameTime_Overload_W", anti.CheckAntiAddiction(minor, monday));
+                Assert.Null(anti.CheckAntiAddiction(minor, monday + 5 * 86400L)); // a Saturday allows 3 h
                 Assert.Null(anti.CheckAntiAddiction(adult, day));
                 Assert.Null(anti.CheckAntiAddiction(unverified, day));
 

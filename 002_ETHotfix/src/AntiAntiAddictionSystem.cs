@@ -38,7 +38,7 @@ namespace ETHotfix
 
         /// <summary>
         /// An explicit holiday list wins over the workday list, and both win over the weekday rule.
-        /// Lookups use the exact tick value, so callers must pass the start-of-day time.
+        /// Lookups use the exact time value (seconds), so callers must pass the start-of-day time.
         /// </summary>
         public static bool IsHoliday(this AntiAddictionComponent self, long time)
         {
@@ -50,7 +50,7 @@ namespace ETHotfix
             {
                 return false;
             }
-            DateTime day = new DateTime(time);
+            DateTime day = DateMgr.Game.GetDate(time);
             DayOfWeek week = day.DayOfWeek;
             if (week == DayOfWeek.Sunday || week == DayOfWeek.Saturday)
             {
