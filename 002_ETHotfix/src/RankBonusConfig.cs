@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
@@ -7,6 +8,29 @@ namespace ETHotfix
 	/// </summary>
 	public class RankBonusConfigCategory : ACategory<RankBonusConfig>
 	{
+		/// <summary>
+		/// The band holding the rank, or null.
+		/// </summary>
+		public RankBonusConfig GetRankBonus(int rank)
+		{
+			foreach (RankBonusConfig config in dict.Values)
+			{
+				if (config.Min <= rank && rank <= config.Max)
+				{
+					return config;
+				}
+			}
+
+			return null;
+		}
+
+		/// <summary>
+		/// The band holding the rank; a table without a Group column ignores the group.
+		/// </summary>
+		public virtual RankBonusConfig GetRankBonus(int group, int rank)
+		{
+			return GetRankBonus(rank);
+		}
 	}
 
 	/// <summary>
@@ -14,6 +38,21 @@ namespace ETHotfix
 	/// </summary>
 	public class RankGroupBonusConfigCategory : RankBonusConfigCategory
 	{
+		/// <summary>
+		/// The band of the group that holds the rank, or null.
+		/// </summary>
+		public override RankBonusConfig GetRankBonus(int group, int rank)
+		{
+			foreach (RankBonusConfig config in dict.Values)
+			{
+				if (config.Group == group && config.Min <= rank && rank <= config.Max)
+				{
+					return config;
+				}
+			}
+
+			return null;
+		}
 	}
 
 	/// <summary>
@@ -25,5 +64,10 @@ namespace ETHotfix
 		public virtual int Group { get; protected set; }
 		public virtual int Min { get; protected set; }
 		public virtual int Max { get; protected set; }
+
+		public List<BonusInfo> GetBonusList()
+		{
+			return GetBonusInfos();
+		}
 	}
 }
