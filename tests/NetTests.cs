@@ -186,6 +186,19 @@ namespace Tests
             Assert.False(dispatcher.Handlers.ContainsKey(OpcodeTypes.GetOpcode(typeof (RelayMessage))));
         }
 
+        /// <summary>
+        /// SendDist/Push find the server of a player id by its top 16 bits.
+        /// </summary>
+        [Fact]
+        public void GeneratedIdCarriesTheAppIdOfItsProcess()
+        {
+            Start("--appId", "7", "--appType", "Game");
+            long id = IdGenerater.GenerateId();
+
+            Assert.Equal(7, id.AppId());
+            Assert.True(IdGenerater.GenerateId() > id);
+        }
+
         [Fact]
         public void RelayMessageIsForwardedToTheGameServerOfItsDist()
         {

@@ -5,7 +5,13 @@ namespace ETModel
     public static class IdGenerater
     {
         private static long instanceId;
-        private static long id = (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1500000000L) << 20;
+        private static long id = (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1500000000L) << 16;
+
+        /// <summary>
+        /// The app id of this process (set with its options): the top 16 bits of every id, so
+        /// RadixHelper.AppId finds the server an id was made on.
+        /// </summary>
+        public static int AppId;
 
         public static long GenerateInstanceId()
         {
@@ -13,11 +19,12 @@ namespace ETModel
         }
 
         /// <summary>
-        /// Unique within this process and increasing across restarts, as it starts from the time.
+        /// The app id over a counter unique within this process and increasing across restarts,
+        /// as it starts from the time.
         /// </summary>
         public static long GenerateId()
         {
-            return Interlocked.Increment(ref id);
+            return ((long)AppId << 48) + Interlocked.Increment(ref id);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace ETModel
         {
             Parser.Default.ParseArguments<Options>(args)
                     .WithNotParsed(error => throw new Exception("命令行格式错误!"))
-                    .WithParsed(options => Options = options)
+                    .WithParsed(options => { Options = options; IdGenerater.AppId = options.AppId; })
                 ;
         }
     }
