@@ -374,5 +374,38 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        /// <summary>
+        /// An "Hourly" event on a Serv serves the hourly push subscriptions: offline players whose stamp is
+        /// due are taken off (pushing nothing, as push is disabled), later ones stay.
+        /// </summary>
+        [Fact]
+        public void TheHourlyEventTakesDuePushSubscriptionsOff()
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, @"{ ""DisableGooglePush"": true, ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Serv"" } ],
+                ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            _ = Game.Scene;
+            Game.Close();
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (PushNotificationSystem).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Serv" });
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<RedisComponent>();
+            ComponentFactory.Create<ConfigComponent>();
+            Game.Scene.AddSingleton<PlayerComponent>();
+            Game.Scene.AddSingleton<PushNotificationComponent>();
+            string key = RedisConst.PUSH_KEY("push_noti", 1);
+            Run(Redis.USER.SetHashAsync(key, "due", (DateMgr.Game.Now - 10).ToString()));
+            Run(Redis.USER.SetHashAsync(key, "later", (DateMgr.Game.Now + 3600).ToString()));
+
+            Game.EventSystem.Run("Hourly", (long) DateMgr.Game.Now, 5);
+
+            Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return Run(Redis.USER.GetHashAsync(key, "due")) == null; }, 10000));
+            Assert.NotNull(Run(Redis.USER.GetHashAsync(key, "later")));
+            Run(Redis.USER.RemoveHashAsync(key, "later"));
+        }
     }
 }

@@ -36,6 +36,11 @@ namespace ETModel
         public static string TestIDCard => Options.Settings.TestIDCard;
 
         /// <summary>
+        /// Whether the server runs in test mode (--test), where nothing reaches real players.
+        /// </summary>
+        public static bool DebugTrue() => Options.IsTestMode;
+
+        /// <summary>
         /// What players are told while the server is in maintenance; set by the admin.
         /// </summary>
         public static string MaintainTips { get; set; }

@@ -97,7 +97,7 @@ namespace ETModel
         /// </summary>
         public static async ETTask<Dictionary<string, DData>> GetDists(string[] distIds)
         {
-            string[] texts = await DIST.GetMultiHashAsync(App.LOGIN_DIST(), distIds);
+            List<string> texts = await DIST.GetMultiHashAsync(App.LOGIN_DIST(), distIds);
             Dictionary<string, DData> dists = new Dictionary<string, DData>(distIds.Length);
             for (int i = 0; i < distIds.Length; ++i)
             {

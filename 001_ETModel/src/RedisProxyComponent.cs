@@ -105,6 +105,11 @@ namespace ETModel
             await this.db.HashDeleteAsync(hashId, key);
         }
 
+        public async ETTask RemoveMultiHashAsync(string hashId, string[] keys)
+        {
+            await this.db.HashDeleteAsync(hashId, keys.Select(k => (RedisValue) k).ToArray());
+        }
+
         /// <summary>
         /// As RemoveHashAsync, but a failing connection is logged instead of thrown.
         /// </summary>
@@ -176,10 +181,10 @@ namespace ETModel
         /// <summary>
         /// The fields' texts in the order asked, null where a field is missing.
         /// </summary>
-        public async ETTask<string[]> GetMultiHashAsync(string hashId, string[] keys)
+        public async ETTask<List<string>> GetMultiHashAsync(string hashId, string[] keys)
         {
             RedisValue[] values = await this.db.HashGetAsync(hashId, keys.Select(k => (RedisValue) k).ToArray());
-            return values.Select(v => (string) v).ToArray();
+            return values.Select(v => (string) v).ToList();
         }
 
         public async ETTask RemoveKeysAsync(IEnumerable<string> keys)
