@@ -40,7 +40,6 @@ namespace App
             if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<ManagerServerComponent>();
             Game.Scene.AddSingleton<TimeTaskComponent>();
             if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<WebAdminComponent>();
-            if (config.AppType.Is(AppType.Serv)) Game.Scene.AddSingleton<PushNotificationComponent>();
             if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<DataCenterServerComponent>();
             if (config.AppType.Is(AppType.Account)) { Game.Scene.AddSingleton<AntiAddictionComponent>(); Game.Scene.AddSingleton<AccountUserComponent>(); Game.Scene.AddSingleton<AccountServerComponent>(); }
             ETModel.App.IsReady = true;
