@@ -8,7 +8,7 @@ namespace ETHotfix
     /// <summary>
     /// One themed event row. Empty fields fall back to the ThemePoolConfig chosen by ThemeId.
     /// </summary>
-    public class ThemesConfig : IConfig
+    public partial class ThemesConfig : IConfig
     {
         public const int None = 0;
 
