@@ -13,6 +13,14 @@ namespace ETModel
         }
 
         /// <summary>
+        /// Same as GetValue (ThemesConfigCategory calls it under this name).
+        /// </summary>
+        public static V Get<K, V>(this Dictionary<K, V> dictionary, K key)
+        {
+            return dictionary.GetValue(key);
+        }
+
+        /// <summary>
         /// The value under both keys, or the default when either is missing.
         /// </summary>
         public static V Get<K1, K2, V>(this Dictionary<K1, Dictionary<K2, V>> dictionary, K1 key1, K2 key2)
