@@ -13,7 +13,7 @@ namespace ETModel
         }
 
         /// <summary>
-        /// Same as GetValue (ThemesConfigCategory calls it under this name).
+        /// GetValue's other name: the value under the key, or the default when the key is missing.
         /// </summary>
         public static V Get<K, V>(this Dictionary<K, V> dictionary, K key)
         {
