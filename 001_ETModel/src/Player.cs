@@ -50,6 +50,13 @@ namespace ETModel
         public bool Initialized { get; set; }
 
         /// <summary>
+        /// 审核隐藏: true on a review server (the channel option names a review channel), where units,
+        /// unlocks and extra charge bonus meant to stay out of store review are hidden.
+        /// </summary>
+        public bool IsInReviewHide => System.Enum.TryParse(App.Options?.Channel, true, out GameChannel channel)
+            && (channel == GameChannel.Review || channel == GameChannel.PatagoniaReview);
+
+        /// <summary>
         /// When the last heartbeat came, in seconds (DateMgr.Game.Now).
         /// </summary>
         public int LastHeartBeatTime { get; set; }
