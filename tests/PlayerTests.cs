@@ -118,6 +118,24 @@ namespace Tests
         }
 
         [Fact]
+        public void OnAReviewServerAUnitNotOpenedIsHiddenFromThePlayer()
+        {
+            _ = Game.Scene;
+            Game.Close();
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            ComponentFactory.Create<ConfigComponent>();
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Game", "--channel", "Review" });
+            Player player = NewPlayer("review", new DData());
+
+            Assert.True(UnitConfigCategory.Instance.IsUnitDisable(1001, player));
+            Assert.False(UnitConfigCategory.Instance.IsUnitDisable(1002, player));
+            Assert.False(UnitConfigCategory.Instance.IsUnitDisable(1001));
+            ETModel.App.Options.Channel = "";
+            Assert.False(UnitConfigCategory.Instance.IsUnitDisable(1001, player));
+        }
+
+        [Fact]
         public void GuidsAreIdsInBase36()
         {
             Assert.Equal("2s", 100L.UID());
