@@ -118,6 +118,24 @@ namespace Tests
         }
 
         [Fact]
+        public void OnAReviewServerAUnitNotOpenedIsHiddenFromThePlayer()
+        {
+            _ = Game.Scene;
+            Game.Close();
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            ComponentFactory.Create<ConfigComponent>();
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Game", "--channel", "Review" });
+            Player player = NewPlayer("review", new DData());
+
+            Assert.True(UnitConfigCategory.Instance.IsUnitDisable(1001, player));
+            Assert.False(UnitConfigCategory.Instance.IsUnitDisable(1002, player));
+            Assert.False(UnitConfigCategory.Instance.IsUnitDisable(1001));
+            ETModel.App.Options.Channel = "";
+            Assert.False(UnitConfigCategory.Instance.IsUnitDisable(1001, player));
+        }
+
+        [Fact]
         public void GuidsAreIdsInBase36()
         {
             Assert.Equal("2s", 100L.UID());
@@ -239,6 +257,7 @@ namespace Tests
                 User unverified = new User("none:u", new DData("account", "u"));
                 long t0 = DateMgr.Game.Now;
                 long day = DateMgr.Game.GetDayStartTime();
+                long monday = day - ((int) DateMgr.Game.GetDate(day).DayOfWeek + 6) % 7 * 86400L;
 
                 // Logged in at t0 (the first update is offline), then online for an hour and a half.
                 accounts.UpdateOnline(minor, t0);
@@ -247,7 +266,8 @@ namespace Tests
                 Assert.Null(anti.CheckAntiAddiction(minor, day));
                 accounts.UpdateOnline(minor, t0 + 5400);
                 Assert.Equal(5400, minor.DailyOnline);
-                Assert.Equal("Anti_GameTime_Overload_W", anti.CheckAntiAddiction(minor, day));
+                Assert.Equal("Anti_GameTime_Overload_W", anti.CheckAntiAddiction(minor, monday));
+                Assert.Null(anti.CheckAntiAddiction(minor, monday + 5 * 86400L)); // a Saturday allows 3 h
                 Assert.Null(anti.CheckAntiAddiction(adult, day));
                 Assert.Null(anti.CheckAntiAddiction(unverified, day));
 
