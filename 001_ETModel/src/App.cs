@@ -10,7 +10,7 @@ namespace ETModel
     /// </summary>
     public static partial class App
     {
-        public static Options Options => Game.Scene.GetComponent<OptionComponent>().Options;
+        public static Options Options => Game.Scene.GetComponent<OptionComponent>()?.Options;
 
         public static int AppId => Options.AppId;
 

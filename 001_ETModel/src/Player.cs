@@ -53,8 +53,7 @@ namespace ETModel
         /// 审核隐藏: true on a review server (the channel option names a review channel), where units,
         /// unlocks and extra charge bonus meant to stay out of store review are hidden.
         /// </summary>
-        public bool IsInReviewHide => System.Enum.TryParse(App.Options?.Channel, true, out GameChannel channel)
-            && (channel == GameChannel.Review || channel == GameChannel.PatagoniaReview);
+        public bool IsInReviewHide => VER.Channel == (int)GameChannel.Review || VER.Channel == (int)GameChannel.PatagoniaReview;
 
         /// <summary>
         /// When the last heartbeat came, in seconds (DateMgr.Game.Now).

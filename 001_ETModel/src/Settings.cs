@@ -36,5 +36,30 @@ namespace ETModel
         /// The key a session's auth checksum is made with.
         /// </summary>
         public string AuthKey { get; set; }
+
+        /// <summary>
+        /// The version switches VER reads; false unless set.
+        /// </summary>
+        public bool Disable { get; set; }
+
+        public bool DisableRegister { get; set; }
+
+        public bool EnableCharge { get; set; }
+
+        public bool EnableChargeRecord { get; set; }
+
+        public bool EnableFishAtlasAttrRate { get; set; }
+
+        public bool EnableFishJunk { get; set; }
+
+        public bool IsSupportZone { get; set; }
+
+        public bool SupportRefund { get; set; }
+
+        public bool UseChargedScore { get; set; }
+
+        public bool UseVipFakeItem { get; set; }
+
+        public bool UseVoucherAsCash { get; set; }
     }
 }
