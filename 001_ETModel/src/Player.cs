@@ -27,6 +27,8 @@ namespace ETModel
 
         public MazeInfo MazeInfo => this.Role.MazeInfo;
 
+        public ChargeData Charge => this.Role.Charge;
+
         public ResonanceInfo ResonanceInfo => this.Role.ResonanceInfo;
 
         public GloryJourneyInfo GloryJourneyInfo => this.Role.GloryJourneyInfo;

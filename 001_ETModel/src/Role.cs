@@ -63,6 +63,8 @@ namespace ETModel
 
         public WeeklyData Weekly { get; private set; }
 
+        public ChargeData Charge { get; private set; }
+
         /// <summary>
         /// What the role got in the action now running, sent with its result.
         /// </summary>
@@ -123,6 +125,7 @@ namespace ETModel
             this.Daily = this.AddDObject(new DailyData(this, data));
             this.Monthly = this.AddDObject(new MonthlyData(this, data));
             this.Weekly = this.AddDObject(new WeeklyData(this, data));
+            this.Charge = this.AddDObject(new ChargeData(this, data));
             this.DrawInfo = this.AddDObject(new DrawInfo(this, data));
             this.Themes = this.AddDContainer(new ThemeContainer(this, data));
             this.Activities = this.AddDContainer(new ActivityContainer(this, data));
