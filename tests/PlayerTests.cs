@@ -366,5 +366,16 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        [Fact]
+        public void AStigmaKeyFindsTheEmblemRowOfItsMainKey()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            EmblemConfigCategory category = ComponentFactory.Create<ConfigComponent>().GetCategory<EmblemConfigCategory>("EmblemConfig");
+            int key = EmblemEnsExtension.BuildKey(1460, 7);
+            Assert.Equal(1460, category.GetConfig(key).Id);
+            Assert.Equal(7, EmblemEnsExtension.GetSubKey(key));
+        }
     }
 }
