@@ -107,5 +107,16 @@ namespace Tests
             Assert.True(card.HasDailyBonus);
             Assert.Equal(1001, card.GetFirstBonus().ClassId);
         }
+
+        [Fact]
+        public void AProductIsFoundByItsIdOrByTheOtherStoresRemoteId()
+        {
+            ChargeConfigCategory category = LoadConfigs().GetCategory<ChargeConfigCategory>("ChargeConfig");
+            Assert.Equal(2, category.GetProduct("gem2").Id);
+            Assert.Null(category.GetProduct("kgem1"));
+            // The other store's id comes back as ToRemoteProduct made it, prefix and all.
+            Assert.Equal("gem1", category.GetOtherProduct(ChargeConfig.ToRemoteProduct("kgem1")).ProductId);
+            Assert.Null(category.GetOtherProduct("gem2"));
+        }
     }
 }
