@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace ETModel
 {
 	/// <summary>
@@ -12,7 +10,7 @@ namespace ETModel
 		public ZoneLuckyCodePrize Prize;
 		public ZoneLuckyCodeBoard Board;
 
-		protected override string[] DataKeys => SaveKey.All;
+		protected override string[] DataKeys => LuckyCodeSaveKey.All;
 
 		public ZoneLuckyCode()
 			: base("ZoneLuckyCode") { }
@@ -24,133 +22,25 @@ namespace ETModel
 			Prize = AddDObject(new ZoneLuckyCodePrize(this, data));
 			Board = AddDObject(new ZoneLuckyCodeBoard(this, data));
 		}
-
-		public class SaveKey
-		{
-			public const string Profile = "p1";
-			public const string Table = "p2";
-			public const string Prize = "p3";
-			public const string Board = "p4";
-			public static readonly string[] All = { Profile, Table, Prize, Board };
-		}
 	}
 
-	public class ZoneLuckyCodeProfile : AGameplayObject
+	public class ZoneLuckyCodeProfile : LuckyCodeProfile
 	{
-		public override string DataKey => ZoneLuckyCode.SaveKey.Profile;
-
-		/// <summary>
-		/// 本轮开始时间（0：尚未记录）
-		/// </summary>
-		public long Version { get { return GetLong("p1", 0); } set { SetLong("p1", value); } }
-
-		public int State { get { return GetInt("p2", 0); } set { SetInt("p2", value); } }
-
-		/// <summary>
-		/// 本期已发出的码数（码从 1 起连续编号）
-		/// </summary>
-		public int IdGenerator { get { return GetInt("p3", 0); } set { SetInt("p3", value); } }
-
 		public ZoneLuckyCodeProfile(DDomain domain, DData db) : base(domain, db) { }
 	}
 
-	/// <summary>
-	/// 码表：码 n 存在第 (n-1)/RowSize 行的 (n-1)%RowSize 位，值为持有的角色
-	/// </summary>
-	public class ZoneLuckyCodeTable : AGameplayObject
+	public class ZoneLuckyCodeTable : LuckyCodeTable
 	{
-		public const int RowSize = 100;
-
-		public override string DataKey => ZoneLuckyCode.SaveKey.Table;
-
 		public ZoneLuckyCodeTable(DDomain domain, DData db) : base(domain, db) { }
-
-		/// <summary>
-		/// 第 index 行（没有则为 null）
-		/// </summary>
-		public List<string> GetRow(int index)
-		{
-			return GetStringList(DData.KEY(index));
-		}
-
-		public void AddRole(int code, string role)
-		{
-			string key = DData.KEY((code - 1) / RowSize);
-			int column = (code - 1) % RowSize;
-			List<string> row = GetStringList(key) ?? new List<string>();
-			while (row.Count <= column)
-			{
-				row.Add(null);
-			}
-			row[column] = role;
-			Set(key, row);
-		}
-
-		public string GetRole(int code)
-		{
-			List<string> row = GetRow((code - 1) / RowSize);
-			int column = (code - 1) % RowSize;
-			return row != null && column < row.Count ? row[column] : null;
-		}
-
-		/// <summary>
-		/// 取出该码（从码表中移除）并返回其角色
-		/// </summary>
-		public string Take(int code)
-		{
-			string role = GetRole(code);
-			if (role != null)
-			{
-				string key = DData.KEY((code - 1) / RowSize);
-				List<string> row = GetStringList(key);
-				row[(code - 1) % RowSize] = null;
-				Set(key, row);
-			}
-			return role;
-		}
-
-		public void Clear()
-		{
-			m_Data.Clear();
-			SetDirty();
-		}
 	}
 
-	/// <summary>
-	/// 本期中奖：码与角色一一对应，按奖级顺序
-	/// </summary>
-	public class ZoneLuckyCodePrize : AGameplayObject
+	public class ZoneLuckyCodePrize : LuckyCodePrize
 	{
-		public override string DataKey => ZoneLuckyCode.SaveKey.Prize;
-
-		public int[] Codes { get { return GetIntArray("c"); } set { Set("c", value); } }
-
-		public string[] Roles { get { return GetStringArray("r"); } set { Set("r", value); } }
-
 		public ZoneLuckyCodePrize(DDomain domain, DData db) : base(domain, db) { }
-
-		public void Clear()
-		{
-			m_Data.Clear();
-			SetDirty();
-		}
 	}
 
-	/// <summary>
-	/// 往期中奖展示（按期）
-	/// </summary>
-	public class ZoneLuckyCodeBoard : AGameplayObject
+	public class ZoneLuckyCodeBoard : LuckyCodeBoard
 	{
-		public override string DataKey => ZoneLuckyCode.SaveKey.Board;
-
 		public ZoneLuckyCodeBoard(DDomain domain, DData db) : base(domain, db) { }
-
-		public int[] GetCodes(int stage) => GetIntArray("c" + stage);
-
-		public void SetCodes(int stage, int[] codes) => Set("c" + stage, codes);
-
-		public string[] GetRoles(int stage) => GetStringArray("r" + stage);
-
-		public void SetRoles(int stage, string[] roles) => Set("r" + stage, roles);
 	}
 }
