@@ -182,13 +182,7 @@ namespace Tests
 
         private static void Run(ETTask task)
         {
-            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
-            {
-                Thread.Sleep(1);
-                Game.Update();
-            }
+            Frames.Pump(task);
             task.GetResult();
         }
 

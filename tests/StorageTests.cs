@@ -77,14 +77,7 @@ namespace Tests
 
         private static void Run(ETTask task, long ms = 10000)
         {
-            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!task.IsCompleted && watch.ElapsedMilliseconds < ms)
-            {
-                Thread.Sleep(1);
-                Game.Update();
-            }
-            if (task.IsCompleted)
+            if (Frames.Pump(task, ms))
             {
                 task.GetResult();
             }

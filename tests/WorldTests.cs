@@ -39,14 +39,7 @@ namespace Tests
         /// </summary>
         private static void Run(ETTask task)
         {
-            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
-            {
-                Thread.Sleep(1);
-                Game.Update();
-            }
-            Assert.True(task.IsCompleted, "timed out");
+            Assert.True(Frames.Pump(task), "timed out");
             task.GetResult();
         }
 
