@@ -21,7 +21,7 @@ namespace ETHotfix
 	/// The global settings, each a column of the one row of its table, read through the static
 	/// members. With no row loaded every setting reads empty.
 	/// </summary>
-	public class CommonConfig : IConfig
+	public partial class CommonConfig : IConfig
 	{
 		public const int RowId = 1;
 
