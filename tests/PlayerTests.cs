@@ -60,6 +60,29 @@ namespace Tests
         }
 
         [Fact]
+        public void ALinkedUnitReadsItsTargetsQualityAndAwakenButWritesOnlyItsOwn()
+        {
+            DData units = new DData();
+            units[5L.UID()] = new DData("UnitId", 1001, "Q", 3, "a", 1);
+            units[6L.UID()] = new DData("UnitId", 1002, "Q", 1, "p3", 5L);
+            Player player = NewPlayer("u1", new DData("units", units));
+            UnitEns target = player.UnitContainer.GetUnit(5);
+            UnitEns linked = player.UnitContainer.GetUnit(6);
+            Assert.Equal(1001, target.UnitId);
+            Assert.Equal(5L, target.IID);
+            Assert.Equal(3, linked.Quality);
+            Assert.Equal(1, linked.Awaken);
+
+            linked.Quality = 2;
+            Assert.Equal(3, target.Quality);
+            Assert.Equal(2, player.Role.ExportToUpdate().QueryData("units").QueryData(6L.UID()).QueryInt("Q"));
+            // The stored quality never reads below the config's.
+            target.ConfigQuality = 4;
+            Assert.Equal(4, linked.Quality);
+            Assert.Null(player.UnitContainer.GetUnit(7));
+        }
+
+        [Fact]
         public void AnErrorReplyKeepsItsTextKeyAndArgumentsInTheClientBytes()
         {
             DData reply = DData.FromProtoBytes(ResponseUtil.CommonError("NotEnough_Item2", 5).ToProtoBytes());

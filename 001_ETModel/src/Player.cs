@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace ETModel
 {
     /// <summary>
@@ -49,6 +52,8 @@ namespace ETModel
 
         public EngramForgeInfo EngramForgeInfo => this.Role.EngramForgeInfo;
 
+        public UnitContainer UnitContainer => this.Role.UnitContainer;
+
         public bool Initialized { get; set; }
 
         /// <summary>
@@ -68,6 +73,56 @@ namespace ETModel
         public PlayerSession Session { get; set; }
 
         public bool IsConnected => this.Session?.Session != null;
+
+        /// <summary>
+        /// What runs at the start and at the end of every action on the player (a client command
+        /// when isCmd), bound by the Hotfix's PlayerComponent.
+        /// </summary>
+        public static Action<Player, bool> BeginActionProxy;
+
+        public static Func<Player, bool, ETTask> EndActionProxy;
+
+        public void BeginAction(bool isCmd = false)
+        {
+            BeginActionProxy?.Invoke(this, isCmd);
+        }
+
+        public ETTask EndAction(bool isCmd = false)
+        {
+            return EndActionProxy?.Invoke(this, isCmd) ?? ETTask.CompletedTask;
+        }
+
+        private readonly List<DData> extraMessages = new List<DData>();
+
+        /// <summary>
+        /// Starts an action: the extra messages of the one before are dropped.
+        /// </summary>
+        public void BeginProcess()
+        {
+            this.extraMessages.Clear();
+        }
+
+        /// <summary>
+        /// A message for the client sent with the result of the action now running (its "_extra").
+        /// </summary>
+        public void AddExtraMessage(int type, params object[] args)
+        {
+            // The keys of an extra message ("id", "args") are guessed.
+            DData message = new DData(2);
+            message.Set("id", type);
+            message.Set("args", args);
+            this.extraMessages.Add(message);
+        }
+
+        /// <summary>
+        /// Ends the action: the extra messages it added, taken away.
+        /// </summary>
+        public DData[] EndProcess()
+        {
+            DData[] extra = this.extraMessages.ToArray();
+            this.extraMessages.Clear();
+            return extra;
+        }
 
         private long lastCookie;
         private DData lastResponse;

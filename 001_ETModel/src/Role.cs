@@ -105,6 +105,8 @@ namespace ETModel
 
         public EngramForgeInfo EngramForgeInfo { get; private set; }
 
+        public UnitContainer UnitContainer { get; private set; }
+
         public Role(Player player, DData data) : base(player.Guid)
         {
             this.Player = player;
@@ -141,11 +143,17 @@ namespace ETModel
             this.Figure = this.AddDObject(new FigureInfo(this, data));
             this.SerProfile = this.AddDObject(new SerProfileInfo(this, data));
             this.EngramForgeInfo = this.AddDObject(new EngramForgeInfo(this, data));
+            this.UnitContainer = this.AddDContainer(new UnitContainer(this, data));
         }
 
         public void Update()
         {
             Updater?.Invoke(this);
+        }
+
+        public void AddExtraMessage(int type, params object[] args)
+        {
+            this.Player.AddExtraMessage(type, args);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace ETHotfix
 		}
 	}
 
-	public static class PlayerSystem
+	public static partial class PlayerSystem
 	{
 
 

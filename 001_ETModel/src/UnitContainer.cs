@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+
+namespace ETModel
+{
+    /// <summary>
+    /// 角色的偶（键为IID）: the role's units, indexed by unit id (ID2List) and quality (Quality2List)
+    /// once Bind runs (UnitContainerExtension.Awake, after the role is built); from then on every unit
+    /// that comes in or goes out goes through BindProxy (bound by RoleComponent.Load).
+    /// </summary>
+    public class UnitContainer : IRoleContainer
+    {
+        public static Action<UnitContainer, UnitEns, bool> BindProxy;
+
+        public override string DataKey => RedisConst.KEY_USER_UNIT;
+
+        public Dictionary<int, List<long>> ID2List;
+
+        public Dictionary<int, List<long>> Quality2List;
+
+        public int HeroCount;
+
+        private bool m_Bound;
+
+        public UnitContainer(DDomain domain, DData db) : base(domain, db, true, true)
+        {
+        }
+
+        protected override DEntity DefaultCreateChildEntity(string index, bool isDirty, DData entityDB)
+        {
+            return UnitEns.Create(this, index, entityDB, isDirty);
+        }
+
+        protected override void OnAddEntity(DEntity entity, bool isRemove)
+        {
+            if (this.m_Bound)
+            {
+                BindProxy?.Invoke(this, (UnitEns)entity, !isRemove);
+            }
+        }
+
+        /// <summary>
+        /// Builds the indexes from the units held now.
+        /// </summary>
+        public void Bind()
+        {
+            this.ID2List = new Dictionary<int, List<long>>();
+            this.Quality2List = new Dictionary<int, List<long>>();
+            this.HeroCount = 0;
+            this.m_Bound = true;
+            foreach (DEntity entity in this.Values)
+            {
+                BindProxy?.Invoke(this, (UnitEns)entity, true);
+            }
+        }
+
+        public UnitEns GetUnit(long iid)
+        {
+            return this.Query<UnitEns>(RadixHelper.UID(iid));
+        }
+
+        /// <summary>
+        /// A copy of the indexes, to remove from while walking it.
+        /// </summary>
+        public List<string> MutableKeys => new List<string>(this.Keys);
+    }
+}
