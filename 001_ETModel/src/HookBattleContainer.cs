@@ -1,12 +1,11 @@
 namespace ETModel
 {
     /// <summary>
-    /// A role's hook (idle) battles, one per battle type, each kept under its type's number. The
-    /// key it is saved under in the role's data is a guess: nothing in the code names it.
+    /// A role's hook (idle) battles, one per battle type, each kept under its type's number.
     /// </summary>
     public class HookBattleContainer : IRoleContainer
     {
-        public override string DataKey => "hookBattles";
+        public override string DataKey => RedisConst.KEY_USER_HOOKBATTLE;
 
         public HookBattleContainer(DDomain domain, DData db) : base(domain, db, true, true)
         {

@@ -54,6 +54,14 @@ namespace ETModel
 
         public UnitContainer UnitContainer => this.Role.UnitContainer;
 
+        public EquipContainer Equips => this.Role.Equips;
+
+        public HeroEquipContainer HeroEquips => this.Role.HeroEquips;
+
+        public RelicContainer Relics => this.Role.Relics;
+
+        public HookBattleContainer HookBattles => this.Role.HookBattles;
+
         public bool Initialized { get; set; }
 
         /// <summary>

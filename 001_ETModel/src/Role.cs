@@ -107,6 +107,14 @@ namespace ETModel
 
         public UnitContainer UnitContainer { get; private set; }
 
+        public EquipContainer Equips { get; private set; }
+
+        public HeroEquipContainer HeroEquips { get; private set; }
+
+        public RelicContainer Relics { get; private set; }
+
+        public HookBattleContainer HookBattles { get; private set; }
+
         public Role(Player player, DData data) : base(player.Guid)
         {
             this.Player = player;
@@ -144,6 +152,10 @@ namespace ETModel
             this.SerProfile = this.AddDObject(new SerProfileInfo(this, data));
             this.EngramForgeInfo = this.AddDObject(new EngramForgeInfo(this, data));
             this.UnitContainer = this.AddDContainer(new UnitContainer(this, data));
+            this.Equips = this.AddDContainer(new EquipContainer(this, data));
+            this.HeroEquips = this.AddDContainer(new HeroEquipContainer(this, data));
+            this.Relics = this.AddDContainer(new RelicContainer(this, data));
+            this.HookBattles = this.AddDContainer(new HookBattleContainer(this, data));
         }
 
         public void Update()

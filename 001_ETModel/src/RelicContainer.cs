@@ -1,0 +1,19 @@
+namespace ETModel
+{
+    /// <summary>
+    /// A role's relics, one per relic class (under the class id).
+    /// </summary>
+    public class RelicContainer : IRoleContainer
+    {
+        public override string DataKey => RedisConst.KEY_USER_RELIC;
+
+        public RelicContainer(DDomain domain, DData db) : base(domain, db, true, true)
+        {
+        }
+
+        protected override DEntity DefaultCreateChildEntity(string index, bool isDirty, DData entityDB)
+        {
+            return RelicEns.Create(this, index, entityDB, isDirty);
+        }
+    }
+}
