@@ -44,11 +44,58 @@ namespace ETModel
 
         private int[] dists;
 
+        private int? mainDist;
+
+        /// <summary>
+        /// The time from which it serves its dists (the entry's "Version", a guessed key; 0: always).
+        /// </summary>
+        public long Version { get; private set; }
+
+        /// <summary>
+        /// The time its dists were merged (the entry's "MergedTime", a guessed key); 0: never.
+        /// </summary>
+        public long MergedTime { get; private set; }
+
+        /// <summary>
+        /// The main dist of its dists (the entry's "MainDist", a guessed key); the lowest dist it
+        /// serves when the entry names none.
+        /// </summary>
+        public int MainDist => this.mainDist ?? (this.Servers.Count > 0 ? this.Servers.Keys.Min() : 0);
+
+        public GameServerConfig MainDistConfig => this.GetDist(this.MainDist);
+
         public override CrossServerConfig CrossServer => this;
 
         protected override void OnInitialized()
         {
             this.dists = this.Entry["Dists"]?.ToObject<int[]>();
+            this.mainDist = (int?) this.Entry["MainDist"];
+            this.Version = (long?) this.Entry["Version"] ?? 0;
+            this.MergedTime = (long?) this.Entry["MergedTime"] ?? 0;
+        }
+
+        /// <summary>
+        /// Whether it serves at the version (a time).
+        /// </summary>
+        public bool IsWorking(long version)
+        {
+            return version >= this.Version;
+        }
+
+        /// <summary>
+        /// Whether the dist is one of those it serves.
+        /// </summary>
+        public bool IsDistJoin(int distId)
+        {
+            return this.Servers.ContainsKey(distId);
+        }
+
+        /// <summary>
+        /// Whether the game server of the app is one of those it serves.
+        /// </summary>
+        public bool Contains(int appId)
+        {
+            return this.Servers.Values.Any(game => game.AppId == appId);
         }
 
         public bool Serves(int distId)

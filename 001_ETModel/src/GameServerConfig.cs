@@ -69,10 +69,51 @@ namespace ETModel
 
         public int Group { get; private set; }
 
+        /// <summary>
+        /// The time the dist opened (the entry's "OpenTime", a guessed key); 0 when none.
+        /// </summary>
+        public long OpenTime { get; private set; }
+
         protected override void OnInitialized()
         {
             this.DistId = (int?) this.Entry["DistId"] ?? this.Id;
             this.Group = (int?) this.Entry["Group"] ?? 0;
+            this.OpenTime = (long?) this.Entry["OpenTime"] ?? 0;
+        }
+
+        /// <summary>
+        /// The cross servers that serve this dist.
+        /// </summary>
+        public List<CrossServerConfig> GetZoneServers()
+        {
+            List<CrossServerConfig> list = new List<CrossServerConfig>();
+            foreach (CrossServerConfig cross in CrossServerConfigCategory.Instance.Values)
+            {
+                if (cross.Serves(this.DistId))
+                {
+                    list.Add(cross);
+                }
+            }
+
+            return list;
+        }
+
+        /// <summary>
+        /// The cross server that served this dist at the version (a time): of those serving it,
+        /// the one working at the version that started last; null when none.
+        /// </summary>
+        public CrossServerConfig GetZoneServer(long version)
+        {
+            CrossServerConfig result = null;
+            foreach (CrossServerConfig cross in this.GetZoneServers())
+            {
+                if (cross.IsWorking(version) && (result == null || cross.Version > result.Version))
+                {
+                    result = cross;
+                }
+            }
+
+            return result;
         }
     }
 }

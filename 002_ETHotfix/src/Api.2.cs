@@ -129,7 +129,7 @@ namespace ETHotfix
             /// Writes each reply under the dist id, so several of these calls can fill one
             /// dictionary; a dist that appears twice keeps the last reply.
             /// </summary>
-            internal static async ETTask SendZoneRelay(GameServerConfig dist, 
+            internal static async ETTask SendDistOneAsync(GameServerConfig dist, 
                 Dictionary<int, DData> result, ushort msgId, DData args)
             {
                 DData resp = await InnerCommand.Send(dist.InnerIPPort, msgId, args);
@@ -140,7 +140,7 @@ namespace ETHotfix
             /// A dist missing from the cross-server config gets an error entry instead of being
             /// left out, so the caller sees one entry for every dist it asked for.
             /// </summary>
-            internal static async ETTask SendZoneRelay(CrossServerConfig config, int dist, 
+            internal static async ETTask SendDistOneAsync(CrossServerConfig config, int dist, 
                 Dictionary<int, DData> result, ushort msgId, DData args)
             {
                 var gsc = config.GetDist(dist);

@@ -62,7 +62,7 @@ namespace ETHotfix
                 // distId 0 asks the relay for every district rather than one.
                 ETModel.DData ret = await SendZoneRelay(version, 0, msgId,
                     args, skip);
-                if (!ETModel.ErrType.IsSuccess(ret))
+                if (!ErrType.IsSuccess(ret))
                 {
                     // null, not an empty dictionary, signals a failed relay; an empty dictionary
                     // means there were no target districts.
@@ -127,7 +127,7 @@ namespace ETHotfix
                 // returned unless readFromConfigIfQueryFail is set.
                 ETModel.DData ret = await SendDist(ETModel.App.Config.CrossServer.MainDist,
                     (ushort)7042, ETModel.DData.Empty);
-                if (ETModel.ErrType.IsSuccess(ret))
+                if (ErrType.IsSuccess(ret))
                 {
                     return ret.QueryLong("time", 0L);
                 }
@@ -148,7 +148,7 @@ namespace ETHotfix
                 if (config == null)
                 {
                     ETModel.Log.Error($"Bad SendZone of {msgId} from {ETModel.App.AppType}/{ETModel.App.AppId}");
-                    return ETModel.ResponseUtil.CommonError("Server_Zone_Error");
+                    return ResponseUtil.CommonError("Server_Zone_Error");
                 }
                 return await InnerCommand.Send(config.InnerIPPort, msgId, args);
             }
@@ -205,7 +205,7 @@ namespace ETHotfix
                 var server = ETModel.App.Config.CrossServer.GetDist(distId);
                 if (server == null)
                 {
-                    return ETModel.ResponseUtil.CommonError("Server_Zone_Error");
+                    return ResponseUtil.CommonError("Server_Zone_Error");
                 }
                 return await InnerCommand.Send(server.InnerIPPort, msgId, args);
             }
@@ -282,7 +282,7 @@ namespace ETHotfix
             public static async ETModel.ETTask<Dictionary<int, ETModel.DData>> SendDistsFromGame(ushort msgId, ETModel.DData args, int skip = 0)
             {
                 ETModel.DData ret = await SendZoneRelay(0, msgId, args, skip);
-                if (!ETModel.ErrType.IsSuccess(ret))
+                if (!ErrType.IsSuccess(ret))
                 {
                     return null;
                 }
@@ -305,7 +305,7 @@ namespace ETHotfix
             public static async ETModel.ETTask<Dictionary<int, ETModel.DData>> SendDistsFromGame(IEnumerable<int> dists, ushort msgId, ETModel.DData args)
             {
                 ETModel.DData ret = await SendZoneRelay2(dists, msgId, args);
-                if (!ETModel.ErrType.IsSuccess(ret))
+                if (!ErrType.IsSuccess(ret))
                 {
                     return null;
                 }

@@ -27,7 +27,7 @@ namespace ETHotfix
         /// <summary>
         /// A reply succeeds when there is one and it carries no error.
         /// </summary>
-        public static bool IsSuccess(DData result)
+        public static bool IsSuccess(this DData result)
         {
             return result != null && !result.ContainsKey(ResponseUtil.ErrorKey);
         }
