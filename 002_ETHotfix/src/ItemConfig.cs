@@ -9,11 +9,49 @@ namespace ETHotfix
 	{
 		protected ItemType m_ItemType;
 		protected int m_ChildType;
-		protected Quality m_Quality;
+		protected int m_Quality;
+		protected string m_Name;
+		protected int m_Compound;
+		protected int m_CompoundNum;
+		protected bool m_IsUse;
+		protected int m_Limit;
+		protected bool m_NoSpace;
+		protected UnitType m_UnitType;
+		protected DData m_Other;
 
 		public ItemType ItemType { get { Initialize(); return m_ItemType; } protected set { m_ItemType = value; } }
 		public int ChildType { get { Initialize(); return m_ChildType; } protected set { m_ChildType = value; } }
-		public Quality Quality { get { Initialize(); return m_Quality; } protected set { m_Quality = value; } }
+		public int Quality { get { Initialize(); return m_Quality; } protected set { m_Quality = value; } }
+		public string Name { get { Initialize(); return m_Name; } protected set { m_Name = value; } }
+		// 合成的目标（碎片合成的英雄、星尘合成的道具）与所需数量
+		public int Compound { get { Initialize(); return m_Compound; } protected set { m_Compound = value; } }
+		public int CompoundNum { get { Initialize(); return m_CompoundNum; } protected set { m_CompoundNum = value; } }
+		// 可直接使用
+		public bool IsUse { get { Initialize(); return m_IsUse; } protected set { m_IsUse = value; } }
+		// 持有上限，0为不限
+		public int Limit { get { Initialize(); return m_Limit; } protected set { m_Limit = value; } }
+		// 不占背包空间
+		public bool NoSpace { get { Initialize(); return m_NoSpace; } protected set { m_NoSpace = value; } }
+		public UnitType UnitType { get { Initialize(); return m_UnitType; } protected set { m_UnitType = value; } }
+		// 其他参数（如灵魂石的各池权重 BlueProp、SSProp）
+		public DData Other { get { Initialize(); return m_Other; } protected set { m_Other = value; } }
+
+		/// <summary>
+		/// The unit this item composes into (Compound), or null.
+		/// </summary>
+		public UnitConfig GetUnitConfig()
+		{
+			return Compound > 0 ? UnitConfigCategory.Instance.Get(Compound) : null;
+		}
+
+		/// <summary>
+		/// Whether itemId names an item of the given type and num is a positive count.
+		/// </summary>
+		public static bool Validate(ItemType type, int itemId, int num)
+		{
+			ItemConfig config = ItemConfigCategory.Instance.Get(itemId);
+			return config != null && num > 0 && config.ItemType.Is(type);
+		}
 
 		public override bool Initialize()
 		{
@@ -21,7 +59,15 @@ namespace ETHotfix
 				return false;
 			ItemType = QueryEnum<ItemType>("ItemType");
 			ChildType = QueryInt("ChildType");
-			Quality = QueryEnum<Quality>("Quality");
+			Quality = QueryInt("Quality");
+			Name = QueryString("Name");
+			Compound = QueryInt("Compound");
+			CompoundNum = QueryInt("CompoundNum");
+			IsUse = QueryBoolean("IsUse");
+			Limit = QueryInt("Limit");
+			NoSpace = QueryBoolean("NoSpace");
+			UnitType = QueryEnum<UnitType>("UnitType");
+			Other = QueryDataS("Other");
 			return base.Initialize();
 		}
 	}
