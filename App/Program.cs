@@ -40,6 +40,7 @@ namespace App
             if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<ManagerServerComponent>();
             Game.Scene.AddSingleton<TimeTaskComponent>();
             if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<WebAdminComponent>();
+            if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<AdminServerComponent>();
             if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<DataCenterServerComponent>();
             if (config.AppType.Is(AppType.Account)) { Game.Scene.AddSingleton<AntiAddictionComponent>(); Game.Scene.AddSingleton<AccountUserComponent>(); Game.Scene.AddSingleton<AccountServerComponent>(); }
             if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<MatchTeamComponent>();

@@ -376,6 +376,28 @@ namespace Tests
         }
 
         /// <summary>
+        /// The Manager's admin operations go to servers of the settings: an AppId or dist that isn't there is
+        /// answered by name, a role no server has sends nothing.
+        /// </summary>
+        [Fact]
+        public void AdminOperationsToUnknownServersAreAnsweredWithoutSending()
+        {
+            StartWithRedis("Manager");
+            AdminServerComponent admin = Game.Scene.AddSingleton<AdminServerComponent>();
+            try
+            {
+                Assert.Equal("无效的AppId(999)", Run(ETHotfix.AdminServerSystem.Reload(admin, 999)));
+                Assert.Equal("无效的AppId(998)", Run(ETHotfix.AdminServerSystem.SetState(admin, 998, ServerState.Maintain)));
+                Assert.Equal("无效的区组(7)", Run(ETHotfix.AdminServerSystem.ShutdownDist(admin, 7)));
+                Assert.Null(Run(ETHotfix.AdminServerSystem.SetState(admin, AppType.Gate, ServerState.Maintain)));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
         /// An "Hourly" event on a Serv serves the hourly push subscriptions: offline players whose stamp is
         /// due are taken off (pushing nothing, as push is disabled), later ones stay.
         /// </summary>

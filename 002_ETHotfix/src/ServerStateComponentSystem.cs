@@ -1,0 +1,37 @@
+using System;
+using ETModel;
+
+namespace ETHotfix
+{
+    /// <summary>
+    /// The operations on this server as a whole: reloading its Hotfix.dll and shutting it down.
+    /// </summary>
+    public static class ServerStateComponentSystem
+    {
+        /// <summary>
+        /// Loads Hotfix.dll again as a new generation; registering it runs every LoadSystem, so
+        /// the components switch to the new code.
+        /// </summary>
+        public static ETTask Reload(this ServerStateComponent self)
+        {
+            DllHelper.LoadAndRegisterHotfixAssembly();
+            Log.Info($"reloaded {DllHelper.HotfixFile}");
+            return ETTask.CompletedTask;
+        }
+
+        /// <summary>
+        /// Puts the server into maintenance, so players' logins and commands are refused, then
+        /// closes the game and ends the process at the next frame.
+        /// </summary>
+        public static async ETTask Shutdown(this ServerStateComponent self)
+        {
+            await self.SetState(ServerState.Maintain);
+            Log.Info($"{App.Name} shutting down");
+            Game.PostFrame(() =>
+            {
+                Game.Close();
+                Environment.Exit(0);
+            });
+        }
+    }
+}
