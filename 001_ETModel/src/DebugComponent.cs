@@ -31,6 +31,11 @@ namespace ETModel
 
         public byte DebugLevel;
 
+        /// <summary>
+        /// The game time (seconds) before the clock was last shifted, to tell whether the shift crossed a day.
+        /// </summary>
+        public int PreShiftTime;
+
         public void Load()
         {
             this.commands.Clear();

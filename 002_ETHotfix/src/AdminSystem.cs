@@ -1,5 +1,6 @@
 using System;
 using ETModel;
+using Code = ETHotfix.AdminResult.Code;
 
 namespace ETHotfix
 {
