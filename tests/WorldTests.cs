@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Collections.Generic;
+using System.Linq;
 using ETHotfix;
 using ETModel;
 using Xunit;
@@ -134,6 +136,70 @@ namespace Tests
                 Assert.Single(train.Members.RobotList);
                 Assert.Equal(late, train.Members.GetMember(1, 3).Guid);
                 Assert.Null(train.Members.GetMember(2, 3));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
+        /// A board of the tests, on the Common redis; it opens the protected board calls.
+        /// </summary>
+        private sealed class Board : AIRankHandler
+        {
+            private readonly bool sameRank;
+
+            public Board(bool sameRank)
+            {
+                this.sameRank = sameRank;
+            }
+
+            public override int Type => 90000;
+            protected override int Period => TimePeriod.Forever;
+            protected override int RankKind => RANK_KIND_DIST;
+            public override RedisProxyComponent Redis => ETModel.Redis.COMMON;
+            public override bool SupportSameRank => this.sameRank;
+            public string Key(string name) => TOPKEY(0, 0) + name;
+            public ETTask<bool> Insert(string key, string guid, long score, long joinTime) => InsertAsync(key, guid, BuildSortValue(0, score, joinTime));
+            public ETTask<IEnumerable<IRankEntry>> Range(string key, int from, int to) => QueryAsync(key, 0, from, to, true);
+            public ETTask<IRankEntry> Find(string key, string guid) => QueryAsync(key, 0, guid);
+            public ETTask<int> Truncate(string key, int capacity) => TruncateAsync(key, capacity);
+        }
+
+        [Fact]
+        public void RankBoardsOrderByScoreThenEarlierJoinAndShareRanksOnTies()
+        {
+            Start("Game");
+            try
+            {
+                Board board = new Board(false);
+                string key = board.Key(IdGenerater.GenerateId().ToString());
+                Assert.True(RunGet(board.Insert(key, "late", 5, 1704038400 + 100)));
+                Assert.True(RunGet(board.Insert(key, "early", 5, 1704038400 + 50)));
+                Assert.True(RunGet(board.Insert(key, "top", 9, 1704038400 + 900)));
+                // Equal scores: the earlier join ranks higher; the score comes back without the join time.
+                IRankEntry[] list = RunGet(board.Range(key, 0, 9)).ToArray();
+                Assert.Equal(new[] { "top", "early", "late" }, list.Select(e => e.Guid).ToArray());
+                Assert.Equal(new[] { 1, 2, 3 }, list.Select(e => e.Rank).ToArray());
+                Assert.Equal(new long[] { 9, 5, 5 }, list.Select(e => e.Score).ToArray());
+                Assert.IsType<RankMember>(list[0]);
+                Assert.Equal(3, RunGet(board.Find(key, "late")).Rank);
+                Assert.Null(RunGet(board.Find(key, "missing")));
+                // Truncating keeps the top entries.
+                Assert.Equal(1, RunGet(board.Truncate(key, 2)));
+                Assert.Null(RunGet(board.Find(key, "late")));
+
+                board = new Board(true);
+                key = board.Key(IdGenerater.GenerateId().ToString());
+                RunGet(board.Insert(key, "a", 100, 0));
+                RunGet(board.Insert(key, "b", 100, 0));
+                RunGet(board.Insert(key, "c", 90, 0));
+                // Tied scores share the rank of the first of the tie: 100, 100, 90 rank 1, 1, 3.
+                Assert.Equal(new[] { 1, 1, 3 }, RunGet(board.Range(key, 0, 9)).Select(e => e.Rank).ToArray());
+                Assert.Equal(1, RunGet(board.Find(key, "a")).Rank);
+                Assert.Equal(1, RunGet(board.Find(key, "b")).Rank);
+                Assert.Equal(3, RunGet(board.Find(key, "c")).Rank);
             }
             finally
             {

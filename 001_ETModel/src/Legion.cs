@@ -1,0 +1,41 @@
+namespace ETModel
+{
+    /// <summary>
+    /// 军团: the saved whole of a legion under its guid, built from the legion's data (each
+    /// object under its DataKey).
+    /// </summary>
+    public class Legion : DDomain
+    {
+        public string Guid => this.Name;
+
+        public LegionMembers Members { get; private set; }
+
+        public LegionPoints Points { get; private set; }
+
+        public LegionRedPackets RedPackets { get; private set; }
+
+        public LegionBoss Boss { get; private set; }
+
+        public LegionCupInfo CupInfo { get; private set; }
+
+        public LegionDailyData Daily { get; private set; }
+
+        public LegionBargainInfo BargainInfo { get; private set; }
+
+        public Legion(string guid, DData data) : base(guid)
+        {
+            this.Load(data);
+        }
+
+        protected override void Import(DData data)
+        {
+            this.Members = this.AddDContainer(new LegionMembers(this, data, false));
+            this.Points = this.AddDContainer(new LegionPoints(this, data, false));
+            this.RedPackets = this.AddDContainer(new LegionRedPackets(this, data, false));
+            this.Boss = this.AddDObject(new LegionBoss(this, data));
+            this.CupInfo = this.AddDObject(new LegionCupInfo(this, data));
+            this.Daily = this.AddDObject(new LegionDailyData(this, data));
+            this.BargainInfo = this.AddDObject(new LegionBargainInfo(this, data));
+        }
+    }
+}
