@@ -206,5 +206,52 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        private static async ETTask Until(Func<bool> done)
+        {
+            while (!done())
+            {
+                await TimerComponent.Instance.WaitAsync(10);
+            }
+        }
+
+        [Fact]
+        public void LegionLogsAreWrittenByTypeVersionedOnTheLegionAndCleared()
+        {
+            Start("Game");
+            try
+            {
+                LegionComponent component = Game.Scene.AddSingleton<LegionComponent>();
+                component.Load();
+                Assert.Equal(new[] { "p1", "p2", "p3", "p4" }, component.LogHandlers.Keys.OrderBy(k => k).ToArray());
+                string guid = "lg" + IdGenerater.GenerateId();
+                Legion legion = new Legion(guid, new DData { { "p", new DData("name", "L") } });
+                Assert.Equal("L", legion.Name);
+                Assert.Equal(guid, legion.Guid);
+
+                ALegionLogHandler handler = (ALegionLogHandler) component.LogHandlers["p2"];
+                handler.Write(legion, new DData("who", "a"));
+                Run(Until(() => legion.GetLogRecordVersion("p2") == 1));
+                handler.Write(legion, new DData { { "who", "b" }, { "time", 7 } });
+                Run(Until(() => legion.GetLogRecordVersion("p2") == 2));
+                RedisMailData mails = RunGet(handler.MB.ReadRangeAsync(guid, 0, null));
+                Assert.Equal(2, mails.Version);
+                DData list = RunGet(handler.Restore(mails.Datas));
+                Assert.Equal(2, list.Count);
+                // The time is stamped only when the entry has none.
+                DData[] entries = list.Values.Cast<DData>().OrderBy(d => d.QueryString("who")).ToArray();
+                Assert.True(entries[0].QueryLong("time") > 7);
+                Assert.Equal(7, entries[1].QueryLong("time"));
+                Assert.Equal(0, RunGet(component.LogHandlers["p1"].MB.GetVersionAsync(guid)));
+
+                handler.Clear(legion, guid);
+                Run(Until(() => legion.GetLogRecordVersion("p2") == 0));
+                Assert.Null(RunGet(handler.MB.ReadRangeAsync(guid, 0, null)).Datas);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace ETModel
 {
     /// <summary>
@@ -6,7 +8,18 @@ namespace ETModel
     /// </summary>
     public class Legion : DDomain
     {
-        public string Guid => this.Name;
+        private readonly Dictionary<string, long> logRecordVersions = new Dictionary<string, long>();
+
+        public string Guid => base.Name;
+
+        public new string Name => this.Profile.Name;
+
+        /// <summary>
+        /// Whether this is the legion itself, kept by its home server (not a copy of it).
+        /// </summary>
+        public virtual bool IsMaster => true;
+
+        public LegionProfile Profile { get; private set; }
 
         public LegionMembers Members { get; private set; }
 
@@ -29,6 +42,7 @@ namespace ETModel
 
         protected override void Import(DData data)
         {
+            this.Profile = this.AddDObject(new LegionProfile(this, data));
             this.Members = this.AddDContainer(new LegionMembers(this, data, false));
             this.Points = this.AddDContainer(new LegionPoints(this, data, false));
             this.RedPackets = this.AddDContainer(new LegionRedPackets(this, data, false));
@@ -36,6 +50,19 @@ namespace ETModel
             this.CupInfo = this.AddDObject(new LegionCupInfo(this, data));
             this.Daily = this.AddDObject(new LegionDailyData(this, data));
             this.BargainInfo = this.AddDObject(new LegionBargainInfo(this, data));
+        }
+
+        /// <summary>
+        /// The version of the legion's log of the type that this server last saw (0 for none).
+        /// </summary>
+        public long GetLogRecordVersion(string type)
+        {
+            return this.logRecordVersions.TryGetValue(type, out long version) ? version : 0;
+        }
+
+        public void SetLogRecordVersion(string type, long version)
+        {
+            this.logRecordVersions[type] = version;
         }
     }
 }
