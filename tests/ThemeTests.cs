@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using ETHotfix;
 using ETModel;
 using Xunit;
 
@@ -72,6 +73,45 @@ namespace Tests
             Assert.Equal((1001, 5), (list[1].ClassId, list[1].Amount));
             Assert.Equal(new long[] { 77, 78 }, new[] { list[2].Seed, list[3].Seed });
             Assert.Equal(5, infos.ToArray()[1].QueryInt("num"));
+        }
+
+        [Fact]
+        public void AThemeUnlocksOnRoleLevelAndTotalChargeOnlyAfterItsServerDay()
+        {
+            var config = new ThemesConfig();
+            config.Import(new DData("Id", 1, "CondType", (int) ThemesConfig.ThemeCond.Lv, "CondValue", 10,
+                "CondType2", (int) ThemesConfig.ThemeCond.Charge, "CondValue2", 100, "ServerLimit", 3));
+            var player = new Player { Id = 1, Guid = "theme-unlock" };
+            player.Role = new Role(player, new DData());
+            player.Role.Figure.Level = 10;
+            player.Role.Charge.TotalCharged = 100;
+
+            player.Role.Daily.ServerDay = 2;
+            Assert.False(config.IsUnlock(player.Role));
+            player.Role.Daily.ServerDay = 3;
+            Assert.True(config.IsUnlock(player.Role));
+            player.Role.Charge.TotalCharged = 99;
+            Assert.False(config.IsUnlock(player.Role));
+            player.Role.Charge.TotalCharged = 100;
+            player.Role.Figure.Level = 9;
+            Assert.False(config.IsUnlock(player.Role));
+        }
+
+        [Fact]
+        public void ABossPeriodExportsUnderItsKeyAndImportsOnlyChangedValues()
+        {
+            var data = new ThemeBossData("12_3456", new DData());
+            data.Stage = 2;
+            data.Damage = 500;
+            DData exported = data.ExportData();
+            Assert.Equal(12, exported.QueryInt("id"));
+            Assert.Equal(3456, exported.QueryLong("version"));
+
+            var copy = new ThemeBossData("12_3456", new DData());
+            Assert.True(copy.ImportData(exported));
+            Assert.Equal((2, 500L), (copy.Stage, copy.Damage));
+            Assert.False(copy.ImportData(exported));
+            Assert.False(copy.ImportData(new DData()));
         }
 
         private static void Run(ETTask task)

@@ -1,0 +1,34 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// 带排行的主题活动处理者（ThemeComponent.GetRankHandler 按活动ID取得）
+	/// </summary>
+	public interface IThemeRankHandler
+	{
+		int ID { get; }
+
+		/// <summary>
+		/// 排行类型
+		/// </summary>
+		int RankType { get; }
+
+		bool Support { get; }
+
+		/// <summary>
+		/// 本期排行的日期
+		/// </summary>
+		long RankDate { get; }
+
+		int Stage { get; }
+
+		bool CheckRule();
+
+		long GetRankDate(long rankDate);
+
+		ETTask<int> QueryIndexAsync(string guid, long rankDate);
+
+		ETTask TryInsertAsync(Role role, long score, long rankDate);
+	}
+}
