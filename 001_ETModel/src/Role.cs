@@ -66,6 +66,11 @@ namespace ETModel
         public ChargeData Charge { get; private set; }
 
         /// <summary>
+        /// The team power changed since the last result (RoleTeam), sent with the next one and then cleared.
+        /// </summary>
+        public long DirtyPower;
+
+        /// <summary>
         /// What the role got in the action now running, sent with its result.
         /// </summary>
         public RewardInfos Rewards { get; } = new RewardInfos();
@@ -80,6 +85,8 @@ namespace ETModel
         public ThemeContainer Themes { get; private set; }
 
         public ActivityContainer Activities { get; private set; }
+
+        public UnitContainer UnitContainer { get; private set; }
 
         public OriginAltarInfo OriginAltarInfo { get; private set; }
 
@@ -129,6 +136,7 @@ namespace ETModel
             this.DrawInfo = this.AddDObject(new DrawInfo(this, data));
             this.Themes = this.AddDContainer(new ThemeContainer(this, data));
             this.Activities = this.AddDContainer(new ActivityContainer(this, data));
+            this.UnitContainer = this.AddDContainer(new UnitContainer(this, data));
             this.OriginAltarInfo = this.AddDObject(new OriginAltarInfo(this, data));
             this.ResonanceInfo = this.AddDObject(new ResonanceInfo(this, data));
             this.GloryJourneyInfo = this.AddDObject(new GloryJourneyInfo(this, data));
