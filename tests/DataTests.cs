@@ -194,5 +194,28 @@ namespace Tests
             Assert.True(reader.IsEnd);
             Assert.Equal((7, 2, 3, 6, 4, 1L << 40), (self.CityId, self.DefenseLayer, self.AttackToken, self.PaidAttackToken, self.MoveToken, self.LastMoveTokenRecoverTime));
         }
+
+        [Fact]
+        public void ALinkedUnitReadsQualityAndAwakenFromItsPartnerAmongTheRolesUnits()
+        {
+            DData units = new DData();
+            units[1L.UID()] = new DData("UnitId", 1001, "Q", 5, "a", 2);
+            units[2L.UID()] = new DData("UnitId", 1002, "Q", 1, "p3", 1L);
+            units[3L.UID()] = new DData("UnitId", 1003, "Q", 3, "p3", 9L);
+            Player player = new Player { Id = "u1".UID(), Guid = "u1" };
+            player.Role = new Role(player, new DData("units", units));
+
+            UnitContainer container = player.Role.UnitContainer;
+            Assert.Equal(3, container.Count);
+            UnitEns linked = container.GetUnit(2);
+            Assert.Equal((1002, 5, 2), (linked.UnitId, linked.Quality, linked.Awaken));
+            // A link to a unit the role doesn't hold falls back to the unit's own values.
+            Assert.Equal(3, container.GetUnit(3).Quality);
+
+            // The setter writes the unit's own value; the read still follows the link.
+            linked.Quality = 4;
+            Assert.Equal(5, linked.Quality);
+            Assert.Equal(4, player.Role.ExportToDbase().QueryData("units").QueryData(2L.UID()).QueryInt("Q"));
+        }
     }
 }

@@ -6,7 +6,6 @@ using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using NLog;
 using Timer = ETModel.Timer;
-using LogType = ETModel.LogType;
 
 namespace ETHotfix
 {

@@ -3,7 +3,6 @@ using MongoDB.Bson.Serialization.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ETCD = ETModel.CollectionData;
 using UnityEngine;
 
 namespace ETHotfix

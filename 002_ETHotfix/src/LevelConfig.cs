@@ -1,0 +1,43 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	[Config((int)ETModel.ConfigType.Config)]
+	public class LevelConfigCategory : ACategory<LevelConfig>
+	{
+		public static LevelConfigCategory Instance;
+
+		public override void EndInit()
+		{
+			base.EndInit();
+			Instance = this;
+		}
+	}
+
+	/// <summary>
+	/// One battle level: its waves, the time between them and the ids of its LevelDetailConfig rows.
+	/// </summary>
+	public class LevelConfig : IConfig
+	{
+		protected int m_Wave;
+		protected float m_Interval;
+		protected int[] m_Detail;
+
+		public int Wave { get { Initialize(); return m_Wave; } protected set { m_Wave = value; } }
+		// 波次间隔（秒）
+		public float Interval { get { Initialize(); return m_Interval; } protected set { m_Interval = value; } }
+		public int[] Detail { get { Initialize(); return m_Detail; } protected set { m_Detail = value; } }
+
+		public override bool Initialize()
+		{
+			if (this.m_Initialized)
+			{
+				return false;
+			}
+			this.Wave = this.QueryInt("Wave");
+			this.Interval = this.QueryFloat("Interval");
+			this.Detail = this.QueryIntArrayS("Detail");
+			return base.Initialize();
+		}
+	}
+}
