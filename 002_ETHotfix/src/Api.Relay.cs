@@ -52,5 +52,18 @@ namespace ETHotfix
 
             Area.PostDistFromGame(gsc.DistId, msgId, args);
         }
+
+        // The dist of an actor reached from a server that is not a game server (NonGamePlayerApi):
+        // the zone's dist routes.
+
+        public static ETTask<DData> SendDist(long actorId, ushort msgId, DData args)
+        {
+            return Zone.SendDist(actorId, msgId, args);
+        }
+
+        public static void PostDist(long actorId, ushort msgId, DData args)
+        {
+            Zone.PostDist(actorId, msgId, args);
+        }
     }
 }
