@@ -64,6 +64,17 @@ namespace ETModel
 
         public GameServerConfig MainDistConfig => this.GetDist(this.MainDist);
 
+        /// <summary>
+        /// The dist it serves that opened last (the highest dist of those opened at the same time).
+        /// </summary>
+        public GameServerConfig LastDistConfig =>
+                this.Servers.Values.OrderBy(game => game.OpenTime).ThenBy(game => game.DistId).LastOrDefault();
+
+        public bool IsMainDist(int distId)
+        {
+            return distId == this.MainDist;
+        }
+
         public override CrossServerConfig CrossServer => this;
 
         protected override void OnInitialized()
@@ -95,7 +106,7 @@ namespace ETModel
         /// </summary>
         public bool Contains(int appId)
         {
-            return this.Servers.Values.Any(game => game.AppId == appId);
+            return this.GetDistById(appId) != null;
         }
 
         public bool Serves(int distId)
@@ -119,6 +130,22 @@ namespace ETModel
         {
             this.Servers.TryGetValue(distId, out GameServerConfig config);
             return config;
+        }
+
+        /// <summary>
+        /// The game server of the app among those it serves, or null.
+        /// </summary>
+        public GameServerConfig GetDistById(int appId)
+        {
+            return this.Servers.Values.FirstOrDefault(game => game.AppId == appId);
+        }
+
+        /// <summary>
+        /// The dists it serves.
+        /// </summary>
+        public IEnumerable<int> GetDists()
+        {
+            return this.Servers.Keys;
         }
     }
 }
