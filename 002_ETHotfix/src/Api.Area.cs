@@ -21,7 +21,7 @@ namespace ETHotfix
                 {
                     Log.Error($"Bad {nameof(SendDistFromGame)} of {Tracer.Inner.GetName(msgId)} from" +
                               $" {App.AppType}/{App.AppId} to {distId}");
-                    return ResponseUtil.CommonError("Server_Area_Error");
+                    return ResponseUtil.CommonError("Server_Error");
                 }
 
                 Session session = App.GetSession(config.InnerIPPort);
