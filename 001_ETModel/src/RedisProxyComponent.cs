@@ -17,7 +17,7 @@ namespace ETModel
     /// <summary>
     /// One connection to a Redis server and db (StackExchange.Redis), with the calls the server makes on it.
     /// </summary>
-    public class RedisProxyComponent : Component
+    public partial class RedisProxyComponent : Component
     {
         public RedisConfig Config;
         private ConnectionMultiplexer connection;
