@@ -647,7 +647,7 @@ namespace ETHotfix
 		public void FixChatShare(ExecutionContext context)
 		{
 			// Every share chat type is cleared on channel 1, plus type 13 on channel 3.
-			List<int> shareType = ChatType.GetShareType();
+			HashSet<int> shareType = ChatType.GetShareType();
 			foreach (int type in shareType)
 			{
 				ClearChatType(context, 1, type);
