@@ -398,6 +398,25 @@ namespace Tests
         }
 
         /// <summary>
+        /// Shutting the whole cluster down from a Manager with no other server answers at once: there is no
+        /// server to put into maintenance or to close.
+        /// </summary>
+        [Fact]
+        public void ShutdownFromALoneManagerAnswersAtOnce()
+        {
+            StartWithRedis("Manager");
+            AdminServerComponent admin = Game.Scene.AddSingleton<AdminServerComponent>();
+            try
+            {
+                Assert.Null(Run(ETHotfix.AdminServerSystem.Shutdown(admin, 0)));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
         /// An "Hourly" event on a Serv serves the hourly push subscriptions: offline players whose stamp is
         /// due are taken off (pushing nothing, as push is disabled), later ones stay.
         /// </summary>

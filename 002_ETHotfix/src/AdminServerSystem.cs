@@ -64,7 +64,7 @@ namespace ETHotfix
                 SendOper(config, request, task, result, count).Coroutine();
             }
 
-            await task;
+            if (count > 0) await task; // no server to wait for: the task would never be set
             return result.ToString();
         }
 
