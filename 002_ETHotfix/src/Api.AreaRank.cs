@@ -98,6 +98,46 @@ namespace ETHotfix
             {
                 throw new System.NotSupportedException();
             }
+
+            // Deleting, dropping and counting go to this server's AreaRankComponent like the
+            // queries; the balances, like the inserts, are not run through this API.
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<bool> DeleteAsync(int type, int subType, string guid, long rankDate = 0)
+            {
+                return AreaRankComponentSystem.DeleteAsync(SingleComponent<AreaRankComponent>.Instance, type, subType, guid, rankDate);
+            }
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<bool> DropAsync(int type, int subType, long rankDate = 0)
+            {
+                return AreaRankComponentSystem.DropAsync(SingleComponent<AreaRankComponent>.Instance, type, subType, rankDate);
+            }
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<int> CountAsync(int type, int subType, long rankDate = 0)
+            {
+                return AreaRankComponentSystem.CountAsync(SingleComponent<AreaRankComponent>.Instance, type, subType, rankDate);
+            }
+
+            public override ETTask BalanceRankAsync(int type, int subType, long rankDate, long time, int balanceType = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask BalanceRankToAsync(int distId, int type, int subType, long rankDate, long time, int balanceType = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask BalanceDistsRankAsync(int type, int subType, long rankDate, long bonusTime, int balanceType = 0)
+            {
+                throw new System.NotSupportedException();
+            }
+
+            public override ETTask BalanceDistRankAsync(int distId, int type, int subType, long rankDate, long bonusTime, int balanceType = 0)
+            {
+                throw new System.NotSupportedException();
+            }
         }
     }
 }
