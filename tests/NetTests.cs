@@ -77,7 +77,7 @@ namespace Tests
         {
             IPEndPoint outer = FreeEndPoint();
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"" }} ],
+            File.WriteAllText(settings, $@"{{ ""DisableGooglePush"": true, ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"" }} ],
                 ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Region"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }}, {{ ""AppId"": 1, ""Type"": ""Dist"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
             ProcessStartInfo info = new ProcessStartInfo("dotnet", $"App.dll --config {settings}") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true };
             using Process server = Process.Start(info);
@@ -205,7 +205,7 @@ namespace Tests
             IPEndPoint relayer = FreeEndPoint();
             IPEndPoint game = FreeEndPoint();
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, $@"{{ ""Servers"": [
+            File.WriteAllText(settings, $@"{{ ""DisableGooglePush"": true, ""Servers"": [
                 {{ ""AppId"": 1, ""AppType"": ""XLRelayer"", ""InnerAddress"": ""{relayer}"" }},
                 {{ ""AppId"": 2, ""AppType"": ""Game"", ""DistId"": 7, ""InnerAddress"": ""{game}"" }} ] }}");
             Start("--appId", "1", "--appType", "XLRelayer");
@@ -240,7 +240,7 @@ namespace Tests
         {
             IPEndPoint manager = FreeEndPoint(), game = FreeEndPoint(), gate = FreeEndPoint();
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, $@"{{ ""Servers"": [
+            File.WriteAllText(settings, $@"{{ ""DisableGooglePush"": true, ""Servers"": [
                 {{ ""AppId"": 1, ""AppType"": ""Manager"", ""InnerAddress"": ""{manager}"" }},
                 {{ ""AppId"": 2, ""AppType"": ""Game"", ""DistId"": 7, ""Name"": ""S7"", ""InnerAddress"": ""{game}"" }},
                 {{ ""AppId"": 3, ""AppType"": ""Gate"", ""InnerAddress"": ""{gate}"" }} ],
