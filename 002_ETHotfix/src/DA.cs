@@ -13,7 +13,7 @@ namespace ETHotfix
     /// DData record and queues it via Track or UserSet. Failures while building a record are caught
     /// and logged, never thrown to the game code that called it.
     /// </summary>
-    public static class DA
+    public static partial class DA
     {
         public static void LogBattleTower(Player player, int level, bool isWin, DData args)
         {
