@@ -448,5 +448,41 @@ namespace Tests
             Assert.NotNull(Run(Redis.USER.GetHashAsync(key, "later")));
             Run(Redis.USER.RemoveHashAsync(key, "later"));
         }
+
+        /// <summary>
+        /// The login version check (the login handlers answer Server_Version_Update when it fails): a
+        /// client older than its type's version in the version file is refused, the same or a newer one
+        /// passes, another type is held to the plain client version, and with no file any client passes.
+        /// </summary>
+        [Fact]
+        public void ALoginOlderThanItsClientTypesVersionIsRefused()
+        {
+            string file = Path.Combine(ConfigHelper.ConfigPath, "Version.json");
+            Directory.CreateDirectory(ConfigHelper.ConfigPath);
+            File.WriteAllText(file, @"{ ""ClientVersion"": ""1.2.0"", ""Clients"": { ""2"": ""1.3.0"" } }");
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            _ = Game.Scene;
+            Game.Close();
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (VersionComponentSystem).Assembly);
+            try
+            {
+                VersionComponent version = Game.Scene.AddSingleton<VersionComponent>();
+                Assert.False(version.CheckLogin("1.2.9", 2));
+                Assert.True(version.CheckLogin("1.3.0", 2));
+                Assert.True(version.CheckLogin("1.10.0", 2));
+                Assert.True(version.CheckLogin("1.2.0", 1));
+                Assert.False(version.CheckLogin("", 1));
+
+                File.Delete(file);
+                VersionComponentSystem.Load(version);
+                Assert.True(version.CheckLogin("0.1", 2));
+            }
+            finally
+            {
+                File.Delete(file);
+                Game.Close();
+            }
+        }
     }
 }
