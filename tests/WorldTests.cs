@@ -225,7 +225,7 @@ namespace Tests
                 component.Load();
                 Assert.Equal(new[] { "p1", "p2", "p3", "p4" }, component.LogHandlers.Keys.OrderBy(k => k).ToArray());
                 string guid = "lg" + IdGenerater.GenerateId();
-                Legion legion = new Legion(guid, new DData { { "p", new DData("name", "L") } });
+                Legion legion = new Legion(guid, new DData { { "p", new DData("name", "L") } }, false);
                 Assert.Equal("L", legion.Name);
                 Assert.Equal(guid, legion.Guid);
 

@@ -35,7 +35,7 @@ namespace ETModel
 
         public LegionBargainInfo BargainInfo { get; private set; }
 
-        public Legion(string guid, DData data) : base(guid)
+        public Legion(string guid, DData data, bool isDirty) : base(guid)
         {
             this.Load(data);
         }

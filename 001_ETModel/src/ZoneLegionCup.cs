@@ -1,0 +1,16 @@
+namespace ETModel
+{
+	/// <summary>
+	/// The data of the 军团杯赛 (legion cup) of the zone, kept in the zone's redis under its name (guessed); its
+	/// objects come with the systems that use them.
+	/// </summary>
+	public class ZoneLegionCup : ZoneGameplayDomain
+	{
+		public ZoneLegionCup()
+			: base("ZoneLegionCup") { }
+
+		protected override void Import(DData data)
+		{
+		}
+	}
+}

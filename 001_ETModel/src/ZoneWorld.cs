@@ -1,0 +1,22 @@
+namespace ETModel
+{
+	/// <summary>
+	/// 战区服世界数据: the zone's (cross server's) world data, its profiles (Zone: the day start of
+	/// its first and last servers; Misc).
+	/// </summary>
+	public class ZoneWorld : DDomain
+	{
+		public ZoneWorldProfile Zone { get; private set; }
+
+		public ZoneMiscProfile Misc { get; private set; }
+
+		public ZoneWorld()
+			: base(nameof(ZoneWorld)) { }
+
+		protected override void Import(DData data)
+		{
+			Zone = AddDObject(new ZoneWorldProfile(this, data));
+			Misc = AddDObject(new ZoneMiscProfile(this, data));
+		}
+	}
+}
