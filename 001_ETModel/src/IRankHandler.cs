@@ -34,5 +34,6 @@ namespace ETModel
         ETTask ResolveAsync(int subType, RankMember[] members);
         ETTask TryBalanceAsync(int subType, long rankDate, long balanceTime, IEnumerable<RankRecord> list, int balanceType);
         ETTask TryUnlockAsync(Role role);
+        ETTask<int> CopyToAsync(int subType, long rankDate, IRankHandler toHandler, int toSubType, long toRankDate, int count);
     }
 }

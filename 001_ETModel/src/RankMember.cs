@@ -1,7 +1,7 @@
 namespace ETModel
 {
     /// <summary>
-    /// A ranking entry with the member's figure (name, icon, frame, title, power, dist).
+    /// A ranking entry with the member's figure (name, icon, frame, title, power, dist, ...).
     /// </summary>
     public class RankMember : RankRecord
     {
@@ -16,5 +16,15 @@ namespace ETModel
         public long Title { get; set; }
         public long Power { get; set; }
         public int Dist { get; set; }
+
+        /// <summary>
+        /// More figure values a board shows with the entry.
+        /// </summary>
+        public int[] Payloads { get; set; }
+
+        /// <summary>
+        /// The level of a legion's entry (legion boards).
+        /// </summary>
+        public int LegionLevel { get; set; }
     }
 }

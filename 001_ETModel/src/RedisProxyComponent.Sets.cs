@@ -6,7 +6,7 @@ using StackExchange.Redis;
 namespace ETModel
 {
     /// <summary>
-    /// The sorted-set and set calls of the ranking boards and the legions. Ranks and indexes are
+    /// The sorted-set, set and key-pattern calls of the ranking boards and the legions. Ranks and indexes are
     /// 0-based; "Desc" reads from the highest score down.
     /// </summary>
     public partial class RedisProxyComponent
@@ -135,6 +135,63 @@ namespace ETModel
         public async ETTask<long> CopySortedSetAsync(string toSetId, string fromSetId)
         {
             return await this.db.SortedSetCombineAndStoreAsync(SetOperation.Union, toSetId, new RedisKey[] { fromSetId });
+        }
+
+        public async ETTask<HashSet<string>> GetAllItemsFromSetAsync(string setId)
+        {
+            RedisValue[] values = await this.db.SetMembersAsync(setId);
+            return new HashSet<string>(values.Select(v => (string) v));
+        }
+
+        public async ETTask<bool> SafeAddItemToSetAsync(string setId, string item)
+        {
+            try
+            {
+                return await this.db.SetAddAsync(setId, item);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis sadd {setId}: {e.Message}");
+                return false;
+            }
+        }
+
+        public async ETTask<bool> RemoveItemFromSetAsync(string setId, string item)
+        {
+            return await this.db.SetRemoveAsync(setId, item);
+        }
+
+        public async ETTask<bool> SafeRemoveItemFromSetAsync(string setId, string item)
+        {
+            try
+            {
+                return await this.RemoveItemFromSetAsync(setId, item);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis srem {setId}: {e.Message}");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Removes every key of the db that matches the pattern (redis glob: "*", "?", "[...]").
+        /// </summary>
+        public async ETTask RemoveByRegexAsync(string pattern)
+        {
+            foreach (IServer server in this.connection.GetServers())
+            {
+                List<RedisKey> keys = new List<RedisKey>();
+                await foreach (RedisKey key in server.KeysAsync(this.Config.DbNo, pattern))
+                {
+                    keys.Add(key);
+                }
+
+                if (keys.Count > 0)
+                {
+                    await this.db.KeyDeleteAsync(keys.ToArray());
+                }
+            }
         }
 
         private static IDictionary<string, double> ToDictionary(SortedSetEntry[] entries)

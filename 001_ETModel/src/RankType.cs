@@ -1,0 +1,42 @@
+namespace ETModel
+{
+	/// <summary>
+	/// 排行类型: the Type of a ranking board. The T numbers are in their names; the others follow
+	/// from the boards and the calls that name the same numbers, except those marked guessed.
+	/// </summary>
+	public static class RankType
+	{
+		public const int Power = 7;
+		public const int Tower = 8;
+		public const int Ladder = 9;
+		/// <summary>
+		/// The race tower of race 1; race n is RaceTowerBase + n - 1.
+		/// </summary>
+		public const int RaceTowerBase = 12;
+		public const int WorldTree = 30;
+
+		public const int T1003_Dan = 1003;
+		public const int T1009_Cup = 1009;
+		public const int T1012_Abyss = 1012;
+		public const int T1017_DailyBoss = 1017;
+		public const int T1018_ChallengeDungeon = 1018;
+		public const int T1019_HeroSpirit = 1019;
+		public const int T1996_AnniversaryGame = 1996;
+
+		public const int AreaTrain = 2001;	// guessed: its service boards are 2002 to 2011
+		public const int AreaGodFall = 2031;
+		public const int AreaGodFallChild1 = 2032;	// guessed, as the ten children below
+		public const int AreaGodFallChild2 = 2033;
+		public const int AreaGodFallChild3 = 2034;
+		public const int AreaGodFallChild4 = 2035;
+		public const int AreaGodFallChild5 = 2036;
+		public const int AreaGodFallChild6 = 2037;
+		public const int AreaGodFallChild7 = 2038;
+		public const int AreaGodFallChild8 = 2039;
+		public const int AreaGodFallChild9 = 2040;
+		public const int AreaGodFallChild10 = 2041;
+		public const int CampWarOccupy = 2062;
+		public const int CampWarKill = 2063;
+		public const int CampWarDamage = 2064;
+	}
+}
