@@ -19,6 +19,8 @@ namespace ETModel
         /// </summary>
         public virtual bool IsMaster => true;
 
+        public long ActorId => this.Guid.UID();
+
         public LegionProfile Profile { get; private set; }
 
         public LegionMembers Members { get; private set; }
@@ -50,6 +52,71 @@ namespace ETModel
             this.CupInfo = this.AddDObject(new LegionCupInfo(this, data));
             this.Daily = this.AddDObject(new LegionDailyData(this, data));
             this.BargainInfo = this.AddDObject(new LegionBargainInfo(this, data));
+        }
+
+        public int MemberCount => this.Members.Count;
+
+        public bool IsEmpty => this.Members.IsEmpty;
+
+        public bool IsMember(string guid)
+        {
+            return this.Members.Contains(guid);
+        }
+
+        public LegionMember GetMember(string guid)
+        {
+            return this.Members.Query<LegionMember>(guid);
+        }
+
+        /// <summary>
+        /// The member's post, 0 for one who is no member.
+        /// </summary>
+        public int GetPost(string guid)
+        {
+            return this.GetMember(guid)?.Post ?? 0;
+        }
+
+        public bool IsLeader(string guid)
+        {
+            return this.GetPost(guid) == Post.Master;
+        }
+
+        /// <summary>
+        /// The member the profile names as leader.
+        /// </summary>
+        public LegionMember GetLeader()
+        {
+            return this.GetMember(this.Profile.Leader);
+        }
+
+        /// <summary>
+        /// How many members hold the post.
+        /// </summary>
+        public int GetMemberCount(int post)
+        {
+            int count = 0;
+            foreach (LegionMember member in this.Members.Values)
+            {
+                if (member.Post == post) ++count;
+            }
+
+            return count;
+        }
+
+        public void SetMemberPost(string guid, int post)
+        {
+            this.SetMemberPost(this.GetMember(guid), post);
+        }
+
+        /// <summary>
+        /// A new master becomes the leader the profile names.
+        /// </summary>
+        public void SetMemberPost(LegionMember member, int post)
+        {
+            if (member == null) return;
+
+            member.Post = post;
+            if (post == Post.Master) this.Profile.SetString("leader", member.Guid);
         }
 
         /// <summary>

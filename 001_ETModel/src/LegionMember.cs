@@ -10,9 +10,53 @@ namespace ETModel
         {
         }
 
+        public string Guid => m_Index;
+
         /// <summary>
         /// The member's home server.
         /// </summary>
         public int Dist => GetInt("dist");
+
+        public string Name => GetString(FigureType.Name);
+
+        public int Level => GetInt(FigureType.Level);
+
+        public long Power => GetLong(FigureType.MaxPower);
+
+        /// <summary>
+        /// 职务 (Post).
+        /// </summary>
+        public int Post
+        {
+            get => GetInt("post");	// key guessed
+            set => SetInt("post", value);
+        }
+
+        public long JoinTime
+        {
+            get => GetLong("jt");	// key guessed
+            set => SetLong("jt", value);
+        }
+
+        public long LastOnlineTime
+        {
+            get => GetLong("lot");	// key guessed
+            set => SetLong("lot", value);
+        }
+
+        public long LastOfflineTime
+        {
+            get => GetLong("lft");	// key guessed
+            set => SetLong("lft", value);
+        }
+
+        /// <summary>
+        /// Seconds since the member went offline, at time (now when negative); 0 while online.
+        /// </summary>
+        public long GetOfflineTimeAgo(long time = -1)
+        {
+            if (this.LastOnlineTime > this.LastOfflineTime) return 0;
+            return (time < 0 ? DateMgr.Game.Now : time) - this.LastOfflineTime;
+        }
     }
 }

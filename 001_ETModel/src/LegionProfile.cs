@@ -2,7 +2,7 @@ namespace ETModel
 {
     /// <summary>
     /// A legion's profile, set on creation from the fields "ct", "leader", "name", "dist" and
-    /// "icon".
+    /// "icon", and changed by its officers (notice, slogan, join settings).
     /// </summary>
     public class LegionProfile : ILegionObject
     {
@@ -13,5 +13,67 @@ namespace ETModel
         }
 
         public string Name => GetString("name");
+
+        public string Leader => GetString("leader");
+
+        public int Icon
+        {
+            get => GetInt("icon");
+            set => SetInt("icon", value);
+        }
+
+        // The keys below are guessed.
+        public string Notice
+        {
+            get => GetString("notice");
+            set => SetString("notice", value);
+        }
+
+        public string Slogan
+        {
+            get => GetString("slogan");
+            set => SetString("slogan", value);
+        }
+
+        public long SloganTime
+        {
+            get => GetLong("slogantime");
+            set => SetLong("slogantime", value);
+        }
+
+        /// <summary>
+        /// Whether joining waits for an officer's agreement.
+        /// </summary>
+        public bool NeedAuth
+        {
+            get => GetBoolean("auth");
+            set => SetBoolean("auth", value);
+        }
+
+        /// <summary>
+        /// The power an applicant needs.
+        /// </summary>
+        public int AuthPower
+        {
+            get => GetInt("power");
+            set => SetInt("power", value);
+        }
+
+        /// <summary>
+        /// Until this time the slogan may not be changed.
+        /// </summary>
+        public long BanTime
+        {
+            get => GetLong("bantime");
+            set => SetLong("bantime", value);
+        }
+
+        /// <summary>
+        /// The profile's fields, read only.
+        /// </summary>
+        public DData GetDData()
+        {
+            return GetReadOnlyData();
+        }
     }
 }
