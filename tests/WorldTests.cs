@@ -253,5 +253,35 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        [Fact]
+        public void LegionMembersAreIndexedByHomeServerAndCrossLastsWhileOthersRemain()
+        {
+            Start("Game");
+            try
+            {
+                Legion legion = new Legion("lg" + IdGenerater.GenerateId(), new DData { { "m", new DData { { "a", new DData("dist", 1) }, { "b", new DData("dist", 2) } } } }, false);
+                LegionMembers members = legion.Members;
+                // Loaded members are indexed; only servers other than this one (1) make the legion cross-server.
+                Assert.True(members.HasCross);
+                Assert.Equal(new[] { 2 }, members.OtherDists.ToArray());
+                Assert.Equal(new[] { "a" }, members.GetDistMembers(1).ToArray());
+                members.New("c", new DData("dist", 2));
+                Assert.Equal(new[] { "b", "c" }, members.GetDistMembers(2).OrderBy(g => g).ToArray());
+                members.Remove("b");
+                Assert.True(members.HasCross);
+                members.Remove("c");
+                // The last member of a server takes the server out of both indexes.
+                Assert.False(members.HasCross);
+                Assert.Null(members.GetDistMembers(2));
+                members.Remove("a");
+                Assert.Null(members.GetDistMembers(1));
+                Assert.True(legion.IsEmpty);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }
