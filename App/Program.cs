@@ -43,6 +43,7 @@ namespace App
             if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<DataCenterServerComponent>();
             if (config.AppType.Is(AppType.Account)) { Game.Scene.AddSingleton<AntiAddictionComponent>(); Game.Scene.AddSingleton<AccountUserComponent>(); Game.Scene.AddSingleton<AccountServerComponent>(); }
             if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<MatchTeamComponent>();
+            if (config.AppType.Is(AppType.Region)) Game.Scene.AddSingleton<AreaFigureComponent>();
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 

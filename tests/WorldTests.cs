@@ -283,5 +283,31 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        [Fact]
+        public void AreaFiguresAreServedFromTheCacheAndEveryWaitOnAMissingOneEndsAfterOneLoad()
+        {
+            Start("Region");
+            try
+            {
+                AreaFigureComponent component = Game.Scene.AddSingleton<AreaFigureComponent>();
+                Assert.True(ETModel.App.Config.RegionServer.IsMaster);
+                component.Datas["cached"] = new DData { { "n", "N" }, { "ic", 5 } };
+                Assert.Equal("N", RunGet(component.GetNameAsync("cached")));
+                Assert.Equal(5, RunGet(component.GetIconAsync("cached")));
+                // A player of a server the settings don't name: both waits end once its load is over,
+                // with nothing cached (the defaults).
+                string missing = ((7L << 48) + 1).UID();
+                ETTask<DData> first = component.GetAsync(missing);
+                ETTask<int> second = component.GetIconAsync(missing);
+                Assert.Null(RunGet(first));
+                Assert.Equal(30001, RunGet(second));
+                Assert.False(component.Datas.ContainsKey(missing));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace ETModel
     /// </summary>
     public class ShareTask
     {
-        private readonly Action<List<string>> loader;
+        private Action<List<string>> loader;
         private readonly Dictionary<string, ETTask> waiting = new Dictionary<string, ETTask>();
 
         private ShareTask(Action<List<string>> loader)
@@ -21,6 +21,14 @@ namespace ETModel
         public static ShareTask Create(Action<List<string>> loader = null)
         {
             return new ShareTask(loader);
+        }
+
+        /// <summary>
+        /// Later loads go to this loader (the code reloaded); the loads under way end as before.
+        /// </summary>
+        public void Rebind(Action<List<string>> loader)
+        {
+            this.loader = loader;
         }
 
         public ETTask Wait(string guid)

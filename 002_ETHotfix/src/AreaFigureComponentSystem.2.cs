@@ -6,7 +6,7 @@ using ETModel;
 namespace ETHotfix
 {
     // 区域服外观组件系统扩展：封装玩家形象数据的拉取、缓存校正和对外查询能力
-    public static class AreaFigureComponentSystem
+    public static partial class AreaFigureComponentSystem
     {
         // 确保成员外观都加载到缓存里
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
