@@ -37,6 +37,10 @@ namespace ETModel
 
         public LegionBargainInfo BargainInfo { get; private set; }
 
+        /// <summary>
+        /// Every caller builds it unchanged (isDirty false): its objects start clean, and what
+        /// changes after marks them.
+        /// </summary>
         public Legion(string guid, DData data, bool isDirty) : base(guid)
         {
             this.Load(data);
