@@ -6,7 +6,7 @@ namespace ETModel
     /// <summary>
     /// 任务管理器: shared loading by key. Wait asks the loader for the keys nobody is waiting on
     /// yet and completes when SetResult names them (loaded or not); every waiter of a key shares
-    /// one load.
+    /// one load. A null key has nothing to wait for.
     /// </summary>
     public class ShareTask
     {
@@ -42,6 +42,11 @@ namespace ETModel
             List<string> news = null;
             foreach (string guid in guids)
             {
+                if (guid == null)
+                {
+                    continue;
+                }
+
                 if (!this.waiting.TryGetValue(guid, out ETTask task))
                 {
                     task = ETTask.Create();
@@ -71,7 +76,7 @@ namespace ETModel
         {
             foreach (string guid in guids)
             {
-                if (this.waiting.Remove(guid, out ETTask task))
+                if (guid != null && this.waiting.Remove(guid, out ETTask task))
                 {
                     task.SetResult();
                 }
