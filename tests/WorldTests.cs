@@ -225,7 +225,7 @@ namespace Tests
                 component.Load();
                 Assert.Equal(new[] { "p1", "p2", "p3", "p4" }, component.LogHandlers.Keys.OrderBy(k => k).ToArray());
                 string guid = "lg" + IdGenerater.GenerateId();
-                Legion legion = new Legion(guid, new DData { { "p", new DData("name", "L") } });
+                Legion legion = new Legion(guid, new DData { { "p", new DData("name", "L") } }, false);
                 Assert.Equal("L", legion.Name);
                 Assert.Equal(guid, legion.Guid);
 
@@ -247,6 +247,62 @@ namespace Tests
                 handler.Clear(legion, guid);
                 Run(Until(() => legion.GetLogRecordVersion("p2") == 0));
                 Assert.Null(RunGet(handler.MB.ReadRangeAsync(guid, 0, null)).Datas);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void LegionMembersAreIndexedByHomeServerAndCrossLastsWhileOthersRemain()
+        {
+            Start("Game");
+            try
+            {
+                Legion legion = new Legion("lg" + IdGenerater.GenerateId(), new DData { { "m", new DData { { "a", new DData("dist", 1) }, { "b", new DData("dist", 2) } } } }, false);
+                LegionMembers members = legion.Members;
+                // Loaded members are indexed; only servers other than this one (1) make the legion cross-server.
+                Assert.True(members.HasCross);
+                Assert.Equal(new[] { 2 }, members.OtherDists.ToArray());
+                Assert.Equal(new[] { "a" }, members.GetDistMembers(1).ToArray());
+                members.New("c", new DData("dist", 2));
+                Assert.Equal(new[] { "b", "c" }, members.GetDistMembers(2).OrderBy(g => g).ToArray());
+                members.Remove("b");
+                Assert.True(members.HasCross);
+                members.Remove("c");
+                // The last member of a server takes the server out of both indexes.
+                Assert.False(members.HasCross);
+                Assert.Null(members.GetDistMembers(2));
+                members.Remove("a");
+                Assert.Null(members.GetDistMembers(1));
+                Assert.True(legion.IsEmpty);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void AreaFiguresAreServedFromTheCacheAndEveryWaitOnAMissingOneEndsAfterOneLoad()
+        {
+            Start("Region");
+            try
+            {
+                AreaFigureComponent component = Game.Scene.AddSingleton<AreaFigureComponent>();
+                Assert.True(ETModel.App.Config.RegionServer.IsMaster);
+                component.Datas["cached"] = new DData { { "n", "N" }, { "ic", 5 } };
+                Assert.Equal("N", RunGet(component.GetNameAsync("cached")));
+                Assert.Equal(5, RunGet(component.GetIconAsync("cached")));
+                // A player of a server the settings don't name: both waits end once its load is over,
+                // with nothing cached (the defaults).
+                string missing = ((7L << 48) + 1).UID();
+                ETTask<DData> first = component.GetAsync(missing);
+                ETTask<int> second = component.GetIconAsync(missing);
+                Assert.Null(RunGet(first));
+                Assert.Equal(30001, RunGet(second));
+                Assert.False(component.Datas.ContainsKey(missing));
             }
             finally
             {
