@@ -22,6 +22,25 @@ namespace ETHotfix
 			return self.GetConfig()?.GetTaskCategory();
 		}
 
+		/// <summary>
+		/// 未到开始或已到结束时间（为 0 的一端不限）
+		/// </summary>
+		public static bool IsExpired(this Theme self)
+		{
+			int now = DateMgr.Game.Now;
+			if (self.StartTime > 0 && now < self.StartTime)
+				return true;
+			if (self.EndTime > 0 && self.EndTime <= now)
+				return true;
+
+			return false;
+		}
+
+		public static int GetQuantity(this Theme self, int no)
+		{
+			return self.ProgFragValue.Get(self, no);
+		}
+
 		public static bool IsBonused(this Theme self, int no)
 		{
 			return Theme.BonusFlag.Check(self, no);
