@@ -8,7 +8,7 @@ namespace ETModel
 		/// <summary>
 		/// 是否激活
 		/// </summary>
-		public bool IsActive => Count > 0;
+		public override bool IsActive => Count > 0;
 
 		#region 排名
 

@@ -5,7 +5,7 @@ namespace ETModel
 		/// <summary>
 		/// 是否激活
 		/// </summary>
-		public bool IsActive => ServerTime > 0;
+		public override bool IsActive => ServerTime > 0;
 
 		/// <summary>
 		/// 服务器运行时间（常在）

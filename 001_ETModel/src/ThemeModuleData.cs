@@ -3,7 +3,7 @@ namespace ETModel
 	/// <summary>
 	/// 主题模块中一期活动的数据
 	/// </summary>
-	public class ThemeModuleData : DDirtyObject
+	public class ThemeModuleData : ThemeBaseData
 	{
 		public int Count => m_Data.Count;
 
