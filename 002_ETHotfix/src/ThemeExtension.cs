@@ -70,5 +70,44 @@ namespace ETHotfix
 		{
 			Theme.TaskBonusFlag.Set(self, task, flag);
 		}
+
+		#region 冠军冲刺
+
+		/// <summary>
+		/// 某轮的投注（0：未投注）
+		/// </summary>
+		public static int GetBetting(this RallyRush self, int round)
+		{
+			return RallyRush.Bettings.Get(self, round);
+		}
+
+		public static void SetBetting(this RallyRush self, int round, int no)
+		{
+			RallyRush.Bettings.Set(self, round, no);
+		}
+
+		/// <summary>
+		/// 剩余的投注币（普通先用，再用高级）
+		/// </summary>
+		public static int GetTotalBetCoin(this RallyRush self)
+		{
+			return self.BetCoin + self.SeniorBetCoin;
+		}
+
+		public static bool HasBetCoin(this RallyRush self)
+		{
+			return self.GetTotalBetCoin() > 0;
+		}
+
+		#endregion
+
+		/// <summary>
+		/// 回归活动是否在回归期内：从回归（StartupTime）到结束（DownTime）之前
+		/// </summary>
+		public static bool IsInStartupState(this ThemeWelcomeBackBase self)
+		{
+			int now = DateMgr.Game.Now;
+			return self.StartupTime > 0 && now >= self.StartupTime && now < self.DownTime;
+		}
 	}
 }
