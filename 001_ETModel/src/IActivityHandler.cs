@@ -64,5 +64,12 @@ namespace ETModel
 		public abstract string DoBuyScore(Role role, int num);
 
 		public abstract string DoBonusTask(Role role, int task);
+
+		/// <summary>
+		/// 每日重置前（服务器端）对角色的本活动的处理
+		/// </summary>
+		public virtual void OnDaily(Activity activity)
+		{
+		}
 	}
 }
