@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using ETModel;
+using EnumUnitRace = ETHotfix.UnitRace;
+using EnumUnitJob = ETHotfix.UnitJob;
+using EnumMonsterType = ETHotfix.MonsterType;
 
 namespace ETHotfix
 {

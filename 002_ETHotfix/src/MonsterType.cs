@@ -1,14 +1,15 @@
 namespace ETHotfix
 {
     /// <summary>
-    /// The rank of a monster unit. Numbered in order: a guess, nothing in the code shows the numbers.
+    /// The rank of a monster unit; None (0) for a unit that is no monster (CharacterAttrLogic). Numbered in order: a guess, nothing in the code shows the numbers.
     /// </summary>
     public enum MonsterType
     {
-        Boss = 0,
-        Elite = 1,
-        NLand = 2,
-        Orchin = 3,
-        ShowBoss = 4,
+        None = 0,
+        Boss = 1,
+        Elite = 2,
+        NLand = 3,
+        Orchin = 4,
+        ShowBoss = 5,
     }
 }

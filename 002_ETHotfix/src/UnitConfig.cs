@@ -5,7 +5,7 @@ namespace ETHotfix
 	/// <summary>
 	/// One unit row.
 	/// </summary>
-	public class UnitConfig : IConfig
+	public partial class UnitConfig : IConfig
 	{
 		protected UnitType m_UnitType;
 		protected int m_Quality;
