@@ -27,6 +27,11 @@ namespace ETHotfix
 		/// Set to 99 so that it stays apart from the sequential states above it.
 		/// </summary>
 		Hanging = 99,
+		// The other names the battle files use for the same states.
+		ReadyBattle = Ready,
+		Lose = LoseOver,
+		Win = WinOver,
+		End = Finish,
 	}
 	
 	/// <summary>
