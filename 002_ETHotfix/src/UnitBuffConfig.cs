@@ -12,6 +12,16 @@ namespace ETHotfix
 			base.EndInit();
 			Instance = this;
 		}
+
+		/// <summary>
+		/// A buff row made in the battle (a custom buff), not one of the table.
+		/// </summary>
+		public UnitBuffConfig Create(DData data)
+		{
+			UnitBuffConfig config = new UnitBuffConfig();
+			config.Import(data);
+			return config;
+		}
 	}
 
 	/// <summary>
