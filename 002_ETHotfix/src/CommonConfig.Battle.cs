@@ -56,5 +56,34 @@ namespace ETHotfix
 
 		// 偷取护盾间隔（秒）
 		public static Fix64 StealShieldCd => Row.QueryFix64(nameof (StealShieldCd));
+
+		// 城堡训练营防御加成，按等级（百分比）
+		public static Fix64[] CastleTrainCampDefBuff => Row.QueryFix64ArrayS(nameof (CastleTrainCampDefBuff));
+
+		// 职业试炼生命、攻击加成
+		public static Fix64 JobTrialBattleAddtiton => Row.QueryFix64(nameof (JobTrialBattleAddtiton));
+
+		// 荣耀之路偷袭虚弱（百分比）
+		public static Fix64 GloryJourney_SneakWeak => Row.QueryFix64(nameof (GloryJourney_SneakWeak));
+
+		// 家园守卫技能冷却
+		public static Fix64 HomeGuardCd => Row.QueryFix64(nameof (HomeGuardCd));
+
+		// 家园守卫天赋技能升级的等级
+		public static int[] HomeGuardHolyUpLevle => Row.QueryIntArrayS(nameof (HomeGuardHolyUpLevle));
+
+		// 家园守卫各职业攻击提升，和上限
+		public static Fix64 HomeGuardMageAtkUp => Row.QueryFix64(nameof (HomeGuardMageAtkUp));
+		public static Fix64 HomeGuardArcherAtkUp => Row.QueryFix64(nameof (HomeGuardArcherAtkUp));
+		public static Fix64 HomeGuardSummonerAtkUp => Row.QueryFix64(nameof (HomeGuardSummonerAtkUp));
+		public static Fix64 HomeGuardVanguardAtkUp => Row.QueryFix64(nameof (HomeGuardVanguardAtkUp));
+		public static Fix64 HomeGuardGuardianAtkUp => Row.QueryFix64(nameof (HomeGuardGuardianAtkUp));
+		public static Fix64 HomeGuardMaxAtkUp => Row.QueryFix64(nameof (HomeGuardMaxAtkUp));
+
+		// 战斗速度倍率，按玩家选的档位
+		public static float[] GameTimeScale => Row.QueryFloatArrayS(nameof (GameTimeScale));
+
+		// 神器激活奖励的钻石，按品质
+		public static int[] ArtifactActiveReward => Row.QueryIntArrayS(nameof (ArtifactActiveReward));
 	}
 }
