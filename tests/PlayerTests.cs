@@ -254,6 +254,36 @@ namespace Tests
             }
         }
         [Fact]
+        public void ARoleFlushedToRedisLoadsBackWithItsObjects()
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "DB" });
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<RedisComponent>();
+            try
+            {
+                string guid = IdGenerater.GenerateId().UID();
+                Player player = NewPlayer(guid, new DData("sp", new DData("t_mf", 5), "units", new DData(7L.UID(), new DData("UnitId", 1001))));
+                player.MazeInfo.BeatCount = 3;
+                Run(player.Role.FlushAsync());
+
+                DData data = Run(Database.Instance.LoadRoleDataAsync(guid));
+                Player loaded = NewPlayer(guid, data);
+                Assert.Equal(3, loaded.MazeInfo.BeatCount);
+                Assert.Equal(1001, loaded.UnitContainer.GetUnit(7).UnitId);
+                Run(Database.Instance.RemoveRoleDataAsync(guid, RedisConst.RoleAutoLoadKeys));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+        [Fact]
         public void AMinorsOnlineTimeIsCountedByDayAndStopsPlayAtTheLimitAndAtNight()
         {
             _ = Game.Scene;

@@ -30,5 +30,63 @@ namespace ETModel
             get { return GetLong("total"); }
             set { SetLong("total", value); }
         }
+
+        // The keys below are guessed.
+
+        /// <summary>
+        /// VIP等级 and its exp.
+        /// </summary>
+        public int Level
+        {
+            get { return GetInt("lv"); }
+            set { SetInt("lv", value); }
+        }
+
+        public int Exp
+        {
+            get { return GetInt("exp"); }
+            set { SetInt("exp", value); }
+        }
+
+        /// <summary>
+        /// How many times vouchers were spent.
+        /// </summary>
+        public int VoucherTimes
+        {
+            get { return GetInt("vt"); }
+            set { SetInt("vt", value); }
+        }
+
+        /// <summary>
+        /// 累计游戏内充值: the total charged in game (paid orders).
+        /// </summary>
+        public long TotalGameCharged
+        {
+            get { return GetLong("gtotal"); }
+            set { SetLong("gtotal", value); }
+        }
+
+        /// <summary>
+        /// 月卡/季卡到期时间, in seconds (0: none).
+        /// </summary>
+        public long MonthCardDeadLine
+        {
+            get { return GetLong("mcd"); }
+            set { SetLong("mcd", value); }
+        }
+
+        public long SeasonCardDeadLine
+        {
+            get { return GetLong("scd"); }
+            set { SetLong("scd", value); }
+        }
+
+        /// <summary>
+        /// 通用战卡到期时间 under the card's deadline key (-1: permanent, 0: none).
+        /// </summary>
+        public long GetFeatureCardDeadLine(string key)
+        {
+            return GetLong("fcd_" + key);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace ETModel
 {
@@ -166,6 +167,66 @@ namespace ETModel
         public void AddExtraMessage(int type, params object[] args)
         {
             this.Player.AddExtraMessage(type, args);
+        }
+
+        /// <summary>
+        /// The key the role's data is saved under in redis, with each object's DataKey after it.
+        /// </summary>
+        public string DomainKey => this.Guid;
+
+        /// <summary>
+        /// When the role last chatted, in seconds.
+        /// </summary>
+        public int LastChatTime { get; set; }
+
+        /// <summary>
+        /// The power sent with the result of the action now running (its "_power"), once.
+        /// </summary>
+        public long DirtyPower { get; set; }
+
+        public long BuildIID()
+        {
+            return IdGenerater.GenerateId();
+        }
+
+        public string BuildGUID()
+        {
+            return RadixHelper.UID(this.BuildIID());
+        }
+
+        private readonly HashSet<int> actionDirties = new HashSet<int>();
+
+        public void SetActionDirty(int flag)
+        {
+            this.actionDirties.Add(flag);
+        }
+
+        public void SetActionDirty(Notice flag)
+        {
+            this.SetActionDirty((int)flag);
+        }
+
+        /// <summary>
+        /// Whether the flag was set since it was last checked; checking clears it.
+        /// </summary>
+        public bool CheckActionDirty(int flag)
+        {
+            return this.actionDirties.Remove(flag);
+        }
+
+        public bool CheckActionDirty(Notice flag)
+        {
+            return this.CheckActionDirty((int)flag);
+        }
+
+        public void SendMessage(ushort opcode, DData data)
+        {
+            this.Player.SendMessage(opcode, data);
+        }
+
+        public void LogError(string message)
+        {
+            this.Player.LogError(message);
         }
     }
 }

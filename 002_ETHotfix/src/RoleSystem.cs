@@ -44,7 +44,7 @@ namespace ETHotfix
         };
     }
 
-    public static class RoleSystem
+    public static partial class RoleSystem
     {
         /// <summary>
         /// Passing 0 generates a fresh actor id; the role document is keyed by its UID string and
