@@ -44,6 +44,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TheRelicShowCommandStoresWhetherTheRoleHidesItsRelics()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = NewPlayer("r1", new DData());
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(1778, ref command));
+
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 1778, new DData("show", false)).GetResult()));
+            Assert.True(player.Profile.HideRelicDisplay);
+            command.Execute(player, 1778, new DData("show", true)).GetResult();
+            Assert.False(player.Profile.HideRelicDisplay);
+            commands.Dispose();
+        }
+
+        [Fact]
         public void ARoleBuildsItsObjectsFromItsDataAndSavesThemUnderTheirKeys()
         {
             DData data = new DData();

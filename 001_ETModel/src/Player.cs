@@ -52,6 +52,8 @@ namespace ETModel
 
         public EngramForgeInfo EngramForgeInfo => this.Role.EngramForgeInfo;
 
+        public PlayerProfile Profile => this.Role.Profile;
+
         public UnitContainer UnitContainer => this.Role.UnitContainer;
 
         public EquipContainer Equips => this.Role.Equips;

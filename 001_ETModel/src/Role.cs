@@ -106,6 +106,8 @@ namespace ETModel
 
         public EngramForgeInfo EngramForgeInfo { get; private set; }
 
+        public PlayerProfile Profile { get; private set; }
+
         public UnitContainer UnitContainer { get; private set; }
 
         public EquipContainer Equips { get; private set; }
@@ -152,6 +154,7 @@ namespace ETModel
             this.Figure = this.AddDObject(new FigureInfo(this, data));
             this.SerProfile = this.AddDObject(new SerProfileInfo(this, data));
             this.EngramForgeInfo = this.AddDObject(new EngramForgeInfo(this, data));
+            this.Profile = this.AddDObject(new PlayerProfile(this, data));
             this.UnitContainer = this.AddDContainer(new UnitContainer(this, data));
             this.Equips = this.AddDContainer(new EquipContainer(this, data));
             this.HeroEquips = this.AddDContainer(new HeroEquipContainer(this, data));
