@@ -64,6 +64,8 @@ namespace ETModel
 
         public HookBattleContainer HookBattles => this.Role.HookBattles;
 
+        public HeroSpiritContainer HeroSpiritContainer => this.Role.HeroSpiritContainer;
+
         public bool Initialized { get; set; }
 
         /// <summary>

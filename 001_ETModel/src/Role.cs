@@ -118,6 +118,10 @@ namespace ETModel
 
         public HookBattleContainer HookBattles { get; private set; }
 
+        public HeroSpiritContainer HeroSpiritContainer { get; private set; }
+
+        public TeamPresetContainer TeamPresets { get; private set; }
+
         public Role(Player player, DData data) : base(player.Guid)
         {
             this.Player = player;
@@ -160,6 +164,8 @@ namespace ETModel
             this.HeroEquips = this.AddDContainer(new HeroEquipContainer(this, data));
             this.Relics = this.AddDContainer(new RelicContainer(this, data));
             this.HookBattles = this.AddDContainer(new HookBattleContainer(this, data));
+            this.HeroSpiritContainer = this.AddDContainer(new HeroSpiritContainer(this, data));
+            this.TeamPresets = this.AddDContainer(new TeamPresetContainer(this, data));
         }
 
         public void Update()
