@@ -54,6 +54,8 @@ namespace ETModel
 
         public PlayerProfile Profile => this.Role.Profile;
 
+        public ProfitData ProfitData => this.Role.ProfitData;
+
         public UnitContainer UnitContainer => this.Role.UnitContainer;
 
         public EquipContainer Equips => this.Role.Equips;

@@ -122,6 +122,14 @@ namespace ETModel
 
         public TeamPresetContainer TeamPresets { get; private set; }
 
+        public ProfitData ProfitData { get; private set; }
+
+        public RecordInfo Record { get; private set; }
+
+        public DailyRecordInfo DailyRecord { get; private set; }
+
+        public WeeklyRecordInfo WeeklyRecord { get; private set; }
+
         public Role(Player player, DData data) : base(player.Guid)
         {
             this.Player = player;
@@ -166,6 +174,10 @@ namespace ETModel
             this.HookBattles = this.AddDContainer(new HookBattleContainer(this, data));
             this.HeroSpiritContainer = this.AddDContainer(new HeroSpiritContainer(this, data));
             this.TeamPresets = this.AddDContainer(new TeamPresetContainer(this, data));
+            this.ProfitData = this.AddDObject(new ProfitData(this, data));
+            this.Record = this.AddDObject(new RecordInfo(this, data));
+            this.DailyRecord = this.AddDObject(new DailyRecordInfo(this, data));
+            this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
         }
 
         public void Update()
