@@ -489,6 +489,85 @@ namespace ETModel
 
         public bool CheckServerAchieveBonus(int id) => ServerAchieveFlags.Check(this, id);
 
+        public static readonly BitFlagValue TitleTaskFlags = new BitFlagValue(encode: "ttb", length: 1);
+        public static readonly BitFlagValue HandBook2Flags = new BitFlagValue(encode: "hb2", length: 1);
+        public static readonly BitFlagValue OnlineRewardFlags = new BitFlagValue(encode: "orb", length: 1);
+        public static readonly BitFlagValue HeroAtlasFlags = new BitFlagValue(encode: "hab", length: 1);
+        public static readonly BitFlagValue EngineCrystalFlags = new BitFlagValue(encode: "ecr", length: 1);
+        public static readonly BitFlagValue CollectAttrFlagValue = new BitFlagValue(encode: "cab", length: 1);
+        public static readonly BitFlagValue TutorialFlags = new BitFlagValue(encode: "tut", length: 1);
+        public static readonly BitFlagValue TacticsFlags = new BitFlagValue(encode: "tac", length: 1);
+        public static readonly BitFlagValue RecommendHeroFlags = new BitFlagValue(encode: "rhb", length: 1);
+
+        /// <summary>
+        /// The fetter levels of shapes and thrones and the levels of collection groups, by id.
+        /// </summary>
+        public static readonly FragmentValue ShapeFetters = new FragmentValue(encode: "sf", length: 8);
+        public static readonly FragmentValue ThroneFetters = new FragmentValue(encode: "tf", length: 8);
+        public static readonly FragmentValue CollectionGroups = new FragmentValue(encode: "cg", length: 8);
+
+        /// <summary>
+        /// The recommended heroes of a team are flagged from team * RecommendHeroSpan on.
+        /// </summary>
+        public const int RecommendHeroSpan = 64;
+
+        public bool CheckTitleTaskBonused(int id) => TitleTaskFlags.Check(this, id);
+
+        public void SetTitleTaskBonused(int id, bool flag) => TitleTaskFlags.Set(this, id, flag);
+
+        public bool CheckHandBook2Flags(int id) => HandBook2Flags.Check(this, id);
+
+        public void SetHandBook2Flags(int id) => HandBook2Flags.Set(this, id);
+
+        public bool IsOnlineRewardBonusRecived(int id) => OnlineRewardFlags.Check(this, id);
+
+        public void SetOnlineRewardBonus(int id) => OnlineRewardFlags.Set(this, id);
+
+        public bool IsHeroAtlasBonusRecived(int unitId) => HeroAtlasFlags.Check(this, unitId);
+
+        public void SetHeroAtlasBonus(int unitId) => HeroAtlasFlags.Set(this, unitId);
+
+        public bool IsGotEngineCrystal(int level) => EngineCrystalFlags.Check(this, level);
+
+        public void SetGotEngineCrystal(int level, bool flag) => EngineCrystalFlags.Set(this, level, flag);
+
+        public void ResetEngineCrystal(int maxLevel) => EngineCrystalFlags.Clear(this, maxLevel);
+
+        public bool IsCollectAttrBonus(int id) => CollectAttrFlagValue.Check(this, id);
+
+        public void SetCollectAttrBonus(int id, bool flag) => CollectAttrFlagValue.Set(this, id, flag);
+
+        public void ResetCollectAttrBonus(int id) => CollectAttrFlagValue.Set(this, id, false);
+
+        public bool GetTutorialFinish(int index) => TutorialFlags.Check(this, index);
+
+        public void SetTutorials(int index, bool flag = true) => TutorialFlags.Set(this, index, flag);
+
+        public bool GetTactics(int type) => TacticsFlags.Check(this, type);
+
+        public void SetTactics(int type, bool flag) => TacticsFlags.Set(this, type, flag);
+
+        public bool IsRecommendHeroBonusRecived(int team, int index) => RecommendHeroFlags.Check(this, team * RecommendHeroSpan + index);
+
+        public void SetRecommendHeroBonus(int team, int index) => RecommendHeroFlags.Set(this, team * RecommendHeroSpan + index);
+
+        public int GetShapeFetterLevel(int id) => ShapeFetters.Get(this, id);
+
+        public void SetShapeFetterLevel(int id, int level) => ShapeFetters.Set(this, id, level);
+
+        public int GetThroneFetterLevel(int id) => ThroneFetters.Get(this, id);
+
+        public void SetThroneFetterLevel(int id, int level) => ThroneFetters.Set(this, id, level);
+
+        public int GetCollectionGroupLevel(int group) => CollectionGroups.Get(this, group);
+
+        public void SetCollectionGroupLevel(int group, int level) => CollectionGroups.Set(this, group, level);
+
+        /// <summary>
+        /// 作弊次数
+        /// </summary>
+        public void AddCheatCount(int count) => SetInt("cheat", GetInt("cheat") + count);
+
         #endregion
     }
 }
