@@ -110,6 +110,11 @@ namespace ETModel
 
         public UnitContainer UnitContainer { get; private set; }
 
+        /// <summary>
+        /// The heroes worked out for battle, kept while the role is loaded (not saved).
+        /// </summary>
+        public CacheUnits CacheUnits { get; private set; }
+
         public EquipContainer Equips { get; private set; }
 
         public HeroEquipContainer HeroEquips { get; private set; }
@@ -168,6 +173,7 @@ namespace ETModel
             this.EngramForgeInfo = this.AddDObject(new EngramForgeInfo(this, data));
             this.Profile = this.AddDObject(new PlayerProfile(this, data));
             this.UnitContainer = this.AddDContainer(new UnitContainer(this, data));
+            this.CacheUnits = new CacheUnits(this);
             this.Equips = this.AddDContainer(new EquipContainer(this, data));
             this.HeroEquips = this.AddDContainer(new HeroEquipContainer(this, data));
             this.Relics = this.AddDContainer(new RelicContainer(this, data));
