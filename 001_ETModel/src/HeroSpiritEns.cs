@@ -7,7 +7,7 @@ namespace ETModel
 		/// <summary>
 		/// Hook run after every refresh, with the same data and incremental flag the base received.
 		/// </summary>
-		public static Action<HeroSpiritEns, DData, bool> AfterEnsRefresh;
+		public static Action<HeroSpiritEns, DData, bool> AfterEnsRefreshProxy;
 
 		/// <summary>
 		/// Packs plan and config id into one int, e.g. plan 3 and config 125 give 30125; config ids
@@ -65,7 +65,7 @@ namespace ETModel
 		protected override void OnRefresh(DData data, bool incremental)
 		{
 			base.OnRefresh(data, incremental);
-			AfterEnsRefresh?.Invoke(this, data, incremental);
+			AfterEnsRefreshProxy?.Invoke(this, data, incremental);
 		}
 
 

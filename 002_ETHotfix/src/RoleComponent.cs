@@ -43,7 +43,7 @@ namespace ETHotfix
             TeamContainer.BindProxy = TeamContainerExtension.Bind;
             SpecialUnitContainer.BindProxy = SpecialUnitContainerExtension.Bind;
             HeroSpiritContainer.BindProxy = HeroSpiritContainerExtension.Bind;
-            HeroSpiritEns.AfterEnsRefresh = HeroSpiritEnsExtension.AfterEnsRefresh;
+            HeroSpiritEns.AfterEnsRefreshProxy = HeroSpiritEnsExtension.AfterEnsRefresh;
         }
 
         /// <summary>
