@@ -32,6 +32,10 @@ namespace ETModel
 
         public ChargeData Charge => this.Role.Charge;
 
+        public DailyData Daily => this.Role.Daily;
+
+        public DrawInfo DrawInfo => this.Role.DrawInfo;
+
         public ResonanceInfo ResonanceInfo => this.Role.ResonanceInfo;
 
         public GloryJourneyInfo GloryJourneyInfo => this.Role.GloryJourneyInfo;
