@@ -123,6 +123,8 @@ namespace ETModel
 
         public HookBattleContainer HookBattles { get; private set; }
 
+        public HolyItemContainer HolyItems { get; private set; }
+
         public HeroSpiritContainer HeroSpiritContainer { get; private set; }
 
         public TeamPresetContainer TeamPresets { get; private set; }
@@ -178,6 +180,7 @@ namespace ETModel
             this.HeroEquips = this.AddDContainer(new HeroEquipContainer(this, data));
             this.Relics = this.AddDContainer(new RelicContainer(this, data));
             this.HookBattles = this.AddDContainer(new HookBattleContainer(this, data));
+            this.HolyItems = this.AddDContainer(new HolyItemContainer(this, data));
             this.HeroSpiritContainer = this.AddDContainer(new HeroSpiritContainer(this, data));
             this.TeamPresets = this.AddDContainer(new TeamPresetContainer(this, data));
             this.ProfitData = this.AddDObject(new ProfitData(this, data));
