@@ -68,6 +68,8 @@ namespace ETModel
 
         public RelicContainer Relics => this.Role.Relics;
 
+        public ThroneContainer Thrones => this.Role.Thrones;
+
         public HookBattleContainer HookBattles => this.Role.HookBattles;
 
         public HeroSpiritContainer HeroSpiritContainer => this.Role.HeroSpiritContainer;
