@@ -40,6 +40,11 @@ namespace ETModel
 
         public int Title => this.Figure.Title;
 
+        /// <summary>
+        /// VIP等级 (the charge level, RoleExtension.SetVipLevel).
+        /// </summary>
+        public int VipLevel => this.Charge.Level;
+
         public AbyssInfo AbyssInfo { get; private set; }
 
         public CampWarInfo CampWarInfo { get; private set; }
