@@ -32,6 +32,10 @@ namespace ETModel
 
         public ChargeData Charge => this.Role.Charge;
 
+        public DailyData Daily => this.Role.Daily;
+
+        public DrawInfo DrawInfo => this.Role.DrawInfo;
+
         public ResonanceInfo ResonanceInfo => this.Role.ResonanceInfo;
 
         public GloryJourneyInfo GloryJourneyInfo => this.Role.GloryJourneyInfo;
@@ -52,6 +56,10 @@ namespace ETModel
 
         public EngramForgeInfo EngramForgeInfo => this.Role.EngramForgeInfo;
 
+        public PlayerProfile Profile => this.Role.Profile;
+
+        public ProfitData ProfitData => this.Role.ProfitData;
+
         public UnitContainer UnitContainer => this.Role.UnitContainer;
 
         public EquipContainer Equips => this.Role.Equips;
@@ -60,7 +68,11 @@ namespace ETModel
 
         public RelicContainer Relics => this.Role.Relics;
 
+        public ThroneContainer Thrones => this.Role.Thrones;
+
         public HookBattleContainer HookBattles => this.Role.HookBattles;
+
+        public HeroSpiritContainer HeroSpiritContainer => this.Role.HeroSpiritContainer;
 
         public bool Initialized { get; set; }
 
