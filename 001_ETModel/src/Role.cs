@@ -72,11 +72,6 @@ namespace ETModel
         public ChargeData Charge { get; private set; }
 
         /// <summary>
-        /// The team power changed since the last result (RoleTeam), sent with the next one and then cleared.
-        /// </summary>
-        public long DirtyPower;
-
-        /// <summary>
         /// What the role got in the action now running, sent with its result.
         /// </summary>
         public RewardInfos Rewards { get; } = new RewardInfos();
