@@ -328,6 +328,9 @@ namespace ETHotfix
 		// 引导道具
 		public static int[] TutorialStudyItems => Row.QueryIntArrayS(nameof (TutorialStudyItems));
 
+		// 皮肤开放时间对这些英雄不生效（列名为推测）
+		public static int[] IgnoreOpenTimeUnits => Row.QueryIntArrayS(nameof (IgnoreOpenTimeUnits));
+
 		// 段位赛
 		public static int[] ZoneDanWorBattleDiamond => Row.QueryIntArrayS(nameof (ZoneDanWorBattleDiamond));
 		public static int[] ZoneDanWorBattleNum => Row.QueryIntArrayS(nameof (ZoneDanWorBattleNum));

@@ -43,6 +43,22 @@ namespace ETHotfix
 			return keys.Length == 0 ? null : dict[keys[GetStep(serverDay, now)]];
 		}
 
+		/// <summary>
+		/// The Id of the first pool, in Id order, whose box holds the collection, or 0.
+		/// </summary>
+		public int GetCollectionInPool(int collectionId)
+		{
+			foreach (int id in GetSortedKeys())
+			{
+				if (dict[id].HasCollection(collectionId))
+				{
+					return id;
+				}
+			}
+
+			return 0;
+		}
+
 		private int[] GetSortedKeys()
 		{
 			int[] keys = GetKeys();
@@ -68,6 +84,15 @@ namespace ETHotfix
 		{
 			Initialize();
 			return string.IsNullOrEmpty(m_OpenTime) ? 0 : DateMgr.Game.GetTime(m_OpenTime);
+		}
+
+		/// <summary>
+		/// Whether the pool's box group (Item) can give the collection.
+		/// </summary>
+		public bool HasCollection(int collectionId)
+		{
+			var configs = BoxConfigCategory.Instance.GetBoxBonus(Item).configs;
+			return configs != null && configs.Exists(c => c.ClassId == collectionId);
 		}
 
 		public override bool Initialize()
