@@ -17,8 +17,8 @@ namespace ETHotfix
 		public override int No { get { Initialize(); return m_No; } protected set { m_No = value; } }
 		public override int Cond { get { Initialize(); return m_Cond; } protected set { m_Cond = value; } }
 		public int Group { get { Initialize(); return m_Group; } protected set { m_Group = value; } }
-		public ActivityAdsKind Kind { get { Initialize(); return m_Kind; } protected set { m_Kind = value; } }
-		public bool Disabled { get { Initialize(); return m_Disabled; } protected set { m_Disabled = value; } }
+		public override ActivityAdsKind Kind { get { Initialize(); return m_Kind; } protected set { m_Kind = value; } }
+		public override bool Disabled { get { Initialize(); return m_Disabled; } protected set { m_Disabled = value; } }
 
 		public override bool Initialize()
 		{

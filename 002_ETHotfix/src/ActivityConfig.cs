@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
@@ -25,5 +26,30 @@ namespace ETHotfix
 		public virtual string VipCheck { get; protected set; }
 		public virtual int VipCond { get; protected set; }
 		public virtual int VipPrice { get; protected set; }
+		// 第二个商品号、价格的支付道具（0为钻石）
+		public virtual string Product2 { get; protected set; }
+		public virtual int CostItem { get; protected set; }
+		public virtual bool Disabled { get; protected set; }
+		public virtual ActivityAdsKind Kind { get; protected set; }
+		public virtual bool IsBroadcast { get; protected set; }
+		public virtual int ItemId { get; protected set; }
+		public virtual int Num { get; protected set; }
+		public virtual long Score { get; protected set; }
+		public virtual int TeamType { get; protected set; }
+
+		public List<BonusInfo> BonusInfos => GetBonusInfos();
+
+		/// <summary>
+		/// Bought with a store product (real money).
+		/// </summary>
+		public bool IsCharge => !string.IsNullOrEmpty(Product);
+
+		/// <summary>
+		/// Neither a store product nor a price.
+		/// </summary>
+		public bool IsFree()
+		{
+			return !IsCharge && Price <= 0;
+		}
 	}
 }

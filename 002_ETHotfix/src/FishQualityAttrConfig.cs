@@ -27,8 +27,12 @@ namespace ETHotfix
 	public class FishQualityAttrConfig : IntGroupMultiAttrConfigBase
 	{
 		protected int m_Group;
+		protected int m_Exp;
 
 		public override int Group { get { Initialize(); return m_Group; } protected set => m_Group = value; }
+
+		// 升到此级所需的鱼经验
+		public int Exp { get { Initialize(); return m_Exp; } protected set => m_Exp = value; }
 
 		public void AppendAttrs(Dictionary<string, Fix64> attrs)
 		{
@@ -39,6 +43,7 @@ namespace ETHotfix
 		{
 			if (m_Initialized) return false;
 			Group = QueryInt("Group");
+			Exp = QueryInt("Exp");
 			return base.Initialize();
 		}
 	}
