@@ -65,6 +65,14 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The row's data as loaded, shared by every reader: copy it before changing it.
+        /// </summary>
+        public DData GetReadOnlyData()
+        {
+            return m_Data;
+        }
+
+        /// <summary>
         /// The rewards of a row that has them (empty for one that has none).
         /// </summary>
         public List<BonusInfo> GetBonusInfos()

@@ -104,7 +104,7 @@ namespace ETHotfix
             if (rewords == null) return false;
             foreach (var reword in rewords)
             {
-                if (!role.HasRecord((int)ERecordType.HandBookTaskReword, reword.Id)) return false;
+                if (!role.HasRecord((int)RecordType.HandBookTaskReword, reword.Id)) return false;
             }
             return true;
         }
@@ -120,7 +120,7 @@ namespace ETHotfix
             {
                 foreach (var reword in rewords)
                 {
-                    if (role.HasRecord((int)ERecordType.HandBookTaskReword, reword.Id)) num++;
+                    if (role.HasRecord((int)RecordType.HandBookTaskReword, reword.Id)) num++;
                 }
             }
             return num;

@@ -183,6 +183,25 @@ namespace ETHotfix
 
 		public bool IsCastle => UnitType == UnitType.Castle;
 
+		/// <summary>
+		/// The base value of a stat by its property name ("Hp", "Atn", ...), as UnitGrowConfig
+		/// maps its growth; other names give zero.
+		/// </summary>
+		public Fix64 GetValue(string type)
+		{
+			switch (type)
+			{
+				case "Hp": return Hp;
+				case "Atn": return Atn;
+				case "Int": return Int;
+				case "Def": return Def;
+				case "Res": return Res;
+				case "HitValue": return HitValue;
+				case "DodgeValue": return DodgeValue;
+				default: return Fix64.zero;
+			}
+		}
+
 		public Quality GetUnitQuality()
 		{
 			return (Quality)Quality;

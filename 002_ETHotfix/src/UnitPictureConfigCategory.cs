@@ -149,7 +149,7 @@ namespace ETHotfix
             var ret = 0;
             for (var i = 0; i < ids.Length; i++)
             {
-                ret += GetPictureValue(ids[i], type,player.GetRecord((int)PlayerRecordType.PictureUnlockLevel, ids[i]));
+                ret += GetPictureValue(ids[i], type,player.GetRecord((int)RecordType.PictureUnlockLevel, ids[i]));
             }
 
             return ret;
@@ -195,12 +195,12 @@ namespace ETHotfix
             for (var i = 0; i < units.Length; i++)
             {
                 var unit = UnitConfigCategory.Instance.Get(units[i]);
-                var haveUnit = player.GetRecord((int)PlayerRecordType.HaveUnitIds,units[i]) > 0;
-                var pictureLv = player.GetRecord((int)PlayerRecordType.PictureUnlockLevel,units[i]);
-                var pictureToQuality =player.GetRecord((int)PlayerRecordType.PictureToQuality,units[i]);
+                var haveUnit = player.GetRecord((int)RecordType.HaveUnitIds,units[i]) > 0;
+                var pictureLv = player.GetRecord((int)RecordType.PictureUnlockLevel,units[i]);
+                var pictureToQuality =player.GetRecord((int)RecordType.PictureToQuality,units[i]);
                 // Charger units keep their target quality in their own record.
                 if (unit.UnitType == UnitType.Charger)
-                    pictureToQuality = player.GetRecord((int)PlayerRecordType.ChangerPictureToQuality, units[i]);
+                    pictureToQuality = player.GetRecord((int)RecordType.ChangerPictureToQuality, units[i]);
                 if (haveUnit)
                 {
                     if (pictureLv == 0)
@@ -214,15 +214,15 @@ namespace ETHotfix
         public bool GetUnitIsHaveEvent(int id,ETModel.Player player)
         {
             var unit = UnitConfigCategory.Instance.Get(id);
-            var haveUnit = player.GetRecord((int)PlayerRecordType.HaveUnitIds, id) > 0;
+            var haveUnit = player.GetRecord((int)RecordType.HaveUnitIds, id) > 0;
             if (!haveUnit)
             {
                 return false;
             }
-            var pictureLv = player.GetRecord((int)PlayerRecordType.PictureUnlockLevel,id);
-            var pictureToQuality = player.GetRecord((int)PlayerRecordType.PictureToQuality, id);
+            var pictureLv = player.GetRecord((int)RecordType.PictureUnlockLevel,id);
+            var pictureToQuality = player.GetRecord((int)RecordType.PictureToQuality, id);
             if (unit.UnitType == UnitType.Charger)
-                pictureToQuality = player.GetRecord((int)PlayerRecordType.ChangerPictureToQuality, id);
+                pictureToQuality = player.GetRecord((int)RecordType.ChangerPictureToQuality, id);
             if (haveUnit)
             {
                 if (pictureLv == 0 || GetNewConfig(unit.Quality, pictureLv).ToQuality.IsQualitySmaller(pictureToQuality))
@@ -301,7 +301,7 @@ namespace ETHotfix
             var ids = UnitPictureSortConfigCategory.Instance.GetKeys();
             foreach (var item in ids)
             {
-                activation+= player.GetRecord((int)PlayerRecordType.PictureUnlockLevel, item)!=0?1:0;
+                activation+= player.GetRecord((int)RecordType.PictureUnlockLevel, item)!=0?1:0;
             }
             return activation;
         }
