@@ -118,5 +118,43 @@ namespace Tests
             Assert.Equal("gem1", category.GetOtherProduct(ChargeConfig.ToRemoteProduct("kgem1")).ProductId);
             Assert.Null(category.GetOtherProduct("gem2"));
         }
+
+        [Fact]
+        public void RoleTeamsAreFoundByNumberTypeGroupAndTheme()
+        {
+            RoleTeamConfigCategory category = LoadConfigs().GetCategory<RoleTeamConfigCategory>("RoleTeamConfig");
+            // A type names its lowest team; a team number without a row is its own type.
+            Assert.Equal(11, category.GetConfig(TeamType.AreaGodFall1).Id);
+            Assert.Equal(TeamType.AreaGodFall1, TeamConfig.GetTeamType(12));
+            Assert.Equal(TeamType.AbyssEnemy, TeamConfig.GetTeamType(3));
+            Assert.Equal(new[] { 11, 12 }, category.GetConfigs(7).ConvertAll(c => c.Id));
+            Assert.Null(category.GetConfigs(8));
+            Assert.Equal(new[] { 21 }, category.GetConfigsByTheme(3001, false).ConvertAll(c => c.Id));
+            // The shared teams leave out a number without a row.
+            Assert.Equal(new[] { 12 }, category.GetConfig(11).MulitList.Select(c => c.Id));
+            Assert.False(category.GetConfig(12).IsMulti);
+            Assert.True(TeamConfig.IsMultiSkillMutex(TeamType.AreaGodFall1));
+            Assert.False(TeamConfig.EnableReinforcement(12));
+            Assert.True(TeamConfig.EnableReinforcement(1));
+        }
+
+        [Fact]
+        public void AHerosAwakeningsCountUpToItsAwakenLevel()
+        {
+            UnitAwakenHeroConfigCategory category = LoadConfigs().GetCategory<UnitAwakenHeroConfigCategory>("UnitAwakenHeroConfig");
+            Assert.True(category.HaveAwakenData(600));
+            Assert.False(category.HaveAwakenData(700));
+            Assert.Equal(2, category.GetCongfig(500, 2).Id);
+            Assert.Equal(3, category.GetNextCongfig(500, 2).Id);
+            Assert.Null(category.GetNextCongfig(500, 3));
+            Assert.Equal(1, category.GetJobConfig(500, 3).Id);
+            Assert.Null(category.GetJobConfig(500, 0));
+            Assert.Equal(new[] { 2 }, category.GetAwakenBuffs(500, 2).ConvertAll(c => c.Id));
+            // The main skill rises from awaken 2 at unit level 30; skill 2 from awaken 3.
+            Assert.True(category.AwakenMainSkill(500, 2, 30));
+            Assert.False(category.AwakenMainSkill(500, 2, 29));
+            Assert.False(category.AwakenChildSkill(500, 2, 2, 99));
+            Assert.True(category.AwakenChildSkill(500, 3, 2, 1));
+        }
     }
 }
