@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
@@ -7,10 +8,56 @@ namespace ETHotfix
 	{
 		public static ItemConfigCategory Instance;
 
+		private readonly Dictionary<ItemType, List<int>> m_TypeItems = new Dictionary<ItemType, List<int>>();
+
 		public override void EndInit()
 		{
 			base.EndInit();
+			m_TypeItems.Clear();
+			int[] keys = GetKeys();
+			System.Array.Sort(keys);
+			foreach (int id in keys)
+			{
+				ItemType type = dict[id].ItemType;
+				if (!m_TypeItems.TryGetValue(type, out var items))
+				{
+					m_TypeItems[type] = items = new List<int>();
+				}
+				items.Add(id);
+			}
 			Instance = this;
+		}
+
+		/// <summary>
+		/// The type of an item, None for an unknown id.
+		/// </summary>
+		public ItemType GetItemType(int id)
+		{
+			return Get(id)?.ItemType ?? ItemType.None;
+		}
+
+		/// <summary>
+		/// The quality of an item, 0 for an unknown id.
+		/// </summary>
+		public Quality GetItemQuality(int id)
+		{
+			return (Quality)(Get(id)?.Quality ?? 0);
+		}
+
+		/// <summary>
+		/// The items of a type, in Id order (empty for none).
+		/// </summary>
+		public List<int> GetItemsByType(ItemType type)
+		{
+			return m_TypeItems.TryGetValue(type, out var items) ? new List<int>(items) : new List<int>();
+		}
+
+		/// <summary>
+		/// The items of a type and quality, in Id order.
+		/// </summary>
+		public List<int> GetItemsByQualityType(ItemType type, Quality quality)
+		{
+			return GetItemsByType(type).FindAll(id => dict[id].Quality == (int)quality);
 		}
 	}
 }
