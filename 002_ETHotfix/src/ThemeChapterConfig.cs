@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// The base of the theme chapter tables: the chapters of a theme by their number.
+	/// </summary>
+	public class ThemeChapterConfigCategory : ACategory<ThemeChapterConfig>
+	{
+		private readonly Dictionary<int, ThemeChapterConfig> m_NoConfigs = new Dictionary<int, ThemeChapterConfig>();
+
+		public override void EndInit()
+		{
+			base.EndInit();
+			m_NoConfigs.Clear();
+			foreach (ThemeChapterConfig config in dict.Values)
+			{
+				m_NoConfigs[config.No] = config;
+			}
+		}
+
+		/// <summary>
+		/// The chapter of the number, or null.
+		/// </summary>
+		public ThemeChapterConfig GetConfig(int no)
+		{
+			return m_NoConfigs.TryGetValue(no, out var config) ? config : null;
+		}
+	}
+
+	/// <summary>
+	/// One chapter of a theme: its number, the battle chapter and level it plays, and whether it
+	/// can be played again.
+	/// </summary>
+	public class ThemeChapterConfig : IConfig
+	{
+		protected int m_No;
+		protected int m_Chapter;
+		protected int m_Level;
+		protected bool m_Repeat;
+
+		public int No { get { Initialize(); return m_No; } protected set { m_No = value; } }
+		public int Chapter { get { Initialize(); return m_Chapter; } protected set { m_Chapter = value; } }
+		public int Level { get { Initialize(); return m_Level; } protected set { m_Level = value; } }
+		public bool Repeat { get { Initialize(); return m_Repeat; } protected set { m_Repeat = value; } }
+
+		public override bool Initialize()
+		{
+			if (m_Initialized)
+				return false;
+			No = QueryInt("No");
+			Chapter = QueryInt("Chapter");
+			Level = QueryInt("Level");
+			Repeat = QueryBoolean("Repeat");
+			return base.Initialize();
+		}
+	}
+}
