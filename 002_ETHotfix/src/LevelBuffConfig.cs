@@ -15,27 +15,25 @@ namespace ETHotfix
 	}
 
 	/// <summary>
-	/// The difficulty buffs of a level (by the level's id): each buff id with its value in hundredths, unless Disable.
+	/// The difficulty buffs of a level: each Buff (a LevelBuffType) with its Value in hundredths.
 	/// </summary>
 	public class LevelBuffConfig : IConfig
 	{
-		protected int[] m_Buff;
-		protected int[] m_Value;
 		protected bool m_Disable;
+		protected int[] m_Buff;
+		protected float[] m_Value;
 
-		public int[] Buff { get { Initialize(); return m_Buff; } protected set { m_Buff = value; } }
-		public int[] Value { get { Initialize(); return m_Value; } protected set { m_Value = value; } }
 		public bool Disable { get { Initialize(); return m_Disable; } protected set { m_Disable = value; } }
+		public int[] Buff { get { Initialize(); return m_Buff; } protected set { m_Buff = value; } }
+		public float[] Value { get { Initialize(); return m_Value; } protected set { m_Value = value; } }
 
 		public override bool Initialize()
 		{
-			if (this.m_Initialized)
-			{
+			if (m_Initialized)
 				return false;
-			}
-			this.Buff = this.QueryIntArrayS("Buff");
-			this.Value = this.QueryIntArrayS("Value");
-			this.Disable = this.QueryBoolean("Disable");
+			Disable = QueryBoolean("Disable");
+			Buff = QueryIntArrayS("Buff");
+			Value = QueryFloatArrayS("Value");
 			return base.Initialize();
 		}
 	}
