@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace ETModel
 {
@@ -39,6 +40,11 @@ namespace ETModel
 
         public int Title => this.Figure.Title;
 
+        /// <summary>
+        /// VIP等级 (the charge level, RoleExtension.SetVipLevel).
+        /// </summary>
+        public int VipLevel => this.Charge.Level;
+
         public AbyssInfo AbyssInfo { get; private set; }
 
         public CampWarInfo CampWarInfo { get; private set; }
@@ -64,11 +70,6 @@ namespace ETModel
         public WeeklyData Weekly { get; private set; }
 
         public ChargeData Charge { get; private set; }
-
-        /// <summary>
-        /// The team power changed since the last result (RoleTeam), sent with the next one and then cleared.
-        /// </summary>
-        public long DirtyPower;
 
         /// <summary>
         /// What the role got in the action now running, sent with its result.
@@ -110,7 +111,14 @@ namespace ETModel
 
         public EngramForgeInfo EngramForgeInfo { get; private set; }
 
+        public PlayerProfile Profile { get; private set; }
+
         public UnitContainer UnitContainer { get; private set; }
+
+        /// <summary>
+        /// The heroes worked out for battle, kept while the role is loaded (not saved).
+        /// </summary>
+        public CacheUnits CacheUnits { get; private set; }
 
         public EquipContainer Equips { get; private set; }
 
@@ -119,6 +127,22 @@ namespace ETModel
         public RelicContainer Relics { get; private set; }
 
         public HookBattleContainer HookBattles { get; private set; }
+
+        public HolyItemContainer HolyItems { get; private set; }
+
+        public ThroneContainer Thrones { get; private set; }
+
+        public HeroSpiritContainer HeroSpiritContainer { get; private set; }
+
+        public TeamPresetContainer TeamPresets { get; private set; }
+
+        public ProfitData ProfitData { get; private set; }
+
+        public RecordInfo Record { get; private set; }
+
+        public DailyRecordInfo DailyRecord { get; private set; }
+
+        public WeeklyRecordInfo WeeklyRecord { get; private set; }
 
         public Role(Player player, DData data) : base(player.Guid)
         {
@@ -156,11 +180,21 @@ namespace ETModel
             this.Figure = this.AddDObject(new FigureInfo(this, data));
             this.SerProfile = this.AddDObject(new SerProfileInfo(this, data));
             this.EngramForgeInfo = this.AddDObject(new EngramForgeInfo(this, data));
+            this.Profile = this.AddDObject(new PlayerProfile(this, data));
             this.UnitContainer = this.AddDContainer(new UnitContainer(this, data));
+            this.CacheUnits = new CacheUnits(this);
             this.Equips = this.AddDContainer(new EquipContainer(this, data));
             this.HeroEquips = this.AddDContainer(new HeroEquipContainer(this, data));
             this.Relics = this.AddDContainer(new RelicContainer(this, data));
             this.HookBattles = this.AddDContainer(new HookBattleContainer(this, data));
+            this.HolyItems = this.AddDContainer(new HolyItemContainer(this, data));
+            this.Thrones = this.AddDContainer(new ThroneContainer(this, data));
+            this.HeroSpiritContainer = this.AddDContainer(new HeroSpiritContainer(this, data));
+            this.TeamPresets = this.AddDContainer(new TeamPresetContainer(this, data));
+            this.ProfitData = this.AddDObject(new ProfitData(this, data));
+            this.Record = this.AddDObject(new RecordInfo(this, data));
+            this.DailyRecord = this.AddDObject(new DailyRecordInfo(this, data));
+            this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
         }
 
         public void Update()
@@ -171,6 +205,66 @@ namespace ETModel
         public void AddExtraMessage(int type, params object[] args)
         {
             this.Player.AddExtraMessage(type, args);
+        }
+
+        /// <summary>
+        /// The key the role's data is saved under in redis, with each object's DataKey after it.
+        /// </summary>
+        public string DomainKey => this.Guid;
+
+        /// <summary>
+        /// When the role last chatted, in seconds.
+        /// </summary>
+        public int LastChatTime { get; set; }
+
+        /// <summary>
+        /// The power sent with the result of the action now running (its "_power"), once.
+        /// </summary>
+        public long DirtyPower { get; set; }
+
+        public long BuildIID()
+        {
+            return IdGenerater.GenerateId();
+        }
+
+        public string BuildGUID()
+        {
+            return RadixHelper.UID(this.BuildIID());
+        }
+
+        private readonly HashSet<int> actionDirties = new HashSet<int>();
+
+        public void SetActionDirty(int flag)
+        {
+            this.actionDirties.Add(flag);
+        }
+
+        public void SetActionDirty(Notice flag)
+        {
+            this.SetActionDirty((int)flag);
+        }
+
+        /// <summary>
+        /// Whether the flag was set since it was last checked; checking clears it.
+        /// </summary>
+        public bool CheckActionDirty(int flag)
+        {
+            return this.actionDirties.Remove(flag);
+        }
+
+        public bool CheckActionDirty(Notice flag)
+        {
+            return this.CheckActionDirty((int)flag);
+        }
+
+        public void SendMessage(ushort opcode, DData data)
+        {
+            this.Player.SendMessage(opcode, data);
+        }
+
+        public void LogError(string message)
+        {
+            this.Player.LogError(message);
         }
     }
 }

@@ -6,11 +6,11 @@ namespace ETModel
     /// <summary>
     /// 任务管理器: shared loading by key. Wait asks the loader for the keys nobody is waiting on
     /// yet and completes when SetResult names them (loaded or not); every waiter of a key shares
-    /// one load.
+    /// one load. A null key has nothing to wait for.
     /// </summary>
     public class ShareTask
     {
-        private readonly Action<List<string>> loader;
+        private Action<List<string>> loader;
         private readonly Dictionary<string, ETTask> waiting = new Dictionary<string, ETTask>();
 
         private ShareTask(Action<List<string>> loader)
@@ -21,6 +21,14 @@ namespace ETModel
         public static ShareTask Create(Action<List<string>> loader = null)
         {
             return new ShareTask(loader);
+        }
+
+        /// <summary>
+        /// Later loads go to this loader (the code reloaded); the loads under way end as before.
+        /// </summary>
+        public void Rebind(Action<List<string>> loader)
+        {
+            this.loader = loader;
         }
 
         public ETTask Wait(string guid)
@@ -34,6 +42,11 @@ namespace ETModel
             List<string> news = null;
             foreach (string guid in guids)
             {
+                if (guid == null)
+                {
+                    continue;
+                }
+
                 if (!this.waiting.TryGetValue(guid, out ETTask task))
                 {
                     task = ETTask.Create();
@@ -63,7 +76,7 @@ namespace ETModel
         {
             foreach (string guid in guids)
             {
-                if (this.waiting.Remove(guid, out ETTask task))
+                if (guid != null && this.waiting.Remove(guid, out ETTask task))
                 {
                     task.SetResult();
                 }

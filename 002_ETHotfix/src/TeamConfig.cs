@@ -15,8 +15,8 @@ namespace ETHotfix
 	}
 
 	/// <summary>
-	/// A preset enemy team: its castle unit and level, and its heroes (Other's SlotInfos, one data
-	/// per slot). The static members map a role's team number to its TeamType and back.
+	/// One preset team of a level (its castle, level and slots in Other), and the rules of a
+	/// role's team by its number, read from RoleTeamConfig.
 	/// </summary>
 	public class TeamConfig : IConfig
 	{
@@ -26,41 +26,58 @@ namespace ETHotfix
 
 		public int Castle { get { Initialize(); return m_Castle; } protected set { m_Castle = value; } }
 		public int Level { get { Initialize(); return m_Level; } protected set { m_Level = value; } }
+		// 其他参数（SlotInfos：各槽位的单位）
 		public DData Other { get { Initialize(); return m_Other; } protected set { m_Other = value; } }
 
-		public override bool Initialize()
-		{
-			if (this.m_Initialized)
-			{
-				return false;
-			}
-			this.Castle = this.QueryInt("Castle");
-			this.Level = this.QueryInt("Level");
-			this.Other = this.QueryDataS("Other");
-			return base.Initialize();
-		}
-
-		// A team's number is its TeamType's number: a guess, nothing in the code shows another mapping.
+		/// <summary>
+		/// The team type of a role's team number; a number without a RoleTeamConfig row is taken
+		/// as the type itself (a guess).
+		/// </summary>
 		public static TeamType GetTeamType(int teamNo)
 		{
-			return (TeamType)teamNo;
+			RoleTeamConfig config = RoleTeamConfigCategory.Instance?.GetConfig(teamNo);
+			return config != null ? config.TeamType : (TeamType)teamNo;
 		}
 
+		/// <summary>
+		/// The team number of a team type: its first RoleTeamConfig row, else the type's own number
+		/// (a guess, as in GetTeamType).
+		/// </summary>
 		public static int GetTeam(TeamType teamType)
 		{
-			return (int)teamType;
-		}
-
-		// Only the main team takes reinforcements: a guess.
-		public static bool EnableReinforcement(int teamNo)
-		{
-			return GetTeamType(teamNo) == TeamType.Main;
+			return RoleTeamConfigCategory.Instance?.GetConfig(teamType)?.Id ?? (int)teamType;
 		}
 
 		// No battle caps the castle's shape skills below their number: a guess.
 		public static int GetMaxShapeSkillCount(TeamType teamType, BattleType battleType)
 		{
 			return int.MaxValue;
+		}
+
+		/// <summary>
+		/// Whether the skills of the teams of this type exclude each other.
+		/// </summary>
+		public static bool IsMultiSkillMutex(TeamType teamType)
+		{
+			return RoleTeamConfigCategory.Instance?.GetConfig(teamType)?.SkillMutex ?? false;
+		}
+
+		/// <summary>
+		/// Whether the team may take reinforcements (its RoleTeamConfig is not NoAssist).
+		/// </summary>
+		public static bool EnableReinforcement(int teamNo)
+		{
+			return !(RoleTeamConfigCategory.Instance?.GetConfig(teamNo)?.NoAssist ?? false);
+		}
+
+		public override bool Initialize()
+		{
+			if (m_Initialized)
+				return false;
+			Castle = QueryInt("Castle");
+			Level = QueryInt("Level");
+			Other = QueryDataS("Other");
+			return base.Initialize();
 		}
 	}
 }
