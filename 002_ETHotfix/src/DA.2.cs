@@ -12,17 +12,17 @@ namespace ETHotfix
 
         public static void Awake(DataPlatformComponent self)
         {
-            // The client exists only with data acquisition on and a platform URL set.
-            string url = App.Options.Settings.DataAcquisitionUrl;
-            if (App.EnableDataAcquisition && !string.IsNullOrEmpty(url))
-            {
-                self.DA = new DataPlatformClient(url);
-            }
             Load(self);
         }
 
         public static void Load(DataPlatformComponent self)
         {
+            // The client exists only with data acquisition on and a platform URL set.
+            string url = App.Options.Settings.DataAcquisitionUrl;
+            if (self.DA == null && App.EnableDataAcquisition && !string.IsNullOrEmpty(url))
+            {
+                self.DA = new DataPlatformClient(url);
+            }
             // The scanner is made again so that it runs the reloaded Scan.
             self.Scanner?.Dispose();
             self.Scanner = self.DA == null ? null : Scanner.Create(ScanInterval, self.Scan);
