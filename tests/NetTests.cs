@@ -294,5 +294,30 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        /// <summary>
+        /// The admin's cluster reload reads the settings file again: a changed open time and a new
+        /// login server (which then serves the game server's dist) are picked up.
+        /// </summary>
+        [Fact]
+        public void ReloadPicksUpAChangedSettingsFile()
+        {
+            string settings = Path.GetTempFileName();
+            string game = @"{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 3, ""OpenTime"": OPEN, ""InnerAddress"": ""127.0.0.1:1"" }";
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {game.Replace("OPEN", "100")} ] }}");
+            Start("--appId", "1", "--appType", "Game");
+            ServerConfigComponent config = Game.Scene.AddSingleton<ServerConfigComponent>();
+            config.Load(settings);
+            Assert.Equal(100, ETModel.App.OpenTime);
+            Assert.Null(ETModel.App.Config.LoginServer);
+
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {game.Replace("OPEN", "200")},
+                {{ ""AppId"": 2, ""AppType"": ""Login"", ""Dists"": [ 3 ], ""InnerAddress"": ""127.0.0.1:2"" }} ] }}");
+            config.Reload();
+            Assert.Equal(200, ETModel.App.OpenTime);
+            Assert.Equal(2, ETModel.App.Config.LoginServer.AppId);
+            Assert.Same(ETModel.App.Config, ETModel.App.Config.LoginServer.GetDist(3));
+            Game.Close();
+        }
     }
 }

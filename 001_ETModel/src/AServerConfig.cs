@@ -68,6 +68,14 @@ namespace ETModel
 
         public virtual ManagerServerConfig ManagerServer { get; protected set; }
 
+        public virtual LoginServerConfig LoginServer { get; protected set; }
+
+        public virtual ChargeServerConfig ChargeServer { get; protected set; }
+
+        public virtual AccountServerConfig AccountServer { get; protected set; }
+
+        public virtual CenterServerConfig CenterServer { get; protected set; }
+
         public void Initialize(JObject entry)
         {
             this.Entry = entry;
@@ -106,6 +114,10 @@ namespace ETModel
             this.DistServer = this.GetCategory<DistServerConfigCategory>().Select(this.Id);
             this.BattleServer = this.GetCategory<BattleServerConfigCategory>().Select(this.Id);
             this.ManagerServer = this.GetCategory<ManagerServerConfigCategory>().Default;
+            this.LoginServer = this.GetCategory<LoginServerConfigCategory>().Find(this);
+            this.ChargeServer = this.GetCategory<ChargeServerConfigCategory>().Select(this.Id);
+            this.AccountServer = this.GetCategory<AccountServerConfigCategory>().Default;
+            this.CenterServer = this.GetCategory<CenterServerConfigCategory>().Default;
         }
 
         public virtual void Validate()

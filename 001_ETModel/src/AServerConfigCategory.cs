@@ -76,5 +76,13 @@ namespace ETModel
 
             return this.Get(id) ?? this.m_Values[(id & int.MaxValue) % this.m_Values.Count];
         }
+
+        /// <summary>
+        /// A server of this role picked at random; null when the role has none.
+        /// </summary>
+        public T Select(RandomX random)
+        {
+            return this.m_Values.Count == 0 ? null : this.m_Values[random.Next(this.m_Values.Count)];
+        }
     }
 }

@@ -62,6 +62,40 @@ namespace ETModel
         public static string DistIdStr => DistId.ToString();
 
         /// <summary>
+        /// The time this server's dist opened (its game config's OpenTime), 0 when it runs none.
+        /// </summary>
+        public static long OpenTime => GameServerConfig?.OpenTime ?? 0;
+
+        /// <summary>
+        /// The start of the day the dist opened.
+        /// </summary>
+        public static long OpenDayTime => DateMgr.Game.GetDayStartTime(OpenTime);
+
+        /// <summary>
+        /// The day of the dist counted from its open day, which is day 1 (callers treat ServerDay 1
+        /// as the first day; the count from 1 is guessed from that).
+        /// </summary>
+        public static int GetOpenDays()
+        {
+            return DateMgr.Game.GetLocalDay() - DateMgr.Game.GetLocalDay(OpenTime) + 1;
+        }
+
+        /// <summary>
+        /// How many accounts a dist registers when its own limit is unset, as the text the login
+        /// check script takes (the settings' MaxRegister).
+        /// </summary>
+        public static string MaxRegisterText => Options.Settings.MaxRegister.ToString();
+
+        /// <summary>
+        /// A text the client shows in its language, as Mail.Localize builds it; also the string's
+        /// extension ("key".ToLocalize(args)).
+        /// </summary>
+        public static string ToLocalize(this string key, params object[] args)
+        {
+            return Mail.Localize(key, args);
+        }
+
+        /// <summary>
         /// The redis this server uses, by role name.
         /// </summary>
         public static Dictionary<string, RedisConfig> Redis => Config.Redis;

@@ -126,6 +126,14 @@ namespace ETModel
             }
         }
 
+        /// <summary>
+        /// The connection to its Cross redis (shared with an equal config's).
+        /// </summary>
+        public RedisProxyComponent GetRedisConnection()
+        {
+            return ETModel.Redis.GetConnection(this.Redis[RedisConst.DB_TYPE_CROSS]);
+        }
+
         public GameServerConfig GetDist(int distId)
         {
             this.Servers.TryGetValue(distId, out GameServerConfig config);

@@ -74,6 +74,19 @@ namespace ETModel
         /// </summary>
         public long OpenTime { get; private set; }
 
+        /// <summary>
+        /// Whether its dist is in a merge now: its cross server's merge time is set and not yet
+        /// reached (as Api.Zone.IsMerging reads it for a version).
+        /// </summary>
+        public bool IsMerging
+        {
+            get
+            {
+                long time = this.CrossServer?.MergedTime ?? 0;
+                return time > 0 && DateMgr.Game.Now < time;
+            }
+        }
+
         protected override void OnInitialized()
         {
             this.DistId = (int?) this.Entry["DistId"] ?? this.Id;

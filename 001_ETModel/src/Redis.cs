@@ -28,18 +28,26 @@ namespace ETModel
         /// </summary>
         public static void Register(string type, RedisConfig config)
         {
-            if (!s_Proxies.TryGetValue(config, out RedisProxyComponent proxy))
-            {
-                proxy = ComponentFactory.Create<RedisProxyComponent, RedisConfig>(config);
-                s_Proxies.Add(config, proxy);
-            }
-            s_Connections[type] = proxy;
+            s_Connections[type] = GetConnection(config);
 
             foreach (Type scriptType in Game.EventSystem.GetTypes(typeof (RedisLuaAttribute)))
             {
                 ARedisLua script = (ARedisLua) Activator.CreateInstance(scriptType);
                 s_Scripts[script.Name] = script;
             }
+        }
+
+        /// <summary>
+        /// The connection of the config (another server's redis), made on first use.
+        /// </summary>
+        public static RedisProxyComponent GetConnection(RedisConfig config)
+        {
+            if (!s_Proxies.TryGetValue(config, out RedisProxyComponent proxy))
+            {
+                proxy = ComponentFactory.Create<RedisProxyComponent, RedisConfig>(config);
+                s_Proxies.Add(config, proxy);
+            }
+            return proxy;
         }
 
         public static RedisProxyComponent GetConnection(string type)

@@ -24,6 +24,47 @@ namespace ETModel
             }
         }
 
+        /// <summary>
+        /// Whether the member was new; false when the connection fails (logged).
+        /// </summary>
+        public async ETTask<bool> SafeAddItemToSetAsync(string setId, string value)
+        {
+            try
+            {
+                return await this.db.SetAddAsync(setId, value);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis sadd {setId}: {e.Message}");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// How many members were new; -1 when the connection fails (logged).
+        /// </summary>
+        public async ETTask<long> SafeAddRangeToSetAsync(string setId, List<string> values)
+        {
+            try
+            {
+                return await this.db.SetAddAsync(setId, values.Select(v => (RedisValue) v).ToArray());
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis sadd {setId}: {e.Message}");
+                return -1;
+            }
+        }
+
+        /// <summary>
+        /// The members of the set (empty when there is none).
+        /// </summary>
+        public async ETTask<HashSet<string>> GetAllItemsFromSetAsync(string setId)
+        {
+            RedisValue[] values = await this.db.SetMembersAsync(setId);
+            return new HashSet<string>(values.Select(v => (string) v));
+        }
+
         public ETTask<long> SafeAddRangeToSortedSetAsync(string setId, IDictionary<string, long> scores)
         {
             return this.SafeAddRangeToSortedSetAsync(setId, scores.Select(kv => new SortedSetEntry(kv.Key, kv.Value)).ToArray());

@@ -94,6 +94,69 @@ namespace ETModel
         /// <summary>
         /// Every field of the hash with its text (empty when there is no hash).
         /// </summary>
+        /// <summary>
+        /// As SetHashAsync, but a failing connection is logged instead of thrown.
+        /// </summary>
+        public async ETTask SafeSetHashAsync(string hashId, string key, string value)
+        {
+            try
+            {
+                await this.SetHashAsync(hashId, key, value);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis set {hashId} {key}: {e.Message}");
+            }
+        }
+
+        public async ETTask SetMultiHashAsync(string hashId, Dictionary<string, string> values)
+        {
+            await this.db.HashSetAsync(hashId, values.Select(kv => new HashEntry(kv.Key, kv.Value)).ToArray());
+        }
+
+        /// <summary>
+        /// As SetMultiHashAsync, but a failing connection is logged instead of thrown.
+        /// </summary>
+        public async ETTask SafeSetMultiHashAsync(string hashId, Dictionary<string, string> values)
+        {
+            try
+            {
+                await this.SetMultiHashAsync(hashId, values);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis set {hashId}: {e.Message}");
+            }
+        }
+
+        public async ETTask<bool> ContainsHashEntryAsync(string hashId, string key)
+        {
+            return await this.db.HashExistsAsync(hashId, key);
+        }
+
+        /// <summary>
+        /// The text of the key, null when there is none.
+        /// </summary>
+        public async ETTask<string> GetValueAsync(string key)
+        {
+            return await this.db.StringGetAsync(key);
+        }
+
+        /// <summary>
+        /// Sets the key's text; a failing connection is logged instead of thrown.
+        /// </summary>
+        public async ETTask SafeSetValueAsync(string key, string value)
+        {
+            try
+            {
+                await this.db.StringSetAsync(key, value);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis set {key}: {e.Message}");
+            }
+        }
+
         public async ETTask<Dictionary<string, string>> GetHashAllAsync(string hashId)
         {
             HashEntry[] entries = await this.db.HashGetAllAsync(hashId);
@@ -213,6 +276,14 @@ namespace ETModel
             {
                 Log.Error($"redis save {key}: {e.Message}");
             }
+        }
+
+        /// <summary>
+        /// Writes the bag's fields into the hash, keeping the others: the same as SafeSaveDDataAsync.
+        /// </summary>
+        public ETTask SafeUpdateDDataAsync(string key, DData data)
+        {
+            return this.SafeSaveDDataAsync(key, data);
         }
     }
 }

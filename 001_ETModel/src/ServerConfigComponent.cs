@@ -77,6 +77,19 @@ namespace ETModel
             this.Services = new PlayServiceCategory(settings["Services"]?.Select(entry => new DData(entry.ToString())).ToArray());
         }
 
+        /// <summary>
+        /// Reads the settings file again: its servers, redis, services and switches replace the
+        /// ones read before.
+        /// </summary>
+        public void Reload()
+        {
+            this.categories.Clear();
+            this.servers.Clear();
+            this.redis.Clear();
+            this.redisAppIds.Clear();
+            this.Load(this.File);
+        }
+
         public T GetCategory<T>() where T : class
         {
             this.categories.TryGetValue(typeof (T), out IServerConfigCategory category);

@@ -117,6 +117,14 @@ namespace ETModel
             call.SetException(new RpcException(ErrorCode.ERR_RpcTimeout, $"{request.GetType().Name} to {this.RemoteAddress} got no response"));
         }
 
+        /// <summary>
+        /// Closes the connection: the session is disposed.
+        /// </summary>
+        public void Close()
+        {
+            this.Dispose();
+        }
+
         public override void Dispose()
         {
             if (this.IsDisposed)

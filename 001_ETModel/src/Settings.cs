@@ -44,6 +44,12 @@ namespace ETModel
 
         public bool DisableRegister { get; set; }
 
+        /// <summary>
+        /// How many accounts a dist registers when the dist sets no limit of its own (the key is
+        /// guessed; unset: no limit).
+        /// </summary>
+        public int MaxRegister { get; set; } = int.MaxValue;
+
         public bool EnableCharge { get; set; }
 
         public bool EnableChargeRecord { get; set; }

@@ -97,6 +97,7 @@ namespace ETHotfix
 		/// Exports the top hundred rankings of a server.
 		/// </summary>
 		ExportRoleAnalysisRankTop = 62,      // 导出区服百强排名数据
+		QueryFightCamp = 63,                 // 查询角色阵营 (the number is guessed: the next one)
 	}
 
 	#endregion

@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ETModel
+{
+    /// <summary>
+    /// The login servers; each serves the game servers of the dists its entry lists (all of them
+    /// when it lists none).
+    /// </summary>
+    public class LoginServerConfigCategory : AServerConfigCategory<LoginServerConfig>
+    {
+        public static LoginServerConfigCategory Instance;
+
+        public override AppType AppType => AppType.Login;
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            Instance = this;
+        }
+
+        /// <summary>
+        /// The login server of the game server's dist; for any other server the first one.
+        /// </summary>
+        public LoginServerConfig Find(AServerConfig config)
+        {
+            if (config is GameServerConfig game)
+            {
+                return this.m_Values.FirstOrDefault(login => login.Serves(game.DistId));
+            }
+
+            return this.Default;
+        }
+    }
+
+    public class LoginServerConfig : AServerConfig
+    {
+        /// <summary>
+        /// The game servers it serves, by dist id as text.
+        /// </summary>
+        public readonly Dictionary<string, GameServerConfig> Servers2 = new Dictionary<string, GameServerConfig>();
+
+        private int[] dists;
+
+        public override LoginServerConfig LoginServer => this;
+
+        protected override void OnInitialized()
+        {
+            this.dists = this.Entry["Dists"]?.ToObject<int[]>();
+        }
+
+        public bool Serves(int distId)
+        {
+            return this.dists == null || this.dists.Contains(distId);
+        }
+
+        public override void Bind()
+        {
+            base.Bind();
+            foreach (GameServerConfig game in GameServerConfigCategory.Instance.Values)
+            {
+                if (this.Serves(game.DistId))
+                {
+                    this.Servers2.Add(game.DistIdStr, game);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The game server of the dist among those it serves, or null.
+        /// </summary>
+        public GameServerConfig GetDist(int distId)
+        {
+            this.Servers2.TryGetValue(distId.ToString(), out GameServerConfig config);
+            return config;
+        }
+
+        /// <summary>
+        /// The game servers of the dists (ids as text) among those it serves.
+        /// </summary>
+        public IEnumerable<GameServerConfig> EnumerateDists(IEnumerable<string> dists)
+        {
+            foreach (string dist in dists)
+            {
+                if (this.Servers2.TryGetValue(dist, out GameServerConfig config))
+                {
+                    yield return config;
+                }
+            }
+        }
+    }
+}
