@@ -56,6 +56,27 @@ namespace ETModel
             }
         }
 
+        public async ETTask<bool> RemoveItemFromSetAsync(string setId, string value)
+        {
+            return await this.db.SetRemoveAsync(setId, value);
+        }
+
+        /// <summary>
+        /// As RemoveItemFromSetAsync, but a failing connection is logged and gives false.
+        /// </summary>
+        public async ETTask<bool> SafeRemoveItemFromSetAsync(string setId, string value)
+        {
+            try
+            {
+                return await this.RemoveItemFromSetAsync(setId, value);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis srem {setId}: {e.Message}");
+                return false;
+            }
+        }
+
         /// <summary>
         /// The members of the set (empty when there is none).
         /// </summary>
@@ -123,6 +144,22 @@ namespace ETModel
         public async ETTask<bool> RemoveKeyAsync(string key)
         {
             return await this.db.KeyDeleteAsync(key);
+        }
+
+        /// <summary>
+        /// As RemoveKeyAsync, but a failing connection is logged and gives false.
+        /// </summary>
+        public async ETTask<bool> SafeRemoveKeyAsync(string key)
+        {
+            try
+            {
+                return await this.RemoveKeyAsync(key);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis del {key}: {e.Message}");
+                return false;
+            }
         }
 
         /// <summary>

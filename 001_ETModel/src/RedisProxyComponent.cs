@@ -75,6 +75,22 @@ namespace ETModel
             return (string) await this.EvalAsync(name, keys, args);
         }
 
+        /// <summary>
+        /// As EvalAsStringAsync, but a failing script or connection is logged and gives null.
+        /// </summary>
+        public async ETTask<string> SafeEvalAsStringAsync(string name, string[] keys, string[] args = null)
+        {
+            try
+            {
+                return await this.EvalAsStringAsync(name, keys, args);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis {name}: {e.Message}");
+                return null;
+            }
+        }
+
         public async ETTask<List<string>> EvalAsListAsync(string name, string[] keys, string[] args = null)
         {
             RedisResult result = await this.EvalAsync(name, keys, args);
@@ -171,6 +187,49 @@ namespace ETModel
         public async ETTask RemoveMultiHashAsync(string hashId, string[] keys)
         {
             await this.db.HashDeleteAsync(hashId, keys.Select(k => (RedisValue) k).ToArray());
+        }
+
+        /// <summary>
+        /// The number of fields of the hash (0 when there is none).
+        /// </summary>
+        public async ETTask<long> GetHashCountAsync(string hashId)
+        {
+            return await this.db.HashLengthAsync(hashId);
+        }
+
+        /// <summary>
+        /// As RemoveMultiHashAsync, but a failing connection is logged instead of thrown.
+        /// </summary>
+        public async ETTask SafeRemoveMultiHashAsync(string hashId, List<string> keys)
+        {
+            try
+            {
+                await this.RemoveMultiHashAsync(hashId, keys.ToArray());
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis remove {hashId}: {e.Message}");
+            }
+        }
+
+        /// <summary>
+        /// Removes every key that matches the pattern (redis glob: '*', '?', '[...]').
+        /// </summary>
+        public async ETTask RemoveByRegexAsync(string pattern)
+        {
+            List<RedisKey> keys = new List<RedisKey>();
+            foreach (System.Net.EndPoint endPoint in this.connection.GetEndPoints())
+            {
+                await foreach (RedisKey key in this.connection.GetServer(endPoint).KeysAsync(this.Config.DbNo, pattern))
+                {
+                    keys.Add(key);
+                }
+            }
+
+            if (keys.Count > 0)
+            {
+                await this.db.KeyDeleteAsync(keys.ToArray());
+            }
         }
 
         /// <summary>
