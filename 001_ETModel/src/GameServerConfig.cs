@@ -95,6 +95,17 @@ namespace ETModel
         }
 
         /// <summary>
+        /// Whether this dist speaks for its zone at the version (a time): it is the main dist of
+        /// the cross server serving it then, or no cross server serves it (so what the zone does
+        /// once is done by one of its dists).
+        /// </summary>
+        public bool IsZoneFirst(long version)
+        {
+            CrossServerConfig cross = this.GetZoneServer(version);
+            return cross == null || cross.IsMainDist(this.DistId);
+        }
+
+        /// <summary>
         /// The cross servers that serve this dist.
         /// </summary>
         public List<CrossServerConfig> GetZoneServers()
