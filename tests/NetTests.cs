@@ -319,5 +319,42 @@ namespace Tests
             Assert.Same(ETModel.App.Config, ETModel.App.Config.LoginServer.GetDist(3));
             Game.Close();
         }
+
+        /// <summary>
+        /// Removing by pattern (a legion's boss ranks, "legion:boss:*") takes every matching key and
+        /// leaves the others.
+        /// </summary>
+        [Fact]
+        public void KeysMatchingThePatternAreRemovedAndTheOthersKept()
+        {
+            Start();
+            RedisProxyComponent redis = ComponentFactory.Create<RedisProxyComponent, RedisConfig>(new RedisConfig { Host = "127.0.0.1", Port = 6379, DbNo = 14 });
+            try
+            {
+                ETTask set = SetAll(redis, "L1:boss:1", "L1:boss:2", "L1:name");
+                UpdateUntil(() => set.IsCompleted);
+                ETTask remove = redis.RemoveByRegexAsync("L1:boss:*");
+                UpdateUntil(() => remove.IsCompleted);
+                ETTask<string> boss = redis.GetValueAsync("L1:boss:2"), name = redis.GetValueAsync("L1:name");
+                UpdateUntil(() => boss.IsCompleted && name.IsCompleted);
+                Assert.Null(boss.GetResult());
+                Assert.Equal("v", name.GetResult());
+            }
+            finally
+            {
+                ETTask clean = redis.RemoveKeysAsync(new[] { "L1:name" });
+                UpdateUntil(() => clean.IsCompleted);
+                redis.Dispose();
+                Game.Close();
+            }
+        }
+
+        private static async ETTask SetAll(RedisProxyComponent redis, params string[] keys)
+        {
+            foreach (string key in keys)
+            {
+                await redis.SafeSetValueAsync(key, "v");
+            }
+        }
     }
 }
