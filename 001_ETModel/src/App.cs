@@ -69,7 +69,7 @@ namespace ETModel
         /// <summary>
         /// The start of the day the dist opened.
         /// </summary>
-        public static long OpenDayTime => DateMgr.Game.GetDayStartTime(OpenTime);
+        public static int OpenDayTime => DateMgr.Game.GetDayStartTime(OpenTime);
 
         /// <summary>
         /// The day of the dist counted from its open day, which is day 1 (callers treat ServerDay 1
