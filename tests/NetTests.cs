@@ -294,5 +294,67 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        /// <summary>
+        /// The admin's cluster reload reads the settings file again: a changed open time and a new
+        /// login server (which then serves the game server's dist) are picked up.
+        /// </summary>
+        [Fact]
+        public void ReloadPicksUpAChangedSettingsFile()
+        {
+            string settings = Path.GetTempFileName();
+            string game = @"{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 3, ""OpenTime"": OPEN, ""InnerAddress"": ""127.0.0.1:1"" }";
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {game.Replace("OPEN", "100")} ] }}");
+            Start("--appId", "1", "--appType", "Game");
+            ServerConfigComponent config = Game.Scene.AddSingleton<ServerConfigComponent>();
+            config.Load(settings);
+            Assert.Equal(100, ETModel.App.OpenTime);
+            Assert.Null(ETModel.App.Config.LoginServer);
+
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {game.Replace("OPEN", "200")},
+                {{ ""AppId"": 2, ""AppType"": ""Login"", ""Dists"": [ 3 ], ""InnerAddress"": ""127.0.0.1:2"" }} ] }}");
+            config.Reload();
+            Assert.Equal(200, ETModel.App.OpenTime);
+            Assert.Equal(2, ETModel.App.Config.LoginServer.AppId);
+            Assert.Same(ETModel.App.Config, ETModel.App.Config.LoginServer.GetDist(3));
+            Game.Close();
+        }
+
+        /// <summary>
+        /// Removing by pattern (a legion's boss ranks, "legion:boss:*") takes every matching key and
+        /// leaves the others.
+        /// </summary>
+        [Fact]
+        public void KeysMatchingThePatternAreRemovedAndTheOthersKept()
+        {
+            Start();
+            RedisProxyComponent redis = ComponentFactory.Create<RedisProxyComponent, RedisConfig>(new RedisConfig { Host = "127.0.0.1", Port = 6379, DbNo = 14 });
+            try
+            {
+                ETTask set = SetAll(redis, "L1:boss:1", "L1:boss:2", "L1:name");
+                UpdateUntil(() => set.IsCompleted);
+                ETTask remove = redis.RemoveByRegexAsync("L1:boss:*");
+                UpdateUntil(() => remove.IsCompleted);
+                ETTask<string> boss = redis.GetValueAsync("L1:boss:2"), name = redis.GetValueAsync("L1:name");
+                UpdateUntil(() => boss.IsCompleted && name.IsCompleted);
+                Assert.Null(boss.GetResult());
+                Assert.Equal("v", name.GetResult());
+            }
+            finally
+            {
+                ETTask clean = redis.RemoveKeysAsync(new[] { "L1:name" });
+                UpdateUntil(() => clean.IsCompleted);
+                redis.Dispose();
+                Game.Close();
+            }
+        }
+
+        private static async ETTask SetAll(RedisProxyComponent redis, params string[] keys)
+        {
+            foreach (string key in keys)
+            {
+                await redis.SafeSetValueAsync(key, "v");
+            }
+        }
     }
 }

@@ -74,11 +74,35 @@ namespace ETModel
         /// </summary>
         public long OpenTime { get; private set; }
 
+        /// <summary>
+        /// Whether its dist is in a merge now: its cross server's merge time is set and not yet
+        /// reached (as Api.Zone.IsMerging reads it for a version).
+        /// </summary>
+        public bool IsMerging
+        {
+            get
+            {
+                long time = this.CrossServer?.MergedTime ?? 0;
+                return time > 0 && DateMgr.Game.Now < time;
+            }
+        }
+
         protected override void OnInitialized()
         {
             this.DistId = (int?) this.Entry["DistId"] ?? this.Id;
             this.Group = (int?) this.Entry["Group"] ?? 0;
             this.OpenTime = (long?) this.Entry["OpenTime"] ?? 0;
+        }
+
+        /// <summary>
+        /// Whether this dist speaks for its zone at the version (a time): it is the main dist of
+        /// the cross server serving it then, or no cross server serves it (so what the zone does
+        /// once is done by one of its dists).
+        /// </summary>
+        public bool IsZoneFirst(long version)
+        {
+            CrossServerConfig cross = this.GetZoneServer(version);
+            return cross == null || cross.IsMainDist(this.DistId);
         }
 
         /// <summary>

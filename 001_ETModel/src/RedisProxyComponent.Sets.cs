@@ -24,6 +24,68 @@ namespace ETModel
             }
         }
 
+        /// <summary>
+        /// Whether the member was new; false when the connection fails (logged).
+        /// </summary>
+        public async ETTask<bool> SafeAddItemToSetAsync(string setId, string value)
+        {
+            try
+            {
+                return await this.db.SetAddAsync(setId, value);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis sadd {setId}: {e.Message}");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// How many members were new; -1 when the connection fails (logged).
+        /// </summary>
+        public async ETTask<long> SafeAddRangeToSetAsync(string setId, List<string> values)
+        {
+            try
+            {
+                return await this.db.SetAddAsync(setId, values.Select(v => (RedisValue) v).ToArray());
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis sadd {setId}: {e.Message}");
+                return -1;
+            }
+        }
+
+        public async ETTask<bool> RemoveItemFromSetAsync(string setId, string value)
+        {
+            return await this.db.SetRemoveAsync(setId, value);
+        }
+
+        /// <summary>
+        /// As RemoveItemFromSetAsync, but a failing connection is logged and gives false.
+        /// </summary>
+        public async ETTask<bool> SafeRemoveItemFromSetAsync(string setId, string value)
+        {
+            try
+            {
+                return await this.RemoveItemFromSetAsync(setId, value);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis srem {setId}: {e.Message}");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The members of the set (empty when there is none).
+        /// </summary>
+        public async ETTask<HashSet<string>> GetAllItemsFromSetAsync(string setId)
+        {
+            RedisValue[] values = await this.db.SetMembersAsync(setId);
+            return new HashSet<string>(values.Select(v => (string) v));
+        }
+
         public ETTask<long> SafeAddRangeToSortedSetAsync(string setId, IDictionary<string, long> scores)
         {
             return this.SafeAddRangeToSortedSetAsync(setId, scores.Select(kv => new SortedSetEntry(kv.Key, kv.Value)).ToArray());
@@ -85,6 +147,22 @@ namespace ETModel
         }
 
         /// <summary>
+        /// As RemoveKeyAsync, but a failing connection is logged and gives false.
+        /// </summary>
+        public async ETTask<bool> SafeRemoveKeyAsync(string key)
+        {
+            try
+            {
+                return await this.RemoveKeyAsync(key);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis del {key}: {e.Message}");
+                return false;
+            }
+        }
+
+        /// <summary>
         /// The member's index from the highest score down, -1 when it is not in the set.
         /// </summary>
         public async ETTask<long> GetItemIndexInSortedSetDescAsync(string setId, string value)
@@ -135,63 +213,6 @@ namespace ETModel
         public async ETTask<long> CopySortedSetAsync(string toSetId, string fromSetId)
         {
             return await this.db.SortedSetCombineAndStoreAsync(SetOperation.Union, toSetId, new RedisKey[] { fromSetId });
-        }
-
-        public async ETTask<HashSet<string>> GetAllItemsFromSetAsync(string setId)
-        {
-            RedisValue[] values = await this.db.SetMembersAsync(setId);
-            return new HashSet<string>(values.Select(v => (string) v));
-        }
-
-        public async ETTask<bool> SafeAddItemToSetAsync(string setId, string item)
-        {
-            try
-            {
-                return await this.db.SetAddAsync(setId, item);
-            }
-            catch (RedisException e)
-            {
-                Log.Error($"redis sadd {setId}: {e.Message}");
-                return false;
-            }
-        }
-
-        public async ETTask<bool> RemoveItemFromSetAsync(string setId, string item)
-        {
-            return await this.db.SetRemoveAsync(setId, item);
-        }
-
-        public async ETTask<bool> SafeRemoveItemFromSetAsync(string setId, string item)
-        {
-            try
-            {
-                return await this.RemoveItemFromSetAsync(setId, item);
-            }
-            catch (RedisException e)
-            {
-                Log.Error($"redis srem {setId}: {e.Message}");
-                return false;
-            }
-        }
-
-        /// <summary>
-        /// Removes every key of the db that matches the pattern (redis glob: "*", "?", "[...]").
-        /// </summary>
-        public async ETTask RemoveByRegexAsync(string pattern)
-        {
-            foreach (IServer server in this.connection.GetServers())
-            {
-                List<RedisKey> keys = new List<RedisKey>();
-                await foreach (RedisKey key in server.KeysAsync(this.Config.DbNo, pattern))
-                {
-                    keys.Add(key);
-                }
-
-                if (keys.Count > 0)
-                {
-                    await this.db.KeyDeleteAsync(keys.ToArray());
-                }
-            }
         }
 
         private static IDictionary<string, double> ToDictionary(SortedSetEntry[] entries)

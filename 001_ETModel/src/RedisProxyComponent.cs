@@ -75,6 +75,22 @@ namespace ETModel
             return (string) await this.EvalAsync(name, keys, args);
         }
 
+        /// <summary>
+        /// As EvalAsStringAsync, but a failing script or connection is logged and gives null.
+        /// </summary>
+        public async ETTask<string> SafeEvalAsStringAsync(string name, string[] keys, string[] args = null)
+        {
+            try
+            {
+                return await this.EvalAsStringAsync(name, keys, args);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis {name}: {e.Message}");
+                return null;
+            }
+        }
+
         public async ETTask<List<string>> EvalAsListAsync(string name, string[] keys, string[] args = null)
         {
             RedisResult result = await this.EvalAsync(name, keys, args);
@@ -94,6 +110,69 @@ namespace ETModel
         /// <summary>
         /// Every field of the hash with its text (empty when there is no hash).
         /// </summary>
+        /// <summary>
+        /// As SetHashAsync, but a failing connection is logged instead of thrown.
+        /// </summary>
+        public async ETTask SafeSetHashAsync(string hashId, string key, string value)
+        {
+            try
+            {
+                await this.SetHashAsync(hashId, key, value);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis set {hashId} {key}: {e.Message}");
+            }
+        }
+
+        public async ETTask SetMultiHashAsync(string hashId, Dictionary<string, string> values)
+        {
+            await this.db.HashSetAsync(hashId, values.Select(kv => new HashEntry(kv.Key, kv.Value)).ToArray());
+        }
+
+        /// <summary>
+        /// As SetMultiHashAsync, but a failing connection is logged instead of thrown.
+        /// </summary>
+        public async ETTask SafeSetMultiHashAsync(string hashId, Dictionary<string, string> values)
+        {
+            try
+            {
+                await this.SetMultiHashAsync(hashId, values);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis set {hashId}: {e.Message}");
+            }
+        }
+
+        public async ETTask<bool> ContainsHashEntryAsync(string hashId, string key)
+        {
+            return await this.db.HashExistsAsync(hashId, key);
+        }
+
+        /// <summary>
+        /// The text of the key, null when there is none.
+        /// </summary>
+        public async ETTask<string> GetValueAsync(string key)
+        {
+            return await this.db.StringGetAsync(key);
+        }
+
+        /// <summary>
+        /// Sets the key's text; a failing connection is logged instead of thrown.
+        /// </summary>
+        public async ETTask SafeSetValueAsync(string key, string value)
+        {
+            try
+            {
+                await this.db.StringSetAsync(key, value);
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis set {key}: {e.Message}");
+            }
+        }
+
         public async ETTask<Dictionary<string, string>> GetHashAllAsync(string hashId)
         {
             HashEntry[] entries = await this.db.HashGetAllAsync(hashId);
@@ -108,6 +187,49 @@ namespace ETModel
         public async ETTask RemoveMultiHashAsync(string hashId, string[] keys)
         {
             await this.db.HashDeleteAsync(hashId, keys.Select(k => (RedisValue) k).ToArray());
+        }
+
+        /// <summary>
+        /// The number of fields of the hash (0 when there is none).
+        /// </summary>
+        public async ETTask<long> GetHashCountAsync(string hashId)
+        {
+            return await this.db.HashLengthAsync(hashId);
+        }
+
+        /// <summary>
+        /// As RemoveMultiHashAsync, but a failing connection is logged instead of thrown.
+        /// </summary>
+        public async ETTask SafeRemoveMultiHashAsync(string hashId, List<string> keys)
+        {
+            try
+            {
+                await this.RemoveMultiHashAsync(hashId, keys.ToArray());
+            }
+            catch (RedisException e)
+            {
+                Log.Error($"redis remove {hashId}: {e.Message}");
+            }
+        }
+
+        /// <summary>
+        /// Removes every key that matches the pattern (redis glob: '*', '?', '[...]').
+        /// </summary>
+        public async ETTask RemoveByRegexAsync(string pattern)
+        {
+            List<RedisKey> keys = new List<RedisKey>();
+            foreach (System.Net.EndPoint endPoint in this.connection.GetEndPoints())
+            {
+                await foreach (RedisKey key in this.connection.GetServer(endPoint).KeysAsync(this.Config.DbNo, pattern))
+                {
+                    keys.Add(key);
+                }
+            }
+
+            if (keys.Count > 0)
+            {
+                await this.db.KeyDeleteAsync(keys.ToArray());
+            }
         }
 
         /// <summary>
@@ -213,6 +335,14 @@ namespace ETModel
             {
                 Log.Error($"redis save {key}: {e.Message}");
             }
+        }
+
+        /// <summary>
+        /// Writes the bag's fields into the hash, keeping the others: the same as SafeSaveDDataAsync.
+        /// </summary>
+        public ETTask SafeUpdateDDataAsync(string key, DData data)
+        {
+            return this.SafeSaveDDataAsync(key, data);
         }
     }
 }
