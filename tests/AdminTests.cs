@@ -454,6 +454,40 @@ namespace Tests
         /// client older than its type's version in the version file is refused, the same or a newer one
         /// passes, another type is held to the plain client version, and with no file any client passes.
         /// </summary>
+        /// <summary>
+        /// A client asks an HttpVersion server, as the start joins it, for its version over HTTP: it gets
+        /// its client type's version and package, and whether its app is older than the package.
+        /// </summary>
+        [Fact]
+        public void TheVersionServerAnswersAClientsVersionAndPackage()
+        {
+            string file = Path.Combine(ConfigHelper.ConfigPath, "Version.json");
+            Directory.CreateDirectory(ConfigHelper.ConfigPath);
+            File.WriteAllText(file, @"{ ""ClientVersion"": ""1.2.0"", ""Clients"": { ""2"": ""1.3.0"" }, ""Packages"": { ""2"": ""1.1"" } }");
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string address = $"http://127.0.0.1:{((IPEndPoint) probe.LocalEndpoint).Port}";
+            probe.Stop();
+            StartWithRedis("HttpVersion", address);
+            Game.Scene.AddSingleton<HttpComponent, string>(address);
+            Game.Scene.AddSingleton<VersionComponent>();
+            using HttpClient client = new HttpClient();
+            try
+            {
+                Task<HttpResponseMessage> task = Task.Run(() => client.PostAsync(address + "/Version/", new StringContent(@"{ ""client"": 2, ""appVersion"": ""1.0"" }")));
+                Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return task.IsCompleted; }, 10000));
+                DData reply = new DData(task.Result.Content.ReadAsStringAsync().Result);
+                Assert.Equal("1.3.0", reply.QueryString("version"));
+                Assert.Equal("1.1", reply.QueryString("package"));
+                Assert.True(reply.QueryBoolean("isPackage"));
+            }
+            finally
+            {
+                File.Delete(file);
+                Game.Close();
+            }
+        }
+
         [Fact]
         public void ALoginOlderThanItsClientTypesVersionIsRefused()
         {
