@@ -143,6 +143,36 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void LegionWarTeamsAndPointsAreKeptInTheZoneRedisAndPointsServedByHoldingLegion()
+        {
+            Start("Zone");
+            try
+            {
+                string legion = IdGenerater.GenerateId().UID(), other = IdGenerater.GenerateId().UID();
+                ZoneLegionWar war = RunGet(GameplayDomain.Create<ZoneLegionWar>());
+                war.Teams.Clear();
+                war.Points.Clear();
+                war.Teams.New(legion, new DData { { "name", "A" }, { "p1", 12 } });
+                ((LegionWarTeam) war.Teams.Query(legion)).AddScore(30, 500);
+                ((LegionWarPoint) war.Points.New("1", new DData())).Legion = legion;
+                ((LegionWarPoint) war.Points.New("2", new DData())).Legion = other;
+                ((LegionWarPoint) war.Points.New("3", new DData())).Legion = legion;
+                Run(war.SaveAsync());
+
+                var component = new ZoneLegionWarComponent { Data = RunGet(GameplayDomain.Create<ZoneLegionWar>()) };
+                LegionWarTeam team = component.GetTeam(legion);
+                Assert.Equal(("A", 12, 30), (team.Name, team.MemberCount, team.Score));
+                Assert.Equal(new[] { "1", "3" }, component.GetLegionPoints(legion).ConvertAll(p => p.Guid).OrderBy(g => g).ToArray());
+                Assert.Equal(other, component.GetPoint("2").Legion);
+                Assert.Null(component.GetTeam(other));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
         /// <summary>
         /// A board of the tests, on the Common redis; it opens the protected board calls.
         /// </summary>

@@ -58,6 +58,17 @@ namespace ETModel
             this.BargainInfo = this.AddDObject(new LegionBargainInfo(this, data));
         }
 
+        /// <summary>
+        /// What a copy of the legion on another server is built or refreshed from: the whole legion,
+        /// or only what changed since the last export (null when nothing changed).
+        /// </summary>
+        public DData ExportToReplica(bool incremental)
+        {
+            if (!incremental) return this.ExportToDbase();
+
+            return this.IsDirty ? this.ExportToUpdate() : null;
+        }
+
         public int MemberCount => this.Members.Count;
 
         public bool IsEmpty => this.Members.IsEmpty;
