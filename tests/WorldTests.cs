@@ -285,6 +285,36 @@ namespace Tests
         }
 
         [Fact]
+        public void ALegionJoinedAsMasterIsLedAndItsReplicaExportCarriesOnlyChanges()
+        {
+            Start("Game");
+            try
+            {
+                Legion legion = new Legion("lg" + IdGenerater.GenerateId(), new DData { { "p", new DData("name", "L") } }, false);
+                // A clean legion has nothing to send to its replicas, so no _update is attached.
+                Assert.Null(legion.ExportToReplica(true));
+                legion.Apply("a", new DData("dist", 2));
+                legion.Apply("a", null);
+                Assert.Equal(1, legion.ApplicantCount);
+                Assert.True(legion.IsApplicant("a"));
+                legion.Join("m", 5, new DData("dist", 3), Post.Master);
+                legion.Join("n", 6, null, Post.Normal);
+                Assert.Equal(("m", 5L, 3), (legion.GetLeader().Guid, legion.GetMember("m").JoinTime, legion.GetMember("m").Dist));
+                Assert.Equal(0, legion.GetPost("a"));
+
+                DData update = legion.ExportToReplica(true);
+                Assert.NotNull(update);
+                Assert.Null(legion.ExportToReplica(true));
+                LegionReplica replica = new LegionReplica(legion.Guid, legion.ExportToReplica(false));
+                Assert.Equal((2, true, "m"), (replica.MemberCount, replica.IsApplicant("a"), replica.GetLeader().Guid));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
         public void LegionMembersAreIndexedByHomeServerAndCrossLastsWhileOthersRemain()
         {
             Start("Game");

@@ -37,6 +37,8 @@ namespace ETModel
 
         public LegionBargainInfo BargainInfo { get; private set; }
 
+        public LegionApplicants Applicants { get; private set; }
+
         /// <summary>
         /// Every caller builds it unchanged (isDirty false): its objects start clean, and what
         /// changes after marks them.
@@ -56,6 +58,7 @@ namespace ETModel
             this.CupInfo = this.AddDObject(new LegionCupInfo(this, data));
             this.Daily = this.AddDObject(new LegionDailyData(this, data));
             this.BargainInfo = this.AddDObject(new LegionBargainInfo(this, data));
+            this.Applicants = this.AddDContainer(new LegionApplicants(this, data, false));
         }
 
         /// <summary>
@@ -67,6 +70,41 @@ namespace ETModel
             if (!incremental) return this.ExportToDbase();
 
             return this.IsDirty ? this.ExportToUpdate() : null;
+        }
+
+        public int Icon => this.Profile.Icon;
+
+        public int ApplicantCount => this.Applicants.Count;
+
+        public bool IsApplicant(string guid)
+        {
+            return this.Applicants.Contains(guid);
+        }
+
+        public void Apply(Role role)
+        {
+            this.Apply(role.Guid, null);
+        }
+
+        /// <summary>
+        /// A new application replaces the role's earlier one; the time is kept under "time" (key guessed).
+        /// </summary>
+        public void Apply(string guid, DData profile)
+        {
+            DData data = profile == null ? new DData() : new DData(profile);
+            data.Set("time", DateMgr.Game.Now);
+            this.Applicants.New(guid, data);
+        }
+
+        /// <summary>
+        /// The role becomes a member with the profile it sent, joined at the time given, in the post.
+        /// </summary>
+        public LegionMember Join(string guid, long time, DData profile, int post)
+        {
+            LegionMember member = (LegionMember) this.Members.New(guid, profile == null ? new DData() : new DData(profile));
+            member.JoinTime = time;
+            this.SetMemberPost(member, post);
+            return member;
         }
 
         public int MemberCount => this.Members.Count;

@@ -1,0 +1,20 @@
+namespace ETModel
+{
+    /// <summary>
+    /// The roles applying to join a guild, each under its guid with the profile it sent (if any)
+    /// and the time it applied; stored under data key "apply" (guessed).
+    /// </summary>
+    public class LegionApplicants : ILegionContainer
+    {
+        public override string DataKey { get { return "apply"; } }
+
+        public LegionApplicants(DDomain domain, DData db, bool isDirty = true, bool fromDomain = true) : base(domain, db, isDirty, fromDomain)
+        {
+        }
+
+        protected override DEntity DefaultCreateChildEntity(string index, bool isDirty, DData entityDB)
+        {
+            return new DEntity(this, index, entityDB, true);
+        }
+    }
+}
