@@ -3,12 +3,10 @@ using System.Collections.Generic;
 namespace ETModel
 {
     /// <summary>
-    /// A ranking board kept by the zone (cross server) for its dists.
+    /// A ranking board kept by the zone (cross server) for its dists; a board of its own type as well.
     /// </summary>
-    public interface IZoneRankHandler
+    public interface IZoneRankHandler : IRankHandler
     {
-        int Type { get; }
-
         ETTask<bool> TryInsertZoneAsync(int subType, string guid, long score, long rankDate, long joinTime);
         ETTask<bool> TryInsertZoneAsync(int subType, Dictionary<string, int> scores, long rankDate, long joinTime);
         ETTask<bool> TryInsertZoneAsync(int subType, Dictionary<string, long> scores, long rankDate, long joinTime);
@@ -26,8 +24,7 @@ namespace ETModel
         ETTask<IEnumerable<IRankEntry>> QueryZoneByScoreAsync(int subType, long from, long to, long rankDate, bool withMember);
         ETTask<IEnumerable<IRankEntry>> QueryZoneAroundAsync(int subType, string guid, int above, int below, long rankDate, bool withMember);
         ETTask<int> CopyToAsync(RedisProxyComponent redis, int subType, long rankDate);
+        ETTask<int> CopyToZoneAsync(int subType, long rankDate, IRankHandler toHandler, int toSubType, long toRankDate, int count);
         ETTask MergeAsync(CrossServerConfig source);
-        ETTask ResolveAsync(int subType, RankMember member);
-        ETTask ResolveAsync(int subType, RankMember[] members);
     }
 }
