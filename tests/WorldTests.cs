@@ -315,6 +315,29 @@ namespace Tests
         }
 
         [Fact]
+        public void LegionPostsArePermittedByRankAndActOnlyOnLowerPosts()
+        {
+            Start("Game");
+            try
+            {
+                Legion legion = new Legion("lg" + IdGenerater.GenerateId(), new DData(), false);
+                legion.Join("m", 1, null, Post.Master);
+                legion.Join("v", 1, null, Post.ViceMaster);
+                legion.Join("n", 1, null, Post.Normal);
+                Assert.True(legion.IsPermit("m", Privilege.AppointVice, Post.ViceMaster));
+                Assert.True(legion.IsPermit("v", Privilege.Kickout, Post.Normal));
+                Assert.False(legion.IsPermit("v", Privilege.Kickout, Post.ViceMaster));
+                Assert.False(legion.IsPermit("v", Privilege.Rename));
+                Assert.False(legion.IsPermit("n", Privilege.Join));
+                Assert.False(legion.IsPermit("outsider", Privilege.Notice));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
         public void LegionMembersAreIndexedByHomeServerAndCrossLastsWhileOthersRemain()
         {
             Start("Game");

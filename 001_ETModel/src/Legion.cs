@@ -107,6 +107,28 @@ namespace ETModel
             return member;
         }
 
+        /// <summary>
+        /// Whether the member (a Role or its guid) may do what the privilege names; acting on a
+        /// member (targetPost given) needs a higher post than the target's. The master may do all;
+        /// the vice master all but renaming, setting the icon and appointing vice masters (which
+        /// privileges the vice master has is guessed); other members nothing.
+        /// </summary>
+        public bool IsPermit(object role, Privilege privilege, int targetPost = 0)
+        {
+            int post = this.GetPost(role is Role r ? r.Guid : role as string);
+            if (targetPost != 0 && post <= targetPost) return false;
+
+            switch (post)
+            {
+                case Post.Master:
+                    return true;
+                case Post.ViceMaster:
+                    return privilege != Privilege.Rename && privilege != Privilege.SetIcon && privilege != Privilege.AppointVice;
+                default:
+                    return false;
+            }
+        }
+
         public int MemberCount => this.Members.Count;
 
         public bool IsEmpty => this.Members.IsEmpty;
