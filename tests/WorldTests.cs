@@ -143,6 +143,36 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void LegionWarTeamsAndPointsAreKeptInTheZoneRedisAndPointsServedByHoldingLegion()
+        {
+            Start("Zone");
+            try
+            {
+                string legion = IdGenerater.GenerateId().UID(), other = IdGenerater.GenerateId().UID();
+                ZoneLegionWar war = RunGet(GameplayDomain.Create<ZoneLegionWar>());
+                war.Teams.Clear();
+                war.Points.Clear();
+                war.Teams.New(legion, new DData { { "name", "A" }, { "p1", 12 } });
+                ((LegionWarTeam) war.Teams.Query(legion)).AddScore(30, 500);
+                ((LegionWarPoint) war.Points.New("1", new DData())).Legion = legion;
+                ((LegionWarPoint) war.Points.New("2", new DData())).Legion = other;
+                ((LegionWarPoint) war.Points.New("3", new DData())).Legion = legion;
+                Run(war.SaveAsync());
+
+                var component = new ZoneLegionWarComponent { Data = RunGet(GameplayDomain.Create<ZoneLegionWar>()) };
+                LegionWarTeam team = component.GetTeam(legion);
+                Assert.Equal(("A", 12, 30), (team.Name, team.MemberCount, team.Score));
+                Assert.Equal(new[] { "1", "3" }, component.GetLegionPoints(legion).ConvertAll(p => p.Guid).OrderBy(g => g).ToArray());
+                Assert.Equal(other, component.GetPoint("2").Legion);
+                Assert.Null(component.GetTeam(other));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
         /// <summary>
         /// A board of the tests, on the Common redis; it opens the protected board calls.
         /// </summary>
@@ -247,6 +277,59 @@ namespace Tests
                 handler.Clear(legion, guid);
                 Run(Until(() => legion.GetLogRecordVersion("p2") == 0));
                 Assert.Null(RunGet(handler.MB.ReadRangeAsync(guid, 0, null)).Datas);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void ALegionJoinedAsMasterIsLedAndItsReplicaExportCarriesOnlyChanges()
+        {
+            Start("Game");
+            try
+            {
+                Legion legion = new Legion("lg" + IdGenerater.GenerateId(), new DData { { "p", new DData("name", "L") } }, false);
+                // A clean legion has nothing to send to its replicas, so no _update is attached.
+                Assert.Null(legion.ExportToReplica(true));
+                legion.Apply("a", new DData("dist", 2));
+                legion.Apply("a", null);
+                Assert.Equal(1, legion.ApplicantCount);
+                Assert.True(legion.IsApplicant("a"));
+                legion.Join("m", 5, new DData("dist", 3), Post.Master);
+                legion.Join("n", 6, null, Post.Normal);
+                Assert.Equal(("m", 5L, 3), (legion.GetLeader().Guid, legion.GetMember("m").JoinTime, legion.GetMember("m").Dist));
+                Assert.Equal(0, legion.GetPost("a"));
+
+                DData update = legion.ExportToReplica(true);
+                Assert.NotNull(update);
+                Assert.Null(legion.ExportToReplica(true));
+                LegionReplica replica = new LegionReplica(legion.Guid, legion.ExportToReplica(false));
+                Assert.Equal((2, true, "m"), (replica.MemberCount, replica.IsApplicant("a"), replica.GetLeader().Guid));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void LegionPostsArePermittedByRankAndActOnlyOnLowerPosts()
+        {
+            Start("Game");
+            try
+            {
+                Legion legion = new Legion("lg" + IdGenerater.GenerateId(), new DData(), false);
+                legion.Join("m", 1, null, Post.Master);
+                legion.Join("v", 1, null, Post.ViceMaster);
+                legion.Join("n", 1, null, Post.Normal);
+                Assert.True(legion.IsPermit("m", Privilege.AppointVice, Post.ViceMaster));
+                Assert.True(legion.IsPermit("v", Privilege.Kickout, Post.Normal));
+                Assert.False(legion.IsPermit("v", Privilege.Kickout, Post.ViceMaster));
+                Assert.False(legion.IsPermit("v", Privilege.Rename));
+                Assert.False(legion.IsPermit("n", Privilege.Join));
+                Assert.False(legion.IsPermit("outsider", Privilege.Notice));
             }
             finally
             {

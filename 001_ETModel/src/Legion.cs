@@ -37,6 +37,8 @@ namespace ETModel
 
         public LegionBargainInfo BargainInfo { get; private set; }
 
+        public LegionApplicants Applicants { get; private set; }
+
         /// <summary>
         /// Every caller builds it unchanged (isDirty false): its objects start clean, and what
         /// changes after marks them.
@@ -56,6 +58,75 @@ namespace ETModel
             this.CupInfo = this.AddDObject(new LegionCupInfo(this, data));
             this.Daily = this.AddDObject(new LegionDailyData(this, data));
             this.BargainInfo = this.AddDObject(new LegionBargainInfo(this, data));
+            this.Applicants = this.AddDContainer(new LegionApplicants(this, data, false));
+        }
+
+        /// <summary>
+        /// What a copy of the legion on another server is built or refreshed from: the whole legion,
+        /// or only what changed since the last export (null when nothing changed).
+        /// </summary>
+        public DData ExportToReplica(bool incremental)
+        {
+            if (!incremental) return this.ExportToDbase();
+
+            return this.IsDirty ? this.ExportToUpdate() : null;
+        }
+
+        public int Icon => this.Profile.Icon;
+
+        public int ApplicantCount => this.Applicants.Count;
+
+        public bool IsApplicant(string guid)
+        {
+            return this.Applicants.Contains(guid);
+        }
+
+        public void Apply(Role role)
+        {
+            this.Apply(role.Guid, null);
+        }
+
+        /// <summary>
+        /// A new application replaces the role's earlier one; the time is kept under "time" (key guessed).
+        /// </summary>
+        public void Apply(string guid, DData profile)
+        {
+            DData data = profile == null ? new DData() : new DData(profile);
+            data.Set("time", DateMgr.Game.Now);
+            this.Applicants.New(guid, data);
+        }
+
+        /// <summary>
+        /// The role becomes a member with the profile it sent, joined at the time given, in the post.
+        /// </summary>
+        public LegionMember Join(string guid, long time, DData profile, int post)
+        {
+            LegionMember member = (LegionMember) this.Members.New(guid, profile == null ? new DData() : new DData(profile));
+            member.JoinTime = time;
+            this.SetMemberPost(member, post);
+            return member;
+        }
+
+        /// <summary>
+        /// Whether the member (a Role or its guid) may do what the privilege names; acting on a
+        /// member (targetPost given) needs a higher post than the target's. The master may do all;
+        /// the vice master all but renaming, setting the icon and appointing vice masters (which
+        /// privileges the vice master has is guessed); other members nothing.
+        /// </summary>
+        public bool IsPermit(object role, Privilege privilege, int targetPost = 0)
+        {
+            int post = this.GetPost(role is Role r ? r.Guid : role as string);
+            if (targetPost != 0 && post <= targetPost) return false;
+
+            switch (post)
+            {
+                case Post.Master:
+                    return true;
+                case Post.ViceMaster:
+                    return privilege != Privilege.Rename && privilege != Privilege.SetIcon && privilege != Privilege.AppointVice;
+                default:
+                    return false;
+            }
         }
 
         public int MemberCount => this.Members.Count;
