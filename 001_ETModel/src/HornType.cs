@@ -6,5 +6,8 @@ namespace ETModel
     /// </summary>
     public enum HornType
     {
+        // The numbers are guessed.
+        None = 0,
+        DrawPurple = 1,
     }
 }

@@ -120,6 +120,8 @@ namespace ETModel
         /// </summary>
         public CacheUnits CacheUnits { get; private set; }
 
+        public ItemContainer Items { get; private set; }
+
         public EquipContainer Equips { get; private set; }
 
         public HeroEquipContainer HeroEquips { get; private set; }
@@ -183,6 +185,7 @@ namespace ETModel
             this.Profile = this.AddDObject(new PlayerProfile(this, data));
             this.UnitContainer = this.AddDContainer(new UnitContainer(this, data));
             this.CacheUnits = new CacheUnits(this);
+            this.Items = this.AddDContainer(new ItemContainer(this, data));
             this.Equips = this.AddDContainer(new EquipContainer(this, data));
             this.HeroEquips = this.AddDContainer(new HeroEquipContainer(this, data));
             this.Relics = this.AddDContainer(new RelicContainer(this, data));
