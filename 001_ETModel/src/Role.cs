@@ -122,6 +122,8 @@ namespace ETModel
 
         public ItemContainer Items { get; private set; }
 
+        public CollectionContainer Collections { get; private set; }
+
         public EquipContainer Equips { get; private set; }
 
         public HeroEquipContainer HeroEquips { get; private set; }
@@ -186,6 +188,7 @@ namespace ETModel
             this.UnitContainer = this.AddDContainer(new UnitContainer(this, data));
             this.CacheUnits = new CacheUnits(this);
             this.Items = this.AddDContainer(new ItemContainer(this, data));
+            this.Collections = this.AddDContainer(new CollectionContainer(this, data));
             this.Equips = this.AddDContainer(new EquipContainer(this, data));
             this.HeroEquips = this.AddDContainer(new HeroEquipContainer(this, data));
             this.Relics = this.AddDContainer(new RelicContainer(this, data));
