@@ -88,6 +88,12 @@ namespace ETModel
         public int LastHeartBeatTime { get; set; }
 
         /// <summary>
+        /// What the player's actions keep between requests while it is loaded (the battle now
+        /// fought: its seed, teams, hook result; new units...). Not saved.
+        /// </summary>
+        public DData Other { get; } = new DData();
+
+        /// <summary>
         /// The session of the player's client while it is logged in.
         /// </summary>
         public PlayerSession Session { get; set; }

@@ -379,6 +379,24 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The skill slots of each theme (under the theme id; "0" the normal ones). The key is guessed.
+        /// </summary>
+        public DData SkillSlotsData
+        {
+            get { return GetData("ssd"); }
+            set { SetData("ssd", value); }
+        }
+
+        /// <summary>
+        /// The collection skills of each theme (under the theme id). The key is guessed.
+        /// </summary>
+        public DData CollectionSkillsData
+        {
+            get { return GetData("csd"); }
+            set { SetData("csd", value); }
+        }
+
+        /// <summary>
         /// 时限头像框: the expiry time of each time-limited head frame, under its HeadFrameFlags index.
         /// </summary>
         public DData LimitedHead
