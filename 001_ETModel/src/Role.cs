@@ -120,6 +120,11 @@ namespace ETModel
         /// </summary>
         public CacheUnits CacheUnits { get; private set; }
 
+        /// <summary>
+        /// 角色培养相关数据: the attribute groups worked out for the role (not saved).
+        /// </summary>
+        public RoleCultivateData CultivateData { get; private set; }
+
         public ItemContainer Items { get; private set; }
 
         public CollectionContainer Collections { get; private set; }
@@ -187,6 +192,7 @@ namespace ETModel
             this.Profile = this.AddDObject(new PlayerProfile(this, data));
             this.UnitContainer = this.AddDContainer(new UnitContainer(this, data));
             this.CacheUnits = new CacheUnits(this);
+            this.CultivateData = new RoleCultivateData(this);
             this.Items = this.AddDContainer(new ItemContainer(this, data));
             this.Collections = this.AddDContainer(new CollectionContainer(this, data));
             this.Equips = this.AddDContainer(new EquipContainer(this, data));
