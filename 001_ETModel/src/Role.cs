@@ -120,6 +120,15 @@ namespace ETModel
         /// </summary>
         public CacheUnits CacheUnits { get; private set; }
 
+        /// <summary>
+        /// 角色培养相关数据: the attribute groups worked out for the role (not saved).
+        /// </summary>
+        public RoleCultivateData CultivateData { get; private set; }
+
+        public ItemContainer Items { get; private set; }
+
+        public CollectionContainer Collections { get; private set; }
+
         public EquipContainer Equips { get; private set; }
 
         public HeroEquipContainer HeroEquips { get; private set; }
@@ -183,6 +192,9 @@ namespace ETModel
             this.Profile = this.AddDObject(new PlayerProfile(this, data));
             this.UnitContainer = this.AddDContainer(new UnitContainer(this, data));
             this.CacheUnits = new CacheUnits(this);
+            this.CultivateData = new RoleCultivateData(this);
+            this.Items = this.AddDContainer(new ItemContainer(this, data));
+            this.Collections = this.AddDContainer(new CollectionContainer(this, data));
             this.Equips = this.AddDContainer(new EquipContainer(this, data));
             this.HeroEquips = this.AddDContainer(new HeroEquipContainer(this, data));
             this.Relics = this.AddDContainer(new RelicContainer(this, data));
