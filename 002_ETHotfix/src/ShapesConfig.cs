@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using ETModel;
+
+namespace ETHotfix
+{
+	[Config((int)ETModel.ConfigType.Config)]
+	public class ShapesConfigCategory : ACategory<ShapesConfig>
+	{
+		public static ShapesConfigCategory Instance;
+
+		private readonly Dictionary<int, ShapesConfig> m_ByItem = new Dictionary<int, ShapesConfig>();
+		private readonly Dictionary<int, int> m_BySkill = new Dictionary<int, int>();
+
+		/// <summary>
+		/// The skills that shapes carry (Skill above zero).
+		/// </summary>
+		public ICollection<int> Skills => m_BySkill.Keys;
+
+		public override void EndInit()
+		{
+			base.EndInit();
+			Instance = this;
+		}
+
+		protected override void OnInitialized()
+		{
+			base.OnInitialized();
+			m_ByItem.Clear();
+			m_BySkill.Clear();
+			foreach (ShapesConfig config in dict.Values)
+			{
+				m_ByItem[config.Item] = config;
+				if (config.Skill > 0)
+					m_BySkill[config.Skill] = config.Id;
+			}
+		}
+
+		/// <summary>
+		/// The item that stands for a shape, or 0.
+		/// </summary>
+		public int GetShapeItem(int id)
+		{
+			return Get(id)?.Item ?? 0;
+		}
+
+		/// <summary>
+		/// The shape row of a shape item, or null.
+		/// </summary>
+		public ShapesConfig GetConfig(int itemId)
+		{
+			m_ByItem.TryGetValue(itemId, out ShapesConfig config);
+			return config;
+		}
+
+		/// <summary>
+		/// The shape id of a shape item, or 0.
+		/// </summary>
+		public int GetShape(int itemId)
+		{
+			return GetConfig(itemId)?.Id ?? 0;
+		}
+
+		/// <summary>
+		/// The shape that carries a skill, or 0.
+		/// </summary>
+		public int GetShapeBySkill(int skillId)
+		{
+			m_BySkill.TryGetValue(skillId, out int id);
+			return id;
+		}
+
+		/// <summary>
+		/// The items of the shapes of one quality.
+		/// </summary>
+		public List<int> GetShapesByQuality(int quality)
+		{
+			var items = new List<int>();
+			foreach (ShapesConfig config in Values)
+			{
+				if (config.Quality == quality)
+					items.Add(config.Item);
+			}
+			return items;
+		}
+	}
+
+	/// <summary>
+	/// One castle shape: its item, quality, model, attack type, skill and star group,
+	/// and what its chips break down into.
+	/// </summary>
+	public class ShapesConfig : IConfig
+	{
+		protected int m_Item;
+		protected int m_Quality;
+		protected int m_Sort;
+		protected string m_Model;
+		protected AtkType m_AtkType;
+		protected int m_Skill;
+		protected int m_Group;
+		protected int m_DItem;
+		protected int m_DItemNum;
+		protected bool m_IsLimit;
+		protected bool m_Disable;
+
+		public int Item { get { Initialize(); return m_Item; } protected set { m_Item = value; } }
+		public int Quality { get { Initialize(); return m_Quality; } protected set { m_Quality = value; } }
+		public int Sort { get { Initialize(); return m_Sort; } protected set { m_Sort = value; } }
+		public string Model { get { Initialize(); return m_Model; } protected set { m_Model = value; } }
+		public AtkType AtkType { get { Initialize(); return m_AtkType; } protected set { m_AtkType = value; } }
+		public int Skill { get { Initialize(); return m_Skill; } protected set { m_Skill = value; } }
+		// 星级表的组
+		public int Group { get { Initialize(); return m_Group; } protected set { m_Group = value; } }
+		// 碎片分解所得道具与数量
+		public int DItem { get { Initialize(); return m_DItem; } protected set { m_DItem = value; } }
+		public int DItemNum { get { Initialize(); return m_DItemNum; } protected set { m_DItemNum = value; } }
+		public bool IsLimit { get { Initialize(); return m_IsLimit; } protected set { m_IsLimit = value; } }
+		// 列名为推测（同 UnitConfig 的 Disable）
+		public bool Disable { get { Initialize(); return m_Disable; } protected set { m_Disable = value; } }
+
+		public bool IsDisable()
+		{
+			return Disable;
+		}
+
+		public override bool Initialize()
+		{
+			if (m_Initialized)
+				return false;
+			Item = QueryInt("Item");
+			Quality = QueryInt("Quality");
+			Sort = QueryInt("Sort");
+			Model = QueryString("Model");
+			AtkType = QueryEnum<AtkType>("AtkType");
+			Skill = QueryInt("Skill");
+			Group = QueryInt("Group");
+			DItem = QueryInt("DItem");
+			DItemNum = QueryInt("DItemNum");
+			IsLimit = QueryBoolean("IsLimit");
+			Disable = QueryBoolean("Disable");
+			return base.Initialize();
+		}
+	}
+}
