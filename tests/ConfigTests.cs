@@ -156,5 +156,29 @@ namespace Tests
             Assert.False(category.AwakenChildSkill(500, 2, 2, 99));
             Assert.True(category.AwakenChildSkill(500, 3, 2, 1));
         }
+
+        [Fact]
+        public void ACollectionGroupIsFoundByItsSkillOrByAnyOfItsCollections()
+        {
+            CollectionGroupConfigCategory category = LoadConfigs().GetCategory<CollectionGroupConfigCategory>("CollectionGroupConfig");
+            Assert.Equal(1, category.GetSkillGroup(5001));
+            Assert.Equal(0, category.GetSkillGroup(0));
+            Assert.Equal(1, category.GetGroupByCollection(102));
+            Assert.Equal(0, category.GetGroupByCollection(999));
+            Assert.Equal(new[] { 101, 102, 103 }, category.GetCollectionsById(103));
+            Assert.Empty(category.GetCollectionsById(999));
+        }
+
+        [Fact]
+        public void AShapeIsFoundByItsItemOrSkillAndListedByQuality()
+        {
+            ShapesConfigCategory category = LoadConfigs().GetCategory<ShapesConfigCategory>("ShapesConfig");
+            Assert.Equal(9102, category.GetShapeItem(102));
+            Assert.Equal(103, category.GetShape(9103));
+            Assert.Equal(103, category.GetShapeBySkill(7003));
+            Assert.Equal(0, category.GetShapeBySkill(0));
+            Assert.Equal(new[] { 7001, 7003 }, category.Skills.OrderBy(s => s));
+            Assert.Equal(new[] { 9101, 9103 }, category.GetShapesByQuality(5));
+        }
     }
 }
