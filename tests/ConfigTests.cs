@@ -180,5 +180,35 @@ namespace Tests
             Assert.Equal(new[] { 7001, 7003 }, category.Skills.OrderBy(s => s));
             Assert.Equal(new[] { 9101, 9103 }, category.GetShapesByQuality(5));
         }
+
+        [Fact]
+        public void TalentNodesAreLayeredAndSlotsCountTheSlotNodesInIdOrder()
+        {
+            EngramForgeCustomConfigCategory category = LoadConfigs().GetCategory<EngramForgeCustomConfigCategory>("EngramForgeCustomConfig");
+            Assert.Equal(2, category.GetArrange());
+            Assert.Equal(new[] { 1, 2 }, category.GetNodes(1).ConvertAll(c => c.Id));
+            Assert.Null(category.GetNodes(3));
+            Assert.Equal(3, category.GetSlotNode(2).Id);
+            Assert.Null(category.GetSlotNode(3));
+            Assert.Equal(new[] { 2 }, category.GetSlotNode(2).Points);
+        }
+
+        [Fact]
+        public void TohnoLevelsAreGroupedByChapter()
+        {
+            TohnoLevelConfigCategory category = LoadConfigs().GetCategory<TohnoLevelConfigCategory>("TohnoLevelConfig");
+            Assert.Equal(new[] { 1, 2 }, category.GetLevel(1).ConvertAll(c => c.SubId));
+            Assert.Empty(category.GetLevel(9));
+        }
+
+        [Fact]
+        public void ADiamondAdventureNodeIsFoundByLevelAndIndex()
+        {
+            DiamondAdventureDataConfigCategory category = LoadConfigs().GetCategory<DiamondAdventureDataConfigCategory>("DiamondAdventureDataConfig");
+            Assert.Equal(new[] { 2, 1 }, category.GetConfigs(1).ConvertAll(c => c.Id));
+            Assert.Equal(1, category.GetConfig(1, 2).Id);
+            Assert.True(category.GetConfig(2, 1).IsLast);
+            Assert.Null(category.GetConfig(3, 1));
+        }
     }
 }
