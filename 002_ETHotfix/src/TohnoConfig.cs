@@ -1,0 +1,42 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	[Config((int)ETModel.ConfigType.Config)]
+	public class TohnoConfigCategory : ACategory<TohnoConfig>
+	{
+		public static TohnoConfigCategory Instance;
+
+		public override void EndInit()
+		{
+			base.EndInit();
+			Instance = this;
+		}
+	}
+
+	/// <summary>
+	/// One Tohno chapter (its Id): the stars and player level it needs, and the diamond cost of
+	/// each sweep of the day (WipeOut[n] for the sweep after n sweeps).
+	/// </summary>
+	public class TohnoConfig : IConfig
+	{
+		protected int m_NeedStar;
+		protected int m_NeedLevel;
+		protected int[] m_WipeOut;
+
+		public int NeedStar { get { Initialize(); return m_NeedStar; } protected set { m_NeedStar = value; } }
+		public int NeedLevel { get { Initialize(); return m_NeedLevel; } protected set { m_NeedLevel = value; } }
+		// 扫荡花费
+		public int[] WipeOut { get { Initialize(); return m_WipeOut; } protected set { m_WipeOut = value; } }
+
+		public override bool Initialize()
+		{
+			if (m_Initialized)
+				return false;
+			NeedStar = QueryInt("NeedStar");
+			NeedLevel = QueryInt("NeedLevel");
+			WipeOut = QueryIntArrayS("WipeOut");
+			return base.Initialize();
+		}
+	}
+}
