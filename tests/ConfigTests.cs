@@ -210,5 +210,16 @@ namespace Tests
             Assert.True(category.GetConfig(2, 1).IsLast);
             Assert.Null(category.GetConfig(3, 1));
         }
+
+        [Fact]
+        public void ADroneLevelIsFoundInTheBandThatHoldsIt()
+        {
+            DroneLevelConfigCategory category = LoadConfigs().GetCategory<DroneLevelConfigCategory>("DroneLevelConfig");
+            Assert.Equal(1, category.GetConfig(1, 10).Id);
+            Assert.Equal(2, category.GetConfig(1, 11).Id);
+            Assert.Null(category.GetConfig(1, 21));
+            Assert.Equal(20, category.GetMaxLevel(1));
+            Assert.Empty(category.GetConfigs(9));
+        }
     }
 }
