@@ -156,5 +156,70 @@ namespace Tests
             Assert.False(category.AwakenChildSkill(500, 2, 2, 99));
             Assert.True(category.AwakenChildSkill(500, 3, 2, 1));
         }
+
+        [Fact]
+        public void ACollectionGroupIsFoundByItsSkillOrByAnyOfItsCollections()
+        {
+            CollectionGroupConfigCategory category = LoadConfigs().GetCategory<CollectionGroupConfigCategory>("CollectionGroupConfig");
+            Assert.Equal(1, category.GetSkillGroup(5001));
+            Assert.Equal(0, category.GetSkillGroup(0));
+            Assert.Equal(1, category.GetGroupByCollection(102));
+            Assert.Equal(0, category.GetGroupByCollection(999));
+            Assert.Equal(new[] { 101, 102, 103 }, category.GetCollectionsById(103));
+            Assert.Empty(category.GetCollectionsById(999));
+        }
+
+        [Fact]
+        public void AShapeIsFoundByItsItemOrSkillAndListedByQuality()
+        {
+            ShapesConfigCategory category = LoadConfigs().GetCategory<ShapesConfigCategory>("ShapesConfig");
+            Assert.Equal(9102, category.GetShapeItem(102));
+            Assert.Equal(103, category.GetShape(9103));
+            Assert.Equal(103, category.GetShapeBySkill(7003));
+            Assert.Equal(0, category.GetShapeBySkill(0));
+            Assert.Equal(new[] { 7001, 7003 }, category.Skills.OrderBy(s => s));
+            Assert.Equal(new[] { 9101, 9103 }, category.GetShapesByQuality(5));
+        }
+
+        [Fact]
+        public void TalentNodesAreLayeredAndSlotsCountTheSlotNodesInIdOrder()
+        {
+            EngramForgeCustomConfigCategory category = LoadConfigs().GetCategory<EngramForgeCustomConfigCategory>("EngramForgeCustomConfig");
+            Assert.Equal(2, category.GetArrange());
+            Assert.Equal(new[] { 1, 2 }, category.GetNodes(1).ConvertAll(c => c.Id));
+            Assert.Null(category.GetNodes(3));
+            Assert.Equal(3, category.GetSlotNode(2).Id);
+            Assert.Null(category.GetSlotNode(3));
+            Assert.Equal(new[] { 2 }, category.GetSlotNode(2).Points);
+        }
+
+        [Fact]
+        public void TohnoLevelsAreGroupedByChapter()
+        {
+            TohnoLevelConfigCategory category = LoadConfigs().GetCategory<TohnoLevelConfigCategory>("TohnoLevelConfig");
+            Assert.Equal(new[] { 1, 2 }, category.GetLevel(1).ConvertAll(c => c.SubId));
+            Assert.Empty(category.GetLevel(9));
+        }
+
+        [Fact]
+        public void ADiamondAdventureNodeIsFoundByLevelAndIndex()
+        {
+            DiamondAdventureDataConfigCategory category = LoadConfigs().GetCategory<DiamondAdventureDataConfigCategory>("DiamondAdventureDataConfig");
+            Assert.Equal(new[] { 2, 1 }, category.GetConfigs(1).ConvertAll(c => c.Id));
+            Assert.Equal(1, category.GetConfig(1, 2).Id);
+            Assert.True(category.GetConfig(2, 1).IsLast);
+            Assert.Null(category.GetConfig(3, 1));
+        }
+
+        [Fact]
+        public void ADroneLevelIsFoundInTheBandThatHoldsIt()
+        {
+            DroneLevelConfigCategory category = LoadConfigs().GetCategory<DroneLevelConfigCategory>("DroneLevelConfig");
+            Assert.Equal(1, category.GetConfig(1, 10).Id);
+            Assert.Equal(2, category.GetConfig(1, 11).Id);
+            Assert.Null(category.GetConfig(1, 21));
+            Assert.Equal(20, category.GetMaxLevel(1));
+            Assert.Empty(category.GetConfigs(9));
+        }
     }
 }
