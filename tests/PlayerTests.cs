@@ -61,6 +61,28 @@ namespace Tests
         }
 
         [Fact]
+        public void TheEmblemLockCommandSwitchesTheLockOfAnEmblemTheRoleHolds()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            DData emblems = new DData();
+            emblems[5L.UID()] = new DData("ClassId", 1450, "num", 1);
+            DData data = new DData();
+            data[RedisConst.KEY_USER_EMBLEM] = emblems;
+            Player player = NewPlayer("e1", data);
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(4239, ref command));
+
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 4239, new DData("id", 5L)).GetResult()));
+            Assert.True(player.Emblems.Get(5).Lock);
+            command.Execute(player, 4239, new DData("id", 5L)).GetResult();
+            Assert.False(player.Emblems.Get(5).Lock);
+            Assert.False(ErrType.IsSuccess(command.Execute(player, 4239, new DData("id", 6L)).GetResult()));
+            commands.Dispose();
+        }
+
+        [Fact]
         public void ARoleBuildsItsObjectsFromItsDataAndSavesThemUnderTheirKeys()
         {
             DData data = new DData();

@@ -66,6 +66,8 @@ namespace ETModel
 
         public HeroEquipContainer HeroEquips => this.Role.HeroEquips;
 
+        public EmblemContainer Emblems => this.Role.Emblems;
+
         public RelicContainer Relics => this.Role.Relics;
 
         public ThroneContainer Thrones => this.Role.Thrones;

@@ -139,6 +139,8 @@ namespace ETModel
 
         public HolyItemContainer HolyItems { get; private set; }
 
+        public EmblemContainer Emblems { get; private set; }
+
         public ThroneContainer Thrones { get; private set; }
 
         public HeroSpiritContainer HeroSpiritContainer { get; private set; }
@@ -200,6 +202,7 @@ namespace ETModel
             this.Relics = this.AddDContainer(new RelicContainer(this, data));
             this.HookBattles = this.AddDContainer(new HookBattleContainer(this, data));
             this.HolyItems = this.AddDContainer(new HolyItemContainer(this, data));
+            this.Emblems = this.AddDContainer(new EmblemContainer(this, data));
             this.Thrones = this.AddDContainer(new ThroneContainer(this, data));
             this.HeroSpiritContainer = this.AddDContainer(new HeroSpiritContainer(this, data));
             this.TeamPresets = this.AddDContainer(new TeamPresetContainer(this, data));
