@@ -83,6 +83,26 @@ namespace Tests
         }
 
         [Fact]
+        public void TheLodeBossOverCommandEndsTheBossOnlyOnceItsTimeIsUp()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = NewPlayer("lb1", new DData());
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(6017, ref command));
+
+            player.Profile.LodeBossType = 2;
+            player.Profile.LodeBossTime = DateMgr.Game.Now + 600;
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 6017, new DData()).GetResult()));
+            Assert.Equal(2, player.Profile.LodeBossType);
+            player.Profile.LodeBossTime = DateMgr.Game.Now;
+            command.Execute(player, 6017, new DData()).GetResult();
+            Assert.Equal(3, player.Profile.LodeBossType);
+            commands.Dispose();
+        }
+
+        [Fact]
         public void ARoleBuildsItsObjectsFromItsDataAndSavesThemUnderTheirKeys()
         {
             DData data = new DData();

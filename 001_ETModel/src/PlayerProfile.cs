@@ -112,6 +112,15 @@ namespace ETModel
         }
 
         /// <summary>
+        /// 矿脉首领状态 (0 none, 1 to 3 as the lode boss commands set it). The key is guessed.
+        /// </summary>
+        public int LodeBossType
+        {
+            get { return GetInt("lbs"); }
+            set { SetInt("lbs", value); }
+        }
+
+        /// <summary>
         /// 世界树等级
         /// </summary>
         public int WorldTreeLevel
