@@ -68,6 +68,8 @@ namespace ETModel
 
         public EmblemContainer Emblems => this.Role.Emblems;
 
+        public LodeContainer Lodes => this.Role.Lodes;
+
         public RelicContainer Relics => this.Role.Relics;
 
         public ThroneContainer Thrones => this.Role.Thrones;

@@ -141,6 +141,8 @@ namespace ETModel
 
         public EmblemContainer Emblems { get; private set; }
 
+        public LodeContainer Lodes { get; private set; }
+
         public ThroneContainer Thrones { get; private set; }
 
         public HeroSpiritContainer HeroSpiritContainer { get; private set; }
@@ -203,6 +205,7 @@ namespace ETModel
             this.HookBattles = this.AddDContainer(new HookBattleContainer(this, data));
             this.HolyItems = this.AddDContainer(new HolyItemContainer(this, data));
             this.Emblems = this.AddDContainer(new EmblemContainer(this, data));
+            this.Lodes = this.AddDContainer(new LodeContainer(this, data));
             this.Thrones = this.AddDContainer(new ThroneContainer(this, data));
             this.HeroSpiritContainer = this.AddDContainer(new HeroSpiritContainer(this, data));
             this.TeamPresets = this.AddDContainer(new TeamPresetContainer(this, data));
