@@ -70,6 +70,8 @@ namespace ETModel
 
         public LodeContainer Lodes => this.Role.Lodes;
 
+        public ShapeContainer ShapeContainer => this.Role.ShapeContainer;
+
         public RelicContainer Relics => this.Role.Relics;
 
         public ThroneContainer Thrones => this.Role.Thrones;

@@ -143,6 +143,8 @@ namespace ETModel
 
         public LodeContainer Lodes { get; private set; }
 
+        public ShapeContainer ShapeContainer { get; private set; }
+
         public ThroneContainer Thrones { get; private set; }
 
         public HeroSpiritContainer HeroSpiritContainer { get; private set; }
@@ -206,6 +208,7 @@ namespace ETModel
             this.HolyItems = this.AddDContainer(new HolyItemContainer(this, data));
             this.Emblems = this.AddDContainer(new EmblemContainer(this, data));
             this.Lodes = this.AddDContainer(new LodeContainer(this, data));
+            this.ShapeContainer = this.AddDContainer(new ShapeContainer(this, data));
             this.Thrones = this.AddDContainer(new ThroneContainer(this, data));
             this.HeroSpiritContainer = this.AddDContainer(new HeroSpiritContainer(this, data));
             this.TeamPresets = this.AddDContainer(new TeamPresetContainer(this, data));
