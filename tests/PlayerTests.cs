@@ -61,6 +61,48 @@ namespace Tests
         }
 
         [Fact]
+        public void TheEmblemLockCommandSwitchesTheLockOfAnEmblemTheRoleHolds()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            DData emblems = new DData();
+            emblems[5L.UID()] = new DData("ClassId", 1450, "num", 1);
+            DData data = new DData();
+            data[RedisConst.KEY_USER_EMBLEM] = emblems;
+            Player player = NewPlayer("e1", data);
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(4239, ref command));
+
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 4239, new DData("id", 5L)).GetResult()));
+            Assert.True(player.Emblems.Get(5).Lock);
+            command.Execute(player, 4239, new DData("id", 5L)).GetResult();
+            Assert.False(player.Emblems.Get(5).Lock);
+            Assert.False(ErrType.IsSuccess(command.Execute(player, 4239, new DData("id", 6L)).GetResult()));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void TheLodeBossOverCommandEndsTheBossOnlyOnceItsTimeIsUp()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = NewPlayer("lb1", new DData());
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(6017, ref command));
+
+            player.Profile.LodeBossType = 2;
+            player.Profile.LodeBossTime = DateMgr.Game.Now + 600;
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 6017, new DData()).GetResult()));
+            Assert.Equal(2, player.Profile.LodeBossType);
+            player.Profile.LodeBossTime = DateMgr.Game.Now;
+            command.Execute(player, 6017, new DData()).GetResult();
+            Assert.Equal(3, player.Profile.LodeBossType);
+            commands.Dispose();
+        }
+
+        [Fact]
         public void ARoleBuildsItsObjectsFromItsDataAndSavesThemUnderTheirKeys()
         {
             DData data = new DData();

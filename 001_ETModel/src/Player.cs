@@ -66,6 +66,12 @@ namespace ETModel
 
         public HeroEquipContainer HeroEquips => this.Role.HeroEquips;
 
+        public EmblemContainer Emblems => this.Role.Emblems;
+
+        public LodeContainer Lodes => this.Role.Lodes;
+
+        public ShapeContainer ShapeContainer => this.Role.ShapeContainer;
+
         public RelicContainer Relics => this.Role.Relics;
 
         public ThroneContainer Thrones => this.Role.Thrones;

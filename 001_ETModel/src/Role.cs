@@ -139,6 +139,12 @@ namespace ETModel
 
         public HolyItemContainer HolyItems { get; private set; }
 
+        public EmblemContainer Emblems { get; private set; }
+
+        public LodeContainer Lodes { get; private set; }
+
+        public ShapeContainer ShapeContainer { get; private set; }
+
         public ThroneContainer Thrones { get; private set; }
 
         public HeroSpiritContainer HeroSpiritContainer { get; private set; }
@@ -200,6 +206,9 @@ namespace ETModel
             this.Relics = this.AddDContainer(new RelicContainer(this, data));
             this.HookBattles = this.AddDContainer(new HookBattleContainer(this, data));
             this.HolyItems = this.AddDContainer(new HolyItemContainer(this, data));
+            this.Emblems = this.AddDContainer(new EmblemContainer(this, data));
+            this.Lodes = this.AddDContainer(new LodeContainer(this, data));
+            this.ShapeContainer = this.AddDContainer(new ShapeContainer(this, data));
             this.Thrones = this.AddDContainer(new ThroneContainer(this, data));
             this.HeroSpiritContainer = this.AddDContainer(new HeroSpiritContainer(this, data));
             this.TeamPresets = this.AddDContainer(new TeamPresetContainer(this, data));
