@@ -59,5 +59,13 @@ namespace ETHotfix
 		{
 			return GetItemsByType(type).FindAll(id => dict[id].Quality == (int)quality);
 		}
+
+		/// <summary>
+		/// The item that stands for a type (Diamond, Gold...): its lowest Id, 0 for none.
+		/// </summary>
+		public int ItemType2ID(ItemType type)
+		{
+			return m_TypeItems.TryGetValue(type, out var items) && items.Count > 0 ? items[0] : 0;
+		}
 	}
 }
