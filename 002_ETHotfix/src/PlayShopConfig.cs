@@ -20,5 +20,8 @@ namespace ETHotfix
 		public virtual int CostCount { get; protected set; }
 		public virtual int SaleCount { get; protected set; }
 		public virtual int Limit { get; protected set; }
+		// 价格减免属性（定值与百分比），无则为空
+		public virtual string Attr { get; protected set; }
+		public virtual string AttrPt { get; protected set; }
 	}
 }
