@@ -262,14 +262,10 @@ namespace Tests
             return task.GetResult();
         }
 
-        private static void Run(ETTask task)
-        {
-            Frames.Pump(task);
-            task.GetResult();
-        }
-
-        [Fact]
-        public void AMailPostedToARoleMailboxIsReadWithItsAttachmentAndDeletedAside()
+        /// <summary>
+        /// A fresh scene of a DB server whose User redis is the local one.
+        /// </summary>
+        private static void StartWithUserRedis()
         {
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
@@ -280,6 +276,18 @@ namespace Tests
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
             File.Delete(settings);
             Game.Scene.AddSingleton<RedisComponent>();
+        }
+
+        private static void Run(ETTask task)
+        {
+            Frames.Pump(task);
+            task.GetResult();
+        }
+
+        [Fact]
+        public void AMailPostedToARoleMailboxIsReadWithItsAttachmentAndDeletedAside()
+        {
+            StartWithUserRedis();
             try
             {
                 RedisHashMailComponent mailbox = ComponentFactory.Create<RedisHashMailComponent, string, string>("User", "m");
@@ -315,15 +323,7 @@ namespace Tests
         [Fact]
         public void ARoleFlushedToRedisLoadsBackWithItsObjects()
         {
-            string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
-            _ = Game.Scene;
-            Game.Close();
-            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
-            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "DB" });
-            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
-            File.Delete(settings);
-            Game.Scene.AddSingleton<RedisComponent>();
+            StartWithUserRedis();
             try
             {
                 string guid = IdGenerater.GenerateId().UID();
