@@ -97,13 +97,20 @@ namespace Tests
             public string Hello() => "gate";
         }
 
-        /// <summary>Sends requests to an HttpComponent started for a Manager on a free 127.0.0.1 port, pumping the frame loop meanwhile.</summary>
-        private static void WithHttp(Action<Func<HttpRequestMessage, (HttpStatusCode, string)>, string> requests)
+        /// <summary>An http address on a free 127.0.0.1 port.</summary>
+        private static string FreeHttpAddress()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             string address = $"http://127.0.0.1:{((IPEndPoint) probe.LocalEndpoint).Port}";
             probe.Stop();
+            return address;
+        }
+
+        /// <summary>Sends requests to an HttpComponent started for a Manager on a free 127.0.0.1 port, pumping the frame loop meanwhile.</summary>
+        private static void WithHttp(Action<Func<HttpRequestMessage, (HttpStatusCode, string)>, string> requests)
+        {
+            string address = FreeHttpAddress();
             SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             _ = Game.Scene;
             Game.Close();
@@ -192,10 +199,7 @@ namespace Tests
         [Fact]
         public void AdminLoginAnswersATokenForTheStoredPasswordAndLogoutEndsIt()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string address = $"http://127.0.0.1:{((IPEndPoint) probe.LocalEndpoint).Port}";
-            probe.Stop();
+            string address = FreeHttpAddress();
             StartWithRedis("Manager", address);
             Game.Scene.AddSingleton<HttpComponent, string>(address);
             WebAdminComponent admin = Game.Scene.AddSingleton<WebAdminComponent>();
@@ -299,10 +303,7 @@ namespace Tests
         [Fact]
         public void AuditRequestsNeedTheirArgumentsAFreshTimestampAndTheirSign()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string address = $"http://127.0.0.1:{((IPEndPoint) probe.LocalEndpoint).Port}";
-            probe.Stop();
+            string address = FreeHttpAddress();
             StartWithRedis("Manager", address);
             Game.Scene.AddSingleton<HttpComponent, string>(address);
             using HttpClient client = new HttpClient();
@@ -464,10 +465,7 @@ namespace Tests
             string file = Path.Combine(ConfigHelper.ConfigPath, "Version.json");
             Directory.CreateDirectory(ConfigHelper.ConfigPath);
             File.WriteAllText(file, @"{ ""ClientVersion"": ""1.2.0"", ""Clients"": { ""2"": ""1.3.0"" }, ""Packages"": { ""2"": ""1.1"" } }");
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string address = $"http://127.0.0.1:{((IPEndPoint) probe.LocalEndpoint).Port}";
-            probe.Stop();
+            string address = FreeHttpAddress();
             StartWithRedis("HttpVersion", address);
             Game.Scene.AddSingleton<HttpComponent, string>(address);
             Game.Scene.AddSingleton<VersionComponent>();
