@@ -7,7 +7,7 @@ namespace ETModel
     /// The cross servers; each serves the game servers of the dists its entry lists (all of
     /// them when it lists none).
     /// </summary>
-    public class CrossServerConfigCategory : AServerConfigCategory<CrossServerConfig>
+    public class CrossServerConfigCategory : ADistServerConfigCategory<CrossServerConfig>
     {
         public static CrossServerConfigCategory Instance;
 
@@ -18,22 +18,9 @@ namespace ETModel
             base.Initialize();
             Instance = this;
         }
-
-        /// <summary>
-        /// The cross server of the game server's dist; for any other server the first one.
-        /// </summary>
-        public CrossServerConfig Find(AServerConfig config)
-        {
-            if (config is GameServerConfig game)
-            {
-                return this.m_Values.FirstOrDefault(cross => cross.Serves(game.DistId));
-            }
-
-            return this.Default;
-        }
     }
 
-    public class CrossServerConfig : AServerConfig
+    public class CrossServerConfig : ADistServerConfig
     {
         /// <summary>
         /// The game servers it serves, by dist.
@@ -41,8 +28,6 @@ namespace ETModel
         public readonly Dictionary<int, GameServerConfig> Servers = new Dictionary<int, GameServerConfig>();
 
         public int Count => this.Servers.Count;
-
-        private int[] dists;
 
         private int? mainDist;
 
@@ -79,7 +64,7 @@ namespace ETModel
 
         protected override void OnInitialized()
         {
-            this.dists = this.Entry["Dists"]?.ToObject<int[]>();
+            base.OnInitialized();
             this.mainDist = (int?) this.Entry["MainDist"];
             this.Version = (long?) this.Entry["Version"] ?? 0;
             this.MergedTime = (long?) this.Entry["MergedTime"] ?? 0;
@@ -107,11 +92,6 @@ namespace ETModel
         public bool Contains(int appId)
         {
             return this.GetDistById(appId) != null;
-        }
-
-        public bool Serves(int distId)
-        {
-            return this.dists == null || this.dists.Contains(distId);
         }
 
         public override void Bind()

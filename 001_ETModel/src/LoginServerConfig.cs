@@ -7,7 +7,7 @@ namespace ETModel
     /// The login servers; each serves the game servers of the dists its entry lists (all of them
     /// when it lists none).
     /// </summary>
-    public class LoginServerConfigCategory : AServerConfigCategory<LoginServerConfig>
+    public class LoginServerConfigCategory : ADistServerConfigCategory<LoginServerConfig>
     {
         public static LoginServerConfigCategory Instance;
 
@@ -18,41 +18,16 @@ namespace ETModel
             base.Initialize();
             Instance = this;
         }
-
-        /// <summary>
-        /// The login server of the game server's dist; for any other server the first one.
-        /// </summary>
-        public LoginServerConfig Find(AServerConfig config)
-        {
-            if (config is GameServerConfig game)
-            {
-                return this.m_Values.FirstOrDefault(login => login.Serves(game.DistId));
-            }
-
-            return this.Default;
-        }
     }
 
-    public class LoginServerConfig : AServerConfig
+    public class LoginServerConfig : ADistServerConfig
     {
         /// <summary>
         /// The game servers it serves, by dist id as text.
         /// </summary>
         public readonly Dictionary<string, GameServerConfig> Servers2 = new Dictionary<string, GameServerConfig>();
 
-        private int[] dists;
-
         public override LoginServerConfig LoginServer => this;
-
-        protected override void OnInitialized()
-        {
-            this.dists = this.Entry["Dists"]?.ToObject<int[]>();
-        }
-
-        public bool Serves(int distId)
-        {
-            return this.dists == null || this.dists.Contains(distId);
-        }
 
         public override void Bind()
         {
