@@ -6,7 +6,7 @@ namespace ETModel
     /// <summary>
     /// 玩家: a loaded role, kept by PlayerComponent under its ActorId (the Id, the guid's number).
     /// </summary>
-    public class Player : Entity
+    public partial class Player : Entity
     {
         public string Guid { get; set; }
 

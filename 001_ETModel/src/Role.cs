@@ -7,7 +7,7 @@ namespace ETModel
     /// 角色数据: the saved whole of a player, built from the role's data (each object under its
     /// DataKey). The Hotfix works on it through RoleExtension.
     /// </summary>
-    public class Role : DDomain
+    public partial class Role : DDomain
     {
         /// <summary>
         /// The daily/weekly/monthly refresh, bound by the Hotfix (RoleComponent.Load).
