@@ -162,5 +162,48 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        [Fact]
+        public void ADrawRecordGoesToTheDrawHandlerAndReadsBackByItsRoleWithItsArgumentsInPlace()
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (LogRecordComponentSystem).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "DB" });
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<RedisComponent>();
+            Game.Scene.AddSingleton<PlayerComponent>();
+            try
+            {
+                LogRecordComponent records = Game.Scene.AddSingleton<LogRecordComponent>();
+                Assert.IsType<DrawRecordHandler>(records.Get("draw_hero"));
+                Assert.IsType<WishDrawRecordHandler>(records.Get("p7"));
+                Assert.Null(records.Get("nope"));
+
+                string guid = IdGenerater.GenerateId().UID();
+                records.Record("draw_hero", guid, 1001, null, 3);
+                DData read = null;
+                Assert.True(SpinWait.SpinUntil(() =>
+                {
+                    ETTask<DData> load = records.LoadRecordsByGuid(guid, "draw_hero");
+                    Run(load);
+                    read = load.GetResult();
+                    return read.QueryLong("version") == 1;
+                }, 10000));
+                DData entry = read.QueryData("data").QueryData("1");
+                Assert.Equal(1001, entry.QueryInt(ParamKey.GetParam(0)));
+                Assert.False(entry.ContainsKey(ParamKey.GetParam(1)));
+                Assert.Equal(3, entry.QueryInt(ParamKey.GetParam(2)));
+                Assert.True(entry.ContainsKey("time"));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace ETModel
     /// 玩家: the players loaded on this server by ActorId. The work on one player runs one at a time,
     /// in the order asked (Dispatch, on the UserData lock of its ActorId).
     /// </summary>
-    public class PlayerComponent : SingleComponent<PlayerComponent>
+    public partial class PlayerComponent : SingleComponent<PlayerComponent>
     {
         public readonly Dictionary<long, Player> Players = new Dictionary<long, Player>();
 
