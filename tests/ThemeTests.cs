@@ -185,20 +185,29 @@ namespace Tests
                 Assert.Null(records.Get("nope"));
 
                 string guid = IdGenerater.GenerateId().UID();
-                records.Record("draw_hero", guid, 1001, null, 3);
-                DData read = null;
-                Assert.True(SpinWait.SpinUntil(() =>
+                DData FirstRecord(string type)
                 {
-                    ETTask<DData> load = records.LoadRecordsByGuid(guid, "draw_hero");
-                    Run(load);
-                    read = load.GetResult();
-                    return read.QueryLong("version") == 1;
-                }, 10000));
-                DData entry = read.QueryData("data").QueryData("1");
+                    DData read = null;
+                    Assert.True(SpinWait.SpinUntil(() =>
+                    {
+                        ETTask<DData> load = records.LoadRecordsByGuid(guid, type);
+                        Run(load);
+                        read = load.GetResult();
+                        return read.QueryLong("version") == 1;
+                    }, 10000));
+                    return read.QueryData("data").QueryData("1");
+                }
+
+                records.Record("draw_hero", guid, 1001, null, 3);
+                DData entry = FirstRecord("draw_hero");
                 Assert.Equal(1001, entry.QueryInt(ParamKey.GetParam(0)));
                 Assert.False(entry.ContainsKey(ParamKey.GetParam(1)));
                 Assert.Equal(3, entry.QueryInt(ParamKey.GetParam(2)));
                 Assert.True(entry.ContainsKey("time"));
+
+                // A battle log's packed result (the fourth argument) reads back unpacked.
+                records.Record("p4", guid, 3, 12, true, new DData("hp", 7).ToRedisX());
+                Assert.Equal(7, FirstRecord("p4").QueryData(ParamKey.GetParam(3)).QueryInt("hp"));
             }
             finally
             {
