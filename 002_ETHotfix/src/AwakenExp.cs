@@ -1,0 +1,11 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// Items of unit awakening.
+    /// </summary>
+    public enum AwakenExp
+    {
+        // The dust item, as ItemConstId.Dust.
+        Item = ItemConstId.Dust,
+    }
+}

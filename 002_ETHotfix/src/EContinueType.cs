@@ -1,0 +1,11 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// Kinds of the task append bonuses (Role.UpdateTaskAppendBonus).
+    /// </summary>
+    public enum EContinueType
+    {
+        // Guessed from the callers.
+        Level = 1,
+    }
+}

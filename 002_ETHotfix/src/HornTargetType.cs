@@ -1,0 +1,12 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// Who a draw horn goes to: the drawer alone or the whole dist.
+    /// </summary>
+    public enum HornTargetType
+    {
+        // Guessed from the callers.
+        Self = 1,
+        Dist = 2,
+    }
+}

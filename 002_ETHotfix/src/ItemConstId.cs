@@ -1,0 +1,24 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// The class ids of the items the code names (currencies, experience, tokens).
+    /// </summary>
+    public static class ItemConstId
+    {
+        // Guessed from the callers: Gold and Diamond as ItemType numbers them, the rest after them.
+        public const int Gold = 1;
+        public const int Diamond = 2;
+        public const int Exp = 3;
+        public const int UnitExp = 4;
+        public const int Dust = 5;
+        public const int Activity = 6;
+        public const int AthenaExp = 7;
+        public const int CampWarAuctionToken = 8;
+        public const int CampWarToken = 9;
+        public const int Piece_Relic = 10;
+        public const int ResidentEngram = 11;
+        public const int RewardBoardPoints = 12;
+        public const int ZoneCupVoteCoin = 13;
+        public const int ZoneLegionCupVoteCoin = 14;
+    }
+}

@@ -1,0 +1,11 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// Kinds of weekly task progress (Role.AddWeeklyTaskProg).
+    /// </summary>
+    public enum WeeklyTaskProcessType2
+    {
+        // Guessed from the callers.
+        RaceTower = 1,
+    }
+}
