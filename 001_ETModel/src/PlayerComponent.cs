@@ -21,6 +21,28 @@ namespace ETModel
 
         public int Count => this.Players.Count;
 
+        /// <summary>
+        /// The loads of players by guid: every wait for one player shares one load from Redis.
+        /// </summary>
+        public ShareTask Task;
+
+        /// <summary>
+        /// The push handlers by their Name (every IPushHandler class, rebuilt on load).
+        /// </summary>
+        public readonly Dictionary<string, IPushHandler> PushHandlers = new Dictionary<string, IPushHandler>();
+
+        /// <summary>
+        /// Recycles the players gone inactive.
+        /// </summary>
+        public Scanner Scanner;
+
+        protected override void OnDisposed()
+        {
+            this.Scanner?.Dispose();
+            this.Scanner = null;
+            base.OnDisposed();
+        }
+
         public Player Get(long actorId)
         {
             return this.Players.TryGetValue(actorId, out Player player) ? player : null;

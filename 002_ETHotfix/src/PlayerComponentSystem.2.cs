@@ -8,7 +8,7 @@ using ETModel;
 
 namespace ETHotfix
 {
-    public static class PlayerComponentSystem
+    public static partial class PlayerComponentSystem
     {
         /// <summary>
         /// Waits until the UserData coroutine lock queue is empty, checking every 500 ms, and only
@@ -142,7 +142,7 @@ namespace ETHotfix
             {
                 // This runs even when Dispatch throws, so an offline player loaded just for this
                 // action does not stay in memory.
-                player.RecycleIfInactive(true);
+                self.RecycleIfInactive(player, true);
             }
         }
 
