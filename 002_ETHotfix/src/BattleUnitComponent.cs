@@ -1,0 +1,212 @@
+using System.Collections.Generic;
+using ETModel;
+
+namespace ETHotfix
+{
+    /// <summary>
+    /// The units of a battle: each live unit by id, the live ones of each camp by site (UnitSites:
+    /// land, air, mid, right), the dead ones waiting (DieUnitArray), the arrows flying, and the
+    /// units turned to the other side for a time (mutiny).
+    /// </summary>
+    public class BattleUnitComponent : BattleComponent
+    {
+        /// <summary> the sites units stand on (BattleSite) </summary>
+        public static readonly int[] UnitSites = { (int)BattleSite.Land, (int)BattleSite.Air, (int)BattleSite.Mid, (int)BattleSite.Right };
+
+        private Dictionary<long, SubUnit> m_Units;
+        private Dictionary<BattleCamp, Dictionary<int, LongArray>> m_CampUnits;
+        private Dictionary<long, Fix64> m_MutinyTimes;
+        private Dictionary<long, ArrowUnit> m_Arrows;
+
+        /// <summary> the ids of the dead units </summary>
+        public LongArray DieUnitArray { get; private set; }
+
+        /// <summary> the player's castle </summary>
+        public SubUnit Castle => BattleField.PlayerTeam?.Castle?.SubUnit;
+
+        protected override void OnAwake()
+        {
+            m_Units = new Dictionary<long, SubUnit>();
+            m_CampUnits = new Dictionary<BattleCamp, Dictionary<int, LongArray>>();
+            m_MutinyTimes = new Dictionary<long, Fix64>();
+            m_Arrows = new Dictionary<long, ArrowUnit>();
+            DieUnitArray = LongArray.Create();
+        }
+
+        protected override void OnDisposed()
+        {
+            ClearUnits();
+            DieUnitArray?.Dispose();
+            DieUnitArray = null;
+            base.OnDisposed();
+        }
+
+        public SubUnit Get(long id, bool assert = true)
+        {
+            if (m_Units.TryGetValue(id, out SubUnit unit))
+                return unit;
+            if (assert)
+                Log.Error($"battle unit {id} not found");
+            return null;
+        }
+
+        public List<SubUnit> GetAll()
+        {
+            return new List<SubUnit>(m_Units.Values);
+        }
+
+        /// <summary> the live units of the camp by site (every site has its list) </summary>
+        public Dictionary<int, LongArray> GetUnitsByCamp(BattleCamp camp)
+        {
+            if (!m_CampUnits.TryGetValue(camp, out Dictionary<int, LongArray> sites))
+            {
+                sites = new Dictionary<int, LongArray>();
+                foreach (int site in UnitSites)
+                    sites.Add(site, LongArray.Create());
+                m_CampUnits.Add(camp, sites);
+            }
+            return sites;
+        }
+
+        public Dictionary<int, LongArray> GetUnitsByCamp(int camp) => GetUnitsByCamp((BattleCamp)camp);
+
+        public LongArray GetSiteUnitsByCamp(BattleCamp camp, int site)
+        {
+            return GetUnitsByCamp(camp).TryGetValue(site, out LongArray units) ? units : LongArray.Create();
+        }
+
+        /// <summary>
+        /// A unit joins the battle (again, after a relive): it stands on its site in its camp.
+        /// </summary>
+        public void AddBattleUnit(SubUnit unit)
+        {
+            m_Units[unit.Id] = unit;
+            DieUnitArray.Remove(unit.Id);
+            RemoveFromSites(unit.Id);
+            LongArray units = GetSiteUnitsByCamp(unit.BattleCamp, unit.UnitData.Site);
+            if (!units.Contains(unit.Id))
+                units.Add(unit.Id);
+        }
+
+        /// <summary>
+        /// A unit leaves its site: when it dies it waits among the dead (it may be relived); when it
+        /// is disposed it is gone.
+        /// </summary>
+        public void RemoveBattleUnit(long id, bool isDispose = true)
+        {
+            RemoveFromSites(id);
+            m_MutinyTimes.Remove(id);
+            if (isDispose)
+            {
+                m_Units.Remove(id);
+                DieUnitArray.Remove(id);
+            }
+            else if (!DieUnitArray.Contains(id))
+            {
+                DieUnitArray.Add(id);
+            }
+        }
+
+        private void RemoveFromSites(long id)
+        {
+            foreach (Dictionary<int, LongArray> sites in m_CampUnits.Values)
+            {
+                foreach (LongArray units in sites.Values)
+                    units.Remove(id);
+            }
+        }
+
+        /// <summary> a unit moves to another site of its camp </summary>
+        public void ChangeSite(SubUnit unit, BattleSite site) => ChangeSite(unit, (int)site);
+
+        public void ChangeSite(SubUnit unit, int site)
+        {
+            if (unit == null)
+                return;
+            unit.UnitData.Site = site;
+            if (unit.IsDie)
+                return;
+            RemoveFromSites(unit.Id);
+            GetSiteUnitsByCamp(unit.BattleCamp, site).Add(unit.Id);
+        }
+
+        /// <summary> the dead list keeps only the units still dead </summary>
+        public void RefreshDieUnits()
+        {
+            DieUnitArray.Filter(id => m_Units.TryGetValue(id, out SubUnit unit) && unit.IsDie);
+        }
+
+        public void RemoveDieUnits(long id)
+        {
+            DieUnitArray.Remove(id);
+            m_Units.Remove(id);
+        }
+
+        /// <summary>
+        /// When the unit's turn to the other side ends (battle time); a time of 0 or less ends it.
+        /// </summary>
+        public Fix64 GetMutinyTime(long id)
+        {
+            return m_MutinyTimes.TryGetValue(id, out Fix64 time) ? time : Fix64.zero;
+        }
+
+        /// <summary>
+        /// Turns the unit for lastTime seconds under fromId (its MutinyID); a lastTime of 0 or less
+        /// ends the turn and runs the unit's MutinyOverAction.
+        /// </summary>
+        public void SetMutinyUnit(long id, Fix64 lastTime, long fromId)
+        {
+            SubUnit unit = Get(id, false);
+            if (lastTime > Fix64.zero)
+            {
+                m_MutinyTimes[id] = (Fix64)BattleField.FrameTimer.FixedTime + lastTime;
+                if (unit != null)
+                    unit.UnitData.MutinyID = fromId;
+                return;
+            }
+            bool wasTurned = GetMutinyTime(id) > Fix64.zero;
+            m_MutinyTimes[id] = lastTime;
+            if (unit == null)
+                return;
+            unit.UnitData.MutinyID = 0;
+            if (wasTurned)
+            {
+                System.Action over = unit.UnitData.MutinyOverAction;
+                unit.UnitData.MutinyOverAction = null;
+                over?.Invoke();
+            }
+        }
+
+        public void AddArrow(ArrowUnit arrow)
+        {
+            m_Arrows[arrow.Id] = arrow;
+        }
+
+        public void RemoveArrow(long id)
+        {
+            if (m_Arrows.Remove(id, out ArrowUnit arrow))
+                arrow.Dispose();
+        }
+
+        public void ClearArrows()
+        {
+            foreach (ArrowUnit arrow in new List<ArrowUnit>(m_Arrows.Values))
+                arrow.Dispose();
+            m_Arrows.Clear();
+        }
+
+        /// <summary> the battle's units are gone (their owners dispose them) </summary>
+        public void ClearUnits()
+        {
+            ClearArrows();
+            m_Units?.Clear();
+            foreach (Dictionary<int, LongArray> sites in m_CampUnits.Values)
+            {
+                foreach (LongArray units in sites.Values)
+                    units.Clear();
+            }
+            DieUnitArray?.Clear();
+            m_MutinyTimes?.Clear();
+        }
+    }
+}
