@@ -392,5 +392,19 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        [Fact]
+        public void ACampWarSeasonsDataIsClearedWhenItEndsAndItsStagesGateTheRequests()
+        {
+            Player player = new Player { Id = "cw1".UID(), Guid = "cw1" };
+            player.Role = new Role(player, new DData("campwar", new DData("p1", 20260801L, "p2", 3)));
+            CampWarInfo info = player.Role.CampWarInfo;
+            Assert.True(info.IsJoin() && info.IsAssigned());
+            info.ClearSeasonData();
+            Assert.False(info.IsJoin() || info.IsAssigned());
+            // Votes only in the vote stage; entry from registration to the end stage, not after.
+            Assert.Equal((true, false), (CampWarInfoExtension.CanRequestVote(CampWarState.Vote), CampWarInfoExtension.CanRequestVote(CampWarState.Running)));
+            Assert.Equal((true, false), (CampWarInfoExtension.CanRequestEntry(CampWarState.Compensation), CampWarInfoExtension.CanRequestEntry(CampWarState.Finish)));
+        }
     }
 }

@@ -9,5 +9,8 @@ namespace ETModel
         // The numbers are guessed.
         None = 0,
         DrawPurple = 1,
+        // Guessed: the power board's horns to the zone and to the dist (RankComponentSystem).
+        PowerZone = 2,
+        PowerDist = 3,
     }
 }

@@ -25,5 +25,7 @@ namespace ETModel
         ETTask<IEnumerable<IRankEntry>> QueryAreaAroundAsync(int subType, string guid, int above, int below, long rankDate, bool withMember);
         ETTask ResolveAsync(int subType, RankMember member);
         ETTask ResolveAsync(int subType, RankMember[] members);
+        /// <summary>The sub type the board is kept under for a play service's sub type.</summary>
+        int BuildSubType(IPlayServiceProxy handler, int subType);
     }
 }

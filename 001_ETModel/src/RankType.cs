@@ -15,6 +15,15 @@ namespace ETModel
 		public const int RaceTowerBase = 12;
 		public const int WorldTree = 30;
 
+		// The legion boards below are guessed: numbers no board here uses (the legion system only
+		// deletes a dissolved legion from them).
+		public const int Legion = 19;
+		public const int MyLegionMembers = 21;
+		public const int LegionContribution = 25;
+		public const int LegionMemberContribution = 26;
+		public const int Legioneworshiprank = 28;
+		public const int LegionCupRank = 29;
+
 		public const int T1003_Dan = 1003;
 		public const int T1009_Cup = 1009;
 		public const int T1012_Abyss = 1012;
@@ -24,6 +33,7 @@ namespace ETModel
 		public const int T1996_AnniversaryGame = 1996;
 
 		public const int AreaTrain = 2001;	// guessed: its service boards are 2002 to 2011
+		public const int AreaThemeRank = 2021;	// guessed: between the train and god fall boards
 		public const int AreaGodFall = 2031;
 		public const int AreaGodFallChild1 = 2032;	// guessed, as the ten children below
 		public const int AreaGodFallChild2 = 2033;

@@ -50,7 +50,7 @@ namespace ETHotfix
 		{
 			// Records are copied from the source cross server's Redis into this ranking, and the
 			// count is logged.
-			var records = await this.CopyFromAsync(source.GetRedisConnection());
+			var records = await this.CopyFromAsync(source.GetRedisConnection(), 0, 0);
 			Log.Event($"[排行榜-{this.Type}] 从战区 [{source.Id}] 合并 {records} 条记录");
 		}
 	}

@@ -79,7 +79,7 @@ namespace ETHotfix
 			{
 				// Only self-applied candidates (type 9) who did not become leader get the refund.
 				// Seeded candidates paid nothing.
-				if (member.CandidateType != 9 || member.Post == (int)CampWarPostType.Leader)
+				if (member.CandidateType != 9 || member.Post == (int)CampWarPost.Leader)
 					continue;
 				MailComponentSystem.Post(Mail.Personal.Create(ElectionApplyRefundMailTitle, ElectionApplyRefundMailContent).SetAttach(attach, "纷争退还", true), member.Guid);
 			}
@@ -184,7 +184,7 @@ namespace ETHotfix
 			if (leader == null)
 				return;
 			faction.Leader = leader.Guid;
-			leader.Post = (int)CampWarPostType.Leader;
+			leader.Post = (int)CampWarPost.Leader;
 			AppendFactionNews(faction.Id, (int)CampWarFactionNewsEvent.LeaderElected, leader.Guid, string.Empty, DateMgr.Game.Now);
 			PushFactionNewsChanged(faction.Id);
 		}
@@ -597,10 +597,10 @@ namespace ETHotfix
 		private static int ResolveFactionRewardPost(AreaCampWarFaction faction, string guid)
 		{
 			if (guid == faction.Leader)
-				return (int)CampWarPostType.Leader;
+				return (int)CampWarPost.Leader;
 			if (ListHelper.Contains(faction.Deputies, guid))
-				return (int)CampWarPostType.Deputy;
-			return (int)CampWarPostType.None;
+				return (int)CampWarPost.Deputy;
+			return (int)CampWarPost.None;
 		}
 
 		private void CompensateUnclaimedIncome(long settlementTime)

@@ -6,7 +6,7 @@ namespace ETHotfix
 {
 	public partial class AreaCampWarServiceProxy : AreaPlayServiceProxy, IAreaThemeController
 	{
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_VOTE)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_VOTE)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_VOTE(DData args)
 		{
 			if (!IsVoteState())
@@ -57,7 +57,7 @@ namespace ETHotfix
 			return new DData("list", candidates_new, "vote", member.VoteNo);
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_QUERY_INCOME)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_QUERY_INCOME)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_QUERY_INCOME(DData args)
 		{
 			DData invalid = CheckOpening();
@@ -79,7 +79,7 @@ namespace ETHotfix
 			return new DData("claimed", member.ClaimedHonor, "total", faction.Honor);
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_CLAIM_INCOME)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_CLAIM_INCOME)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_CLAIM_INCOME(DData args)
 		{
 			DData invalid = CheckOpening();
@@ -112,7 +112,7 @@ namespace ETHotfix
 			return new DData("claim", claimable, "claimed", member.ClaimedHonor, "total", faction.Honor);
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_ADD_TOKEN)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_ADD_TOKEN)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_ADD_TOKEN(DData args)
 		{
 			await ETTask.CompletedTask;
@@ -402,7 +402,7 @@ namespace ETHotfix
 			return data;
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_QUERY_FACTION_HALL)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_QUERY_FACTION_HALL)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_QUERY_FACTION_HALL(DData args)
 		{
 			DData invalid = CheckOpening();
@@ -444,7 +444,7 @@ namespace ETHotfix
 			return new DData("hall", data);
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_SET_MEMBER_POST)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_SET_MEMBER_POST)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_SET_MEMBER_POST(DData args)
 		{
 			await ETTask.CompletedTask;
@@ -552,7 +552,7 @@ namespace ETHotfix
 			faction.Deputies = updated;
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_IMPEACH)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_IMPEACH)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_IMPEACH(DData args)
 		{
 			DData invalid = CheckBattleStage();
@@ -634,7 +634,7 @@ namespace ETHotfix
 			return response;
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_QUERY_FACTION_NEWS)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_QUERY_FACTION_NEWS)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_QUERY_FACTION_NEWS(DData args)
 		{
 			await ETTask.CompletedTask;
@@ -666,7 +666,7 @@ namespace ETHotfix
 			return new DData(nameof(latestId), latestId, "list", data);
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_QUERY_FACTION_ORDERS)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_QUERY_FACTION_ORDERS)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_QUERY_FACTION_ORDERS(DData args)
 		{
 			await ETTask.CompletedTask;
@@ -685,7 +685,7 @@ namespace ETHotfix
 			return BuildFactionOrdersResponse(member.FactionId);
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_PUBLISH_FACTION_ORDER)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_PUBLISH_FACTION_ORDER)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_PUBLISH_FACTION_ORDER(DData args)
 		{
 			await ETTask.CompletedTask;
@@ -722,7 +722,7 @@ namespace ETHotfix
 			return BuildFactionOrdersResponse(member.FactionId);
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_SET_FACTION_ANNOUNCEMENT)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_SET_FACTION_ANNOUNCEMENT)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_SET_FACTION_ANNOUNCEMENT(DData args)
 		{
 			await ETTask.CompletedTask;
@@ -747,7 +747,7 @@ namespace ETHotfix
 			return PushData(faction.Id, 4, new DData(nameof(text), text, "time", faction.AnnouncementUpdateTime));
 		}
 
-		[ServerCommand(Command.G2AS_AREA_CAMPWAR_QUERY_PUBLICITY)]
+		[ServerCommand(IMSGID.G2AS_AREA_CAMPWAR_QUERY_PUBLICITY)]
 		public async ETTask<DData> G2AS_AREA_CAMPWAR_QUERY_PUBLICITY(DData args)
 		{
 			if (self.Timer == null || !self.Timer.State.CanRequestPublicity())

@@ -681,7 +681,7 @@ namespace ETHotfix
          return pushData;
       }
 
-      [ServerCommand((ushort)ServerMessageType.G2AS_AREA_CAMPWAR_QUERY_MAP)]
+      [ServerCommand((ushort)IMSGID.G2AS_AREA_CAMPWAR_QUERY_MAP)]
       public async ETTask<DData> G2AS_AREA_CAMPWAR_QUERY_MAP(DData args)
       {
          DData error = CheckOpening();
@@ -697,7 +697,7 @@ namespace ETHotfix
             "focusCities", faction.FocusCities);
       }
 
-      [ServerCommand((ushort)ServerMessageType.G2AS_AREA_CAMPWAR_QUERY_CITY)]
+      [ServerCommand((ushort)IMSGID.G2AS_AREA_CAMPWAR_QUERY_CITY)]
       public async ETTask<DData> G2AS_AREA_CAMPWAR_QUERY_CITY(DData args)
       {
          DData error = CheckOpening();
@@ -716,7 +716,7 @@ namespace ETHotfix
          return new DData("detail", BuildCityDetailData(city, guards, stays));
       }
 
-      [ServerCommand((ushort)ServerMessageType.G2AS_AREA_CAMPWAR_MOVE_OR_GARRISON)]
+      [ServerCommand((ushort)IMSGID.G2AS_AREA_CAMPWAR_MOVE_OR_GARRISON)]
       public async ETTask<DData> G2AS_AREA_CAMPWAR_MOVE_OR_GARRISON(DData args)
       {
          await ETTask.CompletedTask;
@@ -775,7 +775,7 @@ namespace ETHotfix
             "mapPatch", BuildOperationMapPatch(baseVersion, fromCityId, city.Id));
       }
 
-      [ServerCommand((ushort)ServerMessageType.G2AS_AREA_CAMPWAR_SET_FOCUS_TARGETS)]
+      [ServerCommand((ushort)IMSGID.G2AS_AREA_CAMPWAR_SET_FOCUS_TARGETS)]
       public async ETTask<DData> G2AS_AREA_CAMPWAR_SET_FOCUS_TARGETS(DData args)
       {
          await ETTask.CompletedTask;

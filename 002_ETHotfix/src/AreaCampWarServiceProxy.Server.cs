@@ -8,7 +8,7 @@ namespace ETHotfix
     /// <summary>
     /// 余烬纷争·跨区域阵营战
     /// </summary>
-    [PlayServiceProxy(AppType.CampWarArea, (int)DPlayServiceCode.CampWarArea)]
+    [PlayServiceProxy(AppType.CampWarArea, PlayServiceType.CAMPWAR)]
     public partial class AreaCampWarServiceProxy: AreaPlayServiceProxy, IAreaThemeController
     {
         private const int GMAttackRecordBatchSize = 100;

@@ -4,7 +4,7 @@ using ETModel;
 
 namespace ETHotfix
 {
-    [PlayServiceProxy(AppType.AreaSB, ServiceType.CampWar)]
+    [PlayServiceProxy(AppType.AreaSB, PlayServiceType.CAMPWAR)]
     public class CampWarServiceProxy : GamePlayServiceProxy
     {
         protected class CommandAttribute : APlayServiceProxy.RoleCommandAttribute
@@ -55,10 +55,10 @@ namespace ETHotfix
         protected CampWarService self;
         #region 拍卖
 
-        [Command(MsgId.CampWarQueryAuction)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_AUCTION)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_AUCTION(Role role, DData args)
         {
-            var response = await SendCampWar(role, MsgId.CampWarQueryAuctionResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_AUCTION, args);
             if (ErrType.IsSuccess(response))
             {
                 // Only a successful auction query starts the push window, and it lasts
@@ -68,7 +68,7 @@ namespace ETHotfix
             return response;
         }
 
-        [Command(MsgId.CampWarSubscribeAuction)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_SUBSCRIBE_AUCTION)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_SUBSCRIBE_AUCTION(Role role, DData args)
         {
             // Re-registering extends the window from the current time. Clients have to keep
@@ -78,7 +78,7 @@ namespace ETHotfix
             return ResponseUtil.Success;
         }
 
-        [Command(MsgId.CampWarAuctionBid)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_AUCTION_BID)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_AUCTION_BID(Role role, DData args)
         {
             var lot = args.QueryInt("lot", 0);
@@ -101,7 +101,7 @@ namespace ETHotfix
             role.UseDiamond(amount, "纷争拍卖竞价");
             // 微服务不感知玩家显示名，出价记录里的昵称由网关注入。
             args.Set("name", role.Name);
-            var response = await SendCampWar(role, MsgId.CampWarAuctionBidResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_AUCTION_COMMIT_BID, args);
             // 竞价失败时返还扣款；Server_Error 结果未知，不自动返还，避免重复返还
             if (!ErrType.IsSuccess(response) && ErrType.GetErrorDesc(response) != "Server_Error")
             {
@@ -110,24 +110,24 @@ namespace ETHotfix
             return response;
         }
 
-        [Command(MsgId.CampWarSetAuctionWatch)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_SET_AUCTION_WATCH)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_SET_AUCTION_WATCH(Role role, DData args)
         {
-            var response = await SendCampWar(role, MsgId.CampWarSetAuctionWatchResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_SET_AUCTION_WATCH, args);
             return response;
         }
 
-        [Command(MsgId.CampWarQueryAuctionRecords)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_AUCTION_RECORDS)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_AUCTION_RECORDS(Role role, DData args)
         {
-            var response = await SendCampWar(role, MsgId.CampWarQueryAuctionRecordsResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_AUCTION_RECORDS, args);
             return response;
         }
 
-        [Command(MsgId.CampWarClaimAuctionRefund)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_CLAIM_AUCTION_REFUND)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_CLAIM_AUCTION_REFUND(Role role, DData args)
         {
-            var response = await SendCampWar(role, MsgId.CampWarClaimAuctionRefundResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_CLAIM_AUCTION_REFUND, args);
             if (ErrType.IsSuccess(response))
             {
                 // The refund amount comes only from the service reply. A reply without it adds 0.
@@ -136,7 +136,7 @@ namespace ETHotfix
             return response;
         }
 
-        [Command(MsgId.CampWarClaimAuctionDividend)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_CLAIM_AUCTION_DIVIDEND)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_CLAIM_AUCTION_DIVIDEND(Role role, DData args)
         {
             // The local flag blocks repeat claims without a service round trip. It is set only
@@ -145,7 +145,7 @@ namespace ETHotfix
             {
                 return ResponseUtil.CommonError("CampWar_AuctionNoDividend");
             }
-            var response = await SendCampWar(role, MsgId.CampWarClaimAuctionDividendResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_CLAIM_AUCTION_DIVIDEND, args);
             if (ErrType.IsSuccess(response))
             {
                 role.AddDiamond(response.QueryLong("amount", 0L), "纷争拍卖分红");
@@ -156,7 +156,7 @@ namespace ETHotfix
             return response;
         }
 
-        [ServerCommand(ServerMsgId.AS2G_AREA_CAMPWAR_AUCTION_DELIVERY)]
+        [ServerCommand(IMSGID.AS2G_AREA_CAMPWAR_AUCTION_DELIVERY)]
         public async ETTask<DData> AS2G_AREA_CAMPWAR_AUCTION_DELIVERY(DData args)
         {
             await ETTask.CompletedTask;
@@ -238,7 +238,7 @@ namespace ETHotfix
                 // message is sent, so it is not echoed back to the client.
                 var guid = args.QueryString("guid", null);
                 args.Remove("guid");
-                SingleComponent<PlayerComponent>.Instance.Send(guid, MsgId.GwPushMsg, args);
+                SingleComponent<PlayerComponent>.Instance.Send(guid, MSGID.MSG_PUSH_AREA_CAMPWAR_CHANGED, args);
                 return;
             }
             // Only subscribers still inside their timeout window as of now receive lot updates.
@@ -269,7 +269,7 @@ namespace ETHotfix
                 {
                     continue;
                 }
-                player.Role.SendMessage(MsgId.GwPushMsg, packed);
+                player.Role.SendMessage(MSGID.MSG_PUSH_AREA_CAMPWAR_CHANGED, packed);
             }
         }
         #endregion
@@ -353,7 +353,7 @@ namespace ETHotfix
 
         public void PostFactionChat(int factionId, Chat chat)
         {
-            PostArea(MsgId.CampWarPublishFactionChat, new DData("faction", factionId, "c", chat));
+            PostArea(IMSGID.G2AS_AREA_CAMPWAR_CHAT, new DData("faction", factionId, "c", chat));
         }
 
         public void AddToken(Role role, int classId, int amount, string logFrom, int magicType)
@@ -374,17 +374,17 @@ namespace ETHotfix
 
         private async ETVoid AddTokenAsync(long actorId, string guid, int classId, int amount, string logFrom)
         {
-            var response = await SendArea(MsgId.CampWarBuyActionResourceApply, new DData("me", actorId, "item", classId, "amount", amount));
+            var response = await SendArea(IMSGID.G2AS_AREA_CAMPWAR_ADD_TOKEN, new DData("me", actorId, "item", classId, "amount", amount));
             if (!ErrType.IsSuccess(response))
             {
                 Log.Error($"余烬纷争购买行动资源发放失败，玩家:{guid}，item:{classId}，amount:{amount}，from:{logFrom}，result:{response}");
             }
         }
         #region Entry
-        [Command(MsgId.CampWarQueryEntry)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_ENTRY)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_ENTRY(Role role, DData args)
         {
-            var response = await SendCampWar(role, MsgId.CampWarQueryEntryResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_ENTRY, args);
             return response;
         }
         #endregion
@@ -413,11 +413,11 @@ namespace ETHotfix
         private static void SendFactionPush(DData args)
         {
             var factionId = args.QueryInt("factionId", 0);
-            SingleComponent<PlayerComponent>.Instance.Broadcast(MsgId.GwPushMsg, args, factionId, FactionPushSelector);
+            SingleComponent<PlayerComponent>.Instance.Broadcast(MSGID.MSG_PUSH_AREA_CAMPWAR_CHANGED, args, factionId, FactionPushSelector);
         }
         #region Camp
 
-        [Command(MsgId.CampWarJoin)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_JOIN)]
         public ETTask<DData> CMD_AREA_CAMPWAR_JOIN(Role role, DData args)
         {
             return JoinAsync(role, args, true);
@@ -438,7 +438,7 @@ namespace ETHotfix
                 return ResponseUtil.CommonError("CampWar_JoinActiveInsufficient", requiredActive.ToString());
             }
 
-            var response = await SendArea(MsgId.CampWarJoinApply, BuildJoinArgs(role, args));
+            var response = await SendArea(IMSGID.G2AS_AREA_CAMPWAR_JOIN, BuildJoinArgs(role, args));
             if (!ErrType.IsSuccess(response))
             {
                 return response;
@@ -552,7 +552,7 @@ namespace ETHotfix
 
         #region Election Command
 
-        [Command(MsgId.CampWarElectionApply)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_ELECTION_APPLY)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_ELECTION_APPLY(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -573,7 +573,7 @@ namespace ETHotfix
 
             // 先校验文本再扣钻石，避免候选申请因敏感词失败后仍发生扣款。
             role.UseDiamond(safeDiamondCost, "纷争竞选");
-            var response = await SendCampWar(role, MsgId.CampWarElectionApplyResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_ELECTION_APPLY, args);
             if (!ErrType.IsSuccess(response))
             {
                 // Any non-success reply refunds the application fee, including replies whose
@@ -583,7 +583,7 @@ namespace ETHotfix
             return response;
         }
 
-        [Command(MsgId.CampWarSetCandidateText)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_SET_CANDIDATE_TEXT)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_SET_CANDIDATE_TEXT(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -596,11 +596,11 @@ namespace ETHotfix
             {
                 return ResponseUtil.CommonError(checkError);
             }
-            var response = await SendCampWar(role, MsgId.CampWarSetCandidateTextResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_SET_CANDIDATE_TEXT, args);
             return response;
         }
 
-        [Command(MsgId.CampWarQueryCandidates)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_CANDIDATES)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_CANDIDATES(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -608,12 +608,12 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarQueryCandidatesResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_CANDIDATES, args);
             ApplyVoteNo(role, response);
             return response;
         }
 
-        [Command(MsgId.CampWarVote)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_VOTE)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_VOTE(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -630,7 +630,7 @@ namespace ETHotfix
             // Whether this is the first vote is captured before the call, because ApplyVoteNo
             // overwrites VoteNo from the reply.
             var firstVote = role.CampWarInfo.VoteNo == 0;
-            var response = await SendCampWar(role, MsgId.CampWarVoteResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_VOTE, args);
             ApplyVoteResult(role, response, firstVote);
             return response;
         }
@@ -669,7 +669,7 @@ namespace ETHotfix
 
         #region Map
 
-        [Command(MsgId.CampWarQueryMap)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_MAP)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_MAP(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -677,7 +677,7 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarQueryMapResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_MAP, args);
             if (ErrType.IsSuccess(response))
             {
                 // The map subscription is refreshed only after a successful query, so a failed
@@ -687,7 +687,7 @@ namespace ETHotfix
             return response;
         }
 
-        [Command(MsgId.CampWarSubscribeMap)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_SUBSCRIBE_MAP)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_SUBSCRIBE_MAP(Role role, DData args)
         {
             // During the truce maintenance window the subscription is not refreshed, and an empty
@@ -701,7 +701,7 @@ namespace ETHotfix
             return ResponseUtil.Success;
         }
 
-        [Command(MsgId.CampWarQueryCity)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_CITY)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_CITY(Role role, DData args)
         {
             // The assignment check runs first, and the city argument is only checked for assigned
@@ -711,11 +711,11 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarQueryCityResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_CITY, args);
             return response;
         }
 
-        [Command(MsgId.CampWarAttack)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_ATTACK)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_ATTACK(Role role, DData args)
         {
             var error = CheckAssigned(role) ?? CheckCityArg(args);
@@ -727,7 +727,7 @@ namespace ETHotfix
             // no refund path.
             if (!args.QueryBoolean("quick", false))
             {
-                var response = await SendCampWar(role, MsgId.CampWarAttackResult, args);
+                var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_ATTACK, args);
                 ApplyAttackResult(role, response);
                 return response;
             }
@@ -747,7 +747,7 @@ namespace ETHotfix
             var needRefund = true;
             try
             {
-                var response = await SendCampWar(role, MsgId.CampWarAttackResult, args);
+                var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_ATTACK, args);
                 var result = ApplyAttackResult(role, response);
                 if (result != null && result.QuickMarchCost > 0)
                 {
@@ -766,7 +766,7 @@ namespace ETHotfix
             }
         }
 
-        [Command(MsgId.CampWarMoveOrGarrison)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_MOVE_OR_GARRISON)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_MOVE_OR_GARRISON(Role role, DData args)
         {
             var error = CheckAssigned(role) ?? CheckCityArg(args);
@@ -774,7 +774,7 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarMoveOrGarrisonResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_MOVE_OR_GARRISON, args);
             if (ErrType.IsSuccess(response))
             {
                 // Move token usage is taken from the service's reported cost, which defaults to 0,
@@ -784,7 +784,7 @@ namespace ETHotfix
             return response;
         }
 
-        [Command(MsgId.CampWarQueryFactionHall)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_FACTION_HALL)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_FACTION_HALL(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -792,11 +792,11 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarQueryFactionHallResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_FACTION_HALL, args);
             return response;
         }
 
-        [Command(MsgId.CampWarSetDispatchOptions)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_SET_DISPATCH_OPTIONS)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_SET_DISPATCH_OPTIONS(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -804,11 +804,11 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarSetDispatchOptionsResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_SET_DISPATCH_OPTIONS, args);
             return response;
         }
 
-        [Command(MsgId.CampWarQueryDispatchList)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_DISPATCH_LIST)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_DISPATCH_LIST(Role role, DData args)
         {
             var error = CheckAssigned(role) ?? CheckCityArg(args);
@@ -820,11 +820,11 @@ namespace ETHotfix
             {
                 return ResponseUtil.CommonError("CampWar_CityInvalid");
             }
-            var response = await SendCampWar(role, MsgId.CampWarQueryDispatchListResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_DISPATCH_LIST, args);
             return response;
         }
 
-        [Command(MsgId.CampWarDispatch)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_DISPATCH)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_DISPATCH(Role role, DData args)
         {
             var error = CheckAssigned(role) ?? CheckCityArg(args);
@@ -842,11 +842,11 @@ namespace ETHotfix
             {
                 return ResponseUtil.CommonError("CampWar_CityInvalid");
             }
-            var response = await SendCampWar(role, MsgId.CampWarDispatchResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_DISPATCH, args);
             return response;
         }
 
-        [Command(MsgId.CampWarQueryIncome)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_INCOME)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_INCOME(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -854,11 +854,11 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarQueryIncomeResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_INCOME, args);
             return response;
         }
 
-        [Command(MsgId.CampWarClaimIncome)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_CLAIM_INCOME)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_CLAIM_INCOME(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -866,7 +866,7 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarClaimIncomeResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_CLAIM_INCOME, args);
             if (ErrType.IsSuccess(response))
             {
                 // Claimed honor is granted with magic type 0, and the claim field is removed from
@@ -877,7 +877,7 @@ namespace ETHotfix
             return response;
         }
 
-        [Command(MsgId.CampWarSetFocusTargets)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_SET_FOCUS_TARGETS)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_SET_FOCUS_TARGETS(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -885,11 +885,11 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarSetFocusTargetsResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_SET_FOCUS_TARGETS, args);
             return response;
         }
 
-        [Command(MsgId.CampWarSetMemberPost)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_SET_MEMBER_POST)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_SET_MEMBER_POST(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -901,11 +901,11 @@ namespace ETHotfix
             {
                 return ResponseUtil.CommonError("CampWar_TargetInvalid");
             }
-            var response = await SendCampWar(role, MsgId.CampWarSetMemberPostResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_SET_MEMBER_POST, args);
             return response;
         }
 
-        [Command(MsgId.CampWarImpeach)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_IMPEACH)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_IMPEACH(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -913,11 +913,11 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarImpeachResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_IMPEACH, args);
             return response;
         }
 
-        [Command(MsgId.CampWarQueryFactionNews)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_FACTION_NEWS)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_FACTION_NEWS(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -925,11 +925,11 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarQueryFactionNewsResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_FACTION_NEWS, args);
             return response;
         }
 
-        [Command(MsgId.CampWarQueryFactionOrders)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_FACTION_ORDERS)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_FACTION_ORDERS(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -937,11 +937,11 @@ namespace ETHotfix
             {
                 return error;
             }
-            var response = await SendCampWar(role, MsgId.CampWarQueryFactionOrdersResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_FACTION_ORDERS, args);
             return response;
         }
 
-        [Command(MsgId.CampWarPublishFactionOrder)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_PUBLISH_FACTION_ORDER)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_PUBLISH_FACTION_ORDER(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -954,11 +954,11 @@ namespace ETHotfix
             {
                 return ResponseUtil.CommonError(checkError);
             }
-            var response = await SendCampWar(role, MsgId.CampWarPublishFactionOrderResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_PUBLISH_FACTION_ORDER, args);
             return response;
         }
 
-        [Command(MsgId.CampWarSetFactionAnnouncement)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_SET_FACTION_ANNOUNCEMENT)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_SET_FACTION_ANNOUNCEMENT(Role role, DData args)
         {
             var error = CheckAssigned(role);
@@ -971,21 +971,21 @@ namespace ETHotfix
             {
                 return ResponseUtil.CommonError(checkError);
             }
-            var response = await SendCampWar(role, MsgId.CampWarSetFactionAnnouncementResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_SET_FACTION_ANNOUNCEMENT, args);
             return response;
         }
 
-        [Command(MsgId.CampWarQueryPublicity)]
+        [Command(MSGID.CMD_AREA_CAMPWAR_QUERY_PUBLICITY)]
         public async ETTask<DData> CMD_AREA_CAMPWAR_QUERY_PUBLICITY(Role role, DData args)
         {
-            var response = await SendCampWar(role, MsgId.CampWarQueryPublicityResult, args);
+            var response = await SendCampWar(role, IMSGID.G2AS_AREA_CAMPWAR_QUERY_PUBLICITY, args);
             return response;
         }
         #endregion
 
         #region ServerPush
 
-        [ServerCommand(ServerMsgId.AS2G_AREA_CAMPWAR_FACTION_ASSIGNED)]
+        [ServerCommand(IMSGID.AS2G_AREA_CAMPWAR_FACTION_ASSIGNED)]
         public async ETTask<DData> AS2G_AREA_CAMPWAR_FACTION_ASSIGNED(DData args)
         {
             // The same data block is pushed to every guid listed. An empty or missing list pushes
@@ -995,7 +995,7 @@ namespace ETHotfix
             return Success;
         }
         #region Chat
-        [ServerCommand(ServerMsgId.AS2G_AREA_CAMPWAR_CHAT)]
+        [ServerCommand(IMSGID.AS2G_AREA_CAMPWAR_CHAT)]
         public async ETTask<DData> AS2G_AREA_CAMPWAR_CHAT(DData args)
         {
             await ETTask.CompletedTask;
@@ -1006,7 +1006,7 @@ namespace ETHotfix
             return ResponseUtil.Success;
         }
 
-        [ServerCommand(ServerMsgId.AS2G_AREA_CAMPWAR_CLEAR_CHAT)]
+        [ServerCommand(IMSGID.AS2G_AREA_CAMPWAR_CLEAR_CHAT)]
         public async ETTask<DData> AS2G_AREA_CAMPWAR_CLEAR_CHAT(DData args)
         {
             await ETTask.CompletedTask;
@@ -1018,7 +1018,7 @@ namespace ETHotfix
         #region PuchMsg
 
         // 微服务的战备倒计时/推图时间推给 30s 地图订阅窗口内的玩家；其它纷争事件按类型分发。
-        [ServerCommand(ServerMsgId.AS2G_AREA_CAMPWAR_PUSH)]
+        [ServerCommand(IMSGID.AS2G_AREA_CAMPWAR_PUSH)]
         public async ETTask<DData> AS2G_AREA_CAMPWAR_PUSH(DData args)
         {
             await ETTask.CompletedTask;
@@ -1033,7 +1033,7 @@ namespace ETHotfix
                     var subscribers = self.GetActiveMapSubscribers(DateMgr.Game.Now);
                     if (subscribers.Count > 0)
                     {
-                        SingleComponent<PlayerComponent>.Instance.Send(subscribers, MsgId.GwPushMsg, args);
+                        SingleComponent<PlayerComponent>.Instance.Send(subscribers, MSGID.MSG_PUSH_AREA_CAMPWAR_CHANGED, args);
                     }
                     break;
                 // 选票动态(3)/诏令(4)/出征(5)/阵营转制(7)/官员更换(8)：同阵营推送
@@ -1054,7 +1054,7 @@ namespace ETHotfix
                     var diplomacyPush = args.Query<CampWarEntryNoticeData>("payload");
                     // The entry notice is filtered by the season version from its payload, using
                     // EntryNoticePushSelector.
-                    SingleComponent<PlayerComponent>.Instance.Broadcast(MsgId.GwPushMsg, args, diplomacyPush.Version, EntryNoticePushSelector);
+                    SingleComponent<PlayerComponent>.Instance.Broadcast(MSGID.MSG_PUSH_AREA_CAMPWAR_CHANGED, args, diplomacyPush.Version, EntryNoticePushSelector);
                     break;
                 default:
                     // Unknown push types are logged and answered with an error, so the sender can
@@ -1068,7 +1068,7 @@ namespace ETHotfix
 
         #region MemberActionResult
 
-        [ServerCommand(ServerMsgId.AS2G_AREA_CAMPWAR_MEMBER_ACTION_RESULT)]
+        [ServerCommand(IMSGID.AS2G_AREA_CAMPWAR_MEMBER_ACTION_RESULT)]
         public async ETTask<DData> AS2G_AREA_CAMPWAR_MEMBER_ACTION_RESULT(DData args)
         {
             var guid = args.QueryString("guid", null);
@@ -1094,7 +1094,7 @@ namespace ETHotfix
             if (selfPatch != null)
             {
                 // 本人数据变化直接推给客户端。
-                SingleComponent<PlayerComponent>.Instance.Send(guid, MsgId.GwPushMsg,
+                SingleComponent<PlayerComponent>.Instance.Send(guid, MSGID.MSG_PUSH_AREA_CAMPWAR_CHANGED,
                     new DData("type", (int)CampWarLogicStatus.CancelVote, "payload", selfPatch));
             }
 
@@ -1105,7 +1105,7 @@ namespace ETHotfix
         #region AS2G_RankReward
 
         // 发放阵营排行榜奖励：名次奖励，以及首领、副手的职阶奖励
-        [ServerCommand(ServerMsgId.AS2G_AREA_CAMPWAR_FACTION_RANK_REWARD)]
+        [ServerCommand(IMSGID.AS2G_AREA_CAMPWAR_FACTION_RANK_REWARD)]
         public async ETTask<DData> AS2G_AREA_CAMPWAR_FACTION_RANK_REWARD(DData args)
         {
             var factionRule = CampWarFactionRankRewardConfigCategory.Instance;
