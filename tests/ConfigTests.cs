@@ -221,5 +221,19 @@ namespace Tests
             Assert.Equal(20, category.GetMaxLevel(1));
             Assert.Empty(category.GetConfigs(9));
         }
+
+        [Fact]
+        public void ExploreRowsAreGroupedWithTheirChapterZeroRowAsFallback()
+        {
+            ExploreConfigCategory category = LoadConfigs().GetCategory<ExploreConfigCategory>("ExploreConfig");
+            ExploreGroup group = category.GetGroups().Single(g => g.Id == 1);
+            Assert.True(category.GetGroups().Single(g => g.Id == 2).Disable);
+            Assert.Equal(2, group.GetConfig(4, 1).Id);
+            // The disabled chapter-5 row is dropped, so chapter 5 falls back to the chapter-0 row.
+            Assert.Equal(1, group.GetConfig(5, 1).Id);
+            Assert.Null(group.GetConfig(2, 2));
+            Assert.Equal(1, group.GetConfig(2, 3).Id);
+            Assert.Null(group.GetConfig(1));
+        }
     }
 }

@@ -154,6 +154,11 @@ namespace ETHotfix
 
         //阵营战
         CampWar = 57,
+        // The next three numbers are guessed: only EnemyGrowConfigCategory names them (Introduce and
+        // AtkDemoBattle read the _ArenaDef growth table).
+        Introduce = 58,
+        AtkDemoBattle = 59,
+        _ArenaDef = 60,
 
         /////////////////非展示,都需要在下面//////////////////
         Test = 900,
