@@ -119,6 +119,19 @@ namespace ETModel
                 return this.SetAttach(new[] { attach }, logFrom, important);
             }
 
+            /// <summary>
+            /// Pairs of class id and amount, one after the other.
+            /// </summary>
+            public T SetAttach(int[] attach, string logFrom, bool important = false)
+            {
+                return this.SetAttach(attach == null ? null : BonusInfo.Export(attach, logFrom), logFrom, important);
+            }
+
+            public T SetAttach(BonusInfos attach, string logFrom, bool important = false)
+            {
+                return this.SetAttach(attach?.ToArray(), logFrom, important);
+            }
+
             protected T AddAttrib(int flag, string key = null, int value = 0)
             {
                 this.Data.Set("a", this.Data.QueryInt("a") | flag);

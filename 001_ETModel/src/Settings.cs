@@ -67,5 +67,11 @@ namespace ETModel
         public bool UseVipFakeItem { get; set; }
 
         public bool UseVoucherAsCash { get; set; }
+
+        /// <summary>
+        /// Where roles are exported to and imported from in Tencent Cloud COS (the key is guessed;
+        /// unset: none).
+        /// </summary>
+        public TencentCosConfig RoleCos { get; set; }
     }
 }

@@ -186,7 +186,7 @@ namespace ETHotfix
         public static ETTask DeleteMailAsync(this MailComponent self, Role role, MailData mail)
         {
             role.SerProfile.AddDeletedMail(mail.IID);
-            role.SetActionDirty(DataDirtyFlag.BasicInfo);
+            role.SetActionDirty(Notice.Notice_Mail_Deleted);
             return DeleteMailAsync(self, role.Guid, mail.Index);
         }
 
@@ -365,7 +365,7 @@ namespace ETHotfix
             var attrib = mail.Attrib;
             if (attrib != 0)
             {
-                if (Mail.Attrib.HasAttrib(ref attrib, Mail.Attrib.TimeLimit) && mail.IsExpired(mail.CreateTime, now))
+                if (Mail.Attrib.HasAttrib(ref attrib, Mail.Attrib.TimeLimit) && MailType.IsExpired(mail, mail.CreateTime, now))
                     return false;
 
                 if (Mail.Attrib.HasAttrib(ref attrib, Mail.Attrib.NewUser) && role.CreateTime > mail.CreateTime)
