@@ -13,6 +13,11 @@ namespace ETModel
         /// </summary>
         public const long MaxRobotId = 80000;
 
+        public static string UID(this int id)
+        {
+            return UID((long)id);
+        }
+
         public static string UID(this long id)
         {
             if (id == 0)
