@@ -17,6 +17,7 @@ namespace ETHotfix
         private Dictionary<BattleCamp, Dictionary<int, LongArray>> m_CampUnits;
         private Dictionary<long, Fix64> m_MutinyTimes;
         private Dictionary<long, ArrowUnit> m_Arrows;
+        private Dictionary<long, UnitData> m_UnitDatas;
 
         /// <summary> the ids of the dead units </summary>
         public LongArray DieUnitArray { get; private set; }
@@ -30,6 +31,7 @@ namespace ETHotfix
             m_CampUnits = new Dictionary<BattleCamp, Dictionary<int, LongArray>>();
             m_MutinyTimes = new Dictionary<long, Fix64>();
             m_Arrows = new Dictionary<long, ArrowUnit>();
+            m_UnitDatas = new Dictionary<long, UnitData>();
             DieUnitArray = LongArray.Create();
         }
 
@@ -73,6 +75,49 @@ namespace ETHotfix
         public LongArray GetSiteUnitsByCamp(BattleCamp camp, int site)
         {
             return GetUnitsByCamp(camp).TryGetValue(site, out LongArray units) ? units : LongArray.Create();
+        }
+
+        /// <summary> the battle's unit data by id (a BattleUnitData adds itself when made) </summary>
+        public void AddUnitData(UnitData unitData) => m_UnitDatas[unitData.Id] = unitData;
+
+        public void RemoveUnitData(long id) => m_UnitDatas.Remove(id);
+
+        public UnitData GetUnitData(long id) => m_UnitDatas.TryGetValue(id, out UnitData unitData) ? unitData : null;
+
+        /// <summary>
+        /// A unit's data for the team: of the unit at the level (a new battle id), or, without a
+        /// unit id, an empty one the caller fills.
+        /// </summary>
+        public UnitData CreateUnitData(TeamData team, int unitId = 0, int level = 0, int levelStep = 0)
+        {
+            if (unitId <= 0)
+                return UnitData.Create<BattleUnitData>(team, team);
+            DData data = new DData("IID", BattleField.IDGenerater.Get(), "UnitId", unitId, "Level", level, "LevelStep", levelStep);
+            return UnitData.Create<BattleUnitData>(team, team, data);
+        }
+
+        /// <summary> an enemy's data, in the enemy team </summary>
+        public BattleUnitData CreateEnemyUnitData(int unitId, int level, int levelStep = 0)
+        {
+            return CreateUnitData(BattleField.EnemyTeam, unitId, level, levelStep) as BattleUnitData;
+        }
+
+        /// <summary> a summoned unit's data, in its master's team </summary>
+        public UnitData CreateSummon(TeamData team, int summonId, int level)
+        {
+            return CreateUnitData(team, summonId, level);
+        }
+
+        /// <summary>
+        /// The ids of the camp's units a skill of that site reaches from fromUnit (UnitHelper's
+        /// SkillSite_ method of the site), the dead too with containDead; the caller owns the array.
+        /// </summary>
+        public LongArray GetUnitBySkillSite(BattleCamp camp, SkillSite site, SubUnit fromUnit, bool containDead = false)
+        {
+            LongArray units = LongArray.Create();
+            if (fromUnit != null)
+                SingleComponent<UnitHelper>.Instance.InvokeSkillSite(site, units, (int)BattleField.BattleType, (int)camp, fromUnit, containDead);
+            return units;
         }
 
         /// <summary>
@@ -200,6 +245,7 @@ namespace ETHotfix
         {
             ClearArrows();
             m_Units?.Clear();
+            m_UnitDatas?.Clear();
             foreach (Dictionary<int, LongArray> sites in m_CampUnits.Values)
             {
                 foreach (LongArray units in sites.Values)
