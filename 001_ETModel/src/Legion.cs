@@ -195,6 +195,74 @@ namespace ETModel
         }
 
         /// <summary>
+        /// A legion whose profile holds nothing: never created, or its data dropped.
+        /// </summary>
+        public bool IsNull => this.Profile.Count == 0;
+
+        public int Level => this.Profile.Level;
+
+        /// <summary>
+        /// The server the legion was created on (its profile's "dist").
+        /// </summary>
+        public int Dist => this.Profile.GetInt("dist");
+
+        /// <summary>
+        /// The members' power together.
+        /// </summary>
+        public long GetMemberPower()
+        {
+            long power = 0;
+            foreach (LegionMember member in this.Members.Values)
+            {
+                power += member.Power;
+            }
+
+            return power;
+        }
+
+        /// <summary>
+        /// Who leads when the leader leaves: the member of the highest post below the master, the
+        /// stronger of two of the same post (guessed: the callers only name it).
+        /// </summary>
+        public LegionMember GetLeaderCandidate()
+        {
+            LegionMember candidate = null;
+            foreach (LegionMember member in this.Members.Values)
+            {
+                if (member.Post == Post.Master) continue;
+                if (candidate == null || member.Post > candidate.Post || member.Post == candidate.Post && member.Power > candidate.Power)
+                {
+                    candidate = member;
+                }
+            }
+
+            return candidate;
+        }
+
+        /// <summary>
+        /// Whether the member defends one of the legion's strongholds (the points are kept under
+        /// their defenders' guids).
+        /// </summary>
+        public bool IsPoint(string guid)
+        {
+            return this.Points.Contains(guid);
+        }
+
+        /// <summary>
+        /// How many strongholds players defend (robots left out).
+        /// </summary>
+        public int GetPointPlayerCount()
+        {
+            int count = 0;
+            foreach (LegionPoint point in this.Points.Values)
+            {
+                if (!point.IsRobot) ++count;
+            }
+
+            return count;
+        }
+
+        /// <summary>
         /// The version of the legion's log of the type that this server last saw (0 for none).
         /// </summary>
         public long GetLogRecordVersion(string type)

@@ -69,6 +69,22 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The legion's level (1 for a new one) and the experience toward the next; the keys are
+        /// the legion figure's ("level", read by the zone's legion boards) and guessed ("exp").
+        /// </summary>
+        public int Level
+        {
+            get => GetInt("level", 1);
+            set => SetInt("level", value);
+        }
+
+        public long Exp
+        {
+            get => GetLong("exp");
+            set => SetLong("exp", value);
+        }
+
+        /// <summary>
         /// The profile's fields, read only.
         /// </summary>
         public DData GetDData()

@@ -422,7 +422,7 @@ namespace ETHotfix
                     {
                         // A higher score wins. On equal scores, the team whose Time is earlier
                         // wins. When both scores are zero, neither side wins.
-                        result1 = team1.Score == team2.Score ? team1.Time < team2.Time : team1.Score > team2.Score;
+                        result1 = team1.Score == team2.Score ? team1.ScoreTime < team2.ScoreTime : team1.Score > team2.Score;
                         result2 = !result1;
                     }
                     // A legion that has since disappeared is skipped. Its opponent is still
