@@ -153,6 +153,14 @@ namespace ETModel
             return m_Data.QueryArray<float>(key) ?? Array.Empty<float>();
         }
 
+        /// <summary>
+        /// Null for an empty cell.
+        /// </summary>
+        public Fix64[] QueryFix64Array(string key)
+        {
+            return m_Data.QueryFix64Array(key);
+        }
+
         public Fix64[] QueryFix64ArrayS(string key)
         {
             return m_Data.QueryFix64Array(key) ?? Array.Empty<Fix64>();
