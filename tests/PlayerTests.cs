@@ -83,6 +83,52 @@ namespace Tests
         }
 
         [Fact]
+        public void TheWishShapeCommandTakesOnlyARedOrHigherShapeNotWishedYet()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            ComponentFactory.Create<ConfigComponent>();
+            ComponentFactory.Create<CollectionUtil>();
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = NewPlayer("ws", new DData());
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(7561, ref command));
+
+            DData result = command.Execute(player, 7561, new DData("s", 101)).GetResult();
+            Assert.Equal("ArkLab_Shape_QualityLimit", result.QueryString(ResponseUtil.ErrorKey));
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 7561, new DData("s", 104)).GetResult()));
+            Assert.Equal(104, player.Profile.WishShape);
+            result = command.Execute(player, 7561, new DData("s", 104)).GetResult();
+            Assert.Equal("ArkLab_Shape_Wished", result.QueryString(ResponseUtil.ErrorKey));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void APresetRuleBlocksAShapeUsedInTwoTeamsAndOnlyWarnsOfAMissingOne()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            ComponentFactory.Create<ConfigComponent>();
+            DData Team(int shape) => new TeamPresetSnapshot { Shape = shape }.Data;
+
+            TeamPresetConflictResult result = TeamPresetRuleService.Validate(new List<DData> { Team(7), Team(7) },
+                new TeamPresetRuleContext { ExpectedTeamCount = 2 });
+            Assert.True(result.HasBlock);
+            Assert.Equal(TeamPresetConflictCode.DuplicateShape, Assert.Single(result.Items).Code);
+            Assert.Equal(1, result.Items[0].TeamIndex);
+
+            // Shape 100 may stand in every team; an unavailable shape only asks for confirmation.
+            result = TeamPresetRuleService.Validate(new List<DData> { Team(100), Team(100) },
+                new TeamPresetRuleContext { ExpectedTeamCount = 2, IsShapeAvailable = id => false });
+            Assert.False(result.HasBlock);
+            Assert.True(result.HasWarning);
+            Assert.All(result.Items, item => Assert.Equal(TeamPresetConflictCode.MissingShape, item.Code));
+
+            result = TeamPresetRuleService.Validate(new List<DData> { Team(0) }, new TeamPresetRuleContext { ExpectedTeamCount = 2 });
+            Assert.Equal(TeamPresetConflictCode.TeamCountMismatch, result.Items[0].Code);
+        }
+
+        [Fact]
         public void TheLodeBossOverCommandEndsTheBossOnlyOnceItsTimeIsUp()
         {
             DllHelper.RegisterModelAssembly();

@@ -216,7 +216,13 @@ namespace ETModel
             this.Record = this.AddDObject(new RecordInfo(this, data));
             this.DailyRecord = this.AddDObject(new DailyRecordInfo(this, data));
             this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
+            this.ImportPlayer(data);
         }
+
+        /// <summary>
+        /// The objects of the player part (Role.Player.cs).
+        /// </summary>
+        partial void ImportPlayer(DData data);
 
         public void Update()
         {

@@ -1,0 +1,26 @@
+namespace ETModel
+{
+    public partial class Role
+    {
+        /// <summary>
+        /// The castle: the unit of id 90001 in UnitContainer, set when it comes in.
+        /// </summary>
+        public UnitEns Castle { get; set; }
+
+        public SpecialUnitContainer SpecialUnit { get; private set; }
+
+        public ShopContainer Shops { get; private set; }
+
+        public AppellationContainer Appellation { get; private set; }
+
+        public FishContainer Fishs { get; private set; }
+
+        partial void ImportPlayer(DData data)
+        {
+            this.SpecialUnit = this.AddDContainer(new SpecialUnitContainer(this, data));
+            this.Shops = this.AddDContainer(new ShopContainer(this, data));
+            this.Appellation = this.AddDContainer(new AppellationContainer(this, data));
+            this.Fishs = this.AddDContainer(new FishContainer(this, data));
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+
+namespace ETModel
+{
+    /// <summary>
+    /// 特殊偶（键为IID）: the units a role holds apart from its army (lent by the trial, the secret
+    /// map, hero poetry...: their UnitEnsType is kept under the "step" key), indexed by unit id
+    /// (ID2List) and by that type (Type2List) once Bind runs (SpecialUnitContainerExtension.Awake);
+    /// from then on every unit that comes in or goes out goes through BindProxy (bound by
+    /// RoleComponent.Load).
+    /// </summary>
+    public class SpecialUnitContainer : IRoleContainer
+    {
+        public static Action<SpecialUnitContainer, UnitEns, bool> BindProxy;
+
+        public override string DataKey => RedisConst.KEY_USER_SPECIAL_UNIT;
+
+        public Dictionary<int, List<long>> ID2List;
+
+        public Dictionary<int, List<long>> Type2List;
+
+        private bool m_Bound;
+
+        public SpecialUnitContainer(DDomain domain, DData db) : base(domain, db, true, true)
+        {
+        }
+
+        protected override DEntity DefaultCreateChildEntity(string index, bool isDirty, DData entityDB)
+        {
+            return UnitEns.Create(this, index, entityDB, isDirty);
+        }
+
+        protected override void OnAddEntity(DEntity entity, bool isRemove)
+        {
+            if (this.m_Bound)
+            {
+                BindProxy?.Invoke(this, (UnitEns)entity, !isRemove);
+            }
+        }
+
+        /// <summary>
+        /// Builds the indexes from the units held now.
+        /// </summary>
+        public void Bind()
+        {
+            this.ID2List = new Dictionary<int, List<long>>();
+            this.Type2List = new Dictionary<int, List<long>>();
+            this.m_Bound = true;
+            foreach (DEntity entity in this.Values)
+            {
+                BindProxy?.Invoke(this, (UnitEns)entity, true);
+            }
+        }
+
+        public UnitEns GetUnit(long iid)
+        {
+            return this.Query<UnitEns>(RadixHelper.UID(iid));
+        }
+    }
+}

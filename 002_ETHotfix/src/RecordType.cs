@@ -1,0 +1,28 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// Record types (see RecordKey) by what they count.
+    /// </summary>
+    public static class RecordType
+    {
+        // From the numbered calls: RoleSystem gives each first hero 1507 (its default quality: the
+        // picture's quality) and 1509 (1: its picture level), and 1501 per GlobalAttrRequire (as
+        // GlobalAttrRequire says); the hook level counts the race tower passed under 1516 per race.
+        // The rest are guessed, after the other record types.
+        public const int GlobalAttr = 1501;
+        public const int PictureToQuality = 1507;
+        public const int PictureUnlockLevel = 1509;
+        public const int RaceTower = 1516;
+        public const int MailReceive = 1800;
+        public const int RaceTowerFloorNum = 1801;
+        public const int RaceTowerEveryWeAttackNum = 1802;
+        public const int ShapeDrawMin = 1803;
+        public const int MaxQuality = 1804;
+        public const int MaxLevel = 1805;
+        public const int TowerProgress = 1806;
+        public const int LegionBossChallengeTimes = 1807;
+        public const int MaxCollectionStar = 1808;
+        public const int HaveUnitIds = 1809;
+        public const int ChangerPictureToQuality = 1810;
+    }
+}
