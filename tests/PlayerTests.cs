@@ -129,6 +129,26 @@ namespace Tests
         }
 
         [Fact]
+        public void AHeroSpiritBoxForcesARedAtItsGuardAndThenShortensTheNextGuard()
+        {
+            RandomX random = new RandomX(7);
+            int[] props = { 60000, 30000, 9000, 1000 };
+            HeroSpiritBoxState state = new HeroSpiritBoxState { MissCount = 49 };
+
+            int quality = HeroSpiritBoxGuard.ResolveQuality(HeroSpiritBoxGuard.DiamondBox, props, new int[4], random, ref state, false, out HeroSpiritBoxDrawLog log);
+            Assert.Equal(4, quality);
+            Assert.Equal(HeroSpiritBoxRedSource.Guard, log.Source);
+            Assert.Equal((0, 50), (state.MissCount, state.LastRedDraw));
+            Assert.InRange(state.NextGuard, 43, 46);
+
+            // A forced first red is no guard red: the next round goes back to the default guard.
+            HeroSpiritBoxGuard.ResolveQuality(HeroSpiritBoxGuard.DiamondBox, props, new int[4], random, ref state, true, out log);
+            Assert.Equal(HeroSpiritBoxRedSource.FirstRed, log.Source);
+            Assert.Equal(0, state.NextGuard);
+            Assert.Equal(50, HeroSpiritBoxGuard.GetGuardCount(HeroSpiritBoxGuard.DiamondBox, state.NextGuard));
+        }
+
+        [Fact]
         public void TheLodeBossOverCommandEndsTheBossOnlyOnceItsTimeIsUp()
         {
             DllHelper.RegisterModelAssembly();

@@ -12,6 +12,20 @@ namespace ETModel
 
         public FishContainer Fishs => this.Role.Fishs;
 
+        public DiamondAdventure DiamondAdventure => this.Role.DiamondAdventure;
+
+        public CollectionContainer Collections => this.Role.Collections;
+
+        public HolyItemContainer HolyItems => this.Role.HolyItems;
+
+        public CastlePeakInfo CastlePeakInfo => this.Role.CastlePeakInfo;
+
+        public int Icon => this.Role.Icon;
+
+        public int Frame => this.Role.Frame;
+
+        public int Title => this.Role.Title;
+
         /// <summary>
         /// The experience the castle needs for the next level (PlayerExtension.RefreshNextExp).
         /// </summary>

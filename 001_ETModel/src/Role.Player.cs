@@ -15,12 +15,15 @@ namespace ETModel
 
         public FishContainer Fishs { get; private set; }
 
+        public DiamondAdventure DiamondAdventure { get; private set; }
+
         partial void ImportPlayer(DData data)
         {
             this.SpecialUnit = this.AddDContainer(new SpecialUnitContainer(this, data));
             this.Shops = this.AddDContainer(new ShopContainer(this, data));
             this.Appellation = this.AddDContainer(new AppellationContainer(this, data));
             this.Fishs = this.AddDContainer(new FishContainer(this, data));
+            this.DiamondAdventure = this.AddDObject(new DiamondAdventure(this, data));
         }
     }
 }
