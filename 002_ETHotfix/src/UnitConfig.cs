@@ -258,6 +258,23 @@ namespace ETHotfix
 			return this.m_Force == 0 ? UnitForce.Common : this.m_Force;
 		}
 
+		/// <summary>
+		/// The unit's extra draw kind (column ExDrawType; the column name is guessed from the callers).
+		/// </summary>
+		public ExDrawType GetUnitExDrawType()
+		{
+			return QueryEnum<ExDrawType>("ExDrawType");
+		}
+
+		/// <summary>
+		/// The unit stands on the middle line of its site (column IsMiddle; the column name is guessed
+		/// from the callers).
+		/// </summary>
+		public bool GetIsMiddle()
+		{
+			return QueryBoolean("IsMiddle");
+		}
+
 		public override bool Initialize()
 		{
 			if (this.m_Initialized)
