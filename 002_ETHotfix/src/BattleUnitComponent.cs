@@ -120,6 +120,26 @@ namespace ETHotfix
             return units;
         }
 
+        /// <summary> the id of the unit of the array with the highest attack of the kind (0: none alive) </summary>
+        public long GetStrongestUnit(LongArray units, BuffData buffData, AtkType atkType)
+        {
+            long strongest = 0;
+            Fix64 best = Fix64.zero;
+            for (int i = 0; i < units.Length; i++)
+            {
+                SubUnit unit = Get(units[i], false);
+                if (unit == null || unit.IsDie)
+                    continue;
+                Fix64 attack = unit.GetRealAttack(atkType);
+                if (strongest == 0 || attack > best)
+                {
+                    strongest = unit.Id;
+                    best = attack;
+                }
+            }
+            return strongest;
+        }
+
         /// <summary>
         /// A unit joins the battle (again, after a relive): it stands on its site in its camp.
         /// </summary>
