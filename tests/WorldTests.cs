@@ -406,5 +406,39 @@ namespace Tests
             Assert.Equal((true, false), (CampWarInfoExtension.CanRequestVote(CampWarState.Vote), CampWarInfoExtension.CanRequestVote(CampWarState.Running)));
             Assert.Equal((true, false), (CampWarInfoExtension.CanRequestEntry(CampWarState.Compensation), CampWarInfoExtension.CanRequestEntry(CampWarState.Finish)));
         }
+
+        [Fact]
+        public void ZoneDanCountsResetDailyAndTheWeeksBestAndRankRewardsWeekly()
+        {
+            Player player = new Player { Id = "zd1".UID(), Guid = "zd1" };
+            player.Role = new Role(player, new DData("zonedan", new DData("p1", 4, "p2", 2, "p3", 7, "p4", 3, "r30", 1, "r31", 1)));
+            ZoneDanInfo info = player.Role.ZoneDanInfo;
+            info.UpdateDaily();
+            Assert.Equal((0, 0, 7), (info.BattleCount, info.WinCount, info.MaxRankId));
+            info.UpdateWeekly();
+            Assert.Equal((0, 0), (info.MaxRankId, info.HornWinTimes));
+            // The weekly reset drops the first 30 rank rewards only.
+            Assert.Equal((false, true), (info.ContainsKey("r30"), info.ContainsKey("r31")));
+        }
+
+        [Fact]
+        public void ADestinyArenaDefencePushOnlyMovesTheRankChangeTimeForward()
+        {
+            Start("Game");
+            try
+            {
+                Type type = Game.EventSystem.GetSubclass(typeof (IPushHandler)).Single(t => t.Name == "DestinyArenaDefendResult");
+                IPushHandler handler = (IPushHandler) Activator.CreateInstance(type);
+                Player player = new Player { Id = "da1".UID(), Guid = "da1" };
+                player.Role = new Role(player, new DData());
+                Run(handler.Run(player.Role, new DData("time", 200)));
+                Run(handler.Run(player.Role, new DData("time", 100)));
+                Assert.Equal(200, player.Role.DestinyArenaInfo.RankChangeTime);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }

@@ -7,6 +7,11 @@ namespace ETModel {
 
         public override string DataKey => AreaCampWar.SaveKey.Cities;
 
+        /// <summary>
+        /// The entities, as citys.
+        /// </summary>
+        public new IEnumerable<AreaCampWarCity> Values => System.Linq.Enumerable.Cast<AreaCampWarCity>(base.Values);
+
         public AreaCampWarCityContainer(DDomain domain, DData db) : base(domain, db) {
         }
 

@@ -7,6 +7,11 @@ namespace ETModel {
 
         public override string DataKey => AreaCampWar.SaveKey.Factions;
 
+        /// <summary>
+        /// The entities, as factions.
+        /// </summary>
+        public new IEnumerable<AreaCampWarFaction> Values => System.Linq.Enumerable.Cast<AreaCampWarFaction>(base.Values);
+
         public AreaCampWarFactionContainer(DDomain domain, DData db) : base(domain, db) {
         }
 

@@ -9,6 +9,11 @@ namespace ETModel
 	public class AreaCampWarMemberContainer : AGameplayContainer
 	{
 		public override string DataKey => "p4";
+
+		/// <summary>
+		/// The entities, as members.
+		/// </summary>
+		public new IEnumerable<AreaCampWarMember> Values => System.Linq.Enumerable.Cast<AreaCampWarMember>(base.Values);
 		
 		public readonly Dictionary<int, List<AreaCampWarMember>> FactionMembers = new();
 		public readonly Dictionary<int, List<AreaCampWarMember>> DistMembers = new();

@@ -12,5 +12,7 @@ namespace ETModel
         // Guessed: the power board's horns to the zone and to the dist (RankComponentSystem).
         PowerZone = 2,
         PowerDist = 3,
+        // Guessed: a plain notice (the GM's and the camp war's announcements).
+        Notice = 4,
     }
 }

@@ -93,7 +93,7 @@ namespace ETHotfix
                 FactionId = lot.AuctionType == (int)CampWarAuctionType.FACTION ? lot.FactionId : 0,
                 Lot = pushLot
             };
-            PushData((byte)CampWarPushType.AUCTION_LOT_CHANGED, dispatch);
+            PushData((byte)CampWarPushType.AuctionLotChanged, dispatch);
 
             // Only the outbid player receives a self patch with their new refund total.
             if (previousPlayer != null)

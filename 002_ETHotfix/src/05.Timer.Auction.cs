@@ -24,8 +24,8 @@ namespace ETHotfix
                 foreach (var config in category.GetByRank(rank.Rank))
                 {
                     var lot = self.Data.AuctionLots.NewLot(config.Id);
-                    lot.FactionId = rank.Payload;
-                    lot.Status = (int)CampWarAuctionStatus.FACTION;
+                    lot.FactionId = (int)rank.Payload;
+                    lot.Status = (int)CampWarAuctionType.FACTION;
                 }
             }
         }
@@ -55,7 +55,7 @@ namespace ETHotfix
             Span<long> factionAmounts = stackalloc long[5];
             foreach (AreaCampWarAuctionLot lot in ((DContainer)self.Data.AuctionLots).Values)
             {
-                if (lot.Status != (int)CampWarAuctionStatus.FACTION || string.IsNullOrEmpty(lot.Bidder))
+                if (lot.Status != (int)CampWarAuctionType.FACTION || string.IsNullOrEmpty(lot.Bidder))
                     continue;
                 deliveries.Add(BuildWinDelivery(lot, CampWarAuctionType.FACTION, time));
                 // checked makes an overflow of the faction total throw rather than wrap.
@@ -96,7 +96,7 @@ namespace ETHotfix
                     deliveries.Add(new CampWarAuctionDeliveryData
                     {
                         Guid = member.Guid,
-                        Type = (int)CampWarAuctionDeliveryType.DIVIDEND,
+                        Type = (int)CampWarAuctionAssetType.Dividend,
                         Amount = missingAmount,
                         Time = time
                     });
@@ -118,14 +118,14 @@ namespace ETHotfix
             // to the world stage.
             foreach (AreaCampWarAuctionLot lot in ((DContainer)self.Data.AuctionLots).Values)
             {
-                if (lot.Status == (int)CampWarAuctionStatus.WORLD)
+                if (lot.Status == (int)CampWarAuctionType.WORLD)
                 {
                     ++worldCount;
                     continue;
                 }
-                if (lot.Status != (int)CampWarAuctionStatus.FACTION || !string.IsNullOrEmpty(lot.Bidder))
+                if (lot.Status != (int)CampWarAuctionType.FACTION || !string.IsNullOrEmpty(lot.Bidder))
                     continue;
-                lot.Status = (int)CampWarAuctionStatus.WORLD;
+                lot.Status = (int)CampWarAuctionType.WORLD;
                 // Bumping the version makes clients holding the faction-stage version get a
                 // changed-lot reply on their next bid.
                 lot.TouchVersion();
@@ -149,7 +149,7 @@ namespace ETHotfix
             var deliveries = new List<CampWarAuctionDeliveryData>(self.Data.AuctionLots.Lots.Count);
             foreach (var lot in self.Data.AuctionLots.Lots.Values)
             {
-                if (lot.Status != (int)CampWarAuctionStatus.WORLD || string.IsNullOrEmpty(lot.Bidder))
+                if (lot.Status != (int)CampWarAuctionType.WORLD || string.IsNullOrEmpty(lot.Bidder))
                     continue;
                 deliveries.Add(BuildWinDelivery(lot, CampWarAuctionType.WORLD, time));
             }
@@ -162,7 +162,7 @@ namespace ETHotfix
                 deliveries.Add(new CampWarAuctionDeliveryData
                 {
                     Guid = player.Guid,
-                    Type = (int)CampWarAuctionDeliveryType.REFUND,
+                    Type = (int)CampWarAuctionAssetType.Refund,
                     Amount = player.ClaimRefund(),
                     Time = time
                 });
@@ -182,7 +182,7 @@ namespace ETHotfix
             return new CampWarAuctionDeliveryData
             {
                 Guid = lot.Bidder,
-                Type = (int)CampWarAuctionDeliveryType.WIN,
+                Type = (int)CampWarAuctionAssetType.Lot,
                 AuctionType = (int)type,
                 ItemId = config.ItemId,
                 ItemNum = config.ItemNum,

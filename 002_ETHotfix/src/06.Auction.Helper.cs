@@ -13,9 +13,9 @@ namespace ETHotfix
         {
             var state = self.Timer?.State ?? 0;
             // 开拍和结算属于锁定窗口，阵营拍卖还需要玩家属于对应阵营。
-            if (lot.Status == (int)CampWarAuctionStatus.FACTION)
+            if (lot.Status == (int)CampWarAuctionType.FACTION)
                 return member != null && CampWarState.CanBidFactionAuction(state) && member.FactionId == lot.FactionId;
-            return lot.Status == (int)CampWarAuctionStatus.WORLD && CampWarState.CanBidWorldAuction(state);
+            return lot.Status == (int)CampWarAuctionType.WORLD && CampWarState.CanBidWorldAuction(state);
         }
 
         static bool CanViewAuctionLot(AreaCampWarAuctionLot lot, AreaCampWarMember member, int state)
@@ -29,7 +29,7 @@ namespace ETHotfix
         {
             // A faction-stage lot counts as settled from state 11, a world-stage lot from state
             // 14.
-            return lot.Status == (int)CampWarAuctionStatus.FACTION
+            return lot.Status == (int)CampWarAuctionType.FACTION
                 ? state >= 11
                 : state >= 14;
         }

@@ -751,7 +751,7 @@ namespace ETHotfix
 
 		private void PushEntryNotice()
 		{
-			PushData((int)CampWarPushType.EntryNotice, BuildEntryNotice(null, null));
+			PushData((int)CampWarPushType.EntryNoticeChanged, BuildEntryNotice(null, null));
 		}
 
 		private static void InitializeMemberFallbackProfile(AreaCampWarMember member, DData args)

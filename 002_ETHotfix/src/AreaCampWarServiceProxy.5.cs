@@ -325,7 +325,7 @@ namespace ETHotfix
             ClearPendingMapPush();
             return;
          }
-         PushData(WebsocketMessageType.YLZB_MAP_CHANGED, BuildMapPatchData(version));
+         PushData(CampWarPushType.MapChanged, BuildMapPatchData(version));
          ClearPendingMapPush();
       }
 
@@ -342,7 +342,8 @@ namespace ETHotfix
          // The dirty set is cleared after the array is filled and before the push, so a failed
          // push drops those factions without a retry.
          ClearPendingFactionPush();
-         PushData(WebsocketMessageType.YLZB_FACTION_STATE_CHANGED, factions);
+         // Guessed: the factions' state (their honor on the map) goes out as the honor push.
+         PushData(CampWarPushType.HonorChanged, factions);
       }
 
       private CampWarMapPatchData BuildMapPatchData(int version)
@@ -574,7 +575,7 @@ namespace ETHotfix
          if (!ListHelper.Contains(focusCities, cityId)) return;
          int[] newFocusCities = focusCities.Where(value => value != cityId).ToArray();
          faction.FocusCities = newFocusCities;
-         PushData(factionId, WebsocketMessageType.YLZB_FOCUS_TARGETS_CHANGED, newFocusCities);
+         PushData(factionId, CampWarPushType.FocusChanged, newFocusCities);
       }
 
       /// <summary>
@@ -670,14 +671,14 @@ namespace ETHotfix
       private DData PushData(int type, object payload)
       {
          DData pushData = new DData("type", type, "payload", payload);
-         PostDists((ushort)GatePushNotify.YLZB, pushData);
+         PostDists(IMSGID.AS2G_AREA_CAMPWAR_PUSH, pushData);
          return pushData;
       }
 
       private DData PushData(int factionId, int type, object payload)
       {
          DData pushData = new DData("factionId", factionId, "type", type, "payload", payload);
-         PostDists((ushort)GatePushNotify.YLZB, pushData);
+         PostDists(IMSGID.AS2G_AREA_CAMPWAR_PUSH, pushData);
          return pushData;
       }
 
@@ -801,7 +802,7 @@ namespace ETHotfix
          AreaCampWarFaction faction = self.Data.Factions.GetFaction(member.FactionId);
          faction.FocusCities = cities;
          // The pushed data is also returned as the response to the caller.
-         return PushData(faction.Id, WebsocketMessageType.YLZB_FOCUS_TARGETS_CHANGED, cities);
+         return PushData(faction.Id, CampWarPushType.FocusChanged, cities);
       }
    }
 }

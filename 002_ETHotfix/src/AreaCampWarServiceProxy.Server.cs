@@ -622,7 +622,7 @@ namespace ETHotfix
                 // A neutral city has no defender to counter-attack, so one ordinary attack decides
                 // the outcome.
                 if (defenderFactionId <= 0)
-                    return await GMAttackCityAsync(attackerFactionId, attackers, landingCity, targetCity, summary);
+                    return await GMAttackCityAsync(attackerFactionId, attackers, landingCity, targetCity, summary, false);
 
                 bool attackerWon = await GMAttackCityAsync(attackerFactionId, attackers, landingCity, targetCity, summary,
                     false, true);

@@ -1,5 +1,4 @@
 using ETModel;
-using static ETHotfix.LocalConfig;
 
 namespace ETHotfix
 {
