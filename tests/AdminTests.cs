@@ -516,5 +516,35 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        /// <summary>
+        /// The JP mall's requests to an Http server's /jpmall/ handler are signed: the MD5 of the other
+        /// non-empty arguments in key order and the secret; a signed request is then checked for its user.
+        /// </summary>
+        [Fact]
+        public void MallRequestsAreRefusedWithoutTheirSignBeforeTheirArguments()
+        {
+            string address = FreeHttpAddress();
+            StartWithRedis("Http", address);
+            Game.Scene.AddSingleton<HttpComponent, string>(address);
+            using HttpClient client = new HttpClient();
+            int Code(string form)
+            {
+                Task<HttpResponseMessage> task = Task.Run(() => client.PostAsync(address + "/jpmall/roles", new StringContent(form)));
+                SpinWait.SpinUntil(() => { Game.Update(); return task.IsCompleted; }, 10000);
+                return new DData(task.Result.Content.ReadAsStringAsync().Result).QueryInt("ret", -1);
+            }
+            try
+            {
+                string sign = Security.MD5("a=1&b=2<JP_MALL_SECRET>");
+                Assert.Equal(1001, Code("b=2&a=1"));
+                Assert.Equal(1001, Code("b=3&a=1&sign=" + sign));
+                Assert.Equal(2002, Code("b=2&c=&a=1&sign=" + sign));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }

@@ -33,5 +33,39 @@ namespace ETModel
         {
             return Encoding.UTF8.GetString(Convert.FromBase64String(text));
         }
+
+        /// <summary>
+        /// The base64 of the text's UTF-8 bytes, each XORed in turn with the key's UTF-8 bytes when a
+        /// key is given (the scheme is guessed from the callers, which all pass no key and read it back
+        /// with Decrypt64).
+        /// </summary>
+        public static string Encrypt64(string text, string key = null)
+        {
+            return Convert.ToBase64String(Xor(Encoding.UTF8.GetBytes(text), key));
+        }
+
+        /// <summary>
+        /// The text Encrypt64 made, under the same key.
+        /// </summary>
+        public static string Decrypt64(string text, string key = null)
+        {
+            return Encoding.UTF8.GetString(Xor(Convert.FromBase64String(text), key));
+        }
+
+        private static byte[] Xor(byte[] bytes, string key)
+        {
+            if (string.IsNullOrEmpty(key))
+            {
+                return bytes;
+            }
+
+            byte[] keyBytes = Encoding.UTF8.GetBytes(key);
+            for (int i = 0; i < bytes.Length; i++)
+            {
+                bytes[i] ^= keyBytes[i % keyBytes.Length];
+            }
+
+            return bytes;
+        }
     }
 }
