@@ -9,7 +9,7 @@ namespace ETModel
     /// 玩家: the players loaded on this server by ActorId. The work on one player runs one at a time,
     /// in the order asked (Dispatch, on the UserData lock of its ActorId).
     /// </summary>
-    public class PlayerComponent : SingleComponent<PlayerComponent>
+    public partial class PlayerComponent : SingleComponent<PlayerComponent>
     {
         public readonly Dictionary<long, Player> Players = new Dictionary<long, Player>();
 
@@ -20,6 +20,28 @@ namespace ETModel
         public int RecyclePeriod = 300;
 
         public int Count => this.Players.Count;
+
+        /// <summary>
+        /// The loads of players by guid: every wait for one player shares one load from Redis.
+        /// </summary>
+        public ShareTask Task;
+
+        /// <summary>
+        /// The push handlers by their Name (every IPushHandler class, rebuilt on load).
+        /// </summary>
+        public readonly Dictionary<string, IPushHandler> PushHandlers = new Dictionary<string, IPushHandler>();
+
+        /// <summary>
+        /// Recycles the players gone inactive.
+        /// </summary>
+        public Scanner Scanner;
+
+        protected override void OnDisposed()
+        {
+            this.Scanner?.Dispose();
+            this.Scanner = null;
+            base.OnDisposed();
+        }
 
         public Player Get(long actorId)
         {
