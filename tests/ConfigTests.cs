@@ -235,5 +235,14 @@ namespace Tests
             Assert.Equal(1, group.GetConfig(2, 3).Id);
             Assert.Null(group.GetConfig(1));
         }
+
+        [Fact]
+        public void TrialTowerStoreysAreGroupedByTowerInStoreyOrder()
+        {
+            TrialTowerRewardConfigCategory category = LoadConfigs().GetCategory<TrialTowerRewardConfigCategory>("TrialTowerRewardConfig");
+            Assert.Equal(new[] { 2, 1 }, category.GetGroup(true).ConvertAll(c => c.Id));
+            Assert.Equal(3, category.GetConfig(false, 1).Id);
+            Assert.Null(category.GetConfig(false, 2));
+        }
     }
 }
