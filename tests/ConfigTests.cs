@@ -244,5 +244,18 @@ namespace Tests
             Assert.Equal(3, category.GetConfig(false, 1).Id);
             Assert.Null(category.GetConfig(false, 2));
         }
+
+        [Fact]
+        public void TheAbyssGmGrantsThePackedAttributeOrEveryAllTeamOne()
+        {
+            LoadConfigs();
+            Player player = new Player { Id = "ab1".UID(), Guid = "ab1" };
+            player.Role = new Role(player, new DData());
+            new abyss_oper().Handle(player, new DData("type", "abyss_attr", "id", 0)).GetResult();
+            Assert.Equal(new[] { 1 }, player.AbyssInfo.AttrList);
+            // 21 is job 2 with row 1; the packed id is what is kept.
+            new abyss_oper().Handle(player, new DData("type", "abyss_attr", "id", 21)).GetResult();
+            Assert.Equal(new[] { 1, 21 }, player.AbyssInfo.AttrList);
+        }
     }
 }
