@@ -57,6 +57,11 @@ namespace ETModel
 		/// </summary>
 		public abstract void OnCharged(Role role, Activity activity, int no);
 
+		/// <summary>
+		/// 角色手动重置本活动
+		/// </summary>
+		public abstract void DoReset(Role role, Activity activity);
+
 		public abstract string DoBonus(Role role, int no);
 
 		public abstract string DoBuy(Role role, int no);

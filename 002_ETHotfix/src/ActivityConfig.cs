@@ -6,7 +6,7 @@ namespace ETHotfix
 	/// <summary>
 	/// The base of the activity tables.
 	/// </summary>
-	public class ActivityConfigCategory : ACategory<ActivityConfig>
+	public partial class ActivityConfigCategory : ACategory<ActivityConfig>
 	{
 	}
 
@@ -16,6 +16,10 @@ namespace ETHotfix
 	public class ActivityConfig : IConfig
 	{
 		public virtual int No { get; protected set; }
+		/// <summary>
+		/// 所属的轮（多轮的活动表按轮分行）
+		/// </summary>
+		public virtual int Loops { get; protected set; }
 		public virtual int Sort { get; protected set; }
 		public virtual int Reset { get; protected set; }
 		public virtual int Cond { get; protected set; }

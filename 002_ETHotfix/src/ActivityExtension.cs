@@ -415,7 +415,7 @@ namespace ETHotfix
 		/// </summary>
 		public static void ClearProgress(this Activity self)
         {
-            self.ProgFragValue.Clear(self, self.GetMaxNo());
+            self.ProgFragValue.Reset(self, self.GetMaxNo());
         }
 
         /// <summary>

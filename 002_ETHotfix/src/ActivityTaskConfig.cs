@@ -31,6 +31,14 @@ namespace ETHotfix
 		{
 			return m_GroupTasks;
 		}
+
+		/// <summary>
+		/// 全部任务（按 Id）
+		/// </summary>
+		public Dictionary<int, ActivityTaskConfig> GetTasks()
+		{
+			return dict;
+		}
 	}
 
 	/// <summary>

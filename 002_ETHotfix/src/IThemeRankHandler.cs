@@ -9,6 +9,8 @@ namespace ETHotfix
 	{
 		int ID { get; }
 
+		string Name { get; }
+
 		/// <summary>
 		/// 排行类型
 		/// </summary>
@@ -30,5 +32,10 @@ namespace ETHotfix
 		ETTask<int> QueryIndexAsync(string guid, long rankDate);
 
 		ETTask TryInsertAsync(Role role, long score, long rankDate);
+
+		/// <summary>
+		/// 按排行记录发放排行奖励（time 为发放时间，rankDate 为排行的日期）
+		/// </summary>
+		void DoRankBonus(System.Collections.Generic.IEnumerable<RankRecord> datas, long time, long rankDate = 0L);
 	}
 }

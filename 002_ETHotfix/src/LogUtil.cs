@@ -8,7 +8,7 @@ namespace ETHotfix
     /// what changed, the count held after it, the amount, where it came from and whether it was
     /// gained or spent.
     /// </summary>
-    public static class LogUtil
+    public static partial class LogUtil
     {
         private static void Write(string kind, Role role, string text)
         {

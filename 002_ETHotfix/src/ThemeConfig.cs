@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
@@ -8,6 +9,90 @@ namespace ETHotfix
 	/// </summary>
 	public class ThemeConfigCategory : ACategory<ThemeConfig>
 	{
+		/// <summary>
+		/// 各轮（Loops）的行，轮内按 No
+		/// </summary>
+		private readonly Dictionary<int, Dictionary<int, ThemeConfig>> m_Loops = new Dictionary<int, Dictionary<int, ThemeConfig>>();
+
+		/// <summary>
+		/// 轮数（最大的 Loops 加 1，至少为 1）
+		/// </summary>
+		public int MaxLoops { get; private set; } = 1;
+
+		protected override void OnInitialized()
+		{
+			base.OnInitialized();
+			m_Loops.Clear();
+			MaxLoops = 1;
+			foreach (ThemeConfig config in dict.Values)
+			{
+				if (!m_Loops.TryGetValue(config.Loops, out var configs))
+				{
+					configs = new Dictionary<int, ThemeConfig>();
+					m_Loops.Add(config.Loops, configs);
+				}
+				configs[config.No] = config;
+				if (config.Loops + 1 > MaxLoops)
+				{
+					MaxLoops = config.Loops + 1;
+				}
+			}
+		}
+
+		/// <summary>
+		/// 一轮的行（按 No），没有该轮时为 null
+		/// </summary>
+		public Dictionary<int, ThemeConfig> GetConfigs(int loops)
+		{
+			Initialize();
+			return m_Loops.TryGetValue(loops, out var configs) ? configs : null;
+		}
+
+		public ThemeConfig GetConfig(int no, int loops = 0)
+		{
+			var configs = GetConfigs(loops);
+			return configs != null && configs.TryGetValue(no, out var config) ? config : null;
+		}
+
+		/// <summary>
+		/// 一轮中 No 最小的行
+		/// </summary>
+		public ThemeConfig GetFirst(int loops = 0)
+		{
+			ThemeConfig first = null;
+			var configs = GetConfigs(loops);
+			if (configs != null)
+			{
+				foreach (var config in configs.Values)
+				{
+					if (first == null || config.No < first.No)
+					{
+						first = config;
+					}
+				}
+			}
+			return first;
+		}
+
+		/// <summary>
+		/// 一轮中最大的 No（没有行时为 0）
+		/// </summary>
+		public int GetMaxNo(int loops = 0)
+		{
+			int max = 0;
+			var configs = GetConfigs(loops);
+			if (configs != null)
+			{
+				foreach (var no in configs.Keys)
+				{
+					if (no > max)
+					{
+						max = no;
+					}
+				}
+			}
+			return max;
+		}
 	}
 
 	/// <summary>

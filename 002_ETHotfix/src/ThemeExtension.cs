@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
@@ -34,6 +35,138 @@ namespace ETHotfix
 				return true;
 
 			return false;
+		}
+
+		/// <summary>
+		/// 开始之后、结束之前
+		/// </summary>
+		public static bool IsOpening(this Theme self)
+		{
+			return !self.IsExpired();
+		}
+
+		/// <summary>
+		/// 本轮（theme.Loops）的配置（按 No）
+		/// </summary>
+		public static Dictionary<int, ThemeConfig> GetConfigs(this Theme self)
+		{
+			return self.GetCategory()?.GetConfigs(self.Loops);
+		}
+
+		public static ThemeConfig GetConfig(this Theme self, int no)
+		{
+			return self.GetCategory()?.GetConfig(no, self.Loops);
+		}
+
+		public static ThemeConfig GetFirstConfig(this Theme self)
+		{
+			return self.GetCategory()?.GetFirst(self.Loops);
+		}
+
+		public static int GetMaxNo(this Theme self)
+		{
+			return self.GetCategory()?.GetMaxNo(self.Loops) ?? 0;
+		}
+
+		/// <summary>
+		/// 1 到 maxNo 中第一个未领取的档位（都已领取时为 0）
+		/// </summary>
+		public static int FirstUnBonus(this Theme self, int maxNo)
+		{
+			for (int no = 1; no <= maxNo; no++)
+			{
+				if (!self.IsBonused(no))
+				{
+					return no;
+				}
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// 进度（ProgValue）达到档位的条件
+		/// </summary>
+		public static bool IsFinish(this Theme self, int no)
+		{
+			var config = self.GetConfig(no);
+			return config != null && self.ProgValue >= config.Cond;
+		}
+
+		/// <summary>
+		/// 进度：no 为 0 时加 ProgValue，否则加该档位的计数
+		/// </summary>
+		public static void AddProgress(this Theme self, int no, int num = 1)
+		{
+			if (no == 0)
+			{
+				self.ProgValue += num;
+			}
+			else
+			{
+				self.ProgFragValue.Add(self, no, num);
+			}
+		}
+
+		public static void AddProgressValue(this Theme self, int value)
+		{
+			self.ProgValue += value;
+		}
+
+		/// <summary>
+		/// 主题的任务（按 Id）
+		/// </summary>
+		public static Dictionary<int, ThemeTaskConfig> GetTasks(this Theme self)
+		{
+			return self.GetTaskCategory()?.GetTasks();
+		}
+
+		public static ThemeTaskConfig GetTaskConfig(this Theme self, int task)
+		{
+			return self.GetTaskCategory()?.Get(task);
+		}
+
+		public static int GetMaxTaskId(this Theme self)
+		{
+			return self.GetTaskCategory()?.MaxId ?? 0;
+		}
+
+		/// <summary>
+		/// 1 到 maxNo 中第一个未领取的任务（都已领取时为 0）
+		/// </summary>
+		public static int FirstUnBonusTask(this Theme self, int maxNo)
+		{
+			for (int no = 1; no <= maxNo; no++)
+			{
+				if (!self.IsTaskBonused(no))
+				{
+					return no;
+				}
+			}
+			return 0;
+		}
+
+		public static int GetTaskProgress(this Theme self, int task)
+		{
+			return Theme.TaskProgValue.Get(self, task);
+		}
+
+		public static void AddTaskProgress(this Theme self, int task, int value)
+		{
+			Theme.TaskProgValue.Add(self, task, value);
+		}
+
+		/// <summary>
+		/// 任务进度达到任务的条件
+		/// </summary>
+		public static bool IsTaskFinish(this Theme self, int task)
+		{
+			var config = self.GetTaskConfig(task);
+			return config != null && self.GetTaskProgress(task) >= config.Cond;
+		}
+
+		public static void RemoveTheme(this Role self, Theme theme)
+		{
+			self.Themes.Remove(theme.Index);
 		}
 
 		public static int GetQuantity(this Theme self, int no)
