@@ -269,7 +269,7 @@ namespace ETHotfix
                         {
                             // Period is in days. Example: Period 30 gives 30 * OneDayTimeSpan
                             // seconds.
-                            int period = config.Period * TimeUtil.OneDayTimeSpan;
+                            int period = config.Period * DateTimeExtend.SecondsPerDay;
                             // When the card has lapsed, counting starts again from today, so
                             // unused days are not given back. Otherwise the new period is added
                             // onto the remaining time.
@@ -319,7 +319,7 @@ namespace ETHotfix
 						activityDiamondMonthlyCard.IsActivation = true;
 						// The card covers 30 days counting today, so the last day is today plus 29
 						// days.
-						activityDiamondMonthlyCard.TheLastDay = DateMgr.Game.GetDayStartTime() + 29 * TimeUtil.OneDayTimeSpan;
+						activityDiamondMonthlyCard.TheLastDay = DateMgr.Game.GetDayStartTime() + 29 * DateTimeExtend.SecondsPerDay;
 						activityDiamondMonthlyCard.IsReceive = false;
 						// The accumulated amount resets on activation, and the outer IsActivation
 						// check stops any further top-ups from counting while the card is active.
@@ -342,7 +342,7 @@ namespace ETHotfix
 					if (activityDiamondMonthlyCardPlus.RechargeAmount >= ChargeConfig.GetVipExp(98))
 					{
 						activityDiamondMonthlyCardPlus.IsActivation = true;
-						activityDiamondMonthlyCardPlus.TheLastDay = DateMgr.Game.GetDayStartTime() + 29 * TimeUtil.OneDayTimeSpan;
+						activityDiamondMonthlyCardPlus.TheLastDay = DateMgr.Game.GetDayStartTime() + 29 * DateTimeExtend.SecondsPerDay;
 						activityDiamondMonthlyCardPlus.IsReceive = false;
 						activityDiamondMonthlyCardPlus.RechargeAmount = 0;
 						activityDiamondMonthlyCardPlus.StartDay = DateMgr.Game.GetDayStartTime();
@@ -1341,7 +1341,7 @@ namespace ETHotfix
             TimeUnitType unitType = config.IntervalUnit;
             if (unitType == TimeUnitType.Day)
             {
-                return TimeUtil.OneDayTimeSpan * config.Interval;
+                return DateTimeExtend.SecondsPerDay * config.Interval;
             }
             // Intervals that are not counted in days are treated as unbounded, so GetLastTime
             // gives a very large remaining time.

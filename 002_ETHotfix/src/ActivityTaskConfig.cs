@@ -32,6 +32,49 @@ namespace ETHotfix
 			return m_GroupTasks;
 		}
 
+		public bool HasGroup(int group)
+		{
+			Initialize();
+			return m_GroupTasks.ContainsKey(group);
+		}
+
+		/// <summary>
+		/// 一组任务的最小和最大 Id（一组的任务 Id 连续；没有该组时为 (0, -1)）
+		/// </summary>
+		public (int, int) GetBounds(int group)
+		{
+			Initialize();
+			if (!m_GroupTasks.TryGetValue(group, out List<ActivityTaskConfig> tasks) || tasks.Count == 0)
+			{
+				return (0, -1);
+			}
+
+			int lower = int.MaxValue;
+			int upper = int.MinValue;
+			foreach (ActivityTaskConfig task in tasks)
+			{
+				if (task.Id < lower)
+				{
+					lower = task.Id;
+				}
+				if (task.Id > upper)
+				{
+					upper = task.Id;
+				}
+			}
+			return (lower, upper);
+		}
+
+		public int GetLower(int group)
+		{
+			return GetBounds(group).Item1;
+		}
+
+		public int GetUpper(int group)
+		{
+			return GetBounds(group).Item2;
+		}
+
 		/// <summary>
 		/// 全部任务（按 Id）
 		/// </summary>

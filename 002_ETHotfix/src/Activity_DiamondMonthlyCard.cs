@@ -38,7 +38,7 @@ namespace ETHotfix
             }
 
             int currDayStart = DateMgr.Game.GetDayStartTime();
-            long deadline = card.TheLastDay <= currDayStart ? card.TheLastDay : card.TheLastDay + DateTimeUtil.CSecondPerDay;
+            long deadline = card.TheLastDay <= currDayStart ? card.TheLastDay : card.TheLastDay + DateTimeExtend.SecondsPerDay;
             int count = GetCompensateDays(card, System.Math.Min(deadline, currDayStart));
             if (count > 0)
             {
@@ -47,7 +47,7 @@ namespace ETHotfix
                 while (count > 0)
                 {
                     count--;
-                    int sendTime = currDayStart - count * DateTimeUtil.CSecondPerDay;
+                    int sendTime = currDayStart - count * DateTimeExtend.SecondsPerDay;
                     MailComponentSystem.Post(
                         Mail.Personal.Create(Mail_DiamondMonthlyCardTitle, Mail_DiamondMonthlyCardContent)
                         .SetAttach(BonusInfo.Build(1002, 120), Name)
@@ -76,7 +76,7 @@ namespace ETHotfix
                 return 0;
             }
 
-            int days = (int)(delta / DateTimeUtil.CSecondPerDay);
+            int days = (int)(delta / DateTimeExtend.SecondsPerDay);
             days -= card.ReceiveCount;
 
             return System.Math.Min(days, 30);

@@ -38,7 +38,7 @@ namespace ETHotfix
             }
 
             int currDayStart = DateMgr.Game.GetDayStartTime();
-            long deadline = plus.TheLastDay <= currDayStart ? plus.TheLastDay : plus.TheLastDay + DateTimeUtil.CSecondPerDay;
+            long deadline = plus.TheLastDay <= currDayStart ? plus.TheLastDay : plus.TheLastDay + DateTimeExtend.SecondsPerDay;
             int count = GetCompensateDays(plus, System.Math.Min(deadline, currDayStart));
             if (count > 0)
             {
@@ -47,7 +47,7 @@ namespace ETHotfix
                 while (count > 0)
                 {
                     count--;
-                    int sendTime = currDayStart - count * DateTimeUtil.CSecondPerDay;
+                    int sendTime = currDayStart - count * DateTimeExtend.SecondsPerDay;
                     MailComponentSystem.Post(
                         Mail.Personal.Create(Mail_DiamondMonthlyCardPlusTitle, Mail_DiamondMonthlyCardPlusContent)
                         .SetAttach(BonusInfo.Build(1002, 200), Name)
@@ -76,7 +76,7 @@ namespace ETHotfix
                 return 0;
             }
 
-            int days = (int)(delta / DateTimeUtil.CSecondPerDay);
+            int days = (int)(delta / DateTimeExtend.SecondsPerDay);
             days -= plus.ReceiveCount;
 
             return System.Math.Min(days, 30);

@@ -64,7 +64,7 @@ namespace ETHotfix
 
             FeatureCardConfig featureCard = FeatureCardConfigCategory.Instance.Get(config.No);
             if (featureCard == null || !featureCard.HasDailyBonus) return;
-            long deadline = role.Charge.GetFeatureCardDeadLine(featureCard.DeadLine) - DateTimeUtil.CSecondPerDay;
+            long deadline = role.Charge.GetFeatureCardDeadLine(featureCard.DeadLine) - DateTimeExtend.SecondsPerDay;
             int count = GetCompensateDays(activity, config.No, deadline, lastTime, currTime);
             if (count > 0)
             {
@@ -72,7 +72,7 @@ namespace ETHotfix
                 while (count > 0)
                 {
                     count--;
-                    long sendTime = currTime - count * DateTimeUtil.CSecondPerDay;
+                    long sendTime = currTime - count * DateTimeExtend.SecondsPerDay;
                     MailComponentSystem.Post(
                         Mail.Personal.Create(featureCard.MailTitle, featureCard.MailContent)
                         .SetAttach(bonus, featureCard.Name)
@@ -94,7 +94,7 @@ namespace ETHotfix
             {
                 return 0;
             }
-            int days = (int)(delta / DateTimeUtil.CSecondPerDay);
+            int days = (int)(delta / DateTimeExtend.SecondsPerDay);
 
             if (activity.IsBonused(type))
             {

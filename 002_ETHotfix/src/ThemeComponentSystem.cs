@@ -632,6 +632,11 @@ namespace ETHotfix
             return self.Modules.GetValue(type);
         }
 
+        public static T GetModule<T>(this ThemeComponent self, string type) where T : ThemeModule
+        {
+            return self.Modules.GetValue(type) as T;
+        }
+
         #endregion 活动处理器相关
     
         public static void RefreshState(this ThemeComponent self, IThemeHandler handler)

@@ -3,7 +3,7 @@ using ETModel;
 
 namespace ETHotfix
 {
-	public static class ThemeExtension
+	public static partial class ThemeExtension
 	{
 		/// <summary>
 		/// 主题的配置（按活动ID）
