@@ -61,6 +61,25 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// The equip type of an item as a flag of its ChildType (ChildType 2 gives 4), None for an
+		/// unknown id.
+		/// </summary>
+		public EquipType GetEquipType(int id)
+		{
+			ItemConfig config = Get(id);
+			return config == null ? EquipType.None : (EquipType)(1 << config.ChildType);
+		}
+
+		/// <summary>
+		/// The equip item of a slot (its ChildType, log2 of the equip type) at a quality: the lowest
+		/// Id, 0 for none.
+		/// </summary>
+		public int GetHeroEquip(int childType, Quality quality)
+		{
+			return GetItemsByType(ItemType.Equip).Find(id => dict[id].ChildType == childType && dict[id].Quality == (int)quality);
+		}
+
+		/// <summary>
 		/// The item that stands for a type (Diamond, Gold...): its lowest Id, 0 for none.
 		/// </summary>
 		public int ItemType2ID(ItemType type)
