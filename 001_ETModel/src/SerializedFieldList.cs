@@ -10,6 +10,10 @@ namespace NPBehave
     public class SerializedFieldList<T>
     {
         public List<T> List = new List<T>();
+
+        public int Count => List.Count;
+        public T this[int index] => List[index];
+        public List<T>.Enumerator GetEnumerator() => List.GetEnumerator();
     }
 
     /// <summary>
@@ -19,6 +23,10 @@ namespace NPBehave
     public class SerializeReferenceList<T>
     {
         public List<T> List = new List<T>();
+
+        public int Count => List.Count;
+        public T this[int index] => List[index];
+        public List<T>.Enumerator GetEnumerator() => List.GetEnumerator();
     }
 
     /// <summary>

@@ -42,9 +42,9 @@ namespace ETHotfix
 		public override float[] Delay { get { Initialize(); return m_Delay; } protected set { m_Delay = value; } }
 		public override DData Other { get { Initialize(); return m_Other; } protected set { m_Other = value; } }
 		// 出生行
-		public int[] BirthPos { get { Initialize(); return m_BirthPos; } protected set { m_BirthPos = value; } }
+		public override int[] BirthPos { get { Initialize(); return m_BirthPos; } protected set { m_BirthPos = value; } }
 		// 1 地面 2 空中
-		public int Site { get { Initialize(); return m_Site; } protected set { m_Site = value; } }
+		public override int Site { get { Initialize(); return m_Site; } protected set { m_Site = value; } }
 		public int BirthType { get { Initialize(); return m_BirthType; } protected set { m_BirthType = value; } }
 		// 随机出生间隔（秒）
 		public int RandomLength { get { Initialize(); return m_RandomLength; } protected set { m_RandomLength = value; } }

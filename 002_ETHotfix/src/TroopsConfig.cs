@@ -24,5 +24,7 @@ namespace ETHotfix
 		public virtual bool IsTeam { get; protected set; }
 		public virtual float[] Delay { get; protected set; }
 		public virtual DData Other { get; protected set; }
+		public virtual int[] BirthPos { get; protected set; }
+		public virtual int Site { get; protected set; }
 	}
 }
