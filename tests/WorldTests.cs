@@ -45,6 +45,14 @@ namespace Tests
             task.GetResult();
         }
 
+        private static async ETTask WhenLoaded(MatchTeamComponent component)
+        {
+            while (component.Data == null)
+            {
+                await SingleComponent<TimerComponent>.Instance.WaitAsync(1);
+            }
+        }
+
         private static T RunGet<T>(ETTask<T> task)
         {
             Run(task);
@@ -84,7 +92,9 @@ namespace Tests
             try
             {
                 MatchTeamComponent component = Game.Scene.AddSingleton<MatchTeamComponent>();
-                Run(component.Init());
+                // The awake already loads the teams; a second load here could land after the adds
+                // below and drop them, so the test waits for that one.
+                Run(WhenLoaded(component));
                 string index = "t" + IdGenerater.GenerateId();
                 MatchTeamEntity entity = component.Add(new DData("power", 10), index);
                 entity.Power = 10;

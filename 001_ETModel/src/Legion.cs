@@ -39,6 +39,10 @@ namespace ETModel
 
         public LegionApplicants Applicants { get; private set; }
 
+        public LegionWarInfo LegionWar { get; private set; }
+
+        public LegionWildRoarInfo LegionWildRoarInfo { get; private set; }
+
         /// <summary>
         /// Every caller builds it unchanged (isDirty false): its objects start clean, and what
         /// changes after marks them.
@@ -59,6 +63,8 @@ namespace ETModel
             this.Daily = this.AddDObject(new LegionDailyData(this, data));
             this.BargainInfo = this.AddDObject(new LegionBargainInfo(this, data));
             this.Applicants = this.AddDContainer(new LegionApplicants(this, data, false));
+            this.LegionWar = this.AddDObject(new LegionWarInfo(this, data));
+            this.LegionWildRoarInfo = this.AddDObject(new LegionWildRoarInfo(this, data));
         }
 
         /// <summary>
