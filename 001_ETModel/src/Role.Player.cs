@@ -17,6 +17,8 @@ namespace ETModel
 
         public DiamondAdventure DiamondAdventure { get; private set; }
 
+        public ZoneCupRoleInfo ZoneCup { get; private set; }
+
         partial void ImportPlayer(DData data)
         {
             this.SpecialUnit = this.AddDContainer(new SpecialUnitContainer(this, data));
@@ -24,6 +26,7 @@ namespace ETModel
             this.Appellation = this.AddDContainer(new AppellationContainer(this, data));
             this.Fishs = this.AddDContainer(new FishContainer(this, data));
             this.DiamondAdventure = this.AddDObject(new DiamondAdventure(this, data));
+            this.ZoneCup = this.AddDObject(new ZoneCupRoleInfo(this, data));
         }
     }
 }
