@@ -64,11 +64,11 @@ namespace ETHotfix
 		{
 			var theme = role.GetTheme<SpringOutingDraw>(args.QueryInt(DKey.Id));
 			if (theme == null || theme.IsExpired())
-				return ResponseUtil.CommonError(Error.Activity_Over);
+				return ResponseUtil.CommonError(ErrorCode.Activity_Over);
 			var pool = args.QueryInt("pool");
 			var cfgs = theme.GetConfigs();
 			if (!cfgs.ContainsKey(pool))
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			theme.DrawPool = pool;
 			return ResponseUtil.Success;
 		}
@@ -82,7 +82,7 @@ namespace ETHotfix
 			var theme = role.GetTheme<SpringOutingWish>(args.QueryInt(DKey.Id));
 			var cfg = theme.GetCategory().Get(itemNo);
 			if (cfg == null)
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			var err = CheckSpringOutingWish(self, role, theme, itemNo);
 			if (err != null)
 				return ResponseUtil.CommonError(err);
@@ -128,10 +128,10 @@ namespace ETHotfix
 		{
 			var theme = role.GetTheme<PaperKite>(args.QueryInt(DKey.Id));
 			if (theme == null || theme.IsExpired())
-				return ResponseUtil.CommonError(Error.Activity_Over);
+				return ResponseUtil.CommonError(ErrorCode.Activity_Over);
 			var sessionId = args.QueryLong(DKey.Seed);
 			if (sessionId <= 0 || sessionId != theme.Seed)
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			theme.Seed = 0;
 			var isTutorial = theme.TotalTimes <= 0;
 			if (isTutorial)
@@ -147,7 +147,7 @@ namespace ETHotfix
 			if (score < 0 || time < 0 || totalInvincible < 0 || insuranceCount < 0 || maxCombo < 0)
 			{
 				role.LogError($"PaperKite 存在负值参数，疑似作弊: score={score} time={time} invincible={totalInvincible} shield={insuranceCount} combo={maxCombo}");
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			}
 			insuranceCount = Math.Min(insuranceCount, 10);
 			var maxCost = 3 + insuranceCount;
@@ -160,7 +160,7 @@ namespace ETHotfix
 			if (totalInvincible > maxCost * 1f + fail)
 			{
 				role.LogError($"PaperKite 总无敌时间太长，疑似作弊: {totalInvincible} 秒 积分: {score}");
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			}
 
 			var arr = args.QueryIntArray("nums");
@@ -179,7 +179,7 @@ namespace ETHotfix
 				if (itemNum < 0)
 				{
 					role.LogError($"PaperKite 道具数量为负，疑似作弊: itemNo={itemNo} itemNum={itemNum}");
-					return ResponseUtil.CommonError(Error.Data_Error);
+					return ResponseUtil.CommonError(ErrorCode.Data_Error);
 				}
 
 				switch (itemNo)
@@ -200,7 +200,7 @@ namespace ETHotfix
 			if ((score2 * 2) < score || costHpCount > maxCost)
 			{
 				role.LogError($"PaperKite 疑似作弊: 积分: {score}|{score2}  实际扣除血量: {costHpCount}");
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			}
 
 			//防止作弊用户假装飞机受击，总无敌时间应与扣血数量存在准确的比对
@@ -212,14 +212,14 @@ namespace ETHotfix
 				if (totalInvincible > countTime + failTime)
 				{
 					role.LogError($"PaperKite 无敌时间与受击次数不匹配，疑似作弊: totalInvincible={totalInvincible} expectedInvincible={countTime} costHp={costHpCount}");
-					return ResponseUtil.CommonError(Error.Data_Error);
+					return ResponseUtil.CommonError(ErrorCode.Data_Error);
 				}
 			}
 			//没受击也存在无敌时间的情况
 			else if (totalInvincible > 1)
 			{
 				role.LogError($"PaperKite 未受击但存在无敌时间，疑似作弊: totalInvincible={totalInvincible}");
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			}
 
 			//游戏时间和得分率检测，防止作弊者通过加速游戏来刷分
@@ -230,7 +230,7 @@ namespace ETHotfix
 				if (scoreRate > 50f)
 				{
 					role.LogError($"PaperKite 得分速率异常，疑似作弊: scoreRate={scoreRate:F1}/s score={score} time={time}");
-					return ResponseUtil.CommonError(Error.Data_Error);
+					return ResponseUtil.CommonError(ErrorCode.Data_Error);
 				}
 			}
 
@@ -286,7 +286,7 @@ namespace ETHotfix
 			if (err != null)
 				return ResponseUtil.CommonError(err);
 			if (theme.TotalTimes < 3 || CommonConfig.PaperKiteAutoScore.Length < 2)
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			var score = RandomX.I.Next(CommonConfig.PaperKiteAutoScore[0], CommonConfig.PaperKiteAutoScore[1]);
 			theme.Seed = 0;
 			++theme.JoinTimes;
@@ -320,7 +320,7 @@ namespace ETHotfix
 			var theme = role.GetTheme<MarketDraw>(args.QueryInt(DKey.Id));
 			var num = args.QueryInt(DKey.Num);
 			if (num <= 0)
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			var err = CheckMarketDraw(self, role, theme, num);
 			if (err != null)
 				return ResponseUtil.CommonError(err);
@@ -340,7 +340,7 @@ namespace ETHotfix
 			}
 			var ok = await self.DoDraw(role, theme, num, CommonConfig.MarketDrawExtraItems, theme.DrawToken, score);
 			if (!ok)
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			for (int i = 1, n = nextBonus.Count; i < n; i++)
 			{
 				role.GiveBonus(nextBonus[i].ClassId, nextBonus[i].Amount * num, theme.GetConfig().Name);
@@ -430,13 +430,13 @@ namespace ETHotfix
 			var theme = role.GetTheme<MarketStarDraw>(args.QueryInt(DKey.Id));
 			var num = args.QueryInt(DKey.Num);
 			if (num <= 0)
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			var err = CheckCarnivalDraw(self, role, theme, num);
 			if (err != null)
 				return ResponseUtil.CommonError(err);
 			var ok = await self.DoDraw(role, theme, num, CommonConfig.MarketStarDrawExtraItems);
 			if (!ok)
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			return role.ExportBonus();
 		}
 		#endregion
@@ -470,7 +470,7 @@ namespace ETHotfix
 		{
 			var theme = role.GetTheme<MidAutumnStack>(args.QueryInt(DKey.Id));
 			if (theme == null)
-				return ResponseUtil.CommonError(Error.Activity_Over);
+				return ResponseUtil.CommonError(ErrorCode.Activity_Over);
 			var token = args.QueryString(DKey.Token, null);
 			if (string.IsNullOrEmpty(token))
 				return ResponseUtil.CommonError("MidAutumnStackInvalid");
@@ -481,7 +481,7 @@ namespace ETHotfix
 			if (run == null || run.QueryString(DKey.Token, null) != token || run.QueryInt(DKey.Version) != 1)
 				return ResponseUtil.CommonError("MidAutumnStackInvalid");
 			if (theme.IsExpired())
-				return ResponseUtil.CommonError(Error.Activity_Over);
+				return ResponseUtil.CommonError(ErrorCode.Activity_Over);
 			if (run.QueryLong(DKey.RankDate) != theme.StartTime)
 				return ResponseUtil.CommonError("MidAutumnStackExpiredRun");
 
@@ -564,10 +564,10 @@ namespace ETHotfix
 			var id = args.QueryInt(DKey.Id);
 			var handler = self.GetHandler<Theme_ThemeBoss>(id);
 			if (handler == null)
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			var theme = role.GetTheme<ThemeBoss>(id);
 			if (theme?.IsOpening() != true)
-				return ResponseUtil.CommonError(Error.Activity_Over);
+				return ResponseUtil.CommonError(ErrorCode.Activity_Over);
 			var err = handler.CheckChallenge(theme);
 			if (!string.IsNullOrEmpty(err))
 				return ResponseUtil.CommonError(err);
@@ -653,10 +653,10 @@ namespace ETHotfix
 			var id = args.QueryInt(DKey.Id);
 			var handler = self.GetHandler<Theme_ThemeBoss>(id);
 			if (handler == null)
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			var theme = role.GetTheme<ThemeBoss>(id);
 			if (theme?.IsOpening() != true)
-				return ResponseUtil.CommonError(Error.Activity_Over);
+				return ResponseUtil.CommonError(ErrorCode.Activity_Over);
 			var err = handler.CheckChallenge(theme, true);
 			if (!string.IsNullOrEmpty(err))
 				return ResponseUtil.CommonError(err);
@@ -694,12 +694,12 @@ namespace ETHotfix
 			var isFill = args.QueryBoolean("isFill");
 			var theme = role.GetTheme<ThemeBoss>(id);
 			if (theme == null || !theme.IsOpening())
-				return ResponseUtil.CommonError(Error.Activity_Over);
+				return ResponseUtil.CommonError(ErrorCode.Activity_Over);
 			var handler = self.GetHandler<Theme_ThemeBoss>(id);
 			if (handler == null || !handler.IsOpening())
-				return ResponseUtil.CommonError(Error.Activity_Expired);
+				return ResponseUtil.CommonError(ErrorCode.Activity_Expired);
 			if (isFill && theme.ReceiveStep == 0)
-				return ResponseUtil.CommonError(Error.Data_Error);
+				return ResponseUtil.CommonError(ErrorCode.Data_Error);
 			var err = handler.ReceiveAllReward(role, theme, isFill);
 			if (!string.IsNullOrEmpty(err))
 				return ResponseUtil.CommonError(err);

@@ -10,7 +10,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             ThemesConfig config = theme.GetConfig();
             ThemeChapterConfigCategory category = config.GetCategory2<ThemeChapterConfigCategory>();
@@ -22,7 +22,7 @@ namespace ETHotfix
             }
             if (next > level && chapter.Repeat != true)
             {
-                return Model.ErrorCode.Activity_NoRepeatChapter;
+                return ErrorCode.Activity_NoRepeatChapter;
             }
             return null;
         }
@@ -31,7 +31,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (num <= 0)
             {
@@ -45,20 +45,20 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (times <= 0)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (times > 3 - theme.BuyTimes)
             {
-                return Model.ErrorCode.Activity_NoBuyTimes;
+                return ErrorCode.Activity_NoBuyTimes;
             }
             int cost = times * 200;// 购买单次200钻
             if (!role.CheckDiamond(cost))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
@@ -67,11 +67,11 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (theme.JoinTimes >= theme.GetMaxTimes())
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -80,7 +80,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (theme.IsTaskBonused(index))
             {
@@ -93,11 +93,11 @@ namespace ETHotfix
             }
             if (!theme.CanJoin())
             {
-                return Model.ErrorCode.Theme_LuckyCode_Limit;
+                return ErrorCode.Theme_LuckyCode_Limit;
             }
             if (!theme.IsTaskFinish(index))
             {
-                return Model.ErrorCode.Activity_NotFinish;
+                return ErrorCode.Activity_NotFinish;
             }
             return null;
         }
@@ -107,11 +107,11 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (theme.CheckBonusLock(id))
             {
-                return Model.ErrorCode.Theme_IceSnow_ChargeUnlock;
+                return ErrorCode.Theme_IceSnow_ChargeUnlock;
             }
             bool lockFlag = false;
             var ctg = theme.GetCategory();
@@ -123,11 +123,11 @@ namespace ETHotfix
             }
             if (lockFlag)
             {
-                return Model.ErrorCode.Theme_IceSnow_CantCancel;
+                return ErrorCode.Theme_IceSnow_CantCancel;
             }
             if(!theme.CheckBonusSelect(id) && theme.GetSelectBonusCount()<=theme.GetSelectedCount())
             {
-                return Model.ErrorCode.Theme_IceSnow_NoSelectCount;                
+                return ErrorCode.Theme_IceSnow_NoSelectCount;                
             }
             return null;
         }
@@ -159,24 +159,24 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (times <= 0)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (times > 10 - theme.BuyTimes)
             {
-                return Model.ErrorCode.Activity_NoBuyTimes;
+                return ErrorCode.Activity_NoBuyTimes;
             }
             int cost = times * 50;// 购买单次50钻
             if (!role.CheckDiamond(cost))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
@@ -185,19 +185,19 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (no < 0 || no >= CommonConfig.DodgeBallHero.Length)
             {
-                return Model.ErrorCode.Theme_IceSnow_Game_Select;
+                return ErrorCode.Theme_IceSnow_Game_Select;
             }
             if (theme.JoinTimes >= theme.GetMaxTimes())
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -206,7 +206,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (num <= 0)
             {
@@ -220,15 +220,15 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (theme.IsTaskFinish(taskId))
             {
-                return Model.ErrorCode.Task_Finished;
+                return ErrorCode.Task_Finished;
             }
             if (theme.IsBonused(taskId))
             {
-                return Model.ErrorCode.Activity_Bonused;
+                return ErrorCode.Activity_Bonused;
             }
             return null;
         }
@@ -237,15 +237,15 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (theme.ProgValue <= 0 && theme.Diamond < 20000)
             {
-                return Model.ErrorCode.Theme_IceSnow_House_Lock;
+                return ErrorCode.Theme_IceSnow_House_Lock;
             }
             if (theme.Diamond <= 0)
             {
-                return Model.ErrorCode.Theme_IceSnow_House_Empty;
+                return ErrorCode.Theme_IceSnow_House_Empty;
             }
             return null;
         }
@@ -254,7 +254,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (num <= 0)
             {
@@ -268,21 +268,21 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (theme.CheckBonusLock(id))
             {
-                return Model.ErrorCode.Theme_IceSnow_ChargeUnlock;
+                return ErrorCode.Theme_IceSnow_ChargeUnlock;
             }
             var ctg = theme.GetCategory();
             var config = ctg.Get(id) as SpringOutingWishConfig;
             if (config.HasLock)
             {
-                return Model.ErrorCode.Theme_IceSnow_CantCancel;
+                return ErrorCode.Theme_IceSnow_CantCancel;
             }
             if (!theme.CheckBonusSelect(id) && theme.GetSelectBonusCount() <= theme.GetSelectedCount())
             {
-                return Model.ErrorCode.Theme_IceSnow_NoSelectCount;
+                return ErrorCode.Theme_IceSnow_NoSelectCount;
             }
             return null;
         }
@@ -291,24 +291,24 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (times <= 0)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (times > 10 - theme.BuyTimes)
             {
-                return Model.ErrorCode.Activity_NoBuyTimes;
+                return ErrorCode.Activity_NoBuyTimes;
             } 
             int cost = times * 50;// 购买单次50钻
             if (!role.CheckDiamond(cost))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
@@ -317,15 +317,15 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (theme.JoinTimes >= theme.GetMaxTimes())
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -334,11 +334,11 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (theme.DrawToken <= 0)
             {
-                return Model.ErrorCode.Theme_MarketDraw_Empty;
+                return ErrorCode.Theme_MarketDraw_Empty;
             }
             if (num <= 0)
             {
@@ -347,7 +347,7 @@ namespace ETHotfix
             ThemesConfig config = theme.GetConfig();
             if (!ListHelper.Contains(config.GetItems(), theme.DrawToken))
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             return role.CheckCostX(theme.DrawToken, num);
         }
@@ -356,7 +356,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             return role.CheckCostX(item, 1);
         }
@@ -365,18 +365,18 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             ThemeConfigCategory ctg = theme.GetCategory();
             ThemeConfig config = ctg.GetConfig(no, 0);
             if (config == null)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             int times = theme.GetExchangeTimes(no);
             if (times + num > config.Cond)
             {
-                return Model.ErrorCode.Theme_MarketDraw_CountLimit;
+                return ErrorCode.Theme_MarketDraw_CountLimit;
             }
             return role.CheckCostX(1002, num * config.QueryInt("Diamond"));
         }
@@ -385,11 +385,11 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (theme.JoinTimes >= theme.GetMaxTimes())
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -398,19 +398,19 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (DateMgr.Game.Now >= theme.EndTime - 3 * 3600)
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (times <= 0 || times > 10 - theme.BuyTimes)
             {
-                return Model.ErrorCode.Activity_NoBuyTimes;
+                return ErrorCode.Activity_NoBuyTimes;
             }
             if (!role.CheckDiamond(times * 50))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
@@ -419,13 +419,13 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             int total = 25;
             int count = theme.TotalBonused(total);
             if (count >= total)
             {
-                return Model.ErrorCode.Activity_AllBonused;
+                return ErrorCode.Activity_AllBonused;
             }
             ThemesConfig config = theme.GetConfig();
             return role.CheckCostX(config.GetItem(), 100);//RallyPuzzleConfig配置写死100
@@ -435,12 +435,12 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             var config = RallyShapeConfigCategory.Instance.GetConfig(theme.ID, target);
             if (config == null)
             {
-                return Model.ErrorCode.Rally_Draw_Empty;
+                return ErrorCode.Rally_Draw_Empty;
             }
             return null;
         }
@@ -449,7 +449,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (num <= 0)
             {
@@ -457,7 +457,7 @@ namespace ETHotfix
             }
             if (theme.ProgValue3 <= 0)
             {
-                return Model.ErrorCode.Rally_Draw_Empty;
+                return ErrorCode.Rally_Draw_Empty;
             }
             ThemesConfig config = theme.GetConfig();
             return role.CheckCostX(config.GetItem(), num);
@@ -467,11 +467,11 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (round <= 0 || round > 30)
             {
-                return Model.ErrorCode.Rally_Rush_Timeout;
+                return ErrorCode.Rally_Rush_Timeout;
             }
             if (no <= 0 || no > 8)
             {
@@ -488,11 +488,11 @@ namespace ETHotfix
             }
             if (betting > 0)
             {
-                return Model.ErrorCode.Rally_Rush_Bet_Limit;
+                return ErrorCode.Rally_Rush_Bet_Limit;
             }
             if (!theme.HasBetCoin())
             {
-                return Model.ErrorCode.Rally_Rush_Coin_NotEnough;
+                return ErrorCode.Rally_Rush_Coin_NotEnough;
             }
             return null;
         }
@@ -501,7 +501,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (votes == null || votes.Length != 4)
             {
@@ -512,12 +512,12 @@ namespace ETHotfix
             int totalCoin = theme.DailyTimes + theme.GetTotalBetCoin();
             if (no > totalCoin)
             {
-                return Model.ErrorCode.Rally_Rush_Coin_NotEnough;
+                return ErrorCode.Rally_Rush_Coin_NotEnough;
             }
             int state = RallyRushState.GetRound(timer.State);
             if (state >= 30)
             {
-                return Model.ErrorCode.Rally_Rush_AllDone;
+                return ErrorCode.Rally_Rush_AllDone;
             }
             int count = 0;
             for (int i = 1; i <= 30; ++i)
@@ -535,7 +535,7 @@ namespace ETHotfix
                 {
                     if (theme.GetBetting(i) != value)
                     {
-                        return Model.ErrorCode.Rally_Rush_Expired;
+                        return ErrorCode.Rally_Rush_Expired;
                     }
                 }
                 else if (count >= no)
@@ -550,12 +550,12 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             var config = theme.GetConfig();
             if (config.GetCategory() == null || theme.GetWheelConfigCategory() == null || theme.GetWheelDrawConfigCategory() == null)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             return null;
         }
@@ -570,7 +570,7 @@ namespace ETHotfix
             var drawConfig = ThemeWheelDrawConfigCategory.Instance.Get(drawId);
             if (drawConfig == null || !drawConfig.IsBigReward)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             var config = theme.GetSelectedRewardConfig();
             if (config == null)
@@ -582,11 +582,11 @@ namespace ETHotfix
             var wheelConfig = theme.GetWheelConfigCategory().GetConfig(drawConfig.Group, 0);
             if (wheelConfig == null)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (theme.IsBigRewardLimited(drawId))
             {
-                return Model.ErrorCode.Activity_AllBonused;
+                return ErrorCode.Activity_AllBonused;
             }
             return null;
         }    
@@ -600,21 +600,21 @@ namespace ETHotfix
             }
             if (times <= 0 || times > 10)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (theme.SelectedRewardId <= 0)
             {
-                return Model.ErrorCode.Theme_Bonus_NoSelected;
+                return ErrorCode.Theme_Bonus_NoSelected;
             }
             var drawConfig = theme.GetSelectedRewardConfig();
             var wheelConfig = theme.GetSelectedWheelConfig();
             if(drawConfig == null || wheelConfig == null)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (theme.IsBigRewardLimited(drawConfig.Id))
             {
-                return Model.ErrorCode.Activity_AllBonused;
+                return ErrorCode.Activity_AllBonused;
             }
             var config = theme.GetConfig();
             return role.CheckCostX(config.GetItem(), times);
@@ -624,7 +624,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (num <= 0)
             {
@@ -638,18 +638,18 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             ThemesConfig config = theme.GetConfig();
             long end = config.GetStepEndTime(theme);
             long left = end - DateMgr.Game.Now - 30 * 60;//活动开始结束前30分钟不许开始
             if(left <= 0)
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (theme.JoinTimes >= theme.GetMaxTimes())
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -658,7 +658,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (theme.IsQuestionFinish(index))
             {
@@ -671,7 +671,7 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (theme.IsBalanced)
             {
@@ -684,15 +684,15 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (times <= 0)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (times > 10 - theme.BuyTimes)
             {
@@ -701,7 +701,7 @@ namespace ETHotfix
             int cost = times * 50;// 购买单次50钻
             if (!role.CheckDiamond(cost))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
@@ -710,11 +710,11 @@ namespace ETHotfix
         {
             if(theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (times <= 0)
             {
-                return Model.ErrorCode.NotEnough_Item;
+                return ErrorCode.NotEnough_Item;
             }
             if(times < 1 || times > 10)
             {
@@ -728,24 +728,24 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (times <= 0)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (times > 10 - theme.BuyTimes)
             {
-                return Model.ErrorCode.Activity_NoBuyTimes;
+                return ErrorCode.Activity_NoBuyTimes;
             }
             int cost = times * 50;// 购买单次50钻
             if (!role.CheckDiamond(cost))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
@@ -754,15 +754,15 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (theme.JoinTimes >= theme.GetMaxTimes())
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -771,24 +771,24 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (times <= 0)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (times > 10 - theme.BuyTimes)
             {
-                return Model.ErrorCode.Activity_NoBuyTimes;
+                return ErrorCode.Activity_NoBuyTimes;
             }
             int cost = times * 50;// 购买单次50钻
             if (!role.CheckDiamond(cost))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
@@ -797,23 +797,23 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (level == 2 || level == 3)
             {
                 int gateStep = (level - 1) * 2;//等级阶段为1-2-4天
                 if (theme.Step < gateStep)
                 {
-                    return Model.ErrorCode.Activity_OutTime;
+                    return ErrorCode.Activity_OutTime;
                 }
             }
             if (theme.JoinTimes >= theme.GetMaxTimes())
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -822,24 +822,24 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (times <= 0)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (times > 10 - theme.BuyTimes)
             {
-                return Model.ErrorCode.Activity_NoBuyTimes;
+                return ErrorCode.Activity_NoBuyTimes;
             }
             int cost = times * 50;// 购买单次50钻
             if (!role.CheckDiamond(cost))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
@@ -848,23 +848,23 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (level == 2 || level == 3)
             {
                 int gateStep = (level - 1) * 2;//等级阶段为1-2-4天
                 if (theme.Step < gateStep)
                 {
-                    return Model.ErrorCode.Activity_OutTime;
+                    return ErrorCode.Activity_OutTime;
                 }
             }
             if (theme.JoinTimes >= theme.GetMaxTimes())
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -873,24 +873,24 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (times <= 0)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (times > 10 - theme.BuyTimes)
             {
-                return Model.ErrorCode.Activity_NoBuyTimes;
+                return ErrorCode.Activity_NoBuyTimes;
             }
             int cost = times * 50;// 购买单次50钻
             if (!role.CheckDiamond(cost))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
@@ -899,23 +899,23 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (level == 2 || level == 3)
             {
                 int gateStep = (level - 1) * 2;//等级阶段为1-2-4天
                 if (theme.Step < gateStep)
                 {
-                    return Model.ErrorCode.Activity_OutTime;
+                    return ErrorCode.Activity_OutTime;
                 }
             }
             if (theme.JoinTimes >= theme.GetMaxTimes())
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -994,24 +994,24 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (times <= 0)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_OutTime;
+                return ErrorCode.Activity_OutTime;
             }
             if (times > 10 - theme.BuyTimes)
             {
-                return Model.ErrorCode.Activity_NoBuyTimes;
+                return ErrorCode.Activity_NoBuyTimes;
             }
             int cost = times * 50;// 购买单次50钻
             if (!role.CheckDiamond(cost))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
@@ -1020,32 +1020,32 @@ namespace ETHotfix
         {
             if (theme == null || theme.IsExpired())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (DateMgr.Game.Now >= theme.GetJoinLimitTime())
             {
-                return Model.ErrorCode.Activity_Over;
+                return ErrorCode.Activity_Over;
             }
             if (level != 1 && level != 2 && level != 3)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (MergeBigWatermelonLevelConfigCategory.Instance.GetConfigs(level) == null ||
                 MergeBigWatermelonDropConfigCategory.Instance.GetConfigs(level) == null)
             {
-                return Model.ErrorCode.Data_Error;
+                return ErrorCode.Data_Error;
             }
             if (level == 2 || level == 3)
             {
                 int gateStep = (level - 1) * 2;//等级阶段为1-2-4天
                 if (theme.Step < gateStep)
                 {
-                    return Model.ErrorCode.Activity_OutTime;
+                    return ErrorCode.Activity_OutTime;
                 }
             }
             if (theme.JoinTimes >= theme.GetMaxTimes())
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -1059,7 +1059,7 @@ namespace ETHotfix
             }
             if (GetMergeBigWatermelonPropTimes(theme, propType) <= 0)
             {
-                return Model.ErrorCode.Activity_NoTimes;
+                return ErrorCode.Activity_NoTimes;
             }
             return null;
         }
@@ -1073,11 +1073,11 @@ namespace ETHotfix
             }
             if (GetMergeBigWatermelonPropBuyTimes(theme, propType) >= GetMergeBigWatermelonPropBuyLimit())
             {
-                return Model.ErrorCode.Activity_NoBuyTimes;
+                return ErrorCode.Activity_NoBuyTimes;
             }
             if (!role.CheckDiamond(GetMergeBigWatermelonPropCost()))
             {
-                return Model.ErrorCode.NotEnough_Diamond;
+                return ErrorCode.NotEnough_Diamond;
             }
             return null;
         }
