@@ -43,6 +43,14 @@ namespace ETHotfix
 			return rankDate > 0 ? rankDate : RankDate;
 		}
 
+		/// <summary>
+		/// 接收任务进度（主题有任务表时，如黑潮挑战的任务）
+		/// </summary>
+		protected override void OnInitialized()
+		{
+			SingleComponent<ThemeComponent>.Instance.Register(AddTaskProgress);
+		}
+
 		protected override void OnScheduled(bool runInitEvent)
 		{
 			m_RankDate = StartTime;

@@ -3,15 +3,10 @@ using ETModel;
 namespace ETHotfix
 {
 	/// <summary>
-	/// 带排行的任务主题：接收任务进度，每个 Step 与活动结束时补发已完成未领取的任务奖励
+	/// 带排行的任务主题：每个 Step 与活动结束时补发已完成未领取的任务奖励
 	/// </summary>
 	public class Theme_RankTask : Theme_Rank
 	{
-		protected override void OnInitialized()
-		{
-			SingleComponent<ThemeComponent>.Instance.Register(AddTaskProgress);
-		}
-
 		protected override void OnStep(Role role, Theme theme)
 		{
 			if (IsServerActivated(theme))
