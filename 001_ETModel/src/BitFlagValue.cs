@@ -109,6 +109,20 @@ namespace ETModel
 
             return data;
         }
+
+        /// <summary>
+        /// As Dump, into the given bag.
+        /// </summary>
+        public void Dump(DDirtyObject holder, int max, DData output)
+        {
+            for (int i = 0; i <= max; i++)
+            {
+                if (this.Check(holder, i))
+                {
+                    output[DData.KEY(i)] = true;
+                }
+            }
+        }
     }
 
     /// <summary>

@@ -179,9 +179,12 @@ namespace ETModel
             return entries.ToDictionary(e => (string) e.Name, e => (string) e.Value);
         }
 
-        public async ETTask RemoveHashAsync(string hashId, string key)
+        /// <summary>
+        /// Whether the field was there and is now removed.
+        /// </summary>
+        public async ETTask<bool> RemoveHashAsync(string hashId, string key)
         {
-            await this.db.HashDeleteAsync(hashId, key);
+            return await this.db.HashDeleteAsync(hashId, key);
         }
 
         public async ETTask RemoveMultiHashAsync(string hashId, string[] keys)
@@ -233,17 +236,18 @@ namespace ETModel
         }
 
         /// <summary>
-        /// As RemoveHashAsync, but a failing connection is logged instead of thrown.
+        /// As RemoveHashAsync, but a failing connection is logged and gives false.
         /// </summary>
-        public async ETTask SafeRemoveHashAsync(string hashId, string key)
+        public async ETTask<bool> SafeRemoveHashAsync(string hashId, string key)
         {
             try
             {
-                await this.RemoveHashAsync(hashId, key);
+                return await this.RemoveHashAsync(hashId, key);
             }
             catch (RedisException e)
             {
                 Log.Error($"redis remove {hashId} {key}: {e.Message}");
+                return false;
             }
         }
 

@@ -217,12 +217,18 @@ namespace ETModel
             this.DailyRecord = this.AddDObject(new DailyRecordInfo(this, data));
             this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
             this.ImportPlayer(data);
+            this.ImportCore(data);
         }
 
         /// <summary>
         /// The objects of the player part (Role.Player.cs).
         /// </summary>
         partial void ImportPlayer(DData data);
+
+        /// <summary>
+        /// The objects of the core part (Role.Core.cs).
+        /// </summary>
+        partial void ImportCore(DData data);
 
         public void Update()
         {

@@ -25,5 +25,13 @@ namespace ETModel
         {
             return new ShapeEns(container, index, db, isDirty);
         }
+
+        /// <summary>
+        /// The shape's bag as saved.
+        /// </summary>
+        public DData GetDData()
+        {
+            return this.GetReadOnlyData();
+        }
     }
 }

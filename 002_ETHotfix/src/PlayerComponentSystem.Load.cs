@@ -177,6 +177,14 @@ namespace ETHotfix
             }
         }
 
+        /// <summary>
+        /// A horn to every player in memory that the match function (when given) accepts.
+        /// </summary>
+        public static void ServerHorn(this PlayerComponent self, int type, Func<Player, bool> matchFunc, params object[] args)
+        {
+            self.Broadcast(Player.HornOpcode, new DData("type", type, "list", args), matchFunc);
+        }
+
         #endregion
 
         #region 推送

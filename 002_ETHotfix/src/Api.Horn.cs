@@ -1,0 +1,23 @@
+using ETModel;
+
+namespace ETHotfix
+{
+    public partial class Api
+    {
+        /// <summary>
+        /// 喇叭: a horn to the players of this server (dist) or of every server of the zone.
+        /// </summary>
+        public static class Horn
+        {
+            public static void SendDist(HornType type, params object[] args)
+            {
+                HornHelper.ServerHorn(type, args);
+            }
+
+            public static void SendZone(HornType type, params object[] args)
+            {
+                Zone.PostDists(IMSGID.MSG_G2G_HORN_SERVER, MsgArgs.BuildHornArgs(type, args));
+            }
+        }
+    }
+}
