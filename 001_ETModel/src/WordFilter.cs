@@ -12,6 +12,46 @@ namespace ETModel
 
         public readonly HashSet<string> Words = new HashSet<string>();
 
+        /// <summary>
+        /// The words that mark a text as a fraud (contacts, trading); as with Words, nothing names
+        /// where they come from, so the set starts empty.
+        /// </summary>
+        public readonly HashSet<string> FraudWords = new HashSet<string>();
+
+        /// <summary>
+        /// Whether the text holds no banned word.
+        /// </summary>
+        public bool CheckWord(string text)
+        {
+            return !Contains(this.Words, text);
+        }
+
+        /// <summary>
+        /// Whether the text holds no fraud word.
+        /// </summary>
+        public bool CheckFraud(string text)
+        {
+            return !Contains(this.FraudWords, text);
+        }
+
+        private static bool Contains(HashSet<string> words, string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return false;
+            }
+
+            foreach (string word in words)
+            {
+                if (!string.IsNullOrEmpty(word) && text.Contains(word))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
         public string Filter(string text)
         {
             if (string.IsNullOrEmpty(text))
