@@ -387,7 +387,7 @@ namespace ETHotfix
         /// </summary>
         public static async ETTask<List<RankRecord>> QueryZonePlayersByPower(this PlayerComponent self, long start, long end, string exceptGuid = null, int count = 0)
         {
-            var range = await Api.Rank.QueryByScoreAsync((int)RankType.PlayerPower, start, end);
+            var range = await Api.Rank.QueryByScoreAsync((int)RankType.Power, start, end);
             var records = new List<RankRecord>();
             if (range is RankRecord[] ens && ens.Length > 0)
             {
