@@ -5,9 +5,9 @@ namespace ETHotfix
     /// </summary>
     public static class MessageCode
     {
-        // Guessed from the callers.
-        public const int PromptMessage = 9001;
-        public const int PromptConfirm = 9002;
-        public const int PromptOption = 9003;
+        // The numbers PlayerComponentSystem.2 broadcasts the same notice, confirm and option with.
+        public const int PromptMessage = 503;
+        public const int PromptConfirm = 501;
+        public const int PromptOption = 502;
     }
 }
