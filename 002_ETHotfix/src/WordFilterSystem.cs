@@ -6,7 +6,7 @@ namespace ETHotfix
     /// The name and text checks of the players' requests: each answers null when the text may be used,
     /// else the error key (by PlayerHelper's checks of its format, length and banned words).
     /// </summary>
-    public static class WordFilterSystem
+    public static partial class WordFilterSystem
     {
         public static bool IsLegalName(this WordFilterComponent self, string name)
         {
