@@ -38,6 +38,15 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// The skill of a skill node (the Skill column), 0 for a card.
+		/// </summary>
+		public int GetSkillId()
+		{
+			Initialize();
+			return m_Skill;
+		}
+
+		/// <summary>
 		/// The achievement of the card opened and at its top star.
 		/// </summary>
 		public int GetMaxAchieve()

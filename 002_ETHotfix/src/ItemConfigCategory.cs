@@ -80,6 +80,23 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// The kind of a chip item (its ChildType), 0 for an unknown id.
+		/// </summary>
+		public ChipType GetChipType(int id)
+		{
+			return (ChipType)(Get(id)?.ChildType ?? 0);
+		}
+
+		/// <summary>
+		/// The soul stone of a race (a soul stone's ChildType is its race, as UseSoulStone reads it)
+		/// at a quality: the lowest Id, 0 for none.
+		/// </summary>
+		public int GetRaceSoulStone(UnitRace race, Quality quality)
+		{
+			return GetItemsByType(ItemType.SoulStone).Find(id => dict[id].ChildType == (int)race && dict[id].Quality == (int)quality);
+		}
+
+		/// <summary>
 		/// The item that stands for a type (Diamond, Gold...): its lowest Id, 0 for none.
 		/// </summary>
 		public int ItemType2ID(ItemType type)

@@ -266,6 +266,24 @@ namespace ETHotfix
 			return QueryEnum<ExDrawType>("ExDrawType");
 		}
 
+		public bool IsSS()
+		{
+			return GetUnitExDrawType() == ExDrawType.SS;
+		}
+
+		public bool IsSSS()
+		{
+			return GetUnitExDrawType() == ExDrawType.SSS;
+		}
+
+		/// <summary>
+		/// A draw of kind All takes every unit; any other kind only the units of that kind.
+		/// </summary>
+		public bool IsMatchExDrawType(ExDrawType exDrawType)
+		{
+			return exDrawType == ExDrawType.All || GetUnitExDrawType() == exDrawType;
+		}
+
 		/// <summary>
 		/// The unit stands on the middle line of its site (column IsMiddle; the column name is guessed
 		/// from the callers).

@@ -43,6 +43,14 @@ namespace  ETHotfix
     /// </summary>
     public class UnitDismissConfig : IConfig
     {
+        /// <summary>
+        /// The id base of each family of rows: a row's id is its family plus the unit quality
+        /// (the number 2 is the base CMD_UNIT_DISMISS adds to the quality).
+        /// </summary>
+        public enum FamilyType
+        {
+            UnitQuality = 2,
+        }
 
         /// <summary>
         /// The three amounts are independent integers. This code does not relate one to another.
