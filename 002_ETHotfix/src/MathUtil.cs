@@ -46,5 +46,20 @@ namespace ETHotfix
         {
             return left1 <= right2 && left2 <= right1 && bottom1 <= top2 && bottom2 <= top1;
         }
+
+        /// <summary>
+        /// Counters packed one decimal digit each in an int: digit No (from 1, the ones digit) is
+        /// counter No. One digit per counter and No from 1 are guessed from the callers.
+        /// </summary>
+        public static int GetNumByNo(int value, int no)
+        {
+            return value / Pow(no - 1) % 10;
+        }
+
+        public static int SetNumByNo(int value, int no, int num)
+        {
+            int unit = Pow(no - 1);
+            return value - GetNumByNo(value, no) * unit + num * unit;
+        }
     }
 }

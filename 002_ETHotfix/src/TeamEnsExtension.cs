@@ -1,0 +1,90 @@
+using ETModel;
+
+namespace ETHotfix
+{
+    /// <summary>
+    /// A team's slots: Slots holds slot key -> unit IID; IID2Slot and ID2Unit are its in-memory
+    /// lookups (unit IID -> slot, unit id -> IID), kept in step here.
+    /// </summary>
+    public static class TeamEnsExtension
+    {
+        public static bool HasUnit(this TeamEns self, long unitIId)
+        {
+            return self.IID2Slot.ContainsKey(unitIId);
+        }
+
+        public static bool HasUnitId(this TeamEns self, int unitId)
+        {
+            return self.ID2Unit.ContainsKey(unitId);
+        }
+
+        /// <summary>
+        /// 0 when no unit of that id is in the team.
+        /// </summary>
+        public static int GetSlotByUnitId(this TeamEns self, int unitId)
+        {
+            long iid;
+            int slot;
+            if (self.ID2Unit.TryGetValue(unitId, out iid) && self.IID2Slot.TryGetValue(iid, out slot))
+            {
+                return slot;
+            }
+            return 0;
+        }
+
+        public static UnitEns GetUnitByUnitId(this TeamEns self, int unitId)
+        {
+            long iid;
+            if (!self.ID2Unit.TryGetValue(unitId, out iid))
+            {
+                return null;
+            }
+            return self.Domain.GetUnit(iid);
+        }
+
+        /// <summary>
+        /// Puts the unit in the slot: the unit leaves the slot it held in this team, and the slot's
+        /// former unit leaves the team.
+        /// </summary>
+        public static void UnitUp(this TeamEns self, int slot, UnitEns unit)
+        {
+            DData slots = self.Slots ?? new DData();
+            int oldSlot;
+            if (self.IID2Slot.TryGetValue(unit.IID, out oldSlot))
+            {
+                slots.Remove(UnitSlotConfig.KEY(oldSlot));
+            }
+            long oldIId = slots.QueryLong(UnitSlotConfig.KEY(slot), 0);
+            if (oldIId > 0 && oldIId != unit.IID)
+            {
+                self.IID2Slot.Remove(oldIId);
+                UnitEns oldUnit = self.Domain.GetUnit(oldIId);
+                if (oldUnit != null)
+                {
+                    self.ID2Unit.Remove(oldUnit.UnitId);
+                }
+            }
+            slots.SetLong(UnitSlotConfig.KEY(slot), unit.IID);
+            self.IID2Slot[unit.IID] = slot;
+            self.ID2Unit[unit.UnitId] = unit.IID;
+            self.Slots = slots;
+        }
+
+        /// <summary>
+        /// Takes the unit out of the team; nothing when it isn't in it.
+        /// </summary>
+        public static void UnitDown(this TeamEns self, UnitEns unit)
+        {
+            int slot;
+            if (!self.IID2Slot.TryGetValue(unit.IID, out slot))
+            {
+                return;
+            }
+            DData slots = self.Slots;
+            slots?.Remove(UnitSlotConfig.KEY(slot));
+            self.IID2Slot.Remove(unit.IID);
+            self.ID2Unit.Remove(unit.UnitId);
+            self.Slots = slots;
+        }
+    }
+}
