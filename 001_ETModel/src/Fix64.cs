@@ -243,11 +243,12 @@ public struct Fix64 : IEquatable<Fix64>, IComparable<Fix64>
 
     /// <summary>
     /// At most the given number of decimals, worked out in decimal so the text is the same
-    /// everywhere.
+    /// everywhere; rounded, or cut off when round is false (the flag's meaning is guessed from
+    /// the battle logs' calls).
     /// </summary>
-    public string Format(int digits = 2)
+    public string Format(int digits = 2, bool round = true)
     {
-        return Math.Round((decimal)internal_value / ONE, digits, MidpointRounding.AwayFromZero).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        return Math.Round((decimal)internal_value / ONE, digits, round ? MidpointRounding.AwayFromZero : MidpointRounding.ToZero).ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>

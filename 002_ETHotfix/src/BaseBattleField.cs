@@ -1518,9 +1518,9 @@ namespace ETHotfix
         /// </summary>
         /// <param name="isEnemy"></param>
         /// <returns></returns>
-        public virtual DData GetTeamCache(bool isEnemy)
+        public virtual DData GetTeamCache(bool isFoe)
         {
-            var battleCamp = isEnemy ? BattleCamp.Enemy : BattleCamp.Player;
+            var battleCamp = isFoe ? BattleCamp.Enemy : BattleCamp.Player;
             return this.GetTeamCache(battleCamp, 1);
         }
         /// <summary>

@@ -1681,12 +1681,12 @@ namespace ETHotfix
             return logDb;
         }
 
-        public void AddLog(string content, bool isEnemy, bool isClient = false, bool noPrint = false)
+        public void AddLog(string content, bool isEnemy, bool isClient = false, bool isConsole = false)
         {
-            AddLog(content, isEnemy ? 2 : 0, isClient, noPrint);
+            AddLog(content, isEnemy ? 2 : 0, isClient, isConsole);
         }
 
-        public virtual void AddLog(string content, int logLevel = 0, bool isClient = false, bool noPrint = false)
+        public virtual void AddLog(string content, int logLevel = 0, bool isClient = false, bool logShow = false)
         {
             if (string.IsNullOrEmpty(content) || BattleField.BattleType == BattleType.Explore)
             {

@@ -864,9 +864,9 @@ namespace ETHotfix
             if (buffData.DamagePercent == 0)
             {
                 // 我方场上，统计数量
-                array = UnitHelper.Instance.GetAllUnit(BattleCamp.Player, from, isContainSelf: false, unitId, array, unitIds);
+                array = UnitHelper.Instance.GetAllUnit(BattleCamp.Player, from, containDead: false, unitId, array, unitIds);
                 // 敌方场上
-                array = UnitHelper.Instance.GetAllUnit(BattleCamp.Enemy, from, isContainSelf: false, unitId, array, unitIds);
+                array = UnitHelper.Instance.GetAllUnit(BattleCamp.Enemy, from, containDead: false, unitId, array, unitIds);
                 if (GlobalConstant.PrintBattleLog)
                 {
                     log += "全场";
@@ -876,7 +876,7 @@ namespace ETHotfix
             {
                 // 根据百分比判断自己或者敌方
                 BattleCamp battleCamp = buffData.DamagePercent > 0 ? buffData.Unit.EnemyCamp : buffData.Unit.BattleCamp;
-                array = UnitHelper.Instance.GetAllUnit(battleCamp, from, isContainSelf: false, unitId, array, unitIds);
+                array = UnitHelper.Instance.GetAllUnit(battleCamp, from, containDead: false, unitId, array, unitIds);
                 if (GlobalConstant.PrintBattleLog)
                 {
                     log += buffData.DamagePercent > 0 ? "敌方场上" : "己方场上";
@@ -898,15 +898,15 @@ namespace ETHotfix
                 if (buffData.DamagePercent == 0)
                 {
                     // 我方场上，统计数量
-                    units = UnitHelper.Instance.GetAllUnit(BattleCamp.Player, buffData.Unit, isContainSelf: false, unitId, units, unitIds);
+                    units = UnitHelper.Instance.GetAllUnit(BattleCamp.Player, buffData.Unit, containDead: false, unitId, units, unitIds);
                     // 敌方场上
-                    units = UnitHelper.Instance.GetAllUnit(BattleCamp.Enemy, buffData.Unit, isContainSelf: false, unitId, units, unitIds);
+                    units = UnitHelper.Instance.GetAllUnit(BattleCamp.Enemy, buffData.Unit, containDead: false, unitId, units, unitIds);
                 }
                 else
                 {
                     // 根据百分比判断自己或者敌方
                     BattleCamp battleCamp = buffData.DamagePercent > 0 ? buffData.Unit.EnemyCamp : buffData.Unit.BattleCamp;
-                    units = UnitHelper.Instance.GetAllUnit(battleCamp, buffData.Unit, isContainSelf: false, unitId, units, unitIds);
+                    units = UnitHelper.Instance.GetAllUnit(battleCamp, buffData.Unit, containDead: false, unitId, units, unitIds);
                 }
 
                 AddBuffStack(units?.Count ?? 0);

@@ -2754,7 +2754,7 @@ namespace ETHotfix
         {
         }
 
-        public void RefreshCustomeAI(bool isAdd, int count = 1)
+        public void RefreshCustomeAI(bool isAdd, int logicActive = 1)
         {
             if (isAdd)
             {
@@ -2765,20 +2765,20 @@ namespace ETHotfix
                     m_CustomAI = Pool<RefCounter>.Take();
                 }
 
-                m_CustomAI.Retain(count);
+                m_CustomAI.Retain(logicActive);
             }
             else
             {
                 if (m_CustomAI != null)
                 {
-                    if (count > 0)
+                    if (logicActive > 0)
                     {
-                        m_CustomAI.Release(count);
+                        m_CustomAI.Release(logicActive);
                     }
 
                     // A negative count, or a count that falls to zero, returns the counter to the
                     // pool.
-                    if (count < 0 || m_CustomAI.RefCount <= 0)
+                    if (logicActive < 0 || m_CustomAI.RefCount <= 0)
                     {
                         m_CustomAI.Dispose();
                         m_CustomAI = null;

@@ -241,7 +241,7 @@ namespace ETHotfix
 								// The shared part goes through DoCure, which runs GetRealCure
 								// again on the receiver, so the receiver's own modifiers and
 								// life-steal buffs apply to it as well.
-								unit.LifeComponent.DoCure(addValue, fromUnit, "Loot", sourceReleaseId: sourceReleaseId, sourceBuff: sourceBuff, sourceEvent: sourceEvent);
+								unit.LifeComponent.DoCure(addValue, fromUnit, "Loot", sourceReleaseId: sourceReleaseId, sourceBuffData: sourceBuff, sourceEvent: sourceEvent);
 							}
 						}
 					}
@@ -260,7 +260,7 @@ namespace ETHotfix
 		/// <param name="cureHp">治疗量</param>
 		/// <param name="fromUnit">治疗来源</param>
 		/// <param name="cureType">治疗类型</param>
-		public int DoCure(int cureHp, SubUnit fromUnit, string cureType = "None", bool isReal = false, int skillKind = 0, long sourceReleaseId = -1, BuffData sourceBuff = null, BattleAnalyticsEvent sourceEvent = null)
+		public int DoCure(int cureHp, SubUnit fromUnit, string cureType = "None", bool isReal = false, int skillKind = 0, long sourceReleaseId = -1, BuffData sourceBuffData = null, BattleAnalyticsEvent sourceEvent = null)
 		{
 			if (BattleField.IsOver || m_Unit.IsDie)
 			{
@@ -280,10 +280,10 @@ namespace ETHotfix
 			// are skipped.
 			if (!isReal)
 			{
-				cureHp = GetRealCure(cureHp, fromUnit, cureType, sourceReleaseId, sourceBuff, sourceEvent);
+				cureHp = GetRealCure(cureHp, fromUnit, cureType, sourceReleaseId, sourceBuffData, sourceEvent);
 			}
 
-			var healEvent = BattleField.BattleInfo.Analytics?.Begin(fromUnit ?? m_Unit, m_Unit, sourceReleaseId, sourceBuff, sourceEvent);
+			var healEvent = BattleField.BattleInfo.Analytics?.Begin(fromUnit ?? m_Unit, m_Unit, sourceReleaseId, sourceBuffData, sourceEvent);
 			if (healEvent != null)
 			{
 				healEvent.eventType = "heal";
