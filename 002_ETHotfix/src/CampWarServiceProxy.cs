@@ -1002,7 +1002,7 @@ namespace ETHotfix
             var faction = args.QueryInt("faction", 0);
             var chat = args.Query<Chat>("c");
             // Chat is stored in the box for the given faction. A missing faction key gives 0.
-            ChatComponentSystem.SendToBox(SingleComponent<ChatComponent>.Instance, (int)ChatType.CampWarChat, ChatCampWar.GetBoxName(faction), chat);
+            ChatComponentSystem.SendToBox(SingleComponent<ChatComponent>.Instance, ChatChannel.CampWar, ChatCampWar.GetBoxName(faction), chat);
             return ResponseUtil.Success;
         }
 
@@ -1010,7 +1010,7 @@ namespace ETHotfix
         public async ETTask<DData> AS2G_AREA_CAMPWAR_CLEAR_CHAT(DData args)
         {
             await ETTask.CompletedTask;
-            ChatComponentSystem.Clear(SingleComponent<ChatComponent>.Instance, (int)ChatType.CampWarChat);
+            ChatComponentSystem.Clear(SingleComponent<ChatComponent>.Instance, ChatChannel.CampWar);
             return ResponseUtil.Success;
         }
         #endregion
