@@ -31,6 +31,14 @@ namespace ETModel
         public DData User { get; }
 
         /// <summary>
+        /// The account the player logs in with, from the login server's user data.
+        /// </summary>
+        public User BuildUser()
+        {
+            return new User(this.Account, this.User);
+        }
+
+        /// <summary>
         /// The client kind the login came from.
         /// </summary>
         public int ClientType { get; set; }

@@ -10,6 +10,19 @@ namespace ETModel
         public bool IsLogined { get; set; }
 
         /// <summary>
+        /// The account the client logged in with (LoginParameter.BuildUser); null until then.
+        /// </summary>
+        public User User { get; private set; }
+
+        public string Account => this.User?.Account;
+
+        public void Login(User user)
+        {
+            this.User = user;
+            this.IsLogined = true;
+        }
+
+        /// <summary>
         /// The opcode of a horn (an announcement line) sent to the client: guessed, after the prompt
         /// messages 500-504 (PlayerComponentSystem.Confirm, Option, Notice).
         /// </summary>

@@ -19,6 +19,52 @@ namespace ETModel
 
         public string UserId => this.GetString("userId");
 
+        public int AppId => this.GetInt("appId");
+
+        public int Channel => this.GetInt("channelId");
+
+        /// <summary>
+        /// The chat ban the login server copies in from its black-chat list (SyncLocalAccount): its
+        /// reason and time.
+        /// </summary>
+        public string BanChatTips
+        {
+            get => this.GetString("b_chat");
+            set => this.SetString("b_chat", value);
+        }
+
+        public long BanChatTime
+        {
+            get => this.GetLong("b_chatt");
+            set => this.SetLong("b_chatt", value);
+        }
+
+        /// <summary>
+        /// Zero means no ban, a negative time a lasting one; otherwise it holds until the time passes
+        /// (as SerProfileInfo.IsBanChat).
+        /// </summary>
+        public bool IsBanChat
+        {
+            get
+            {
+                long time = this.BanChatTime;
+                return time != 0 && (time < 0 || time > DateMgr.Game.Now);
+            }
+        }
+
+        // The block keys are guessed after "b_chat"/"b_chatt": only the game server sets them (DoBlockUser).
+        public string BlockTips
+        {
+            get => this.GetString("b_block");
+            set => this.SetString("b_block", value);
+        }
+
+        public long BlockTime
+        {
+            get => this.GetLong("b_blockt");
+            set => this.SetLong("b_blockt", value);
+        }
+
         public string Token
         {
             get => this.GetString("token");

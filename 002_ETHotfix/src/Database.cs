@@ -60,7 +60,7 @@ namespace ETHotfix
         }
 
         /// <summary>删除玩家数据</summary>
-        public async ETTask RemoveRoleDataAsync(string guid, string[] keys)
+        public async ETTask RemoveRoleDataAsync(string guid, params string[] keys)
         {
             var newkeys = new string[keys.Length];
             for (int i = 0; i < keys.Length; ++i)
