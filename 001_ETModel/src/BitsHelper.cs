@@ -28,7 +28,7 @@ namespace ETModel
         /// <summary>
         /// The field of length bits starting at bit start.
         /// </summary>
-        public static int GetBitsValue(int bits, int start, int length)
+        public static int GetBitsValue(this int bits, int start, int length)
         {
             return (int)(((uint)bits >> start) & ((1u << length) - 1));
         }
@@ -36,7 +36,7 @@ namespace ETModel
         /// <summary>
         /// bits with its field of length bits starting at bit start set to value (cut to the field).
         /// </summary>
-        public static int SetBitsValue(int bits, int start, int length, int value)
+        public static int SetBitsValue(this int bits, int start, int length, int value)
         {
             uint mask = ((1u << length) - 1) << start;
             return (int)(((uint)bits & ~mask) | (((uint)value << start) & mask));

@@ -51,6 +51,31 @@ namespace ETModel
             set { Set("ers", value); }
         }
 
+        /// <summary>
+        /// The skills in the emblem's slots, one entry a slot (skill id * 1000 + skill power, as
+        /// EmblemEnsExtension builds keys; the encoding and keys are guessed from the callers).
+        /// Callers change the list and set it back to mark it dirty.
+        /// </summary>
+        public List<long> Slots
+        {
+            get { return GetLongList("sl"); }
+            set { Set("sl", value); }
+        }
+
+        // 重置后待保存的技能（CMD_EMBLEM_RESETSAVE 存入 Slots）
+        public List<long> TempSlots
+        {
+            get { return GetLongList("tsl"); }
+            set { Set("tsl", value); }
+        }
+
+        // 重置次数积累的稀有值，CMD_EMBLEM_SELECT 消耗它选择技能
+        public int RareValue
+        {
+            get { return GetInt("rv", 0); }
+            set { SetInt("rv", value); }
+        }
+
         public bool IsEquip { get { return this.Equiper > 0; } }
 
         public EmblemEns(DContainer container, string index, DData db, bool isDirty) : base(container, index, db, isDirty)

@@ -1,4 +1,5 @@
 using ETModel;
+using System.Collections.Generic;
 
 namespace ETHotfix
 {
@@ -23,6 +24,98 @@ namespace ETHotfix
 		public static int GetSubKey(long key)
 		{
 			return (int)(key % SubKeySpan);
+		}
+
+		public static EmblemConfig GetConfig(this EmblemEns self)
+		{
+			return EmblemConfigCategory.Instance.GetConfig(self.ClassId);
+		}
+
+		/// <summary>
+		/// The quality shown: the config's quality raised by the emblem's extra quality.
+		/// </summary>
+		public static int GetQuality(this EmblemEns self)
+		{
+			return self.GetConfig().Quality + self.ExtQuality;
+		}
+
+		/// <summary>
+		/// The skill id and power in a slot; (0, 0) for an empty or missing slot.
+		/// </summary>
+		public static (int skillId, int skillPower) GetSkillInfo(this EmblemEns self, int slot)
+		{
+			return GetSkillInfo(self.Slots, slot);
+		}
+
+		/// <summary>
+		/// Puts a skill in a slot, growing the slot list as needed.
+		/// </summary>
+		public static void AddSkill(this EmblemEns self, int slot, int skillId, int skillPower)
+		{
+			var slots = self.Slots ?? new List<long>();
+			while (slots.Count <= slot)
+			{
+				slots.Add(0);
+			}
+			slots[slot] = BuildKey(skillId, skillPower);
+			self.Slots = slots;
+		}
+
+		/// <summary>
+		/// Rolls the config's SkillCount skills at its SkillLv, no skill twice in a row. A new
+		/// emblem (no skills yet) gets them in Slots; a reset rolls them into TempSlots, which
+		/// CMD_EMBLEM_RESETSAVE keeps and CMD_EMBLEM_SELECT drops.
+		/// </summary>
+		public static void Generate(this EmblemEns self)
+		{
+			var cfg = self.GetConfig();
+			var slots = new List<long>();
+			int last = 0;
+			for (int i = 0; i < cfg.SkillCount; i++)
+			{
+				var skill = EmblemSkillConfigCategory.Instance.GetRandomSkill(last);
+				last = skill.Id;
+				slots.Add(BuildKey(skill.Id, cfg.SkillLv));
+			}
+
+			if ((self.Slots?.Count ?? 0) > 0)
+			{
+				self.TempSlots = slots;
+			}
+			else
+			{
+				self.Slots = slots;
+			}
+		}
+
+		public static List<string> GetLogSkills(this EmblemEns self)
+		{
+			return GetLogSkills(self.Slots);
+		}
+
+		public static List<string> GetLogTempSkills(this EmblemEns self)
+		{
+			return GetLogSkills(self.TempSlots);
+		}
+
+		private static (int skillId, int skillPower) GetSkillInfo(List<long> slots, int slot)
+		{
+			if (slots == null || slot < 0 || slot >= slots.Count)
+			{
+				return (0, 0);
+			}
+			return (GetMainKey(slots[slot]), GetSubKey(slots[slot]));
+		}
+
+		private static List<string> GetLogSkills(List<long> slots)
+		{
+			var skills = new List<string>();
+			for (int i = 0; i < (slots?.Count ?? 0); i++)
+			{
+				var (skillId, skillPower) = GetSkillInfo(slots, i);
+				skills.Add($"{skillId}:{skillPower}");
+			}
+			return skills;
 		}
 	}
 }

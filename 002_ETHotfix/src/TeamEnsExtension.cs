@@ -1,4 +1,5 @@
 using ETModel;
+using System.Collections.Generic;
 
 namespace ETHotfix
 {
@@ -85,6 +86,32 @@ namespace ETHotfix
             self.IID2Slot.Remove(unit.IID);
             self.ID2Unit.Remove(unit.UnitId);
             self.Slots = slots;
+        }
+
+        /// <summary>
+        /// The team as a battle reads it (BattleTeamData, TeamData.RefreshTeam): its Shape, and
+        /// SlotInfos, one entry a filled slot: the unit's team export plus its Slot. Slots whose
+        /// unit the role no longer holds are left out.
+        /// </summary>
+        public static DData ExportInfos(this TeamEns self)
+        {
+            var slotInfos = new List<DData>();
+            DData slots = self.Slots;
+            if (slots != null)
+            {
+                foreach (string key in slots.Keys)
+                {
+                    UnitEns unit = self.Domain.GetUnit(slots.QueryLong(key, 0));
+                    if (unit == null)
+                    {
+                        continue;
+                    }
+                    DData info = unit.ExportForTeam();
+                    info.Set("Slot", UnitSlotConfig.KEY(key));
+                    slotInfos.Add(info);
+                }
+            }
+            return new DData("Shape", self.Shape, "SlotInfos", slotInfos);
         }
     }
 }
