@@ -63,6 +63,27 @@ namespace ETModel
             set { SetInt("ss", value); }
         }
 
+        // 友情抽卡保底次数
+        public int GuardFriendTimes
+        {
+            get { return GetInt("gft", 0); }
+            set { SetInt("gft", value); }
+        }
+
+        // 友情抽卡总次数
+        public int TotalFriendTimes
+        {
+            get { return GetInt("tft", 0); }
+            set { SetInt("tft", value); }
+        }
+
+        // 累抽积分（满1000可积分抽卡）
+        public int AccuScore
+        {
+            get { return GetInt("as", 0); }
+            set { SetInt("as", value); }
+        }
+
         // 宝箱随机记录（键为随机记录ID）
         public DData BoxRandomRecord
         {

@@ -25,8 +25,8 @@ namespace ETHotfix
 			var player = role.Player;
 			var battleType = BattleType.BossRelay;
 
-			var isWin = args.QueryBoolean(DNames.IsWin, false);
-			var theme = GetTheme<BossRelayBattle>(role, args.QueryInt(DNames.Theme));
+			var isWin = args.QueryBoolean(DKey.IsWin, false);
+			var theme = GetTheme<BossRelayBattle>(role, args.QueryInt(DKey.Theme));
 			var err = CheckBossRelayBattle(self, role, theme);
 			if (err != null)
 			{
@@ -42,13 +42,13 @@ namespace ETHotfix
 
 			var handler = GetRankHandler(self, theme.ID);
 
-			var isJump = args.QueryBoolean(DNames.IsJump, false);
+			var isJump = args.QueryBoolean(DKey.IsJump, false);
 			var dbBattle = isJump ? player.GetBattleDb(battleType) : null;
 			if (dbBattle == null)
 			{
 				var data = theme.GetBossRiseBattleData(handler.Stage);
-				args.SetInt(DNames.Level, data.Item2);
-				args.SetInt(DNames.Boss, data.Item1);
+				args.SetInt(DKey.Level, data.Item2);
+				args.SetInt(DKey.Boss, data.Item1);
 
 				dbBattle = await BattleHelper.QueryBattleAuto(battleType, player, args);
 				if (dbBattle != null && !dbBattle.IsSuccess()) return player.CommonError(battleType, dbBattle);
@@ -86,8 +86,8 @@ namespace ETHotfix
 		/// <returns></returns>
 		public static async ETTask<DData> CMD_THEME_HERO_BATTLE(this ThemeComponent self, Role role, DData args)
 		{
-			var theme = GetTheme<ThemeHeroPlay>(role, args.QueryInt(DNames.Id));
-			var no = args.QueryInt(DNames.No);
+			var theme = GetTheme<ThemeHeroPlay>(role, args.QueryInt(DKey.Id));
+			var no = args.QueryInt(DKey.No);
 			var err = CheckHeroBattle(self, role, theme, no);
 			if (err != null)
 			{
@@ -109,7 +109,7 @@ namespace ETHotfix
 			{
 				role.Player.AddBattle(BattleType.ThemeHero, seed, ETModel.TeamType.ThemeUnit);
 			}
-			return new DData(DNames.Seed, seed);
+			return new DData(DKey.Seed, seed);
 		}
 
 		/// <summary>
@@ -125,8 +125,8 @@ namespace ETHotfix
 			{
 				return ResponseUtil.CommonError("Data_Error");
 			}
-			var theme = GetTheme<ThemeHeroPlay>(role, args.QueryInt(DNames.Id));
-			var no = args.QueryInt(DNames.No);
+			var theme = GetTheme<ThemeHeroPlay>(role, args.QueryInt(DKey.Id));
+			var no = args.QueryInt(DKey.No);
 			var err = CheckHeroBattle(self, role, theme, no);
 			if (err != null)
 			{
@@ -141,7 +141,7 @@ namespace ETHotfix
 				type = BattleType.ThemeHeroPVP;
 			}
 			var player = role.Player;
-			var seed = args.QueryLong(DNames.Seed);
+			var seed = args.QueryLong(DKey.Seed);
 			if (seed != player.GetBattleSeed(type))
 			{
 				return ResponseUtil.CommonError("Battle_NotMatch");	// 战斗数据对不上
@@ -164,13 +164,13 @@ namespace ETHotfix
 		/// <returns></returns>
 		public static async ETTask<DData> CMD_THEME_HERO_BALANCE(this ThemeComponent self, Role role, DData args)
 		{
-			var isWin = args.QueryBoolean(DNames.IsWin, false);
-			var result = new DData(DNames.IsWin, isWin);
-			var theme = GetTheme<ThemeHeroPlay>(role, args.QueryInt(DNames.Id));
+			var isWin = args.QueryBoolean(DKey.IsWin, false);
+			var result = new DData(DKey.IsWin, isWin);
+			var theme = GetTheme<ThemeHeroPlay>(role, args.QueryInt(DKey.Id));
 			var battleType = BattleType.ThemeHero;
 			var config = theme.GetConfig();
 			var cc = config.GetCategory2<ThemeChapterConfigCategory>();
-			var no = args.QueryInt(DNames.No);
+			var no = args.QueryInt(DKey.No);
 			var chapter = cc.GetConfig(no);
 			if (chapter != null && chapter.PvpId > 0)
 			{
@@ -189,7 +189,7 @@ namespace ETHotfix
 				{
 					return player.CommonError(battleType, "Battle_NotMatch");   // 战斗数据对不上
 				}
-				var isJump = args.QueryBoolean(DNames.IsJump, false);
+				var isJump = args.QueryBoolean(DKey.IsJump, false);
 				var dbBattle = isJump ? player.GetBattleDb(battleType) : null;
 				if (dbBattle == null)
 				{
@@ -275,7 +275,7 @@ namespace ETHotfix
 			}
 
 			player.RemoveBattle(battleType);
-			result.SetData(DNames.Bonus, role.ExportBonus());
+			result.SetData(DKey.Bonus, role.ExportBonus());
 			return result;
 		}
 		/// <summary>
@@ -287,9 +287,9 @@ namespace ETHotfix
 		/// <returns></returns>
 		public static async ETTask<DData> CMD_THEME_HERO_QUICK_BATTLE(this ThemeComponent self, Role role, DData args)
 		{
-			var theme = GetTheme<ThemeHeroPlay>(role, args.QueryInt(DNames.Id));
-			var no = args.QueryInt(DNames.No);
-			var num = args.QueryInt(DNames.Num);
+			var theme = GetTheme<ThemeHeroPlay>(role, args.QueryInt(DKey.Id));
+			var no = args.QueryInt(DKey.No);
+			var num = args.QueryInt(DKey.Num);
 			var err = CheckQuickHeroBattle(self, role, theme, no, num);
 			if (err != null)
 			{
@@ -330,7 +330,7 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_THEME_DISPLAY_BALANCE(this ThemeComponent self, Role role, DData args)
         {
-            var cond = args.QueryInt(DNames.Cond);
+            var cond = args.QueryInt(DKey.Cond);
             if (cond != role.Player.Other.QueryInt("ThemeDisplayBaseChapterConfig"))
             {
                 return ResponseUtil.CommonError("Battle_NotMatch"); // 章节ID对不上
@@ -372,8 +372,8 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_THEME_DISPLAY_REWARD(this ThemeComponent self, Role role, DData args)
         {
-            var theme = GetTheme<ThemeDisplay>(role, args.QueryInt(DNames.Id));
-            var no = args.QueryInt(DNames.No);
+            var theme = GetTheme<ThemeDisplay>(role, args.QueryInt(DKey.Id));
+            var no = args.QueryInt(DKey.No);
             var err = CheckGetDisplayReward(self, role, theme, no);
             if (err != null)
             {
@@ -396,8 +396,8 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_ICESNOW_WISH_SELECT(this ThemeComponent self, Role role, DData args)
         {
-            var item = args.QueryInt(DNames.Item);
-            var theme = RoleExtension.GetTheme<IceSnowWish>(role, args.QueryInt(DNames.Id));
+            var item = args.QueryInt(DKey.Item);
+            var theme = RoleExtension.GetTheme<IceSnowWish>(role, args.QueryInt(DKey.Id));
 
             var config = ThemeExtension.GetCategory(theme).Get(item);
             if (config == null)
@@ -453,8 +453,8 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_ICESNOW_DODGEBALL_START(this ThemeComponent self, Role role, DData args)
         {
-            var theme = GetTheme<DodgeBall>(role, args.QueryInt(DNames.Id));
-            var no = args.QueryInt(DNames.No);
+            var theme = GetTheme<DodgeBall>(role, args.QueryInt(DKey.Id));
+            var no = args.QueryInt(DKey.No);
             var err = CheckDodgeBallStart(self, role, theme, no);
             if (err != null)
             {
@@ -486,13 +486,13 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_ICESNOW_DODGEBALL_BALANCE(this ThemeComponent self, Role role, DData args)
         {
-            var theme = GetTheme<DodgeBall>(role, args.QueryInt(DNames.Id));
+            var theme = GetTheme<DodgeBall>(role, args.QueryInt(DKey.Id));
             if (theme == null || theme.IsExpired())
             {
                 return ResponseUtil.CommonError("Activity_Over");
             }
             // 种子不对
-            var seed = args.QueryLong(DNames.Seed);
+            var seed = args.QueryLong(DKey.Seed);
             if (seed <= 0 || seed != theme.Seed)
             {
                 return ResponseUtil.CommonError("Data_Error");
@@ -582,8 +582,8 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_ICESNOW_DODGEBALL_BUY(this ThemeComponent self, Role role, DData args)
         {
-            var theme = GetTheme<DodgeBall>(role, args.QueryInt(DNames.Id));
-            var num = args.QueryInt(DNames.Num);
+            var theme = GetTheme<DodgeBall>(role, args.QueryInt(DKey.Id));
+            var num = args.QueryInt(DKey.Num);
 
             var err = CheckDodgeBallBuy(self, role, theme, num);
             if (err != null)
@@ -607,9 +607,9 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_ICESNOW_DRAW(this ThemeComponent self, Role role, DData args)
         {
-            var theme = GetTheme<IceSnowDraw>(role, args.QueryInt(DNames.Id));
+            var theme = GetTheme<IceSnowDraw>(role, args.QueryInt(DKey.Id));
 
-            var num = args.QueryInt(DNames.Num);
+            var num = args.QueryInt(DKey.Num);
             if (num <= 0) {
                 return ResponseUtil.CommonError("Data_Error");
             }
@@ -637,13 +637,13 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_ICESNOW_DRAW_CHANGE(this ThemeComponent self, Role role, DData args)
         {
-            var theme = GetTheme<IceSnowDraw>(role, args.QueryInt(DNames.Id));
+            var theme = GetTheme<IceSnowDraw>(role, args.QueryInt(DKey.Id));
             if (theme == null || theme.IsExpired())
             {
                 return ResponseUtil.CommonError("Activity_Over");
             }
 
-            var pool = args.QueryInt(DNames.Pool);
+            var pool = args.QueryInt(DKey.Pool);
             var configs = theme.GetConfigs();
             if (!configs.ContainsKey(pool))
             {
@@ -663,8 +663,8 @@ namespace ETHotfix
         public static async ETTask<DData> CMD_ICESNOW_HOUSE_REFRESH(this ThemeComponent self, Role role, DData args)
         {
             // 1000 =》钻石   | 1001 =》金币  | 1002 =》星钻
-            var taskId = args.QueryInt(DNames.Task);
-            var theme = RoleExtension.GetTheme<IceSnowHouse>(role, args.QueryInt(DNames.Id));
+            var taskId = args.QueryInt(DKey.Task);
+            var theme = RoleExtension.GetTheme<IceSnowHouse>(role, args.QueryInt(DKey.Id));
             var err = CheckIceSnowHouseTaskRefresh(SingleComponent<ThemeComponent>.Instance, role, theme, taskId);
             if (err != null)
             {
@@ -686,7 +686,7 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_ICESNOW_HOUSE_BOX(this ThemeComponent self, Role role, DData args)
         {
-            var theme = RoleExtension.GetTheme<IceSnowHouse>(role, args.QueryInt(DNames.Id));
+            var theme = RoleExtension.GetTheme<IceSnowHouse>(role, args.QueryInt(DKey.Id));
             var err = CheckIceSnowHouseReceive(SingleComponent<ThemeComponent>.Instance, role, theme);
             if (err != null)
             {
@@ -708,7 +708,7 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_ICESNOW_VIP_REC(this ThemeComponent self, Role role, DData args)
         {
-            var theme = RoleExtension.GetTheme<IceSnowVip>(role, args.QueryInt(DNames.Id));
+            var theme = RoleExtension.GetTheme<IceSnowVip>(role, args.QueryInt(DKey.Id));
             if (theme == null || theme.IsExpired())
             {
                 return ResponseUtil.CommonError("Activity_Over");
@@ -789,7 +789,7 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_SPRINGOUTING_VIP_REC(this ThemeComponent self, Role role, DData args)
         {
-            var theme = RoleExtension.GetTheme<SpringOutingVip>(role, args.QueryInt(DNames.Id));
+            var theme = RoleExtension.GetTheme<SpringOutingVip>(role, args.QueryInt(DKey.Id));
             if (theme == null || theme.IsExpired())
             {
                 return ResponseUtil.CommonError("Activity_Over");
@@ -813,9 +813,9 @@ namespace ETHotfix
         /// <returns></returns>
         public static async ETTask<DData> CMD_SPRINGOUTING_DRAW(this ThemeComponent self, Role role, DData args)
         {
-            var theme = GetTheme<SpringOutingDraw>(role, args.QueryInt(DNames.Id));
+            var theme = GetTheme<SpringOutingDraw>(role, args.QueryInt(DKey.Id));
 
-            var num = args.QueryInt(DNames.Num);
+            var num = args.QueryInt(DKey.Num);
             if (num <= 0)
             {
                 return ResponseUtil.CommonError("Data_Error");
