@@ -27,6 +27,16 @@ namespace ETModel
         public int Title => this.Role.Title;
 
         /// <summary>
+        /// The channel the player's account came in through (SerProfileInfo.Channel).
+        /// </summary>
+        public GameChannel ChannelType => (GameChannel)this.Role.SerProfile.Channel;
+
+        /// <summary>
+        /// The day of the role since its creation: 1 on the day it was created.
+        /// </summary>
+        public int CreateDay => (DateMgr.Game.GetDayStartTime() - this.Role.CreateDayStartTime) / DateMgr.DayS + 1;
+
+        /// <summary>
         /// The experience the castle needs for the next level (PlayerExtension.RefreshNextExp).
         /// </summary>
         public int NextExp { get; set; }

@@ -415,6 +415,16 @@ namespace ETModel
         }
 
         /// <summary>
+        /// 推送开关: a set bit turns that push notification type off (Player.CheckPushNotificationSave).
+        /// The key is guessed.
+        /// </summary>
+        public int PushNotificationSave
+        {
+            get { return GetInt("pns"); }
+            set { SetInt("pns", value); }
+        }
+
+        /// <summary>
         /// 近7日活跃: the active points of the seven days up to Recent7DaysActiveEndDay
         /// (ProfileExtension.UpdateRecent7DaysActiveHistory moves the window).
         /// </summary>

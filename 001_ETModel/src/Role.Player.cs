@@ -19,6 +19,11 @@ namespace ETModel
 
         public ZoneCupRoleInfo ZoneCup { get; private set; }
 
+        /// <summary>
+        /// The start of the day the role was created on.
+        /// </summary>
+        public int CreateDayStartTime => DateMgr.Game.GetDayStartTime(this.CreateTime);
+
         partial void ImportPlayer(DData data)
         {
             this.SpecialUnit = this.AddDContainer(new SpecialUnitContainer(this, data));

@@ -65,7 +65,7 @@ namespace ETHotfix
         {
             self.GainDiamond = 0;
             self.UseDiamond = 0;
-            if (self.Contains("_cp"))
+            if (self.ContainsKey("_cp"))
             {
                 self.Remove("_cp");
                 self.Domain.CreateTime = DateMgr.Game.Now;  //cp的特殊处理
@@ -79,7 +79,7 @@ namespace ETHotfix
         /// </summary>
         public static void TrySetMaxHeroPower(this Role self, UnitEns unit)
         {
-            if (unit.Type != UnitEnsType.Army) return;
+            if ((UnitEnsType)unit.Type != UnitEnsType.Army) return;
             var unitId = unit.UnitId;
             var power = unit.Power;
             var cfg = UnitConfigCategory.Instance.Get(unitId);
