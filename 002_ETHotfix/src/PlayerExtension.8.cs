@@ -416,7 +416,7 @@ namespace ETHotfix
         {
             var target = self.GetUnit(iid);
             if (target == null) return;
-            var slots = self.Role.GetUnitMaxSlot();
+            var slots = ResonanceInfoExtension.GetUnitMaxSlot(self.Role);
             var slotCount = self.Role.ResonanceInfo.GetUnitSlotCount();
             for (int i = 0; i < slotCount; i++)
             {
