@@ -19,6 +19,12 @@ namespace ETModel
         public readonly HashSet<string> FraudWords = new HashSet<string>();
 
         /// <summary>
+        /// The words a name may not hold (the web admin's RegexNames, as Words are its RegexWords and
+        /// FraudWords its RegexFraud); as with Words, the set starts empty.
+        /// </summary>
+        public readonly HashSet<string> NameWords = new HashSet<string>();
+
+        /// <summary>
         /// Whether the text holds no banned word.
         /// </summary>
         public bool CheckWord(string text)
@@ -32,6 +38,14 @@ namespace ETModel
         public bool CheckFraud(string text)
         {
             return !Contains(this.FraudWords, text);
+        }
+
+        /// <summary>
+        /// Whether the name holds no banned name word.
+        /// </summary>
+        public bool CheckName(string name)
+        {
+            return !Contains(this.NameWords, name);
         }
 
         private static bool Contains(HashSet<string> words, string text)

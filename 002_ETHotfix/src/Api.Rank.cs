@@ -1,0 +1,31 @@
+using System.Runtime.CompilerServices;
+using ETModel;
+
+namespace ETHotfix
+{
+    public partial class Api
+    {
+        private static IRankApi rank;
+
+        /// <summary>
+        /// The boards of a server: an area (region) server reads its AreaRankComponent, a zone server its
+        /// ZoneRankComponent, any other the game server's own RankComponent (as Api.Figure picks its profiles).
+        /// </summary>
+        public static IRankApi Rank => rank ??= App.AppType.Is(AppType.Region | AppType.Area) ? new AreaRankApi()
+                : App.AppType.Is(AppType.Zone) ? new ZoneRankApi() : new GameRankApi();
+
+        public abstract partial class IRankApi
+        {
+            /// <summary>
+            /// A role's insert without a subType goes to subType 0, as RankComponentSystem's role forms do.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public ETTask<bool> TryInsertAsync(Role role, int type, long score, long rankDate = 0, long joinTime = 0)
+                => TryInsertAsync(role, type, 0, score, rankDate, joinTime);
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public void TryInsert(Role role, int type, long score, long rankDate = 0, long joinTime = 0)
+                => TryInsertAsync(role, type, 0, score, rankDate, joinTime).Coroutine();
+        }
+    }
+}
