@@ -546,5 +546,23 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        /// <summary>A name holding one of the web admin's banned name words (RegexNames) is refused; the rest pass.</summary>
+        [Fact]
+        public void VerifyNameRefusesBannedNameWord()
+        {
+            PlayerHelper helper = new PlayerHelper();
+            WordFilter.I.NameWords.Add("badword");
+            try
+            {
+                Assert.Null(helper.VerifyName("Alice01"));
+                Assert.Equal("Name_Ban", helper.VerifyName("xbadword1"));
+                Assert.Equal("Name_Ban", helper.VerifyTeamName("badword"));
+            }
+            finally
+            {
+                WordFilter.I.NameWords.Remove("badword");
+            }
+        }
     }
 }
