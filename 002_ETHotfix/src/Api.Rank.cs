@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ETModel;
 
@@ -26,6 +27,21 @@ namespace ETHotfix
             [MethodImpl(MethodImplOptions.AggressiveInlining)]
             public void TryInsert(Role role, int type, long score, long rankDate = 0, long joinTime = 0)
                 => TryInsertAsync(role, type, 0, score, rankDate, joinTime).Coroutine();
+
+            /// <summary>
+            /// The dist (per game server) forms without a subType go to subType 0, as the other simplified forms.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public void TryInsertDist(int type, string guid, long score, long rankDate = 0, long joinTime = 0)
+                => TryInsertDistAsync(type, 0, guid, score, rankDate, joinTime).Coroutine();
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public ETTask TryInsertDistAsync(int type, Dictionary<int, Dictionary<string, int>> datas, long rankDate = 0, long joinTime = 0)
+                => TryInsertDistAsync(type, 0, datas, rankDate, joinTime);
+
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public ETTask BalanceDistsRankAsync(int type, long rankDate, long bonusTime, int balanceType = 0)
+                => BalanceDistsRankAsync(type, 0, rankDate, bonusTime, balanceType);
         }
     }
 }
