@@ -361,7 +361,7 @@ namespace ETHotfix
                 // This must be read before RaceTowerTime is cleared below.
                 bool isSameDay = role.SerProfile.RaceTowerTime == DateMgr.Game.GetDayStartTime();
                 // Rank ids start at 12 for race 1, so race 3 uses 13 + 1 = 14.
-                await Api.Rank.TryInsertAsync(role, 12 + race - 1, level, 0, 0);
+                await Api.Rank.TryInsertAsync(role, 12 + race - 1, (long)level, 0, 0);
                 
                 //发奖
                 var bonus = SingleComponent<LevelHelper>.Instance.GetLevelBouns((LevelType)((int)LevelType.RaceTower + 1000 * (race - 1)), level);
