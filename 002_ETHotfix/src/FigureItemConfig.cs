@@ -6,7 +6,7 @@ namespace ETHotfix
     /// <summary>
     /// FigureItemConfig is Config
     /// </summary>
-    public class FigureItemConfig : ETModel.IConfig
+    public partial class FigureItemConfig : ETModel.IConfig
     {
         /// <summary>
         /// Adds this item's attribute bonuses to attrs, skipping any attribute whose name is null.

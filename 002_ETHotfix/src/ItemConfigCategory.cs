@@ -97,6 +97,24 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// A random soul stone of the Dimming race at Orange quality (the orange chip of the Dimming
+		/// race draw), each weighing the same; 0 for none.
+		/// </summary>
+		public int GetRandomDimmingSoulStone(RandomX random)
+		{
+			List<int> stones = GetItemsByType(ItemType.SoulStone).FindAll(id => dict[id].ChildType == (int)UnitRace.Dimming && dict[id].Quality == (int)Quality.Orange);
+			return stones.Count == 0 ? 0 : stones[random.Next(stones.Count)];
+		}
+
+		/// <summary>
+		/// The shape chips of a quality: the Pieces items that compose into a Shape item, in Id order.
+		/// </summary>
+		public List<int> GetShapeChipList(Quality quality)
+		{
+			return GetItemsByType(ItemType.Pieces).FindAll(id => dict[id].Quality == (int)quality && GetItemType(dict[id].Compound) == ItemType.Shape);
+		}
+
+		/// <summary>
 		/// The item that stands for a type (Diamond, Gold...): its lowest Id, 0 for none.
 		/// </summary>
 		public int ItemType2ID(ItemType type)
