@@ -104,6 +104,26 @@ namespace Tests
         }
 
         [Fact]
+        public void TheDrawWishCommandTakesForTheAllRaceWishOnlyHeroesOfTheirSlotsRace()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            ComponentFactory.Create<ConfigComponent>();
+            ComponentFactory.Create<CollectionUtil>();
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = NewPlayer("dw", new DData());
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(6053, ref command));
+
+            // Slot 1 of the all-race wish (race 0) holds a Human: an Elf there is refused.
+            DData result = command.Execute(player, 6053, new DData("race", 0, "list", new List<int> { 1102 })).GetResult();
+            Assert.Equal("Data_Error", result.QueryString(ResponseUtil.ErrorKey));
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 6053, new DData("race", 0, "list", new List<int> { 1101 })).GetResult()));
+            Assert.Equal(new[] { 1101 }, player.DrawInfo.GetRaceWishs(0));
+            commands.Dispose();
+        }
+
+        [Fact]
         public void APresetRuleBlocksAShapeUsedInTwoTeamsAndOnlyWarnsOfAMissingOne()
         {
             DllHelper.RegisterModelAssembly();

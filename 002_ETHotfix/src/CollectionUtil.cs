@@ -101,6 +101,20 @@ namespace ETHotfix
             return this.HeroQualities[Math.Min(index + 1, this.HeroQualities.Count - 1)];
         }
 
+        /// <summary>
+        /// The races of the wish slots of the all-race draw wish, slot 1 first. Guessed from the
+        /// callers: the four basic races in the order CMD_UNIT_DISPLACE lists them.
+        /// </summary>
+        static readonly int[] WishRaces = { (int)UnitRace.Human, (int)UnitRace.Demon, (int)UnitRace.Elf, (int)UnitRace.Machinery };
+
+        /// <summary>
+        /// The race of the no-th (1-based) wish slot; 0 (None) for a slot that has none.
+        /// </summary>
+        public int GetRace(int no)
+        {
+            return no >= 1 && no <= WishRaces.Length ? WishRaces[no - 1] : (int)UnitRace.None;
+        }
+
         public bool IsUnitRaceEqual(UnitRace lhs, UnitRace rhs)
         {
             return lhs == rhs;
