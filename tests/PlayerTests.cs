@@ -124,6 +124,30 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHookClearCommandWipesAnIdleBattleButKeepsARunningMainOne()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            DData hooks = new DData();
+            hooks["1"] = new DData("fg", 2, "bt", 100, "lv", 3);
+            hooks["7"] = new DData("fg", 2, "bt", 100, "lv", 30012);
+            DData data = new DData();
+            data[RedisConst.KEY_USER_HOOKBATTLE] = hooks;
+            Player player = NewPlayer("hk", data);
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(5007, ref command));
+
+            // A hanging Normal battle stays for the client to come back to; another type is wiped.
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 5007, new DData("battleType", 1)).GetResult()));
+            Assert.Equal(100, player.HookBattles.Get(1).BeginTime);
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 5007, new DData("battleType", 7)).GetResult()));
+            Assert.Equal((0, 0, 0), (player.HookBattles.Get(7).BeginTime, player.HookBattles.Get(7).Flag, player.HookBattles.Get(7).Level));
+            Assert.False(ErrType.IsSuccess(command.Execute(player, 5007, new DData("battleType", 4)).GetResult()));
+            commands.Dispose();
+        }
+
+        [Fact]
         public void APresetRuleBlocksAShapeUsedInTwoTeamsAndOnlyWarnsOfAMissingOne()
         {
             DllHelper.RegisterModelAssembly();
