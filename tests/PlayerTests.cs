@@ -148,6 +148,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TheQuickUpLikeCommandReplacesThePreferencesOnlyWithANonEmptyOne()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = NewPlayer("qu", new DData());
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(2107, ref command));
+
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 2107, new DData("l", new DData("a", 1))).GetResult()));
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 2107, new DData("l", new DData())).GetResult()));
+            Assert.Equal(1, player.Profile.QuickUpLike.QueryInt("a"));
+            commands.Dispose();
+        }
+
+        [Fact]
         public void APresetRuleBlocksAShapeUsedInTwoTeamsAndOnlyWarnsOfAMissingOne()
         {
             DllHelper.RegisterModelAssembly();

@@ -406,6 +406,15 @@ namespace ETModel
         }
 
         /// <summary>
+        /// 快速升级偏好: what the client set for quick upgrades (CMD_SET_QUICK_UP_LIKE). The key is guessed.
+        /// </summary>
+        public DData QuickUpLike
+        {
+            get { return GetData("qul"); }
+            set { SetData("qul", value); }
+        }
+
+        /// <summary>
         /// 时限头像框: the expiry time of each time-limited head frame, under its HeadFrameFlags index.
         /// </summary>
         public DData LimitedHead
