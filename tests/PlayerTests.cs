@@ -104,6 +104,66 @@ namespace Tests
         }
 
         [Fact]
+        public void TheDrawWishCommandTakesForTheAllRaceWishOnlyHeroesOfTheirSlotsRace()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            ComponentFactory.Create<ConfigComponent>();
+            ComponentFactory.Create<CollectionUtil>();
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = NewPlayer("dw", new DData());
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(6053, ref command));
+
+            // Slot 1 of the all-race wish (race 0) holds a Human: an Elf there is refused.
+            DData result = command.Execute(player, 6053, new DData("race", 0, "list", new List<int> { 1102 })).GetResult();
+            Assert.Equal("Data_Error", result.QueryString(ResponseUtil.ErrorKey));
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 6053, new DData("race", 0, "list", new List<int> { 1101 })).GetResult()));
+            Assert.Equal(new[] { 1101 }, player.DrawInfo.GetRaceWishs(0));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void TheHookClearCommandWipesAnIdleBattleButKeepsARunningMainOne()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            DData hooks = new DData();
+            hooks["1"] = new DData("fg", 2, "bt", 100, "lv", 3);
+            hooks["7"] = new DData("fg", 2, "bt", 100, "lv", 30012);
+            DData data = new DData();
+            data[RedisConst.KEY_USER_HOOKBATTLE] = hooks;
+            Player player = NewPlayer("hk", data);
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(5007, ref command));
+
+            // A hanging Normal battle stays for the client to come back to; another type is wiped.
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 5007, new DData("battleType", 1)).GetResult()));
+            Assert.Equal(100, player.HookBattles.Get(1).BeginTime);
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 5007, new DData("battleType", 7)).GetResult()));
+            Assert.Equal((0, 0, 0), (player.HookBattles.Get(7).BeginTime, player.HookBattles.Get(7).Flag, player.HookBattles.Get(7).Level));
+            Assert.False(ErrType.IsSuccess(command.Execute(player, 5007, new DData("battleType", 4)).GetResult()));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void TheQuickUpLikeCommandReplacesThePreferencesOnlyWithANonEmptyOne()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = NewPlayer("qu", new DData());
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(2107, ref command));
+
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 2107, new DData("l", new DData("a", 1))).GetResult()));
+            Assert.True(ErrType.IsSuccess(command.Execute(player, 2107, new DData("l", new DData())).GetResult()));
+            Assert.Equal(1, player.Profile.QuickUpLike.QueryInt("a"));
+            commands.Dispose();
+        }
+
+        [Fact]
         public void APresetRuleBlocksAShapeUsedInTwoTeamsAndOnlyWarnsOfAMissingOne()
         {
             DllHelper.RegisterModelAssembly();
