@@ -124,7 +124,7 @@ namespace ETHotfix
         /// <summary>
         /// 构建装备属性
         /// </summary>
-        public static void BuildEquipAttrs(EquipEns equip, Dictionary<string, Fix64> attrs,
+        public static void BuildEquipAttrs(this EquipEns equip, Dictionary<string, Fix64> attrs,
             List<string> attrKeys)
         {
             BuildEquipAttrs(equip.ClassId, attrs, attrKeys, equip.Level, equip.Star, equip.Awake, equip.SLevel);
