@@ -1,0 +1,57 @@
+using ETModel;
+
+namespace ETHotfix
+{
+    /// <summary>
+    /// 玩家档案: the setters and checks the commands call on PlayerProfile.
+    /// </summary>
+    public static class PlayerProfileSystem
+    {
+        /// <summary>
+        /// Moves the main line to a chapter and a level in it. What the callers' last argument
+        /// (true when a chapter is entered) changes no file shows: it is taken and not used.
+        /// </summary>
+        public static void SetBattleChapter(PlayerProfile self, int chapter, int level, bool enter = false)
+        {
+            self.BattleChapter = chapter;
+            self.BattleLevel = level;
+        }
+
+        public static void SetBattleLevel(PlayerProfile self, int level)
+        {
+            self.BattleLevel = level;
+        }
+
+        /// <summary>
+        /// Sets (or clears) the unlock flag of a slot, as PlayerProfile.SetUnlock does for unlock ids.
+        /// </summary>
+        public static void SetSlotUnlock(Role role, UnitSlotConfig config, bool flag = true)
+        {
+            PlayerProfile.SlotFlagValue.Set(role.Profile, config.Id, flag);
+        }
+
+        /// <summary>
+        /// After a slot is opened out of turn, opens the Front slots behind it (a Front slot follows
+        /// slot Id - 1, as PlayerExtension.RefreshSlotUnlock has it); slots are in ascending Id, so a
+        /// chain opens in one pass.
+        /// </summary>
+        public static void CheckSlotUnlock(PlayerProfile self)
+        {
+            foreach (UnitSlotConfig config in UnitSlotConfigCategory.Instance.GetSortConfigs())
+            {
+                if (config.SlotUnlockType == SlotUnlockType.Front && !self.IsSlotUnlock(config.Id) && self.IsSlotUnlock(config.Id - 1))
+                {
+                    PlayerProfile.SlotFlagValue.Set(self, config.Id, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The tutorial by its type name (TutorialMgr's key), as PlayerExtension.SetTutorials sets it.
+        /// </summary>
+        public static bool GetTutorialFinish(PlayerProfile self, string key)
+        {
+            return self.GetTutorialFinish(TutorialMgr.Instance.GetTypeKey(key));
+        }
+    }
+}
