@@ -88,5 +88,10 @@ namespace ETModel
         {
             return GetLong("fcd_" + key);
         }
+
+        public void SetFeatureCardDeadline(string key, long deadLine)
+        {
+            SetLong("fcd_" + key, deadLine);
+        }
     }
 }

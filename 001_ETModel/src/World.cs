@@ -1,11 +1,12 @@
 namespace ETModel
 {
     /// <summary>
-    /// A server's world data: its profiles (Game: opening time, trial tower, area training...).
+    /// A server's world data: its profiles (Game: opening time, trial tower, area training...; Charge: server-wide activity charges).
     /// </summary>
     public class World : DDomain
     {
         public GameWorldProfile Game { get; private set; }
+        public GameChargeProfile Charge { get; private set; }
 
         public World() : base(nameof(World))
         {
@@ -15,6 +16,7 @@ namespace ETModel
         protected override void Import(DData data)
         {
             this.Game = this.AddDObject(new GameWorldProfile(this, data));
+            this.Charge = this.AddDObject(new GameChargeProfile(this, data));
         }
     }
 }

@@ -40,7 +40,7 @@ namespace ETHotfix
             Write("unitExp", role, $"{Way(isAdd)} {value} now {count} from {logFrom}");
         }
 
-        public static void LogItem(Role role, int classId, long count, long amount, string logFrom, bool isAdd)
+        public static void LogItem(Role role, int classId, long count, long amount, string logFrom, bool isAdd = true)
         {
             Write("item", role, $"{Way(isAdd)} {classId} x{amount} now {count} from {logFrom}");
         }
