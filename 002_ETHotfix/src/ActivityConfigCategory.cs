@@ -44,6 +44,14 @@ namespace ETHotfix
 			return m_Loops.TryGetValue(activity.GetLoopsType(), out var configs) ? configs : null;
 		}
 
+		/// <summary>
+		/// 按行 Id（不分轮），没有时为 null
+		/// </summary>
+		public ActivityConfig GetConfig(int id)
+		{
+			return dict.TryGetValue(id, out var config) ? config : null;
+		}
+
 		public ActivityConfig GetConfig(Activity activity, int no)
 		{
 			var configs = GetConfigs(activity);
