@@ -73,6 +73,32 @@ namespace ETHotfix
                     Data = args.ToBytes()
                 });
             }
+
+            /// <summary>
+            /// A game server reaches its area (region) server directly; without one it answers
+            /// Server_Error, as SendDistFromGame does.
+            /// </summary>
+            public static ETTask<DData> SendArea(ushort msgId, DData args)
+            {
+                RegionServerConfig config = App.Config.RegionServer;
+                if (config == null)
+                {
+                    Log.Error($"Bad {nameof(SendArea)} of {Tracer.Inner.GetName(msgId)} from {App.AppType}/{App.AppId}");
+                    return ETTask.FromResult(ResponseUtil.CommonError("Server_Error"));
+                }
+                return InnerCommand.Send(config, msgId, args);
+            }
+
+            public static void PostArea(ushort msgId, DData args)
+            {
+                RegionServerConfig config = App.Config.RegionServer;
+                if (config == null)
+                {
+                    Log.Error($"Bad {nameof(PostArea)} of {Tracer.Inner.GetName(msgId)} from {App.AppType}/{App.AppId}");
+                    return;
+                }
+                InnerCommand.Post(config.InnerIPPort, msgId, args);
+            }
         }
     }
 }

@@ -249,7 +249,7 @@ namespace ETHotfix
                 return 0;
             }
 
-            return await service.TruncateAsync(service.BuildSubType(this, subType), capacity, rankDate);
+            return await service.TruncateAreaAsync(service.BuildSubType(this, subType), capacity, rankDate);
         }
 
         /// <summary>
