@@ -10,26 +10,43 @@ namespace ETModel
     /// </summary>
     public static class HttpX
     {
-        private static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        /// <summary>
+        /// The one client of all outside requests (the Hotfix's HttpH shares it).
+        /// </summary>
+        public static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
         /// <summary>
         /// Posts the data as JSON; the reply's text, or null when the request fails.
         /// </summary>
-        public static async ETTask<string> PostJsonAsync(string url, DData data)
+        public static ETTask<string> PostJsonAsync(string url, DData data)
+        {
+            return SendAsync(new HttpRequestMessage(HttpMethod.Post, url)
+            {
+                Content = new StringContent(data.ToString(), Encoding.UTF8, "application/json"),
+            });
+        }
+
+        /// <summary>
+        /// Sends the request on the shared client; the reply's text, or null when the request fails.
+        /// </summary>
+        public static async ETTask<string> SendAsync(HttpRequestMessage request)
         {
             try
             {
-                using HttpResponseMessage response = await s_Client.PostAsync(url, new StringContent(data.ToString(), Encoding.UTF8, "application/json"));
-                if (!response.IsSuccessStatusCode)
+                using (request)
                 {
-                    Log.Warning($"POST {url}: {(int) response.StatusCode}");
-                    return null;
+                    using HttpResponseMessage response = await Client.SendAsync(request);
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        Log.Warning($"{request.Method} {request.RequestUri}: {(int) response.StatusCode}");
+                        return null;
+                    }
+                    return await response.Content.ReadAsStringAsync();
                 }
-                return await response.Content.ReadAsStringAsync();
             }
             catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
             {
-                Log.Warning($"POST {url}: {e.Message}");
+                Log.Warning($"{request.Method} {request.RequestUri}: {e.Message}");
                 return null;
             }
         }
