@@ -90,11 +90,6 @@ namespace ETHotfix
             self.Get(actorId)?.SendMessage(opcode, data);
         }
 
-        public static void Send(this PlayerComponent self, string guid, ushort opcode, DData data)
-        {
-            self.Send(guid.UID(), opcode, data);
-        }
-
         public static void Send(this PlayerComponent self, IEnumerable<string> guids, ushort opcode, DData data)
         {
             foreach (string guid in guids)
