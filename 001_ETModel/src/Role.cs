@@ -168,6 +168,7 @@ namespace ETModel
         protected override void Import(DData data)
         {
             this.ImportWorld(data);
+            this.ImportBattle(data);
             this.AbyssInfo = this.AddDObject(new AbyssInfo(this, data));
             this.CampWarInfo = this.AddDObject(new CampWarInfo(this, data));
             this.CastlePeakInfo = this.AddDObject(new CastlePeakInfo(this, data));
