@@ -111,6 +111,26 @@ namespace ETModel
             return true;
         }
 
+        /// <summary>
+        /// Puts value at index, moving the ones from there on back by one.
+        /// </summary>
+        public void Insert(int index, T value)
+        {
+            if (index > this.m_Count)
+            {
+                throw new IndexOutOfRangeException();
+            }
+
+            if (this.m_Count == this.m_Array.Length)
+            {
+                System.Array.Resize(ref this.m_Array, System.Math.Max(1, this.m_Count * 2));
+            }
+
+            System.Array.Copy(this.m_Array, index, this.m_Array, index + 1, this.m_Count - index);
+            this.m_Array[index] = value;
+            this.m_Count++;
+        }
+
         public void RemoveAt(int index)
         {
             if (index >= this.m_Count)

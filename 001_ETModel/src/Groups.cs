@@ -120,7 +120,7 @@ namespace ETModel
 
         private Action<string, PropertyValue> m_Action;
 
-        public static AttrGroups Create(Action<string, PropertyValue> action, bool isPool)
+        public static AttrGroups Create(Action<string, PropertyValue> action, bool isPool = true)
         {
             AttrGroups attr = Pool<AttrGroups>.Take(isPool);
             attr.Groups = Pools.GetDict<long, AttrGroup>();

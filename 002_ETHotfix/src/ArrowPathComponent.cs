@@ -198,7 +198,7 @@ namespace ETHotfix
                 // target.
                 if (!m_Target.IsDie)
                 {
-                    SingleComponent<SkillHelper>.Instance.AddBuff(skillData, m_Target, refAdd: true, releaseID, realBreak: false);
+                    SingleComponent<SkillHelper>.Instance.AddBuff(skillData, m_Target, true, releaseID);
                     skillData.SkillComponent?.OnTriggerSkill(RefTriggerType.ShootTarget, releaseID, m_Target);
                 }
                 // Check again, because the attack or buff above may have made the skill
@@ -267,7 +267,7 @@ namespace ETHotfix
                             {
                                 break;
                             }
-                            SingleComponent<SkillHelper>.Instance.AddBuff(skillData, item, refAdd: true, releaseID, realBreak: false);
+                            SingleComponent<SkillHelper>.Instance.AddBuff(skillData, item, true, releaseID);
                         }
                         units.Dispose();
                         units = null;

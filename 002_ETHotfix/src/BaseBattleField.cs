@@ -417,7 +417,7 @@ namespace ETHotfix
         /// <summary>
         /// 创建完全队伍信息
         /// </summary>
-        public virtual void CreateFullTeam(DData data, bool isEnemy)
+        public virtual void CreateFullTeam(DData data, bool isEnemy = false)
         {
             var battleCamp = isEnemy ? BattleCamp.Enemy : BattleCamp.Player;
             DData teamDData = new DData(data.QueryData("team"));
@@ -3508,7 +3508,7 @@ namespace ETHotfix
             this.IsLoadDone = true;
         }
 
-        public static BaseBattleField Create(BattleMgr battleMgr, bool isLogic = false, Type type = null)
+        public static BaseBattleField Create(BattleMgr battleMgr = null, bool isLogic = false, Type type = null)
         {
             // A type that does not derive from BaseBattleField gives null instead of throwing.
             BaseBattleField player = type == null ? new BaseBattleField() : Activator.CreateInstance(type) as BaseBattleField;

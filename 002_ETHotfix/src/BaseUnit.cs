@@ -86,6 +86,15 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// Moves the unit to pos; the step is done at once, so done runs right after it.
+        /// </summary>
+        public void RefreshBefore(Fix3 pos, Action done)
+        {
+            RefreshBefore(pos);
+            done?.Invoke();
+        }
+
+        /// <summary>
         /// Takes up a Position set directly.
         /// </summary>
         public void RefreshPos()

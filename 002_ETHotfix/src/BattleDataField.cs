@@ -225,6 +225,9 @@ namespace ETHotfix
         public const int Damage = 0; // 伤害
         public const int Suffer = 1; // 承受
         public const int Cure   = 2; // 治疗
+        // NPRelive's and ReliveImpact's revive counts; numbers guessed.
+        public const int ReviveHp    = 3;
+        public const int HealthCount = 4;
     }
 
     public class SkillKind
@@ -242,6 +245,9 @@ namespace ETHotfix
         public const int Drone                     = 7;   // 无人机
         public const int MainSkill                 = 8;   // 主角技
         public const int SubSkill                  = 9;   // 辅助技
+        // BuffHelper's heal kind and SubUnit's shape-on-shape hit; numbers guessed.
+        public const int Cure                      = 10;
+        public const int ShapeToShape              = 11;
         public const int Other                     = 50;   // other
         public const int Survive                     = 51;   // Survive
         public const int Atk                     = 52;   // 战斗

@@ -222,7 +222,7 @@ namespace ETHotfix
                 Pools.PoolSize = BattlePoolSize;
             }
 
-            var battleField = BaseBattleField.Create(mgr: this, isLogic: isLogic, type: type);
+            var battleField = BaseBattleField.Create(battleMgr: this, isLogic: isLogic, type: type);
             
             if (battleField == null)
             {

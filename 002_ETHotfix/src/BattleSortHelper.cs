@@ -10,7 +10,7 @@ namespace ETHotfix
     /// </summary>
     public static class BattleSortHelper
     {
-        public static void SortQ(ArrayX<long> units, BaseBattleField battleField, Func<BaseBattleField, long, SubUnit, Fix3, bool, ulong> score,
+        public static void SortQ(this ArrayX<long> units, BaseBattleField battleField, Func<BaseBattleField, long, SubUnit, Fix3, bool, ulong> score,
             SubUnit fromUnit, Fix3 fromPos, bool isNear = true, bool stable = false)
         {
             Sort(units, id => score(battleField, id, fromUnit, fromPos, isNear), stable);

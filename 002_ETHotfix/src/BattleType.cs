@@ -159,6 +159,11 @@ namespace ETHotfix
         Introduce = 58,
         AtkDemoBattle = 59,
         _ArenaDef = 60,
+        // The unit components' Main, Preview, BossRush and BeAided: numbers guessed.
+        Main = 61,
+        Preview = 62,
+        BossRush = 63,
+        BeAided = 64,
 
         /////////////////非展示,都需要在下面//////////////////
         Test = 900,

@@ -746,7 +746,7 @@ namespace ETHotfix
                     break;
                 }
                 // 范围内部
-                bool isInner = SkillHelper.Instance.CheckInUnitArea(SkillScope.Area, buffData.Area, unit.Position, buffData.Unit);
+                bool isInner = SkillHelper.Instance.CheckInUnitArea(SkillScope.Area, buffData.Area, unit.Position, buffData.Unit, unit.Forward);
                 if (isInner)
                 {
                     int damage = buffData.Unit.GetDamage(unit.Id, buffData.DamagePercent / 100);

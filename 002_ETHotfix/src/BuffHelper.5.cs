@@ -79,7 +79,7 @@ namespace ETHotfix
 
             // Tick damage is always sent as a non-critical hit and carries the buff, so damage
             // handlers can trace it back to its source.
-            target.Damage(damage.int_value, false, buffData.FromUnit.Id, cType:(int)CRITITYType.NoCritity,sourceBuffData:buffData);
+            target.Damage(damage.int_value, false, buffData.FromUnit.Id, sourceBuff: buffData);
         }
 
         /// <summary>
@@ -386,9 +386,9 @@ namespace ETHotfix
             var unitId = buffData.FromUnit.UnitId;
             
             var calType = buffData.Other.QueryInt("DamageCalType");
-            var damage = buffData.FromUnit.GetDamage(target.Id, buffData.Value / 100, false, cType: calType); 
+            var damage = buffData.FromUnit.GetDamage(target.Id, buffData.Value / 100, false, calType: calType); 
                 
-            target.Damage(damage, false, buffData.FromUnit.Id, cType: (int)CRITITYType.NoCritity,sourceBuffData:buffData);
+            target.Damage(damage, false, buffData.FromUnit.Id, sourceBuff: buffData);
 
             // The damage above can trigger effects that dispose this buff, so nothing further runs
             // on it then.
@@ -771,7 +771,7 @@ namespace ETHotfix
                 }
             }
 
-            target.Damage(damage, false, buffData.FromUnit.Id, bType: (int) BType.Damage, cType: (int) CRITITYType.NoCritity, sourceBuffData: buffData);
+            target.Damage(damage, false, buffData.FromUnit.Id, sourceBuff: buffData);
         }
 
         // 释放携带次buff#次数

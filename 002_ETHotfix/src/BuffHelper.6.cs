@@ -378,7 +378,7 @@ namespace ETHotfix
 		private void BreakShield(BuffData buffData, bool isAdd)
 		{
 			// For unit-state triggers the holder's own shield is broken; otherwise the target's.
-			var target = buffData.TriggerType == BuffTriggerType.UnitState ? buffData.Unit : buffData.TargetUnit;
+			var target = buffData.TriggerType == MethodTriggerType.UnitState ? buffData.Unit : buffData.TargetUnit;
 			
 			if (!isAdd || target == null || target.IsDie)
 				return;
@@ -482,7 +482,7 @@ namespace ETHotfix
 			// against the same entry.
 			var attrType = AttrType.BuildKey(AttrType.SrcType.Buff, buffData.BuffId); ;
 			//兼容旧配置铁壁被动
-			if (buffData.TriggerType == BuffTriggerType.UnitState)
+			if (buffData.TriggerType == MethodTriggerType.UnitState)
 			{
 				GlobalAttrHelper.Instance.Invoke(buffData.Unit.UnitData.BattleData, "DamageReduce", buffData.Value, attrType);
 				buffData.Unit.BattleUnitData.UpdateBuff((int)buffData.Config.BuffType, Fix64.one);
@@ -819,7 +819,7 @@ namespace ETHotfix
 				}
 				bool noRefreshTime = exist.Other.QueryBoolean("NoRefreshTime", false);
 				//叠加的Buff触发获取的时候如果重复技能则刷新Buff
-				if (exist.IsReuse && exist.TriggerType == BuffTriggerType.UnitState)
+				if (exist.IsReuse && exist.TriggerType == MethodTriggerType.UnitState)
 				{
 					var last = exist.IsActive;
 					var current = exist.ActiveBuff();
@@ -836,7 +836,7 @@ namespace ETHotfix
 						exist.RefreshTask();
 					return 0;
 				}
-				else if (exist.TriggerType == BuffTriggerType.UnitState && !exist.IsTrigger)
+				else if (exist.TriggerType == MethodTriggerType.UnitState && !exist.IsTrigger)
 				{
                     return 0;
 				}
@@ -897,7 +897,7 @@ namespace ETHotfix
 					return 0;
 				bool noRefreshTime = buffData.Other.QueryBoolean("NoRefreshTime",false);
 				//叠加的Buff触发获取的时候如果重复技能则刷新Buff
-				if (buffData.IsReuse && buffData.TriggerType == BuffTriggerType.UnitState)
+				if (buffData.IsReuse && buffData.TriggerType == MethodTriggerType.UnitState)
 				{
 					var last = buffData.IsActive;
 					var current = buffData.ActiveBuff();

@@ -126,7 +126,7 @@ namespace ETHotfix
         /// <summary>
         /// 更新虚血值
         /// </summary>
-        public void UpdateVirtualHp(BuffData buffData, bool isAdd, int hpValue)
+        public void UpdateVirtualHp(BuffData buffData, bool isAdd, int hpValue = 0)
         {
             if (isAdd)
             {

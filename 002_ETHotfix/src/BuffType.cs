@@ -462,6 +462,37 @@ namespace ETHotfix
         CureTarget = 732,//治疗目标
         CureTargetDec = 733,//治疗目标
 
+        // The numbers from 740 are guessed from the callers: the pairs BuffData reads as ranges
+        // (VirtualBeat-DefenceReduce, SlowWeakness-BindSoul, PowerBuff-MoveSpeedBuff,
+        // PowerUpBuff-PhysicalAndMagicDefenceUpBuff) stay next to each other, and DodgeBase and
+        // DamageDecBase keep room for the job offsets UnitData adds to them.
+        VirtualBeat = 740,
+        DefenceReduce = 741,
+        SlowWeakness = 742,
+        BindSoul = 743,
+        PowerBuff = 744,
+        MoveSpeedBuff = 745,
+        PowerUpBuff = 746,
+        PhysicalAndMagicDefenceUpBuff = 747,
+        PushBack = 748,
+        AbnormalReset = 749,
+        AbnormalReverse = 750,
+        BadStates = 751,
+        BadStatesReverse = 752,
+        AddLastPercentPercent = 753,
+        Effect_LastBuffRatio = 754,
+        Cant_CureLost = 755,
+        CritDamage = 756,
+        CustomHurtAll = 757,
+        CustomHurtSelf = 758,
+        HitBackDamage = 759,
+        MutinyBoomHp = 760,
+        SkillCDDec = 761,
+        SkillCDDivBase = 762,
+        终极战争黑白 = 763,
+        DodgeBase = 770,
+        DamageDecBase = 780,
+
         /////// 把非buff类型的逻辑保留至此 /////////
         IsHandle = 900, //多个伤
         /// <summary>

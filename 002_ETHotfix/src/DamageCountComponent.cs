@@ -171,7 +171,7 @@ namespace ETHotfix
         /// </summary>
         /// <param name="team"></param>
         /// <param name="isInit">是否是战斗初始化，对战开始进入页面的时候是true</param>
-        public void RefreshTeam(TeamData team, bool isInit) // 这里的刷新有多种，战斗初始化，战斗中
+        public void RefreshTeam(TeamData team, bool isInit = false) // 这里的刷新有多种，战斗初始化，战斗中
         {
             if (BattleField.BattleType == BattleType.Explore)
             {

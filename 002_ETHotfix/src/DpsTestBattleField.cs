@@ -73,7 +73,7 @@ namespace ETHotfix
                     int     maxRow     = MapComponent.Instance.GetMaxRow(unitData.Site);
                     int     row        = maxRow / 2;
                     SubUnit subBoss    = BattleUnit.LoadEnemy(row, unitData);
-                    subBoss.LifeComponent.FixHpPercent(config.FixHp, isPercent: false);
+                    subBoss.LifeComponent.FixHp(config.FixHp);
                     Fix3     position   = subBoss.Position;
                     Fix64    offset     = BattleUnit.Castle.FullBodyWidth;
                     offset    += subBoss.UnitData.AtkArea;
@@ -109,7 +109,7 @@ namespace ETHotfix
             var unitLife    = unit.LifeComponent;
             // After each hit health is reset to a fixed amount, so the boss never dies and damage
             // can be measured.
-            unitLife.FixHpPercent(config.FixHp, isPercent: false);
+            unitLife.FixHp(config.FixHp);
             BattleField.RefreshTeamHp(unit.TeamData);
         }
     }

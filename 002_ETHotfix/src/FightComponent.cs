@@ -151,9 +151,9 @@ namespace ETHotfix
             return distance.EnemyId;
         }
 
-        public SubUnit GetEnemyUnit(long unitId)
+        public SubUnit GetEnemyUnit(long unitId, bool find = true)
         {
-            long enemyId = GetEnemyUnitId(unitId);
+            long enemyId = GetEnemyUnitId(unitId, find);
             return enemyId > 0 ? BattleField.GetUnit(enemyId, false) : null;
         }
 

@@ -39,6 +39,13 @@ namespace ETHotfix
             cfg.Dispose();
         }
 
+        public void Invoke(BattleData data, string key, int subKey, Fix64 value, long attribType)
+        {
+            AttribCfg cfg = AttribCfg.Create(attribType, key, subKey, value, true);
+            Invoke(data, cfg);
+            cfg.Dispose();
+        }
+
         public void Invoke(BattleData data, AttribCfg cfg)
         {
             if (data == null || cfg == null)

@@ -61,5 +61,6 @@ namespace ETHotfix
         StarBattle = 53,
         SummonDie = 54,
         SummonerChgHp = 55,
+        UnitState = 56,
     }
 }

@@ -249,7 +249,7 @@ namespace ETHotfix
 							}
 							bool isCrit = SingleComponent<SkillHelper>.Instance.GetIsCrit(skillData, unit, releaseID);
 							Fix64 extDamage = (damage/100) * SingleComponent<SkillHelper>.Instance.GetExtDamage(skillData, unit, releaseID);
-							var hurtValue = unit.Damage(skillData.Unit.GetDamage(unit.Id, extDamage, isCrit, releaseID: releaseID), isCrit, skillData.Unit.Id, releaseID);
+							var hurtValue = unit.Damage(skillData.Unit.GetDamage(unit.Id, extDamage, isCrit, releaseID), isCrit, skillData.Unit.Id, releaseID);
 							SingleComponent<SkillHelper>.Instance.AfterDamage(runtimeTree, unit, hurtValue);
 
 						}

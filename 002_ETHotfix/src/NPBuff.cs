@@ -92,7 +92,7 @@ namespace ETHotfix
                 return;
             }
 
-            var data = BuffData.Create(buffConfig, view: true);
+            var data = BuffData.Create(buffConfig);
             data.FromSkillRelease = skillData.ReleaseID;
             data.Id = buffId;
             data.Value = (Fix64)Value;

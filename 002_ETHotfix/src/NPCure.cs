@@ -262,7 +262,7 @@ namespace ETHotfix
 					}
 				}
 
-				var realCure = target.LifeComponent.GetRealCure(value.int_value, skillData.Unit, releaseID: releaseID);
+				var realCure = target.LifeComponent.GetRealCure(value.int_value, skillData.Unit, sourceReleaseId: releaseID);
 				// The part of the heal above the HP actually missing is stored for other nodes to
 				// read.
 				var overCure = Math.Max(realCure - target.LifeComponent.CostHp, 0);

@@ -13,6 +13,9 @@ namespace ETHotfix
         public const int PictureToQuality = 1507;
         public const int PictureUnlockLevel = 1509;
         public const int RaceTower = 1516;
+        // ZodiacHelper's: resets of a job's zodiac (by job) and the highest zodiac layer; numbers guessed.
+        public const int ZodiacReset = 1820;
+        public const int MaxZodiacCurLayer = 1821;
         public const int MailReceive = 1800;
         public const int RaceTowerFloorNum = 1801;
         public const int RaceTowerEveryWeAttackNum = 1802;

@@ -811,7 +811,7 @@ namespace ETHotfix
             GetReleaseData(true);
         }
 
-        public void SetDieTrigger(bool containDie)
+        public void SetDieTrigger(bool containDie = true)
         {
             IsDieTrigger = containDie;
         }
@@ -1208,7 +1208,7 @@ namespace ETHotfix
                         default:
                             if (unitAttribute >= 200 && unitAttribute < 227)
                             {
-                                result = SkillHelper.Instance.GetSkillAttrValue(Config, (UnitAttribute)unitAttribute);
+                                result = SkillHelper.Instance.GetSkillAttrValue(Config, (UnitAttribute)unitAttribute, Unit.UnitData.SkillUp);
                             }
                             else
                             {
@@ -2323,7 +2323,7 @@ namespace ETHotfix
         /// <summary>
         /// 检查召唤类型
         /// </summary>
-        public bool CheckSummon(bool isMain)
+        public bool CheckSummon(bool isMain = true)
         {
             if (Config.SkillType != SkillType.Summon)
                 return true;

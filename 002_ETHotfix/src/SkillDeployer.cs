@@ -103,7 +103,7 @@ namespace ETHotfix
         /// <summary>
         /// 主动技基础触发检查
         /// </summary>
-        public bool IsBaseTrigger(bool isAuto)
+        public bool IsBaseTrigger(bool isAuto = true)
         {
             return ATrigger?.BaseTrigger(SkillData, isAuto) ?? false;
         }
@@ -133,7 +133,7 @@ namespace ETHotfix
         /// <summary>
         /// 被动技触发检查
         /// </summary>
-        public bool IsRefTrigger(bool isAuto)
+        public bool IsRefTrigger(bool isAuto = true)
         {
             // Proxy skills always pass the passive trigger check.
             if (SkillData.Config.IsProxy)
@@ -309,7 +309,7 @@ namespace ETHotfix
         /// 决定前面影响是分开还是一起影响目标的实现
         /// 有效则返回TRUE, 无效为FALSE
         /// </summary>
-        public virtual async ETTask<bool> ImpactTargetsArray(long releaseID, LongArray targets)
+        public virtual async ETTask<bool> ImpactTargetsArray(long releaseID, LongArray targets = null)
         {
             #region BT
             if (!string.IsNullOrEmpty(m_BehaviourId))

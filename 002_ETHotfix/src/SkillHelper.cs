@@ -2210,7 +2210,7 @@ namespace ETHotfix
 		/// the cast's effect multiplier. Nothing is done when isRefresh is set or the multiplier is
 		/// 1.
 		/// </summary>
-		public void RefreshBuff(BuffData buffData, long releaseID, bool isRefresh)
+		public void RefreshBuff(BuffData buffData, long releaseID, bool isRefresh = false)
 		{
 			if (buffData.BattleField == null || buffData.BattleField.UnAvailableSkill(releaseID)) return;
 			int attr = buffData.Other.QueryFix64("EffectAddition").int_value;

@@ -1033,7 +1033,7 @@ namespace ETHotfix
 			}
 		}
 
-		public bool CheckUnitDisable(SkillData skillData, SubUnit unit, bool inArea)
+		public bool CheckUnitDisable(SkillData skillData, SubUnit unit, bool inArea = true)
 		{
 			return this.CheckUnitDisable(skillData.Config, unit, skillData.Unit, inArea);
 		}

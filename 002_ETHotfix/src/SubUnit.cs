@@ -328,7 +328,7 @@ namespace ETHotfix
     /// <summary>
     /// Shortcut for a 100% attack-percent hit.
     /// </summary>
-    public int GetDamageEx(long targetId, bool isCrit, long damageType, int calType = 0)
+    public int GetDamageEx(long targetId, bool isCrit = false, long damageType = DamageType.TypeNormal, int calType = 0)
     {
         return GetDamage(targetId, Fix64.one, isCrit, damageType, calType);
     }
@@ -339,7 +339,7 @@ namespace ETHotfix
     /// final HP-based rules. E.g. 1000 attack ×1.5 crit = 1500; ×(1+0.3−0.1) = 1800; +100 append =
     /// 1900; ×(1−0.1) = 1710; ×1.2 attack percent = 2052.
     /// </summary>
-    public int GetDamage(long targetId, Fix64 attackPercent, bool isCrit, long damageType, int calType = 0, Fix64 calValue = default)
+    public int GetDamage(long targetId, Fix64 attackPercent, bool isCrit = false, long damageType = DamageType.TypeNormal, int calType = 0, Fix64 calValue = default)
     {
         var target = BattleField?.GetUnit(targetId);
 
@@ -1368,11 +1368,11 @@ namespace ETHotfix
         }
 
         //直接获取战场边框
-        public Fix64 GetMapLimit(bool isLeft, bool isBattleField, bool isClose)
+        public Fix64 GetMapLimit(bool isLeft = true, bool isBattleField = true, bool extraWidth = false)
         {
             // GetBattleLimit also writes TempWidth, which is copied to CurWidth here. Callers such
             // as GetCalDist read CurWidth right after this call.
-            var Param = BattleField.GetBattleLimit(isLeft, isBattleField, Position.y, FullBodyWidth, isClose);
+            var Param = BattleField.GetBattleLimit(isLeft, isBattleField, Position.y, FullBodyWidth, extraWidth);
 
             this.UnitData.DisplayCfg.CurWidth = BattleField.BattleInfo.TempWidth;
 
@@ -2754,7 +2754,7 @@ namespace ETHotfix
         {
         }
 
-        public void RefreshCustomeAI(bool isAdd, int logicActive = 1)
+        public void RefreshCustomeAI(bool isAdd = true, int logicActive = 1)
         {
             if (isAdd)
             {
@@ -2993,7 +2993,7 @@ namespace ETHotfix
         }
 
         // 某种处理方式强制杀死单位，如将领血量清零后杀死主公等
-        public int ForceDead(long fromId, long damageType)
+        public int ForceDead(long fromId = 0, long damageType = 0)
         {
             int kill = 0;
 
@@ -4320,7 +4320,7 @@ namespace ETHotfix
                    $"血量{Hp}/{MaxHp}", IsEnemy ? 2 : 1);
 
                 //增加日志输出
-                BattleField.BattleInfo.AddLog($"\n{"<color=#4B4A46FF>"}[{fromUnit.Id} -> {Id}]</color>", IsEnemy ? 2 : 1, noAddLog: true);
+                BattleField.BattleInfo.AddLog($"\n{"<color=#4B4A46FF>"}[{fromUnit.Id} -> {Id}]</color>", IsEnemy ? 2 : 1, logShow: true);
             }
 
             return realDamage;

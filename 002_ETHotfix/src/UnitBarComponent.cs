@@ -51,7 +51,7 @@ namespace ETHotfix
         public void SetOtherBar(int type, float percent = -1)
         {
         }
-        public void RefreshOther(float percent, bool isMove)
+        public void RefreshOther(float percent, bool isMove = false)
         {
         }
         public void SetOtherState(bool isShow)

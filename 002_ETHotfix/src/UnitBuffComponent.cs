@@ -505,7 +505,7 @@ namespace ETHotfix
         /// <summary>
         /// 添加Buff
         /// </summary>
-        public void AddBuff(BuffData buffData, bool isInvoke, bool noControl = true)
+        public void AddBuff(BuffData buffData, bool isInvoke = true, bool noControl = true)
         {
             if (buffData.IsDisposed)
             {

@@ -3645,7 +3645,7 @@ namespace ETHotfix
 
         }
 
-        protected void RefreshSpiritRealmLinkAttrData(Dictionary<string, Fix64> attrs)
+        protected void RefreshSpiritRealmLinkAttrData(Dictionary<string, Fix64> attrs = null)
         {
             AttrGroup group = Groups.GetGroup(GroupTemplateId.Equip_SpiritRealmLink, true);
             group.Clear();

@@ -74,7 +74,7 @@ namespace ETHotfix
         /// <summary>
         /// 进入地下
         /// </summary>
-        public async ETTask EnterGround(System.Action action)
+        public async ETTask EnterGround(System.Action action = null)
         {
             if (InGround || m_Unit == null || m_Unit.IsDie)
             {
@@ -163,7 +163,7 @@ namespace ETHotfix
         /// <summary>
         /// 进入地下
         /// </summary>
-        public async ETTask EnterGroundEx(System.Action action, System.Action exitAction, Fix64 time)
+        public async ETTask EnterGroundEx(System.Action action, System.Action exitAction = null, Fix64 time = default)
         {
             if (InGround || m_Unit == null || m_Unit.IsDie)
             {

@@ -2111,7 +2111,7 @@ namespace ETHotfix
         /// <param name="configValue">配置值</param>
         /// <param name="percent">是否百分比0-1f 默认为true</param>
         /// <returns></returns>
-        public Fix64 GetRealValue(UnitData unitData, Fix64 configValue, UnitSkillConfig skillConfig,bool percent = true)
+        public Fix64 GetRealValue(UnitData unitData, Fix64 configValue, UnitSkillConfig skillConfig = null,bool percent = true)
         {
             if(configValue == Fix64.zero)
             {

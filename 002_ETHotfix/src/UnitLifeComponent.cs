@@ -475,7 +475,7 @@ namespace ETHotfix
 					// resDamage holds the shield before the hit and then the difference, which is
 					// the amount the shield actually absorbed.
 					resDamage = m_Unit.UnitData.Shield.TotalRemainShield;
-					damage = m_Unit.UnitData.Shield.CostShield(damage, m_Unit, fromUnit, isCost: true, damageType, isCrit: isCrit);
+					damage = m_Unit.UnitData.Shield.CostShield(damage, m_Unit, fromUnit, isReal: true, damageType, isCrit: isCrit);
 					resDamage -= m_Unit.UnitData.Shield.TotalRemainShield;
 					if (analytics != null) analytics.shieldDamage = Math.Max(0, resDamage);
 

@@ -75,7 +75,7 @@ namespace ETHotfix
         /// <summary>
         /// 进入隐身
         /// </summary>
-        public async ETTask EnterStealth(System.Action action)
+        public async ETTask EnterStealth(System.Action action = null)
         {
             if (InStealth || m_Unit == null || m_Unit.IsDie)
             {
