@@ -58,6 +58,21 @@ namespace ETHotfix
         {
         }
 
+        /// <summary>
+        /// Puts the part on a battle field again (a pooled part taken up anew); OnInit follows.
+        /// </summary>
+        public void SetBattle(BaseBattleField battleField)
+        {
+            BattleField = battleField;
+        }
+
+        /// <summary>
+        /// Runs once the part has its battle field (after SetBattle).
+        /// </summary>
+        public virtual void OnInit()
+        {
+        }
+
         protected override void DoDispose()
         {
             this.ClearComponents();

@@ -459,9 +459,10 @@ namespace ETHotfix
 		public bool Invoke(BuffType buffType, BuffData buffData, bool isAdd)
 		{
 			int buffTypeInt = (int)buffType;
+			Delegate del;
 			lock (m_MethodDict)
 			{
-				if (!m_MethodDict.TryGetValue(buffTypeInt, out Delegate del))
+				if (!m_MethodDict.TryGetValue(buffTypeInt, out del))
 				{
 					string method = buffType.ToString();
 					del = GetDelegate(method);

@@ -95,7 +95,7 @@ namespace ETHotfix
             // m_SelectionDamageStats.
             m_SelectionDamageStats.Clear();
 
-            Subscribe<long, long, int, int>(this, "DamageCount", OnDamageCount, true);
+            BattleMsgExtend.Subscribe<long, long, int, int>(this, "DamageCount", OnDamageCount, true);
 
             // 探险禁用数值展示
             if (BattleField.BattleType == BattleType.Explore)
@@ -103,8 +103,8 @@ namespace ETHotfix
                 return;
             }
 
-            Subscribe<long, bool>(this, "UnitAliveState", OnUnitAliveState, true);
-            Subscribe<int, int>(this, "MonsterAppear", OnMonsterAppear, true);
+            BattleMsgExtend.Subscribe<long, bool>(this, "UnitAliveState", OnUnitAliveState, true);
+            BattleMsgExtend.Subscribe<int, int>(this, "MonsterAppear", OnMonsterAppear, true);
 
         }
 

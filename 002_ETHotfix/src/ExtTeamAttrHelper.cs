@@ -10,13 +10,13 @@ namespace ETHotfix
     /// methods clear their group first, so a call replaces earlier values rather than adding to
     /// them.
     /// </summary>
-    public class ExtTeamAttrHelper
+    public static class ExtTeamAttrHelper
     {
         /// <summary>
         /// Inactive collections and missing or disabled configs add nothing; any exception is
         /// logged with the collection id and name and does not reach the caller.
         /// </summary>
-        public static void RefreshCollection(AttrGroups groups, AttribCfg cfg, CollectionEns collection, Func<GlobalAttrRequire, int> attrCallback)
+        public static void RefreshCollection(this AttrGroups groups, AttribCfg cfg, CollectionEns collection, Func<GlobalAttrRequire, int> attrCallback)
         {
             try
             {
@@ -47,7 +47,7 @@ namespace ETHotfix
         }
 
 
-        public static void RefreshCollectValue(AttrGroups groups, AttribCfg cfg, Fix64 value, string attr)
+        public static void RefreshCollectValue(this AttrGroups groups, AttribCfg cfg, Fix64 value, string attr)
         {
             try
             {
@@ -106,7 +106,7 @@ namespace ETHotfix
         /// The key packs map, x and y, which the error log unpacks; an unknown node type or a null
         /// config throws and is only logged.
         /// </summary>
-        public static void RefreshCollectionStele(AttrGroups groups, AttribCfg cfg, int key)
+        public static void RefreshCollectionStele(this AttrGroups groups, AttribCfg cfg, int key)
         {
             try
             {
@@ -151,7 +151,7 @@ namespace ETHotfix
         /// With a null or empty dictionary the method returns before the clear, so the previous
         /// values of this attribute type stay in place.
         /// </summary>
-        public static void RefreshShapeAttr(AttrGroups groups, long attribType, Dictionary<string, Fix64> attrs)
+        public static void RefreshShapeAttr(this AttrGroups groups, long attribType, Dictionary<string, Fix64> attrs)
         {
             if (attrs == null || attrs.Count <= 0)
                 return;
@@ -176,7 +176,7 @@ namespace ETHotfix
         /// Nothing clears the VIP group here, so repeated calls rely on GlobalAttrHelper.Invoke to
         /// replace values rather than add to them.
         /// </summary>
-        public static void RefreshVipAttr(AttrGroups groups, int level)
+        public static void RefreshVipAttr(this AttrGroups groups, int level)
         {
             AdventureConfig config = AdventureConfigCategory.Instance.Get(level);
             if (config != null)
@@ -203,7 +203,7 @@ namespace ETHotfix
         /// division. For example, level 60 gives 18000 Hp, 1200 Atk and 60 / 25 / 100f = 0.02
         /// percent; below level 25 the percent keys are left unset.
         /// </summary>
-        public static void RefreshBlessAttr(AttrGroups groups, int level)
+        public static void RefreshBlessAttr(this AttrGroups groups, int level)
         {
             AttrGroup group = groups.GetGroup(AttributeType.Bless);
             group.Clear();
@@ -225,7 +225,7 @@ namespace ETHotfix
         /// added as they are and others are divided by 100, so 15 becomes 0.15. AddAttr accumulates
         /// and the group is not cleared, so calling twice doubles the values.
         /// </summary>
-        public static void RefreshZodiac(AttrGroups attrGroups, long attributeType, UnitJob job, int group, int level)
+        public static void RefreshZodiac(this AttrGroups attrGroups, long attributeType, UnitJob job, int group, int level)
         {
             ZodiacAttrConfig config = ZodiacAttrConfigCategory.Instance.GetConfig(group, level);
             if (config.Infos != null)
@@ -242,7 +242,7 @@ namespace ETHotfix
         /// <summary>
         /// Same as the overload above but always uses the "Hero" prefix.
         /// </summary>
-        public static void RefreshZodiac(AttrGroups attrGroups, long attributeType, int group, int level)
+        public static void RefreshZodiac(this AttrGroups attrGroups, long attributeType, int group, int level)
         {
             ZodiacAttrConfig config = ZodiacAttrConfigCategory.Instance.GetConfig(group, level);
             if (config.Infos != null)
@@ -256,7 +256,7 @@ namespace ETHotfix
             }
         }
 
-        public static void RefreshPictureAttr(AttrGroups attrs, Dictionary<string, Fix64> picture)
+        public static void RefreshPictureAttr(this AttrGroups attrs, Dictionary<string, Fix64> picture)
         {
             if (picture == null)
                 return;
@@ -271,7 +271,7 @@ namespace ETHotfix
         }
 
 
-        public static void RefreshOriginAltar(AttrGroups groups, AttribCfg cfg, int key)
+        public static void RefreshOriginAltar(this AttrGroups groups, AttribCfg cfg, int key)
         {
             try
             {
@@ -333,7 +333,7 @@ namespace ETHotfix
         /// Keys must parse as integers and values cast to int, otherwise int.Parse throws; the
         /// three sums go into hero percent keys.
         /// </summary>
-        public static void RefreshPartAddtionAttr(AttrGroups groups, DData partData)
+        public static void RefreshPartAddtionAttr(this AttrGroups groups, DData partData)
         {
             if (partData == null)
                 return;
@@ -358,7 +358,7 @@ namespace ETHotfix
         /// Levels of zero or below return before the clear, so any earlier engine group stays as it
         /// was. Level additions are combined with every step config that the level meets.
         /// </summary>
-        public static void RefreshEngineAttr(AttrGroups attr, int lv)
+        public static void RefreshEngineAttr(this AttrGroups attr, int lv)
         {
             if (lv <= 0)
                 return;
@@ -383,7 +383,7 @@ namespace ETHotfix
             }
         }
 
-        public static void RefreshDressAttr(AttrGroups attrs, Dictionary<string, Fix64> dic)
+        public static void RefreshDressAttr(this AttrGroups attrs, Dictionary<string, Fix64> dic)
         {
             if (dic == null)
                 return;
@@ -394,7 +394,7 @@ namespace ETHotfix
                 self.AddAttr(pair.Key, pair.Value);
             }
         }
-        public static void RefreshAppellationAttr(AttrGroups attrs, Dictionary<string, Fix64> dic)
+        public static void RefreshAppellationAttr(this AttrGroups attrs, Dictionary<string, Fix64> dic)
         {
             if (dic == null)
                 return;
@@ -406,7 +406,7 @@ namespace ETHotfix
             }
         }
 
-        public static void RefreshPlayerImageAttr(AttrGroups attrs, Dictionary<string, Fix64> dic)
+        public static void RefreshPlayerImageAttr(this AttrGroups attrs, Dictionary<string, Fix64> dic)
         {
             if (dic == null)
                 return;
@@ -419,7 +419,7 @@ namespace ETHotfix
         }
 
 
-        public static void RefreshCastlePeakGodAttr(AttrGroups attr, int lv)
+        public static void RefreshCastlePeakGodAttr(this AttrGroups attr, int lv)
         {
             if (lv <= 0)
                 return;
@@ -437,7 +437,7 @@ namespace ETHotfix
             }
         }
 
-        public static void RefreshWorldTreeAttr(AttrGroups attr, int lv)
+        public static void RefreshWorldTreeAttr(this AttrGroups attr, int lv)
         {
             if (lv <= 0)
                 return;
@@ -483,7 +483,7 @@ namespace ETHotfix
         /// Matches RefreshShapeAttr but disposes cfg by hand, so an exception inside the loop skips
         /// the Dispose call.
         /// </summary>
-        public static void RefreshThroneAttr(AttrGroups groups, long attribType, Dictionary<string, Fix64> attrs)
+        public static void RefreshThroneAttr(this AttrGroups groups, long attribType, Dictionary<string, Fix64> attrs)
         {
             if (attrs == null || attrs.Count <= 0)
                 return;
@@ -505,7 +505,7 @@ namespace ETHotfix
         /// The group is cleared even when attrs is empty, unlike RefreshShapeAttr; a null groups
         /// with non-empty attrs throws at the second Clear.
         /// </summary>
-        public static void RefreshEngineTalent(AttrGroups groups, long attribType, Dictionary<string, Fix64> attrs)
+        public static void RefreshEngineTalent(this AttrGroups groups, long attribType, Dictionary<string, Fix64> attrs)
         {
             groups?.Clear(attribType);
 
@@ -530,7 +530,7 @@ namespace ETHotfix
         /// a percent: AttrValue 20 gives a factor of 1.2. A missing star row throws a null
         /// reference.
         /// </summary>
-        public static void RefreshFishingAttr(AttrGroups groups, int level, int star)
+        public static void RefreshFishingAttr(this AttrGroups groups, int level, int star)
         {
             AttrGroup group = groups.GetGroup(AttributeType.Fish);
             group.Clear();
@@ -546,7 +546,7 @@ namespace ETHotfix
             }
         }
 
-        public static void RefreshFishRodAttr(AttrGroups groups, int level, int star)
+        public static void RefreshFishRodAttr(this AttrGroups groups, int level, int star)
         {
             AttrGroup group = groups.GetGroup(AttributeType.FishRod);
             group.Clear();
@@ -566,7 +566,7 @@ namespace ETHotfix
         /// The star multiplier applies only when VER.EnableFishAtlasAttrRate is set; otherwise the
         /// factor is 1. FishAtlasAttrRate is a fraction, so 0.1 gives 1.1.
         /// </summary>
-        public static void RefreshFishsAttr(AttrGroups groups, long attribType, Dictionary<string, Fix64> attrs, int star)
+        public static void RefreshFishsAttr(this AttrGroups groups, long attribType, Dictionary<string, Fix64> attrs, int star)
         {
             groups?.Clear(attribType);
 
@@ -592,7 +592,7 @@ namespace ETHotfix
         /// Non-integer attributes are stored as percents, so 5 becomes 0.05; a missing level leaves
         /// the group empty.
         /// </summary>
-        public static void RefreshTitleLevelAttr(AttrGroups groups, int level)
+        public static void RefreshTitleLevelAttr(this AttrGroups groups, int level)
         {
             AttrGroup group = groups.GetGroup(AttributeType.Title);
             group.Clear();
@@ -607,7 +607,7 @@ namespace ETHotfix
                 group.SetAttr(attr.Key, isInt ? attr.Value : attr.Value / 100f);
             }
         }
-        public static void RefreshDroneAttr(AttrGroups groups, long attribType, Dictionary<string, Fix64> attrs)
+        public static void RefreshDroneAttr(this AttrGroups groups, long attribType, Dictionary<string, Fix64> attrs)
         {
             groups?.Clear(attribType);
 
@@ -627,7 +627,7 @@ namespace ETHotfix
         /// <summary>
         /// 刷新刻印锻炉等级加成
         /// </summary>
-        public static void RefreshEngramForgeAttr(AttrGroups attr, int lv)
+        public static void RefreshEngramForgeAttr(this AttrGroups attr, int lv)
         {
             // A level of zero or below clears the group and returns, so a downgrade to zero
             // removes the bonus.
@@ -654,7 +654,7 @@ namespace ETHotfix
         /// <summary>
         /// 刷新刻印制作场加成
         /// </summary>
-        public static void RefreshEngramForgeDrawAttr(AttrGroups attr, int lv)
+        public static void RefreshEngramForgeDrawAttr(this AttrGroups attr, int lv)
         {
             if (lv <= 0)
             {
@@ -678,7 +678,7 @@ namespace ETHotfix
         /// <summary>
         /// 刷新刻印物品加成
         /// </summary>
-        public static void RefreshEngramForgeItemAttr(AttrGroups attr, List<DData> list)
+        public static void RefreshEngramForgeItemAttr(this AttrGroups attr, List<DData> list)
         {
             AttrGroup attrGroup = attr.GetGroup(AttributeType.EngramForgeItem);
             attrGroup.Clear();
@@ -758,7 +758,7 @@ namespace ETHotfix
         /// <summary>
         /// 刷新刻印自定义加成
         /// </summary>
-        public static void RefreshEngramForgeCustomAttr(AttrGroups attr, DData data)
+        public static void RefreshEngramForgeCustomAttr(this AttrGroups attr, DData data)
         {
             if (data == null)
             {

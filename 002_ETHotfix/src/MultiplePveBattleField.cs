@@ -6,5 +6,9 @@ namespace ETHotfix
     /// </summary>
     public class MultiplePveBattleField : PlayerBattleField
     {
+        /// <summary>
+        /// The level of the enemy boss (0: none), as NormalBattleField keeps it (SkillHelper.GetSummonLv).
+        /// </summary>
+        public int EnemyLv { get; protected set; }
     }
 }

@@ -1911,6 +1911,9 @@ namespace ETHotfix
 
     public bool ExistModel { get; private set; } // 是否存在模型
 
+    /// <summary> the unit's model (UnitData.Model), set when its game object is loaded </summary>
+    public string ModelId { get; private set; }
+
         // 是否主公
         public bool IsLord
     {
@@ -4278,7 +4281,7 @@ namespace ETHotfix
             {
                 // With LowHpLine set, ShareScale applies only while the receiver's HP is strictly
                 // below that line. Otherwise the full 100 is used.
-                if (receiver.LifeComponent == null || !receiver.LifeComponent.HpPercent.IsStrictlyBelowHpPercent(shareBuff.Other.QueryFix64("LowHpLine")))
+                if (receiver.LifeComponent == null || !SkillHelper.IsStrictlyBelowHpPercent(receiver.LifeComponent.HpPercent, shareBuff.Other.QueryFix64("LowHpLine")))
                 {
                     return Fix64.hundred;
                 }
