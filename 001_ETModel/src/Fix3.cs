@@ -73,6 +73,7 @@ public struct Fix3 : IEquatable<Fix3>
     public static Fix3 operator +(Fix3 a, Vector3 b) => a + (Fix3)b;
     public static Fix3 operator -(Fix3 a, Fix3 b) => New(a.x - b.x, a.y - b.y, a.z - b.z);
     public static Fix3 operator *(Fix3 a, Fix64 d) => New(a.x * d, a.y * d, a.z * d);
+    public static Fix3 operator *(Fix64 d, Fix3 a) => a * d;
     public static explicit operator Fix3(Vector3 v) => New(v.x, v.y, v.z);
     public static bool operator ==(Fix3 a, Fix3 b) => a.Equals(b);
     public static bool operator !=(Fix3 a, Fix3 b) => !a.Equals(b);

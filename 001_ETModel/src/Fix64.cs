@@ -234,6 +234,7 @@ public struct Fix64 : IEquatable<Fix64>, IComparable<Fix64>
 
     public static implicit operator Fix64(int value) => New(value);
     public static implicit operator Fix64(float value) => New(value);
+    public static implicit operator Fix64(double value) => New(value);
     public static explicit operator int(Fix64 value) => value.int_value;
 
     public bool Equals(Fix64 other) => internal_value == other.internal_value;

@@ -844,7 +844,7 @@ namespace ETHotfix
 			}
 			Fix64 add = buffData.Value;
 			// Cant_CureLost adds its value as a whole percentage.
-			Fix64 buffValue = buffData.Unit.UnitData.GetBuffValue(BuffType.Cant_CureLost);
+			Fix64 buffValue = buffData.Unit.UnitData.GetBuffValue((int)BuffType.Cant_CureLost);
 			if (buffValue > 0)
 			{
 				add += buffValue * 100;
@@ -876,7 +876,7 @@ namespace ETHotfix
 					continue;
 				}
 				Fix64 add = buffData.Value;
-				Fix64 buffValue = buffData.Unit.UnitData.GetBuffValue(BuffType.Cant_CureLost);
+				Fix64 buffValue = buffData.Unit.UnitData.GetBuffValue((int)BuffType.Cant_CureLost);
 				if (buffValue > 0)
 				{
 					add += buffValue * 100;
