@@ -14,6 +14,14 @@ namespace ETModel
             SortQ(list, (lhs, rhs) => key(lhs).CompareTo(key(rhs)), ascending);
         }
 
+        /// <summary>
+        /// Sorts the array's values in place, as a list of them.
+        /// </summary>
+        public static void SortQ<T>(this ArrayX<T> array, Func<T, ulong> key, bool ascending = true)
+        {
+            SortQ(new ArraySegment<T>(array.Array, 0, array.Count), key, ascending);
+        }
+
         public static void SortQ<T>(this IList<T> list, Comparison<T> comparison, bool ascending = true)
         {
             T[] array = new T[list.Count];

@@ -212,7 +212,7 @@ namespace ETHotfix
                         var units = m_Target.BattleField.BattleUnit.GetUnitBySkillSite(m_Target.EnemyCamp, m_Unit.DBean.QueryHEnum<SkillSite>("skillSite", false), m_Atker, false);
                         int length = units.Length;
                         Fix64 areaDis = skillData.Area;
-                        Fix64 frontDamage = skillData.GetAttrValue(skillData.Config.BackDamage); 
+                        Fix64 frontDamage = skillData.GetAttrValue((int)skillData.Config.BackDamage); 
                         for (int i = 0; i < length; i++)
                         {
                             // The skill or the shooter can end partway through the loop, because

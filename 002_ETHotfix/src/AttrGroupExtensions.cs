@@ -41,6 +41,14 @@ namespace ETHotfix
             throw new Exception("不存在属性：" + attr);
         }
 
+        /// <summary>
+        /// The attribute under its name (UnitAttr.Atn is "Atn").
+        /// </summary>
+        public static void AddAttr(this AttrGroup self, UnitAttr attr, Fix64 value)
+        {
+            self.AddAttr(attr.ToString(), value);
+        }
+
         public static void AddAttr(this AttrGroup self, string attr, Fix64 value)
         {
             var attrConfig = AttrConfigCategory.Instance.GetConfig(attr);

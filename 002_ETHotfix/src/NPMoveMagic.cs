@@ -154,7 +154,7 @@ namespace ETHotfix
             List<string> list = new List<string>();
             if (Data?.Skins != null)
             {
-                list.AddRange(Data.Skins);
+                list.AddRange(Data.Skins.List);
             }
             if (Data?.BuffList != null)
             {
