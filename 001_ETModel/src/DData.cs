@@ -269,7 +269,15 @@ namespace ETModel
             this[key] = value;
         }
 
-        public void SetInt(string key, int value) => this[key] = value;
+        /// <summary>
+        /// Gives this bag back, so sets can be chained (the battle args fill a new bag that way).
+        /// </summary>
+        public DData SetInt(string key, int value)
+        {
+            this[key] = value;
+            return this;
+        }
+
         public void SetLong(string key, long value) => this[key] = value;
         public void SetFloat(string key, float value) => this[key] = value;
         public void SetBoolean(string key, bool value) => this[key] = value;

@@ -118,6 +118,11 @@ namespace ETModel
     {
         private T value;
 
+        public static new ETTask<T> Create(bool fromPool = false)
+        {
+            return new ETTask<T>();
+        }
+
         public new ETTask<T> GetAwaiter() => this;
 
         public new T GetResult()

@@ -37,9 +37,20 @@ namespace ETModel
             return Random.Shared.NextInt64();
         }
 
+        private long seed;
+
         public void SetSeed(long seed)
         {
+            this.seed = seed;
             this.random = new Random((int) (seed ^ (seed >> 32)));
+        }
+
+        /// <summary>
+        /// The seed the sequence was started from (0 for one made without a seed).
+        /// </summary>
+        public long GetSeed()
+        {
+            return this.seed;
         }
 
         public int Next(int max)
