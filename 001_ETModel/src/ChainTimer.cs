@@ -87,7 +87,7 @@ namespace ETModel
             return this;
         }
 
-        public ChainTimer ConfigSkipNode(bool value)
+        public ChainTimer ConfigSkipNode(bool value = true)
         {
             this.skipNode = value;
             return this;

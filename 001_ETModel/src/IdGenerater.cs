@@ -24,7 +24,15 @@ namespace ETModel
         /// </summary>
         public static long GenerateId()
         {
-            return ((long)AppId << 48) + Interlocked.Increment(ref id);
+            return GenerateId(AppId);
+        }
+
+        /// <summary>
+        /// The same under another app id (0 for ids of no server, such as the ladder's robots).
+        /// </summary>
+        public static long GenerateId(int appId)
+        {
+            return ((long)appId << 48) + Interlocked.Increment(ref id);
         }
     }
 }

@@ -52,17 +52,17 @@ namespace ETHotfix
             {
                 long ts = DateMgr.Game.GetDayStartTime(time);
                 long tt = time == ts ? 0 : ts + 86400 - time;
-                self.Repeat(tt * 1000, 86400000, self.OnDaily);
+                self.Repeat(tt * 1000, 86400000, self.OnDailyEvent);
             }
             {
                 long ts = DateMgr.Game.GetWeekStartTime();
                 long tt = time == ts ? 0 : ts + 604800 - time;
-                self.Repeat(tt * 1000, 604800000, self.OnWeekly);
+                self.Repeat(tt * 1000, 604800000, self.OnWeeklyEvent);
             }
 
             // 每三分钟保存一次，随即前1分钟执行，避免与其他组件同时执行
             int sec = RandomX.I.Next(60);
-            self.Repeat(sec * 1000, 180000, self.OnScan);
+            self.Repeat(sec * 1000, 180000, self.OnScanEvent);
         }
 
         /// <summary>
