@@ -1,0 +1,7 @@
+namespace ETModel
+{
+    public partial class Player
+    {
+        public CastleTrainCampInfo CastleTrainCampInfo => this.Role.CastleTrainCampInfo;
+    }
+}
