@@ -219,6 +219,7 @@ namespace ETModel
             this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
             this.ImportPlayer(data);
             this.ImportCore(data);
+            this.ImportCyclea(data);
         }
 
         /// <summary>
@@ -230,6 +231,11 @@ namespace ETModel
         /// The objects of the core part (Role.Core.cs).
         /// </summary>
         partial void ImportCore(DData data);
+
+        /// <summary>
+        /// The objects of the cyclea part (Role.Cyclea.cs).
+        /// </summary>
+        partial void ImportCyclea(DData data);
 
         public void Update()
         {

@@ -13,8 +13,8 @@ namespace ETHotfix
         public const int ScanInterval = 60 * 1000;
 
         /// <summary>
-        /// Binds every action on a player to this code (OnBeginAction, OnEndAction), and starts the
-        /// shared loads and the recycle scanner.
+        /// Binds every action on a player to this code (OnBeginAction, OnEndAction) and the role's
+        /// level counts to LevelHelper, and starts the shared loads and the recycle scanner.
         /// </summary>
         public static void Awake(this PlayerComponent self)
         {
@@ -29,6 +29,7 @@ namespace ETHotfix
         {
             Player.BeginActionProxy = OnBeginAction;
             Player.EndActionProxy = OnEndAction;
+            Role.TotalLevelCounter = (chapter, level, isCurrent) => SingleComponent<LevelHelper>.Instance.GetTotalLevelCount(chapter, level, isCurrent);
             self.Task.Rebind(self.LoadPlayers);
 
             self.PushHandlers.Clear();

@@ -30,7 +30,7 @@ namespace ETHotfix
         }
 
         //处理队伍需要标记的DirtyUnits 验证英雄的战力是否有变化,并通知activity进行相应的处理
-        public static void FlushDirtyUnit(RoleTeam roleTeam)
+        public static void FlushDirtyUnit(this RoleTeam roleTeam)
         {
             Role role = roleTeam.Team.Domain;
             try

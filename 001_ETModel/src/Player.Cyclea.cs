@@ -1,0 +1,15 @@
+namespace ETModel
+{
+    public partial class Player
+    {
+        public TeamContainer TeamContainer => this.Role.Teams;
+
+        public EngineTalentInfo EngineTalentInfo => this.Role.EngineTalentInfo;
+
+        public HeroPoetryInfo HeroPoetryInfo => this.Role.HeroPoetryInfo;
+
+        public int TotalPassLevel => this.Role.TotalPassLevel;
+
+        public int TotalCheckLevel => this.Role.TotalCheckLevel;
+    }
+}
