@@ -220,6 +220,7 @@ namespace ETModel
             this.ImportPlayer(data);
             this.ImportCore(data);
             this.ImportWdata(data);
+            this.ImportCyclea(data);
         }
 
         /// <summary>
@@ -231,6 +232,11 @@ namespace ETModel
         /// The objects of the core part (Role.Core.cs).
         /// </summary>
         partial void ImportCore(DData data);
+
+        /// <summary>
+        /// The objects of the cyclea part (Role.Cyclea.cs).
+        /// </summary>
+        partial void ImportCyclea(DData data);
 
         public void Update()
         {
