@@ -22,7 +22,7 @@ namespace ETModel
 
         public int ClassId { get; private set; }
 
-        public int Amount { get; private set; }
+        public int Amount { get; set; }
 
         public long Seed { get; private set; }
 

@@ -48,6 +48,15 @@ namespace ETModel
             set { SetInt("ae", value); }
         }
 
+        /// <summary>
+        /// Whether the piece has grown on its own (levels, stars, strengthening or awakening), so it is
+        /// kept as its own entry rather than stacked by class id (Role.AddBagEquip).
+        /// </summary>
+        public bool IsUnaided
+        {
+            get { return this.Level > 0 || this.Exp > 0 || this.Star > 0 || this.SLevel > 0 || this.Awake > 0 || this.AwakeExp > 0; }
+        }
+
         public virtual bool IsEquip
         {
             get { return false; }

@@ -46,6 +46,16 @@ namespace ETModel
             }
         }
 
+        /// <summary>
+        /// The counters 0 to max as stored (their words), to send with a team's data.
+        /// </summary>
+        public DData Dump(DDirtyObject holder, int max)
+        {
+            DData data = new DData();
+            this.CopyWords(holder, max, data);
+            return data;
+        }
+
         public void Clear(DDirtyObject holder)
         {
             this.RemoveWords(holder);

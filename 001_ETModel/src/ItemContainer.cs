@@ -85,6 +85,11 @@ namespace ETModel
             return this.Query<ItemEns>(RadixHelper.UID(iid));
         }
 
+        public ItemEns GetItem(string index)
+        {
+            return this.Query<ItemEns>(index);
+        }
+
         public int GetItemNum(int classId)
         {
             int num = 0;

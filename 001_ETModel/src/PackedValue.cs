@@ -77,6 +77,22 @@ namespace ETModel
         }
 
         /// <summary>
+        /// Copies the stored words that hold the fragments 0 to maxIndex into output, under the same keys,
+        /// so the copy reads as the holder did.
+        /// </summary>
+        protected void CopyWords(DDirtyObject holder, int maxIndex, DData output)
+        {
+            for (int word = 0; word <= maxIndex / this.m_PerWord; word++)
+            {
+                long value = this.GetWord(holder, word);
+                if (value != 0)
+                {
+                    output[this.Key(word)] = this.m_WordBits == 32 ? (object) (int) value : value;
+                }
+            }
+        }
+
+        /// <summary>
         /// Drops every stored word.
         /// </summary>
         protected void RemoveWords(DDirtyObject holder)

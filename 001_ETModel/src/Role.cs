@@ -219,6 +219,7 @@ namespace ETModel
             this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
             this.ImportPlayer(data);
             this.ImportCore(data);
+            this.ImportCycleb(data);
         }
 
         /// <summary>
@@ -230,6 +231,11 @@ namespace ETModel
         /// The objects of the core part (Role.Core.cs).
         /// </summary>
         partial void ImportCore(DData data);
+
+        /// <summary>
+        /// The objects of the cycleb part (Role.Cycleb.cs).
+        /// </summary>
+        partial void ImportCycleb(DData data);
 
         public void Update()
         {

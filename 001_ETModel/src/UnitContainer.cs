@@ -59,6 +59,11 @@ namespace ETModel
             return this.Query<UnitEns>(RadixHelper.UID(iid));
         }
 
+        public UnitEns GetUnit(string iid)
+        {
+            return this.Query<UnitEns>(iid);
+        }
+
         /// <summary>
         /// A copy of the indexes, to remove from while walking it.
         /// </summary>

@@ -16,6 +16,15 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// Whether the collectible has its CollectionConfig row, given out as config.
+        /// </summary>
+        public static bool CheckCollection(this CollectionEns self, out CollectionConfig config)
+        {
+            config = CollectionConfigCategory.Instance.Get(self.ID);
+            return config != null;
+        }
+
+        /// <summary>
         /// How many collectibles the role has of that quality.
         /// </summary>
         public static int GetQualityCount(this CollectionContainer self, int quality)

@@ -175,7 +175,7 @@ namespace ETHotfix
                 {
                     break;
                 }
-                if (self.SetRecord(RecordType.MailReceive, cfg.Id))
+                if (self.SetRecord(RecordType.MailReceive, cfg.Id, true))
                 {
                     //收到邮件
                     MailComponentSystem.Post(Mail.Personal.Import(cfg.Export()),self.Guid);
