@@ -221,6 +221,7 @@ namespace ETModel
             this.ImportCore(data);
             this.ImportWdata(data);
             this.ImportCyclea(data);
+            this.ImportCycleb(data);
         }
 
         /// <summary>
@@ -237,6 +238,9 @@ namespace ETModel
         /// The objects of the cyclea part (Role.Cyclea.cs).
         /// </summary>
         partial void ImportCyclea(DData data);
+        /// The objects of the cycleb part (Role.Cycleb.cs).
+        /// </summary>
+        partial void ImportCycleb(DData data);
 
         public void Update()
         {
