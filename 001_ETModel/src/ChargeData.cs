@@ -34,6 +34,16 @@ namespace ETModel
         // The keys below are guessed.
 
         /// <summary>
+        /// 累计现金充值: the cash the role paid (ChargeComponentSystem.RecordRealCharged adds each
+        /// paid price), vouchers left out.
+        /// </summary>
+        public long RealCharged
+        {
+            get { return GetLong("real"); }
+            set { SetLong("real", value); }
+        }
+
+        /// <summary>
         /// VIP等级 and its exp.
         /// </summary>
         public int Level

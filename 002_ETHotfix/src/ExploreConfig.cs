@@ -19,6 +19,25 @@ namespace ETHotfix
 			return m_Groups.Values;
 		}
 
+		/// <summary>
+		/// The chapter-0 row of the group that yields a product type (ExploreConfig.ProductType),
+		/// or null.
+		/// </summary>
+		public ExploreConfig GetConfig(int type)
+		{
+			foreach (var group in m_Groups.Values)
+			{
+				if (!group.Disable && group.Config != null && group.Config.Type == type)
+					return group.Config;
+			}
+			return null;
+		}
+
+		public ExploreGroup GetGroup(int group)
+		{
+			return m_Groups.GetValue(group);
+		}
+
 		public override void EndInit()
 		{
 			base.EndInit();
@@ -88,6 +107,15 @@ namespace ETHotfix
 		public int[] ItemWeights { get { Initialize(); return m_ItemWeights; } protected set { m_ItemWeights = value; } }
 		// 未满一个间隔的进度按比例有机会提前产出
 		public bool Random { get { Initialize(); return m_Random; } protected set { m_Random = value; } }
+
+		/// <summary>
+		/// What this row's group yields at a chapter and level: the Num of the group's row for
+		/// that chapter, 0 while it is locked.
+		/// </summary>
+		public int GetProduct(int chapter, int level)
+		{
+			return ExploreConfigCategory.Instance.GetGroup(Group)?.GetConfig(chapter, level)?.Num ?? 0;
+		}
 
 		public override bool Initialize()
 		{

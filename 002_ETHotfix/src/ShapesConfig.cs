@@ -122,6 +122,31 @@ namespace ETHotfix
 			return Disable;
 		}
 
+		/// <summary>
+		/// The row of a star of this shape's star group, or null.
+		/// </summary>
+		public ShapesStarConfig GetStarConfig(int star)
+		{
+			return ShapesStarConfigCategory.Instance.GetConfig(Group, star);
+		}
+
+		/// <summary>
+		/// The chips raising this shape from the star to the next cost (the next star's ChipNum), 0
+		/// past the last star.
+		/// </summary>
+		public int GetUpgradeStarChip(int star)
+		{
+			return GetStarConfig(star + 1)?.ChipNum ?? 0;
+		}
+
+		/// <summary>
+		/// The highest star of this shape's star group.
+		/// </summary>
+		public int GetMaxStar()
+		{
+			return ShapesStarConfigCategory.Instance.GetMaxStar(Group);
+		}
+
 		public override bool Initialize()
 		{
 			if (m_Initialized)
