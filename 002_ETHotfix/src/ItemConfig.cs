@@ -45,6 +45,14 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// The race of a quality-up material: its ChildType, as a soul stone's (guessed).
+		/// </summary>
+		public UnitRace GetUnitQualityUpItemRace()
+		{
+			return (UnitRace)ChildType;
+		}
+
+		/// <summary>
 		/// Whether itemId names an item of the given type and num is a positive count.
 		/// </summary>
 		public static bool Validate(ItemType type, int itemId, int num)

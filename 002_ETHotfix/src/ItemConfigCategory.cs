@@ -115,6 +115,23 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// Whether an item is a quality-up material (a card standing for a hero of its race and
+		/// quality in a unit's quality-up). The item type is guessed: ItemType.Card.
+		/// </summary>
+		public bool IsUnitQualityUpItem(int id)
+		{
+			return GetItemType(id) == ItemType.Card;
+		}
+
+		/// <summary>
+		/// The quality-up material of a race at a quality: the lowest Id, 0 for none.
+		/// </summary>
+		public int GetUnitQualityItemByRaceAndQuality(UnitRace race, Quality quality)
+		{
+			return GetItemsByType(ItemType.Card).Find(id => dict[id].GetUnitQualityUpItemRace() == race && dict[id].Quality == (int)quality);
+		}
+
+		/// <summary>
 		/// The item that stands for a type (Diamond, Gold...): its lowest Id, 0 for none.
 		/// </summary>
 		public int ItemType2ID(ItemType type)
