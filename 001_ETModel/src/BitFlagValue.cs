@@ -20,6 +20,14 @@ namespace ETModel
             return this.GetBits(holder, index) != 0;
         }
 
+        /// <summary>
+        /// As Check, on a holder's exported data (its GetReadOnlyData copy).
+        /// </summary>
+        public bool Check(DData data, int index)
+        {
+            return this.Check(new DDirtyObject(null, data, false), index);
+        }
+
         public void Set(DDirtyObject holder, int index, bool flag = true)
         {
             this.SetBits(holder, index, flag ? 1 : 0);

@@ -56,5 +56,37 @@ namespace ETModel
 
             list.Add(value);
         }
+
+        /// <summary>
+        /// Sets the value under both keys, starting the inner dictionary on first use.
+        /// </summary>
+        public static void Add<K1, K2, V>(this Dictionary<K1, Dictionary<K2, V>> dictionary, K1 key1, K2 key2, V value)
+        {
+            if (!dictionary.TryGetValue(key1, out Dictionary<K2, V> inner))
+            {
+                inner = new Dictionary<K2, V>();
+                dictionary.Add(key1, inner);
+            }
+
+            inner[key2] = value;
+        }
+
+        /// <summary>
+        /// Removes the value under both keys, and the inner dictionary once it is empty.
+        /// </summary>
+        public static bool Remove<K1, K2, V>(this Dictionary<K1, Dictionary<K2, V>> dictionary, K1 key1, K2 key2)
+        {
+            if (!dictionary.TryGetValue(key1, out Dictionary<K2, V> inner) || !inner.Remove(key2))
+            {
+                return false;
+            }
+
+            if (inner.Count == 0)
+            {
+                dictionary.Remove(key1);
+            }
+
+            return true;
+        }
     }
 }

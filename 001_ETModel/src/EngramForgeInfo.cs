@@ -5,10 +5,7 @@ namespace ETModel
     /// </summary>
     public class EngramForgeInfo : IRoleObject
     {
-        public override string DataKey
-        {
-            get { return "engramforge"; }
-        }
+        public override string DataKey => RedisConst.KEY_UESER_ENGRAMFORGE_INFO;
 
         public EngramForgeInfo(DDomain domain, DData db) : base(domain, db, true, true) { }
 

@@ -69,6 +69,16 @@ namespace ETModel
         /// </summary>
         public DData Export(bool clear = true)
         {
+            DData data = new DData();
+            this.Export(data, clear);
+            return data;
+        }
+
+        /// <summary>
+        /// As Export, into the given bag.
+        /// </summary>
+        public void Export(DData output, bool clear = true)
+        {
             List<DData> list = new List<DData>(this.Count);
             foreach (RewardInfo info in this.Rewards.Values)
             {
@@ -85,7 +95,15 @@ namespace ETModel
                 this.Clear();
             }
 
-            return new DData("list", list.ToArray());
+            output.Set("list", list.ToArray());
+        }
+
+        /// <summary>
+        /// Done with: its rewards are dropped.
+        /// </summary>
+        public void Dispose()
+        {
+            this.Clear();
         }
     }
 }

@@ -219,6 +219,7 @@ namespace ETModel
             this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
             this.ImportPlayer(data);
             this.ImportCore(data);
+            this.ImportPdata(data);
         }
 
         /// <summary>

@@ -619,13 +619,13 @@ namespace ETHotfix
             }
         }
         /// <summary>
-        /// An empty prefab is stored by removing "pf", so null and empty behave the same.
+        /// An empty prefab is stored by removing "p", so null and empty behave the same.
         /// </summary>
         public static void SetPrefab(this SecretMapNodeEns ens, string prefab) {
             if (ens.Prefab != prefab) {
                 ens.Prefab = prefab;
                 if (string.IsNullOrEmpty(ens.Prefab)) {
-                    ens.Remove("pf");
+                    ens.Remove("p");
                 }
             }
         }

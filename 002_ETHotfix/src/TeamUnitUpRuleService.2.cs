@@ -158,7 +158,7 @@ namespace ETHotfix
 			// as well.
 			if (realTeam.No == 36 && unit.Type == 5)
 			{
-				List<long> heroList = player.SecretMapInfo.GetHeroList();
+				List<long> heroList = player.SecretMapInfo.GetHeroList(player.SecretMapInfo.Chapter);
 				if (heroList == null || !heroList.Contains(unit.IID))
 				{
 					return Fail(result, "Data_Error");
