@@ -223,6 +223,7 @@ namespace ETModel
             this.ImportWdata(data);
             this.ImportCyclea(data);
             this.ImportCycleb(data);
+            this.ImportPdata(data);
         }
 
         /// <summary>
