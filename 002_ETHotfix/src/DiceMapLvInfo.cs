@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using ETModel;
+
+namespace ETHotfix
+{
+    /// <summary>
+    /// 骰子地图布局 (DiceMap/Dice_{key}): the tiles of one map by index, each with its grid position
+    /// and the event config it holds. The tiles make a ring: moving past MaxIndex starts again.
+    /// </summary>
+    public class DiceMapLvInfo
+    {
+        public Dictionary<int, DiceMapLvNode> Nodes = new Dictionary<int, DiceMapLvNode>();
+
+        /// <summary>
+        /// The highest tile index.
+        /// </summary>
+        public int MaxIndex
+        {
+            get
+            {
+                int max = 0;
+                foreach (int index in Nodes.Keys)
+                {
+                    if (index > max)
+                    {
+                        max = index;
+                    }
+                }
+                return max;
+            }
+        }
+
+        public DiceMapLvNode GetNode(int index)
+        {
+            return Nodes.TryGetValue(index, out DiceMapLvNode node) ? node : null;
+        }
+
+        /// <summary>
+        /// The layout a level plays on: its config's map (guessed from the callers: levels name
+        /// the map they use), or the level itself when it has no config.
+        /// </summary>
+        public static int GetKey(int level)
+        {
+            DiceMapLevelConfig config = DiceMapLevelConfigCategory.Instance?.Get(level);
+            return config != null && config.Map > 0 ? config.Map : level;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace ETHotfix
+{
+    /// <summary>
+    /// One tile of a dice map: its grid position and its event config.
+    /// </summary>
+    public class DiceMapLvNode
+    {
+        public int X;
+        public int Y;
+        public int Config;
+
+        public Vector2Int Coordinate()
+        {
+            return new Vector2Int(X, Y);
+        }
+    }
+}
