@@ -483,6 +483,17 @@ namespace ETModel
 
         public void SetUnlock(int id, bool flag = true) => UnlockFlagValue.Set(this, id, flag);
 
+        /// <summary>
+        /// Sets the unlock flags 0 to max.
+        /// </summary>
+        public void SetAllUnlock(int max)
+        {
+            for (int id = 0; id <= max; id++)
+            {
+                UnlockFlagValue.Set(this, id, true);
+            }
+        }
+
         public bool IsSlotUnlock(int slot) => SlotFlagValue.Check(this, slot);
 
         public bool HasHeadIcon(int id) => HeadIconFlags.Check(this, id);

@@ -26,6 +26,11 @@ namespace ETModel
             this.Rewards.Add(classId, RewardInfo.Create(classId, num, magicType));
         }
 
+        public void Add(ItemType type, long num, int magicType = 0)
+        {
+            this.Add((int)type, num, magicType);
+        }
+
         public void Add(long iid, int classId, long num, int magicType = 0)
         {
             this.Add(RewardInfo.Create(iid, classId, num, magicType));

@@ -17,6 +17,11 @@ namespace ETModel
             return ThroneEns.Create(this, index, entityDB, isDirty);
         }
 
+        public bool Contains(int classId)
+        {
+            return this.Contains(classId.ToString());
+        }
+
         public ThroneEns Get(int classId)
         {
             return this.Query<ThroneEns>(classId.ToString());

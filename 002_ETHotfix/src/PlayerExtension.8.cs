@@ -56,7 +56,7 @@ namespace ETHotfix
             return self.Role.SetMaxRecord(type, subType, value, callback);
         }
 
-        public static void AddRecord(this Player self, int type, int value, Action callback = null)
+        public static void AddRecord(this Player self, int type, int value = 1, Action callback = null)
         {
             self.Role.AddRecord(type, value, callback);
         }

@@ -5949,7 +5949,7 @@ namespace ETHotfix
             return false;
         }
 
-        public static void AddRecord(this Role self, int type, int value, Action callback = null)
+        public static void AddRecord(this Role self, int type, int value = 1, Action callback = null)
         {
             var key = GetRecordKey(type);
             var oldValue = self.Record.GetInt(key, 0);
