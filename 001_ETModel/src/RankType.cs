@@ -10,6 +10,10 @@ namespace ETModel
 		public const int Tower = 8;
 		public const int Ladder = 9;
 		/// <summary>
+		/// 收集战榜: the collect value's board (RankingCollect).
+		/// </summary>
+		public const int Artifact = 10;
+		/// <summary>
 		/// The race tower of race 1; race n is RaceTowerBase + n - 1.
 		/// </summary>
 		public const int RaceTowerBase = 12;

@@ -4,7 +4,10 @@ namespace ETModel
     {
         public ZodiacInfo Zodiac { get; private set; }
 
-        partial void ImportCycleb(DData data)
+        /// <summary>
+        /// Builds the objects of the cycleb part from the role's data (called by Import).
+        /// </summary>
+        private void ImportCycleb(DData data)
         {
             this.Zodiac = this.AddDObject(new ZodiacInfo(this, data));
         }

@@ -168,6 +168,7 @@ namespace ETModel
         protected override void Import(DData data)
         {
             this.ImportWorld(data);
+            this.ImportCycleb(data);
             this.AbyssInfo = this.AddDObject(new AbyssInfo(this, data));
             this.CampWarInfo = this.AddDObject(new CampWarInfo(this, data));
             this.CastlePeakInfo = this.AddDObject(new CastlePeakInfo(this, data));
@@ -219,7 +220,6 @@ namespace ETModel
             this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
             this.ImportPlayer(data);
             this.ImportCore(data);
-            this.ImportCycleb(data);
         }
 
         /// <summary>
@@ -231,11 +231,6 @@ namespace ETModel
         /// The objects of the core part (Role.Core.cs).
         /// </summary>
         partial void ImportCore(DData data);
-
-        /// <summary>
-        /// The objects of the cycleb part (Role.Cycleb.cs).
-        /// </summary>
-        partial void ImportCycleb(DData data);
 
         public void Update()
         {

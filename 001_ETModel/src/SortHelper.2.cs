@@ -31,11 +31,14 @@ namespace ETModel
             return found;
         }
 
-        public static void SetSortValueBits(this ref ulong self, int start, int count, long value, bool reverse = false)
+        /// <summary>
+        /// Also gives the new value back.
+        /// </summary>
+        public static ulong SetSortValueBits(this ref ulong self, int start, int count, long value, bool reverse = false)
         {
             if (count <= 0 || start < 0 || start >= 64)
             {
-                return;
+                return self;
             }
             if (count > 64 - start)
             {
@@ -48,6 +51,7 @@ namespace ETModel
                 field = mask - field;
             }
             self = (self & ~(mask << start)) | (field << start);
+            return self;
         }
 
         public static void SetSortValueBits(this ref ulong self, int bit, bool flag)

@@ -11,10 +11,7 @@ namespace ETModel
         /// </summary>
         public static readonly FragmentValue s_StarValue = new FragmentValue("0a", 8);
 
-        public override string DataKey
-        {
-            get { return "zodiac"; }   // guessed
-        }
+        public override string DataKey => RedisConst.KEY_USER_ZODIAC;
 
         public ZodiacInfo(DDomain domain, DData db) : base(domain, db, true, true) { }
 

@@ -6,6 +6,7 @@ namespace ETHotfix
     public enum HornTargetType
     {
         // Guessed from the callers.
+        None = 0,
         Self = 1,
         Dist = 2,
     }
