@@ -44,6 +44,17 @@ namespace ETModel
         }
 
         /// <summary>
+        /// Scales the value under the key by the factor (an attribute bonus: 1.2 raises it by a fifth).
+        /// </summary>
+        public static void PlusValue<K>(this Dictionary<K, Fix64> dictionary, K key, Fix64 factor)
+        {
+            if (dictionary.TryGetValue(key, out Fix64 old))
+            {
+                dictionary[key] = old * factor;
+            }
+        }
+
+        /// <summary>
         /// Appends the value to the list under the key, starting the list on first use.
         /// </summary>
         public static void Add<K, V>(this Dictionary<K, List<V>> dictionary, K key, V value)

@@ -10,6 +10,14 @@ namespace ETModel
         {
         }
 
+        /// <summary>
+        /// A piece made outside a container too (EquipEnsExtension.GenerateEquips): new data, so dirty unless told.
+        /// </summary>
+        public static new EquipEns Create(DContainer container, string index, DData db, bool isDirty = true)
+        {
+            return new EquipEns(container, index, db, isDirty);
+        }
+
         public virtual int Level
         {
             get { return GetInt("lv", 0); }

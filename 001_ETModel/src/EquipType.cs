@@ -18,4 +18,15 @@ namespace ETModel
         Armor = Clothes,
         Jewelry = Shoes,
     }
+
+    public static class EquipTypeHelper
+    {
+        /// <summary>
+        /// Whether the slots share a flag, e.g. a mask of the slots asked for against one item's slot.
+        /// </summary>
+        public static bool Is(this EquipType self, EquipType flags)
+        {
+            return (self & flags) != 0;
+        }
+    }
 }

@@ -5,7 +5,7 @@ namespace ETModel
 {
 	public class HeroEquipEns : EquipEns
 	{
-        public static HeroEquipEns Create(DContainer container, string index, DData db, bool isDirty)
+        public static HeroEquipEns Create(DContainer container, string index, DData db, bool isDirty = true)
         {
             return new HeroEquipEns(container, index, db, isDirty);
         }
@@ -35,7 +35,7 @@ namespace ETModel
 
     public class ResonanceEquipEns : HeroEquipEns
     {
-        public static ResonanceEquipEns Create(DContainer container, string index, DData db, bool isDirty)
+        public static ResonanceEquipEns Create(DContainer container, string index, DData db, bool isDirty = true)
         {
             return new ResonanceEquipEns(container, index, db, isDirty);
         }

@@ -12,6 +12,7 @@ namespace ETModel
         Diamonds = 4,
         Consume = 5,
         Equip = 6,
+        装备 = Equip,
         Furnishing = 7,
         Package = 8,
         Quest = 9,

@@ -1373,7 +1373,7 @@ namespace ETHotfix
         /// <summary>
         /// 相关角色属性
         /// </summary> 
-        public static void AddGlobalAttrRecord(this Player self, GlobalAttrRequire subType, int value, Action callback = null)
+        public static void AddGlobalAttrRecord(this Player self, GlobalAttrRequire subType, int value = 1, Action callback = null)
         {
             self.AddRecord(RecordType.GlobalAttr, (int)subType, value, callback);
             // The record is saved before related state is refreshed, so the refresh sees the new
