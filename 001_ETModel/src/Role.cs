@@ -169,6 +169,7 @@ namespace ETModel
         {
             this.ImportWorld(data);
             this.ImportBattle(data);
+            this.ImportCycleb(data);
             this.AbyssInfo = this.AddDObject(new AbyssInfo(this, data));
             this.CampWarInfo = this.AddDObject(new CampWarInfo(this, data));
             this.CastlePeakInfo = this.AddDObject(new CastlePeakInfo(this, data));
