@@ -235,6 +235,26 @@ namespace ETHotfix
 		#endregion
 
 		/// <summary>
+		/// 周年争夺赛阵营排行的组号：活动ID * 10 + 阵营
+		/// </summary>
+		public static int GetAnniversaryGameRankSubType(this int id, int camp)
+		{
+			return id * 10 + camp;
+		}
+
+		/// <summary>
+		/// 周年争夺赛换轮：本轮积分、阵营与报名的轮次清零，阵营目标奖励的领取记录重新开始
+		/// </summary>
+		public static void ResetRound(this AnniversaryGame self)
+		{
+			self.RoundScore = 0;
+			self.ProgValue = 0;
+			self.Camp = 0;
+			self.JoinStage = 0;
+			Theme.BonusFlag.Reset(self);
+		}
+
+		/// <summary>
 		/// 回归活动是否在回归期内：从回归（StartupTime）到结束（DownTime）之前
 		/// </summary>
 		public static bool IsInStartupState(this ThemeWelcomeBackBase self)
