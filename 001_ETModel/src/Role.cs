@@ -241,9 +241,6 @@ namespace ETModel
         /// The objects of the cyclea part (Role.Cyclea.cs).
         /// </summary>
         partial void ImportCyclea(DData data);
-        /// The objects of the cycleb part (Role.Cycleb.cs).
-        /// </summary>
-        partial void ImportCycleb(DData data);
 
         public void Update()
         {
