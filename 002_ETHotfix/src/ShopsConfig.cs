@@ -3,7 +3,7 @@ using ETModel;
 namespace ETHotfix
 {
 	[Config((int)ETModel.ConfigType.Config)]
-	public class ShopsConfigCategory : ACategory<ShopsConfig>
+	public partial class ShopsConfigCategory : ACategory<ShopsConfig>
 	{
 		public static ShopsConfigCategory Instance;
 
