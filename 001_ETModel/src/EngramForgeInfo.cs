@@ -5,6 +5,11 @@ namespace ETModel
     /// </summary>
     public class EngramForgeInfo : IRoleObject
     {
+        /// <summary>
+        /// Each custom entry's level, by id (the encode key and length are guessed).
+        /// </summary>
+        public static readonly FragmentValue CustomLevelValue = new FragmentValue("0a", 8);
+
         public override string DataKey => RedisConst.KEY_UESER_ENGRAMFORGE_INFO;
 
         public EngramForgeInfo(DDomain domain, DData db) : base(domain, db, true, true) { }

@@ -24,9 +24,13 @@ namespace ETModel
             this.SetBits(holder, index, System.Math.Clamp(value, 0, this.MaxValue));
         }
 
-        public void Add(DDirtyObject holder, int index, int value = 1)
+        /// <summary>
+        /// Gives the count after adding.
+        /// </summary>
+        public int Add(DDirtyObject holder, int index, int value = 1)
         {
             this.Set(holder, index, (int) System.Math.Min(this.Get(holder, index) + (long) value, int.MaxValue));
+            return this.Get(holder, index);
         }
 
         public int Sub(DDirtyObject holder, int index, int value = 1)
@@ -49,6 +53,14 @@ namespace ETModel
         public void Clear(DDirtyObject holder)
         {
             this.RemoveWords(holder);
+        }
+
+        /// <summary>
+        /// Reset's other name: the counters 0 to maxNo back to 0.
+        /// </summary>
+        public void Clear(DDirtyObject holder, int maxNo)
+        {
+            this.Reset(holder, maxNo);
         }
     }
 

@@ -5,6 +5,26 @@ namespace ETModel
     /// </summary>
     public class GloryJourneyInfo : IRoleObject
     {
+        /// <summary>
+        /// The treasures taken, by number (a flag each). The encode keys and lengths here are guessed.
+        /// </summary>
+        public static readonly FragmentValue TreasureValue = new FragmentValue("0a", 1);
+
+        /// <summary>
+        /// Each task's level, by task id.
+        /// </summary>
+        public static readonly FragmentValue TaskValue = new FragmentValue("0b", 8);
+
+        /// <summary>
+        /// The journey's counters, by key.
+        /// </summary>
+        public static readonly FragmentValue RecordValue = new FragmentValue("0c", 16);
+
+        /// <summary>
+        /// The levels passed at the difficulty, by number (a flag each).
+        /// </summary>
+        public static readonly FragmentValue FinishValue = new FragmentValue("0d", 1);
+
         public override string DataKey
         {
             get { return "gloryjourney"; }

@@ -11,5 +11,7 @@ namespace ETModel
         public SecretMapNodeContainer SecretMapNodeContainer => this.Role.SecretMapNodeContainer;
 
         public SecretMapAssignContainer SecretMapAssignContainer => this.Role.SecretMapAssignContainer;
+
+        public GloryJourneyNodeContainer GloryJourneyNodeContainer => this.Role.GloryJourneyNodeContainer;
     }
 }

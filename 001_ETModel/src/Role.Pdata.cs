@@ -17,6 +17,8 @@ namespace ETModel
 
         public SecretMapAssignContainer SecretMapAssignContainer { get; private set; }
 
+        public GloryJourneyNodeContainer GloryJourneyNodeContainer { get; private set; }
+
         partial void ImportPdata(DData data);
 
         partial void ImportPdata(DData data)
@@ -27,6 +29,7 @@ namespace ETModel
             this.SecretMapInfo = this.AddDObject(new SecretMapInfo(this, data));
             this.SecretMapNodeContainer = this.AddDContainer(new SecretMapNodeContainer(this, data));
             this.SecretMapAssignContainer = this.AddDContainer(new SecretMapAssignContainer(this, data));
+            this.GloryJourneyNodeContainer = this.AddDContainer(new GloryJourneyNodeContainer(this, data));
         }
     }
 }

@@ -77,6 +77,11 @@ namespace ETModel
         public DData ChapterData => this.GetChapter(this.Chapter);
 
         /// <summary>
+        /// The progress (up to about 100) of the chapter the role is in.
+        /// </summary>
+        public int FinishValue => this.ChapterData.QueryInt("FinishValue", 0);
+
+        /// <summary>
         /// The map the role is in, in its chapter.
         /// </summary>
         public int Map => this.ChapterData.QueryInt("Map", 0);

@@ -434,7 +434,7 @@ namespace ETHotfix
         /// Sets layer and cool time on a node or its whole group; a negative layer keeps the
         /// current one. Done nodes keep their cool time.
         /// </summary>
-        public static void StartRecord(this SecretMapInfo self, int triggerPos, SecretMapConfig config, int layer, int time) {
+        public static void StartRecord(this SecretMapInfo self, int triggerPos, SecretMapConfig config, int layer, int time = 0) {
             var chapterData = self.ChapterData;
             var mapId = chapterData.QueryInt("Map", 0);
             var group = SecretMapHelper.Instance.GetGroup(self.Chapter, mapId, config.Id);
