@@ -166,6 +166,15 @@ namespace ETModel
         }
 
         /// <summary>
+        /// 遗物保底道具: the relic the week's draw guarantee gives (RelicConfigCategory.BuildGuardItem; key guessed)
+        /// </summary>
+        public int RelicDrawItem
+        {
+            get { return GetInt("rdi"); }
+            set { SetInt("rdi", value); }
+        }
+
+        /// <summary>
         /// 遗物抽取累计领取
         /// </summary>
         public int RelicDrawAccuRec

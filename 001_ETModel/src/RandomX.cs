@@ -87,6 +87,22 @@ namespace ETModel
             return this.random.Next(precision) < prop;
         }
 
+        /// <summary>
+        /// A chance given as a fraction (0.01 is one in a hundred), rolled at the precision.
+        /// </summary>
+        public bool True(float prop, int precision)
+        {
+            return this.random.Next(precision) < prop * precision;
+        }
+
+        /// <summary>
+        /// As True(int, int): prop out of precision.
+        /// </summary>
+        public bool True(Fix64 prop, int precision)
+        {
+            return this.random.Next(precision) < prop;
+        }
+
         public int Select(int min, int max)
         {
             return this.random.Next(min, max + 1);

@@ -15,5 +15,18 @@ namespace ETModel
         {
             return RelicEns.Create(this, index, entityDB, isDirty);
         }
+
+        /// <summary>
+        /// The relic of the class (its index is the class id as text).
+        /// </summary>
+        public T Query<T>(int classId) where T : DEntity
+        {
+            return this.Query<T>(classId.ToString());
+        }
+
+        public bool Contains(int classId)
+        {
+            return this.Contains(classId.ToString());
+        }
     }
 }

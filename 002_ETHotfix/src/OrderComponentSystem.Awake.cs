@@ -11,7 +11,7 @@ namespace ETHotfix
         /// </summary>
         public static void Awake(this OrderComponent self)
         {
-            self.Task = ShareTask.Create(self.LoadOrders);
+            self.Task = ShareTask.Create(self.LoadBatch);
         }
 
         /// <summary>
@@ -19,10 +19,10 @@ namespace ETHotfix
         /// </summary>
         public static void Load(this OrderComponent self)
         {
-            self.Task.Rebind(self.LoadOrders);
+            self.Task.Rebind(self.LoadBatch);
         }
 
-        private static void LoadOrders(this OrderComponent self, List<string> guids)
+        private static void LoadBatch(this OrderComponent self, List<string> guids)
         {
             foreach (string guid in guids)
             {
