@@ -22,7 +22,7 @@ namespace ETModel
 
             public static Owner Create(Role role)
             {
-                Owner owner = new Owner { Guid = role.Guid };
+                Owner owner = new Owner();
                 owner.Refresh(role);
                 return owner;
             }
@@ -33,15 +33,17 @@ namespace ETModel
             }
 
             /// <summary>
-            /// Takes the role's name and level; true when either changed.
+            /// Takes the role's guid, name and level; true when any changed (a hash saved without its
+            /// owner restores an empty one).
             /// </summary>
             public bool Refresh(Role role)
             {
-                if (this.Name == role.Name && this.Level == role.Level)
+                if (this.Guid == role.Guid && this.Name == role.Name && this.Level == role.Level)
                 {
                     return false;
                 }
 
+                this.Guid = role.Guid;
                 this.Name = role.Name;
                 this.Level = role.Level;
                 return true;
