@@ -10,6 +10,14 @@ namespace ETModel
         {
         }
 
+        /// <summary>
+        /// A piece made outside a container too (EquipEnsExtension.GenerateEquips): new data, so dirty unless told.
+        /// </summary>
+        public static new EquipEns Create(DContainer container, string index, DData db, bool isDirty = true)
+        {
+            return new EquipEns(container, index, db, isDirty);
+        }
+
         public virtual int Level
         {
             get { return GetInt("lv", 0); }
@@ -46,6 +54,15 @@ namespace ETModel
         {
             get { return GetInt("ae", 0); }
             set { SetInt("ae", value); }
+        }
+
+        /// <summary>
+        /// Whether the piece has grown on its own (levels, stars, strengthening or awakening), so it is
+        /// kept as its own entry rather than stacked by class id (Role.AddBagEquip).
+        /// </summary>
+        public bool IsUnaided
+        {
+            get { return this.Level > 0 || this.Exp > 0 || this.Star > 0 || this.SLevel > 0 || this.Awake > 0 || this.AwakeExp > 0; }
         }
 
         public virtual bool IsEquip

@@ -168,6 +168,8 @@ namespace ETModel
         protected override void Import(DData data)
         {
             this.ImportWorld(data);
+            this.ImportBattle(data);
+            this.ImportCycleb(data);
             this.AbyssInfo = this.AddDObject(new AbyssInfo(this, data));
             this.CampWarInfo = this.AddDObject(new CampWarInfo(this, data));
             this.CastlePeakInfo = this.AddDObject(new CastlePeakInfo(this, data));
@@ -219,6 +221,9 @@ namespace ETModel
             this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
             this.ImportPlayer(data);
             this.ImportCore(data);
+            this.ImportWdata(data);
+            this.ImportCyclea(data);
+            this.ImportCycleb(data);
             this.ImportPdata(data);
         }
 
@@ -231,6 +236,11 @@ namespace ETModel
         /// The objects of the core part (Role.Core.cs).
         /// </summary>
         partial void ImportCore(DData data);
+
+        /// <summary>
+        /// The objects of the cyclea part (Role.Cyclea.cs).
+        /// </summary>
+        partial void ImportCyclea(DData data);
 
         public void Update()
         {
