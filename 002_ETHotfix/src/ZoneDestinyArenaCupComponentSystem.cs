@@ -323,7 +323,7 @@ namespace ETHotfix
         public static async ETTask<DData> CMD_G2CS_ZONE_DESTINYARENA_CUP_UPDATE_TEAM(this ZoneDestinyArenaCupComponent self, DData args)
         {
             int state = self.Timer?.State ?? self.Data.Profile.State;
-            if (state < ZoneDestinyArenaCupState.SEASON_BEGIN || state >= ZoneDestinyArenaCupState.FINAL_RACE)
+            if (state < ZoneDestinyArenaCupState.Begin || state >= ZoneDestinyArenaCupState.FinalRace)
             {
                 return ResponseUtil.Success;
             }
@@ -479,7 +479,7 @@ namespace ETHotfix
         /// </summary>
         public static void Ready(this ZoneDestinyArenaCupComponent self)
         {
-            if (self.Data.Profile.Version > 0L && self.Data.Profile.State != ZoneDestinyArenaCupState.SEASON_FINISH)
+            if (self.Data.Profile.Version > 0L && self.Data.Profile.State != ZoneDestinyArenaCupState.Finish)
             {
                 self.CreateTimer(self.Data.Profile.Version);
             }
@@ -518,7 +518,7 @@ namespace ETHotfix
         public static void TryCreateByDestinyArena(this ZoneDestinyArenaCupComponent self, long startTime)
         {
             // 防止重复创建：如果已经有Timer且状态不是已结束，则不重新创建
-            if (self.Timer != null && self.Timer.State != ZoneDestinyArenaCupState.SEASON_FINISH)
+            if (self.Timer != null && self.Timer.State != ZoneDestinyArenaCupState.Finish)
             {
                 self.Trace($"已有进行中的Cup，忽略新的创建请求：{DateMgr.Game.GetTimeDesc(startTime, "yyyyMMddHHmmss")}");
                 return;
@@ -539,18 +539,18 @@ namespace ETHotfix
             int state = self.Timer!.State;
             switch (state)
             {
-                case ZoneDestinyArenaCupState.SEASON_BEGIN:
+                case ZoneDestinyArenaCupState.Begin:
                     {
                         await self.OnSeasonBegin(timer);
                         break;
                     }
                 // 开启晋级赛阶段
-                case ZoneDestinyArenaCupState.FINAL_RACE:
+                case ZoneDestinyArenaCupState.FinalRace:
                     {
                         await self.OnFinalRace(timer);
                         break;
                     }
-                case ZoneDestinyArenaCupState.SEASON_FINISH:
+                case ZoneDestinyArenaCupState.Finish:
                     {
                         await self.OnSeasonFinish(timer);
                         break;
