@@ -49,7 +49,7 @@ namespace ETHotfix
 
             // 重置数据
             var initCache = info.InitTeam;
-            ((DObject)info).Clear();
+            info.Clear();
             info.InitTeam = initCache;
 
             Api.LogRecord.Clear("p22", role.Guid);
