@@ -3,7 +3,7 @@ namespace ETModel
     /// <summary>
     /// 城堡训练营: the role's training camp state: the area service and camp it joined, the
     /// training it runs (start time, seat, addition), its snatch attempts of the day and the
-    /// storey and box flags of its two score tracks. The keys are guessed: nothing else reads them.
+    /// storey and box flags of its two score tracks. The field keys are guessed: nothing else reads them.
     /// </summary>
     public class CastleTrainCampInfo : IRoleObject
     {
@@ -13,7 +13,7 @@ namespace ETModel
         private static readonly BitFlagValue32 s_LowBoxFlags = new BitFlagValue32("0a", 1);
         private static readonly BitFlagValue32 s_HightBoxFlags = new BitFlagValue32("0b", 1);
 
-        public override string DataKey => "traincamp";
+        public override string DataKey => RedisConst.KEY_USER_CASTLETRAINCAMP;
 
         /// <summary>
         /// The area service joined this week (0: not joined).

@@ -2,7 +2,7 @@ namespace ETModel
 {
     /// <summary>
     /// 神之陨落: the role's god fall season: the area service and season it joined, its score and
-    /// battle counts, the progress of its battle log, and its claimed daily and rank rewards. The
+    /// battle counts, the progress of its battle log, and its claimed daily and rank rewards. The field
     /// keys are guessed: nothing else reads them.
     /// </summary>
     public class GodFallInfo : IRoleObject
@@ -10,7 +10,7 @@ namespace ETModel
         private static readonly BitFlagValue32 s_DailyRewardFlags = new BitFlagValue32("0a", 1);
         private static readonly BitFlagValue32 s_RankRewardFlags = new BitFlagValue32("0b", 1);
 
-        public override string DataKey => "godfall";
+        public override string DataKey => RedisConst.KEY_USER_GODFALL;
 
         public int Service
         {
