@@ -20,6 +20,18 @@ namespace ETModel
 
         public int Count => this.m_Data.Count;
 
+        /// <summary>
+        /// Removes every field (a season's data is dropped when it ends, a record object's on a new
+        /// day or week).
+        /// </summary>
+        public void Clear()
+        {
+            foreach (string key in new System.Collections.Generic.List<string>(this.m_Data.Keys))
+            {
+                this.TryRemove(key);
+            }
+        }
+
         public override void SetDirty()
         {
             base.SetDirty();

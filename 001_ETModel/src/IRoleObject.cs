@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace ETModel
 {
     /// <summary>
@@ -11,17 +9,6 @@ namespace ETModel
 
         protected IRoleObject(DDomain domain, DData db, bool isDirty, bool fromDomain) : base(domain, db, isDirty, fromDomain)
         {
-        }
-
-        /// <summary>
-        /// Removes every field (a season's data is dropped when it ends).
-        /// </summary>
-        public void Clear()
-        {
-            foreach (string key in new List<string>(this.m_Data.Keys))
-            {
-                this.TryRemove(key);
-            }
         }
     }
 }

@@ -7,6 +7,10 @@ namespace ETModel
 	{
 		private static readonly string[] s_Keys = new string[32];
 
+		// 数量、列表参数的键（推测）
+		public const string Num = "num";
+		public const string List = "list";
+
 		static ParamKey()
 		{
 			for (int i = 0; i < s_Keys.Length; i++)

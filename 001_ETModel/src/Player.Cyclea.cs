@@ -2,6 +2,8 @@ namespace ETModel
 {
     public partial class Player
     {
+        public MonthlyData Monthly => this.Role.Monthly;
+
         public TeamContainer TeamContainer => this.Role.Teams;
 
         public EngineTalentInfo EngineTalentInfo => this.Role.EngineTalentInfo;

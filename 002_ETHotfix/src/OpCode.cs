@@ -11,5 +11,6 @@ namespace ETHotfix
         public const ushort ADMIN_DEL_DIST_ALIAS = MSGID.MSG_PUSH_DIST_ALIAS_DEL;
         public const ushort ADMIN_CLEAR_DIST_ALIAS = MSGID.MSG_PUSH_DIST_ALIAS_CLEAR;
         public const ushort ADMIN_LOAD_DIST_ALIAS = MSGID.MSG_PUSH_DIST_ALIAS_LOAD;
+        public const ushort MailDeleted = MSGID.MSG_PUSH_MAIL_DELETED;
     }
 }
