@@ -159,6 +159,10 @@ namespace ETHotfix
         Introduce = 58,
         AtkDemoBattle = 59,
         _ArenaDef = 60,
+        // The next two numbers are guessed: only the charge buff check names them (the battle won
+        // shares the lost one's buff config).
+        HandOutWin = 61,
+        HandOutLose = 62,
 
         /////////////////非展示,都需要在下面//////////////////
         Test = 900,
