@@ -10,6 +10,8 @@ namespace ETModel
 
         public HeroPoetryInfo HeroPoetryInfo => this.Role.HeroPoetryInfo;
 
+        public PowerChipInfo PowerChip => this.Role.PowerChip;
+
         public int TotalPassLevel => this.Role.TotalPassLevel;
 
         public int TotalCheckLevel => this.Role.TotalCheckLevel;

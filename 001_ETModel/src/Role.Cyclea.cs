@@ -24,6 +24,8 @@ namespace ETModel
 
         public HeroPoetryInfo HeroPoetryInfo { get; private set; }
 
+        public PowerChipInfo PowerChip { get; private set; }
+
         /// <summary>
         /// Counts the main-line levels up to a chapter's level from the chapter table (the Hotfix's
         /// LevelHelper.GetTotalLevelCount, bound by PlayerComponentSystem.Load).
@@ -45,6 +47,7 @@ namespace ETModel
             this.Teams = this.AddDContainer(new TeamContainer(this, data));
             this.EngineTalentInfo = this.AddDObject(new EngineTalentInfo(this, data));
             this.HeroPoetryInfo = this.AddDObject(new HeroPoetryInfo(this, data));
+            this.PowerChip = this.AddDObject(new PowerChipInfo(this, data));
         }
     }
 }
