@@ -2,11 +2,15 @@ namespace ETModel
 {
     public partial class Player
     {
+        public MonthlyData Monthly => this.Role.Monthly;
+
         public TeamContainer TeamContainer => this.Role.Teams;
 
         public EngineTalentInfo EngineTalentInfo => this.Role.EngineTalentInfo;
 
         public HeroPoetryInfo HeroPoetryInfo => this.Role.HeroPoetryInfo;
+
+        public PowerChipInfo PowerChip => this.Role.PowerChip;
 
         public int TotalPassLevel => this.Role.TotalPassLevel;
 
