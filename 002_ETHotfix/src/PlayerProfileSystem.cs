@@ -23,6 +23,15 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// A unit taken back (rolled back) owes the world tree coins its quality gave; the next harvest pays
+        /// them first (CMD_WORLD_TREE_HARVEST).
+        /// </summary>
+        public static void AddWorldTreeUnitArrears(PlayerProfile self, UnitConfig config, int quality)
+        {
+            self.WorldTreeArrears += UnitQualityConfigCategory.Instance.GetWorldTreeCoin(config, quality);
+        }
+
+        /// <summary>
         /// Sets (or clears) the unlock flag of a slot, as PlayerProfile.SetUnlock does for unlock ids.
         /// </summary>
         public static void SetSlotUnlock(Role role, UnitSlotConfig config, bool flag = true)

@@ -5,7 +5,7 @@ using ETModel;
 
 namespace ETHotfix
 {
-	public static class ShopComponentSystem
+	public static partial class ShopComponentSystem
 	{
 		public static void LoadHandler(this ShopComponent self, bool reload)
 		{
