@@ -4,7 +4,7 @@ using ETModel;
 
 namespace ETHotfix
 {
-    [PlayServiceProxy(AppType.AllServer, PlayType.Theme)]
+    [PlayServiceProxy(AppType.AllServer, PlayServiceType.Theme)]
     public class AreaThemeServiceProxy : AreaPlayServiceProxy
     {
         protected AreaThemeService self;

@@ -9,5 +9,10 @@ namespace ETHotfix
         /// 余烬纷争: the camp war's service, as CampWarInfo.GetService and its area ranking name it.
         /// </summary>
         public const int CAMPWAR = 81;
+
+        /// <summary>
+        /// 主题: the theme service, as ThemeServiceProxy (game) registers it and AreaThemeServiceProxy (area) answers it.
+        /// </summary>
+        public const int Theme = 2;
     }
 }

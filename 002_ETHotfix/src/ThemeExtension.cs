@@ -254,6 +254,91 @@ namespace ETHotfix
 			Theme.BonusFlag.Reset(self);
 		}
 
+		#region 魔渊鏖战
+
+		/// <summary>
+		/// 路线（1 到 3）的关卡记录为 等级 * 100 + 已过波数（role_oper 重置路线时写 100：1 级、0 波）；没有记录时同重置后
+		/// </summary>
+		public static (int, int) GetVoidClashNewLevel(this VoidClashBattle self, int index)
+		{
+			int value = index == 1 ? self.NewLevel1 : index == 2 ? self.NewLevel2 : self.NewLevel3;
+			if (value <= 0)
+			{
+				value = 100;
+			}
+			return (value / 100, value % 100);
+		}
+
+		/// <summary>
+		/// 记下路线的关卡等级与已过波数（通关为 5 波）
+		/// </summary>
+		public static void AddVoidClashNewLevel(this VoidClashBattle self, int index, int wave, int level)
+		{
+			int value = level * 100 + wave;
+			switch (index)
+			{
+				case 1:
+					self.NewLevel1 = value;
+					break;
+				case 2:
+					self.NewLevel2 = value;
+					break;
+				case 3:
+					self.NewLevel3 = value;
+					break;
+			}
+		}
+
+		public static int GetVoidClashNewScore(this VoidClashBattle self, int index)
+		{
+			return index == 1 ? self.NewScore1 : index == 2 ? self.NewScore2 : self.NewScore3;
+		}
+
+		/// <summary>
+		/// 路线积分只记最高值，返回是否改动
+		/// </summary>
+		public static bool SetVoidClashNewScore(this VoidClashBattle self, int index, int score)
+		{
+			if (score <= self.GetVoidClashNewScore(index))
+			{
+				return false;
+			}
+
+			switch (index)
+			{
+				case 1:
+					self.NewScore1 = score;
+					return true;
+				case 2:
+					self.NewScore2 = score;
+					return true;
+				case 3:
+					self.NewScore3 = score;
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// 排行积分：三条路线积分之和与重置前记下的最高和（MaxScore）中较大的
+		/// </summary>
+		public static int GetVoidClashMaxScore(this VoidClashBattle self)
+		{
+			int total = self.NewScore1 + self.NewScore2 + self.NewScore3;
+			return total > self.MaxScore ? total : self.MaxScore;
+		}
+
+		/// <summary>
+		/// 第 bossIndex（1 起）个BOSS的士气
+		/// </summary>
+		public static int GetVoidClashAutoLevel(this VoidClashBattle self, int bossIndex)
+		{
+			var list = self.AutoLevel;
+			return list != null && bossIndex >= 1 && bossIndex <= list.Count ? list[bossIndex - 1] : 0;
+		}
+
+		#endregion
+
 		/// <summary>
 		/// 回归活动是否在回归期内：从回归（StartupTime）到结束（DownTime）之前
 		/// </summary>
