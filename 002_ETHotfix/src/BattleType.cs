@@ -166,8 +166,8 @@ namespace ETHotfix
         BeAided = 64,
         // The next two numbers are guessed: only the charge buff check names them (the battle won
         // shares the lost one's buff config).
-        HandOutWin = 61,
-        HandOutLose = 62,
+        HandOutWin = 65,
+        HandOutLose = 66,
 
         /////////////////非展示,都需要在下面//////////////////
         Test = 900,
