@@ -166,6 +166,15 @@ namespace ETModel
         }
 
         /// <summary>
+        /// 遗物保底道具: the relic the week's draw guarantee gives (RelicConfigCategory.BuildGuardItem; key guessed)
+        /// </summary>
+        public int RelicDrawItem
+        {
+            get { return GetInt("rdi"); }
+            set { SetInt("rdi", value); }
+        }
+
+        /// <summary>
         /// 遗物抽取累计领取
         /// </summary>
         public int RelicDrawAccuRec
@@ -482,6 +491,17 @@ namespace ETModel
         public bool IsUnlock(int id) => UnlockFlagValue.Check(this, id);
 
         public void SetUnlock(int id, bool flag = true) => UnlockFlagValue.Set(this, id, flag);
+
+        /// <summary>
+        /// Sets the unlock flags 0 to max.
+        /// </summary>
+        public void SetAllUnlock(int max)
+        {
+            for (int id = 0; id <= max; id++)
+            {
+                UnlockFlagValue.Set(this, id, true);
+            }
+        }
 
         public bool IsSlotUnlock(int slot) => SlotFlagValue.Check(this, slot);
 

@@ -26,6 +26,11 @@ namespace ETModel
             this.Rewards.Add(classId, RewardInfo.Create(classId, num, magicType));
         }
 
+        public void Add(ItemType type, long num, int magicType = 0)
+        {
+            this.Add((int)type, num, magicType);
+        }
+
         public void Add(long iid, int classId, long num, int magicType = 0)
         {
             this.Add(RewardInfo.Create(iid, classId, num, magicType));
@@ -69,6 +74,16 @@ namespace ETModel
         /// </summary>
         public DData Export(bool clear = true)
         {
+            DData data = new DData();
+            this.Export(data, clear);
+            return data;
+        }
+
+        /// <summary>
+        /// As Export, into the given bag.
+        /// </summary>
+        public void Export(DData output, bool clear = true)
+        {
             List<DData> list = new List<DData>(this.Count);
             foreach (RewardInfo info in this.Rewards.Values)
             {
@@ -85,7 +100,15 @@ namespace ETModel
                 this.Clear();
             }
 
-            return new DData("list", list.ToArray());
+            output.Set("list", list.ToArray());
+        }
+
+        /// <summary>
+        /// Done with: its rewards are dropped.
+        /// </summary>
+        public void Dispose()
+        {
+            this.Clear();
         }
     }
 }

@@ -220,6 +220,10 @@ namespace ETModel
             this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
             this.ImportPlayer(data);
             this.ImportCore(data);
+            this.ImportWdata(data);
+            this.ImportCyclea(data);
+            this.ImportCycleb(data);
+            this.ImportPdata(data);
         }
 
         /// <summary>
@@ -231,6 +235,11 @@ namespace ETModel
         /// The objects of the core part (Role.Core.cs).
         /// </summary>
         partial void ImportCore(DData data);
+
+        /// <summary>
+        /// The objects of the cyclea part (Role.Cyclea.cs).
+        /// </summary>
+        partial void ImportCyclea(DData data);
 
         public void Update()
         {
