@@ -7,7 +7,7 @@ namespace ETHotfix
 	/// 战区主题活动处理者：按配置调度活动时间（同 AAreaThemeHandler）。
 	/// 拥有数据的继承 AZoneThemeDomainHandler，使用主题模块的继承 AZoneThemeModuleHandler
 	/// </summary>
-	public abstract class AZoneThemeHandler : IZoneThemeHandler
+	public abstract partial class AZoneThemeHandler : IZoneThemeHandler
 	{
 		// **************************************************************** //
 

@@ -120,5 +120,13 @@ namespace ETHotfix
 		public virtual int[] CostNums { get; protected set; }
 		public virtual int[] Custom { get; protected set; }
 		public virtual bool Effect { get; protected set; }
+
+		/// <summary>
+		/// 既不是商店商品也没有价格（同 ActivityConfig.IsFree）
+		/// </summary>
+		public bool IsFree()
+		{
+			return string.IsNullOrEmpty(Product) && Price <= 0;
+		}
 	}
 }

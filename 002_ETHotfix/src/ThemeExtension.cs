@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using ETModel;
 
@@ -105,6 +106,62 @@ namespace ETHotfix
 			{
 				self.ProgFragValue.Add(self, no, num);
 			}
+		}
+
+		/// <summary>
+		/// 退回进度（同 ActivityExtension.SubProgress）：no 为 0 时退 ProgValue，不低于 0
+		/// </summary>
+		public static void SubProgress(this Theme self, int no, int num = 1)
+		{
+			if (no == 0)
+			{
+				self.ProgValue = Math.Max(0, self.ProgValue - num);
+			}
+			else
+			{
+				self.ProgFragValue.Sub(self, no, num);
+			}
+		}
+
+		/// <summary>
+		/// 可购买升级（开启）的主题（同 ActivityExtension.CanUpgrade）
+		/// </summary>
+		public static bool CanUpgrade(this Theme self)
+		{
+			return ThemesConfigCategory.Instance.CanUpgrade(self.ID);
+		}
+
+		/// <summary>
+		/// 只卖一次的商品以领取标记记已售（同活动的 IShopSaleOnce）
+		/// </summary>
+		public static bool IsSellOnce(this Theme self)
+		{
+			return self is IShopSaleOnce;
+		}
+
+		/// <summary>
+		/// 商品限购数（同 ActivityExtension.GetShopLimit：档位的条件）
+		/// </summary>
+		public static int GetShopLimit(this Theme self, int no)
+		{
+			return self.GetConfig(no).Cond;
+		}
+
+		/// <summary>
+		/// 1 到 max 中已领取的档位数
+		/// </summary>
+		public static int TotalBonused(this Theme self, int max)
+		{
+			return Theme.BonusFlag.TotalTrue(self, max);
+		}
+
+		/// <summary>
+		/// 全部档位都已领取（同 ActivityExtension.IsAllBonused）
+		/// </summary>
+		public static bool IsAllBonused(this Theme self)
+		{
+			int max = self.GetMaxNo();
+			return Theme.BonusFlag.TotalTrue(self, max) >= max;
 		}
 
 		public static void AddProgressValue(this Theme self, int value)

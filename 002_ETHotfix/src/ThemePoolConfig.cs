@@ -26,6 +26,8 @@ namespace ETHotfix
 		protected string m_Desc;
 		protected string m_Entity;
 		protected string m_Handler;
+		protected string m_AreaHandler;
+		protected string m_ZoneHandler;
 		protected string m_Config;
 		protected string m_Config2;
 		protected string m_Config3;
@@ -42,6 +44,11 @@ namespace ETHotfix
 		public string Desc { get { Initialize(); return m_Desc; } protected set => m_Desc = value; }
 		public string Entity { get { Initialize(); return m_Entity; } protected set => m_Entity = value; }
 		public string Handler { get { Initialize(); return m_Handler; } protected set => m_Handler = value; }
+		/// <summary>
+		/// 区域服、战区服的处理者类名（同 Handler；没有时该服不处理这个主题）
+		/// </summary>
+		public string AreaHandler { get { Initialize(); return m_AreaHandler; } protected set => m_AreaHandler = value; }
+		public string ZoneHandler { get { Initialize(); return m_ZoneHandler; } protected set => m_ZoneHandler = value; }
 		public string Config { get { Initialize(); return m_Config; } protected set => m_Config = value; }
 		public string Config2 { get { Initialize(); return m_Config2; } protected set => m_Config2 = value; }
 		public string Config3 { get { Initialize(); return m_Config3; } protected set => m_Config3 = value; }
@@ -61,6 +68,8 @@ namespace ETHotfix
 			Desc = QueryString("Desc");
 			Entity = QueryString("Entity");
 			Handler = QueryString("Handler");
+			AreaHandler = QueryString("AreaHandler");
+			ZoneHandler = QueryString("ZoneHandler");
 			Config = QueryString("Config");
 			Config2 = QueryString("Config2");
 			Config3 = QueryString("Config3");
