@@ -54,5 +54,14 @@ namespace ETHotfix
                 m_Configs.TryGetValue(attr, out result);
             return result;
         }
+
+        /// <summary>
+        /// Whether an attribute is a percentage (a known key that is not an IsValue one).
+        /// </summary>
+        public bool GetIsPercent(string attr)
+        {
+            AttrConfig config = GetConfig(attr);
+            return config != null && !config.IsValue;
+        }
     }
 }

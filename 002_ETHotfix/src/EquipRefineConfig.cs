@@ -3,9 +3,9 @@ using ETModel;
 namespace ETHotfix
 {
 	/// <summary>
-	/// One equipment refine row.
+	/// One equipment refine row: its cap and costs, and the attributes the refine level gives (Attr1/AttrValue1…, as EquipHelper adds them).
 	/// </summary>
-	public class EquipRefineConfig : IConfig
+	public class EquipRefineConfig : MultiAttrConfigBase
 	{
 		protected int m_MaxLevel;
 		protected int m_Item1;
