@@ -159,6 +159,15 @@ namespace ETHotfix
         Introduce = 58,
         AtkDemoBattle = 59,
         _ArenaDef = 60,
+        // The unit components' Main, Preview, BossRush and BeAided: numbers guessed.
+        Main = 61,
+        Preview = 62,
+        BossRush = 63,
+        BeAided = 64,
+        // The next two numbers are guessed: only the charge buff check names them (the battle won
+        // shares the lost one's buff config).
+        HandOutWin = 65,
+        HandOutLose = 66,
 
         /////////////////非展示,都需要在下面//////////////////
         Test = 900,
