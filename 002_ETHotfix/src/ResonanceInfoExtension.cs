@@ -768,7 +768,7 @@ namespace ETHotfix
 
         public static bool IsSlotInRange(int slot, int slotCount) => slot >= 0 && slot < slotCount;
 
-        public static bool ContainsUnitSlotValue(DData slotData, long iid, int slotCount)
+        public static bool ContainsUnitSlotValue(this DData slotData, long iid, int slotCount)
         {
             if (slotData == null || iid <= 0) return false;
             var iidStr = iid.UID();
@@ -779,7 +779,7 @@ namespace ETHotfix
             return false;
         }
 
-        public static bool ContainsHolySlotValue(DData slotData, int itemId, int slotCount)
+        public static bool ContainsHolySlotValue(this DData slotData, int itemId, int slotCount)
         {
             if (slotData == null || itemId <= 0) return false;
             for (int i = 0; i < slotCount; i++)
