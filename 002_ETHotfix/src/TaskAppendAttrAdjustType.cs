@@ -7,6 +7,6 @@ namespace ETHotfix
 	public enum TaskAppendAttrAdjustType
 	{
 		// The castle (fort) level: the condition EContinueType.Level passes with the same value.
-		FortLevel = EContinueType.Level,
+		FortLevel = (int)EContinueType.Level,
 	}
 }
