@@ -103,5 +103,111 @@ namespace ETModel
         {
             SetLong("fcd_" + key, deadLine);
         }
+
+        // The keys below are guessed.
+
+        /// <summary>
+        /// Bought month (1) or season (2) cards that are still running, by card type.
+        /// </summary>
+        private static readonly BitFlagValue s_VipBuyFlags = new BitFlagValue("0a", 1);
+
+        /// <summary>
+        /// 首充次数: how many times each charge product was bought since the first charge version.
+        /// </summary>
+        private static readonly FragmentValue s_FirstChargedTimes = new FragmentValue("0b", 8);
+
+        public bool IsVipBuy(int type)
+        {
+            return s_VipBuyFlags.Check(this, type);
+        }
+
+        public void SetVipBuy(int type, bool isBuy)
+        {
+            s_VipBuyFlags.Set(this, type, isBuy);
+        }
+
+        public int GetFirstChargedTimesNew(int id)
+        {
+            return s_FirstChargedTimes.Get(this, id);
+        }
+
+        public void SetFirstChargedTimesNew(int id, int times)
+        {
+            s_FirstChargedTimes.Set(this, id, times);
+        }
+
+        public void ResetFirstChargedNew()
+        {
+            s_FirstChargedTimes.Clear(this);
+        }
+
+        /// <summary>
+        /// The first charge version (a time) the role's first charge counts were last reset at.
+        /// </summary>
+        public int FirstChargeVersion
+        {
+            get { return GetInt("fcv"); }
+            set { SetInt("fcv", value); }
+        }
+
+        /// <summary>
+        /// Days in a row without a charge (ChargeData.PreUpdateDaily).
+        /// </summary>
+        public int NoChargeDays
+        {
+            get { return GetInt("ncd"); }
+            set { SetInt("ncd", value); }
+        }
+
+        /// <summary>
+        /// 礼包积分: what the gift pack push level reads (GiftPacksLevelConfigCategory).
+        /// </summary>
+        public int GiftScore
+        {
+            get { return GetInt("gs"); }
+            set { SetInt("gs", value); }
+        }
+
+        public int GiftPopup
+        {
+            get { return GetInt("gp"); }
+            set { SetInt("gp", value); }
+        }
+
+        public int MonthCardBuyTimes
+        {
+            get { return GetInt("mcb"); }
+            set { SetInt("mcb", value); }
+        }
+
+        public int SeasonCardBuyTimes
+        {
+            get { return GetInt("scb"); }
+            set { SetInt("scb", value); }
+        }
+
+        /// <summary>
+        /// How many charges the role made.
+        /// </summary>
+        public int TotalTimes
+        {
+            get { return GetInt("tt"); }
+            set { SetInt("tt", value); }
+        }
+
+        public long LastChargeTime
+        {
+            get { return GetLong("lct"); }
+            set { SetLong("lct", value); }
+        }
+
+        /// <summary>
+        /// The vouchers of fake (test) payments.
+        /// </summary>
+        public long FakeCharged
+        {
+            get { return GetLong("fake"); }
+            set { SetLong("fake", value); }
+        }
     }
 }

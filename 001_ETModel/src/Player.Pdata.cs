@@ -13,5 +13,7 @@ namespace ETModel
         public SecretMapAssignContainer SecretMapAssignContainer => this.Role.SecretMapAssignContainer;
 
         public GloryJourneyNodeContainer GloryJourneyNodeContainer => this.Role.GloryJourneyNodeContainer;
+
+        public MazeNodeContainer MazeNodeContainer => this.Role.MazeNodeContainer;
     }
 }

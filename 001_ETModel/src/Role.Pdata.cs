@@ -19,6 +19,8 @@ namespace ETModel
 
         public GloryJourneyNodeContainer GloryJourneyNodeContainer { get; private set; }
 
+        public MazeNodeContainer MazeNodeContainer { get; private set; }
+
         partial void ImportPdata(DData data);
 
         partial void ImportPdata(DData data)
@@ -30,6 +32,7 @@ namespace ETModel
             this.SecretMapNodeContainer = this.AddDContainer(new SecretMapNodeContainer(this, data));
             this.SecretMapAssignContainer = this.AddDContainer(new SecretMapAssignContainer(this, data));
             this.GloryJourneyNodeContainer = this.AddDContainer(new GloryJourneyNodeContainer(this, data));
+            this.MazeNodeContainer = this.AddDContainer(new MazeNodeContainer(this, data));
         }
     }
 }
