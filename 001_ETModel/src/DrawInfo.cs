@@ -3,7 +3,7 @@ namespace ETModel
     /// <summary>
     /// 抽卡记录: the role's draw records (counts and guarantees of its draws).
     /// </summary>
-    public class DrawInfo : IRoleObject
+    public partial class DrawInfo : IRoleObject
     {
         public override string DataKey
         {

@@ -25,16 +25,16 @@ namespace ETHotfix
         /// </summary>
         protected class CommandAttribute : RoleCommandAttribute
         {
-            public CommandAttribute(ushort msgId) : base(GameConst.CastleTrainCamp, msgId) { }
+            public CommandAttribute(ushort msgId) : base(MSGID.CMD_AREA_TRAIN_SERVICE, msgId) { }
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_JOIN)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_JOIN)]
         public async ETTask<DData> CMD_AREA_TRAIN_JOIN(Role role, DData args)
         {
             CastleTrainCampInfo train = role.CastleTrainCampInfo;
             if (train.Service == 0)
             {
-                DData response = await SendArea(GameConst.SCMD_AREA_TRAIN_JOIN, new DData("me", role.ActorId));
+                DData response = await SendArea(IMSGID.G2AS_AREA_TRAIN_JOIN, new DData("me", role.ActorId));
                 if (!ErrType.IsSuccess(response)) { return response; }
 
                 int camp = response.QueryInt(GameConst.Camp);
@@ -46,7 +46,7 @@ namespace ETHotfix
             return ResponseUtil.Success;
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_VIEW_ROOM)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_VIEW_ROOM)]
         public async ETTask<DData> CMD_AREA_TRAIN_VIEW_ROOM(Role role, DData args)
         {
             if (!role.CastleTrainCampInfo.IsJoin)
@@ -55,7 +55,7 @@ namespace ETHotfix
                 if (!ErrType.IsSuccess(res)) { return res; }
             }
             args.Set("me", role.ActorId);
-            return await SendArea(GameConst.SCMD_AREA_TRAIN_VIEW_ROOM, args);
+            return await SendArea(IMSGID.G2AS_AREA_TRAIN_VIEW_ROOM, args);
         }
 
         /// <summary>
@@ -68,13 +68,13 @@ namespace ETHotfix
             int score = args.QueryInt("score");
             if (score > 0) // 积分
             {
-                role.GiveBonus(GameConst.CastleTrainCampScore, score, RoleBonusLogConsts.CastleTrainCamp, s);
+                role.GiveBonus(CommonConfig.CastleTrainCampScore, score, RoleBonusLogConsts.CastleTrainCamp, s);
                 role.AddTaskRecord(GameConst.AddTrainCampIntegral, score);
             }
             int item = args.QueryInt("item");
             if (item > 0) // 材料
             {
-                role.GiveBonus(GameConst.CastleTrainCampItem, item, RoleBonusLogConsts.CastleTrainCamp, s);
+                role.GiveBonus(CommonConfig.CastleTrainCampItem, item, RoleBonusLogConsts.CastleTrainCamp, s);
                 role.AddTaskRecord(GameConst.CostTrainCampMaterials_H, item);
             }
         }
@@ -92,13 +92,13 @@ namespace ETHotfix
             train.IsVip = data.QueryBoolean("isVip");
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_START_SENIOR)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_START_SENIOR)]
         public async ETTask<DData> CMD_AREA_TRAIN_START_SENIOR(Role role, DData args)
         {
             CastleTrainCampInfo train = role.CastleTrainCampInfo;
             if (!train.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
 
             // Room must lie in 1..AreaTrainMaxRoom; 0, negative or larger values are rejected
@@ -106,14 +106,14 @@ namespace ETHotfix
             int room = args.QueryInt("room");
             if (room <= 0 || room > CommonConfig.AreaTrainMaxRoom)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoRoom);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoRoom);
             }
 
             var no = args.QueryInt("no");
             var rvo = CastleTrainCampHarvestConfigCategory.Instance.Get(no);
             if (rvo == null)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoConfig);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoConfig);
             }
 
             args.Set("me", role.ActorId);
@@ -129,7 +129,7 @@ namespace ETHotfix
                 args.Set("lossless", true);
             }
 
-            var response = await SendArea(GameConst.SCMD_AREA_TRAIN_START_SENIOR, args);
+            var response = await SendArea(IMSGID.G2AS_AREA_TRAIN_START_SENIOR, args);
             if (!ErrType.IsSuccess(response)) { return response; }
 
             // Rewards from the replaced training are granted before the new training state
@@ -148,13 +148,13 @@ namespace ETHotfix
             return response;
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_START_NORMAL)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_START_NORMAL)]
         public async ETTask<DData> CMD_AREA_TRAIN_START_NORMAL(Role role, DData args)
         {
             var train = role.CastleTrainCampInfo;
             if (!train.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
 
             args.Set("me", role.ActorId);
@@ -167,7 +167,7 @@ namespace ETHotfix
                 args.Set("lossless", true);
             }
 
-            var response = await SendArea(GameConst.SCMD_AREA_TRAIN_START_NORMAL, args);
+            var response = await SendArea(IMSGID.G2AS_AREA_TRAIN_START_NORMAL, args);
             if (!ErrType.IsSuccess(response)) { return response; }
 
             TryBonusTrain(role, response);
@@ -179,13 +179,13 @@ namespace ETHotfix
             return ResponseUtil.Success;
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_STOP)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_STOP)]
         public async ETTask<DData> CMD_AREA_TRAIN_STOP(Role role, DData args)
         {
             var train = role.CastleTrainCampInfo;
             if (!train.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
 
             var lossless = false;
@@ -198,7 +198,7 @@ namespace ETHotfix
             }
 
             var args1 = new DData("me", role.ActorId, "lossless", lossless);
-            var response = await SendArea(GameConst.SCMD_AREA_TRAIN_STOP, args1);
+            var response = await SendArea(IMSGID.G2AS_AREA_TRAIN_STOP, args1);
             if (!ErrType.IsSuccess(response)) { return response; }
 
             // Local training state is cleared only after the area confirms the stop, and then the
@@ -209,48 +209,48 @@ namespace ETHotfix
             return ResponseUtil.Success;
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_VIEW_PLAYER)]
+        [CommandAttribute(MSGID.CMD_AREA_VIEW_PLAYER)]
         public async ETTask<DData> CMD_AREA_VIEW_PLAYER(Role role, DData args)
         {
             var train = role.CastleTrainCampInfo;
             if (!train.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
 
             var room = args.QueryInt("room");
             if (room <= 0 || room > CommonConfig.AreaTrainMaxRoom)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoRoom);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoRoom);
             }
             var no = args.QueryInt("no");
             var rvo = CastleTrainCampHarvestConfigCategory.Instance.Get(no);
             if (rvo == null)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoConfig);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoConfig);
             }
             args.Set("me", role.ActorId);
-            return await SendArea(GameConst.SCMD_AREA_VIEW_PLAYER, args);
+            return await SendArea(IMSGID.G2AS_AREA_TRAIN_VIEW_PLAYER, args);
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_LOAD_OPPONENT)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_LOAD_OPPONENT)]
         public async ETTask<DData> CMD_AREA_TRAIN_LOAD_OPPONENT(Role role, DData args)
         {
             var train = role.CastleTrainCampInfo;
             if (!train.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
             // The attempt limit is checked here and again at battle start, because SnatchTimes
             // only grows after a battle completes.
             var snatchUpperLimit = train.GetMaxSnatchTimes();
             if (train.SnatchTimes >= snatchUpperLimit)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.Battle_No_Times);
+                return ResponseUtil.CommonError(ErrType.Battle_No_Times);
             }
 
             args.Set("me", role.ActorId);
-            var response = await SendArea(GameConst.SCMD_AREA_TRAIN_LOAD_OPPONENT, args);
+            var response = await SendArea(IMSGID.G2AS_AREA_TRAIN_LOAD_OPPONENT, args);
             if (!ErrType.IsSuccess(response)) { return response; }
 
             // The opponent team is fetched by the client-supplied target, not by anything the area
@@ -258,7 +258,7 @@ namespace ETHotfix
             var tresponse = await GetTeamAsync(args.QueryLong("target"), TeamType.CastleTrainCamp);
             if (!ErrType.IsSuccess(tresponse))
             {
-                return ResponseUtil.CommonError(LocalizeConsts.Battle_Load_Enemy_Fail);
+                return ResponseUtil.CommonError(ErrType.Battle_Load_Enemy_Fail);
             }
 
             // The sign flag is stored with the cached enemy team so battle start can read it back
@@ -275,26 +275,26 @@ namespace ETHotfix
             return result;
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_START_BATTLE)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_START_BATTLE)]
         public async ETTask<DData> CMD_AREA_TRAIN_START_BATTLE(Role role, DData args)
         {
             var train = role.CastleTrainCampInfo;
             if (!train.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
 
             var snatchUpperLimit = train.GetMaxSnatchTimes();
             if (train.SnatchTimes >= snatchUpperLimit)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.Battle_No_Times);
+                return ResponseUtil.CommonError(ErrType.Battle_No_Times);
             }
 
             var battleType = BattleType.CastleTrainCamp;
             var enemyTeam = role.Player.GetBattleEnemy(BattleType.CastleTrainCamp);
             if (enemyTeam == null)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.Battle_Data_Expired);
+                return ResponseUtil.CommonError(ErrType.Battle_Data_Expired);
             }
             long ractorId = enemyTeam.QueryLong(DataKey.ActorId);
             long rpower = enemyTeam.QueryData(DataKey.team).QueryLong(DataKey.Power);
@@ -317,7 +317,7 @@ namespace ETHotfix
 
             // The area is told about the battle before it is simulated and returns the battle id
             // and defender buff level used below.
-            var response = await SendArea(GameConst.SCMD_AREA_TRAIN_START_BATTLE, request);
+            var response = await SendArea(IMSGID.G2AS_AREA_TRAIN_START_BATTLE, request);
             if (!ErrType.IsSuccess(response)) { return response; }
 
             long battleId = response.QueryLong("id");
@@ -336,7 +336,7 @@ namespace ETHotfix
             {
                 // On simulation failure the area is notified with the battle id so it can release
                 // what it reserved at battle start.
-                this.PostArea(GameConst.SCMD_AREA_TRAIN_START_BATTLE_FAILED, new DData("id", battleId));
+                this.PostArea(IMSGID.G2AS_AREA_TRAIN_REMOVE_BATTLE, new DData("id", battleId));
                 return bResponse;
             }
 
@@ -354,7 +354,7 @@ namespace ETHotfix
             request.Set("lframe", role.Figure.Frame);
             request.Set("ricon", enemyTeam.QueryInt("Icon"));
             request.Set("rframe", enemyTeam.QueryInt("Frame"));
-            response = await SendArea(GameConst.SCMD_AREA_TRAIN_END_BATTLE, request);
+            response = await SendArea(IMSGID.G2AS_AREA_TRAIN_BATTLE_OVER, request);
             if (!ErrType.IsSuccess(response)) { return response; }
 
             // An attempt is counted only after the area accepts the result, and it is counted for
@@ -384,47 +384,47 @@ namespace ETHotfix
             return result;
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_VIEW_CAMPS)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_VIEW_CAMPS)]
         public async ETTask<DData> CMD_AREA_TRAIN_VIEW_CAMPS(Role role, DData args)
         {
             if (!role.CastleTrainCampInfo.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
-            return await SendArea(GameConst.SCMD_AREA_TRAIN_VIEW_CAMPS, args);
+            return await SendArea(IMSGID.G2AS_AREA_TRAIN_VIEW_CAMPS, args);
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_TRANSFER_CAMP)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_TRANSFER_CAMP)]
         public async ETTask<DData> CMD_AREA_TRAIN_TRANSFER_CAMP(Role role, DData args)
         {
             var train = role.CastleTrainCampInfo;
             if (!train.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
 
             int camp = args.QueryInt(GameConst.Camp);
             // The target camp must be positive and differ from the current camp.
             if (camp <= 0 || camp == train.Camp)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
 
             int times = train.CampTransferTimes;
             if (times >= train.GetMaxChangeCampNum())
             {
-                return ResponseUtil.CommonError(LocallizeTextKeys.Tips_AreaTrain_1);
+                return ResponseUtil.CommonError(ErrType.Tips_AreaTrain_1);
             }
 
             // Diamonds are only checked here and are deducted after the area accepts, so a failed
             // transfer costs nothing.
             if (!role.CheckDiamond(CommonConfig.CastleTrainCampLocusDiamond))
             {
-                return ResponseUtil.CommonError(LocalizeConsts.NotEnough_Diamond);
+                return ResponseUtil.CommonError(ErrType.NotEnough_Diamond);
             }
 
             args.Set("me", role.ActorId);
-            var response = await SendArea(GameConst.SCMD_AREA_TRAIN_TRANSFER_CAMP, args);
+            var response = await SendArea(IMSGID.G2AS_AREA_TRAIN_TRANSFER_CAMP, args);
             if (!ErrType.IsSuccess(response)) { return response; }
 
             role.UseDiamond(CommonConfig.CastleTrainCampLocusDiamond, RoleBonusLogConsts.CastleTrainCamp);
@@ -439,67 +439,67 @@ namespace ETHotfix
             return ResponseUtil.Success;
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_FIND_EMPTY)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_FIND_EMPTY)]
         public async ETTask<DData> CMD_AREA_TRAIN_FIND_EMPTY(Role role, DData args)
         {
             if (!role.CastleTrainCampInfo.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
-            return await SendArea(GameConst.SCMD_AREA_TRAIN_FIND_EMPTY, new DData("me", role.ActorId));
+            return await SendArea(IMSGID.G2AS_AREA_TRAIN_FIND_EMPTY, new DData("me", role.ActorId));
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_FIND_ENEMY)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_FIND_ENEMY)]
         public async ETTask<DData> CMD_AREA_TRAIN_FIND_ENEMY(Role role, DData args)
         {
             if (!role.CastleTrainCampInfo.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
-            return await SendArea(GameConst.SCMD_AREA_TRAIN_FIND_ENEMY, new DData("me", role.ActorId));
+            return await SendArea(IMSGID.G2AS_AREA_TRAIN_FIND_ENEMY, new DData("me", role.ActorId));
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_FIND_SNATCH)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_FIND_SNATCH)]
         public async ETTask<DData> CMD_AREA_TRAIN_FIND_SNATCH(Role role, DData args)
         {
             if (!role.CastleTrainCampInfo.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
             DData request = new DData(2);
             request.Set("me", role.ActorId);
             request.Set("power", role.Figure.PvpPower);
-            return await SendArea(GameConst.SCMD_AREA_TRAIN_FIND_SNATCH, request);
+            return await SendArea(IMSGID.G2AS_AREA_TRAIN_FIND_SNATCH, request);
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_BUY_BATTLE_TIMES)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_BUY_BATTLE_TIMES)]
         public async ETTask<DData> CMD_AREA_TRAIN_BUY_BATTLE_TIMES(Role role, DData args)
         {
             var train = role.CastleTrainCampInfo;
             if (!train.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
             var battleNum = train.GetBuyBattleNum();
             // ExtraSnatchTimes counts purchases and is capped by GetBuyBattleNum; each purchase
             // adds one extra attempt.
             if (train.ExtraSnatchTimes >= battleNum)
             {
-                return ResponseUtil.CommonError(LocallizeTextKeys.Tips_AreaTrain_4);
+                return ResponseUtil.CommonError(ErrType.Tips_AreaTrain_4);
             }
             // The price comes from GetBuyBattleDiamond, which may depend on how many attempts were
             // bought already.
             var purchaseCost = train.GetBuyBattleDiamond();
             if (!role.CheckDiamond(purchaseCost))
             {
-                return ResponseUtil.CommonError(LocalizeConsts.NotEnough_Diamond);
+                return ResponseUtil.CommonError(ErrType.NotEnough_Diamond);
             }
             role.UseDiamond(purchaseCost, RoleBonusLogConsts.CastleTrainCamp);
             train.ExtraSnatchTimes++;
             return ResponseUtil.Success;
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_DRAW_LOW)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_DRAW_LOW)]
         public async ETTask<DData> CMD_AREA_TRAIN_DRAW_LOW(Role role, DData args)
         {
             var num = args.QueryInt("num");
@@ -514,7 +514,7 @@ namespace ETHotfix
                         var cost = num * CatalogConsts.CastleTrainCampLow;
                         if (role.GetItemNum(CommonConfig.CastleTrainCampScore) < cost)
                         {
-                            return ResponseUtil.CommonError(LocalizeConsts.NotEnough_Material);
+                            return ResponseUtil.CommonError(ErrType.NotEnough_Material);
                         }
                         role.CostItem(CommonConfig.CastleTrainCampScore, cost, RoleBonusLogConsts.CastleTrainCamp, true);
                         // LowScore gains one per draw and feeds the low score-tier boxes.
@@ -568,17 +568,17 @@ namespace ETHotfix
                                 //发送喇叭，写入日志
                                 string name = "[" + App.Name + "]" + role.Name; //为了显示服务器
                                 Api.Horn.SendArea(HornType.CastleTrainCampDrawLow, name, config.Id, bonus.ClassId, bonus.Amount);
-                                Api.LogRecord.SendServer(DataLogIds.CastleTrainCamp_7, config.Id, name, bonus.ClassId, bonus.Amount);
+                                Api.LogRecord.SendServer("p14", config.Id, name, bonus.ClassId, bonus.Amount);
                             }
                         }
 
                         return new DData(DataKey.result, result);
                     }
             }
-            return ResponseUtil.CommonError(LocalizeConsts.InvalidArgument);
+            return ResponseUtil.CommonError(ErrType.InvalidArgument);
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_DRAW_HIGH)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_DRAW_HIGH)]
         public async ETTask<DData> CMD_AREA_TRAIN_DRAW_HIGH(Role role, DData args)
         {
             var num = args.QueryInt("num");
@@ -591,7 +591,7 @@ namespace ETHotfix
                         var cost = num * CatalogConsts.CastleTrainCampHight;
                         if (role.GetItemNum(CommonConfig.CastleTrainCampItem) < cost)
                         {
-                            return ResponseUtil.CommonError(LocalizeConsts.NotEnough_Material);
+                            return ResponseUtil.CommonError(ErrType.NotEnough_Material);
                         }
                         role.CostItem(CommonConfig.CastleTrainCampItem, cost, RoleBonusLogConsts.CastleTrainCamp, true);
                         // HightScore gains one per draw and feeds the high score-tier boxes.
@@ -641,17 +641,17 @@ namespace ETHotfix
                                 //发送喇叭，写入日志
                                 string name = "[" + App.Name + "]" + role.Name; //为了显示服务器
                                 Api.Horn.SendArea(HornType.CastleTrainCampDrawHight, name, config.Id, bonus.ClassId, bonus.Amount);
-                                Api.LogRecord.SendServer(DataLogIds.CastleTrainCamp_8, config.Id, name, bonus.ClassId, bonus.Amount);
+                                Api.LogRecord.SendServer("p15", config.Id, name, bonus.ClassId, bonus.Amount);
                             }
                         }
 
                         return new DData(DataKey.result, result);
                     }
             }
-            return ResponseUtil.CommonError(LocalizeConsts.InvalidArgument);
+            return ResponseUtil.CommonError(ErrType.InvalidArgument);
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_DRAW_LOW_BOX)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_DRAW_LOW_BOX)]
         public async ETTask<DData> CMD_AREA_TRAIN_DRAW_LOW_BOX(Role role, DData args)
         {
             var train = role.CastleTrainCampInfo;
@@ -695,7 +695,7 @@ namespace ETHotfix
             return ResponseUtil.Success;
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_DRAW_HIGH_BOX)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_DRAW_HIGH_BOX)]
         public async ETTask<DData> CMD_AREA_TRAIN_DRAW_HIGH_BOX(Role role, DData args)
         {
             var train = role.CastleTrainCampInfo;
@@ -735,18 +735,18 @@ namespace ETHotfix
             return ResponseUtil.Success;
         }
 
-        [CommandAttribute(GameConst.CMD_AREA_TRAIN_ATK_ROBOT)]
+        [CommandAttribute(MSGID.CMD_AREA_TRAIN_ATK_ROBOT)]
         public async ETTask<DData> CMD_AREA_TRAIN_ATK_ROBOT(Role role, DData args)
         {
             var train = role.CastleTrainCampInfo;
             if (!train.IsJoin)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.CastleTrainCamp_NoJoin);
+                return ResponseUtil.CommonError(ErrType.CastleTrainCamp_NoJoin);
             }
             var snatchUpperLimit = train.GetMaxSnatchTimes();
             if (train.SnatchTimes >= snatchUpperLimit)
             {
-                return ResponseUtil.CommonError(LocalizeConsts.Battle_No_Times);
+                return ResponseUtil.CommonError(ErrType.Battle_No_Times);
             }
 
             // Robot fights need no cached enemy; the area resolves the fight and returns rewards
@@ -766,7 +766,7 @@ namespace ETHotfix
                 request.Set("add", train.GetVipAddition());
             }
 
-            var response = await SendArea(GameConst.SCMD_AREA_TRAIN_ATK_ROBOT, request);
+            var response = await SendArea(IMSGID.G2AS_AREA_TRAIN_ATK_ROBOT, request);
             if (!ErrType.IsSuccess(response)) { return response; }
 
             // Unlike player battles, robot rewards are granted without the silent flag.
@@ -809,8 +809,8 @@ namespace ETHotfix
             if (s > 0 && f > 0)
             {
                 bonus = new DData[2];
-                bonus[0] = BonusInfo.Export(GameConst.CastleTrainCampScore, s);
-                bonus[1] = BonusInfo.Export(GameConst.CastleTrainCampItem, f);
+                bonus[0] = BonusInfo.Export(CommonConfig.CastleTrainCampScore, s);
+                bonus[1] = BonusInfo.Export(CommonConfig.CastleTrainCampItem, f);
 
                 role.AddTaskRecord(GameConst.AddTrainCampIntegral, s);
                 role.AddTaskRecord(GameConst.CostTrainCampMaterials_H, f);
@@ -818,14 +818,14 @@ namespace ETHotfix
             else if (s > 0)
             {
                 bonus = new DData[1];
-                bonus[0] = BonusInfo.Export(GameConst.CastleTrainCampScore, s);
+                bonus[0] = BonusInfo.Export(CommonConfig.CastleTrainCampScore, s);
 
                 role.AddTaskRecord(GameConst.AddTrainCampIntegral, s);
             }
             else if (f > 0)
             {
                 bonus = new DData[1];
-                bonus[0] = BonusInfo.Export(GameConst.CastleTrainCampItem, f);
+                bonus[0] = BonusInfo.Export(CommonConfig.CastleTrainCampItem, f);
 
                 role.AddTaskRecord(GameConst.CostTrainCampMaterials_H, f);
             }
