@@ -19,6 +19,16 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// Starts the week's timer from the schedule (WildRoarConfig); nodes already gone this week are skipped.
+        /// </summary>
+        private static void CreateTimer(this WildRoarComponent self)
+        {
+            self.Timer?.Dispose();
+            self.Timer = WildRoarConfig.CreateTimer();
+            self.Timer.SetHandler(t => self.OnTimer(t)).ConfigSkipLoop(true).ConfigSkipNode().Start();
+        }
+
+        /// <summary>
         /// Sets the settlement timer to the next expiry of any legion's buffs or downed players,
         /// for that legion (none when nothing is due to expire).
         /// </summary>
