@@ -85,6 +85,16 @@ namespace ETModel
         }
 
         /// <summary>
+        /// 昨日活跃: the legion's activity of the day before, which the wild roar and the legion war
+        /// admit by (the key is guessed).
+        /// </summary>
+        public int YesterdayActive
+        {
+            get => GetInt("ya");
+            set => SetInt("ya", value);
+        }
+
+        /// <summary>
         /// The profile's fields, read only.
         /// </summary>
         public DData GetDData()

@@ -19,6 +19,14 @@ namespace ETModel
 		public const int RaceTowerBase = 12;
 		public const int WorldTree = 30;
 
+		// 狂猎: the dist's boards by their handlers (RankingDistWildRoarLegionD/PlayerD/LegionW): the
+		// legions' day, the players' day and the legions' week (the clone the week settles); the
+		// cross players' board is guessed (the next number).
+		public const int WildRoarRank = 32;
+		public const int WildRoarPlayerRank = 33;
+		public const int WildRoarRankClone = 34;
+		public const int WildRoarCrossPlayerRank = 35;
+
 		// The legion boards below are guessed: numbers no board here uses (the legion system only
 		// deletes a dissolved legion from them).
 		public const int Legion = 19;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using ETModel;
 using Log = ETModel.Log;
@@ -224,7 +225,7 @@ namespace ETHotfix
             Api.Rank.Drop(RankType.WildRoarRankClone, 0);
             Api.Rank.Drop(RankType.WildRoarPlayerRank, 0);
 
-            Api.Legion.SendZone(NetOpcode.CS2G_WildRoarResetData, new DData());
+            Api.Legion.SendZone(IMSGID.CMD_G2CS_WILDROAR_RESET, new DData());
         }
 
         public static void SetYesterdayActive(this WildRoarComponent self)
@@ -361,7 +362,7 @@ namespace ETHotfix
             // answers "j" = true.
             if (self.IsCross())
             {
-                var data = await Api.Legion.SendZone(NetOpcode.G2CS_WildRoarJoin, new DData("guid", role.Legion.Guid, "p", role.Guid, "n", legion.Name, "i", legion.Icon, "d", legion.Dist));
+                var data = await Api.Legion.SendZone(IMSGID.CMD_G2CS_ZONE_WILDROAR_JOIN, new DData("guid", role.Legion.Guid, "p", role.Guid, "n", legion.Name, "i", legion.Icon, "d", legion.Dist));
                 if (data != null && data.QueryBoolean("j", false))
                 {
                     await self.PlayerJoin(role, legion, true);
@@ -430,14 +431,14 @@ namespace ETHotfix
 
         private static async ETTask PlayerJoin(this WildRoarComponent self, Role role, Legion legion, bool isCross)
         {
-            await Api.Legion.SendZoneDist(legion.Guid, NetOpcode.CS2G_WildRoarPlayerJoin, new DData { { "l", legion.Guid }, { "p", role.Guid } });
+            await Api.Legion.SendZoneDist(legion.Guid, IMSGID.CMD_G2G_WILDROAR_SET_JOIN_DATE, new DData { { "l", legion.Guid }, { "p", role.Guid } });
 
             // A null item set marks the first join of the week. The stage and shop are reset, and
             // the free items from config are handed out.
             if (role.Legion.WildRoarItems == null)
             {
                 role.Legion.WildRoarRewardStage = 0;
-                role.Legion.ResetWildRoarShop();
+                role.Legion.ResetWildRoarShop(WildRoarItemConfigCategory.Instance.Values.Max(c => (int?)c.Id) ?? 0);
                 var items = new DData();
                 foreach (var config in WildRoarItemConfigCategory.Instance.Values)
                 {
@@ -460,11 +461,11 @@ namespace ETHotfix
 
         public static async ETTask ExitGame(this WildRoarComponent self, Role role, Legion legion)
         {
-            await Api.Legion.SendZoneDist(legion.Guid, NetOpcode.CS2G_WildRoarPlayerExit, new DData { { "l", legion.Guid }, { "p", role.Guid } });
+            await Api.Legion.SendZoneDist(legion.Guid, IMSGID.CMD_G2G_WILDROAR_SET_EXIT_DATE, new DData { { "l", legion.Guid }, { "p", role.Guid } });
 
             if (self.IsCross())
             {
-                var result = await Api.Legion.SendZone(NetOpcode.CS2G_WildRoarCheckJoin, new DData { { "guid", role.Legion.Guid }, { "p", role.Guid } });
+                var result = await Api.Legion.SendZone(IMSGID.CMD_G2CS_ZONE_WILDROAR_EXIT, new DData { { "guid", role.Legion.Guid }, { "p", role.Guid } });
                 // On the cross zone, the score is moved only when the zone reports "e" for this
                 // player.
                 if (result.QueryBoolean("e", false))
@@ -516,12 +517,12 @@ namespace ETHotfix
 
         public static async ETTask<DData> KickoutGame(this WildRoarComponent self, string role, Legion legion)
         {
-            await Api.Legion.SendZoneDist(legion.Guid, NetOpcode.CS2G_WildRoarPlayerExit, new DData { { "l", legion.Guid }, { "p", role } });
+            await Api.Legion.SendZoneDist(legion.Guid, IMSGID.CMD_G2G_WILDROAR_SET_EXIT_DATE, new DData { { "l", legion.Guid }, { "p", role } });
 
             var score = new DData();
             if (self.IsCross())
             {
-                var result = await Api.Legion.SendZone(NetOpcode.CS2G_WildRoarCheckJoin, new DData { { "guid", legion.Guid }, { "p", role } });
+                var result = await Api.Legion.SendZone(IMSGID.CMD_G2CS_ZONE_WILDROAR_EXIT, new DData { { "guid", legion.Guid }, { "p", role } });
                 if (result.QueryBoolean("e", false))
                 {
                     var data = await Api.Rank.QueryAsync(RankType.WildRoarCrossPlayerRank, role);
@@ -574,7 +575,7 @@ namespace ETHotfix
 
             if (self.IsCross())
             {
-                return await Api.Legion.SendZone(NetOpcode.G2CS_WildRoarGameData, new DData());
+                return await Api.Legion.SendZone(IMSGID.CMD_G2CS_WILDROAR_GAME_DATA, new DData());
             }
 
             var list = new List<DData>();
@@ -741,7 +742,7 @@ namespace ETHotfix
             // zone answers "j" = true.
             if (self.IsCross())
             {
-                var data = await Api.Legion.SendZone(NetOpcode.G2CS_WildRoarUseItem, new DData { { "pg", role.Legion.Guid }, { "p", role.Guid }, { "guid", args.QueryString("guid", null) }, { "i", itemId }, { "name", role.Name } });
+                var data = await Api.Legion.SendZone(IMSGID.CMD_G2CS_WILDROAR_USE_ITEM, new DData { { "pg", role.Legion.Guid }, { "p", role.Guid }, { "guid", args.QueryString("guid", null) }, { "i", itemId }, { "name", role.Name } });
                 if (data != null && data.QueryBoolean("j", false))
                 {
                     self.UseItem(role, itemId, haveNum);
@@ -1275,7 +1276,7 @@ namespace ETHotfix
                     var legion = LegionComponent.Instance.GetZoneLegion(legionGuid);
                     if (legion != null)
                     {
-                        legion.Broadcast(ResponseCode.WildRoarProfileInfo, new DData());
+                        legion.Broadcast(MSGID.MSG_LEGION_WILDROAD_UPDATE, new DData());
                     }
                 }
             }
@@ -1293,7 +1294,7 @@ namespace ETHotfix
                 var legion = LegionComponent.Instance.GetZoneLegion(wildRoarLegion.Guid);
                 if (legion != null)
                 {
-                    legion.Broadcast(ResponseCode.WildRoarProfileInfo, new DData());
+                    legion.Broadcast(MSGID.MSG_LEGION_WILDROAD_UPDATE, new DData());
                 }
             }
         }
