@@ -609,5 +609,26 @@ namespace Tests
             Assert.Equal(1460, category.GetConfig(key).Id);
             Assert.Equal(7, EmblemEnsExtension.GetSubKey(key));
         }
+
+        [Fact]
+        public void AHeroPoetryLevelOpensOnlyOnceTheLevelBeforeItIsCleared()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            ComponentFactory.Create<ConfigComponent>();
+            Player player = NewPlayer("hp", new DData());
+            HeroPoetryLevelConfigCategory category = HeroPoetryLevelConfigCategory.Instance;
+
+            Assert.True(category.Get(1).IsCanBattle(player));
+            Assert.False(category.Get(2).IsCanBattle(player));
+            player.HeroPoetryInfo.SetClearanceBit(1, 1, 1);
+            Assert.False(category.Get(1).IsCanBattle(player));
+            Assert.True(category.Get(2).IsCanBattle(player));
+            // A day's first level waits for the last level of the day before.
+            Assert.False(category.Get(3).IsCanBattle(player));
+            player.HeroPoetryInfo.SetClearanceBit(1, 1, 2);
+            Assert.True(category.Get(3).IsCanBattle(player));
+            Assert.False(player.HeroPoetryInfo.CheckClearanceBit(1, 2, 1));
+        }
     }
 }

@@ -12,6 +12,8 @@ namespace ETModel
 
         public PowerChipInfo PowerChip => this.Role.PowerChip;
 
+        public RewardBoardContainer RewardBoard => this.Role.RewardBoard;
+
         public int TotalPassLevel => this.Role.TotalPassLevel;
 
         public int TotalCheckLevel => this.Role.TotalCheckLevel;

@@ -26,6 +26,8 @@ namespace ETModel
 
         public PowerChipInfo PowerChip { get; private set; }
 
+        public RewardBoardContainer RewardBoard { get; private set; }
+
         /// <summary>
         /// Counts the main-line levels up to a chapter's level from the chapter table (the Hotfix's
         /// LevelHelper.GetTotalLevelCount, bound by PlayerComponentSystem.Load).
@@ -48,6 +50,7 @@ namespace ETModel
             this.EngineTalentInfo = this.AddDObject(new EngineTalentInfo(this, data));
             this.HeroPoetryInfo = this.AddDObject(new HeroPoetryInfo(this, data));
             this.PowerChip = this.AddDObject(new PowerChipInfo(this, data));
+            this.RewardBoard = this.AddDContainer(new RewardBoardContainer(this, data));
         }
     }
 }
