@@ -4,10 +4,16 @@ namespace ETModel
 {
     /// <summary>
     /// 邮件: builds the data of a mail (as MailData reads it) to one role (Personal) or to every role
-    /// (Everyone); MailComponentSystem posts it.
+    /// (Everyone); MailComponentSystem posts it. A built mail is held as a Mail too (the callers keep
+    /// Mail.Personal.Create(...) in a Mail).
     /// </summary>
-    public static class Mail
+    public abstract class Mail
     {
+        /// <summary>
+        /// The mail's data.
+        /// </summary>
+        public abstract DData Export();
+
         /// <summary>
         /// The conditions an everyone-mail carries in "a" (MailComponentSystem checks them when a role
         /// takes the mail). The bit values are a guess, one bit each in the order named.
@@ -40,7 +46,7 @@ namespace ETModel
             return args == null || args.Length == 0 ? key : key + "|" + string.Join("|", args);
         }
 
-        public abstract class Builder<T> where T : Builder<T>
+        public abstract class Builder<T> : Mail where T : Builder<T>
         {
             protected DData Data;
 
@@ -148,7 +154,7 @@ namespace ETModel
                 return this.AddAttrib(Attrib.TimeLimit);
             }
 
-            public DData Export()
+            public override DData Export()
             {
                 return this.Data;
             }

@@ -8,7 +8,7 @@ using MongoDB.Driver;
 
 namespace ETHotfix
 {
-    public static class MailComponentSystem
+    public static partial class MailComponentSystem
     {
         private const int MaxBatchMailCount = 500;
 
