@@ -26,6 +26,11 @@ namespace ETModel
             return new ShapeEns(container, index, db, isDirty);
         }
 
+        public void AddStar(int star = 1)
+        {
+            this.Star += star;
+        }
+
         /// <summary>
         /// The shape's bag as saved.
         /// </summary>
