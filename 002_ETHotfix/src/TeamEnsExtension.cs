@@ -44,6 +44,15 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// The unit in the slot, null for an empty one.
+        /// </summary>
+        public static UnitEns GetUnit(this TeamEns self, int slot)
+        {
+            long iid = self.Slots?.QueryLong(UnitSlotConfig.KEY(slot), 0) ?? 0;
+            return iid > 0 ? self.Domain.GetUnit(iid) : null;
+        }
+
+        /// <summary>
         /// Puts the unit in the slot: the unit leaves the slot it held in this team, and the slot's
         /// former unit leaves the team.
         /// </summary>
