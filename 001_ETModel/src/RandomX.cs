@@ -37,9 +37,20 @@ namespace ETModel
             return Random.Shared.NextInt64();
         }
 
+        private long seed;
+
         public void SetSeed(long seed)
         {
+            this.seed = seed;
             this.random = new Random((int) (seed ^ (seed >> 32)));
+        }
+
+        /// <summary>
+        /// The seed the sequence was started from (0 for one made without a seed).
+        /// </summary>
+        public long GetSeed()
+        {
+            return this.seed;
         }
 
         public int Next(int max)
@@ -83,6 +94,22 @@ namespace ETModel
         }
 
         public bool True(int prop, int precision)
+        {
+            return this.random.Next(precision) < prop;
+        }
+
+        /// <summary>
+        /// A chance given as a fraction (0.01 is one in a hundred), rolled at the precision.
+        /// </summary>
+        public bool True(float prop, int precision)
+        {
+            return this.random.Next(precision) < prop * precision;
+        }
+
+        /// <summary>
+        /// As True(int, int): prop out of precision.
+        /// </summary>
+        public bool True(Fix64 prop, int precision)
         {
             return this.random.Next(precision) < prop;
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using ETModel;
 
@@ -105,6 +106,62 @@ namespace ETHotfix
 			{
 				self.ProgFragValue.Add(self, no, num);
 			}
+		}
+
+		/// <summary>
+		/// 退回进度（同 ActivityExtension.SubProgress）：no 为 0 时退 ProgValue，不低于 0
+		/// </summary>
+		public static void SubProgress(this Theme self, int no, int num = 1)
+		{
+			if (no == 0)
+			{
+				self.ProgValue = Math.Max(0, self.ProgValue - num);
+			}
+			else
+			{
+				self.ProgFragValue.Sub(self, no, num);
+			}
+		}
+
+		/// <summary>
+		/// 可购买升级（开启）的主题（同 ActivityExtension.CanUpgrade）
+		/// </summary>
+		public static bool CanUpgrade(this Theme self)
+		{
+			return ThemesConfigCategory.Instance.CanUpgrade(self.ID);
+		}
+
+		/// <summary>
+		/// 只卖一次的商品以领取标记记已售（同活动的 IShopSaleOnce）
+		/// </summary>
+		public static bool IsSellOnce(this Theme self)
+		{
+			return self is IShopSaleOnce;
+		}
+
+		/// <summary>
+		/// 商品限购数（同 ActivityExtension.GetShopLimit：档位的条件）
+		/// </summary>
+		public static int GetShopLimit(this Theme self, int no)
+		{
+			return self.GetConfig(no).Cond;
+		}
+
+		/// <summary>
+		/// 1 到 max 中已领取的档位数
+		/// </summary>
+		public static int TotalBonused(this Theme self, int max)
+		{
+			return Theme.BonusFlag.TotalTrue(self, max);
+		}
+
+		/// <summary>
+		/// 全部档位都已领取（同 ActivityExtension.IsAllBonused）
+		/// </summary>
+		public static bool IsAllBonused(this Theme self)
+		{
+			int max = self.GetMaxNo();
+			return Theme.BonusFlag.TotalTrue(self, max) >= max;
 		}
 
 		public static void AddProgressValue(this Theme self, int value)
@@ -253,6 +310,91 @@ namespace ETHotfix
 			self.JoinStage = 0;
 			Theme.BonusFlag.Reset(self);
 		}
+
+		#region 魔渊鏖战
+
+		/// <summary>
+		/// 路线（1 到 3）的关卡记录为 等级 * 100 + 已过波数（role_oper 重置路线时写 100：1 级、0 波）；没有记录时同重置后
+		/// </summary>
+		public static (int, int) GetVoidClashNewLevel(this VoidClashBattle self, int index)
+		{
+			int value = index == 1 ? self.NewLevel1 : index == 2 ? self.NewLevel2 : self.NewLevel3;
+			if (value <= 0)
+			{
+				value = 100;
+			}
+			return (value / 100, value % 100);
+		}
+
+		/// <summary>
+		/// 记下路线的关卡等级与已过波数（通关为 5 波）
+		/// </summary>
+		public static void AddVoidClashNewLevel(this VoidClashBattle self, int index, int wave, int level)
+		{
+			int value = level * 100 + wave;
+			switch (index)
+			{
+				case 1:
+					self.NewLevel1 = value;
+					break;
+				case 2:
+					self.NewLevel2 = value;
+					break;
+				case 3:
+					self.NewLevel3 = value;
+					break;
+			}
+		}
+
+		public static int GetVoidClashNewScore(this VoidClashBattle self, int index)
+		{
+			return index == 1 ? self.NewScore1 : index == 2 ? self.NewScore2 : self.NewScore3;
+		}
+
+		/// <summary>
+		/// 路线积分只记最高值，返回是否改动
+		/// </summary>
+		public static bool SetVoidClashNewScore(this VoidClashBattle self, int index, int score)
+		{
+			if (score <= self.GetVoidClashNewScore(index))
+			{
+				return false;
+			}
+
+			switch (index)
+			{
+				case 1:
+					self.NewScore1 = score;
+					return true;
+				case 2:
+					self.NewScore2 = score;
+					return true;
+				case 3:
+					self.NewScore3 = score;
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// 排行积分：三条路线积分之和与重置前记下的最高和（MaxScore）中较大的
+		/// </summary>
+		public static int GetVoidClashMaxScore(this VoidClashBattle self)
+		{
+			int total = self.NewScore1 + self.NewScore2 + self.NewScore3;
+			return total > self.MaxScore ? total : self.MaxScore;
+		}
+
+		/// <summary>
+		/// 第 bossIndex（1 起）个BOSS的士气
+		/// </summary>
+		public static int GetVoidClashAutoLevel(this VoidClashBattle self, int bossIndex)
+		{
+			var list = self.AutoLevel;
+			return list != null && bossIndex >= 1 && bossIndex <= list.Count ? list[bossIndex - 1] : 0;
+		}
+
+		#endregion
 
 		/// <summary>
 		/// 回归活动是否在回归期内：从回归（StartupTime）到结束（DownTime）之前
