@@ -102,6 +102,18 @@ namespace ETHotfix
             return CreateUnitData(BattleField.EnemyTeam, unitId, level, levelStep) as BattleUnitData;
         }
 
+        /// <summary>
+        /// An enemy comes in at the door of its direction (BaseBattleField.GetDoorPos), offsetX
+        /// further along, on the row of its site.
+        /// </summary>
+        public SubUnit LoadEnemy(int row, UnitData unitData, LevelBirthDirect direct = LevelBirthDirect.None, Fix64 offsetX = default)
+        {
+            Fix3 pos = BattleField.GetDoorPos(direct);
+            pos.x += offsetX;
+            pos.y = SingleComponent<MapComponent>.Instance.GetLoadY(row, unitData.IsLand, BattleField);
+            return UnitFactory.Create<SubUnit>(BattleField, unitData, unitData.RefData.UnitType, pos);
+        }
+
         /// <summary> a summoned unit's data, in its master's team </summary>
         public UnitData CreateSummon(TeamData team, int summonId, int level)
         {

@@ -15,18 +15,24 @@ namespace ETHotfix
 	}
 
 	/// <summary>
-	/// One battle level: its waves, the time between them and the ids of its LevelDetailConfig rows.
+	/// One battle level: its waves, the time between them, the ids of its LevelDetailConfig rows and
+	/// the kind of enemy it holds. Its Id is the level key LevelHelper.GetLevelKey(chapter, level).
 	/// </summary>
 	public class LevelConfig : IConfig
 	{
 		protected int m_Wave;
 		protected float m_Interval;
 		protected int[] m_Detail;
+		protected int m_EnemyType;
 
 		public int Wave { get { Initialize(); return m_Wave; } protected set { m_Wave = value; } }
 		// 波次间隔（秒）
 		public float Interval { get { Initialize(); return m_Interval; } protected set { m_Interval = value; } }
 		public int[] Detail { get { Initialize(); return m_Detail; } protected set { m_Detail = value; } }
+		// EnemyType
+		public int EnemyType { get { Initialize(); return m_EnemyType; } protected set { m_EnemyType = value; } }
+		public int Chapter => LevelHelper.GetKeyChapter(this.Id);
+		public int Level => LevelHelper.GetKeyLevel(this.Id);
 
 		public override bool Initialize()
 		{
@@ -37,6 +43,7 @@ namespace ETHotfix
 			this.Wave = this.QueryInt("Wave");
 			this.Interval = this.QueryFloat("Interval");
 			this.Detail = this.QueryIntArrayS("Detail");
+			this.EnemyType = this.QueryInt("EnemyType");
 			return base.Initialize();
 		}
 	}

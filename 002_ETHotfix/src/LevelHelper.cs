@@ -6,7 +6,7 @@ namespace ETHotfix
 	/// 主线关卡: level counts of the main-line chapters, read from ChapterConfig (a chapter's
 	/// PreLevelNum levels come before it, it holds LevelNum). A chapter without a row counts 0.
 	/// </summary>
-	public class LevelHelper : SingleComponent<LevelHelper>
+	public partial class LevelHelper : SingleComponent<LevelHelper>
 	{
 		/// <summary>
 		/// 本章关卡数
@@ -42,6 +42,71 @@ namespace ETHotfix
 		public int GetTotalLevelCount(int chapter, int level, bool isCurrent)
 		{
 			return this.GetPreLevelCount(chapter) + (isCurrent ? level - 1 : level);
+		}
+
+		// A level's key: chapter * LevelKeyBase + level (guessed from the callers: chapters such as
+		// 50000 or 56000 + 1000 * (race - 1), levels below 1000 such as difficulty * 100 + level).
+		private const int LevelKeyBase = 1000;
+
+		public static int GetKeyChapter(int key)
+		{
+			return key / LevelKeyBase;
+		}
+
+		public static int GetKeyLevel(int key)
+		{
+			return key % LevelKeyBase;
+		}
+
+		/// <summary>
+		/// The key of the chapter's level: the LevelConfig id, and the seed of the level's random spawns.
+		/// </summary>
+		public int GetLevelKey(int chapter, int level)
+		{
+			return chapter * LevelKeyBase + level;
+		}
+
+		/// <summary>
+		/// The chapter of a level key, with the level within it.
+		/// </summary>
+		public int GetLevelChapter(int key, out int level)
+		{
+			level = GetKeyLevel(key);
+			return GetKeyChapter(key);
+		}
+
+		public LevelConfig GetLevel(int chapter, int level)
+		{
+			return LevelConfigCategory.Instance.Get(this.GetLevelKey(chapter, level));
+		}
+
+		/// <summary>
+		/// One enemy entry of the chapter's levels (LevelConfig.Detail holds their ids).
+		/// </summary>
+		public LevelDetailConfig GetDetail(int chapter, int detailId)
+		{
+			return LevelDetailConfigCategory.Instance.Get(detailId);
+		}
+
+		/// <summary>
+		/// The kind of enemy of the level (an EnemyType); Normal when the level has no row.
+		/// </summary>
+		public int GetBattleEnemyType(int chapter, int level)
+		{
+			return this.GetLevel(chapter, level)?.EnemyType ?? (int)EnemyType.Normal;
+		}
+
+		public bool IsBossLv(int chapter, int level)
+		{
+			return this.GetBattleEnemyType(chapter, level) == (int)EnemyType.Boss;
+		}
+
+		/// <summary>
+		/// The chapter's last level.
+		/// </summary>
+		public bool IsLastLv(int chapter, int level)
+		{
+			return level >= this.GetLevelNum(chapter);
 		}
 	}
 }

@@ -2552,7 +2552,7 @@ namespace ETHotfix
                 Logic = null;
             }
 
-            Awake();
+            OnAwake();
 
             BattleField.BattleUnit.AddBattleUnit(this);
 
