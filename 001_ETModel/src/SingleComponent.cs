@@ -10,6 +10,14 @@ namespace ETModel
         protected SingleComponent()
         {
             Instance = (T) this;
+            this.OnCreate();
+        }
+
+        /// <summary>
+        /// Called once the instance is made and is Instance (PowerHelper keeps its reused team here).
+        /// </summary>
+        protected virtual void OnCreate()
+        {
         }
 
         protected override void OnDisposed()
