@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace ETModel
 {
     /// <summary>
@@ -46,6 +48,20 @@ namespace ETModel
         {
             get { return GetInt("gcharge", 0); }
             set { SetInt("gcharge", value); }
+        }
+
+        //今日现金充值 (key guessed)
+        public int RealCharge
+        {
+            get { return GetInt("rcharge", 0); }
+            set { SetInt("rcharge", value); }
+        }
+
+        //今日已领奖的分享抽卡 ids (key guessed)
+        public List<string> ShareDrawRecords
+        {
+            get { return GetStringList("sdr"); }
+            set { Set("sdr", value); }
         }
 
         //今日免费快速探索次数

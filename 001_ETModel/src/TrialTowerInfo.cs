@@ -7,12 +7,13 @@ namespace ETModel
     public class TrialTowerInfo : IRoleObject
     {
         /// <summary>
-        /// A storey has 100 wave flags: storey * 100 + wave.
+        /// A storey has 100 wave flags: storey * 100 + wave. One-bit counters, so that
+        /// TrialTowerExtension resets the flags 0 to n (Reset).
         /// </summary>
-        private static readonly BitFlagValue s_SingleWaveFlags = new BitFlagValue("0a", 1);
-        private static readonly BitFlagValue s_AllWaveFlags = new BitFlagValue("0b", 1);
-        private static readonly BitFlagValue s_SingleServerFlags = new BitFlagValue("0c", 1);
-        private static readonly BitFlagValue s_AllServerFlags = new BitFlagValue("0d", 1);
+        public static readonly FragmentValue SingleWaveFlags = new FragmentValue("0a", 1);
+        public static readonly FragmentValue AllWaveFlags = new FragmentValue("0b", 1);
+        public static readonly FragmentValue SingleWaveServer = new FragmentValue("0c", 1);
+        public static readonly FragmentValue AllWaveServer = new FragmentValue("0d", 1);
 
         public override string DataKey
         {
@@ -51,22 +52,22 @@ namespace ETModel
 
         public bool CheckWaveBit(bool isSingle, int storey, int wave)
         {
-            return (isSingle ? s_SingleWaveFlags : s_AllWaveFlags).Check(this, storey * 100 + wave);
+            return (isSingle ? SingleWaveFlags : AllWaveFlags).Get(this, storey * 100 + wave) > 0;
         }
 
         public void SetWaveBit(bool isSingle, int storey, int wave, bool flag)
         {
-            (isSingle ? s_SingleWaveFlags : s_AllWaveFlags).Set(this, storey * 100 + wave, flag);
+            (isSingle ? SingleWaveFlags : AllWaveFlags).Set(this, storey * 100 + wave, flag ? 1 : 0);
         }
 
         public bool CheckWaveServerBit(bool isSingle, int storey)
         {
-            return (isSingle ? s_SingleServerFlags : s_AllServerFlags).Check(this, storey);
+            return (isSingle ? SingleWaveServer : AllWaveServer).Get(this, storey) > 0;
         }
 
         public void SetWaveServerBit(bool isSingle, int storey, bool flag)
         {
-            (isSingle ? s_SingleServerFlags : s_AllServerFlags).Set(this, storey, flag);
+            (isSingle ? SingleWaveServer : AllWaveServer).Set(this, storey, flag ? 1 : 0);
         }
 
         public bool CheckDailyBit(bool isSingle, int index)
