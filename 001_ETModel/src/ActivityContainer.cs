@@ -11,7 +11,7 @@ namespace ETModel
 	{
 		public static Func<ActivityContainer, string, DData, Activity> Creator;
 
-		public override string DataKey => "activities";
+		public override string DataKey => RedisConst.KEY_USER_ACTIVITY;
 
 		public ActivityContainer(DDomain domain, DData db) : base(domain, db, true, true)
 		{

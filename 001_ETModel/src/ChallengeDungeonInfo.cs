@@ -12,7 +12,7 @@ namespace ETModel
 
         public override string DataKey
         {
-            get { return "challengedungeon"; }
+            get { return RedisConst.KEY_USER_CHALLENGEDUNGEON; }
         }
 
         public ChallengeDungeonInfo(DDomain domain, DData db) : base(domain, db, true, true) { }

@@ -7,7 +7,7 @@ namespace ETModel
     {
         public override string DataKey
         {
-            get { return "herospirit"; }
+            get { return RedisConst.KEY_USER_HEROSPIRITINFO; }
         }
 
         public HeroSpiritInfo(DDomain domain, DData db) : base(domain, db, true, true) { }

@@ -11,7 +11,7 @@ namespace ETModel
 	{
 		public static Func<ThemeContainer, string, DData, Theme> Creator;
 
-		public override string DataKey => "themes";
+		public override string DataKey => RedisConst.KEY_USER_THEME;
 
 		public ThemeContainer(DDomain domain, DData db) : base(domain, db, true, true)
 		{
