@@ -5,7 +5,7 @@ namespace ETHotfix
     /// <summary>
     /// A role's teams: finding or making a team by type or number, the teams' in-memory lookups
     /// (IID2Slot, ID2Unit from the Slots; LinkedList: the teams that link to a team), taking a unit
-    /// out of every team, and filling a team from the PvE team.
+    /// out of every team, filling a team from the PvE team, and a team's show export.
     /// </summary>
     public static class TeamContainerExtension
     {
@@ -163,6 +163,33 @@ namespace ETHotfix
                 }
             }
             team.LinkedList.Clear();
+        }
+
+        /// <summary>
+        /// The team as others see it (a role's shown profile): its Shape, and SlotInfos, one entry a
+        /// filled slot: the unit's show export plus its Slot, as TeamEnsExtension.ExportInfos does for
+        /// a battle.
+        /// </summary>
+        public static void ExportForShow(this TeamEns self, DData data)
+        {
+            var slotInfos = new System.Collections.Generic.List<DData>();
+            DData slots = self.Slots;
+            if (slots != null)
+            {
+                foreach (string key in slots.Keys)
+                {
+                    UnitEns unit = self.Domain.GetUnit(slots.QueryLong(key, 0));
+                    if (unit == null)
+                    {
+                        continue;
+                    }
+                    DData info = unit.ExportForShow();
+                    info.Set("Slot", UnitSlotConfig.KEY(key));
+                    slotInfos.Add(info);
+                }
+            }
+            data.Set("Shape", self.Shape);
+            data.Set("SlotInfos", slotInfos);
         }
 
         private static System.Collections.Generic.IEnumerable<UnitEns> UnitsOf(Role role, TeamEns team)
