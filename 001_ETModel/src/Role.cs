@@ -168,6 +168,7 @@ namespace ETModel
         protected override void Import(DData data)
         {
             this.ImportWorld(data);
+            this.ImportBattle(data);
             this.AbyssInfo = this.AddDObject(new AbyssInfo(this, data));
             this.CampWarInfo = this.AddDObject(new CampWarInfo(this, data));
             this.CastlePeakInfo = this.AddDObject(new CastlePeakInfo(this, data));
@@ -219,7 +220,10 @@ namespace ETModel
             this.WeeklyRecord = this.AddDObject(new WeeklyRecordInfo(this, data));
             this.ImportPlayer(data);
             this.ImportCore(data);
+            this.ImportWdata(data);
             this.ImportCyclea(data);
+            this.ImportCycleb(data);
+            this.ImportPdata(data);
         }
 
         /// <summary>

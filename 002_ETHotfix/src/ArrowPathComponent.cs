@@ -198,7 +198,7 @@ namespace ETHotfix
                 // target.
                 if (!m_Target.IsDie)
                 {
-                    SingleComponent<SkillHelper>.Instance.AddBuff(skillData, m_Target, refAdd: true, releaseID, realBreak: false);
+                    SingleComponent<SkillHelper>.Instance.AddBuff(skillData, m_Target, true, releaseID);
                     skillData.SkillComponent?.OnTriggerSkill(RefTriggerType.ShootTarget, releaseID, m_Target);
                 }
                 // Check again, because the attack or buff above may have made the skill
@@ -212,7 +212,7 @@ namespace ETHotfix
                         var units = m_Target.BattleField.BattleUnit.GetUnitBySkillSite(m_Target.EnemyCamp, m_Unit.DBean.QueryHEnum<SkillSite>("skillSite", false), m_Atker, false);
                         int length = units.Length;
                         Fix64 areaDis = skillData.Area;
-                        Fix64 frontDamage = skillData.GetAttrValue(skillData.Config.BackDamage); 
+                        Fix64 frontDamage = skillData.GetAttrValue((int)skillData.Config.BackDamage); 
                         for (int i = 0; i < length; i++)
                         {
                             // The skill or the shooter can end partway through the loop, because
@@ -267,7 +267,7 @@ namespace ETHotfix
                             {
                                 break;
                             }
-                            SingleComponent<SkillHelper>.Instance.AddBuff(skillData, item, refAdd: true, releaseID, realBreak: false);
+                            SingleComponent<SkillHelper>.Instance.AddBuff(skillData, item, true, releaseID);
                         }
                         units.Dispose();
                         units = null;

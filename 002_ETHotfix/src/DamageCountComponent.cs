@@ -95,7 +95,7 @@ namespace ETHotfix
             // m_SelectionDamageStats.
             m_SelectionDamageStats.Clear();
 
-            Subscribe<long, long, int, int>(this, "DamageCount", OnDamageCount, true);
+            BattleMsgExtend.Subscribe<long, long, int, int>(this, "DamageCount", OnDamageCount, true);
 
             // 探险禁用数值展示
             if (BattleField.BattleType == BattleType.Explore)
@@ -103,8 +103,8 @@ namespace ETHotfix
                 return;
             }
 
-            Subscribe<long, bool>(this, "UnitAliveState", OnUnitAliveState, true);
-            Subscribe<int, int>(this, "MonsterAppear", OnMonsterAppear, true);
+            BattleMsgExtend.Subscribe<long, bool>(this, "UnitAliveState", OnUnitAliveState, true);
+            BattleMsgExtend.Subscribe<int, int>(this, "MonsterAppear", OnMonsterAppear, true);
 
         }
 
@@ -171,7 +171,7 @@ namespace ETHotfix
         /// </summary>
         /// <param name="team"></param>
         /// <param name="isInit">是否是战斗初始化，对战开始进入页面的时候是true</param>
-        public void RefreshTeam(TeamData team, bool isInit) // 这里的刷新有多种，战斗初始化，战斗中
+        public void RefreshTeam(TeamData team, bool isInit = false) // 这里的刷新有多种，战斗初始化，战斗中
         {
             if (BattleField.BattleType == BattleType.Explore)
             {
