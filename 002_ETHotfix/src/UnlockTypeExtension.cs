@@ -3,8 +3,8 @@ using ETModel;
 namespace ETHotfix
 {
     /// <summary>
-    /// IsUnlock as the callers that name an UnlockType call it: the type's number is the unlock
-    /// config id (Role.IsUnlock).
+    /// IsUnlock, DoUnlock and UnlockHelper.GetConfig as the callers that name an UnlockType call them: the
+    /// type's number is the unlock config id (Role.IsUnlock).
     /// </summary>
     public static class UnlockTypeExtension
     {
@@ -16,6 +16,21 @@ namespace ETHotfix
         public static bool IsUnlock(this Player player, UnlockType type)
         {
             return player.Role.IsUnlock((int)type);
+        }
+
+        public static void DoUnlock(this Role role, UnlockType type)
+        {
+            role.DoUnlock((int)type);
+        }
+
+        public static ETTask DoUnlock(this Player player, UnlockType type, bool isDebug = false)
+        {
+            return player.DoUnlock((int)type, isDebug);
+        }
+
+        public static UnlockConfig GetConfig(this UnlockHelper self, UnlockType type, bool showTip = true)
+        {
+            return self.GetConfig((int)type, showTip);
         }
     }
 }
