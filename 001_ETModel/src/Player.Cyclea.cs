@@ -14,6 +14,8 @@ namespace ETModel
 
         public RewardBoardContainer RewardBoard => this.Role.RewardBoard;
 
+        public DiceMapInfo DiceMapInfo => this.Role.DiceMapInfo;
+
         public int TotalPassLevel => this.Role.TotalPassLevel;
 
         public int TotalCheckLevel => this.Role.TotalCheckLevel;

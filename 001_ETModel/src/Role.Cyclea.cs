@@ -28,6 +28,8 @@ namespace ETModel
 
         public RewardBoardContainer RewardBoard { get; private set; }
 
+        public DiceMapInfo DiceMapInfo { get; private set; }
+
         /// <summary>
         /// Counts the main-line levels up to a chapter's level from the chapter table (the Hotfix's
         /// LevelHelper.GetTotalLevelCount, bound by PlayerComponentSystem.Load).
@@ -51,6 +53,7 @@ namespace ETModel
             this.HeroPoetryInfo = this.AddDObject(new HeroPoetryInfo(this, data));
             this.PowerChip = this.AddDObject(new PowerChipInfo(this, data));
             this.RewardBoard = this.AddDContainer(new RewardBoardContainer(this, data));
+            this.DiceMapInfo = this.AddDObject(new DiceMapInfo(this, data));
         }
     }
 }
