@@ -25,6 +25,7 @@ namespace ETHotfix
         public static PopupValues<int> GetUnitAttribute => Of<UnitAttribute>();
         public static PopupValues<int> FeatureTargets => Of<FeatureTarget>();
         public static PopupValues<int> BuffTypes => Of<BuffType>();
+        public static PopupValues<int> EffectPlaces => Of<EffectPlace>();
 
         /// <summary> the damage types (DamageType's constants) </summary>
         public static PopupValues<int> DamageType

@@ -7,7 +7,7 @@ namespace ETHotfix
     /// time is taken over the straight distance on the x-y plane, as an arrow's path is
     /// (ArrowPathComponent), whatever its kind of flight.
     /// </summary>
-    public static class BulletFactory
+    public static partial class BulletFactory
     {
         public static Fix64 LineTime(Fix3 startPos, Fix3 endPos, Fix64 speed)
         {

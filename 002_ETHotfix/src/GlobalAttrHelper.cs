@@ -8,7 +8,7 @@ namespace ETHotfix
     /// into the data's attribute groups; and hands out the buffs of a side (BattleBuffData) by kind.
     /// </summary>
     [HideInHierarchy]
-    public class GlobalAttrHelper : SingleComponent<GlobalAttrHelper>
+    public partial class GlobalAttrHelper : SingleComponent<GlobalAttrHelper>
     {
         /// <summary> the sub kind of the heroes among the buffs by unit type (as UnitBuffComponent reads them) </summary>
         private const int HeroSub = 51;
@@ -68,6 +68,37 @@ namespace ETHotfix
         public void Invoke(AttrGroups groups, AttribCfg cfg)
         {
             groups?.RefreshGroup(cfg.KeyStr, cfg);
+        }
+
+        /// <summary>
+        /// The side's base bonus: percent of its base Hp and attack (100: as they are) in the
+        /// group attribType.
+        /// </summary>
+        public void BasePlus(BattleData data, Fix64 percent, long attribType)
+        {
+            Invoke(data, "HpPercent", percent - Fix64.hundred, attribType);
+            Invoke(data, "AtkPercent", percent - Fix64.hundred, attribType);
+        }
+
+        /// <summary>
+        /// A team's TeamPlus: a ratio of its base Hp and attack (1: as they are), in the base bonus group.
+        /// </summary>
+        public void BasePlus(BattleData data, Fix64 ratio)
+        {
+            BasePlus(data, ratio * Fix64.hundred, (long)MyPropCoefficient.Last);
+        }
+
+        /// <summary>
+        /// How many times the condition's record (getValue) holds need, at most limit (0: no
+        /// limit); 0 without a record to read.
+        /// </summary>
+        public int GetMultiply(GlobalAttrRequire require, int need, int limit, System.Func<GlobalAttrRequire, int> getValue = null)
+        {
+            int value = getValue?.Invoke(require) ?? 0;
+            if (need <= 0 || value <= 0)
+                return 0;
+            int times = value / need;
+            return limit > 0 ? System.Math.Min(times, limit) : times;
         }
 
         /// <summary> the buff of that id given to the units of the kind; value adds to its Value </summary>

@@ -23,5 +23,14 @@ namespace ETHotfix
 			}
 			return configs;
 		}
+
+		/// <summary>
+		/// The castle's step (its look and animations): how many slots its level has opened. The
+		/// castle's unit id doesn't change it.
+		/// </summary>
+		public int GetSlotStep(int level, int unitId)
+		{
+			return this.GetLevelConfigs(0, level).Count;
+		}
 	}
 }

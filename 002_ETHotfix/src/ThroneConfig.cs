@@ -16,7 +16,7 @@ namespace ETHotfix
 		public int Quality { get { Initialize(); return m_Quality; } protected set { m_Quality = value; } }
 		public int DItem { get { Initialize(); return m_DItem; } protected set { m_DItem = value; } }
 		public int DItemNum { get { Initialize(); return m_DItemNum; } protected set { m_DItemNum = value; } }
-		// A string as ZodiacHelper's skill keys are (a guess: ThroneHelper.GetSkillKey is not written).
+		// A string as ZodiacHelper's skill keys are (ThroneHelper.GetSkillKey makes its keys the same way).
 		public string Skill { get { Initialize(); return m_Skill; } protected set { m_Skill = value; } }
 
 		public override bool Initialize()

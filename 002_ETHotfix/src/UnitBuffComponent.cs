@@ -1859,8 +1859,10 @@ namespace ETHotfix
 
         /// <summary>
         /// 执行单次Buff
+        /// refreshCount false: the buff's stacks are left as they are and it runs once (a buff
+        /// released again by another).
         /// </summary>
-        public void InvokeOnceBuff(BuffData buffData, bool isAdd, bool autoDiscard = true, long damageType = 0)
+        public void InvokeOnceBuff(BuffData buffData, bool isAdd = true, bool autoDiscard = true, long damageType = 0, bool refreshCount = true)
         {
             // While disposing, new once-buffs are ignored unless they are death triggers or
             // flagged IgnoreDead. Top types never go through here.
@@ -1873,14 +1875,14 @@ namespace ETHotfix
             // 添加类计数
             int oldCount = buffData.RefCounter.RefCount;
             // When AddCounter refuses, for example at the stack cap, nothing is applied.
-            if (isAdd && !buffData.AddCounter(0, false))
+            if (isAdd && refreshCount && !buffData.AddCounter(0, false))
             {
                 return;
             }
 
             // 移除类计数
             int count = 1;
-            if (isAdd)
+            if (isAdd && refreshCount)
             {
                 // count is the number of stacks actually added, so a repeated add applies only the
                 // difference.
