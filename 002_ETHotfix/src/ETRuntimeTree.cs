@@ -81,6 +81,31 @@ namespace ETHotfix
         public Blackboard GetBlackboard() => m_Blackboard;
 
         /// <summary>
+        /// Starts the tree from its root. The tree data (the NPBehave stand-in) holds no nodes to
+        /// step, so the tree ends at once (RequestStop).
+        /// </summary>
+        public void StartRoot()
+        {
+            if (IsDisposed)
+                return;
+            RequestStop();
+        }
+
+        /// <summary>
+        /// Ends the tree: the release waiting on it (its ReleaseTask) goes on, once.
+        /// </summary>
+        public void RequestStop()
+        {
+            if (IsDisposed || DData == null)
+                return;
+            ETTask task = DData.Query<ETTask>("ReleaseTask");
+            if (task == null)
+                return;
+            DData.Remove("ReleaseTask");
+            task.SetResult();
+        }
+
+        /// <summary>
         /// The data of the release (isMain: of its main release, MainIID, when it has one).
         /// </summary>
         public DData GetReleaseData(bool isMain)
