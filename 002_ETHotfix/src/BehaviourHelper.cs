@@ -27,6 +27,12 @@ namespace ETHotfix
         public static PopupValues<int> BuffTypes => Of<BuffType>();
         public static PopupValues<int> EffectPlaces => Of<EffectPlace>();
 
+        /// <summary> the buffs a buff node picks from (its SelectType becomes its BuffId) </summary>
+        public static PopupValues<int> BuffSelectTypes => BuffTypes;
+
+        /// <summary> whose attack limits a damage (NPDamage.DamageLimitUnit): the tree's unit, the triggering unit, the target </summary>
+        public static PopupValues<int> DamageLimitUnit => new PopupValues<int>(new[] { 0, 1, 2 }, new[] { "Self", "Trigger", "Target" });
+
         /// <summary> the damage types (DamageType's constants) </summary>
         public static PopupValues<int> DamageType
         {

@@ -8,6 +8,14 @@ namespace ETHotfix
     public static class DDataHelper
     {
         /// <summary>
+        /// QueryEnum for the Hotfix's enums (a number or a member name).
+        /// </summary>
+        public static T QueryHEnum<T>(this DData self, string key, bool cache = true) where T : struct, System.Enum
+        {
+            return self.QueryEnum<T>(key, cache);
+        }
+
+        /// <summary>
         /// A deep copy of the data (nothing shared with it); null for null.
         /// </summary>
         public static DData CopyData(DData source)
