@@ -5,24 +5,32 @@ namespace ETModel
     /// </summary>
     public static class BitsHelper
     {
-        public static bool CheckBit(int bits, int index)
+        public static bool CheckBit(this int bits, int index)
         {
             return (bits & (1 << index)) != 0;
         }
 
-        public static bool CheckBit(long bits, int index)
+        public static bool CheckBit(this long bits, int index)
         {
             return (bits & (1L << index)) != 0;
         }
 
-        public static void SetBit(ref int bits, int index, bool flag = true)
+        public static void SetBit(this ref int bits, int index, bool flag = true)
         {
             bits = flag ? bits | (1 << index) : bits & ~(1 << index);
         }
 
-        public static void SetBit(ref long bits, int index, bool flag = true)
+        public static void SetBit(this ref long bits, int index, bool flag = true)
         {
             bits = flag ? bits | (1L << index) : bits & ~(1L << index);
+        }
+
+        /// <summary>
+        /// How many bits are set.
+        /// </summary>
+        public static int GetBitsCount(this int bits)
+        {
+            return System.Numerics.BitOperations.PopCount((uint)bits);
         }
 
         /// <summary>

@@ -611,7 +611,7 @@ namespace ETHotfix
                 }
                 case "jump_voidclash":
                 {
-                    ThemeVoidClash voidClash = player.Role.GetVoidClash();
+                    VoidClashBattle voidClash = player.Role.GetVoidClash();
                     if (null == voidClash || !voidClash.IsOpening())
                     {
                         return ResponseUtil.CommonError("Activity_Over");

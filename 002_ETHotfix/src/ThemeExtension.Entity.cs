@@ -1,0 +1,135 @@
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// The per-theme record helpers that ThemeComponentSystem and the theme handlers call, over the
+	/// packed values their Model records declare.
+	/// </summary>
+	public static partial class ThemeExtension
+	{
+		#region 双幸福大海
+
+		public static bool GetKuroshioDailyValue(this ThemeKuroshio self, int index)
+		{
+			return ThemeKuroshio.DailyValue.Check(self, index);
+		}
+
+		public static void SetKuroshioDailyValue(this ThemeKuroshio self, int index, bool flag = true)
+		{
+			ThemeKuroshio.DailyValue.Set(self, index, flag);
+		}
+
+		public static bool GetKuroshioJoyDailyValue(this ThemeKuroshioJoy self, int index)
+		{
+			return ThemeKuroshioJoy.DailyValue.Check(self, index);
+		}
+
+		public static void SetKuroshioJoyDailyValue(this ThemeKuroshioJoy self, int index, bool flag = true)
+		{
+			ThemeKuroshioJoy.DailyValue.Set(self, index, flag);
+		}
+
+		#endregion
+
+		#region 末世塔
+
+		/// <summary>
+		/// The stage's star bits (bit i: star i won), MaxStar wide.
+		/// </summary>
+		public static int GetTohnoTowerFlagValue(this ThemeTohnoTower self, int stage)
+		{
+			return ThemeTohnoTower.StarFlagValue.Get(self, stage);
+		}
+
+		public static void SetTohnoTowerFlagValue(this ThemeTohnoTower self, int stage, int value)
+		{
+			ThemeTohnoTower.StarFlagValue.Set(self, stage, value);
+		}
+
+		/// <summary>
+		/// The first stage is open; a later one once the stage before it has been won (a star).
+		/// Guessed from the callers: no file shows the unlock rule.
+		/// </summary>
+		public static bool CheckTohnoTowerUnlock(this ThemeTohnoTower self, int stage)
+		{
+			var first = self.GetFirstConfig();
+			if (first == null || stage <= first.No)
+			{
+				return true;
+			}
+			return self.GetTohnoTowerFlagValue(stage - 1) != 0;
+		}
+
+		#endregion
+
+		#region 心愿单
+
+		// The chosen wishes are bits of SelectBonus by config No, as Theme_IceSnowWish reads them.
+
+		public static bool CheckBonusSelect(this IceSnowWish self, int no)
+		{
+			return self.SelectBonus.CheckBit(no);
+		}
+
+		public static void SetBonusSelect(this IceSnowWish self, int no, bool flag = true)
+		{
+			int bits = self.SelectBonus;
+			bits.SetBit(no, flag);
+			self.SelectBonus = bits;
+		}
+
+		public static int GetSelectedCount(this IceSnowWish self)
+		{
+			return self.SelectBonus.GetBitsCount();
+		}
+
+		public static bool CheckBonusSelect(this SpringOutingWish self, int no)
+		{
+			return self.SelectBonus.CheckBit(no);
+		}
+
+		public static void SetBonusSelect(this SpringOutingWish self, int no, bool flag = true)
+		{
+			int bits = self.SelectBonus;
+			bits.SetBit(no, flag);
+			self.SelectBonus = bits;
+		}
+
+		public static int GetSelectedCount(this SpringOutingWish self)
+		{
+			return self.SelectBonus.GetBitsCount();
+		}
+
+		#endregion
+		#region 金牌转盘
+
+		/// <summary>
+		/// The luck gathered on a wheel type, kept in LuckData by type.
+		/// </summary>
+		public static int GetWheelLuck(this ThemeWheel self, int type)
+		{
+			var data = self.LuckData;
+			return data == null ? 0 : data.QueryInt(type.ToString());
+		}
+
+		public static void SetWheelLuck(this ThemeWheel self, int type, int luck)
+		{
+			var data = self.LuckData ?? new DData();
+			data.Set(type.ToString(), luck);
+			self.LuckData = data;
+		}
+
+		/// <summary>
+		/// The times a big reward (by its draw table id) was won, kept in BigRewardData.
+		/// </summary>
+		public static void AddBigRewardTimes(this ThemeWheel self, int drawId, int num)
+		{
+			var data = self.BigRewardData ?? new DData();
+			data.Set(drawId.ToString(), data.QueryInt(drawId.ToString()) + num);
+			self.BigRewardData = data;
+		}
+
+		#endregion
+	}
+}
