@@ -10,6 +10,19 @@ namespace Tests
     public class ThemeTests
     {
         [Fact]
+        public void AThemeBossChallengeNeedsATimeLeftOfTheFreeAndBoughtOnesAndASweepAStep()
+        {
+            Player player = new Player { Id = "boss1".UID(), Guid = "boss1" };
+            player.Role = new Role(player, new DData());
+            var boss = new ThemeBoss(player.Role.Themes, "1", new DData());
+            boss.BattleUse = 3;
+            Assert.Equal("Daily_Boss_Challenged", ThemeComponentSystem.CheckThemeBossStart(null, boss, false));
+            boss.BattleBuy = 1;
+            Assert.Null(ThemeComponentSystem.CheckThemeBossStart(null, boss, false));
+            Assert.Equal("Daily_Boss_CantSweep", ThemeComponentSystem.CheckThemeBossStart(null, boss, true));
+        }
+
+        [Fact]
         public void AZoneThemeModuleKeepsOneEntryPerPeriodAndTheRunningOneAsWorking()
         {
             DllHelper.RegisterModelAssembly();

@@ -70,6 +70,16 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The rows in load order, as a new array.
+        /// </summary>
+        public T[] GetValues()
+        {
+            T[] values = new T[dict.Count];
+            dict.Values.CopyTo(values, 0);
+            return values;
+        }
+
+        /// <summary>
         /// A missing data file leaves the table empty; a repeated Id throws.
         /// </summary>
         public override void BeginInit()

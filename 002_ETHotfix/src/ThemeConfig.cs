@@ -128,5 +128,13 @@ namespace ETHotfix
 		{
 			return string.IsNullOrEmpty(Product) && Price <= 0;
 		}
+
+		/// <summary>
+		/// 档位的解锁条件（UnlockType/UnlockValue，编号同主题的 CondType，见 ActivityUnlock）；theme 为调用方所在的主题
+		/// </summary>
+		public bool IsUnlock(Role role, Theme theme)
+		{
+			return ActivityUnlock.IsUnlock(role, UnlockType, UnlockValue);
+		}
 	}
 }

@@ -131,5 +131,104 @@ namespace ETHotfix
 		}
 
 		#endregion
+		#region 嘉年华翻牌
+
+		/// <summary>
+		/// The pool id of the card at index.
+		/// </summary>
+		public static int GetCardValue(this CarnivalCard self, int index)
+		{
+			return CarnivalCard.CardValue.Get(self, index);
+		}
+
+		public static void SetCardFinish(this CarnivalCard self, int index, bool flag = true)
+		{
+			CarnivalCard.CardFlag.Set(self, index, flag);
+		}
+
+		public static void AddDailyCardNum(this CarnivalCard self, int type, int num)
+		{
+			CarnivalCard.DailyCardNum.Add(self, type, num);
+		}
+
+		public static void AddTotalCardNum(this CarnivalCard self, int type, int num)
+		{
+			CarnivalCard.TotalCardNum.Add(self, type, num);
+		}
+
+		#endregion
+
+		#region 情人节答题
+
+		/// <summary>
+		/// The pool id of the question at index.
+		/// </summary>
+		public static int GetQuestionValue(this ValentineQuestion self, int index)
+		{
+			return ValentineQuestion.QuestionValue.Get(self, index);
+		}
+
+		public static bool IsQuestionFinish(this ValentineQuestion self, int index)
+		{
+			return ValentineQuestion.QuestionFlag.Check(self, index);
+		}
+
+		public static void SetQuestionFinish(this ValentineQuestion self, int index, bool flag = true)
+		{
+			ValentineQuestion.QuestionFlag.Set(self, index, flag);
+		}
+
+		/// <summary>
+		/// The answer shown at place index (1..4) of the shuffled answers.
+		/// </summary>
+		public static int GetRandomList(this ValentineQuestion self, int index)
+		{
+			return ValentineQuestion.RandomList.Get(self, index);
+		}
+
+		#endregion
+		#region 新春签到
+
+		/// <summary>
+		/// 第 day 天（活动第一天为 0）已签到
+		/// </summary>
+		public static bool CheckDailyReward(this ThemeNewSpringSign self, int day)
+		{
+			return ThemeNewSpringSign.DailyValue.Check(self, day);
+		}
+
+		/// <summary>
+		/// 累计签到天数达到 days
+		/// </summary>
+		public static bool CheckStepReward(this ThemeNewSpringSign self, int days)
+		{
+			return ThemeNewSpringSign.DailyValue.TotalTrue(self, self.GetMaxNo()) >= days;
+		}
+
+		/// <summary>
+		/// 今天签到：记下活动开始后的第几天（第一天为 0）
+		/// </summary>
+		public static void OnSign(this ThemeNewSpringSign self)
+		{
+			var day = (DateMgr.Game.GetDayStartTime() - DateMgr.Game.GetDayStartTime(self.StartTime)) / 86400;
+			if (day >= 0)
+			{
+				ThemeNewSpringSign.DailyValue.Set(self, day, true);
+			}
+		}
+
+		#endregion
+		#region 活动BOSS
+
+		/// <summary>
+		/// 每日挑战次数：免费次数加购买次数。The free count (3) is guessed from the daily boss
+		/// (RoleExtension.GetDailyBossFreeCount), whose error keys this check shares.
+		/// </summary>
+		public static int GetMaxTimes(this ThemeBoss self)
+		{
+			return 3 + self.BattleBuy;
+		}
+
+		#endregion
 	}
 }
