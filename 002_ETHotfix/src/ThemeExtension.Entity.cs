@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
@@ -227,6 +228,38 @@ namespace ETHotfix
 		public static int GetMaxTimes(this ThemeBoss self)
 		{
 			return 3 + self.BattleBuy;
+		}
+
+		#endregion
+		#region 回归活动
+
+		/// <summary>
+		/// 第 day 天的登录奖励可否领取：该天有配置、已登录（LogInFlag）且未领取（按配置 Id 记，同领奖处）；可领时为 null
+		/// </summary>
+		public static string CheckSignReward(this ThemeWelcomeBackSign self, int day)
+		{
+			var config = self.GetConfig(day);
+			if (config == null)
+			{
+				return "Data_Error";
+			}
+			if (!ThemeWelcomeBackSign.LogInFlag.Check(self, day))
+			{
+				return "Activity_NotFinish";
+			}
+			if (self.IsBonused(config.Id))
+			{
+				return "Activity_Bonused";
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// 每天的回归登录奖励（各天配置相同，取第一档）
+		/// </summary>
+		public static List<BonusInfo> GetWelcomeBackDailyBonusOneDay(this ThemeWelcomeBackDaily self)
+		{
+			return self.GetFirstConfig()?.GetBonusInfos();
 		}
 
 		#endregion
