@@ -1,0 +1,267 @@
+using System.Collections.Generic;
+using ETModel;
+
+namespace ETHotfix
+{
+	/// <summary>
+	/// The per-theme record helpers that ThemeComponentSystem and the theme handlers call, over the
+	/// packed values their Model records declare.
+	/// </summary>
+	public static partial class ThemeExtension
+	{
+		#region 双幸福大海
+
+		public static bool GetKuroshioDailyValue(this ThemeKuroshio self, int index)
+		{
+			return ThemeKuroshio.DailyValue.Check(self, index);
+		}
+
+		public static void SetKuroshioDailyValue(this ThemeKuroshio self, int index, bool flag = true)
+		{
+			ThemeKuroshio.DailyValue.Set(self, index, flag);
+		}
+
+		public static bool GetKuroshioJoyDailyValue(this ThemeKuroshioJoy self, int index)
+		{
+			return ThemeKuroshioJoy.DailyValue.Check(self, index);
+		}
+
+		public static void SetKuroshioJoyDailyValue(this ThemeKuroshioJoy self, int index, bool flag = true)
+		{
+			ThemeKuroshioJoy.DailyValue.Set(self, index, flag);
+		}
+
+		#endregion
+
+		#region 末世塔
+
+		/// <summary>
+		/// The stage's star bits (bit i: star i won), MaxStar wide.
+		/// </summary>
+		public static int GetTohnoTowerFlagValue(this ThemeTohnoTower self, int stage)
+		{
+			return ThemeTohnoTower.StarFlagValue.Get(self, stage);
+		}
+
+		public static void SetTohnoTowerFlagValue(this ThemeTohnoTower self, int stage, int value)
+		{
+			ThemeTohnoTower.StarFlagValue.Set(self, stage, value);
+		}
+
+		/// <summary>
+		/// The first stage is open; a later one once the stage before it has been won (a star).
+		/// Guessed from the callers: no file shows the unlock rule.
+		/// </summary>
+		public static bool CheckTohnoTowerUnlock(this ThemeTohnoTower self, int stage)
+		{
+			var first = self.GetFirstConfig();
+			if (first == null || stage <= first.No)
+			{
+				return true;
+			}
+			return self.GetTohnoTowerFlagValue(stage - 1) != 0;
+		}
+
+		#endregion
+
+		#region 心愿单
+
+		// The chosen wishes are bits of SelectBonus by config No, as Theme_IceSnowWish reads them.
+
+		public static bool CheckBonusSelect(this IceSnowWish self, int no)
+		{
+			return self.SelectBonus.CheckBit(no);
+		}
+
+		public static void SetBonusSelect(this IceSnowWish self, int no, bool flag = true)
+		{
+			int bits = self.SelectBonus;
+			bits.SetBit(no, flag);
+			self.SelectBonus = bits;
+		}
+
+		public static int GetSelectedCount(this IceSnowWish self)
+		{
+			return self.SelectBonus.GetBitsCount();
+		}
+
+		public static bool CheckBonusSelect(this SpringOutingWish self, int no)
+		{
+			return self.SelectBonus.CheckBit(no);
+		}
+
+		public static void SetBonusSelect(this SpringOutingWish self, int no, bool flag = true)
+		{
+			int bits = self.SelectBonus;
+			bits.SetBit(no, flag);
+			self.SelectBonus = bits;
+		}
+
+		public static int GetSelectedCount(this SpringOutingWish self)
+		{
+			return self.SelectBonus.GetBitsCount();
+		}
+
+		#endregion
+		#region 金牌转盘
+
+		/// <summary>
+		/// The luck gathered on a wheel type, kept in LuckData by type.
+		/// </summary>
+		public static int GetWheelLuck(this ThemeWheel self, int type)
+		{
+			var data = self.LuckData;
+			return data == null ? 0 : data.QueryInt(type.ToString());
+		}
+
+		public static void SetWheelLuck(this ThemeWheel self, int type, int luck)
+		{
+			var data = self.LuckData ?? new DData();
+			data.Set(type.ToString(), luck);
+			self.LuckData = data;
+		}
+
+		/// <summary>
+		/// The times a big reward (by its draw table id) was won, kept in BigRewardData.
+		/// </summary>
+		public static void AddBigRewardTimes(this ThemeWheel self, int drawId, int num)
+		{
+			var data = self.BigRewardData ?? new DData();
+			data.Set(drawId.ToString(), data.QueryInt(drawId.ToString()) + num);
+			self.BigRewardData = data;
+		}
+
+		#endregion
+		#region 嘉年华翻牌
+
+		/// <summary>
+		/// The pool id of the card at index.
+		/// </summary>
+		public static int GetCardValue(this CarnivalCard self, int index)
+		{
+			return CarnivalCard.CardValue.Get(self, index);
+		}
+
+		public static void SetCardFinish(this CarnivalCard self, int index, bool flag = true)
+		{
+			CarnivalCard.CardFlag.Set(self, index, flag);
+		}
+
+		public static void AddDailyCardNum(this CarnivalCard self, int type, int num)
+		{
+			CarnivalCard.DailyCardNum.Add(self, type, num);
+		}
+
+		public static void AddTotalCardNum(this CarnivalCard self, int type, int num)
+		{
+			CarnivalCard.TotalCardNum.Add(self, type, num);
+		}
+
+		#endregion
+
+		#region 情人节答题
+
+		/// <summary>
+		/// The pool id of the question at index.
+		/// </summary>
+		public static int GetQuestionValue(this ValentineQuestion self, int index)
+		{
+			return ValentineQuestion.QuestionValue.Get(self, index);
+		}
+
+		public static bool IsQuestionFinish(this ValentineQuestion self, int index)
+		{
+			return ValentineQuestion.QuestionFlag.Check(self, index);
+		}
+
+		public static void SetQuestionFinish(this ValentineQuestion self, int index, bool flag = true)
+		{
+			ValentineQuestion.QuestionFlag.Set(self, index, flag);
+		}
+
+		/// <summary>
+		/// The answer shown at place index (1..4) of the shuffled answers.
+		/// </summary>
+		public static int GetRandomList(this ValentineQuestion self, int index)
+		{
+			return ValentineQuestion.RandomList.Get(self, index);
+		}
+
+		#endregion
+		#region 新春签到
+
+		/// <summary>
+		/// 第 day 天（活动第一天为 0）已签到
+		/// </summary>
+		public static bool CheckDailyReward(this ThemeNewSpringSign self, int day)
+		{
+			return ThemeNewSpringSign.DailyValue.Check(self, day);
+		}
+
+		/// <summary>
+		/// 累计签到天数达到 days
+		/// </summary>
+		public static bool CheckStepReward(this ThemeNewSpringSign self, int days)
+		{
+			return ThemeNewSpringSign.DailyValue.TotalTrue(self, self.GetMaxNo()) >= days;
+		}
+
+		/// <summary>
+		/// 今天签到：记下活动开始后的第几天（第一天为 0）
+		/// </summary>
+		public static void OnSign(this ThemeNewSpringSign self)
+		{
+			var day = (DateMgr.Game.GetDayStartTime() - DateMgr.Game.GetDayStartTime(self.StartTime)) / 86400;
+			if (day >= 0)
+			{
+				ThemeNewSpringSign.DailyValue.Set(self, day, true);
+			}
+		}
+
+		#endregion
+		#region 活动BOSS
+
+		/// <summary>
+		/// 每日挑战次数：免费次数加购买次数。The free count (3) is guessed from the daily boss
+		/// (RoleExtension.GetDailyBossFreeCount), whose error keys this check shares.
+		/// </summary>
+		public static int GetMaxTimes(this ThemeBoss self)
+		{
+			return 3 + self.BattleBuy;
+		}
+
+		#endregion
+		#region 回归活动
+
+		/// <summary>
+		/// 第 day 天的登录奖励可否领取：该天有配置、已登录（LogInFlag）且未领取（按配置 Id 记，同领奖处）；可领时为 null
+		/// </summary>
+		public static string CheckSignReward(this ThemeWelcomeBackSign self, int day)
+		{
+			var config = self.GetConfig(day);
+			if (config == null)
+			{
+				return "Data_Error";
+			}
+			if (!ThemeWelcomeBackSign.LogInFlag.Check(self, day))
+			{
+				return "Activity_NotFinish";
+			}
+			if (self.IsBonused(config.Id))
+			{
+				return "Activity_Bonused";
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// 每天的回归登录奖励（各天配置相同，取第一档）
+		/// </summary>
+		public static List<BonusInfo> GetWelcomeBackDailyBonusOneDay(this ThemeWelcomeBackDaily self)
+		{
+			return self.GetFirstConfig()?.GetBonusInfos();
+		}
+
+		#endregion
+	}
+}
