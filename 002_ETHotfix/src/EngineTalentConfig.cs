@@ -25,7 +25,48 @@ namespace ETHotfix
 		}
 	}
 
+	/// <summary>
+	/// One engine talent: the amulets each level-up costs (Cost[level]), the talent before it
+	/// (Front) and the level it must have (FrontLevel), and the total engine level (AllLevel) the
+	/// level-up needs. Column names guessed from the members.
+	/// </summary>
 	public class EngineTalentConfig : IConfig
 	{
+		protected int[] m_Cost;
+		protected int m_Front;
+		protected int m_FrontLevel;
+		protected int m_AllLevel;
+
+		public int[] Cost { get { Initialize(); return m_Cost; } protected set { m_Cost = value; } }
+		public int Front { get { Initialize(); return m_Front; } protected set { m_Front = value; } }
+		public int FrontLevel { get { Initialize(); return m_FrontLevel; } protected set { m_FrontLevel = value; } }
+		public int AllLevel { get { Initialize(); return m_AllLevel; } protected set { m_AllLevel = value; } }
+
+		/// <summary>
+		/// Why the player can't level the talent up (at its last level, the front talent below
+		/// FrontLevel, the total engine level below AllLevel), or null when it can.
+		/// </summary>
+		public string CheckUp(Player player)
+		{
+			var info = player.EngineTalentInfo;
+			if (info.GetLevel(Id) >= Cost.Length)
+				return "EngineTalent_MaxLevel";
+			if (Front > 0 && info.GetLevel(Front) < FrontLevel)
+				return "EngineTalent_NoFrontLevel";
+			if (info.Level < AllLevel)
+				return "EngineTalent_NoAllLevel";
+			return null;
+		}
+
+		public override bool Initialize()
+		{
+			if (m_Initialized)
+				return false;
+			Cost = QueryIntArrayS("Cost");
+			Front = QueryInt("Front");
+			FrontLevel = QueryInt("FrontLevel");
+			AllLevel = QueryInt("AllLevel");
+			return base.Initialize();
+		}
 	}
 }
