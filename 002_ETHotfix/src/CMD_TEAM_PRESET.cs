@@ -37,7 +37,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_PRESET_CREATE;
+            return MSGID.TEAM_PRESET_CREATE;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -55,7 +55,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_PRESET_CAPTURE_CURRENT;
+            return MSGID.TEAM_PRESET_CAPTURE_CURRENT;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -71,7 +71,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_PRESET_COPY;
+            return MSGID.TEAM_PRESET_COPY;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -87,7 +87,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_PRESET_UPDATE_META;
+            return MSGID.TEAM_PRESET_UPDATE_META;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -103,7 +103,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_PRESET_SAVE;
+            return MSGID.TEAM_PRESET_SAVE;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -119,7 +119,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_PRESET_DELETE;
+            return MSGID.TEAM_PRESET_DELETE;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -135,7 +135,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_PRESET_REORDER;
+            return MSGID.TEAM_PRESET_REORDER;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -152,7 +152,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_PRESET_APPLY_CHECK;
+            return MSGID.TEAM_PRESET_APPLY_CHECK;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -168,7 +168,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_PRESET_APPLY;
+            return MSGID.TEAM_PRESET_APPLY;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -184,7 +184,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_PRESET_AUTO_FILL;
+            return MSGID.TEAM_PRESET_AUTO_FILL;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -200,7 +200,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_EQUIP_SWAP_ONE;
+            return MSGID.TEAM_EQUIP_SWAP_ONE;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -216,7 +216,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_EQUIP_SWAP_ALL;
+            return MSGID.TEAM_EQUIP_SWAP_ALL;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)

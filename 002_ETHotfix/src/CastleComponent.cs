@@ -18,7 +18,7 @@ namespace ETHotfix
 		public static void InitCastleData()
 		{
 			string json = ConfigHelper.GetText("Other/CastlePanel", ".txt");
-			s_CastleData = BattleJsonHelper.FromJson<CastleData>(json);
+			s_CastleData = JsonHelper.FromJson<CastleData>(json);
 			foreach (var node in s_CastleData.Nodes.Values)
 			{
 				node.Init();
