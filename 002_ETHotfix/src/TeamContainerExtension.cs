@@ -172,22 +172,7 @@ namespace ETHotfix
         /// </summary>
         public static void ExportForShow(this TeamEns self, DData data)
         {
-            var slotInfos = new System.Collections.Generic.List<DData>();
-            DData slots = self.Slots;
-            if (slots != null)
-            {
-                foreach (string key in slots.Keys)
-                {
-                    UnitEns unit = self.Domain.GetUnit(slots.QueryLong(key, 0));
-                    if (unit == null)
-                    {
-                        continue;
-                    }
-                    DData info = unit.ExportForShow();
-                    info.Set("Slot", UnitSlotConfig.KEY(key));
-                    slotInfos.Add(info);
-                }
-            }
+            var slotInfos = self.ExportSlots(unit => unit.ExportForShow());
             data.Set("Shape", self.Shape);
             data.Set("SlotInfos", slotInfos);
         }

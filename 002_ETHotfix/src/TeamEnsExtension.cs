@@ -104,6 +104,15 @@ namespace ETHotfix
         /// </summary>
         public static DData ExportInfos(this TeamEns self)
         {
+            return new DData("Shape", self.Shape, "SlotInfos", self.ExportSlots(unit => unit.ExportForTeam()));
+        }
+
+        /// <summary>
+        /// One entry a filled slot: the unit's export plus its Slot; slots whose unit the role no
+        /// longer holds are left out.
+        /// </summary>
+        public static List<DData> ExportSlots(this TeamEns self, System.Func<UnitEns, DData> export)
+        {
             var slotInfos = new List<DData>();
             DData slots = self.Slots;
             if (slots != null)
@@ -115,12 +124,12 @@ namespace ETHotfix
                     {
                         continue;
                     }
-                    DData info = unit.ExportForTeam();
+                    DData info = export(unit);
                     info.Set("Slot", UnitSlotConfig.KEY(key));
                     slotInfos.Add(info);
                 }
             }
-            return new DData("Shape", self.Shape, "SlotInfos", slotInfos);
+            return slotInfos;
         }
     }
 }
