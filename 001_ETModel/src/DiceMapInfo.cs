@@ -106,6 +106,48 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The buff (mystery event) times left, by event id as text; on the match map they are kept apart.
+        /// </summary>
+        public DData Buffs
+        {
+            get { return GetData("p11"); }
+            set { SetData("p11", value); }
+        }
+
+        public DData MatchBuffs
+        {
+            get { return GetData("p12"); }
+            set { SetData("p12", value); }
+        }
+
+        /// <summary>
+        /// The stops on each upgradable event (barracks, mine, garden site), by event id as text.
+        /// </summary>
+        public DData EventStopNums
+        {
+            get { return GetData("p13"); }
+            set { SetData("p13", value); }
+        }
+
+        /// <summary>
+        /// The level of each upgradable event, by event id as text.
+        /// </summary>
+        public DData EventLevels
+        {
+            get { return GetData("p14"); }
+            set { SetData("p14", value); }
+        }
+
+        /// <summary>
+        /// The shop goods bought, by their index in ShopList.
+        /// </summary>
+        public List<int> ShopSaled
+        {
+            get { return GetIntList("p15") ?? new List<int>(); }
+            set { Set("p15", value); }
+        }
+
+        /// <summary>
         /// Whether the role is on a match map (guessed: while it has the match map's data).
         /// </summary>
         public bool InMatchMap => this.MatchMapData != null;

@@ -16,6 +16,8 @@ namespace ETModel
 
         public DiceMapInfo DiceMapInfo => this.Role.DiceMapInfo;
 
+        public DiceMapNodeContainer DiceMapNodeContainer => this.Role.DiceMapNodeContainer;
+
         public int TotalPassLevel => this.Role.TotalPassLevel;
 
         public int TotalCheckLevel => this.Role.TotalCheckLevel;

@@ -30,6 +30,8 @@ namespace ETModel
 
         public DiceMapInfo DiceMapInfo { get; private set; }
 
+        public DiceMapNodeContainer DiceMapNodeContainer { get; private set; }
+
         /// <summary>
         /// Counts the main-line levels up to a chapter's level from the chapter table (the Hotfix's
         /// LevelHelper.GetTotalLevelCount, bound by PlayerComponentSystem.Load).
@@ -54,6 +56,7 @@ namespace ETModel
             this.PowerChip = this.AddDObject(new PowerChipInfo(this, data));
             this.RewardBoard = this.AddDContainer(new RewardBoardContainer(this, data));
             this.DiceMapInfo = this.AddDObject(new DiceMapInfo(this, data));
+            this.DiceMapNodeContainer = this.AddDContainer(new DiceMapNodeContainer(this, data));
         }
     }
 }
