@@ -21,6 +21,8 @@ namespace ETModel
 
         public MazeNodeContainer MazeNodeContainer { get; private set; }
 
+        public GiftPackContainer GiftPacks { get; private set; }
+
         partial void ImportPdata(DData data);
 
         partial void ImportPdata(DData data)
@@ -33,6 +35,7 @@ namespace ETModel
             this.SecretMapAssignContainer = this.AddDContainer(new SecretMapAssignContainer(this, data));
             this.GloryJourneyNodeContainer = this.AddDContainer(new GloryJourneyNodeContainer(this, data));
             this.MazeNodeContainer = this.AddDContainer(new MazeNodeContainer(this, data));
+            this.GiftPacks = this.AddDContainer(new GiftPackContainer(this, data));
         }
     }
 }

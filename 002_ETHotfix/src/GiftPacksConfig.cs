@@ -54,6 +54,7 @@ namespace ETHotfix
 		protected long m_ExpireTime;
 		protected bool m_NoAmountLimit;
 		protected bool m_Span;
+		protected string m_Config;
 
 		// 礼包的计费类型（购买时的 giftType）、显示名称、分类
 		public string Name { get { Initialize(); return m_Name; } protected set { m_Name = value; } }
@@ -66,6 +67,13 @@ namespace ETHotfix
 		public long ExpireTime { get { Initialize(); return m_ExpireTime; } protected set { m_ExpireTime = value; } }
 		public bool NoAmountLimit { get { Initialize(); return m_NoAmountLimit; } protected set { m_NoAmountLimit = value; } }
 		public bool Span { get { Initialize(); return m_Span; } protected set { m_Span = value; } }
+		// 该类礼包的档位表（GiftPackConfigCategory 的表名，列名同活动表的 Config，为推测）
+		public string Config { get { Initialize(); return m_Config; } protected set { m_Config = value; } }
+
+		public GiftPackConfigCategory GetCategory()
+		{
+			return ConfigComponentHelper.GetCategory<GiftPackConfigCategory>(SingleComponent<ConfigComponent>.Instance, Config);
+		}
 
 		public override bool Initialize()
 		{
@@ -79,6 +87,7 @@ namespace ETHotfix
 			ExpireTime = QueryLong("ExpireTime");
 			NoAmountLimit = QueryBoolean("NoAmountLimit");
 			Span = QueryBoolean("Span");
+			Config = QueryString("Config");
 			return base.Initialize();
 		}
 	}
