@@ -160,6 +160,12 @@ namespace ETHotfix
 		public int CustomNum => Custom?.Length ?? 0;
 		public bool HasCustom => CustomNum > 0;
 
+		// 奖励在 BonusId1/BonusNum1... 列
+		public GiftPackConfig()
+		{
+			m_HasBonus = true;
+		}
+
 		public override bool Initialize()
 		{
 			if (m_Initialized)

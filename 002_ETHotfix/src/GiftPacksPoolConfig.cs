@@ -31,6 +31,12 @@ namespace ETHotfix
 		public int LevelLimit { get { Initialize(); return m_LevelLimit; } protected set { m_LevelLimit = value; } }
 		public int UnlockKind { get { Initialize(); return m_UnlockKind; } protected set { m_UnlockKind = value; } }
 
+		// 奖励在 BonusId1/BonusNum1... 列
+		public GiftPacksPoolConfig()
+		{
+			m_HasBonus = true;
+		}
+
 		public override bool Initialize()
 		{
 			if (m_Initialized)
