@@ -13,7 +13,7 @@ namespace ETModel
     {
         protected DData m_Data;
         protected bool m_Initialized;
-        protected bool m_HasBonus;
+        protected bool m_HasBonus = true;
         protected List<BonusInfo> m_BonusList;
 
         public int Id { get; protected set; }
