@@ -262,5 +262,78 @@ namespace ETHotfix
                     return config.ExQuality == ExQuality.None;
             }
         }
+
+        /// <summary>
+        /// One spin of the gold wheel. Each spin adds one luck; when luck reaches remainDrawTimes the guarantee gives the
+        /// selected big reward (doesGenerateGuarantee). Otherwise one slot is drawn by Weight over the wheel's normal
+        /// rewards and, when needBigReward (the last big reward came from the guarantee), the selected one too; a limited
+        /// big reward is never given. Null when the wheel has no slot to draw (the plainest reading of the callers).
+        /// </summary>
+        public static ThemeWheelDrawConfig DrawThemeWheel(ThemeWheelDrawConfigCategory category, ThemeWheelDrawConfig selected, int remainDrawTimes, ref int luck, bool isLimited, out bool doesGenerateGuarantee, RandomX random, bool needBigReward)
+        {
+            doesGenerateGuarantee = false;
+            random = random ?? RandomX.I;
+            luck += 1;
+            if (!isLimited && remainDrawTimes > 0 && luck >= remainDrawTimes)
+            {
+                doesGenerateGuarantee = true;
+                return selected;
+            }
+            List<ThemeWheelDrawConfig> slots = category.GetNormalRewards(selected.Group, 0);
+            if (!isLimited && needBigReward)
+            {
+                slots.Add(selected);
+            }
+            List<int> weights = new List<int>(slots.Count);
+            int total = 0;
+            foreach (ThemeWheelDrawConfig slot in slots)
+            {
+                weights.Add(slot.Weight);
+                total += slot.Weight;
+            }
+            if (total <= 0)
+            {
+                return null;
+            }
+            return slots[random.Select(weights)];
+        }
+
+        /// <summary>
+        /// The index in configs of one training camp prize drawn by Weight, -1 when none can be drawn. prizeList is
+        /// the caller's scratch list of the weights. A grand prize whose Guard the draws since the last grand prize
+        /// (turnDraw) reach is given at once; while the grand prizes won (prizeNum) are ahead of the table's odds for
+        /// the total draws, the grand prizes are left out (the plainest reading of the counters; no file shows the rule).
+        /// </summary>
+        public static int GetDynamicCastleTrainCampDrawIndex(List<CastleTrainCampDrawConfig> configs, List<int> prizeList, int totalWeight, int total, int prizeNum, int turnDraw)
+        {
+            int grandWeight = 0;
+            for (int i = 0; i < configs.Count; i++)
+            {
+                CastleTrainCampDrawConfig config = configs[i];
+                if (config.IsGrandPrize)
+                {
+                    if (config.Guard > 0 && turnDraw >= config.Guard)
+                    {
+                        return i;
+                    }
+                    grandWeight += config.Weight;
+                }
+            }
+            // Ahead of the odds: prizeNum / total > grandWeight / totalWeight.
+            bool ahead = (long)prizeNum * totalWeight > (long)total * grandWeight;
+            prizeList.Clear();
+            int sum = 0;
+            foreach (CastleTrainCampDrawConfig config in configs)
+            {
+                int weight = config.IsGrandPrize && ahead ? 0 : config.Weight;
+                prizeList.Add(weight);
+                sum += weight;
+            }
+            if (sum <= 0)
+            {
+                return -1;
+            }
+            return RandomX.I.Select(prizeList, sum);
+        }
     }
 }
