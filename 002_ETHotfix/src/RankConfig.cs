@@ -66,6 +66,14 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// The guid of a ranked entry that is no role (a card no): no past offset, so it meets no role id (guessed from the one caller).
+		/// </summary>
+		public static string ToRankGuid(int no, int offset)
+		{
+			return (offset + no).ToString();
+		}
+
+		/// <summary>
 		/// The reward table (named by its row class) paid at the ranking's balance, or null.
 		/// </summary>
 		public RankBonusConfigCategory GetBonusCategory()
