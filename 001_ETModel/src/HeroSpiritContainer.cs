@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace ETModel
@@ -9,18 +8,15 @@ namespace ETModel
     /// (HeroSpiritContainerExtension.Awake); from then on every spirit that comes in or goes out goes
     /// through BindProxy (bound by RoleComponent.Load).
     /// </summary>
-    public class HeroSpiritContainer : IRoleContainer
+    public class HeroSpiritContainer : ABindContainer<HeroSpiritContainer, HeroSpiritEns>
     {
-        public static Action<HeroSpiritContainer, HeroSpiritEns, bool> BindProxy;
-
         public override string DataKey => RedisConst.KEY_USER_HEROSPIRIT;
 
         private readonly Dictionary<int, DData> totalAttrs = new Dictionary<int, DData>();
         private readonly Dictionary<int, int> totalAchieves = new Dictionary<int, int>();
         private readonly Dictionary<int, Dictionary<int, int>> chapterAchieves = new Dictionary<int, Dictionary<int, int>>();
-        private bool bound;
 
-        public HeroSpiritContainer(DDomain domain, DData db) : base(domain, db, true, true)
+        public HeroSpiritContainer(DDomain domain, DData db) : base(domain, db)
         {
         }
 
@@ -29,27 +25,14 @@ namespace ETModel
             return HeroSpiritEns.Create(this, index, entityDB, isDirty);
         }
 
-        protected override void OnAddEntity(DEntity entity, bool isRemove)
-        {
-            if (this.bound)
-            {
-                BindProxy?.Invoke(this, (HeroSpiritEns)entity, !isRemove);
-            }
-        }
-
         /// <summary>
         /// Works the totals out again from the spirits held now.
         /// </summary>
-        public void Bind()
+        protected override void OnBind()
         {
             this.totalAttrs.Clear();
             this.totalAchieves.Clear();
             this.chapterAchieves.Clear();
-            this.bound = true;
-            foreach (DEntity entity in this.Values)
-            {
-                BindProxy?.Invoke(this, (HeroSpiritEns)entity, true);
-            }
         }
 
         public HeroSpiritEns Get(int id)

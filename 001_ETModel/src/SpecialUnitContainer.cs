@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace ETModel
@@ -10,19 +9,15 @@ namespace ETModel
     /// from then on every unit that comes in or goes out goes through BindProxy (bound by
     /// RoleComponent.Load).
     /// </summary>
-    public class SpecialUnitContainer : IRoleContainer
+    public class SpecialUnitContainer : ABindContainer<SpecialUnitContainer, UnitEns>
     {
-        public static Action<SpecialUnitContainer, UnitEns, bool> BindProxy;
-
         public override string DataKey => RedisConst.KEY_USER_SPECIAL_UNIT;
 
         public Dictionary<int, List<long>> ID2List;
 
         public Dictionary<int, List<long>> Type2List;
 
-        private bool m_Bound;
-
-        public SpecialUnitContainer(DDomain domain, DData db) : base(domain, db, true, true)
+        public SpecialUnitContainer(DDomain domain, DData db) : base(domain, db)
         {
         }
 
@@ -31,26 +26,13 @@ namespace ETModel
             return UnitEns.Create(this, index, entityDB, isDirty);
         }
 
-        protected override void OnAddEntity(DEntity entity, bool isRemove)
-        {
-            if (this.m_Bound)
-            {
-                BindProxy?.Invoke(this, (UnitEns)entity, !isRemove);
-            }
-        }
-
         /// <summary>
         /// Builds the indexes from the units held now.
         /// </summary>
-        public void Bind()
+        protected override void OnBind()
         {
             this.ID2List = new Dictionary<int, List<long>>();
             this.Type2List = new Dictionary<int, List<long>>();
-            this.m_Bound = true;
-            foreach (DEntity entity in this.Values)
-            {
-                BindProxy?.Invoke(this, (UnitEns)entity, true);
-            }
         }
 
         public UnitEns GetUnit(long iid)

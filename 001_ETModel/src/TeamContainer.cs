@@ -1,5 +1,3 @@
-using System;
-
 namespace ETModel
 {
     /// <summary>
@@ -7,41 +5,17 @@ namespace ETModel
     /// (TeamContainerExtension.Awake) every team that comes in or goes out goes through BindProxy
     /// (bound by RoleComponent.Load), which keeps the teams' in-memory lookups.
     /// </summary>
-    public class TeamContainer : IRoleContainer
+    public class TeamContainer : ABindContainer<TeamContainer, TeamEns>
     {
-        public static Action<TeamContainer, TeamEns, bool> BindProxy;
-
         public override string DataKey => RedisConst.KEY_USER_TEAM;
 
-        private bool m_Bound;
-
-        public TeamContainer(DDomain domain, DData db) : base(domain, db, true, true)
+        public TeamContainer(DDomain domain, DData db) : base(domain, db)
         {
         }
 
         protected override DEntity DefaultCreateChildEntity(string index, bool isDirty, DData entityDB)
         {
             return new TeamEns(this, index, entityDB, isDirty);
-        }
-
-        protected override void OnAddEntity(DEntity entity, bool isRemove)
-        {
-            if (this.m_Bound)
-            {
-                BindProxy?.Invoke(this, (TeamEns)entity, !isRemove);
-            }
-        }
-
-        /// <summary>
-        /// Builds the lookups of the teams held now.
-        /// </summary>
-        public void Bind()
-        {
-            this.m_Bound = true;
-            foreach (DEntity entity in this.Values)
-            {
-                BindProxy?.Invoke(this, (TeamEns)entity, true);
-            }
         }
 
         public TeamEns Get(int no)

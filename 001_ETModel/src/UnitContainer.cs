@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace ETModel
@@ -8,10 +7,8 @@ namespace ETModel
     /// once Bind runs (UnitContainerExtension.Awake, after the role is built); from then on every unit
     /// that comes in or goes out goes through BindProxy (bound by RoleComponent.Load).
     /// </summary>
-    public class UnitContainer : IRoleContainer
+    public class UnitContainer : ABindContainer<UnitContainer, UnitEns>
     {
-        public static Action<UnitContainer, UnitEns, bool> BindProxy;
-
         public override string DataKey => RedisConst.KEY_USER_UNIT;
 
         public Dictionary<int, List<long>> ID2List;
@@ -20,9 +17,7 @@ namespace ETModel
 
         public int HeroCount;
 
-        private bool m_Bound;
-
-        public UnitContainer(DDomain domain, DData db) : base(domain, db, true, true)
+        public UnitContainer(DDomain domain, DData db) : base(domain, db)
         {
         }
 
@@ -31,27 +26,14 @@ namespace ETModel
             return UnitEns.Create(this, index, entityDB, isDirty);
         }
 
-        protected override void OnAddEntity(DEntity entity, bool isRemove)
-        {
-            if (this.m_Bound)
-            {
-                BindProxy?.Invoke(this, (UnitEns)entity, !isRemove);
-            }
-        }
-
         /// <summary>
         /// Builds the indexes from the units held now.
         /// </summary>
-        public void Bind()
+        protected override void OnBind()
         {
             this.ID2List = new Dictionary<int, List<long>>();
             this.Quality2List = new Dictionary<int, List<long>>();
             this.HeroCount = 0;
-            this.m_Bound = true;
-            foreach (DEntity entity in this.Values)
-            {
-                BindProxy?.Invoke(this, (UnitEns)entity, true);
-            }
         }
 
         public UnitEns GetUnit(long iid)
