@@ -180,30 +180,20 @@ namespace ETHotfix
         private int RollQuality(int maxQuality, RandomX random)
         {
             int top = (int)Quality.Purple + maxQuality - 1;
-            int total = 0;
+            List<int> qualities = new List<int>();
+            List<int> weights = new List<int>();
             foreach (var pair in m_QualityWeights)
             {
                 if (pair.Key <= top && Configs.ContainsKey(pair.Key))
                 {
-                    total += pair.Value;
+                    qualities.Add(pair.Key);
+                    weights.Add(pair.Value);
                 }
             }
-            if (total <= 0)
+            int index = random.Select(weights);
+            if (index >= 0)
             {
-                return (int)Quality.Purple;
-            }
-            int roll = random.Next(total);
-            foreach (var pair in m_QualityWeights)
-            {
-                if (pair.Key > top || !Configs.ContainsKey(pair.Key))
-                {
-                    continue;
-                }
-                if (roll < pair.Value)
-                {
-                    return pair.Key;
-                }
-                roll -= pair.Value;
+                return qualities[index];
             }
             return (int)Quality.Purple;
         }
@@ -284,18 +274,7 @@ namespace ETHotfix
             {
                 slots.Add(selected);
             }
-            List<int> weights = new List<int>(slots.Count);
-            int total = 0;
-            foreach (ThemeWheelDrawConfig slot in slots)
-            {
-                weights.Add(slot.Weight);
-                total += slot.Weight;
-            }
-            if (total <= 0)
-            {
-                return null;
-            }
-            return slots[random.Select(weights)];
+            return random.Select(slots, slot => slot.Weight);
         }
 
         /// <summary>
