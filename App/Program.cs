@@ -43,9 +43,7 @@ namespace App
             if (config.AppType.Is(AppType.Manager)) Game.Scene.AddSingleton<AdminServerComponent>();
             if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<DataCenterServerComponent>();
             if (config.AppType.Is(AppType.Account)) { Game.Scene.AddSingleton<AntiAddictionComponent>(); Game.Scene.AddSingleton<AccountUserComponent>(); Game.Scene.AddSingleton<AccountServerComponent>(); }
-            if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<MatchTeamComponent>();
-            if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<LogRecordComponent>();
-            if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<ServerAchieveComponent>();
+            if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<MatchTeamComponent>(); Game.Scene.AddSingleton<LogRecordComponent>(); Game.Scene.AddSingleton<ServerAchieveComponent>(); }
             if (config.AppType.Is(AppType.Serv)) Game.Scene.AddSingleton<PushNotificationComponent>();
             if (config.AppType.Is(AppType.Region)) Game.Scene.AddSingleton<AreaFigureComponent>();
             if (config.AppType.Is(AppType.Login | AppType.HttpVersion | AppType.HttpDist)) Game.Scene.AddSingleton<VersionComponent>();
