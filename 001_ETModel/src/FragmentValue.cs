@@ -19,6 +19,14 @@ namespace ETModel
             return (int) this.GetBits(holder, index);
         }
 
+        /// <summary>
+        /// A counter from a dump of the holder (Dump's output).
+        /// </summary>
+        public int Get(DData data, int index)
+        {
+            return (int) this.GetBits(data, index);
+        }
+
         public void Set(DDirtyObject holder, int index, int value)
         {
             this.SetBits(holder, index, System.Math.Clamp(value, 0, this.MaxValue));
@@ -55,7 +63,15 @@ namespace ETModel
         /// </summary>
         public DData Dump(DDirtyObject holder, int max)
         {
-            DData data = new DData();
+            return this.Dump(holder, max, null);
+        }
+
+        /// <summary>
+        /// The same into output (a new DData when null).
+        /// </summary>
+        public DData Dump(DDirtyObject holder, int max, DData output)
+        {
+            DData data = output ?? new DData();
             this.CopyWords(holder, max, data);
             return data;
         }

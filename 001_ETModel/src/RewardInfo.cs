@@ -18,6 +18,8 @@ namespace ETModel
             CollectionDrop = 4,
             CollectionKeyExchange = 5,
             TransSkin = 6,
+            // Guessed, after the others: the collections' attributes (PlayerExtension.RefreshAttr's magicType).
+            Collection = 7,
         }
 
         public int Id { get; private set; }

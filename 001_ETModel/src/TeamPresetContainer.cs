@@ -40,5 +40,22 @@ namespace ETModel
             list.Sort((a, b) => a.SortOrder.CompareTo(b.SortOrder));
             return list;
         }
+
+        /// <summary>
+        /// The default-name serial numbers the presets hold (0: a preset with its own name).
+        /// </summary>
+        public HashSet<int> GetOccupiedDefaultNameNumbers()
+        {
+            HashSet<int> numbers = new HashSet<int>();
+            foreach (DEntity entity in this.Values)
+            {
+                if (entity is TeamPresetEns preset && preset.DefaultNameNo > 0)
+                {
+                    numbers.Add(preset.DefaultNameNo);
+                }
+            }
+
+            return numbers;
+        }
     }
 }

@@ -21,6 +21,24 @@ namespace ETModel
         // Group kind of the buffs that control all attributes: a guess, nothing in the code shows the number.
         public const int AllAttrControlType = 102;
 
+        // Group kinds of the role's cultivation groups (RoleCultivateData.Groups): the same groups the
+        // battle fills under AttribGlobal's names and ExtTeamAttrHelper under AttributeType's.
+        public const int COLLECTION = (int)AttribGlobal.Collection;
+        public const int COLLECTION_STELE = (int)AttribGlobal.CollectionStele;
+        public const int ORIGIN_ALTAR = (int)AttribGlobal.OriginAltar;
+        public const int SHAPE = (int)AttribGlobal.Shape;
+        public const int SHAPE_FETTER = (int)AttribGlobal.ShapeFetter;
+        public const int ZODIAC = (int)AttribGlobal.Zodiac;
+        public const int ENGRAVING = (int)AttribGlobal.ThroneFetter;
+        public const int ENGINE_TALENT = (int)AttribGlobal.EngineTalent;
+        public const int FISHS = (int)AttribGlobal.FishingRodStar;
+        public const int DRONE = (int)AttribGlobal.Drone;
+        public const int HERO_SPIRIT = (int)AttribGlobal.HeroSpirit;
+        public const int BLESS = AttributeType.Bless;
+        public const int FISHING = AttributeType.Fish;
+        public const int FISHING_ROD = AttributeType.FishRod;
+        public const int TITLE_LEVEL = AttributeType.Title;
+
         public const string AtkPercent = nameof(AtkPercent);
         public const string FixHp = nameof(FixHp);
         public const string SkillCD = nameof(SkillCD);

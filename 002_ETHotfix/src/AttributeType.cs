@@ -30,7 +30,8 @@ namespace ETHotfix
         public const int Picture = 314;
         public const int PlayerImage = 315;
         public const int Title = 316;
-        public const int Vip = 317;
+        // 13: the VIP group PlayerCultivateDataExtensions.RefreshVipAttr clears (13L), next after AttribGlobal's kinds.
+        public const int Vip = 13;
         public const int WorldTree = 318;
     }
 }

@@ -82,9 +82,9 @@ namespace ETHotfix
         /// Example: key 30512 is map 3, x 5, y 12. Coordinates must stay within 0..99, or
         /// neighbours spill into adjacent rows or maps.
         /// </summary>
-        public static int GetMap(int key) => key / (100 * 100);
-        public static int GetX(int key) => (key % (100 * 100)) / 100;
-        public static int GetY(int key) => key % 100;
+        public static int GetMap(this int key) => key / (100 * 100);
+        public static int GetX(this int key) => (key % (100 * 100)) / 100;
+        public static int GetY(this int key) => key % 100;
         public static int GetTop(int key) => key + 1;
         public static int GetBottom(int key) => key - 1;
         public static int GetLeft(int key) => key + 100;

@@ -24,6 +24,9 @@ namespace ETHotfix
 		protected float m_Interval;
 		protected int[] m_Detail;
 		protected int m_EnemyType;
+		protected int m_Gold;
+		protected int m_Diamond;
+		protected int m_UnitExp;
 
 		public int Wave { get { Initialize(); return m_Wave; } protected set { m_Wave = value; } }
 		// 波次间隔（秒）
@@ -31,6 +34,10 @@ namespace ETHotfix
 		public int[] Detail { get { Initialize(); return m_Detail; } protected set { m_Detail = value; } }
 		// EnemyType
 		public int EnemyType { get { Initialize(); return m_EnemyType; } protected set { m_EnemyType = value; } }
+		// 通关奖励（势力塔等按关卡发奖；列名为推测），物品奖励为 GetBonusInfos
+		public int Gold { get { Initialize(); return m_Gold; } protected set { m_Gold = value; } }
+		public int Diamond { get { Initialize(); return m_Diamond; } protected set { m_Diamond = value; } }
+		public int UnitExp { get { Initialize(); return m_UnitExp; } protected set { m_UnitExp = value; } }
 		public int Chapter => LevelHelper.GetKeyChapter(this.Id);
 		public int Level => LevelHelper.GetKeyLevel(this.Id);
 
@@ -44,6 +51,9 @@ namespace ETHotfix
 			this.Interval = this.QueryFloat("Interval");
 			this.Detail = this.QueryIntArrayS("Detail");
 			this.EnemyType = this.QueryInt("EnemyType");
+			this.Gold = this.QueryInt("Gold");
+			this.Diamond = this.QueryInt("Diamond");
+			this.UnitExp = this.QueryInt("UnitExp");
 			return base.Initialize();
 		}
 	}

@@ -22,9 +22,12 @@ namespace ETHotfix
 	{
 		protected int m_Free;
 		protected int m_Pay;
+		protected long m_Power;
 
 		public int Free { get { Initialize(); return m_Free; } protected set { m_Free = value; } }
 		public int Pay { get { Initialize(); return m_Pay; } protected set { m_Pay = value; } }
+		// 开启矿洞所需的最高战力（列名为推测：RoleExtension 按实力检查可用矿洞）
+		public long Power { get { Initialize(); return m_Power; } protected set { m_Power = value; } }
 
 		public override bool Initialize()
 		{
@@ -32,6 +35,7 @@ namespace ETHotfix
 				return false;
 			Free = QueryInt("Free");
 			Pay = QueryInt("Pay");
+			Power = QueryLong("Power");
 			return base.Initialize();
 		}
 	}

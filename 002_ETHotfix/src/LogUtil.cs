@@ -70,6 +70,11 @@ namespace ETHotfix
             Write("equip", role, $"{Way(isAdd)} {equip.ClassId}({equip.IID}) x{amount} now {count} from {logFrom} way {openWay}");
         }
 
+        public static void LogEquip(Role role, EquipEns equip, long count, long amount, string logFrom, ChangeType change)
+        {
+            LogEquip(role, equip, count, amount, logFrom, (int)EasyLog.LogEquip.OpenWayType.Other, change != ChangeType.Cost);
+        }
+
         public static void UnitQualityUp(Player player, UnitEns unit, int prevQuality)
         {
             Write("unitQuality", player.Role, $"{unit.UnitId}({unit.IID}) {prevQuality} -> {unit.Quality}");

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
 {
 	/// <summary>
-	/// The tile types of the origin altar maps, by type (Id); Begin marks the start tile.
+	/// The tile types of the origin altar maps, by type (Id); Begin marks the start tile; the attributes
+	/// a tile gives (Attr1/AttrValue1, ...), as the collection stele's nodes.
 	/// </summary>
 	[Config(-1073741568)]
 	public class OriginAltarNodeConfigCategory : ACategory<OriginAltarNodeConfig>
@@ -19,16 +21,24 @@ namespace ETHotfix
 		}
 	}
 
-	public class OriginAltarNodeConfig : IConfig
+	public class OriginAltarNodeConfig : IConfig, IMultiAttrConfig
 	{
 		protected bool m_Begin;
+		protected IReadOnlyDictionary<string, Fix64> m_Attrs;
 
 		public bool Begin { get { Initialize(); return m_Begin; } protected set => m_Begin = value; }
+
+		public IReadOnlyDictionary<string, Fix64> GetAttrs()
+		{
+			Initialize();
+			return m_Attrs;
+		}
 
 		public override bool Initialize()
 		{
 			if (m_Initialized) return false;
 			Begin = QueryBoolean("Begin");
+			m_Attrs = MultiAttrConfigHelper.BuildReadOnlyMulti(this);
 			return base.Initialize();
 		}
 	}

@@ -517,7 +517,7 @@ namespace ETHotfix
             DData items = new DData();
             items.Set("collect", role.Profile.CollectValue);
             items.Set("datas", data);
-            items.Set("attribs", role.DumpRecord((int)RecordReason.UnlockCollect, 74, 1));
+            items.Set("attribs", role.DumpRecord(RecordType.GlobalAttr, 74, 1));
             result.Set("items", items);
         }
 

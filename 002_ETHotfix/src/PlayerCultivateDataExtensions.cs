@@ -164,7 +164,7 @@ namespace ETHotfix
 			cfg.IsEvent = true;
 			// The lambda reads the MaxCollect statistic for each requirement on demand, using the
 			// requirement the helper passes in.
-			ExtTeamAttrHelper.RefreshCollection(self.Groups, cfg, collection, (GlobalAttrRequire attrRequire) => self.Domain.GetRecord((int) StatisticsType.MaxCollect, (int) attrRequire));
+			ExtTeamAttrHelper.RefreshCollection(self.Groups, cfg, collection, (GlobalAttrRequire attrRequire) => self.Domain.GetRecord(RecordType.GlobalAttr, (int) attrRequire));
 
 			if (isWithoutCfg)
 			{
@@ -261,7 +261,7 @@ namespace ETHotfix
 				var heros = UnitConfigCategory.Instance.GetAllHero();
 				foreach (var unitId in heros)
 				{
-					int quality = self.Domain.GetRecord((int)StatisticsType.UnitPicture, unitId);
+					int quality = self.Domain.GetRecord(RecordType.PictureToQuality, unitId);
 					// A recorded quality of 0 means the hero has no picture entry, so it adds
 					// nothing.
 					if (quality == 0)

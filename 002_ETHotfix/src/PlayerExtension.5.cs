@@ -84,7 +84,7 @@ namespace ETHotfix
             string key;
             string teamKey;
 
-            if (battleCamp == BattleCamp.Self)
+            if (battleCamp == BattleCamp.Player)
             {
                 key = isWave ? "maxwave" : "maxteam";
                 teamKey = "team";
@@ -680,9 +680,9 @@ namespace ETHotfix
                             if (config2.IsStar)
                             {
                                 var id = 0L;
-                                self.AddSpecialUnit(ref id, config2.Unit, "家园守卫", UnitType.Pet, 1, 3);
+                                self.AddSpecialUnit(ref id, config2.Unit, "家园守卫", (int)UnitType.Pet, 1, 3);
                                 var unit = self.GetUnit(id);
-                                if (unit != null && unit.Type == UnitType.Pet)
+                                if (unit != null && unit.Type == (int)UnitType.Pet)
                                 {
                                     unit.Level = 1;
                                 }

@@ -83,7 +83,7 @@ namespace ETHotfix
                 // entries never reach ProfitData from here.
                 if (PlayerAttrConfigCategory.Instance.IsPlayerAttr(attrConfig.Attr))
                 {
-                    self.Domain.ProfitData.RefreshAttr(attrConfig.Attr, value, attrConfig.Item, "收藏品属性", (int)MagicType.Collection);
+                    self.Domain.ProfitData.RefreshAttr(attrConfig.Attr, value, attrConfig.Item, "收藏品属性", (int)RewardInfo.MagicType.Collection);
                 }
             }
         }
@@ -475,7 +475,7 @@ namespace ETHotfix
                                 // were opened and at least 500 bag slots are in use, the player
                                 // gets Bag_Full. Otherwise the call returns null with nothing
                                 // consumed.
-                                getCount = player.Role.UseBox(id, count, "打开宝箱", out var realCount, dropOnFull: true);
+                                getCount = player.Role.UseBox(id, count, "打开宝箱", out var realCount, needUseLimit: true);
                                 if (getCount < count)
                                 {
                                     count = getCount;

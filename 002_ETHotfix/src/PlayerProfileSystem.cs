@@ -32,6 +32,35 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// A unit's new quality grows the world tree: the coins of that quality wait in WorldTreeData
+        /// (under the unit id) until CMD_WORLD_TREE_HARVEST pays them.
+        /// </summary>
+        public static void AddWorldTreeUnitUpQuality(PlayerProfile self, UnitConfig config, int quality)
+        {
+            AddWorldTreeCoin(self, config.Id, UnitQualityConfigCategory.Instance.GetWorldTreeCoin(config, quality));
+        }
+
+        /// <summary>
+        /// A unit gained for the first time grows the world tree by the coins of its own quality.
+        /// </summary>
+        public static void AddWorldTreeFirstUnit(PlayerProfile self, UnitConfig config)
+        {
+            AddWorldTreeUnitUpQuality(self, config, config.Quality);
+        }
+
+        private static void AddWorldTreeCoin(PlayerProfile self, int unitId, int coin)
+        {
+            if (coin <= 0)
+            {
+                return;
+            }
+            DData data = self.WorldTreeData ?? new DData();
+            string key = unitId.ToString();
+            data.Set(key, data.QueryInt(key) + coin);
+            self.WorldTreeData = data;
+        }
+
+        /// <summary>
         /// Sets (or clears) the unlock flag of a slot, as PlayerProfile.SetUnlock does for unlock ids.
         /// </summary>
         public static void SetSlotUnlock(Role role, UnitSlotConfig config, bool flag = true)

@@ -228,7 +228,7 @@ namespace ETHotfix
             bool refresh = false;
             if (!self.Domain.IsUnlock(UnlockType.ResonanceMax))
             {
-                var result = self.Domain.UnitContainer.GetMaxLevelHeroes(7);
+                (int level, List<long> units) result = self.Domain.UnitContainer.GetMaxLevelHeroes(7);
                 if (self.Units == null)
                 {
                     self.Units = new List<string>();

@@ -492,7 +492,7 @@ namespace ETHotfix
                 LogUtil.LogRelic(role, classId, 1, 1, logFrom, true);
 
                 // 至宝物品日志
-                DA.LogRelic(role.Player, info, "至宝获取");
+                DA.LogRelic(role.Player, info, "至宝获取", 0);
             }
 
             if (amount > 0)
@@ -1005,7 +1005,7 @@ namespace ETHotfix
                             value => value == iid ? unit.UnitId : 0);
                         if (changed) {
                             team.Teams = newTeams;
-                            team.SchemaVersion = TeamPresetSnapshotService.CurrentSchemaVersion;
+                            team.SchemaVersion = TeamPresetEns.CurrentSchemaVersion;
                             team.Version++;
                         }
                     }
@@ -1458,7 +1458,7 @@ namespace ETHotfix
             }
             if (classId == ItemConstId.CampWarToken || classId == ItemConstId.CampWarAuctionToken)
             {
-                var campwar = SingleComponent<PlayServiceComponent>.Instance.GetHandler<CampWarServiceProxy>(ServiceType.CampWar);
+                var campwar = SingleComponent<PlayServiceComponent>.Instance.GetHandler<CampWarServiceProxy>(PlayServiceType.CAMPWAR);
                 // With no camp war handler the tokens are dropped, since 0 means nothing is
                 // stored.
                 if (campwar == null)
@@ -2872,7 +2872,7 @@ namespace ETHotfix
             player.DiamondAdventure.State = DiamondAdventureInfo.StateType.Prev;
             player.DiamondAdventure.AddTaskValue(2, 1);
 
-            DA.LogDiamondAdventureBattle(player, 100, DateMgr.Game.GetWeekStartTime(), player.DiamondAdventure.Level, player.DiamondAdventure.InNode - 1, player.DiamondAdventure.InNode);
+            DA.LogDiamondAdventureBattle(player, 100, DateMgr.Game.GetWeekStartTime(), player.DiamondAdventure.Level, player.DiamondAdventure.InNode - 1, player.DiamondAdventure.InNode, true);
             return result;
         }
 
@@ -2892,7 +2892,7 @@ namespace ETHotfix
             result.Set(DataKey.Num, num);
             player.DiamondAdventure.State = DiamondAdventureInfo.StateType.Prev;
 
-            DA.LogDiamondAdventureBattle(player, 100, DateMgr.Game.GetWeekStartTime(), player.DiamondAdventure.Level, player.DiamondAdventure.InNode - 1, player.DiamondAdventure.InNode);
+            DA.LogDiamondAdventureBattle(player, 100, DateMgr.Game.GetWeekStartTime(), player.DiamondAdventure.Level, player.DiamondAdventure.InNode - 1, player.DiamondAdventure.InNode, true);
             return result;
         }
         #endregion
@@ -5736,7 +5736,7 @@ namespace ETHotfix
 
         #region 游戏内记录
         //记录玩家成就类任务自定义数值，方便自由计算
-        public static void AddTaskRecord(this Role self, int id, int value)
+        public static void AddTaskRecord(this Role self, int id, int value = 1)
         {
             // Custom task records are keyed by the task id minus the CustomNum base.
             int sub = id - TaskPoolIdDefine.CustomNum;

@@ -213,7 +213,7 @@ namespace ETHotfix
             foreach (var item in self.HeroPowers)
             {
                 HeroData heroData = self.Team.Domain.CacheUnits.GetHero(item.Key);
-                (heroData.Attr as CharacterAttr).Print(heroData.Unit.UnitId);
+                (heroData.Attr as CharacterAttr).Print(heroData.Unit.UnitId, heroData.Unit.IID);
                 sb.AppendLine($"[{heroData.Unit.Config().Name}]战斗力：【{heroData.Power.Value}】");
             }
             foreach (var item in self.PartPowers)

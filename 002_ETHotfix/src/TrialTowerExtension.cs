@@ -132,7 +132,7 @@ namespace ETHotfix
             self.OnDaily();
         }
 
-        public static string CheckTeamRule(int teamNo, int slot, UnitEns ens, TeamEns teamEns)
+        public static string CheckTeamRule(this int teamNo, int slot, UnitEns ens, TeamEns teamEns)
         {
             // Only team 39 has these rules; every other team is accepted with no check.
             if (teamNo == 39)
