@@ -7,7 +7,7 @@ namespace ETHotfix
 	/// One hero spirit row: a card of a chapter, opened with the items in Needs and raised up to
 	/// Star stars; or, when its Skill column names a skill, one of the chapter's skill nodes.
 	/// </summary>
-	public class HeroSpiritConfig : IConfig
+	public partial class HeroSpiritConfig : IConfig
 	{
 		protected bool m_Disable;
 		protected int m_Chapter;
@@ -52,6 +52,37 @@ namespace ETHotfix
 		public int GetMaxAchieve()
 		{
 			return Achieve + StarAchieve * Star;
+		}
+
+		/// <summary>
+		/// Adds (add) or takes out the attributes the card gives at starNum stars into the plan's
+		/// totals: Attrs once open, StarAttrs per star; nothing for a closed card (starNum -1).
+		/// </summary>
+		public void RefreshAttr(DData attr, int starNum, bool add)
+		{
+			if (attr == null || starNum < 0)
+				return;
+			Fix64 sign = add ? Fix64.one : -Fix64.one;
+			if (Attrs != null)
+			{
+				foreach (var kv in Attrs)
+					attr.Set(kv.Key, attr.QueryFix64(kv.Key) + kv.Value * sign);
+			}
+			if (StarAttrs != null && starNum > 0)
+			{
+				foreach (var kv in StarAttrs)
+					attr.Set(kv.Key, attr.QueryFix64(kv.Key) + kv.Value * starNum * sign);
+			}
+		}
+
+		/// <summary>
+		/// The card gives the filter's attribute (HeroSpiritConfigCategory.AttrsFilterList), open or by star.
+		/// </summary>
+		public bool IsSatisfyFilter(Player player, int plan, string filter)
+		{
+			if (string.IsNullOrEmpty(filter))
+				return false;
+			return (Attrs != null && Attrs.ContainsKey(filter)) || (StarAttrs != null && StarAttrs.ContainsKey(filter));
 		}
 
 		public override bool Initialize()

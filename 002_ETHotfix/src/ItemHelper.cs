@@ -13,6 +13,15 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// On a review server an item not opened in ItemOpenConfig is hidden from the player (not
+        /// given), as UnitConfigCategory hides units.
+        /// </summary>
+        public bool HideInReview(Player player, int classId)
+        {
+            return player != null && player.IsInReviewHide && !ItemOpenConfigCategory.Instance.IsEnable(classId, false);
+        }
+
+        /// <summary>
         /// The bag's room for items (CMD_ITEM_ALL_USE_BOX checks GetUsedSpace() against 500).
         /// </summary>
         public const int MAX_ITEM_LIMIT = 500;
