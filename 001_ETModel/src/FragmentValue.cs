@@ -20,11 +20,11 @@ namespace ETModel
         }
 
         /// <summary>
-        /// A counter from a dump of the holder (Dump's output).
+        /// Reads a copy of the holder's data (a team's snapshot for the battle).
         /// </summary>
         public int Get(DData data, int index)
         {
-            return (int) this.GetBits(data, index);
+            return this.Get(new DDirtyObject(null, data, false), index);
         }
 
         public void Set(DDirtyObject holder, int index, int value)

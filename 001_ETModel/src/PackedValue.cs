@@ -61,21 +61,6 @@ namespace ETModel
         }
 
         /// <summary>
-        /// A fragment read from a copy of the words (CopyWords' output) instead of the holder.
-        /// </summary>
-        protected long GetBits(DData data, int index)
-        {
-            if (index < 0 || data == null)
-            {
-                return 0;
-            }
-
-            string key = this.Key(index / this.m_PerWord);
-            long word = this.m_WordBits == 32 ? (uint) data.QueryInt(key) : data.QueryLong(key);
-            return (word >> (index % this.m_PerWord * this.Length)) & this.m_Mask;
-        }
-
-        /// <summary>
         /// The number is cut to the fragment's bits.
         /// </summary>
         protected void SetBits(DDirtyObject holder, int index, long value)

@@ -63,7 +63,7 @@ namespace ETHotfix
 		}
 	}
 
-	public class ZodiacAttrConfig : IConfig
+	public partial class ZodiacAttrConfig : IConfig
 	{
 		protected int m_Group;
 		protected int m_Level;
@@ -71,6 +71,7 @@ namespace ETHotfix
 		protected int m_CostItem;
 		protected int m_CostNum;
 		protected int m_Task;
+		protected int m_TaskNum;
 		protected string m_Skill;
 		protected int m_Cond;
 		protected List<AttrInfo> m_Infos;
@@ -83,6 +84,8 @@ namespace ETHotfix
 		public int CostNum { get { Initialize(); return m_CostNum; } protected set { m_CostNum = value; } }
 		// 升到该级需完成的任务（0为无）
 		public int Task { get { Initialize(); return m_Task; } protected set { m_Task = value; } }
+		// 任务需达到的进度（列名为推测，如其它任务表的 Times）
+		public int TaskNum { get { Initialize(); return m_TaskNum; } protected set { m_TaskNum = value; } }
 		public string Skill { get { Initialize(); return m_Skill; } protected set { m_Skill = value; } }
 		// 技能生效的职业或单位类型（AttrType.GetEnumType）
 		public int Cond { get { Initialize(); return m_Cond; } protected set { m_Cond = value; } }
@@ -99,6 +102,7 @@ namespace ETHotfix
 			CostItem = QueryInt("CostItem");
 			CostNum = QueryInt("CostNum");
 			Task = QueryInt("Task");
+			TaskNum = QueryInt("TaskNum");
 			Skill = QueryString("Skill");
 			Cond = QueryInt("Cond");
 			var infos = new List<AttrInfo>();
