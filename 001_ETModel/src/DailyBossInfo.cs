@@ -53,5 +53,15 @@ namespace ETModel
             get { return GetInt("p7", 0); }
             set { SetInt("p7", value); }
         }
+
+        /// <summary>
+        /// The balance time of a round as older data kept it; DailyBossComponent.Sync reads it once
+        /// and clears it. The key is guessed.
+        /// </summary>
+        public long BalanceTime
+        {
+            get { return GetLong("p8", 0); }
+            set { SetLong("p8", value); }
+        }
     }
 }

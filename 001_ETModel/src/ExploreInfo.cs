@@ -47,10 +47,10 @@ namespace ETModel
         /// <summary>
         /// The time settled up to (seconds; "bt" as RoleSystem.CreateExploreDBase sets it).
         /// </summary>
-        public int BalanceTime
+        public long BalanceTime
         {
-            get { return GetInt("bt", 0); }
-            set { SetInt("bt", value); }
+            get { return GetLong("bt", 0); }
+            set { SetLong("bt", value); }
         }
 
         /// <summary>

@@ -10,6 +10,11 @@ namespace ETModel
             get { return "fishing"; }
         }
 
+        /// <summary>
+        /// The fishing tasks whose red dot was clicked, by number (a flag each). The encode key is guessed.
+        /// </summary>
+        public static readonly BitFlagValue TaskBonusFlag = new BitFlagValue("0a", 1);
+
         public FishingInfo(DDomain domain, DData db) : base(domain, db, true, true) { }
 
         public int FishingLevel

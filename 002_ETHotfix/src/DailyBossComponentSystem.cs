@@ -100,8 +100,8 @@ namespace ETHotfix
                 if (bossInfo.BossDamage < damage)
                 {
                     bossInfo.BossDamage = damage;
-                    await Api.Rank.TryInsertAsync(role, RankKey.DailyBossFirst, damage, score2: bossInfo.StartTime);
-                    if (bossInfo.IsZoneOpen(App.OpenTime)) await Api.Rank.TryInsertAsync(role, RankKey.ZoneBossFirst, damage, score2: bossInfo.StartTime);
+                    await Api.Rank.TryInsertAsync(role, RankKey.DailyBossFirst, damage, rankDate: bossInfo.StartTime);
+                    if (bossInfo.IsZoneOpen(App.OpenTime)) await Api.Rank.TryInsertAsync(role, RankKey.ZoneBossFirst, damage, rankDate: bossInfo.StartTime);
                 }
                 DA.LogDailyBoss(role, UniqueActive.DailyBossBattle, new DData("damage", damage));
             }

@@ -65,6 +65,51 @@ namespace ETHotfix
 		protected Fix64 m_AtkUp;
 		protected Fix64 m_AtkSpeedUp;
 
+		/// <summary>
+		/// A boss round runs from Tuesday 00:00 to the next Monday 00:00, its balance time; the
+		/// Monday between is closed (DailyBossInfo.IsOpen). The start of the round of time (now
+		/// for a time of 0 or less).
+		/// </summary>
+		public static long GetBossStartTime(long time = -1)
+		{
+			if (time <= 0)
+				time = DateMgr.Game.Now;
+			return DateMgr.Game.GetWeekStartTime(time - DateMgr.DayS) + DateMgr.DayS;
+		}
+
+		/// <summary>
+		/// The balance time of the round that started at startTime: six days on.
+		/// </summary>
+		public static long ToBalanceTime(long startTime)
+		{
+			return startTime + 6L * DateMgr.DayS;
+		}
+
+		/// <summary>
+		/// The index in CommonConfig.DailyBossList of the boss of the round of time (now for a time
+		/// of 0 or less): one boss a round, in turn, counted in weeks since 1970.
+		/// </summary>
+		public static int GetBossIndex(long time = 0)
+		{
+			int length = CommonConfig.DailyBossList.Length;
+			if (length == 0)
+				return 0;
+			int week = DateMgr.Game.GetLocalWeek(GetBossStartTime(time));
+			return (week % length + length) % length;
+		}
+
+		/// <summary>
+		/// The boss at an index of CommonConfig.DailyBossList; the current round's boss for an index
+		/// below 0, 0 for none.
+		/// </summary>
+		public static int GetDailyBossId(int index = -1)
+		{
+			int[] list = CommonConfig.DailyBossList;
+			if (index < 0)
+				index = GetBossIndex();
+			return index < list.Length ? list[index] : 0;
+		}
+
 		// 列同 ThemeBossConfig：组别、血量、奖励（道具与数量成对）、攻击与攻速提升
 		public override int Group { get { Initialize(); return m_Group; } protected set { m_Group = value; } }
 		public override int Hp { get { Initialize(); return m_Hp; } protected set { m_Hp = value; } }

@@ -1117,7 +1117,7 @@ namespace ETHotfix
             for (int slot = 1; slot <= 4; slot++)
             {
                 // The active count covers custom slots, whether or not they hold an item.
-                if (EngramForgeCustomConfigCategory.Instance.IsSlotActive(info, slot)) activeCount++;
+                if (EngramForgeEquipHelper.IsSlotUnlocked(info, slot)) activeCount++;
             }
             skillData.SetInt("num", activeCount);
             if (role.EngramForgeItems == null) return skillData;

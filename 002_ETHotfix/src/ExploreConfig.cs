@@ -91,6 +91,7 @@ namespace ETHotfix
 		protected int[] m_Items;
 		protected int[] m_ItemWeights;
 		protected bool m_Random;
+		protected int m_Interval;
 
 		public int Group { get { Initialize(); return m_Group; } protected set { m_Group = value; } }
 		public int Chapter { get { Initialize(); return m_Chapter; } protected set { m_Chapter = value; } }
@@ -107,6 +108,20 @@ namespace ETHotfix
 		public int[] ItemWeights { get { Initialize(); return m_ItemWeights; } protected set { m_ItemWeights = value; } }
 		// 未满一个间隔的进度按比例有机会提前产出
 		public bool Random { get { Initialize(); return m_Random; } protected set { m_Random = value; } }
+		// 产出间隔（秒）：每间隔产出一次 GetProduct
+		public int Interval { get { Initialize(); return m_Interval; } protected set { m_Interval = value; } }
+
+		/// <summary>
+		/// The seconds between two products; with additional, shortened by the role's explore speed
+		/// privilege (its attribute name is guessed), as Role.GetProfit lowers a value.
+		/// </summary>
+		public int GetInterval(Role role, bool additional = true)
+		{
+			if (!additional)
+				return Interval;
+			Fix64 rate = role.ProfitData.GetAttr("ExploreSpeed");
+			return rate == Fix64.zero ? Interval : ((1 - rate) * Interval).int_value;
+		}
 
 		/// <summary>
 		/// What this row's group yields at a chapter and level: the Num of the group's row for
@@ -134,6 +149,7 @@ namespace ETHotfix
 			Items = QueryIntArrayS("Items");
 			ItemWeights = QueryIntArrayS("ItemWeights");
 			Random = QueryBoolean("Random");
+			Interval = QueryInt("Interval");
 			return base.Initialize();
 		}
 	}

@@ -122,7 +122,7 @@ namespace ETHotfix
 				var team = await Api.Player.GetTeamAsync(actorId, TeamType.General);
 				if (team != null)
 				{
-					var power1 = team.GetTempTeamPower();
+					var power1 = TeamData.GetTempTeamPower(team);
 					var diff = Math.Abs(power1 - power);
 					if (diff <= power * 0.15d)
 					{
@@ -138,7 +138,7 @@ namespace ETHotfix
 			var actorId2 = IdGenerater.GenerateId();
 			var team2 = TeamData.CreateRefRobotTeam(actorId2, powerTeam, default(Fix64));
 			long stdPower2 = stdPower + (long)(stdPower* RandomX.I.Next(-10, 15) / 1000f);
-			long power2 = team2.GetTempTeamPower2Target(stdPower2);
+			long power2 = TeamData.GetTempTeamPower2Target(team2, stdPower2);
 			team2.SetLong("ActorId", actorId2);
 			team2.SetLong("power", power2);
 			team2.SetBoolean("IsRobot", true);

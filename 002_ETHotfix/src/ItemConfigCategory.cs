@@ -132,6 +132,31 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// Opens amount of a random item (a dice group or pool): each one a pick from the box group of
+		/// the item's Id (BoxConfig Type), by Weight when its RateType is 1, else each row as likely.
+		/// Gives item id to count, empty for an unknown or disabled group, and for a group behind an
+		/// unlock (its UnlockKind) when unlocked is false (the callers pass whether the role's slot
+		/// for it is open; the reading is guessed from them).
+		/// </summary>
+		public Dictionary<int, int> GetRandomItems(ItemConfig config, int amount, RandomX random, bool unlocked)
+		{
+			var result = new Dictionary<int, int>();
+			BoxGroupConfig group = BoxConfigCategory.Instance.GetConfig(config.Id);
+			if (group == null || group.Disable || (group.UnlockKind > 0 && !unlocked))
+				return result;
+			random = random ?? RandomX.I;
+			List<BoxConfig> rows = group.GetItems();
+			for (int i = 0; i < amount; i++)
+			{
+				BoxConfig row = group.RateType == 1 ? random.Select(rows, r => r.Weight) : random.SelectItem(rows);
+				if (row == null)
+					break;
+				result[row.ClassId] = result.TryGetValue(row.ClassId, out int count) ? count + row.Amount : row.Amount;
+			}
+			return result;
+		}
+
+		/// <summary>
 		/// The item that stands for a type (Diamond, Gold...): its lowest Id, 0 for none.
 		/// </summary>
 		public int ItemType2ID(ItemType type)

@@ -9,6 +9,23 @@ namespace ETHotfix
 	public partial class LevelHelper : SingleComponent<LevelHelper>
 	{
 		/// <summary>
+		/// 主线最大章节: the highest chapter of ChapterConfig, 0 for none.
+		/// </summary>
+		public int MaxBattleChapter
+		{
+			get
+			{
+				int max = 0;
+				foreach (int chapter in ChapterConfigCategory.Instance.GetKeys())
+				{
+					if (chapter > max)
+						max = chapter;
+				}
+				return max;
+			}
+		}
+
+		/// <summary>
 		/// 本章关卡数
 		/// </summary>
 		public int GetLevelNum(int chapter)

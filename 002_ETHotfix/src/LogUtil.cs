@@ -25,7 +25,7 @@ namespace ETHotfix
             Write("voucher", role, $"{Way(isAdd)} {value} now {count} from {logFrom}");
         }
 
-        public static void LogDiamond(Role role, long count, long value, string logFrom, bool isAdd)
+        public static void LogDiamond(Role role, long count, long value, string logFrom, bool isAdd = false)
         {
             Write("diamond", role, $"{Way(isAdd)} {value} now {count} from {logFrom}");
         }

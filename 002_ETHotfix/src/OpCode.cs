@@ -12,5 +12,6 @@ namespace ETHotfix
         public const ushort ADMIN_CLEAR_DIST_ALIAS = MSGID.MSG_PUSH_DIST_ALIAS_CLEAR;
         public const ushort ADMIN_LOAD_DIST_ALIAS = MSGID.MSG_PUSH_DIST_ALIAS_LOAD;
         public const ushort MailDeleted = MSGID.MSG_PUSH_MAIL_DELETED;
+        public const ushort BossIncrease = IMSGID.MSG_G2CS_ZONE_DAILYBOSS_ADD_DAMAGE;
     }
 }

@@ -50,6 +50,7 @@ namespace ETHotfix
 		protected int[] m_Consume;
 		protected int[] m_IntArgs;
 		protected int[] m_SubIntArgs;
+		protected int m_Args1;
 
 		public int ClassId { get { Initialize(); return m_ClassId; } protected set { m_ClassId = value; } }
 		public int Level { get { Initialize(); return m_Level; } protected set { m_Level = value; } }
@@ -57,6 +58,8 @@ namespace ETHotfix
 		public int Period { get { Initialize(); return m_Period; } protected set { m_Period = value; } }
 		public int Capacity { get { Initialize(); return m_Capacity; } protected set { m_Capacity = value; } }
 		public int[] IntArgs { get { Initialize(); return m_IntArgs; } protected set { m_IntArgs = value; } }
+		// 抽奖券保底：每 Args1 次内随机一次额外奖励，0 为无
+		public int Args1 { get { Initialize(); return m_Args1; } protected set { m_Args1 = value; } }
 
 		public int GetConsume(int index)
 		{
@@ -102,6 +105,7 @@ namespace ETHotfix
 			this.m_Consume = this.QueryIntArrayS("Consume");
 			this.IntArgs = this.QueryIntArrayS("IntArgs");
 			this.m_SubIntArgs = this.QueryIntArrayS("SubIntArgs");
+			this.Args1 = this.QueryInt("Args1");
 			return base.Initialize();
 		}
 	}

@@ -49,6 +49,7 @@ namespace ETHotfix
 		protected string[] m_BuffIcons;
 		protected string[] m_BuffKeys;
 		protected float[] m_BuffValues;
+		protected int[] m_PrePoints;
 
 		public int Chapter { get { Initialize(); return m_Chapter; } protected set { m_Chapter = value; } }
 		// SecretMapEventType
@@ -85,6 +86,25 @@ namespace ETHotfix
 		public string[] BuffIcons { get { Initialize(); return m_BuffIcons; } protected set { m_BuffIcons = value; } }
 		public string[] BuffKeys { get { Initialize(); return m_BuffKeys; } protected set { m_BuffKeys = value; } }
 		public float[] BuffValues { get { Initialize(); return m_BuffValues; } protected set { m_BuffValues = value; } }
+		// 前置点：须先完成的节点位置（SecretMapLvInfo.Vec2Int），列名为推测
+		public int[] PrePoints { get { Initialize(); return m_PrePoints; } protected set { m_PrePoints = value; } }
+
+		/// <summary>
+		/// Whether the nodes this event waits on (PrePoints) are done on the player's map; true when it
+		/// waits on none.
+		/// </summary>
+		public bool CheckPrePoint(Player player, int chapter, int map)
+		{
+			if (PrePoints == null)
+				return true;
+			foreach (int point in PrePoints)
+			{
+				SecretMapNodeEns node = player.SecretMapNodeContainer?.GetNode(chapter, map, point);
+				if (node == null || !node.IsDone)
+					return false;
+			}
+			return true;
+		}
 
 		public override bool Initialize()
 		{
@@ -118,6 +138,7 @@ namespace ETHotfix
 			BuffIcons = QueryStringArrayS("BuffIcons");
 			BuffKeys = QueryStringArrayS("BuffKeys");
 			BuffValues = QueryFloatArrayS("BuffValues");
+			PrePoints = QueryIntArrayS("PrePoints");
 			return base.Initialize();
 		}
 	}

@@ -1,0 +1,11 @@
+namespace ETHotfix
+{
+    /// <summary>
+    /// Class ids of counter items.
+    /// </summary>
+    public enum ETCounterId
+    {
+        // Guessed, after ItemConfigId's.
+        CJ = 20,
+    }
+}
