@@ -9,6 +9,6 @@ namespace ETHotfix
         // Group 0, as GloryJourneyInfoExtension.UpdateDaily resets it.
         DailyTask = 0,
         // Guessed, after TaskTarget's.
-        GloryJourney = 1224,
+        GloryJourney = 1232,
     }
 }

@@ -5,7 +5,7 @@ namespace ETHotfix
     /// </summary>
     public static class TaskClassId
     {
-        // Guessed, after TaskType's.
-        public const int Record_Advance_Explore = 1222;
+        // Guessed, after TaskType's (1222 and on are taken by other plays).
+        public const int Record_Advance_Explore = 1230;
     }
 }

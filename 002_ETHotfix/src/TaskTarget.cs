@@ -6,6 +6,6 @@ namespace ETHotfix
     public static class TaskTarget
     {
         // Guessed, after TaskClassId's.
-        public const int DailyBossBattle = 1223;
+        public const int DailyBossBattle = 1231;
     }
 }
