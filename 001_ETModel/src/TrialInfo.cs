@@ -16,6 +16,15 @@ namespace ETModel
         {
         }
 
+        /// <summary>
+        /// The storey the run is on.
+        /// </summary>
+        public int InStorey
+        {
+            get { return GetInt("st", 0); }
+            set { SetInt("st", value); }
+        }
+
         public DData PlayerData
         {
             get { return GetData("pd"); }
