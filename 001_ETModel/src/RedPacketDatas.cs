@@ -7,6 +7,11 @@ namespace ETModel
 	{
 		public override string DataKey => "packets";
 
+		/// <summary>
+		/// The entities, as packets.
+		/// </summary>
+		public new System.Collections.Generic.IEnumerable<RedPacketData> Values => System.Linq.Enumerable.Cast<RedPacketData>(base.Values);
+
 		public RedPacketDatas(DDomain domain, DData db) : base(domain, db, false, true)
 		{
 		}

@@ -54,5 +54,6 @@ namespace ETModel
         UnlockLevelUpTask = 46,
         UnlockQuality1 = 47,
         ZoneCupShop = 48,
+        CampWar = 49, // guessed: the camp war menu opened on joining (CampWarServiceProxy, as UnlockMenu.CampWar)
     }
 }

@@ -335,7 +335,7 @@ namespace ETHotfix
 			{
 				RankRecord rank = ranks[i];
 				// The rank record's payload carries the faction id.
-				int factionId = rank.Payload;
+				int factionId = (int)rank.Payload;
 				AreaCampWarFaction faction = self.Data.Factions.GetFaction(factionId);
 				RoleModelInfo leader = BuildPublicityRoleModel(faction.Leader);
 				self.Data.Members.FactionMembers.TryGetValue(factionId, out List<AreaCampWarMember> members);

@@ -171,7 +171,7 @@ namespace ETHotfix
       private CampWarMapSummaryData BuildMapData()
       {
          CampWarCitySummaryData[] cities = Array.Empty<CampWarCitySummaryData>();
-         ICollection<object> mapCities = self.Data.Cities.Values;
+         List<AreaCampWarCity> mapCities = new(self.Data.Cities.Values);
          if (mapCities.Count > 0)
          {
             int index = 0;

@@ -35,5 +35,23 @@ namespace ETHotfix
 		{
 			return m_LimitTypeLots.TryGetValue(limitType, out var lots) ? lots : new List<int>();
 		}
+
+		/// <summary>
+		/// The lots a faction of this rank puts up (the row's Rank), in Id order.
+		/// </summary>
+		public List<CampWarAuctionLotConfig> GetByRank(int rank)
+		{
+			var lots = new List<CampWarAuctionLotConfig>();
+			int[] keys = GetKeys();
+			System.Array.Sort(keys);
+			foreach (int id in keys)
+			{
+				if (dict[id].Rank == rank)
+				{
+					lots.Add(dict[id]);
+				}
+			}
+			return lots;
+		}
 	}
 }

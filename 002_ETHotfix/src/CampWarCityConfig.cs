@@ -12,6 +12,9 @@ namespace ETHotfix
 	/// </summary>
 	public class CampWarCityConfig : IConfig
 	{
+		/// <summary>How long a city counts as in battle after its last battle (guessed).</summary>
+		public const int BATTLE_PROTECT_SECONDS = 60;
+
 		protected int m_Type;
 		protected int m_FactionId;
 		protected int[] m_Neighbors;

@@ -454,7 +454,7 @@ namespace ETHotfix
             // such as HonorGained start again from zero.
             role.CampWarInfo.ClearSeasonData();
             role.CampWarInfo.Version = version;
-            role.DoUnlock(UnlockMenu.CampWar);
+            role.DoUnlock(UnlockType.CampWar);
             return response;
         }
         #endregion

@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class ChatCampWar : AChat
     {
-        public override int Channel => ChatType.CampWar;
+        public override int Channel => ChatChannel.CampWar;
 
         public override async ETTask<string> Check(Role role, Chat chat)
         {

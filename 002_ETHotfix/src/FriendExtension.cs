@@ -75,7 +75,7 @@ namespace ETHotfix
             return source;
         }
 
-        public static DData BuildFriendFigure(DData figure)
+        public static DData BuildFriendFigure(this DData figure)
         {
             return BuildFriendFigure(null, figure);
         }

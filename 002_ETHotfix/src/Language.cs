@@ -4,7 +4,7 @@ namespace ETHotfix
     /// Names of the error keys that handlers answer through ResponseUtil.CommonError, beside the
     /// keys other handlers write as plain strings ("Data_Error", "Legion_LoadFailed", ...).
     /// </summary>
-    public static class Language
+    public static partial class Language
     {
         public const string DATA_ERROR = "Data_Error";
         public const string LEGION_LOADFAILED = "Legion_LoadFailed";

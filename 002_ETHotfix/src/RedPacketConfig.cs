@@ -22,9 +22,12 @@ namespace ETHotfix
 	{
 		protected int m_GetCount;
 		protected DData m_RandomCount;
+		protected int m_ItemId;
 
 		public int GetCount { get { Initialize(); return m_GetCount; } protected set { m_GetCount = value; } }
 		public DData RandomCount { get { Initialize(); return m_RandomCount; } protected set { m_RandomCount = value; } }
+		/// <summary>The item a packet's shares are paid in (column name guessed from the callers).</summary>
+		public int ItemId { get { Initialize(); return m_ItemId; } protected set { m_ItemId = value; } }
 
 		public override bool Initialize()
 		{
@@ -32,6 +35,7 @@ namespace ETHotfix
 				return false;
 			GetCount = QueryInt("GetCount");
 			RandomCount = QueryDataS("RandomCount");
+			ItemId = QueryInt("ItemId");
 			return base.Initialize();
 		}
 	}
