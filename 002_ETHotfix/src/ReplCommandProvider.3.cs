@@ -132,7 +132,7 @@ namespace ETHotfix
 				return;
 			}
 
-			await RUN(context, guid, r => { SkipTutorialEx(context, r, tutorialId, tutorialKey); }, nameof(SkipTutorial));
+			await RUN(context, guid, r => { GMSkipTutorialSingle(context, r, tutorialId, tutorialKey); }, nameof(SkipTutorial));
 		}
 
 		public void Example(ExecutionContext context, string @string, long @long, int @int, bool @bool = true)
@@ -193,7 +193,7 @@ namespace ETHotfix
 
 				// GetSuper fills accounts and roles in place, so one round may return fewer than
 				// requested.
-				await GetSuper(accounts, roles, remain, prefix);
+				await BatchRoleWithDiffAccounts(accounts, roles, remain, prefix);
 			}
 
 			int count = accounts.Count;
@@ -412,7 +412,7 @@ namespace ETHotfix
 				return;
 			}
 
-			await RUN(context, guid, r => { RollbackItemEx(context, r, classId, amount, currency, price); }, nameof(RollbackItem));
+			await RUN(context, guid, r => { DecItem(context, r, classId, amount, currency, price); }, nameof(RollbackItem));
 		}
 
 		public async ETTask GiveBonus(ExecutionContext context, string guid, int classId, int amount, int magicType = 0)
@@ -423,7 +423,7 @@ namespace ETHotfix
 				return;
 			}
 
-			await RUN(context, guid, r => { GiveBonusEx(context, r, classId, amount, magicType); }, nameof(GiveBonus));
+			await RUN(context, guid, r => { GiveRewards(context, r, classId, amount, magicType); }, nameof(GiveBonus));
 		}
 
 		/// <summary>
@@ -437,27 +437,27 @@ namespace ETHotfix
 				return;
 			}
 
-			await RUN(context, guid, r => { CostItemEx(context, r, classId, amount, checkNum); }, nameof(RUN));
+			await RUN(context, guid, r => { RemoveItem(context, r, classId, amount, checkNum); }, nameof(RUN));
 		}
 
 		public async ETTask FixShopLimit(ExecutionContext context, string guid, int item, int amount)
 		{
-			await RUN(context, guid, r => { FixShopLimitEx(r, item, amount); }, nameof(FixShopLimit));
+			await RUN(context, guid, r => { SetItem(r, item, amount); }, nameof(FixShopLimit));
 		}
 
 		public async ETTask AddDiamond(ExecutionContext context, string guid, int amount)
 		{
-			await RUN(context, guid, r => { AddDiamondEx(r, amount); }, nameof(AddDiamondEx));
+			await RUN(context, guid, r => { SetDiamond(r, amount); }, nameof(SetDiamond));
 		}
 
 		public async ETTask FixItem(ExecutionContext context, string guid, int item, int amount)
 		{
-			await RUN(context, guid, r => { FixItemEx(context, r, item, amount); }, nameof(FixItemEx));
+			await RUN(context, guid, r => { SetMoney(context, r, item, amount); }, nameof(SetMoney));
 		}
 
 		public async ETTask FixEmblem(ExecutionContext context, string guid, string uid)
 		{
-			await RUN(context, guid, r => { FixEmblemEx(r, uid); }, nameof(FixEmblemEx));
+			await RUN(context, guid, r => { RemoveEmblem(r, uid); }, nameof(RemoveEmblem));
 		}
 
 		public async ETTask FixReturnGift(ExecutionContext context, string guid, int level, int voucher)
@@ -622,7 +622,7 @@ namespace ETHotfix
 		/// </summary>
 		public async ETTask FixMergeBigWatermelonRunState(ExecutionContext context, string guid, int themeId = 3206)
 		{
-			await RUN(context, guid, role => { FixMergeBigWatermelonRunStateEx(context, role, themeId); }, nameof(FixMergeBigWatermelonRunState));
+			await RUN(context, guid, role => { FixMergeBigWatermelon(context, role, themeId); }, nameof(FixMergeBigWatermelonRunState));
 		}
 
 		public async ETTask FixMergeBigWatermelonFailedBalance(
@@ -641,7 +641,7 @@ namespace ETHotfix
 				return;
 			}
 			
-			await RUN(context, guid, role => { FixMergeBigWatermelonFailedBalanceEx(context, role, refundPropBuyTimes, themeId, restoreJoinTimes); }, nameof(FixMergeBigWatermelonFailedBalance));
+			await RUN(context, guid, role => { FixMergeBigWatermelonFailedBalance(context, role, refundPropBuyTimes, themeId, restoreJoinTimes); }, nameof(FixMergeBigWatermelonFailedBalance));
 		}
 
 		public void FixChatShare(ExecutionContext context)
@@ -708,12 +708,12 @@ namespace ETHotfix
 		/// </summary>
 		public async ETTask FixHolyEquip(ExecutionContext context, string guid, string eqUid)
 		{
-			await RUN(context, guid, r => { FixHolyEquipFun(context, r, eqUid); }, nameof(FixHolyEquipFun));
+			await RUN(context, guid, r => { RemoveGodEquipByUID(context, r, eqUid); }, nameof(RemoveGodEquipByUID));
 		}
 
 		public async ETTask FixHolyEquip2(ExecutionContext context, string guid, int classId)
 		{
-			await RUN(context, guid, r => { FixHolyEquipFun(context, r, classId); }, nameof(FixHolyEquipFun));
+			await RUN(context, guid, r => { RemoveGodEquipByClassId(context, r, classId); }, nameof(RemoveGodEquipByClassId));
 		}
 
 		public async ETTask FixLegionReplica(ExecutionContext context, string guid)
@@ -736,7 +736,7 @@ namespace ETHotfix
 		/// </summary>
 		public async ETTask FixRoleDailyChargeHero(ExecutionContext context, string guid, int classId)
 		{
-			await RUN(context, guid, r => { FixRoleDailyChargeHeroEx(context, r, classId); }, nameof(FixRoleDailyChargeHero));
+			await RUN(context, guid, r => { CostUnit(context, r, classId); }, nameof(FixRoleDailyChargeHero));
 		}
 
 		/// <summary>
@@ -744,12 +744,12 @@ namespace ETHotfix
 		/// </summary>
 		public async ETTask FixRoleEmblem(ExecutionContext context, string guid, string iid, int lSkill, int rSkill)
 		{
-			await RUN(context, guid, r => { FixRoleEmblemEx(context, r, iid, lSkill, rSkill); }, nameof(FixRoleEmblem));
+			await RUN(context, guid, r => { ReplaceEmblemSkill(context, r, iid, lSkill, rSkill); }, nameof(FixRoleEmblem));
 		}
 
 		public async ETTask FixRoleEmblem2(ExecutionContext context, string guid, string iid, int lSkill, int lLevel, int rSkill, int rLevel)
 		{
-			await RUN(context, guid, r => { FixRoleEmblem2Ex(context, r, iid, lSkill, lLevel, rSkill, rLevel); }, nameof(FixRoleEmblem2));
+			await RUN(context, guid, r => { ReplaceEmblemSkillR(context, r, iid, lSkill, lLevel, rSkill, rLevel); }, nameof(FixRoleEmblem2));
 		}
 
 		/// <summary>
@@ -757,7 +757,7 @@ namespace ETHotfix
 		/// </summary>
 		public async ETTask FixThrone(ExecutionContext context, string guid, int from, int to)
 		{
-			await RUN(context, guid, r => { FixThroneFun(context, r, from, to); }, nameof(FixThroneFun));
+			await RUN(context, guid, r => { fix(context, r, from, to); }, nameof(fix));
 		}
 
 		/// <summary>
@@ -765,7 +765,7 @@ namespace ETHotfix
 		/// </summary>
 		public async ETTask RefreshMaze(ExecutionContext context, string guid)
 		{
-			await RUN(context, guid, r => RefreshMazeEx(context, r), nameof(RefreshMazeEx));
+			await RUN(context, guid, r => ResetMazeInfo(r, context), nameof(ResetMazeInfo));
 		}
 
 		/// <summary>
@@ -773,7 +773,7 @@ namespace ETHotfix
 		/// </summary>
 		public async ETTask FixRoleErrorEmblem(ExecutionContext context, string guid)
 		{
-			await RUN(context, guid, r => { FixRoleErrorEmblemEx(context, r); }, nameof(FixRoleErrorEmblem));
+			await RUN(context, guid, r => { fixEmblemError(context, r); }, nameof(FixRoleErrorEmblem));
 		}
 
 		/// <summary>
@@ -781,7 +781,7 @@ namespace ETHotfix
 		/// </summary>
 		public async ETTask FixRoleRepeatEmblem(ExecutionContext context, string guid)
 		{
-			await RUN(context, guid, r => { FixRoleRepeatEmblemEx(context, r); }, nameof(FixRoleRepeatEmblem));
+			await RUN(context, guid, r => { fixDuplicateEmblemSlots(context, r); }, nameof(FixRoleRepeatEmblem));
 		}
 
 		/// <summary>
@@ -789,7 +789,7 @@ namespace ETHotfix
 		/// </summary>
 		public async ETTask FixRoleEmptyEmblem(ExecutionContext context, string guid)
 		{
-			await RUN(context, guid, r => { FixRoleEmptyEmblemEx(context, r); }, nameof(FixRoleEmptyEmblem));
+			await RUN(context, guid, r => { fixMissingUnitEmblemOwners(context, r); }, nameof(FixRoleEmptyEmblem));
 		}
 
 		public async ETTask FixLegionCupRecords(ExecutionContext context)

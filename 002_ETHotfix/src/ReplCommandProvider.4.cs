@@ -36,7 +36,7 @@ namespace ETHotfix
         {
             await RUN(context, guid, (r =>
             {
-                DoSendPushNotification(context, r, title, content);
+                pushNotification(context, r, title, content);
             }), nameof(SendPushNotification));
         }
 
@@ -72,7 +72,7 @@ namespace ETHotfix
             }
             await RUN(context, guid, (r =>
             {
-                DoTakeOffEngramForgeTeam(context, r, teamId);
+                unloadEngramTeam(context, r, teamId);
             }), nameof(TakeOffEngramForgeTeam));
         }
 
@@ -155,7 +155,7 @@ namespace ETHotfix
         {
             await RUN(context, guid, (r =>
             {
-                DoFixRoleDroneLevel(context, r);
+                resetAllDroneLevels(context, r);
             }), nameof(FixRoleDroneLevel));
         }
 
@@ -181,7 +181,7 @@ namespace ETHotfix
             }
             await RUN(context, guid, (r =>
             {
-                DoFixEquipChip(context, r, chipId, equipId, amount);
+                removeEquipDebris(context, r, chipId, equipId, amount);
             }), nameof(FixEquipChip));
         }
 

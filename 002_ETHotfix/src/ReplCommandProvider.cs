@@ -634,7 +634,7 @@ namespace ETHotfix
         public void Horn(string content)
         {
             AssertG();
-            SingleComponent<PlayerComponent>.Instance.ServerHorn(0, content);
+            SingleComponent<PlayerComponent>.Instance.ServerHorn(0, null, content);
         }
         #endregion
 

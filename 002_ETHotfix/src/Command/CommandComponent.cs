@@ -14,6 +14,11 @@ namespace ETHotfix
 
         public readonly ConcurrentDictionary<ushort, string> Names = new ConcurrentDictionary<ushort, string>();
 
+        /// <summary>
+        /// The commands Disable took out, until Restore puts them back or the next Load.
+        /// </summary>
+        public readonly ConcurrentDictionary<ushort, RoleCommand> Disabled = new ConcurrentDictionary<ushort, RoleCommand>();
+
         public void Awake()
         {
             this.Load();
@@ -23,6 +28,7 @@ namespace ETHotfix
         {
             this.Commands.Clear();
             this.Names.Clear();
+            this.Disabled.Clear();
             foreach (Type type in Game.EventSystem.GetSubclass(typeof(RoleCommand)))
             {
                 RoleCommand command = (RoleCommand)Activator.CreateInstance(type);
@@ -44,11 +50,22 @@ namespace ETHotfix
         }
 
         /// <summary>
-        /// The command is refused (as unknown) until the next Load.
+        /// The command is refused (as unknown) until Restore or the next Load.
         /// </summary>
         public void Disable(ushort msgId)
         {
-            this.Commands.TryRemove(msgId, out _);
+            if (this.Commands.TryRemove(msgId, out RoleCommand command))
+            {
+                this.Disabled[msgId] = command;
+            }
+        }
+
+        public void Restore(ushort msgId)
+        {
+            if (this.Disabled.TryRemove(msgId, out RoleCommand command))
+            {
+                this.Commands[msgId] = command;
+            }
         }
     }
 }
