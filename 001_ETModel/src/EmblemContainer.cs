@@ -20,5 +20,13 @@ namespace ETModel
         {
             return this.Query<EmblemEns>(RadixHelper.UID(iid));
         }
+
+        /// <summary>
+        /// By its index (the IID in base 36, as a GM types it).
+        /// </summary>
+        public new EmblemEns Get(string uid)
+        {
+            return this.Query<EmblemEns>(uid);
+        }
     }
 }

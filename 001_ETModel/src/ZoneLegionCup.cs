@@ -2,15 +2,18 @@ namespace ETModel
 {
 	/// <summary>
 	/// The data of the 军团杯赛 (legion cup) of the zone, kept in the zone's redis under its name (guessed); its
-	/// objects come with the systems that use them.
+	/// objects come with the systems that use them (Members: the legions in the cup).
 	/// </summary>
 	public class ZoneLegionCup : ZoneGameplayDomain
 	{
+		public ZoneLegionCupMemberContainer Members { get; private set; }
+
 		public ZoneLegionCup()
 			: base("ZoneLegionCup") { }
 
 		protected override void Import(DData data)
 		{
+			Members = AddDContainer(new ZoneLegionCupMemberContainer(this, data));
 		}
 	}
 }

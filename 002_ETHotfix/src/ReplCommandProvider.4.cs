@@ -454,7 +454,7 @@ namespace ETHotfix
                     int moneyback = price * amount;
                     if (moneyback > 0)
                     {
-                        role.GiveBonus(currency, price * amount);
+                        role.GiveBonus(currency, price * amount, "GM");
                         context.Print($"{App.Name}-{role.Name}-{role.Guid}返还{moneyback}个{currency}道具");
                     }
                 }
@@ -473,7 +473,7 @@ namespace ETHotfix
         /// <param name="amount">补偿数量</param>
         internal static void GiveRewards(ExecutionContext context, Role role, int classId, int amount, int magicType)
         {
-            role.GiveBonus(classId, amount, magicType: magicType);
+            role.GiveBonus(classId, amount, "GM", magicType: magicType);
             context.Print($"{App.Name}-{role.Name}-{role.Guid}补偿{amount}个{classId}道具");
         }
 
@@ -503,7 +503,7 @@ namespace ETHotfix
 
         internal static void SetDiamond(Role role, int amount)
         {
-            role.AddDiamond(amount);
+            role.AddDiamond(amount, "GM");
         }
 
         internal static void SetMoney(ExecutionContext context, Role role, int item, int amount)
@@ -621,7 +621,7 @@ namespace ETHotfix
             int refundDiamond = effectiveRefundPropBuyTimes * ThemeComponentSystem.GetMergeBigWatermelonPropCost();
             if (refundDiamond > 0)
             {
-                role.AddDiamond(refundDiamond);
+                role.AddDiamond(refundDiamond, "GM");
             }
 
             context.Print($"{App.Name}-{role.Name}-{role.Guid} fixed MergeBigWatermelon failed balance theme:{themeId} seed:{preSeed}->0 level:{preRunLevel}->0 shake:{preShakePropTimes}/{preShakePropBuyTimes}->0/0 buoyancy:{preBuoyancyPropTimes}/{preBuoyancyPropBuyTimes}->0/0 join:{preJoinTimes}->{theme.JoinTimes} refundPropBuyTimes:{effectiveRefundPropBuyTimes} refundDiamond:{refundDiamond}");
@@ -674,7 +674,7 @@ namespace ETHotfix
             }
 
             role.Player.GiveBonus(rewards, "GM");
-            role.GiveBonus((int)ItemId.DeleteGoldMail, 1);
+            role.GiveBonus((int)ItemId.DeleteGoldMail, 1, "GM");
             context.Print($"神装扣除成功：{equip.ClassId}");
         }
 
@@ -709,7 +709,7 @@ namespace ETHotfix
             RewardInfos rewards = EquipHelper.GetEquipDecompose(equip, type);
             role.Player.CostEquip(equip.Index, 1, "GM");
             role.Player.GiveBonus(rewards, "GM");
-            role.GiveBonus((int)ItemId.DeleteGoldMail, 1);
+            role.GiveBonus((int)ItemId.DeleteGoldMail, 1, "GM");
             context.Print($"神装扣除成功：{equip.ClassId}");
         }
 
@@ -757,7 +757,7 @@ namespace ETHotfix
                 context.Print($"英雄觉醒未初始化，无法回收：{currentUnit.Level}");
                 return;
             }
-            int classId2 = SingleComponent<ItemHelper>.Instance.GetUnitPieceID(classId);
+            int classId2 = ItemHelper.GetPieceId(classId);
             ActivityShop act = role.GetActivity<ActivityShop>((int)ActivityType.DailyChargeShop);
             var configs = act.GetConfigs();
             foreach (var item in configs)
@@ -766,7 +766,7 @@ namespace ETHotfix
                 if (config.BonusId1 == classId2)
                 {
                     role.Player.RemoveUnit(currentUnit.IID, "GM");
-                    role.GiveBonus(config.CostItem, config.Price);
+                    role.GiveBonus(config.CostItem, config.Price, "GM");
                     context.Print($"[{role.Guid}|]英雄回收成功");
                     return;
                 }
