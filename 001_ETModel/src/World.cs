@@ -7,6 +7,10 @@ namespace ETModel
     {
         public GameWorldProfile Game { get; private set; }
         public GameChargeProfile Charge { get; private set; }
+        /// <summary>
+        /// The zone's own profile as its cross server syncs it to its dists (ZoneWorldSystem.SyncToReomte).
+        /// </summary>
+        public ZoneWorldProfile Zone { get; private set; }
 
         public World() : base(nameof(World))
         {
@@ -17,6 +21,7 @@ namespace ETModel
         {
             this.Game = this.AddDObject(new GameWorldProfile(this, data));
             this.Charge = this.AddDObject(new GameChargeProfile(this, data));
+            this.Zone = this.AddDObject(new ZoneWorldProfile(this, data));
         }
     }
 }
