@@ -73,6 +73,14 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The slot the unit holds on the throne; -1 when it holds none.
+        /// </summary>
+        public int GetUnitPos(long unitIID)
+        {
+            return Units?.IndexOf(unitIID) ?? -1;
+        }
+
+        /// <summary>
         /// An index that is a number becomes the ClassId; any other index leaves ClassId unchanged.
         /// </summary>
         protected override void OnCreated()
