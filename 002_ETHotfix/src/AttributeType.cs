@@ -1,7 +1,7 @@
 namespace ETHotfix
 {
     /// <summary>
-    /// Buff values a skill reads from its unit (UnitData.GetBuffValue: cooldowns, waves, buff times...) and the groups of a team's other attributes (vip, titles, hero parts, engram forge...). The numbers are a guess: buff values from 1, groups from 301, clear of BuffValueType and the other group ids.
+    /// Buff values a skill reads from its unit (UnitData.GetBuffValue: cooldowns, waves, buff times...) and the groups of a team's other attributes (vip, titles, hero parts, engram forge...). The numbers are a guess: buff values from 1, groups from 301, clear of BuffValueType and the other group ids, but for VIP (13, the group PlayerCultivateDataExtensions clears).
     /// </summary>
     public static class AttributeType
     {
