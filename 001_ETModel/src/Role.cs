@@ -224,6 +224,7 @@ namespace ETModel
             this.ImportCyclea(data);
             this.ImportCycleb(data);
             this.ImportPdata(data);
+            this.ImportWorldplay(data);
         }
 
         /// <summary>

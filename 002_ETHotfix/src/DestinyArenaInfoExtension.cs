@@ -22,35 +22,35 @@ namespace ETHotfix
 
     private static void RefreshTeamGroup(Role role)
     {
-      var team = role.GetTeam(TeamsType.DestinyArena1);
+      var team = role.GetTeam(TeamType.DestinyArena1);
       if (team == null)
       {
-        team = role.Teams.Create((int)TeamsType.DestinyArena1);
+        team = role.Teams.Create((int)TeamType.DestinyArena1);
       }
 
       else
       {
         // An existing team is dropped and recreated, so a quick team always starts from an empty
         // team.
-        role.Teams.Drop((int)TeamsType.DestinyArena1);
-        team = role.Teams.Create((int)TeamsType.DestinyArena1);
+        role.Teams.Drop((int)TeamType.DestinyArena1);
+        team = role.Teams.Create((int)TeamType.DestinyArena1);
       }
 
-      // All three teams are filled with TeamType.DestinyArena1. Only the TeamsType slot and the
+      // All three teams are filled with TeamType.DestinyArena1. Only the team number and the
       // exclusion list differ between them.
       team.QuickTeam(TeamType.DestinyArena1, GetPoints(role));
       var removeList = new List<int>();
       removeList.AddRange(team.GetUnitIds());
 
-      team = role.GetTeam(TeamsType.DestinyArena2);
+      team = role.GetTeam(TeamType.DestinyArena2);
       if (team == null)
       {
-        team = role.Teams.Create((int)TeamsType.DestinyArena2);
+        team = role.Teams.Create((int)TeamType.DestinyArena2);
       }
       else
       {
-        role.Teams.Drop((int)TeamsType.DestinyArena2);
-        team = role.Teams.Create((int)TeamsType.DestinyArena2);
+        role.Teams.Drop((int)TeamType.DestinyArena2);
+        team = role.Teams.Create((int)TeamType.DestinyArena2);
       }
 
       // This team is filled from units not already placed in team 1. removeList must be extended
@@ -58,15 +58,15 @@ namespace ETHotfix
       team.QuickTeam(TeamType.DestinyArena1, GetPoints(role, removeList));
       removeList.AddRange(team.GetUnitIds());
 
-      team = role.GetTeam(TeamsType.DestinyArena3);
+      team = role.GetTeam(TeamType.DestinyArena3);
       if (team == null)
       {
-        team = role.Teams.Create((int)TeamsType.DestinyArena3);
+        team = role.Teams.Create((int)TeamType.DestinyArena3);
       }
       else
       {
-        role.Teams.Drop((int)TeamsType.DestinyArena3);
-        team = role.Teams.Create((int)TeamsType.DestinyArena3);
+        role.Teams.Drop((int)TeamType.DestinyArena3);
+        team = role.Teams.Create((int)TeamType.DestinyArena3);
       }
 
       team.QuickTeam(TeamType.DestinyArena1, GetPoints(role, removeList));
@@ -79,12 +79,12 @@ namespace ETHotfix
     /// </summary>
     private static Dictionary<int, long> GetPoints(Role role, IEnumerable<int> excludeList = null)
     {
-      var guardIds = role.UnitContainer.GetHighLevelHeroIIDs(UnitType.Guard, excludeList); // 护卫列表
-      var chargerIds = role.UnitContainer.GetHighLevelHeroIIDs(UnitType.Charger, excludeList); // 冲锋列表
+      var guardIds = role.UnitContainer.GetHighLevelHeroIIDs(UnitType.Guard, excludeList, null); // 护卫列表
+      var chargerIds = role.UnitContainer.GetHighLevelHeroIIDs(UnitType.Charger, excludeList, null); // 冲锋列表
 
-      var armyIds = role.UnitContainer.GetPartIIDs(UnitType.Army, excludeList);
-      var turretIds = role.UnitContainer.GetPartIIDs(UnitType.Turret, excludeList);
-      var armorIds = role.UnitContainer.GetPartIIDs(UnitType.Armor, excludeList);
+      var armyIds = role.UnitContainer.GetPartIIDs(UnitType.Army, excludeList, null);
+      var turretIds = role.UnitContainer.GetPartIIDs(UnitType.Turret, excludeList, null);
+      var armorIds = role.UnitContainer.GetPartIIDs(UnitType.Armor, excludeList, null);
 
       var dic = new Dictionary<int, long>();
       var slotConfigs = UnitSlotConfigCategory.Instance.GetAll();
@@ -129,18 +129,18 @@ namespace ETHotfix
 
     private static void QuickSkillGroup(Player player)
     {
-      var skills = player.GetSkillSlots();
+      var skills = player.GetSkillSlots(0);
       if (skills != null)
       {
-        var castleSkiillNum = RoleTeamConfigCategory.Instance.Get((int)TeamsType.DestinyArena1).CastleSkill;
+        var castleSkiillNum = RoleTeamConfigCategory.Instance.Get((int)TeamType.DestinyArena1).CastleSkill;
         var num = Math.Min(castleSkiillNum, skills.Count);
         for (int i = 0; i < num; ++i)
         {
-          player.SetSlotSkill(i, skills[i], (int)ItemOperationEnum.DestinyArena);
+          player.SetSlotSkill(i, skills[i], (int)TeamType.DestinyArena1);
         }
       }
 
-      var castleSkillNum2 = RoleTeamConfigCategory.Instance.Get((int)TeamsType.DestinyArena2).CastleSkill;
+      var castleSkillNum2 = RoleTeamConfigCategory.Instance.Get((int)TeamType.DestinyArena2).CastleSkill;
       var num2 = Math.Min(castleSkillNum2, player.GetShapeUnlockSlot());
       if (num2 > 0)
       {
@@ -165,7 +165,7 @@ namespace ETHotfix
             break;
           }
 
-          player.SetSlotSkill(i, configs[i].Skill, (int)ItemOperationEnum.DestinyArena + 1);
+          player.SetSlotSkill(i, configs[i].Skill, (int)TeamType.DestinyArena1 + 1);
           // Adding to skills here keeps the second pass below from picking the same skills again
           // for the third group.
           skills.Add(configs[i].Skill);
@@ -183,7 +183,7 @@ namespace ETHotfix
           }
         }
         configs.SortQ(a => { return GetShapeSkillScore(a, player); }, false);
-        int castleSkillNum3 = RoleTeamConfigCategory.Instance.Get((int)TeamsType.DestinyArena2).CastleSkill;
+        int castleSkillNum3 = RoleTeamConfigCategory.Instance.Get((int)TeamType.DestinyArena2).CastleSkill;
         num2 = Math.Min(castleSkillNum3, player.GetShapeUnlockSlot());
         for (int i = 0; i < num2; ++i)
         {
@@ -192,7 +192,7 @@ namespace ETHotfix
             break;
           }
 
-          player.SetSlotSkill(i, configs[i].Skill, (int)ItemOperationEnum.DestinyArena + 2);
+          player.SetSlotSkill(i, configs[i].Skill, (int)TeamType.DestinyArena1 + 2);
         }
       }
     }
@@ -210,18 +210,18 @@ namespace ETHotfix
 
     private static void QuickCollectionGroup(Player player)
     {
-      var skills = player.GetCollectionSkills();
+      var skills = player.GetCollectionSkills(0);
       if (skills != null)
       {
-        var castleSkiillNum = RoleTeamConfigCategory.Instance.Get((int)TeamsType.DestinyArena1).CollectSkill;
+        var castleSkiillNum = RoleTeamConfigCategory.Instance.Get((int)TeamType.DestinyArena1).CollectSkill;
         var num = Math.Min(castleSkiillNum, skills.Count);
         for (int i = 0; i < num; ++i)
         {
-          player.SetCollectionSkill(i, skills[i], (int)ItemOperationEnum.DestinyArena);
+          player.SetCollectionSkill(i, skills[i], (int)TeamType.DestinyArena1);
         }
       }
 
-      var castleSkillNum2 = RoleTeamConfigCategory.Instance.Get((int)TeamsType.DestinyArena2).CollectSkill;
+      var castleSkillNum2 = RoleTeamConfigCategory.Instance.Get((int)TeamType.DestinyArena2).CollectSkill;
       var num2 = Math.Min(castleSkillNum2, player.GetCollectUnlockSlot());
       if (num2 > 0)
       {
@@ -241,7 +241,7 @@ namespace ETHotfix
             break;
           }
 
-          player.SetCollectionSkill(i, configs[i], (int)ItemOperationEnum.DestinyArena + 1);
+          player.SetCollectionSkill(i, configs[i], (int)TeamType.DestinyArena1 + 1);
           skills.Add(configs[i]);
         }
 
@@ -254,7 +254,7 @@ namespace ETHotfix
           }
         }
         configs.SortQ(a => { return GetCollectionSkillScore(a, player); }, false);
-        int castleSkillNum3 = RoleTeamConfigCategory.Instance.Get((int)TeamsType.DestinyArena2).CollectSkill;
+        int castleSkillNum3 = RoleTeamConfigCategory.Instance.Get((int)TeamType.DestinyArena2).CollectSkill;
         num2 = Math.Min(castleSkillNum3, player.GetCollectUnlockSlot());
         for (int i = 0; i < num2; ++i)
         {
@@ -263,7 +263,7 @@ namespace ETHotfix
             break;
           }
 
-          player.SetCollectionSkill(i, configs[i], (int)ItemOperationEnum.DestinyArena + 2);
+          player.SetCollectionSkill(i, configs[i], (int)TeamType.DestinyArena1 + 2);
         }
       }
     }
@@ -285,7 +285,7 @@ namespace ETHotfix
       if (role.DestinyArenaInfo.DailyChallengeCount < 5)
       {
         role.DestinyArenaInfo.DailyChallengeCount++;
-        role.AddTaskRecord((int)TaskConditionEnum.DestinyArenaChallenge, 1);
+        role.AddTaskRecord((int)TaskType.DestinyArenaChallenge, 1);
         return true;
       }
 
@@ -295,7 +295,7 @@ namespace ETHotfix
         return false;
       }
       role.CostItem(1233, 1, "铁域争锋", true);
-      role.AddTaskRecord((int)TaskConditionEnum.DestinyArenaChallenge, 1);
+      role.AddTaskRecord((int)TaskType.DestinyArenaChallenge, 1);
       return true;
     }
 

@@ -13,6 +13,12 @@ namespace ETHotfix
         /// </summary>
         private static readonly BitFlagValue s_PassTohne = new BitFlagValue("p7", 1);
 
+        /// <summary>
+        /// 竞技场膜拜: the ranks (1 to 3) yesterday's ladder top had a player at, one bit a rank, kept
+        /// beside the tohno flags (the key is guessed).
+        /// </summary>
+        private static readonly BitFlagValue s_YesterdayLadder = new BitFlagValue("p8", 1);
+
         public static bool CheckPassTohne(World self, int chapter)
         {
             return s_PassTohne.Check(self.Game, chapter);
@@ -29,6 +35,27 @@ namespace ETHotfix
             {
                 s_PassTohne.Set(self.Game, config.Id, false);
             }
+        }
+    
+        public static void ClearYesterdayLadderRecord(World self)
+        {
+            s_YesterdayLadder.Reset(self.Game);
+        }
+
+        public static void SetYesterdayLadderRecord(World self, RankRecord[] tops)
+        {
+            for (int i = 0; i < tops.Length; i++)
+            {
+                if (tops[i] != null)
+                {
+                    s_YesterdayLadder.Set(self.Game, i + 1);
+                }
+            }
+        }
+
+        public static bool CheckYesterdayLadderRecord(World self, int rank)
+        {
+            return s_YesterdayLadder.Check(self.Game, rank);
         }
     }
 }

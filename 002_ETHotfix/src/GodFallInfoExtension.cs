@@ -122,11 +122,11 @@ namespace ETHotfix
         /// </summary>
         private static Dictionary<int, long> GetPoints(Role role, IEnumerable<int> excludeList)
         {
-            List<long> heroIIds = role.UnitContainer.GetHighLevelHeroIIDs(UnitType.Guard, excludeList);
-            List<long> chargerIIDs = role.UnitContainer.GetHighLevelHeroIIDs(UnitType.Charger, excludeList);
-            List<long> armyIIDs = role.UnitContainer.GetPartIIDs(UnitType.Army, excludeList, true);
-            List<long> turretIIDs = role.UnitContainer.GetPartIIDs(UnitType.Turret, excludeList, true);
-            List<long> armorIIDs = role.UnitContainer.GetPartIIDs(UnitType.Armor, excludeList, true);
+            List<long> heroIIds = role.UnitContainer.GetHighLevelHeroIIDs(UnitType.Guard, excludeList, null);
+            List<long> chargerIIDs = role.UnitContainer.GetHighLevelHeroIIDs(UnitType.Charger, excludeList, null);
+            List<long> armyIIDs = role.UnitContainer.GetPartIIDs(UnitType.Army, excludeList, null, true);
+            List<long> turretIIDs = role.UnitContainer.GetPartIIDs(UnitType.Turret, excludeList, null, true);
+            List<long> armorIIDs = role.UnitContainer.GetPartIIDs(UnitType.Armor, excludeList, null, true);
             Dictionary<int, long> dict = new Dictionary<int, long>();
             var configs = UnitSlotConfigCategory.Instance.GetAll();
             int tmp = 0;

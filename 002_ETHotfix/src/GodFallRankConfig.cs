@@ -51,7 +51,7 @@ namespace ETHotfix
 			Initialize();
 			foreach (GodFallRankConfig config in m_Ranks)
 			{
-				if (config.Major == major)
+				if (config.RankMajor == major)
 					return config.Team == 1;
 			}
 			return false;
@@ -66,14 +66,16 @@ namespace ETHotfix
 
 	public class GodFallRankConfig : IConfig
 	{
-		protected int m_Major;
+		protected int m_RankMajor;
+		protected int m_RankMinor;
 		protected long m_Score;
 		protected int m_Team;
 		protected int[] m_ReachIds;
 		protected int[] m_ReachNums;
 
-		// 列名 Major、Score、Team 为推测：大段位、所需积分、出战队伍数
-		public int Major { get { Initialize(); return m_Major; } protected set { m_Major = value; } }
+		// 列名 RankMajor、RankMinor、Score、Team 为推测：大段位、小段位、所需积分、出战队伍数
+		public int RankMajor { get { Initialize(); return m_RankMajor; } protected set { m_RankMajor = value; } }
+		public int RankMinor { get { Initialize(); return m_RankMinor; } protected set { m_RankMinor = value; } }
 		public long Score { get { Initialize(); return m_Score; } protected set { m_Score = value; } }
 		public int Team { get { Initialize(); return m_Team; } protected set { m_Team = value; } }
 		// 达到该段位的奖励：道具与数量按下标成对
@@ -84,7 +86,8 @@ namespace ETHotfix
 		{
 			if (m_Initialized)
 				return false;
-			Major = QueryInt("Major");
+			RankMajor = QueryInt("RankMajor");
+			RankMinor = QueryInt("RankMinor");
 			Score = QueryLong("Score");
 			Team = QueryInt("Team");
 			ReachIds = QueryIntArrayS("ReachIds");

@@ -181,7 +181,7 @@ namespace ETHotfix
             if (data == null)
             {
                 int now = DateMgr.Game.Now;
-                data = self.AddTeam(role.ActorId, 1000, role.TeamMgr.GetTeam(TeamType.LadderTeam).Power, role.TeamMgr.GetTeam(TeamType.LadderTeam).Power, now, true);
+                data = self.AddTeam(role.ActorId, 1000, role.GetTeam(TeamType.LadderTeam).Power, role.GetTeam(TeamType.LadderTeam).Power, now, true);
                 self.SetScore(role, data.Score);
                 Api.Rank.TryInsert(9, role.Guid, (long)data.Score, (long)now, 0L);
             }
@@ -374,7 +374,7 @@ namespace ETHotfix
                 }
             }
 
-            role.LadderInfo.LadderUnitLevel = role.TeamMgr.GetTeam(TeamType.LadderTeam).GetAverageLevel();
+            role.LadderInfo.LadderUnitLevel = role.GetTeam(TeamType.LadderTeam).GetAverageLevel();
             role.LadderInfo.LadderLevel = role.Level;
             role.LadderInfo.MatchTime = DateMgr.Game.Now;
             role.LadderInfo.Matchs = matchs;
@@ -1009,7 +1009,7 @@ namespace ETHotfix
             DData result = await After_Battle(self, role, args, battle, playerTeamDb, enemyTeamDb);
             result.Set("resultDb", resultDb);
             result.Set("isWin", isWin);
-            role.AddThemeProg((int)ThemeTaskEnum.LadderA, 1);
+            role.AddThemeProg((int)ThemeTaskType.LadderA, 1);
             return result;
         }
 
@@ -1086,7 +1086,7 @@ namespace ETHotfix
             var result = await After_Battle(self, role, args, battle, playerTeamDb, enemyTeamDb);
 
             // 增加主题进度
-            role.AddThemeProg((int)ThemeTaskEnum.LadderA, 1);
+            role.AddThemeProg((int)ThemeTaskType.LadderA, 1);
 
             return result;
 
@@ -1121,12 +1121,12 @@ namespace ETHotfix
             role.LadderInfo.BattleCount++;
             role.LadderInfo.SeasonBattleCount++;
             role.AddDailyTaskProg(7, 1);
-            role.AddThemeProg((int)ThemeTaskEnum.LadderB, 1);
+            role.AddThemeProg((int)ThemeTaskType.LadderB, 1);
             if (isWin)
             {
                 role.AddTaskRecord(1010, 1);
                 role.AddWeeklyTaskProg(2005, 1);
-                role.AddThemeProg((int)ThemeTaskEnum.LadderC, 1);
+                role.AddThemeProg((int)ThemeTaskType.LadderC, 1);
                 // 增加日志 - 竞技场胜利次数
                 role.AddExtraMessage(58);
             }

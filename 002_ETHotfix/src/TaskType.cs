@@ -18,5 +18,6 @@ namespace ETHotfix
         public const int LegionDonate = 1219;
         public const int Maze = 1220;
         public const int MazeClearCount = 1221;
+        public const int DestinyArenaChallenge = 1222;
     }
 }

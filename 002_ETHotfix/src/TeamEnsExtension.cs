@@ -131,5 +131,77 @@ namespace ETHotfix
             }
             return slotInfos;
         }
+            /// <summary>
+        /// The unit ids in the team (a copy).
+        /// </summary>
+        public static List<int> GetUnitIds(this TeamEns self)
+        {
+            return new List<int>(self.ID2Unit.Keys);
+        }
+
+        /// <summary>
+        /// The mean level of the units in the team (rounded down), 0 for an empty team.
+        /// </summary>
+        public static int GetAverageLevel(this TeamEns self)
+        {
+            long total = 0;
+            int count = 0;
+            foreach (long iid in self.IID2Slot.Keys)
+            {
+                UnitEns unit = self.Domain.GetUnit(iid);
+                if (unit != null)
+                {
+                    total += unit.Level;
+                    count++;
+                }
+            }
+            return count > 0 ? (int)(total / count) : 0;
+        }
+
+        /// <summary>
+        /// The guard in the team's lowest slot, null when the team has none.
+        /// </summary>
+        public static UnitEns GetFirstGuard(this TeamEns self)
+        {
+            UnitEns first = null;
+            int firstSlot = int.MaxValue;
+            foreach (var kv in self.IID2Slot)
+            {
+                if (kv.Value >= firstSlot)
+                {
+                    continue;
+                }
+                UnitEns unit = self.Domain.GetUnit(kv.Key);
+                if (unit != null && unit.Config().UnitType == UnitType.Guard)
+                {
+                    first = unit;
+                    firstSlot = kv.Value;
+                }
+            }
+            return first;
+        }
+
+        /// <summary>
+        /// Fills the team from slot -> unit IID (0: left empty); a unit the role no longer holds is
+        /// left out, and so is a turret or armour when the team type's RoleTeamConfig takes none.
+        /// </summary>
+        public static void QuickTeam(this TeamEns self, TeamType teamType, Dictionary<int, long> slots)
+        {
+            RoleTeamConfig config = RoleTeamConfigCategory.Instance?.GetConfig(teamType);
+            foreach (var kv in slots)
+            {
+                UnitEns unit = kv.Value > 0 ? self.Domain.GetUnit(kv.Value) : null;
+                if (unit == null)
+                {
+                    continue;
+                }
+                UnitType unitType = unit.Config().UnitType;
+                if (config != null && ((config.NoTurret && unitType == UnitType.Turret) || (config.NoArmor && unitType == UnitType.Armor)))
+                {
+                    continue;
+                }
+                self.UnitUp(kv.Key, unit);
+            }
+        }
     }
 }

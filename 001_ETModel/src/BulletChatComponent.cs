@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace ETModel
+{
+    /// <summary>
+    /// 弹幕: the bullet chat rooms of this server (BulletChatRoom), each with the actor ids of the
+    /// roles in it.
+    /// </summary>
+    public class BulletChatComponent : SingleComponent<BulletChatComponent>
+    {
+        public readonly Dictionary<int, HashSet<long>> Rooms = new Dictionary<int, HashSet<long>>();
+    }
+}
