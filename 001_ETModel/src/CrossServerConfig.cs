@@ -79,6 +79,42 @@ namespace ETModel
         }
 
         /// <summary>
+        /// Whether it began serving after prev and serves at now (times).
+        /// </summary>
+        public bool BeginOfWorking(long prev, long now)
+        {
+            return !this.IsWorking(prev) && this.IsWorking(now);
+        }
+
+        /// <summary>
+        /// Whether it serves at now but the cross server it is merged into (GetMergedTarget) serves
+        /// its dists from next on.
+        /// </summary>
+        public bool EndOfWorking(long now, long next)
+        {
+            CrossServerConfig target = this.GetMergedTarget();
+            return target != null && this.IsWorking(now) && now < target.Version && next >= target.Version;
+        }
+
+        /// <summary>
+        /// The cross server that takes its main dist over after it (of those serving that dist, the
+        /// first to start after it), or null.
+        /// </summary>
+        public CrossServerConfig GetMergedTarget()
+        {
+            CrossServerConfig target = null;
+            foreach (CrossServerConfig cross in CrossServerConfigCategory.Instance.Values)
+            {
+                if (cross != this && cross.Serves(this.MainDist) && cross.Version > this.Version
+                    && (target == null || cross.Version < target.Version))
+                {
+                    target = cross;
+                }
+            }
+            return target;
+        }
+
+        /// <summary>
         /// Whether the dist is one of those it serves.
         /// </summary>
         public bool IsDistJoin(int distId)

@@ -42,6 +42,9 @@ namespace ETModel
 		public const int T1017_DailyBoss = 1017;
 		public const int T1018_ChallengeDungeon = 1018;
 		public const int T1019_HeroSpirit = 1019;
+		// 铁域争锋: the arena's board (ZoneDestinyArena ranks on 1020); its cup's board is guessed (the next number).
+		public const int DestinyArena = 1020;
+		public const int DestinyArenaCupRank = 1021;
 		public const int T1996_AnniversaryGame = 1996;
 
 		public const int AreaTrain = 2001;	// guessed: its service boards are 2002 to 2011

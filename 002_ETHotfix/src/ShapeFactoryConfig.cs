@@ -18,7 +18,7 @@ namespace ETHotfix
 		}
 	}
 
-	public class ShapeFactoryConfig : IConfig
+	public partial class ShapeFactoryConfig : IConfig
 	{
 		protected int m_Slot;
 		protected int m_Exp;

@@ -147,6 +147,25 @@ namespace ETHotfix
 			return ShapesStarConfigCategory.Instance.GetMaxStar(Group);
 		}
 
+		/// <summary>
+		/// Adds the attributes of the shape at the star (its star row's), each times exchange (the
+		/// artisan level's conversion rate, taken as a plain factor: a guess), to attrs; nothing for a star the group lacks.
+		/// </summary>
+		public void GetAttrs(Dictionary<string, Fix64> attrs, int star, Fix64 exchange)
+		{
+			ShapesStarConfig config = GetStarConfig(star);
+			if (config == null)
+			{
+				return;
+			}
+			Dictionary<string, Fix64> starAttrs = new Dictionary<string, Fix64>();
+			config.GetExtAttrs(starAttrs);
+			foreach (var kv in starAttrs)
+			{
+				attrs.AddValue(kv.Key, kv.Value * exchange);
+			}
+		}
+
 		public override bool Initialize()
 		{
 			if (m_Initialized)

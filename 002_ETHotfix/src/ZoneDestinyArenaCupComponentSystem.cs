@@ -504,7 +504,7 @@ namespace ETHotfix
             self.VoteCounters.Clear();
 
             //重置所有同服的铁域争锋数据
-            Api.Zone.PostDists(MsgOpcode.ReqG2CS_ZONEDESTINYARENACUP_RESET, DData.Empty);
+            Api.Zone.PostDists(IMSGID.MSG_CS2G_ZONEDESTINYARENACUP_RESET, DData.Empty);
 
             self.Timer?.Dispose();
             self.Timer = null;
@@ -1557,10 +1557,10 @@ namespace ETHotfix
             DData data = new("version", self.Timer.StartTime, "num", self.Data.Members.Count, "last", self.Data.Profile.LastNumber);
             if (dist > 0)
             {
-                Api.Zone.PostDist(dist, MsgOpcode.ReqG2GS_ZONEDESTINYARENACUP_SYNC, data);
+                Api.Zone.PostDist(dist, IMSGID.MSG_CS2G_ZONEDESTINYARENACUP_SYNC_REMOTE, data);
                 return;
             }
-            Api.Zone.PostDists(MsgOpcode.ReqG2GS_ZONEDESTINYARENACUP_SYNC, data);
+            Api.Zone.PostDists(IMSGID.MSG_CS2G_ZONEDESTINYARENACUP_SYNC_REMOTE, data);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
