@@ -79,6 +79,12 @@ namespace ETModel
         }
 
         /// <summary>
+        /// Whether its dists' merge is done (its merge time is set and reached; GameServerConfig's
+        /// IsMerging is the time before).
+        /// </summary>
+        public bool IsMerged => this.MergedTime > 0 && DateMgr.Game.Now >= this.MergedTime;
+
+        /// <summary>
         /// Whether it began serving after prev and serves at now (times).
         /// </summary>
         public bool BeginOfWorking(long prev, long now)

@@ -95,6 +95,20 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The changes since the last update by DataKey, left in place (ExportToUpdate takes them).
+        /// </summary>
+        public DData ExportDirties()
+        {
+            DData data = new DData(this.m_Dirties.Count);
+            foreach (DObject value in this.m_Dirties)
+            {
+                data[value.DataKey] = value.ExportToUpdate();
+            }
+
+            return data;
+        }
+
+        /// <summary>
         /// The changes since the last update by DataKey (see DObject and DContainer ExportToUpdate);
         /// clears them.
         /// </summary>

@@ -4,7 +4,7 @@ namespace ETModel
 	/// 战区服世界数据: the zone's (cross server's) world data, its profiles (Zone: the day start of
 	/// its first and last servers; Misc).
 	/// </summary>
-	public class ZoneWorld : DDomain
+	public class ZoneWorld : ServerDomain
 	{
 		public ZoneWorldProfile Zone { get; private set; }
 
@@ -12,6 +12,9 @@ namespace ETModel
 
 		public ZoneWorld()
 			: base(nameof(ZoneWorld)) { }
+
+		// The zone's world is kept in the cross server's Redis, as the zone's plays are.
+		protected override RedisProxyComponent DB => Redis.CROSS;
 
 		protected override void Import(DData data)
 		{

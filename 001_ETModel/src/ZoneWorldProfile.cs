@@ -8,16 +8,16 @@ namespace ETModel
 	{
 		public override string DataKey => "p2";
 
-		public int ZoneFirstTime
+		public long ZoneFirstTime
 		{
-			get => GetInt("p1");
-			set => CompareSetInt("p1", value);
+			get => GetLong("p1");
+			set => CompareSetLong("p1", value);
 		}
 
-		public int ZoneLastTime
+		public long ZoneLastTime
 		{
-			get => GetInt("p2");
-			set => CompareSetInt("p2", value);
+			get => GetLong("p2");
+			set => CompareSetLong("p2", value);
 		}
 
 		public ZoneWorldProfile(DDomain domain, DData db = null) : base(domain, db, false)
@@ -30,11 +30,11 @@ namespace ETModel
 		/// </summary>
 		public int GetZoneLastDays(long time = -1)
 		{
-			int t = ZoneLastTime;
+			long t = ZoneLastTime;
 			if (t == 0) return 0;
 			int day = DateMgr.Game.GetDayStartTime(time < 0 ? DateMgr.Game.Now : time);
 			if (day < t) return 0;
-			return (day - t) / DateTimeExtend.SecondsPerDay + 1;
+			return (int)((day - t) / DateTimeExtend.SecondsPerDay) + 1;
 		}
 	}
 }

@@ -37,6 +37,14 @@ namespace ETHotfix
             }
         }
     
+        /// <summary>
+        /// Writes the world back to its store (in the background) when it changed since it was last saved.
+        /// </summary>
+        public static void Save(ServerDomain self)
+        {
+            self.SaveAsync().Coroutine();
+        }
+
         public static void ClearYesterdayLadderRecord(World self)
         {
             s_YesterdayLadder.Reset(self.Game);
