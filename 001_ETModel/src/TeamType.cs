@@ -3,7 +3,8 @@ namespace ETModel
     /// <summary>
     /// 阵容类型: the kind of a role's team (its key among the role's teams and in battles).
     /// The code shows only TeamType_109; battle fields also cast 1, 101, 104, 105, 111 and 128
-    /// (1 is taken as Main, the others left unnamed). The other numbers are a guess, given in
+    /// (1 is taken as Main; 128 as DestinyArena1, the destiny arena's battle fields' type, whose
+    /// robots' three teams are 128 to 130; the others left unnamed). The other numbers are a guess, given in
     /// order, with the types a client may create (CMD_TEAM_CREATE refuses any below Guard) last.
     /// </summary>
     public enum TeamType
@@ -33,9 +34,9 @@ namespace ETModel
         Cross = 22,
         Default = 23,
         Defence = 24,
-        DestinyArena1 = 25,
-        DestinyArena2 = 26,
-        DestinyArena3 = 27,
+        DestinyArena1 = 128,
+        DestinyArena2 = 129,
+        DestinyArena3 = 130,
         DestinyArenaA = 28,
         DestinyArenaCupDefend1 = 29,
         DestinyArenaCupDefend2 = 30,

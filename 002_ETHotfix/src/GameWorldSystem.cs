@@ -36,7 +36,7 @@ namespace ETHotfix
                 s_PassTohne.Set(self.Game, config.Id, false);
             }
         }
-    
+
         /// <summary>
         /// Writes the world back to its store (in the background) when it changed since it was last saved.
         /// </summary>

@@ -12,5 +12,16 @@ namespace ETHotfix
         {
             (SingleComponent<LegionComponent>.Instance.GetLogHandler("p4") as ALegionLogHandler)?.Write(self, new DData("des", des, "id", tempId));
         }
+
+        /// <summary>
+        /// Whether the role is in the legion's wild roar game while the race runs (it may not
+        /// leave the legion then).
+        /// </summary>
+        public static bool HasPlayingWildRoar(this Legion self, string role)
+        {
+            WildRoarComponent wildRoar = SingleComponent<WildRoarComponent>.Instance;
+            return self.LegionWildRoarInfo.Members?.Contains(role) == true
+                    && wildRoar?.Data != null && WildRoarState.IsPlay(wildRoar.Data.Profile.State);
+        }
     }
 }

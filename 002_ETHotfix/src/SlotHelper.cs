@@ -32,7 +32,7 @@ namespace ETHotfix
 		{
 			return this.GetLevelConfigs(0, level).Count;
 		}
-	
+
 		/// <summary>
 		/// One slot of a made-up team (a robot's), as a team export reads it.
 		/// </summary>
@@ -40,7 +40,7 @@ namespace ETHotfix
 		{
 			return new DData("Slot", slot, "UnitId", unitId, "Level", level, "Quality", quality);
 		}
-	
+
 		/// <summary>
 		/// A robot's team (as a player's team reads: "team" with Shape, Icon, TeamType, SlotInfos),
 		/// the same for the same seed: the flagship, a robot army, armour and turret, four orange
