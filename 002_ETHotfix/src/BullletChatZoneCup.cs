@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class BullletChatZoneCup : ABulletChat
     {
-        public override int Room => BulletChatRoomType.CupMatch;
+        public override int Room => BulletChatRoom.ZoneCup;
 
         protected override bool IsZone => true;
 

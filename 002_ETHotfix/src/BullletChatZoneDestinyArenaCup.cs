@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class BullletChatZoneDestinyArenaCup : ABulletChat
     {
-        public override int Room => BulletChatRoomType.DestinyArenaCupMatch;
+        public override int Room => BulletChatRoom.ZoneDestinyArenaCup;
 
         protected override bool IsZone => true;
 

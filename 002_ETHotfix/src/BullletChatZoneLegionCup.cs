@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class BullletChatZoneLegionCup : ABulletChat
     {
-        public override int Room => BulletChatRoomType.LegionCupMatch;
+        public override int Room => BulletChatRoom.ZoneLegionCup;
 
         protected override bool IsZone => true;
 

@@ -13,7 +13,7 @@ namespace ETHotfix
 
 		public override async ETTask<DData> ProcessCommand(Role role, DData args)
 		{
-			DData ret = await Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), DestinyArenaOpCode.CupTop3, DData.Empty);
+			DData ret = await Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), IMSGID.CMD_G2CS_ZONE_DESTINYARENA_CUP_TOP3, DData.Empty);
 			return ret;
 		}
 	}

@@ -19,7 +19,7 @@ namespace ETHotfix
 			string enemyGuid = args.QueryString("enemy");
 			if (DestinyArenaConfig.IsDestinyArenaRobotGuid(enemyGuid))
 			{
-				DData ret = await Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), DestinyArenaOpCode.GetRobotInfo, new DData("enemy", enemyGuid));
+				DData ret = await Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), IMSGID.CMD_G2CS_ZONE_DESTINYARENA_GET_PLAYER_INFO, new DData("enemy", enemyGuid));
 				// If the robot lookup fails, a minimal robot stub with the default icon is
 				// returned instead of an error.
 				return ErrType.IsSuccess(ret) ? ret : new DData("isRobot", true, "icon", 30037);
@@ -28,7 +28,7 @@ namespace ETHotfix
 			DData result = new DData("isRobot", false);
 
 			// A missing role still returns success, with only isRobot and the team slots.
-			DData roleInfo = await Player.GetRoleInfoAsync(enemyGuid, 0);
+			DData roleInfo = await Api.Player.GetRoleInfoAsync(enemyGuid, 0);
 			DData basic = roleInfo?.QueryData("Basic");
 			DData figure = basic?.QueryData("figure");
 			if (figure != null)
@@ -45,9 +45,9 @@ namespace ETHotfix
 			DData legion = basic?.QueryData("legion");
 			if (legion != null) result.Set("legion", legion);
 
-			DData team1 = await Player.GetTeamAsync(enemyGuid, TeamType.DestinyArena1);
-			DData team2 = await Player.GetTeamAsync(enemyGuid, TeamType.DestinyArena2);
-			DData team3 = await Player.GetTeamAsync(enemyGuid, TeamType.DestinyArena3);
+			DData team1 = await Api.Player.GetTeamAsync(enemyGuid, TeamType.DestinyArena1);
+			DData team2 = await Api.Player.GetTeamAsync(enemyGuid, TeamType.DestinyArena2);
+			DData team3 = await Api.Player.GetTeamAsync(enemyGuid, TeamType.DestinyArena3);
 			result.Set("p1", team1);
 			result.Set("p2", team2);
 			result.Set("p3", team3);

@@ -15,7 +15,7 @@ namespace ETHotfix
 
 		public override async ETTask<DData> ProcessCommand(Role role, DData args)
 		{
-			DData ret = await Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), DestinyArenaOpCode.SeasonVoteList, DData.Empty);
+			DData ret = await Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), IMSGID.CMD_G2CS_ZONE_DESTINYARENA_SEASON_VOTE_LIST, DData.Empty);
 			if (!ErrType.IsSuccess(ret)) return ret;
 
 			DData[] datas = ret.QueryDataArray("datas");

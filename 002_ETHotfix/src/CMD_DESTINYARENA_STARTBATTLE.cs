@@ -49,7 +49,7 @@ namespace ETHotfix
 
 			// From here on the zone holds a lock for this challenge, so every early return below
 			// first calls ReleaseDestinyArenaBattleLock.
-			DData challengeRet = await Zone.SendZone(comp.GetVersion(), DestinyArenaOpCode.ChallengeCheck, new DData("guid", role.Guid, "enemy", enemy, "myRank", myRank, "enemyRank", enemyRank, "suppress", isSuppress));
+			DData challengeRet = await Zone.SendZone(comp.GetVersion(), IMSGID.CMD_G2CS_ZONE_DESTINYARENA_BATTLE_CHECK, new DData("guid", role.Guid, "enemy", enemy, "myRank", myRank, "enemyRank", enemyRank, "suppress", isSuppress));
 			if (!ErrType.IsSuccess(challengeRet)) return player.CommonError(battleType, challengeRet);
 
 			DData team1 = player.GetTeamDb(TeamType.DestinyArena1);
@@ -127,7 +127,7 @@ namespace ETHotfix
 
 			long myPower = team1.QueryLong("Power") + team2.QueryLong("Power") + team3.QueryLong("Power");
 
-			DData battleEnd = await Zone.SendZone(comp.GetVersion(), DestinyArenaOpCode.BattleEnd, new DData("guid", role.Guid, "enemy", enemy, "myRank", myRank, "enemyRank", enemyRank, "suppress", isSuppress, "log", battleLogs, "win", isWin));
+			DData battleEnd = await Zone.SendZone(comp.GetVersion(), IMSGID.CMD_G2CS_ZONE_DESTINYARENA_BATTLE_BALANCE, new DData("guid", role.Guid, "enemy", enemy, "myRank", myRank, "enemyRank", enemyRank, "suppress", isSuppress, "log", battleLogs, "win", isWin));
 			// If the zone rejects the result, no bonus is given and no record is sent, but the
 			// challenge has already been consumed.
 			if (!ErrType.IsSuccess(battleEnd)) return battleEnd;
@@ -353,7 +353,7 @@ namespace ETHotfix
 		/// </summary>
 		private static ETTask<DData> ReleaseDestinyArenaBattleLock(string guid, string enemy, int myRank, int enemyRank, bool isSuppress)
 		{
-			return Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), DestinyArenaOpCode.BattleEnd, new DData("guid", guid, "enemy", enemy, "myRank", myRank, "enemyRank", enemyRank, "suppress", isSuppress, "log", DData.Empty, "win", false, "cancel", true));
+			return Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), IMSGID.CMD_G2CS_ZONE_DESTINYARENA_BATTLE_BALANCE, new DData("guid", guid, "enemy", enemy, "myRank", myRank, "enemyRank", enemyRank, "suppress", isSuppress, "log", DData.Empty, "win", false, "cancel", true));
 		}
 
 		private static DData WrapDestinyArenaBattleTeam(DData team)

@@ -16,7 +16,7 @@ namespace ETHotfix
 			//活动关闭时也要能扫荡
 			if (!role.IsUnlock(165)) return ResponseUtil.CommonError("NotOpen");
 
-			DData sweepRet = await Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), DestinyArenaOpCode.SweepRank, new DData("guid", role.Guid));
+			DData sweepRet = await Zone.SendZone(SingleComponent<DestinyArenaComponent>.Instance.GetVersion(), IMSGID.CMD_G2CS_ZONE_DESTINYARENA_SWEEP, new DData("guid", role.Guid));
 			if (!ErrType.IsSuccess(sweepRet)) return sweepRet;
 
 			int rank = sweepRet.QueryInt("rank");
