@@ -21,5 +21,14 @@ namespace ETModel
 			get { return GetString("legion", string.Empty); }
 			set { SetString("legion", value); }
 		}
+
+		/// <summary>
+		/// 防守战力 (p2, as the legion's own LegionPoint keeps it)
+		/// </summary>
+		public long Power
+		{
+			get { return GetLong("p2", 0); }
+			set { SetLong("p2", value); }
+		}
 	}
 }
