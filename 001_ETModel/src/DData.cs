@@ -284,6 +284,7 @@ namespace ETModel
         public void SetString(string key, string value) => this[key] = value;
         public void SetData(string key, DData value) => this[key] = value;
         public void SetFix64(string key, Fix64 value) => this[key] = value;
+        public void SetByte(string key, byte value) => this[key] = value;
 
         public void AddInt(string key, int value = 1)
         {

@@ -4,7 +4,7 @@ namespace ETModel
 	/// The zone's (cross server's) own profile: the day start of its first and of its last opened
 	/// server.
 	/// </summary>
-	public class ZoneWorldProfile : AServerObject
+	public partial class ZoneWorldProfile : AServerObject
 	{
 		public override string DataKey => "p2";
 

@@ -18,7 +18,7 @@ namespace ETHotfix
         
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {
-            if (!player.IsUnlock((int)SystemId.EngramForge))
+            if (!player.IsUnlock((int)ModuleId.EngramForge))
             {
 				return ResponseUtil.CommonError("Unlock_Function");
             }
@@ -121,7 +121,7 @@ namespace ETHotfix
 		static void RefreshCustom(Player player)
 		{
 			player.Role.CultivateData.RefreshEngramForgeCustomAttr();
-			player.AddExtraMessage((int)ExtraType.CultivateAttr, (long)SVRAttrType.ENGRAM_TALENT);
+			player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SVRAttrType.ENGRAM_TALENT);
 		}
 	}
 }

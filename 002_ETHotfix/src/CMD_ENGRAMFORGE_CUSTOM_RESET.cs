@@ -19,7 +19,7 @@ namespace ETHotfix
 
 		public override async ETTask<DData> ProcessCommand(Player player, DData args)
 		{
-			if (!player.IsUnlock((int)SystemId.EngramForge))
+			if (!player.IsUnlock((int)ModuleId.EngramForge))
 			{
 				return ResponseUtil.CommonError("Unlock_Function");
 			}
@@ -51,9 +51,9 @@ namespace ETHotfix
 			info.ResetCustomLevels(maxConfigId);
 			info.ClearAllEquipSlots(keepEquipSlots);
 			player.Role.CultivateData.RefreshEngramForgeItemAttr();
-			player.AddExtraMessage((int)ExtraType.CultivateAttr, (long)SVRAttrType.ENGRAM_DESIGN);
+			player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SVRAttrType.ENGRAM_DESIGN);
 			player.Role.CultivateData.RefreshEngramForgeCustomAttr();
-			player.AddExtraMessage((int)ExtraType.CultivateAttr, (long)SVRAttrType.ENGRAM_TALENT);
+			player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SVRAttrType.ENGRAM_TALENT);
 			return new DData("bonus", player.Role.ExportBonus());
 		}
 

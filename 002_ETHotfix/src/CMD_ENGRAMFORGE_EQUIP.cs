@@ -11,7 +11,7 @@ namespace ETHotfix
 
 		public override async ETTask<DData> ProcessCommand(Player player, DData args)
 		{
-			if (!player.IsUnlock((int)SystemId.EngramForge))
+			if (!player.IsUnlock((int)ModuleId.EngramForge))
 			{
 				return ResponseUtil.CommonError("Unlock_Function");
 			}
@@ -36,7 +36,7 @@ namespace ETHotfix
 			{
 				info.ClearEquipSlot(target, no);
 				player.Role.CultivateData.RefreshEngramForgeItemAttr();
-				player.AddExtraMessage((int)ExtraType.CultivateAttr, (long)SVRAttrType.ENGRAM_DESIGN);
+				player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SVRAttrType.ENGRAM_DESIGN);
 				return ResponseUtil.Success;
 			}
 
@@ -104,7 +104,7 @@ namespace ETHotfix
 			}
 
 			player.Role.CultivateData.RefreshEngramForgeItemAttr();
-			player.AddExtraMessage((int)ExtraType.CultivateAttr, (long)SVRAttrType.ENGRAM_DESIGN);
+			player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SVRAttrType.ENGRAM_DESIGN);
 			return ResponseUtil.Success;
 		}
 	}

@@ -15,7 +15,7 @@ namespace ETHotfix
 
 		public override async ETTask<DData> ProcessCommand(Player player, DData args)
 		{
-			if (!player.IsUnlock((int)SystemId.EngramForge))
+			if (!player.IsUnlock((int)ModuleId.EngramForge))
 			{
 				return ResponseUtil.CommonError("Unlock_Function");
 			}
@@ -60,7 +60,7 @@ namespace ETHotfix
 			info.SetEquipChildIid(target, targetSlot, sourceChildIid);
 
 			player.Role.CultivateData.RefreshEngramForgeItemAttr();
-			player.AddExtraMessage((int)ExtraType.CultivateAttr, (long)SVRAttrType.ENGRAM_DESIGN);
+			player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SVRAttrType.ENGRAM_DESIGN);
 			return ResponseUtil.Success;
 		}
 	}

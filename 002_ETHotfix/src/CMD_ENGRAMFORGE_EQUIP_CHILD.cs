@@ -11,7 +11,7 @@ namespace ETHotfix
 
 		public override async ETTask<DData> ProcessCommand(Player player, DData args)
 		{
-			if (!player.IsUnlock((int)SystemId.EngramForge))
+			if (!player.IsUnlock((int)ModuleId.EngramForge))
 			{
 				return ResponseUtil.CommonError("Unlock_Function");
 			}

@@ -50,7 +50,7 @@ namespace ETHotfix
             if (cleared)
             {
                 player.Role.CultivateData.RefreshEngramForgeItemAttr();
-                player.AddExtraMessage(CultivateDataDeltaType.Attr, (long)PlayerPassiveID.EngramForgeItems);
+                player.AddExtraMessage(ExtraMessageType.Cultivate, (long)PlayerPassiveID.EngramForgeItems);
             }
             return ResponseUtil.Success;
         }

@@ -12,7 +12,7 @@ namespace ETHotfix
 			if (role.HasRecord(RecordType.FishingDiamondBonus, id)) return ResponseUtil.CommonError("Reward_Received");
 			var config = FishConfigCategory.Instance.Get(id);
 			int diamond = config.GetBonusDiamond();
-			role.SetRecord(RecordType.FishingDiamondBonus, id);
+			role.SetRecord(RecordType.FishingDiamondBonus, id, 1);
 			role.GiveBonus(1002, diamond, "钓鱼");
 			return ResponseUtil.Success;
 		}

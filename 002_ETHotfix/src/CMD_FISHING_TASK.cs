@@ -14,7 +14,7 @@ namespace ETHotfix
 			if (TaskFishConfig.CheckTaskBonused(role, config)) return ResponseUtil.CommonError("Activity_Bonused");
 			int prog = role.GetTaskProg(config.Type, config.TaskArg);
 			if (config.Cond > prog) return ResponseUtil.CommonError("Task_NotFinish");
-			if (config2.IsDaily) role.SetDailyRecord(RecordType.FishingTaskBonus, config.Id);
+			if (config2.IsDaily) role.SetDailyRecord(RecordType.FishingTaskBonus, config.Id, 1);
 			else role.FishingInfo.SetTaskBonused(id);
 			role.GiveBonus(config.GetBonusInfos(), "钓鱼任务");
 			foreach (int groupId in TaskFishConfigCategory.Instance.Tasks)
@@ -26,7 +26,7 @@ namespace ETHotfix
 					var config5 = TaskPoolConfigCategory.Instance.Get(config4.Type);
 					if (TaskFishConfig.CheckTaskBonused(role, config4)) continue;
 					if (!TaskFishConfig.CheckTaskCompleted(role, config4)) break;
-					if (config5.IsDaily) role.SetDailyRecord(RecordType.FishingTaskBonus, config3.Id);
+					if (config5.IsDaily) role.SetDailyRecord(RecordType.FishingTaskBonus, config3.Id, 1);
 					else role.FishingInfo.SetTaskBonused(config3.Id);
 					role.GiveBonus(config4.GetBonusInfos(), "钓鱼任务");
 				}

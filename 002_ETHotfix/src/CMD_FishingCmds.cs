@@ -60,7 +60,7 @@ namespace ETHotfix
             {
                 fishEns = role.Fishs.New(fishId.ToString(), new DData()) as FishEns;
                 role.CultivateData.RefreshFishsAttr();
-                role.AddExtraMessage(CultivateDataDeltaType.Attr, (long)PlayerPassiveID.Fish);
+                role.AddExtraMessage(ExtraMessageType.Cultivate, (long)PlayerPassiveID.Fish);
                 isNew = true;
             }
 
@@ -98,7 +98,7 @@ namespace ETHotfix
                 if (exp > 0)
                 {
                     role.CultivateData.RefreshFishingAttr();
-                    role.AddExtraMessage(CultivateDataDeltaType.Attr, (long)PlayerPassiveID.Fishing);
+                    role.AddExtraMessage(ExtraMessageType.Cultivate, (long)PlayerPassiveID.Fishing);
                 }
             }
 
@@ -166,7 +166,7 @@ namespace ETHotfix
             role.FishingInfo.FishingRodLevel += 1;
 
             role.CultivateData.RefreshFishRodAttr();
-            role.AddExtraMessage(CultivateDataDeltaType.Attr, (long)PlayerPassiveID.FishingRod);
+            role.AddExtraMessage(ExtraMessageType.Cultivate, (long)PlayerPassiveID.FishingRod);
 
             return ResponseUtil.Success;
         }
@@ -201,9 +201,9 @@ namespace ETHotfix
 
             role.CultivateData.RefreshFishingAttr();
             role.CultivateData.RefreshFishsAttr();
-            role.AddExtraMessage(CultivateDataDeltaType.Attr, (long)PlayerPassiveID.FishingRod);
-            role.AddExtraMessage(CultivateDataDeltaType.Attr, (long)PlayerPassiveID.Fishing);
-            role.AddExtraMessage(CultivateDataDeltaType.Attr, (long)PlayerPassiveID.Fish);
+            role.AddExtraMessage(ExtraMessageType.Cultivate, (long)PlayerPassiveID.FishingRod);
+            role.AddExtraMessage(ExtraMessageType.Cultivate, (long)PlayerPassiveID.Fishing);
+            role.AddExtraMessage(ExtraMessageType.Cultivate, (long)PlayerPassiveID.Fish);
 
             return ResponseUtil.Success;
         }
@@ -315,7 +315,7 @@ namespace ETHotfix
             if (exp > 0)
             {
                 role.CultivateData.RefreshFishingAttr();
-                role.AddExtraMessage(CultivateDataDeltaType.Attr, (long)PlayerPassiveID.Fishing);
+                role.AddExtraMessage(ExtraMessageType.Cultivate, (long)PlayerPassiveID.Fishing);
             }
 
             DData data = new DData();

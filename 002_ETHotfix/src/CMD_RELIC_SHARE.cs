@@ -39,7 +39,7 @@ namespace ETHotfix
             Chat chat = new Chat()
             {
                 Channel = ChatChannel.World,
-                Type = ChatType.Relic,
+                Type = ChatType.ShareRelic,
                 Payload = id
             };
             ChatComponentSystem.SendChat(ChatComponent.Instance, role, chat);

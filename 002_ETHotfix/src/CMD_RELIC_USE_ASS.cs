@@ -44,7 +44,7 @@ namespace ETHotfix
             }
             role.Player.UpdateRelic();
             DData data = role.ExportBonus();
-            return new DData().Set("bonus", data);
+            return new DData("bonus", data);
         }
     }
 }

@@ -15,5 +15,7 @@ namespace ETHotfix
         Picture = 151,
         CollectionStele = 152,
         ResearchInstitute = 153,
+        // The engram forge's unlock (its commands' check), guessed after the others.
+        EngramForge = 154,
     }
 }

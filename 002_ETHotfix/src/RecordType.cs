@@ -30,5 +30,11 @@ namespace ETHotfix
         // Guessed: one record per claimed hand-book task reward row (HandBookTaskConfig); kept apart
         // from the run above.
         public const int HandBookTaskReword = 1830;
+        // Guessed, after RecordId's: the relic draws (their count, and the loops of accumulated
+        // rewards finished), and the fish whose diamond bonus and fishing tasks whose bonus were taken.
+        public const int RelicDrawCount = 1850;
+        public const int RelicDrawAccuTimes = 1851;
+        public const int FishingDiamondBonus = 1852;
+        public const int FishingTaskBonus = 1853;
     }
 }

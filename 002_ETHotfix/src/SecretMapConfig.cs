@@ -1,4 +1,6 @@
+using System;
 using ETModel;
+using UnityEngine;
 
 namespace ETHotfix
 {
@@ -19,7 +21,7 @@ namespace ETHotfix
 		}
 	}
 
-	public class SecretMapConfig : IConfig
+	public partial class SecretMapConfig : IConfig
 	{
 		protected int m_Chapter;
 		protected int m_Type;
@@ -104,6 +106,42 @@ namespace ETHotfix
 					return false;
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Whether the nodes at the (x, y) pairs of points are done on the player's map (the
+		/// PreTrigger special's ToPoints); true for none.
+		/// </summary>
+		public bool CheckFinishItems(Player player, int[] points)
+		{
+			if (points == null)
+				return true;
+			SecretMapInfo info = player.SecretMapInfo;
+			for (int i = 0; i + 1 < points.Length; i += 2)
+			{
+				int pos = SecretMapLvInfo.Vec2Int(new Vector2Int(points[i], points[i + 1]));
+				SecretMapNodeEns node = player.SecretMapNodeContainer?.GetNode(info.Chapter, info.Map, pos);
+				if (node == null || !node.IsDone)
+					return false;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The level of a nest's layer (from 1): the layers' levels follow LvID (a guess from the
+		/// columns, which give one level id and the layer count).
+		/// </summary>
+		public int GetLayerLv(int layer)
+		{
+			return LvID + layer - 1;
+		}
+
+		/// <summary>
+		/// The rewards (item, count pairs) of a nest's layer without LvRewards: its Rewards, each layer.
+		/// </summary>
+		public int[] GetLayerRewards(int layer)
+		{
+			return Rewards ?? Array.Empty<int>();
 		}
 
 		public override bool Initialize()

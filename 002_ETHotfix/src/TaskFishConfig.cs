@@ -36,7 +36,7 @@ namespace Model.Static.Configs
 	/// <summary>
 	/// A fishing task: done when the role's progress of task Type (with TaskArg) reaches Cond.
 	/// </summary>
-	public class TaskFishConfig : IntGroupConfig
+	public partial class TaskFishConfig : IntGroupConfig
 	{
 		protected int m_Group;
 		protected int m_Type;
