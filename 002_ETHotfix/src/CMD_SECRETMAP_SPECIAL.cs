@@ -132,7 +132,7 @@ namespace ETHotfix
             for (int i = 0; i < config.SubPoint.Length; i++)
             {
                 long id = 0;
-                player.AddSpecialUnit(ref id, config.SubPoint[i], "秘境战斗", level: 5, stage: 1, forceQuality: quality);
+                player.AddSpecialUnit(ref id, config.SubPoint[i], "秘境战斗", 5, 1, quality);
                 var unit = player.GetUnit(id);
                 if (unit != null)
                 {

@@ -770,7 +770,7 @@ namespace ETHotfix
         /// Delivers every outbox entry. Entries stay in the outbox until the helper acknowledges
         /// them, so each run resends anything not yet confirmed.
         /// </summary>
-        public static async ETTask DispatchChallengeThanks(Role role)
+        public static async ETTask DispatchChallengeThanks(this Role role)
         {
             var challengeInfo = role.ChallengeDungeonInfo;
             var outbox = challengeInfo.GetData(ThanksOutboxKey);
@@ -804,7 +804,7 @@ namespace ETHotfix
         /// Runs on the helper's side. Entries not addressed to this role, or missing key, sender or
         /// id, are ignored.
         /// </summary>
-        public static async ETTask ReceiveChallengeThanks(Role role, DData entry)
+        public static async ETTask ReceiveChallengeThanks(this Role role, DData entry)
         {
             if (entry.QueryLong("target", 0L) != role.ActorId) return;
             var key = entry.QueryString("key", null);
@@ -833,7 +833,7 @@ namespace ETHotfix
         /// Removes an outbox entry only when id and target both match the stored entry. A stale or
         /// foreign ack leaves it queued.
         /// </summary>
-        public static void AcknowledgeChallengeThanks(Role role, DData args)
+        public static void AcknowledgeChallengeThanks(this Role role, DData args)
         {
             var challengeInfo = role.ChallengeDungeonInfo;
             var outbox = challengeInfo.GetData(ThanksOutboxKey);
@@ -855,7 +855,7 @@ namespace ETHotfix
             role.SendMessage((ushort)MessageChatId.CHALLENGEDUNGEON, new DData("id", entry.QueryLong("id", 0L), "type", (int)MessageType.Private, "data", new object[] { text }, "chatOnly", true));
         }
 
-        public static void SyncChallengeThanks(Role role)
+        public static void SyncChallengeThanks(this Role role)
         {
             var inbox = role.ChallengeDungeonInfo.GetData(ThanksInboxKey);
             if (inbox == null) return;
