@@ -224,6 +224,8 @@ namespace ETModel
             this.ImportCyclea(data);
             this.ImportCycleb(data);
             this.ImportPdata(data);
+            this.ImportPcore(data);
+            this.ImportWorldplay(data);
         }
 
         /// <summary>
