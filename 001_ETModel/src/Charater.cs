@@ -145,7 +145,7 @@ namespace ETModel
     /// Base attribute holder; rules and attrs come from pools and are handed back, with their
     /// entries disposed, in Dispose.
     /// </summary>
-    public class Charater : ICharater
+    public partial class Charater : ICharater
     {
         public List<IAttrRule> Rules => m_Rules;
         public Dictionary<string, BaseAttr> Attrs => m_Attrs;

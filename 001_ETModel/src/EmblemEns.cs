@@ -78,6 +78,11 @@ namespace ETModel
 
         public bool IsEquip { get { return this.Equiper > 0; } }
 
+        public new static EmblemEns Create(DContainer container, string index, DData db, bool isDirty)
+        {
+            return new EmblemEns(container, index, db, isDirty);
+        }
+
         public EmblemEns(DContainer container, string index, DData db, bool isDirty) : base(container, index, db, isDirty)
         {
         }

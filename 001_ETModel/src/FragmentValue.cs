@@ -19,6 +19,14 @@ namespace ETModel
             return (int) this.GetBits(holder, index);
         }
 
+        /// <summary>
+        /// Reads a copy of the holder's data (a team's snapshot for the battle).
+        /// </summary>
+        public int Get(DData data, int index)
+        {
+            return this.Get(new DDirtyObject(null, data, false), index);
+        }
+
         public void Set(DDirtyObject holder, int index, int value)
         {
             this.SetBits(holder, index, System.Math.Clamp(value, 0, this.MaxValue));

@@ -13,6 +13,11 @@ namespace ETModel
         /// </summary>
         private static readonly BitFlagValue s_UnitSlotFlags = new BitFlagValue("0a", 1);
 
+        /// <summary>
+        /// The packed resonance value of each equip type (ResonanceInfoExtension's bit layout, 31 bits), by the type's number.
+        /// </summary>
+        public static readonly FragmentValue EquipResonanceValue = new FragmentValue("p11", 32);
+
         public override string DataKey
         {
             get { return "resonance"; }
@@ -89,17 +94,15 @@ namespace ETModel
             set { SetData("p10", value); }
         }
 
-        //装备共鸣: 装备类型为键
+        //装备共鸣: 装备类型为键 (the battle reads it from the team's copy of the data: BattleTeamData)
         public int GetEquipValue(int equipType)
         {
-            return GetData("p11")?.QueryInt(equipType.ToString()) ?? 0;
+            return EquipResonanceValue.Get(this, equipType);
         }
 
         public void SetEquipInfo(int equipType, int value)
         {
-            DData equips = GetData("p11") ?? new DData();
-            equips.Set(equipType.ToString(), value);
-            SetData("p11", equips);
+            EquipResonanceValue.Set(this, equipType, value);
         }
 
         public bool GetUnitSlotFlag(int slot)

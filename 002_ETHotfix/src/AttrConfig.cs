@@ -4,7 +4,7 @@ namespace ETHotfix
     /// One attribute of the attribute table: its key, whether it is a debuff, a plus attribute
     /// or an integer value, and the attribute it binds to.
     /// </summary>
-    public class AttrConfig : ETModel.IConfig
+    public partial class AttrConfig : ETModel.IConfig
     {
         public string Key
         {

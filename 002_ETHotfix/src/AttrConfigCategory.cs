@@ -1,7 +1,7 @@
 namespace ETHotfix
 {
     [ETModel.ConfigAttribute(-1073741568)]
-    public class AttrConfigCategory : ETModel.ACategory<AttrConfig>
+    public partial class AttrConfigCategory : ETModel.ACategory<AttrConfig>
     {
         /// <summary>
         /// Every access calls Initialize on the instance, so it relies on EndInit having set

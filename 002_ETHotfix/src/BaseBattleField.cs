@@ -2587,7 +2587,7 @@ namespace ETHotfix
                 {
                     row = 0;
                 }
-                CastleConfig castleConfig = SingleComponent<CastleHelper>.Instance.GetCastleConfig(teamData.CastleModel, 2);
+                CastleNodeConfig castleConfig = SingleComponent<CastleHelper>.Instance.GetCastleConfig(teamData.CastleModel, 2);
                 Fix64 colInteval = castleConfig?.Offset.x ?? GlobalConstant.ColInteval;
                 offsetWidth = colInteval * row;
             }

@@ -183,6 +183,8 @@ namespace ETHotfix
         DpsTest = 903,
 
         HeroDrill = 904,
+        // 构造测试: number guessed, after the other test modes (BaseBattleField compares modes with it).
+        ConstructTest = 905,
         /////////////////非展示,都需要在上面//////////////////
 
         //故事模式查看英雄战斗结果

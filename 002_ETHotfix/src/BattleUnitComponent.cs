@@ -52,6 +52,22 @@ namespace ETHotfix
             return null;
         }
 
+        /// <summary>
+        /// Whether the enemy camp has a live unit once the battle is loaded; with isLog, a battle
+        /// loaded without one is logged.
+        /// </summary>
+        public bool CheckEnemy(bool isLog)
+        {
+            foreach (LongArray units in GetUnitsByCamp(BattleCamp.Enemy).Values)
+            {
+                if (units.Count > 0)
+                    return true;
+            }
+            if (isLog)
+                Log.Error($"battle {BattleField.BattleType} loaded without an enemy unit");
+            return false;
+        }
+
         public List<SubUnit> GetAll()
         {
             return new List<SubUnit>(m_Units.Values);

@@ -1,13 +1,13 @@
 namespace ETHotfix
 {
     /// <summary>
-    /// The nodes of a castle model (its head, body, middle and army points). The numbers are a guess, in order.
+    /// The nodes of a castle model (its head, body, middle and army points), the slots CastleHelper takes as numbers. The numbers are a guess, in order.
     /// </summary>
-    public enum CastleInfoType
+    public static class CastleInfoType
     {
-        Head = 1,
-        Body = 2,
-        Middle = 3,
-        Army = 4,
+        public const int Head = 1;
+        public const int Body = 2;
+        public const int Middle = 3;
+        public const int Army = 4;
     }
 }

@@ -35,7 +35,7 @@ namespace ETHotfix
                 return false;
             }
             //对碎片需要特殊处理
-            if (itemConfig.ItemType == (int)ItemType.Debris && itemConfig.ChildType == (int)DebrisType.Collect)
+            if ((int)itemConfig.ItemType == (int)ItemType.Debris && itemConfig.ChildType == (int)DebrisType.Collect)
             {
                 //转为通常收藏品
                 id = ItemHelper.GetPieceItemId(id);
@@ -44,7 +44,7 @@ namespace ETHotfix
 
             if (itemConfig != null)
             {
-                if (itemConfig.ItemType == (int)ItemType.Collect)
+                if ((int)itemConfig.ItemType == (int)ItemType.Collect)
                 {
                     CollectionConfig cfg = CollectionConfigCategory.Instance.Get(id);
                     if (cfg != null && cfg.ReviewReplace > 0) //只有配置了ReviewReplace，才会屏蔽。否则一律不屏蔽

@@ -8,7 +8,7 @@ namespace ETHotfix
     /// The ranks of the qualities and the races the unit rules compare: Qualities lists every
     /// quality from the lowest to the highest, HeroQualities the steps a hero climbs (its stars).
     /// </summary>
-    public class CollectionUtil : SingleComponent<CollectionUtil>
+    public partial class CollectionUtil : SingleComponent<CollectionUtil>
     {
         /// <summary>
         /// Every quality, lowest first. The first commit brings no quality table: the rank is

@@ -36,11 +36,27 @@ namespace ETHotfix
 		protected int m_Front;
 		protected int m_FrontLevel;
 		protected int m_AllLevel;
+		protected string m_Attr;
+		protected Fix64[] m_AttrValue;
 
 		public int[] Cost { get { Initialize(); return m_Cost; } protected set { m_Cost = value; } }
 		public int Front { get { Initialize(); return m_Front; } protected set { m_Front = value; } }
 		public int FrontLevel { get { Initialize(); return m_FrontLevel; } protected set { m_FrontLevel = value; } }
 		public int AllLevel { get { Initialize(); return m_AllLevel; } protected set { m_AllLevel = value; } }
+		// The attribute the talent gives and its value at each level (AttrValue[level - 1]); column names guessed as Cost's.
+		public string Attr { get { Initialize(); return m_Attr; } protected set { m_Attr = value; } }
+		public Fix64[] AttrValue { get { Initialize(); return m_AttrValue; } protected set { m_AttrValue = value; } }
+
+		/// <summary>
+		/// Adds the talent's attribute at this level (the last level's for a higher one); nothing
+		/// below level 1.
+		/// </summary>
+		public void AppendAttrs(int level, System.Collections.Generic.Dictionary<string, Fix64> attrs)
+		{
+			if (level <= 0 || AttrValue.Length == 0 || string.IsNullOrEmpty(Attr))
+				return;
+			attrs.AddValue(Attr, AttrValue[System.Math.Min(level, AttrValue.Length) - 1]);
+		}
 
 		/// <summary>
 		/// Why the player can't level the talent up (at its last level, the front talent below
@@ -66,6 +82,8 @@ namespace ETHotfix
 			Front = QueryInt("Front");
 			FrontLevel = QueryInt("FrontLevel");
 			AllLevel = QueryInt("AllLevel");
+			Attr = QueryString("Attr");
+			AttrValue = QueryFix64ArrayS("AttrValue");
 			return base.Initialize();
 		}
 	}

@@ -29,6 +29,22 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// A non-negative long shortened for a sort field of 25 bits, keeping its order: below 2^20
+        /// it is itself; above, the number of low bits dropped (from bit 20 up) and the 20 bits left.
+        /// Negative values give 0.
+        /// </summary>
+        public static long ShortLong(long value)
+        {
+            if (value <= 0) return 0;
+            int shift = 0;
+            while ((value >> shift) >= (1L << 20))
+            {
+                shift++;
+            }
+            return ((long)shift << 20) | (value >> shift);
+        }
+
+        /// <summary>
         /// The long as an int, held to the int range.
         /// </summary>
         public static int Long2Int(long value)

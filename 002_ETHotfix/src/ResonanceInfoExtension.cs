@@ -1002,7 +1002,7 @@ namespace ETHotfix
             return 20 + (role.Player.IsUnlockResonanceMax() ? 7 : 0);
         }
 
-        public static ResonanceEquipInfo GetEquipInfo(int value)
+        public static ResonanceEquipInfo GetEquipInfo(this int value)
         {
             // A stored 0 means no resonance for this equip type and yields an all-zero info. A
             // packed value cannot be 0 here, because any qualifying equip has a nonzero Quality in

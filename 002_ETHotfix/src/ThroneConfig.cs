@@ -11,13 +11,13 @@ namespace ETHotfix
 		protected int m_Quality;
 		protected int m_DItem;
 		protected int m_DItemNum;
-		protected string m_Skill;
+		protected int m_Skill;
 
 		public int Quality { get { Initialize(); return m_Quality; } protected set { m_Quality = value; } }
 		public int DItem { get { Initialize(); return m_DItem; } protected set { m_DItem = value; } }
 		public int DItemNum { get { Initialize(); return m_DItemNum; } protected set { m_DItemNum = value; } }
-		// A string as ZodiacHelper's skill keys are (ThroneHelper.GetSkillKey makes its keys the same way).
-		public string Skill { get { Initialize(); return m_Skill; } protected set { m_Skill = value; } }
+		// The skill's main id (UnitSkillComponent compares it with a skill's MainID); ThroneHelper.GetSkillKey levels it.
+		public int Skill { get { Initialize(); return m_Skill; } protected set { m_Skill = value; } }
 
 		public override bool Initialize()
 		{
@@ -26,7 +26,7 @@ namespace ETHotfix
 			Quality = QueryInt("Quality");
 			DItem = QueryInt("DItem");
 			DItemNum = QueryInt("DItemNum");
-			Skill = QueryString("Skill");
+			Skill = QueryInt("Skill");
 			return base.Initialize();
 		}
 	}

@@ -3,23 +3,18 @@ using ETModel;
 namespace ETHotfix
 {
     /// <summary>
-    /// 王座: the skill key of a throne's skill at its star's skill level, made as ZodiacHelper makes
-    /// its skill keys.
+    /// 王座: the skill key of a throne's skill at its star's skill level.
     /// </summary>
     [HideInHierarchy]
     public class ThroneHelper : SingleComponent<ThroneHelper>
     {
         /// <summary>
-        /// Level 1 or lower uses the bare skill name; level 3 turns "X" into "X3".
+        /// The behaviour key of the skill at that level (SkillHelper.GetSkillId: level 1 or lower is
+        /// the skill itself).
         /// </summary>
-        public string GetSkillKey(string skill, int level)
+        public string GetSkillKey(int skill, int level)
         {
-            if (level <= 1)
-            {
-                return skill;
-            }
-
-            return $"{skill}{level}";
+            return UnitSkillConfigCategory.Instance.GetSkillKey(SkillHelper.GetSkillId(skill, level));
         }
     }
 }

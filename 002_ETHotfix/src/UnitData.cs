@@ -1215,7 +1215,7 @@ namespace ETHotfix
             // The hero bonus is added on top of the UnitType entry above.
             if (targetData.IsHero)
                 value += Ability.GetAbilityValue(tag, AttrType.GetEnumType(UnitType.Hero));
-            value += Ability.GetAbilityValue(tag, AttrType.GetEnumType(targetData.Floor));
+            value += Ability.GetAbilityValue(tag, AttrType.GetEnumType((UnitFloor)targetData.Floor));
 
             if (targetData.IsSummon)
                 value += Ability.GetAbilityValue(tag, AttrType.GetEnumType(ExtAttrType.SP_Summon));
@@ -2685,9 +2685,9 @@ namespace ETHotfix
                 UnitAttr = CharacterAttrLogic.Create(RefData);
             UnitAttr.Init(false);
             // Adds a rule for the unit's floor so that floor-specific attributes apply to it.
-            UnitAttr.AddRule(AttrRule.Create(AttrType.GetEnumType(Floor)));
+            UnitAttr.AddRule(AttrRule.Create(AttrType.GetEnumType((UnitFloor)Floor)));
             if (IsSummon)
-                UnitAttr.AddRule(AttrRule.Create(ExtAttrType.SP_Summon));
+                UnitAttr.AddRule(AttrRule.Create((int)ExtAttrType.SP_Summon));
             RefreshAttributes();
             RefreshData(team);
         }
@@ -2758,7 +2758,7 @@ namespace ETHotfix
             if (UnitAttr == null)
                 UnitAttr = CharacterAttrLogic.Create(RefData);
             UnitAttr.Init(false);
-            UnitAttr.AddRule(AttrRule.Create(AttrType.GetEnumType(Floor)));
+            UnitAttr.AddRule(AttrRule.Create(AttrType.GetEnumType((UnitFloor)Floor)));
             RefreshHomeGuardAttributes();
             RefreshHomeGuardData(team);
         }
@@ -2874,7 +2874,7 @@ namespace ETHotfix
             Ability.AddAbility(AbilityTag.ResistHitBack, Fix64.zero);
             BattleData.Hatred = BattleField.IsPvP ? RefData.HatredPvP : RefData.Hatred;
             BattleData.Defy = BattleField.IsPvP ? RefData.DefyPvP : RefData.Defy;
-            DictionaryExtend.Foreach<int>(RefData.Buffs, (int value) =>
+            ModelUtil.Foreach<int>(RefData.Buffs, (int value) =>
             {
                 BattleData.Buffs.RefreshAllBuff(value);
             });
