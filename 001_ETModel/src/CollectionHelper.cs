@@ -99,5 +99,44 @@ namespace ETModel
 
             return true;
         }
+
+        /// <summary>
+        /// Both hold the same keys with equal values (two nulls are the same; null and empty are not).
+        /// </summary>
+        public static bool IsSame<K, V>(Dictionary<K, V> lhs, Dictionary<K, V> rhs)
+        {
+            if (lhs == null || rhs == null)
+            {
+                return lhs == rhs;
+            }
+
+            if (lhs.Count != rhs.Count)
+            {
+                return false;
+            }
+
+            foreach (var kv in lhs)
+            {
+                if (!rhs.TryGetValue(kv.Key, out V value) || !EqualityComparer<V>.Default.Equals(kv.Value, value))
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Disposes each value, then empties the dictionary (kept for reuse).
+        /// </summary>
+        public static void ClearAndDispose<K, V>(this Dictionary<K, V> dictionary) where V : System.IDisposable
+        {
+            foreach (var kv in dictionary)
+            {
+                kv.Value?.Dispose();
+            }
+
+            dictionary.Clear();
+        }
     }
 }

@@ -212,6 +212,15 @@ namespace ETModel
             }
         }
 
+        /// <summary>
+        /// The live component of that instance id, or null.
+        /// </summary>
+        public Component Get(long instanceId)
+        {
+            this.allComponents.TryGetValue(instanceId, out Component component);
+            return component;
+        }
+
         public void Remove(long instanceId)
         {
             this.allComponents.Remove(instanceId);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace ETModel
@@ -7,13 +8,51 @@ namespace ETModel
     /// <summary>
     /// Runs actions away from the frame thread; the actions under one key run one after another, in
     /// the order they came. An action that throws is logged. Wait resumes its caller on the frame
-    /// thread once its action has run.
+    /// thread once its action has run. With diagnostics on, the actions are counted.
     /// </summary>
     public class Executor
     {
         public static Executor I { get; } = new Executor();
 
         private readonly Dictionary<string, Task> tails = new Dictionary<string, Task>();
+
+        // Counted only while diagnostics are on (SetDiagnosticsEnabled).
+        private volatile bool diagnosticsEnabled;
+        private long queuedCount;
+        private long doneCount;
+        private long failedCount;
+
+        /// <summary>
+        /// Counting the actions (queued, run, failed) from now on, or no more; turning it on starts
+        /// the counts from zero.
+        /// </summary>
+        public void SetDiagnosticsEnabled(bool enabled)
+        {
+            if (enabled && !this.diagnosticsEnabled)
+            {
+                Interlocked.Exchange(ref this.queuedCount, 0);
+                Interlocked.Exchange(ref this.doneCount, 0);
+                Interlocked.Exchange(ref this.failedCount, 0);
+            }
+            this.diagnosticsEnabled = enabled;
+        }
+
+        /// <summary>
+        /// Whether counting is on, the keys that have had actions, and the counts.
+        /// </summary>
+        public DData GetDiagnostics()
+        {
+            int keys;
+            lock (this.tails)
+            {
+                keys = this.tails.Count;
+            }
+            return new DData("Enabled", this.diagnosticsEnabled,
+                "Keys", keys,
+                "Queued", Interlocked.Read(ref this.queuedCount),
+                "Done", Interlocked.Read(ref this.doneCount),
+                "Failed", Interlocked.Read(ref this.failedCount));
+        }
 
         public void Dispatch(Action action, string key)
         {
@@ -32,14 +71,27 @@ namespace ETModel
             lock (this.tails)
             {
                 this.tails.TryGetValue(key, out Task tail);
+                bool counted = this.diagnosticsEnabled;
+                if (counted)
+                {
+                    Interlocked.Increment(ref this.queuedCount);
+                }
                 Task next = (tail ?? Task.CompletedTask).ContinueWith(_ =>
                 {
                     try
                     {
                         action();
+                        if (counted)
+                        {
+                            Interlocked.Increment(ref this.doneCount);
+                        }
                     }
                     catch (Exception e)
                     {
+                        if (counted)
+                        {
+                            Interlocked.Increment(ref this.failedCount);
+                        }
                         Log.Error(e);
                     }
                 }, TaskScheduler.Default);

@@ -19,6 +19,11 @@ public struct Fix3 : IEquatable<Fix3>
     public static readonly Fix3 right = New(1, 0, 0);
     public static readonly Fix3 up = New(0, 1, 0);
 
+    /// <summary>
+    /// The position in floats (for what is drawn).
+    /// </summary>
+    public Vector3 Vector3 => new Vector3(x.flt_value, y.flt_value, z.flt_value);
+
     public static Fix3 New(Fix64 x, Fix64 y)
     {
         return New(x, y, Fix64.zero);

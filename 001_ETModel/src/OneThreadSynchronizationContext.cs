@@ -31,6 +31,15 @@ namespace ETModel
             }
         }
 
+        /// <summary>
+        /// Queues the action for Update, also when posted from the main thread (so it runs after
+        /// what is running now).
+        /// </summary>
+        public void PostNext(Action action)
+        {
+            this.queue.Enqueue(action);
+        }
+
         public override void Post(SendOrPostCallback callback, object state)
         {
             if (Environment.CurrentManagedThreadId == this.mainThreadId)

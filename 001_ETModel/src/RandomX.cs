@@ -249,6 +249,17 @@ namespace ETModel
             this.Disorder(list, 0, list.Count);
         }
 
+        /// <summary>Shuffles the items of the array, as the list form does.</summary>
+        public void Disorder<T>(ArrayX<T> array)
+        {
+            int end = array.Length;
+            for (int i = 0; i < end; i++)
+            {
+                int j = this.random.Next(i, end);
+                (array[i], array[j]) = (array[j], array[i]);
+            }
+        }
+
         /// <summary>Shuffles the count items from start.</summary>
         public void Disorder<T>(IList<T> list, int start, int count)
         {

@@ -4,7 +4,7 @@ using ETModel;
 namespace ETHotfix
 {
     [HideInHierarchy]
-    public class AttackComponent : BattleComponent
+    public partial class AttackComponent : BattleComponent
     {
         /// <summary>
         /// 经过的时间（p）

@@ -35,12 +35,23 @@ namespace ETHotfix
 
         public new K AddComponent<K>() where K : Component, new()
         {
-            Type type = typeof(K);
+            return (K)AddComponent(typeof(K));
+        }
+
+        /// <summary>
+        /// A part of a type known only at run time (a skill's deployer); null for no type.
+        /// </summary>
+        public Component AddComponent(Type type)
+        {
+            if (type == null)
+            {
+                return null;
+            }
             if (this.componentDict.ContainsKey(type))
             {
                 throw new Exception($"AddComponent, component already exist, id: {this.Id}, component: {type.Name}");
             }
-            K component = this.IsFromPool ? Game.ObjectPool.Fetch<K>() : new K();
+            Component component = this.IsFromPool ? Game.ObjectPool.Fetch(type) : (Component)Activator.CreateInstance(type);
             component.Parent = this;
             this.componentDict.Add(type, component);
             BattleComponent battleComponent = component as BattleComponent;
@@ -86,6 +97,15 @@ namespace ETHotfix
         protected override void OnDisposed()
         {
             base.OnDisposed();
+            ClearSubscriptions();
+            m_BattleField = null;
+        }
+
+        /// <summary>
+        /// Takes every message subscription of the part off (MsgExtend.Clear).
+        /// </summary>
+        public void ClearSubscriptions()
+        {
             if (m_Subscriptions != null)
             {
                 MsgManager msg = BattleField?.MsgManager;
@@ -96,7 +116,6 @@ namespace ETHotfix
                 m_Subscriptions.Clear();
             }
             m_KeyedSubscriptions?.Clear();
-            m_BattleField = null;
         }
 
         internal void AddSubscription(string name, Delegate handler)

@@ -451,7 +451,7 @@ namespace ETHotfix
         /// <summary>
         /// Appends a race label to type. An unknown race returns type unchanged.
         /// </summary>
-        public static string GetRaceLogType(int race, string type = "")
+        public static string GetRaceLogType(this int race, string type = "")
         {
             switch (race)
             {
@@ -492,7 +492,7 @@ namespace ETHotfix
         public static int GetRobotIcon(long actorId)
         {
             using RandomX random = RandomX.Get(actorId);
-            int maxId = FigureItemConfigCategory.Instance.GetMaxId((int)FigureItemType.HeadIcon) - 30001;
+            int maxId = FigureItemConfigCategory.Instance.GetMaxId((int)FigureItemConfig.FigureItemType.Head) - 30001;
             int num = UnityEngine.Mathf.Min(44, maxId);
             int index = random.Next(num);
             return 30001 + index;

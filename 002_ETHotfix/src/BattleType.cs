@@ -168,6 +168,8 @@ namespace ETHotfix
         // shares the lost one's buff config).
         HandOutWin = 65,
         HandOutLose = 66,
+        // 掠夺: number guessed; only the attack component names it (Battle.EBattleType.Plunder).
+        Plunder = 67,
 
         /////////////////非展示,都需要在下面//////////////////
         Test = 900,

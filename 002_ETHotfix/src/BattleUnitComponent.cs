@@ -40,6 +40,8 @@ namespace ETHotfix
             ClearUnits();
             DieUnitArray?.Dispose();
             DieUnitArray = null;
+            m_CampAllUnits?.Dispose();
+            m_CampAllUnits = null;
             base.OnDisposed();
         }
 
@@ -60,7 +62,7 @@ namespace ETHotfix
         {
             foreach (LongArray units in GetUnitsByCamp(BattleCamp.Enemy).Values)
             {
-                if (units.Count > 0)
+                if (units.Length > 0)
                     return true;
             }
             if (isLog)
@@ -87,6 +89,21 @@ namespace ETHotfix
         }
 
         public Dictionary<int, LongArray> GetUnitsByCamp(int camp) => GetUnitsByCamp((BattleCamp)camp);
+
+        private LongArray m_CampAllUnits;
+
+        /// <summary>
+        /// Every unit of the camp on any site, unsorted and unchecked (the caller checks each), in
+        /// one list the next call fills again.
+        /// </summary>
+        public LongArray GetInvalidUnitsByCamp(BattleCamp camp)
+        {
+            m_CampAllUnits ??= LongArray.Create();
+            m_CampAllUnits.Clear();
+            foreach (LongArray units in GetUnitsByCamp(camp).Values)
+                m_CampAllUnits.AddRange(units, true);
+            return m_CampAllUnits;
+        }
 
         public LongArray GetSiteUnitsByCamp(BattleCamp camp, int site)
         {

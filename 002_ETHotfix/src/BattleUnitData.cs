@@ -317,7 +317,7 @@ namespace ETHotfix
 				return;
 
 			// An artifact that is not the main one applies only to units of Gold quality or above.
-			if (!isMain && QualityExtension.IsQualitySmaller(this.Quality, (int) Quality.Gold))
+			if (!isMain && QualityExtension.IsQualitySmaller(this.Quality, (int) ETHotfix.Quality.Gold))
 				return;
 
 			// The core level is queried only from artifact level 40 upward; below that it counts

@@ -13,7 +13,7 @@ namespace ETHotfix
     /// </summary>
     public static class BehaviourHelper
     {
-        private static PopupValues<int> Of<T>() where T : struct, Enum
+        internal static PopupValues<int> Of<T>() where T : struct, Enum
         {
             T[] values = (T[])Enum.GetValues(typeof(T));
             return new PopupValues<int>(values.Select(v => Convert.ToInt32(v)).ToArray(), values.Select(v => v.ToString()).ToArray());
@@ -26,6 +26,7 @@ namespace ETHotfix
         public static PopupValues<int> FeatureTargets => Of<FeatureTarget>();
         public static PopupValues<int> BuffTypes => Of<BuffType>();
         public static PopupValues<int> EffectPlaces => Of<EffectPlace>();
+        public static PopupValues<int> GetUnitAttrTypes => Of<UnitAttr>();
 
         /// <summary> the buffs a buff node picks from (its SelectType becomes its BuffId) </summary>
         public static PopupValues<int> BuffSelectTypes => BuffTypes;

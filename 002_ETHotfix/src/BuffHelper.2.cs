@@ -358,7 +358,7 @@ namespace ETHotfix
 			}
 			baseValue /= Fix64.hundred;
 
-			long innerKey = AttrType.BuildKey(AttrRegion.Skill, buffData.Config.Id);
+			long innerKey = AttrType.BuildKey(AttrType.SrcType.Skill, buffData.Config.Id);
 			var group = buffData.FromUnit.UnitData.Groups.GetGroup(innerKey);
 			Fix64 oldValue = group?.GetPValue("AtkPercent")?.Value ?? Fix64.zero;
 			// The attribute group is only refreshed when the value changes, so repeated triggers

@@ -851,7 +851,7 @@ namespace ETHotfix
             {
                 return; //治疗类
             }
-            var lastCureHp = targetLifeCom.LastCureHp;
+            long lastCureHp = targetLifeCom.LastCureHp;
             var battleField = buffData.BattleField;
             var treasureLost = $"{buffData.FromUnit.Id}_Throne_40016";
             // Healing is kept in the carrier's battle data under a key tied to the caster, so it

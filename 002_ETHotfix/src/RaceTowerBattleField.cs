@@ -38,7 +38,7 @@ namespace ETHotfix
                 case (int)(UnitRace.FireScorpion):
                 case (int)(UnitRace.Angel):
                 case (int)(UnitRace.Undead):
-                    RefreshCampAttr(BattleCamp.Player, ((UnitRace)Race).ToString() + "AtkPercent", 20, EffectType.RyePVPBuff);
+                    RefreshCampAttr(BattleCamp.Player, ((UnitRace)Race).ToString() + "AtkPercent", 20, (long)EffectType.RyePVPBuff);
                     break;
             }
             // Set after the base call, so this 180 overrides whatever the base set.

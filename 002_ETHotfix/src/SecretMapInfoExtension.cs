@@ -19,6 +19,14 @@ namespace ETHotfix
         /// The attributes the buffs picked up in the role's chapter give its battles (each buff
         /// config's BuffKeys with their BuffValues, summed); null when it has none.
         /// </summary>
+        /// <summary>
+        /// The role may skip the secret map's battles (its jump unlock, UnLockNameType.SecretMapJump).
+        /// </summary>
+        public static bool IsUnlockJump(this SecretMapInfo self)
+        {
+            return self.Domain.IsUnlock(UnLockNameType.SecretMapJump);
+        }
+
         public static Dictionary<string, Fix64> GetAttrDict(this SecretMapInfo self)
         {
             List<int> list = self.GetBuffList(self.Chapter);

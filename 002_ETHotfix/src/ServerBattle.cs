@@ -281,7 +281,7 @@ public class BattleResult : AJsonBinary<BattleResult>
         int myRank,
         int enemyRank)
     {
-        var atker = new BattleRoleInfo
+        BattleRoleInfo atker = new BattleRoleInfo
             {
                 Name = battle.AtkName,
                 Power = myPower,

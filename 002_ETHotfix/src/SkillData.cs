@@ -515,7 +515,7 @@ namespace ETHotfix
                         m_UnitAttr = Unit.UnitData.AtkAttr;
                 }
                 else
-                    m_UnitAttr = Config.Attr;
+                    m_UnitAttr = (int)Config.Attr;
 
                 return m_UnitAttr;
             }

@@ -320,7 +320,7 @@ namespace ETHotfix
                 if (SkillDebug)
                 {
                     long mainId1 = releaseData.QueryLong(SkillReleaseField.MainIID);
-                    UnitSkillConfig config = releaseData.QueryH<UnitSkillConfig>(SkillReleaseField.Config);
+                    UnitSkillConfig config = releaseData.Query<UnitSkillConfig>(SkillReleaseField.Config);
                     if (config != null && mainId1 == id && refCounter.RefCount < 9000 && hadCounter && config.MainID == SkillDebugID)
                         Log.Info($"技能结束引用： {mainId1}");
                 }

@@ -2739,7 +2739,7 @@ namespace ETHotfix
 
                 this.m_CenterOffset += Fix3.up * (0.5f * topV);
 
-                this.m_HeadOffset += Fix3.up * (topV + (Other.QueryBoolean("ExistGuide", false) ? 0.2f : 0.1f));
+                this.m_HeadOffset += Fix3.up * (topV + (RefData.Other.QueryBoolean("ExistGuide", false) ? 0.2f : 0.1f));
             }
 
             //切入点

@@ -7,6 +7,13 @@ namespace ETHotfix
 	/// </summary>
 	public class ThemeDisplayBaseChapterConfigCategory : ACategory<ThemeDisplayBaseChapterConfig>
 	{
+		/// <summary>
+		/// The chapter row of that id, or null.
+		/// </summary>
+		public ThemeDisplayBaseChapterConfig GetConfig(int id)
+		{
+			return Get(id);
+		}
 	}
 
 	/// <summary>

@@ -10,12 +10,11 @@ namespace ETHotfix
 	}
 
 	/// <summary>
-	/// The base of the theme display rows; a row class overrides the columns its table holds.
+	/// The base of the theme display rows (theme rows: HeroDrillRules reads them among a theme's
+	/// rows); a row class overrides the columns its table holds.
 	/// </summary>
-	public class ThemeDisplayBaseConfig : IConfig
+	public class ThemeDisplayBaseConfig : ThemeConfig
 	{
-		public virtual int No { get; protected set; }
-		public virtual int Cond { get; protected set; }
 		public virtual int UnitId { get; protected set; }
 		public virtual int Dress { get; protected set; }
 		public virtual int[] Heroes { get; protected set; }

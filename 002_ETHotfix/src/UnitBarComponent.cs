@@ -12,7 +12,7 @@ namespace ETHotfix
             m_Unit = GetParent<BasicUnit>().Unit as SubUnit;
             m_Unit.BarComponent = this;
             // Bars are skipped for the battle fortress, armies, armour and races 998 and up.
-            var barVisable = m_Unit.BattleType != BattleType.None && !m_Unit.UnitData.IsBattleCastle && !m_Unit.UnitData.IsArmy && !m_Unit.UnitData.IsArmor && m_Unit.RefData.UnitRace < 998;
+            var barVisable = m_Unit.BattleType != BattleType.None && !m_Unit.UnitData.IsBattleCastle && !m_Unit.UnitData.IsArmy && !m_Unit.UnitData.IsArmor && (int)m_Unit.RefData.UnitRace < 998;
             // Life and skill components are added whether or not a bar is shown.
             m_Unit.Logic.AddComponent<UnitLifeComponent>();
             m_Unit.Logic.AddComponent<UnitSkillComponent>();

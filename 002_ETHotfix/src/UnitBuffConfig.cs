@@ -14,12 +14,14 @@ namespace ETHotfix
 		}
 
 		/// <summary>
-		/// A buff row made in the battle (a custom buff), not one of the table.
+		/// A buff row made in the battle (a custom buff of that BuffType), not one of the table.
 		/// </summary>
-		public UnitBuffConfig Create(DData data)
+		public UnitBuffConfig Create(int buffType)
 		{
+			DData data = new DData();
+			data.Set("BuffType", (BuffType)buffType);
 			UnitBuffConfig config = new UnitBuffConfig();
-			config.Import(data);
+			config.Build(data);
 			return config;
 		}
 	}

@@ -7,7 +7,7 @@ namespace ETHotfix
     /// Pooled display data. GrowModel maps a growth stage to a model name and is borrowed from
     /// Pools, so it must go back through Pools.Release.
     /// </summary>
-    public class UnitDisplayData : Pool<UnitDisplayData>
+    public partial class UnitDisplayData : Pool<UnitDisplayData>
     {
         public string ConfigModel { get; private set; }
         public string RecordModel { get; private set; }

@@ -183,7 +183,7 @@ namespace ETHotfix
             {
                 return false;
             }
-            UnitQualityConfig qualityConfig = UnitQualityConfigCategory.Instance.GetConfig((int)unit.Config().GetUnitForce(), quality);
+            UnitQualityConfig qualityConfig = UnitQualityConfigCategory.Instance.GetConfig(unit.Config().GetUnitForce(), quality);
             UnitConfig unitConfig = UnitConfigCategory.Instance.Get(unit.UnitId);
             if (qualityConfig == null || unitConfig == null)
             {
