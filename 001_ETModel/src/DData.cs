@@ -270,7 +270,7 @@ namespace ETModel
         }
 
         /// <summary>
-        /// Gives this bag back, so sets can be chained (the battle args fill a new bag that way).
+        /// SetInt and SetLong give this bag back, so sets can be chained (the battle args fill a new bag that way).
         /// </summary>
         public DData SetInt(string key, int value)
         {
@@ -278,7 +278,12 @@ namespace ETModel
             return this;
         }
 
-        public void SetLong(string key, long value) => this[key] = value;
+        public DData SetLong(string key, long value)
+        {
+            this[key] = value;
+            return this;
+        }
+
         public void SetFloat(string key, float value) => this[key] = value;
         public void SetBoolean(string key, bool value) => this[key] = value;
         public void SetString(string key, string value) => this[key] = value;

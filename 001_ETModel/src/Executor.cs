@@ -16,6 +16,18 @@ namespace ETModel
 
         private readonly Dictionary<string, Task> tails = new Dictionary<string, Task>();
 
+        private int waitingCount;
+
+        /// <summary>
+        /// The actions queued and not yet run.
+        /// </summary>
+        public int Count => Volatile.Read(ref this.waitingCount);
+
+        /// <summary>
+        /// How many actions can run at once: the actions run on the thread pool, one per processor.
+        /// </summary>
+        public int ThreadNum => Environment.ProcessorCount;
+
         // Counted only while diagnostics are on (SetDiagnosticsEnabled).
         private volatile bool diagnosticsEnabled;
         private long queuedCount;
@@ -72,12 +84,14 @@ namespace ETModel
             {
                 this.tails.TryGetValue(key, out Task tail);
                 bool counted = this.diagnosticsEnabled;
+                Interlocked.Increment(ref this.waitingCount);
                 if (counted)
                 {
                     Interlocked.Increment(ref this.queuedCount);
                 }
                 Task next = (tail ?? Task.CompletedTask).ContinueWith(_ =>
                 {
+                    Interlocked.Decrement(ref this.waitingCount);
                     try
                     {
                         action();

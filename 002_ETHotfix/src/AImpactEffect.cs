@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
@@ -41,6 +42,36 @@ namespace ETHotfix
             for (int i = 0; i < targets.Length; i++)
             {
                 if (!await Execute(battleField, releaseID, battleField.GetUnit(targets[i])))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// As ExecuteArray, but a target that is part of a castle (IsCastleTarget) is taken as its
+        /// castle, and each unit is done once.
+        /// </summary>
+        protected async ETTask<bool> ExecuteArrayWithCastle(BaseBattleField battleField, long releaseID, LongArray targets)
+        {
+            if (targets == null)
+            {
+                return true;
+            }
+            HashSet<long> done = new HashSet<long>();
+            for (int i = 0; i < targets.Length; i++)
+            {
+                SubUnit target = battleField.GetUnit(targets[i]);
+                if (target != null && target.IsCastleTarget && target.Castle != null)
+                {
+                    target = target.Castle;
+                }
+                if (target != null && !done.Add(target.Id))
+                {
+                    continue;
+                }
+                if (!await Execute(battleField, releaseID, target))
                 {
                     return false;
                 }

@@ -23,6 +23,7 @@ namespace ETHotfix
         private Dictionary<Fix64, Fix64> m_HighDistDamage;
         private Dictionary<int, int> m_UnitNums;
         private Dictionary<long, int> m_VirtualHps;
+        private Dictionary<int, int> m_SkillEffectTimes;
 
         /// <summary> the unit this data is of (null for a team's) </summary>
         public UnitData Unit { get; private set; }
@@ -87,12 +88,25 @@ namespace ETHotfix
             m_LowDistDamage = m_HighDistDamage = null;
             m_UnitNums = null;
             m_VirtualHps = null;
+            m_SkillEffectTimes = null;
             Unit = null;
             Groups = null;
             AtkNums = AtkCount = CantRelease = CantCooldown = Anger = Hatred = SummonNum = CastleSkillCount = Defy = 0;
             IsAtkUnit = false;
             OnceShieldAdd = OnceCastleSkill = CfgAtkSpeed = SpecialAtkSpeed = Fix64.zero;
             base.Dispose();
+        }
+
+        /// <summary>
+        /// Counts one more effect of the skill; true once it has had maxTimes of them (the effect
+        /// is then used up).
+        /// </summary>
+        public bool UpdateSkillEffectTimes(int skillId, int maxTimes)
+        {
+            m_SkillEffectTimes ??= new Dictionary<int, int>();
+            m_SkillEffectTimes.TryGetValue(skillId, out int times);
+            m_SkillEffectTimes[skillId] = ++times;
+            return times >= maxTimes;
         }
 
         #region Other values

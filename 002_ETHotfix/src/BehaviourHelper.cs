@@ -45,6 +45,23 @@ namespace ETHotfix
             }
         }
 
+        /// <summary> the damage type a damage node gives its damage instead of its release's (NPDamage.DamageKind): DamageType's </summary>
+        public static PopupValues<int> DamageKind => DamageType;
+
+        /// <summary> where a skill node puts its position (SkillHelper.CheckPosCheck's cases) </summary>
+        public static PopupValues<int> SkillPosCheckType => new PopupValues<int>(new[] { 0, 1, 2, 3, 4, 5 },
+            new[] { "None", "MoveX", "SelfLimit", "EnemyLimit", "SelfFieldLimit", "EnemyFieldLimit" });
+
+        /// <summary> the attributes (AttrConfig's keys) a node can name </summary>
+        public static PopupValues<string> AttrType
+        {
+            get
+            {
+                string[] keys = AttrConfigCategory.Instance.Values.Select(c => c.Key).Where(k => !string.IsNullOrEmpty(k)).ToArray();
+                return new PopupValues<string>(keys, keys);
+            }
+        }
+
         /// <summary> the comparisons the condition nodes know (NPImpactData.CheckIntValue) </summary>
         public static PopupValues<string> ConditionOpTypes
         {

@@ -9,7 +9,7 @@ namespace ETHotfix
     public class HolyVaultBattleField : PlayerBattleField
     {
         public override BattleType BattleType => BattleType.HolyVault;
-        public override ETModel.TeamType TeamType => (ETModel.TeamType)(int)ETHotfix.TeamType.HolyVault;
+        public override ETModel.TeamType TeamType => (ETModel.TeamType)(int)ETModel.TeamType.HolyVault;
         public override bool BeforeBattleResult => true;
 
         /// <summary>

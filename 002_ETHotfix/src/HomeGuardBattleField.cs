@@ -11,7 +11,7 @@ namespace ETHotfix
     public class HomeGuardBattleField : NormalBattleField
     {
         public override BattleType BattleType => BattleType.HomeGuard;
-        public override ETModel.TeamType TeamType => (ETModel.TeamType)(int)ETHotfix.TeamType.Hero;
+        public override ETModel.TeamType TeamType => (ETModel.TeamType)(int)ETModel.TeamType.Hero;
 
         public bool IsEndless;
         public int EnemyLevel;

@@ -11,7 +11,7 @@ namespace ETHotfix
     public class KuroshioBattleField : BaseBattleField
     {
         public override BattleType BattleType => BattleType.Kuroshio;
-        public override ETModel.TeamType TeamType => (ETModel.TeamType)(int)ETHotfix.TeamType.Hero;
+        public override ETModel.TeamType TeamType => (ETModel.TeamType)(int)ETModel.TeamType.Hero;
         public override bool AlwaysWin => true;
         public override bool BeforeBattleResult => true;
         public override bool PreJumpBeforeFight => true;

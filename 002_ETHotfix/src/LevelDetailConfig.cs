@@ -45,7 +45,7 @@ namespace ETHotfix
 		public override int[] BirthPos { get { Initialize(); return m_BirthPos; } protected set { m_BirthPos = value; } }
 		// 1 地面 2 空中
 		public override int Site { get { Initialize(); return m_Site; } protected set { m_Site = value; } }
-		public int BirthType { get { Initialize(); return m_BirthType; } protected set { m_BirthType = value; } }
+		public override int BirthType { get { Initialize(); return m_BirthType; } protected set { m_BirthType = value; } }
 		// 随机出生间隔（秒）
 		public int RandomLength { get { Initialize(); return m_RandomLength; } protected set { m_RandomLength = value; } }
 

@@ -235,7 +235,7 @@ namespace ETHotfix
             //指定时按位置和行数来计算坐标
             if (AssignRows.Count > 0)
             {
-                bool isLand = target.UnitData.Site != (int)UnitAir.Air;
+                bool isLand = target.UnitData.Site != (int)BattleSite.Air;
                 int row = 0;
                 if (isLand)
                 {

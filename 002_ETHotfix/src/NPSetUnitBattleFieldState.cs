@@ -132,10 +132,10 @@ namespace ETHotfix
                     target.UnitData.BattleData.CantRelease -= 1;
                     break;
                 case 8:
-                    target.BattleField.BattleUnit.ChangeSite(target, (int)Site.Air);
+                    target.BattleField.BattleUnit.ChangeSite(target, (int)BattleSite.Air);
                     break;
                 case 9:
-                    target.BattleField.BattleUnit.ChangeSite(target, (int)Site.Floor);
+                    target.BattleField.BattleUnit.ChangeSite(target, (int)BattleSite.Land);
                     break;
                 case 15:
                     target.ReleaseCanSelect(-1);

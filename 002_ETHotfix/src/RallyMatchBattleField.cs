@@ -51,7 +51,7 @@ namespace ETHotfix
                 // Each Weaken point takes 4 off the chapter value, never below 1: a value of 30
                 // with Weaken 5 gives 10, so enemies keep 10 percent.
                 var weaken = Math.Max(1, chapter.Attr.int_value - Weaken * 4);
-                RefreshCampBasePlus(BattleCamp.Enemy, weaken, EffectType.TeamPVPQuadrantCorrect);
+                RefreshCampBasePlus(BattleCamp.Enemy, weaken, (long)EffectType.TeamPVPQuadrantCorrect);
                 // Stored as a fraction, so 10 becomes 0.1.
                 EnemyTeam.UnitWeakPercent = weaken / 100f;
             }

@@ -76,7 +76,7 @@ namespace ETHotfix
             }
             if (skillData.Config.SummonRows.Length != 0)
             {
-                bool isLand = target.UnitData.Site != (int)SiteLimit.Airspace;
+                bool isLand = target.UnitData.Site != (int)BattleSite.Air;
                 int row = 0;
                 if (isLand)
                 {

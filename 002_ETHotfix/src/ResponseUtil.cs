@@ -21,6 +21,14 @@ namespace ETHotfix
             return ETTask.FromResult(Success);
         }
 
+        /// <summary>
+        /// The error of a check that answers with its text key (null when it passes).
+        /// </summary>
+        public static DData CommonError(this string error)
+        {
+            return CommonError(error, System.Array.Empty<object>());
+        }
+
         public static DData CommonError(string error = ErrType.Data_Error, params object[] args)
         {
             DData result = new DData(ErrorKey, error ?? string.Empty);

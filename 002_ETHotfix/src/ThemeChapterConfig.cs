@@ -39,11 +39,15 @@ namespace ETHotfix
 		protected int m_Chapter;
 		protected int m_Level;
 		protected bool m_Repeat;
+		protected int m_PvpId;
 
-		public int No { get { Initialize(); return m_No; } protected set { m_No = value; } }
-		public int Chapter { get { Initialize(); return m_Chapter; } protected set { m_Chapter = value; } }
-		public int Level { get { Initialize(); return m_Level; } protected set { m_Level = value; } }
-		public bool Repeat { get { Initialize(); return m_Repeat; } protected set { m_Repeat = value; } }
+		// Virtual: the theme display chapters (ThemeDisplayBaseChapterConfig) are chapters that read their own columns.
+		public virtual int No { get { Initialize(); return m_No; } protected set { m_No = value; } }
+		public virtual int Chapter { get { Initialize(); return m_Chapter; } protected set { m_Chapter = value; } }
+		public virtual int Level { get { Initialize(); return m_Level; } protected set { m_Level = value; } }
+		public virtual bool Repeat { get { Initialize(); return m_Repeat; } protected set { m_Repeat = value; } }
+		// 竞技场关卡: the level (of chapter 260000) a hero PVP chapter plays (column name as the member)
+		public virtual int PvpId { get { Initialize(); return m_PvpId; } protected set { m_PvpId = value; } }
 
 		public override bool Initialize()
 		{
@@ -53,6 +57,7 @@ namespace ETHotfix
 			Chapter = QueryInt("Chapter");
 			Level = QueryInt("Level");
 			Repeat = QueryBoolean("Repeat");
+			PvpId = QueryInt("PvpId");
 			return base.Initialize();
 		}
 	}

@@ -8,28 +8,29 @@ namespace ETHotfix
 	public class ThemeDisplayBaseChapterConfigCategory : ACategory<ThemeDisplayBaseChapterConfig>
 	{
 		/// <summary>
-		/// The chapter row of that id, or null.
+		/// The chapter of the number (its No), or null, as ThemeChapterConfigCategory finds its chapters.
 		/// </summary>
-		public ThemeDisplayBaseChapterConfig GetConfig(int id)
+		public ThemeDisplayBaseChapterConfig GetConfig(int no)
 		{
-			return Get(id);
+			foreach (ThemeDisplayBaseChapterConfig config in dict.Values)
+			{
+				if (config.No == no)
+					return config;
+			}
+			return null;
 		}
 	}
 
 	/// <summary>
-	/// The base of the theme display chapter rows; a row class overrides the columns its table
-	/// holds.
+	/// The base of the theme display chapter rows: theme chapters (ThemeDisplayBattleField plays
+	/// one); a row class overrides the columns its table holds.
 	/// </summary>
-	public class ThemeDisplayBaseChapterConfig : IConfig
+	public class ThemeDisplayBaseChapterConfig : ThemeChapterConfig
 	{
-		public virtual int No { get; protected set; }
 		public virtual string Name { get; protected set; }
-		public virtual int Chapter { get; protected set; }
-		public virtual int Level { get; protected set; }
 		public virtual int Map { get; protected set; }
 		public virtual int Self { get; protected set; }
 		public virtual int Enemy { get; protected set; }
 		public virtual int Delay { get; protected set; }
-		public virtual bool Repeat { get; protected set; }
 	}
 }

@@ -300,7 +300,7 @@ namespace ETHotfix
                 for (int i = 1; i <= level; i++)
                 {
                     ZodiacAttrConfig attrConfig = ZodiacAttrConfigCategory.Instance.GetConfig(config.Group, i);
-                    CollectionHelper.AddValue(bonus,  Constants.GoldType, attrConfig.Gold);
+                    CollectionHelper.AddValue(bonus,  ItemConstId.Gold, attrConfig.Gold);
                     CollectionHelper.AddValue(bonus, attrConfig.CostItem, attrConfig.CostNum);
                 }
                 player.Zodiac.SetLevel(config.Id, 0);
