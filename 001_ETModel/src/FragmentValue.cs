@@ -63,7 +63,15 @@ namespace ETModel
         /// </summary>
         public DData Dump(DDirtyObject holder, int max)
         {
-            DData data = new DData();
+            return this.Dump(holder, max, null);
+        }
+
+        /// <summary>
+        /// The same into output (a new DData when null).
+        /// </summary>
+        public DData Dump(DDirtyObject holder, int max, DData output)
+        {
+            DData data = output ?? new DData();
             this.CopyWords(holder, max, data);
             return data;
         }
