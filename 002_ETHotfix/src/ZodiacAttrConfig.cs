@@ -92,15 +92,6 @@ namespace ETHotfix
 		// 属性：Attr1/AttrValue1… 成对（整数属性原值，其余为百分数）
 		public List<AttrInfo> Infos { get { Initialize(); return m_Infos; } protected set { m_Infos = value; } }
 
-		/// <summary>
-		/// The level's task is done: the job's zodiac has reached the layer Task names
-		/// (ZodiacConfigCategory.GetJobLevel).
-		/// </summary>
-		public bool CheckAttrTask(Player player, UnitJob job)
-		{
-			return ZodiacConfigCategory.Instance.GetJobLevel(player, job) >= Task;
-		}
-
 		public override bool Initialize()
 		{
 			if (m_Initialized)
