@@ -36,6 +36,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ACastleNodeIsFoundByModelAndSlotAndAMissingOneGivesTheDefaults()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            ComponentFactory.Create<ConfigComponent>().GetCategory<CastleNodeConfigCategory>("CastleNodeConfig");
+            CastleHelper castle = new CastleHelper();
+
+            Assert.Equal("turret_a", castle.GetCastleNode("12", 301));
+            Assert.Equal(Fix64.New(1.5f), castle.GetCastleNodeOffset("12", 301).x);
+            Assert.Equal(3, castle.GetCastleColumn("12", 301));
+            // A model that is no number keys the slot alone; an unknown node gives the defaults.
+            Assert.Equal(string.Empty, castle.GetCastleNode("wall", 96));
+            Assert.Equal(Fix3.zero, castle.GetCastleNodeOffset("13", 301));
+            Assert.Equal(-10, castle.GetCastleOrder("13", 301));
+        }
+
+        [Fact]
         public void TokenRunsARegisteredActionOnceUnlessItWasRemoved()
         {
             int calls = 0;
