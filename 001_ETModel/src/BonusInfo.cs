@@ -20,7 +20,7 @@ namespace ETModel
 
         public ItemType Type => this.type != ItemType.None || TypeOf == null ? this.type : TypeOf(this.ClassId);
 
-        public int ClassId { get; private set; }
+        public int ClassId { get; set; }
 
         public int Amount { get; set; }
 
@@ -36,6 +36,11 @@ namespace ETModel
         public static BonusInfo Build(int classId, int amount = 1, long seed = 0, float rate = 0)
         {
             return Build(ItemType.None, amount, classId, seed, rate);
+        }
+
+        public BonusInfo Clone()
+        {
+            return (BonusInfo)this.MemberwiseClone();
         }
 
         private DData Export()

@@ -6,7 +6,7 @@ namespace ETModel
     /// A role's bag items (ItemEns), each under its GUID; an item without a stack limit is kept once,
     /// under its class id's UID. Indexed by class id in ID2Entity.
     /// </summary>
-    public class ItemContainer : IRoleContainer
+    public class ItemContainer : ABindContainer<ItemContainer, ItemEns>
     {
         public override string DataKey => RedisConst.KEY_USER_ITEM;
 
@@ -15,9 +15,9 @@ namespace ETModel
         /// </summary>
         public Dictionary<int, List<ItemEns>> ID2Entity { get; } = new Dictionary<int, List<ItemEns>>();
 
-        public int Count { get; private set; }
+        public int Count { get; set; }
 
-        public ItemContainer(DDomain domain, DData db) : base(domain, db, true, true)
+        public ItemContainer(DDomain domain, DData db) : base(domain, db)
         {
         }
 
@@ -26,42 +26,20 @@ namespace ETModel
             return ItemEns.Create(this, index, entityDB, isDirty);
         }
 
-        protected override void OnAddEntity(DEntity entity, bool isRemove)
-        {
-            ItemEns item = (ItemEns)entity;
-            if (!this.ID2Entity.TryGetValue(item.ClassId, out List<ItemEns> list))
-            {
-                list = new List<ItemEns>();
-                this.ID2Entity[item.ClassId] = list;
-            }
-
-            if (isRemove)
-            {
-                list.Remove(item);
-                if (list.Count == 0)
-                {
-                    this.ID2Entity.Remove(item.ClassId);
-                }
-                this.Count--;
-            }
-            else
-            {
-                list.Add(item);
-                this.Count++;
-            }
-        }
-
         /// <summary>
-        /// Builds the class id index again from the loaded items.
+        /// Clears the class id index; Bind builds it again from the loaded items, and from then on
+        /// every item that comes in or goes out goes through BindProxy (ItemContainerExtension.Bind,
+        /// bound by RoleComponent.Load).
         /// </summary>
-        public void Awake()
+        protected override void OnBind()
         {
             this.ID2Entity.Clear();
             this.Count = 0;
-            foreach (DEntity entity in this.Values)
-            {
-                this.OnAddEntity(entity, false);
-            }
+        }
+
+        public void Awake()
+        {
+            this.Bind();
         }
 
         public ItemEns Add(string index, DData db)

@@ -1,12 +1,13 @@
 namespace ETModel
 {
     /// <summary>
-    /// A server's world data: its profiles (Game: opening time, trial tower, area training...; Charge: server-wide activity charges).
+    /// A server's world data: its profiles (Game: opening time, trial tower, area training...; Charge: server-wide activity charges; Misc: registers, first-charge version).
     /// </summary>
     public class World : DDomain
     {
         public GameWorldProfile Game { get; private set; }
         public GameChargeProfile Charge { get; private set; }
+        public GameMiscProfile Misc { get; private set; }
 
         public World() : base(nameof(World))
         {
@@ -17,6 +18,7 @@ namespace ETModel
         {
             this.Game = this.AddDObject(new GameWorldProfile(this, data));
             this.Charge = this.AddDObject(new GameChargeProfile(this, data));
+            this.Misc = this.AddDObject(new GameMiscProfile(this, data));
         }
     }
 }

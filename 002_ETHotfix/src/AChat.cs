@@ -22,7 +22,7 @@ namespace ETHotfix
                 return null;
             }
 
-            if (chat.Type == ChatType.Text)
+            if (chat.Type == ChatType.Normal)
             {
                 err = SingleComponent<ChatComponent>.Instance.CheckMessage(chat.Message);
                 if (err is not null) return err;
@@ -73,7 +73,7 @@ namespace ETHotfix
                 // States 1 and 2 go back to the sender only; every other state, including filtered
                 // 3, is delivered to the channel.
                 case 1 or 2:
-                    role.SendMessage(ActorId.CMD_CHAT_PUSH, Pack(chat));
+                    role.SendMessage(MSGID.MSG_PUSH_CHAT_MESSAGE, Pack(chat));
                     break;
                 default:
                     this.DoSend(role, chat);
@@ -81,9 +81,9 @@ namespace ETHotfix
             }
 
             // Only text messages are logged, after delivery.
-            if (chat.Type == ChatType.Text)
+            if (chat.Type == ChatType.Normal)
             {
-                role.LogChat(chat);
+                DA.LogChat(role, chat);
             }
         }
 

@@ -102,21 +102,21 @@ namespace ETHotfix
                     var data = Pack(self.Buffer);
                     switch (box.Channel)
                     {
-                        case ChatType.Party:
+                        case ChatChannel.Party:
                             // Legion boxes are named by legion guid, so the push only reaches that
                             // legion's members.
-                            LegionSystem.Broadcast(SingleComponent<LegionComponent>.Instance, box.Name, ActorId.CMD_CHAT_PUSH, data);
+                            LegionSystem.Broadcast(SingleComponent<LegionComponent>.Instance, box.Name, MSGID.MSG_PUSH_CHAT_MESSAGE, data);
                             break;
-                        case ChatType.CampWar:
+                        case ChatChannel.CampWar:
                             // Faction boxes are named by faction id. A name that does not parse to
                             // a positive id is dropped rather than broadcast to everyone.
                             if (ChatCampWar.TryGetFactionId(box.Name, out var factionId))
                             {
-                                SingleComponent<PlayerComponent>.Instance.Broadcast(ActorId.CMD_CHAT_PUSH, data, factionId, ChatCampWar.MatchFaction);
+                                SingleComponent<PlayerComponent>.Instance.Broadcast(MSGID.MSG_PUSH_CHAT_MESSAGE, data, factionId, ChatCampWar.MatchFaction);
                             }
                             break;
                         default:
-                            SingleComponent<PlayerComponent>.Instance.Broadcast(ActorId.CMD_CHAT_PUSH, data);
+                            SingleComponent<PlayerComponent>.Instance.Broadcast(MSGID.MSG_PUSH_CHAT_MESSAGE, data);
                             break;
                     }
                 }
@@ -225,7 +225,7 @@ namespace ETHotfix
                 box.GetHistory(self.Buffer);
                 if (self.Buffer.Count > 0)
                 {
-                    role.SendMessage(ActorId.CMD_CHAT_PUSH, Pack(self.Buffer));
+                    role.SendMessage(MSGID.MSG_PUSH_CHAT_MESSAGE, Pack(self.Buffer));
                 }
             }
         }
@@ -298,7 +298,7 @@ namespace ETHotfix
 
             // Channel entry limits apply only to text and emoticons; shares and other types skip
             // them.
-            if (chat.Type is ChatType.Text or ChatType.Emoticon)
+            if (chat.Type is ChatType.Normal or ChatType.Emoticon)
             {
                 var err = self.CheckChannelLimit(role, chat.Channel);
                 if (err is not null)
@@ -322,7 +322,7 @@ namespace ETHotfix
 
             // The weekly flag is set before the bonus is given, so the share reward is paid at
             // most once per week.
-            if (chat.Type is ChatType.Share && !role.Weekly.IsDrawShared)
+            if (chat.Channel is ChatChannel.Share && !role.Weekly.IsDrawShared)
             {
                 role.Weekly.IsDrawShared = true;
                 role.GiveBonus(1002, 100, "十连分享");
@@ -404,7 +404,7 @@ namespace ETHotfix
         public static async ETTask MSG_G2G_CROSS_CHAT(this ChatComponent self, DData args)
         {
             var chat = args.Query<Chat>("c");
-            var handler = self.GetHandler(ChatType.Cross);
+            var handler = self.GetHandler(ChatChannel.Cross);
             handler?.Receive(chat);
             await ETTask.CompletedTask;
         }
@@ -430,12 +430,12 @@ namespace ETHotfix
             }
             switch (channel)
             {
-                case ChatType.World:
+                case ChatChannel.World:
                     // World chat needs 6 charged or pass level 55; cross chat needs 30 or 75.
                     return Check(role, 6, 55, $"Chat_WorldLimit");
-                case ChatType.Cross:
+                case ChatChannel.Cross:
                     return Check(role, 30, 75, $"Chat_CrossLimit");
-                case ChatType.CampWar:
+                case ChatChannel.CampWar:
                     if (!role.CampWarInfo.IsAssigned())
                     {
                         return $"CampWar_NotAssigned";

@@ -30,5 +30,13 @@ namespace ETHotfix
                 s_PassTohne.Set(self.Game, config.Id, false);
             }
         }
+
+        /// <summary>
+        /// One more role registered on this server (RoleSystem.CreateRole).
+        /// </summary>
+        public static void AddRegister(World self)
+        {
+            self.Misc.TotalRegister++;
+        }
     }
 }

@@ -29,6 +29,11 @@ namespace ETHotfix
 
 			return null;
 		}
+
+		public bool IsShareCode(string code)
+		{
+			return this.GetShareCode(code) != null;
+		}
 	}
 
 	/// <summary>

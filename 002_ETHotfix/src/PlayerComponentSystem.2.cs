@@ -188,7 +188,7 @@ namespace ETHotfix
         /// Only players that are not connected get queued. The check is repeated inside
         /// DoRecycleInactive, because the player may connect before the dispatched work runs.
         /// </summary>
-        static void RecycleIfInactive(this PlayerComponent self, Player player, bool flush)
+        internal static void RecycleIfInactive(this PlayerComponent self, Player player, bool flush)
         {
             if (!player.IsConnected)
             {

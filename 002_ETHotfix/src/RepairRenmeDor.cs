@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ETModel;
+using Supper.Core;
 
 namespace ETHotfix
 {
@@ -60,9 +61,9 @@ namespace ETHotfix
             // function is locked or the shop is missing. This repair never runs again for that
             // player.
             if (!self.SerProfile.TrySetFixed(key)) return;
-            if (self.IsUnlock(FunctionType.Race))
+            if (self.IsUnlock(UnlockType.RaceShop))
             {
-                PlayShop race = self.Shops.Get((int)ShopType.Race);
+                PlayShop race = self.Shops.Get((int)EPlayShop.竞技支线);
                 if (race == null) return;
                 race.RefreshShopGood();
             }
@@ -71,9 +72,9 @@ namespace ETHotfix
         public static void RepairRefreshZoneCupShop(Role self, int key)
         {
             if (!self.SerProfile.TrySetFixed(key)) return;
-            if (self.IsUnlock(FunctionType.ZoneCup))
+            if (self.IsUnlock(UnlockType.ZoneCupShop))
             {
-                PlayShop zoneCupShop = self.Shops.Get((int)ShopType.ZoneCup);
+                PlayShop zoneCupShop = self.Shops.Get((int)EPlayShop.异域杯赛支线活动商店);
                 if (zoneCupShop == null)
                 {
                     return;
@@ -85,9 +86,9 @@ namespace ETHotfix
         public static void RepairRefreshGodFallShop(Role self, int key)
         {
             if (!self.SerProfile.TrySetFixed(key)) return;
-            if (self.IsUnlock(FunctionType.GodFall))
+            if (self.IsUnlock(UnlockType.GodFallShop))
             {
-                PlayShop godFall = self.Shops.Get((int)ShopType.GodFall);
+                PlayShop godFall = self.Shops.Get((int)EPlayShop.神陨支线商店);
                 if (godFall == null) return;
                 godFall.RefreshShopGood();
             }
@@ -123,17 +124,17 @@ namespace ETHotfix
             sendData.Set("castle", $"{teamEns.Shape}");
             // The army, armor and turret positions are optional fields. They are sent as one
             // id-to-power entry only when that position holds a unit.
-            UnitEns army = teamEns.GetUnit((int)SpecialPos.OnlyArmyPos);
+            UnitEns army = teamEns.GetUnit(UnitPosType.Army);
             if (army != null)
             {
                 sendData.Set("army", (new DData($"{army.UnitId}", $"{army.Power}")).ToString());
             }
-            UnitEns armor = teamEns.GetUnit((int)SpecialPos.Armor);
+            UnitEns armor = teamEns.GetUnit(UnitPosType.Pioneer);
             if (armor != null)
             {
                 sendData.Set("armor", (new DData($"{armor.UnitId}", $"{armor.Power}")).ToString());
             }
-            UnitEns turret = teamEns.GetUnit((int)SpecialPos.OnlyTurretPos);
+            UnitEns turret = teamEns.GetUnit(UnitPosType.Guard);
             if (turret != null)
             {
                 sendData.Set("turret", (new DData($"{turret.UnitId}", $"{turret.Power}")).ToString());

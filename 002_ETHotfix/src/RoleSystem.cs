@@ -531,7 +531,7 @@ namespace ETHotfix
                 if (player.Role.Collections.Contains(collectionConfig.Id) == false
                     && !SingleComponent<CollageHelper>.Instance.HideInReview(player, collectionConfig.Id))
                 {
-                    player.AddCollection(collectionConfig.Id, "GM");
+                    player.AddCollection(collectionConfig.Id, "GM", 0);
                     addSilver = false;
                 }
             }

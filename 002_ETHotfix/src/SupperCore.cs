@@ -1,8 +1,9 @@
 namespace Supper.Core
 {
-	// The numbered names the repair lists (RepairDorneTra, RepairJalleRo) use. No number can be
-	// worked out from the code: each list is numbered in order from 1
-	// (EQuality from 6).
+	// The numbered names the repair lists (RepairDorneTra, RepairJalleRo) use. The three branch
+	// shops and their unlocks are those RepairHive's same repairs name (UnlockType.RaceShop,
+	// ZoneCupShop, GodFallShop; shops 9, 17 and 26); no other number can be worked out from the
+	// code: each other list is numbered in order from 1 (EQuality from 6).
 
 	public enum EActivityType
 	{
@@ -14,17 +15,17 @@ namespace Supper.Core
 	/// </summary>
 	public static class EUnlockType
 	{
-		public const int 竞技支线开启 = 1;
-		public const int 异域杯赛支线活动商店 = 2;
-		public const int 神陨支线商店 = 3;
+		public const int 竞技支线开启 = (int)ETModel.UnlockType.RaceShop;
+		public const int 异域杯赛支线活动商店 = (int)ETModel.UnlockType.ZoneCupShop;
+		public const int 神陨支线商店 = (int)ETModel.UnlockType.GodFallShop;
 		public const int 英雄之魂修复 = 4;
 	}
 
 	public enum EPlayShop
 	{
-		竞技支线 = 1,
-		异域杯赛支线活动商店 = 2,
-		神陨支线商店 = 3,
+		竞技支线 = 9,
+		异域杯赛支线活动商店 = 17,
+		神陨支线商店 = 26,
 	}
 
 	/// <summary>

@@ -35,6 +35,28 @@ namespace ETHotfix
 		{
 			return m_JobConfigs.TryGetValue(job, out var list) ? list : new List<ZodiacConfig>();
 		}
+
+		/// <summary>
+		/// The layer a job's zodiac has reached: the lowest level among its stars other than the
+		/// skill stars (each layer takes every such star one level up); 0 for a job without stars.
+		/// </summary>
+		public int GetJobLevel(Player player, UnitJob job)
+		{
+			int level = -1;
+			foreach (ZodiacConfig config in this.GetJobAttrs(job))
+			{
+				if (config.Type == ZodiacType.SkillStar)
+				{
+					continue;
+				}
+				int starLevel = player.Zodiac.GetLevel(config.Id);
+				if (level < 0 || starLevel < level)
+				{
+					level = starLevel;
+				}
+			}
+			return level < 0 ? 0 : level;
+		}
 	}
 
 	/// <summary>
