@@ -2,7 +2,8 @@ namespace ETModel
 {
     /// <summary>
     /// 区服信息: what the login server keeps of one dist, stored in the Dist redis (App.LOGIN_DIST)
-    /// under its id as "s" state, "r" registers, "l" limit and "d" disabled.
+    /// under its id as "s" state, "r" registers, "l" limit, "d" disabled and "p" its place in the
+    /// dist list (the "p" key is guessed).
     /// </summary>
     public class DistInfo
     {
@@ -28,6 +29,7 @@ namespace ETModel
         private int reserved;
         private int limit = int.MaxValue;
         private bool disable;
+        private int priority;
         private bool syncable;
 
         public int State
@@ -42,6 +44,11 @@ namespace ETModel
         public int Limit => this.limit;
 
         public bool Disable => this.disable;
+
+        /// <summary>
+        /// The dist's place in the sorted dist list (the admins' SetDistPriority).
+        /// </summary>
+        public int Priority => this.priority;
 
         public bool IsDirty { get; private set; }
 
@@ -71,6 +78,7 @@ namespace ETModel
             this.registers = data.QueryInt("r", this.registers);
             this.limit = data.QueryInt("l", this.limit);
             this.disable = data.QueryBoolean("d");
+            this.priority = data.QueryInt("p", this.priority);
         }
 
         /// <summary>
@@ -97,6 +105,24 @@ namespace ETModel
             this.reserved -= count;
         }
 
+        public void SetDisable(bool disable)
+        {
+            this.disable = disable;
+            this.SetDirty();
+        }
+
+        public void SetLimit(int limit)
+        {
+            this.limit = limit;
+            this.SetDirty();
+        }
+
+        public void SetPriority(int priority)
+        {
+            this.priority = priority;
+            this.SetDirty();
+        }
+
         public bool IsSyncable()
         {
             return this.syncable;
@@ -117,7 +143,7 @@ namespace ETModel
         {
             this.IsDirty = false;
             this.DirtyTimes = 0;
-            return new DData("s", this.state, "r", this.registers, "l", this.limit, "d", this.disable);
+            return new DData("s", this.state, "r", this.registers, "l", this.limit, "d", this.disable, "p", this.priority);
         }
 
         private void SetDirty()

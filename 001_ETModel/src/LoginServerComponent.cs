@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 
 namespace ETModel
 {
@@ -32,6 +34,23 @@ namespace ETModel
         public void SetRegister(int distId, int count)
         {
             this.GetDist(distId)?.SetRegister(count);
+        }
+
+        /// <summary>
+        /// Runs the action after the account's earlier ones; one that takes longer than timeout ms
+        /// (when given) is logged.
+        /// </summary>
+        public async ETTask Dispatch(string account, Func<ETTask> action, string name, int timeout = 0)
+        {
+            using (await CoroutineLockComponent.Instance.Wait(CoroutineLockType.Account, account.GetHashCode(), name))
+            {
+                Stopwatch watch = Stopwatch.StartNew();
+                await action();
+                if (timeout > 0 && watch.ElapsedMilliseconds > timeout)
+                {
+                    Log.Warning($"account {account} {name} took {watch.ElapsedMilliseconds}ms, over {timeout}ms");
+                }
+            }
         }
     }
 }

@@ -331,15 +331,15 @@ namespace ETHotfix
             }
             // Promoting to leader demotes the current leader to Normal first, so the guild keeps
             // exactly one leader.
-            if (post == (int)PostType.Leader)
+            if (post == Post.Master)
             {
                 LegionMember leader = legion.GetLeader();
-                legion.SetMemberPost(leader, (int)PostType.Normal);
+                legion.SetMemberPost(leader, Post.Normal);
                 legion.SetMemberPost(member, post);
             }
-            else if (post == (int)PostType.ViceLeader)
+            else if (post == Post.ViceMaster)
             {
-                if (member.Post == (int)PostType.Leader)
+                if (member.Post == Post.Master)
                 {
                     return AdminResult.Error(Code.PartyPostLeader);
                 }
@@ -353,11 +353,11 @@ namespace ETHotfix
             }
             else
             {
-                if (member.Post == (int)PostType.Leader)
+                if (member.Post == Post.Master)
                 {
                     return AdminResult.Error(Code.PartyPostLeader);
                 }
-                legion.SetMemberPost(member, (int)PostType.Normal);
+                legion.SetMemberPost(member, Post.Normal);
             }
             return AdminResult.Success();
         }

@@ -14,6 +14,14 @@ namespace ETHotfix
                 HornHelper.ServerHorn(type, args);
             }
 
+            /// <summary>
+            /// A horn to one role, when it is on this server.
+            /// </summary>
+            public static void Send(HornType type, string role, params object[] args)
+            {
+                SingleComponent<PlayerComponent>.Instance.Get(role)?.Horn((int)type, args);
+            }
+
             public static void SendZone(HornType type, params object[] args)
             {
                 Zone.PostDists(IMSGID.MSG_G2G_HORN_SERVER, MsgArgs.BuildHornArgs(type, args));

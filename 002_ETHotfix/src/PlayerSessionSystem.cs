@@ -105,7 +105,7 @@ namespace ETHotfix
 						self.Player.LogError($"Flush failed during logout: {e}");
 					}
 					LogUtil.LogLogin(self.Player, self.State);
-					DA.SetLogout(self.Player, self.State);
+					DA.SetLogout(self.Player, (int)self.State);
 					//上传阵型
 					var team = self.Player.GetTeam(TeamType.STARTEAM);
 					if (team != null)
@@ -182,7 +182,7 @@ namespace ETHotfix
 			else
 				self.SetState(self.LoginParameter.IsReconnect ? LoginState.login : LoginState.enter);
 			LogUtil.LogLogin(self.Player, self.State);
-			DA.SetLogin(self.Player, self.State);
+			DA.SetLogin(self.Player, (int)self.State);
 
 			var role = self.Player.Role;
 			role.SerProfile.Login();

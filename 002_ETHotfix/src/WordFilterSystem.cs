@@ -42,14 +42,5 @@ namespace ETHotfix
         {
             return ETTask.FromResult(SingleComponent<PlayerHelper>.Instance.VerifyHeroComment(text));
         }
-
-        /// <summary>
-        /// The filter service's check of a chat or announcement text: no text filter service is
-        /// reached here, so it refuses nothing; the callers' own checks (length, WordFilter) decide.
-        /// </summary>
-        public static ETTask<string> CheckMessage(this WordFilterComponent self, Player player, string text)
-        {
-            return ETTask.FromResult<string>(null);
-        }
     }
 }
