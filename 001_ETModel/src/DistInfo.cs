@@ -57,6 +57,16 @@ namespace ETModel
         /// </summary>
         public int DirtyTimes { get; private set; }
 
+        /// <summary>
+        /// The group of a dist and its number within the group, from its game server config; (0, 0)
+        /// for a dist without one.
+        /// </summary>
+        public static (int, int) ParseGroup(int distId)
+        {
+            GameServerConfig config = GameServerConfigCategory.Instance?.GetDist(distId);
+            return config == null ? (0, 0) : (config.Group, config.GroupNo);
+        }
+
         public static DistInfo Create(string distId)
         {
             return new DistInfo { DistId = int.Parse(distId), Index = distId };

@@ -70,6 +70,11 @@ namespace ETModel
         public int Group { get; private set; }
 
         /// <summary>
+        /// The dist's number within its group (the entry's "GroupNo", a guessed key); 0 when none.
+        /// </summary>
+        public int GroupNo { get; private set; }
+
+        /// <summary>
         /// The time the dist opened (the entry's "OpenTime", a guessed key); 0 when none.
         /// </summary>
         public long OpenTime { get; private set; }
@@ -91,6 +96,7 @@ namespace ETModel
         {
             this.DistId = (int?) this.Entry["DistId"] ?? this.Id;
             this.Group = (int?) this.Entry["Group"] ?? 0;
+            this.GroupNo = (int?) this.Entry["GroupNo"] ?? 0;
             this.OpenTime = (long?) this.Entry["OpenTime"] ?? 0;
         }
 

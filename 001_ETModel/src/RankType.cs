@@ -18,6 +18,10 @@ namespace ETModel
 		/// </summary>
 		public const int RaceTowerBase = 12;
 		public const int WorldTree = 30;
+		/// <summary>
+		/// 职业试炼总榜: the job trial's overall board (RankingJobTrialAll).
+		/// </summary>
+		public const int Job = 37;
 
 		// 狂猎: the dist's boards by their handlers (RankingDistWildRoarLegionD/PlayerD/LegionW): the
 		// legions' day, the players' day and the legions' week (the clone the week settles); the

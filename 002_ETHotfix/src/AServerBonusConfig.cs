@@ -20,5 +20,13 @@ namespace ETHotfix
 		public virtual bool IsVoucher { get; protected set; }
 		public virtual int Voucher { get; protected set; }
 		public virtual bool Disable { get; protected set; }
+
+		/// <summary>
+		/// The row's rewards as mail attachments.
+		/// </summary>
+		public DData[] GetBonusList()
+		{
+			return BonusInfo.Export(this.GetBonusInfos());
+		}
 	}
 }

@@ -163,7 +163,7 @@ namespace ETHotfix
 			charge.Set("pay", pay);
 			charge.Set("orderId", orderId);
 			charge.Set("sandbox", isSandbox);
-			DData world = await InnerCommand.Send(AppType.WorldChargeServer, (ushort)DataOpcode.WCMSG_CHARGE, charge);
+			DData world = await InnerCommand.Send(AppType.WorldChargeServer, IMSGID.CMD_G2C_REGISTER_BILL, charge);
 			return world;
 
 		}
@@ -210,7 +210,7 @@ namespace ETHotfix
 					return RESULT(ErrorCode.Checksum);
 				}
 
-				if (order.State != State.Created)
+				if (order.State != OrderState.Build)
                 {
 					Trace("Bill {0} already handled with state({1}).", billNo, order.State);
 					return RESULT(ErrorCode.Success);
@@ -384,11 +384,11 @@ namespace ETHotfix
         {
 			if (config.IsVoucher)
 			{
-				ChargeComponentSystem.RecordRealCharged(ChargeComponent.Instance, role, config.Price, config.GetVoucher(), state: State.Success);
+				ChargeComponentSystem.RecordRealCharged(ChargeComponent.Instance, role, config.Price, config.GetVoucher());
 			}
 			else 
 			{
-				ChargeComponentSystem.RecordCharged(ChargeComponent.Instance, role, config.Price, config.GetVoucher(), false, state: State.Success);
+				ChargeComponentSystem.RecordCharged(ChargeComponent.Instance, role, config.Price, config.GetVoucher(), false);
 			}
 		}
 
@@ -437,10 +437,10 @@ namespace ETHotfix
 				.Set(x => x.Memo, order.Memo)
 				.Set(x => x.Time, order.Time)
 				.Set(x => x.Checksum, order.Checksum);
-			await Mongo.Charge.UpdateAsync<OrderLog>(x => x.Id == order.Id && x.State == State.Created, update);
-			OrderOperLog.Log((int)OrderOperCode.OPER_PAY, order.Guid, order.BillNo, orderId, state.ToString());
+			await Mongo.Charge.UpdateAsync<OrderLog>(x => x.Id == order.Id && x.State == OrderState.Build, update);
+			OrderOperLog.Log(OrderOperLog.NotifyDone, order.Guid, order.BillNo, orderId, state.ToString());
 
-			if (state == State.Success)
+			if (state == OrderState.Paid)
 			{
 				//广播并保存充值记录
 				ChargeServerComponentSystem.Delivery(ChargeServerComponent.Instance, order);

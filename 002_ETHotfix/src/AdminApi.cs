@@ -1232,7 +1232,7 @@ namespace ETHotfix
                         live = new DData();
                         // Copies each auto-load key's read-only data. A key whose syncable object
                         // is absent is stored as null, not skipped.
-                        foreach (string key in RedisConst.RoleAutoLoadKeys) live.Set(key, player.Role.GetSyncableObject(key)?.GetReadOnlyData());
+                        foreach (string key in RedisConst.RoleAutoLoadKeys) live.Set(key, player.Role.GetDObject<DObject>(key)?.GetReadOnlyData());
                         live = AnalysisCopy(live);
                     }
                     else persisted = await Database.Instance.LoadRoleDataAsync(guid);
@@ -1252,7 +1252,7 @@ namespace ETHotfix
                 {
                     if (SingleComponent<RankComponent>.Instance != null && SingleComponent<RankComponent>.Instance.Handlers.TryGetValue((int)RankType.Job, out var jobRank))
                     {
-                        var entry = await jobRank.QueryAsync(0, guid);
+                        var entry = await jobRank.QueryAsync(0, guid, 0, false);
                         // A null rank entry is reported as "not_ranked" with rank 0 and score 0.
                         queries.Set("jobRank", new DData("status", entry == null ? "not_ranked" : "ok", "rank", entry?.Rank ?? 0, "score", entry?.Score ?? 0L, "at", DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
                     }

@@ -202,7 +202,7 @@ namespace ETHotfix
             }
             if (!receipt.ShipViaMail)
             {
-                if (config.Type == (int)MallType.UnityPayment)
+                if (config.Type == ChargeConfig.VoucherType)
                 {
                     RecordRealCharged(self, role, config.Price, vocher, 3, 1);
                 }
@@ -263,7 +263,7 @@ namespace ETHotfix
                         break;
                 }
             }
-            if (config.Type == (int)MallType.UnityPayment)
+            if (config.Type == ChargeConfig.VoucherType)
             {
                 RecordRealCharged(self, role, config.Price, config.GetVoucher(), 2, 1);
             }
@@ -469,7 +469,7 @@ namespace ETHotfix
             var len = config.Amount > 0 ? 1 : 0;
             var vipExp = config.GetBonusVipExp(receipt);
             var others = ChargeItemConfigCategory.Instance.Get(config.Item);
-            var numType = config.Type == (int)MallType.UnityPayment ? (int)NumericType.AppleVoucher : (int)NumericType.Diamond;
+            var numType = config.Type == ChargeConfig.VoucherType ? (int)NumericType.AppleVoucher : (int)NumericType.Diamond;
             if (vipExp > 0)
             {
                 len++;
@@ -502,7 +502,7 @@ namespace ETHotfix
             var value = config.Amount;
             if (value > 0)
             {
-                if (config.Type == (int)MallType.UnityPayment)
+                if (config.Type == ChargeConfig.VoucherType)
                 {
                     role.AddVoucher(value, logFrom);
                 }
@@ -779,7 +779,7 @@ namespace ETHotfix
             {
                 return ResponseUtil.CommonError("Charge_BadProduct");
             }
-            if (config.Type == (int)MallType.UnityPayment)
+            if (config.Type == ChargeConfig.VoucherType)
             {
                 return ResponseUtil.CommonError("Charge_BadMethod");
             }
@@ -845,7 +845,7 @@ namespace ETHotfix
                 self.GiveGoods(role, ref receipt);
                 return new DData("free", true);
             }
-            if (App.SupportVoucher && !freebie && config.Type != (int)MallType.UnityPayment)
+            if (App.SupportVoucher && !freebie && config.Type != ChargeConfig.VoucherType)
             {
                 if (role.CheckVoucher(config.GetVoucher(currency)))
                 {

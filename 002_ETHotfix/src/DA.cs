@@ -1205,7 +1205,7 @@ namespace ETHotfix
                 int count = i.MemberCount;
                 DData[] members = new DData[count];
                 int cursor = 0;
-                foreach (var m in i.Members.Values)
+                foreach (LegionMember m in i.Members.Values)
                 {
                     members[cursor++] = new DData("playerid", m.Guid, "serverid", App.DistIdStr, "power", m.Power);
                     // The array is sized from MemberCount. The break stops the loop from writing
@@ -1218,7 +1218,7 @@ namespace ETHotfix
             int GetActiveMemberCount(Legion m)
             {
                 int cnt = 0;
-                foreach (var i in m.Members.Values)
+                foreach (LegionMember i in m.Members.Values)
                 {
                     // GetOfflineTimeAgo is divided by 86400, so a member counts as active if
                     // offline less than 3 whole days. For example, 259199 seconds counts and

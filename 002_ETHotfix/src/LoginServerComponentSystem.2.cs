@@ -115,7 +115,7 @@ namespace ETHotfix
 
             // Game servers of the reloaded districts are told to refresh after the login side has
             // updated.
-            InnerCommand.Post(App.Config.LoginServer.EnumerateDists(list), InnerCommandID.L4009_REFRESH_DISTS, DData.Empty);
+            InnerCommand.Post(App.Config.LoginServer.EnumerateDists(list), IMSGID.MSG_L2G_SERVER_READY, DData.Empty);
         }
 
         private static void OnDistInfoDirty(this LoginServerComponent self, DistInfo dist)
@@ -441,7 +441,7 @@ namespace ETHotfix
                     response_user.Set("role", assistion);
                 }
 
-                DData result = await InnerCommand.Send(distId, InnerCommandID.L7002_LOGIN, response_user);
+                DData result = await InnerCommand.Send(distId, IMSGID.CMD_L2G_LOGIN_DIST, response_user);
                 Tracer.Login.Sample(account, "LoginGame");
                 if (!ErrType.IsSuccess(result))
                 {
@@ -570,7 +570,7 @@ namespace ETHotfix
             // Values in the account hash are serialized, so the raw hash value has to be
             // deserialized before it is sent as a guid.
             guid = Redis.Deserialize<string>(guid);
-            DData result = await InnerCommand.Send(config.InnerIPPort, InnerCommandID.C4008_QUERY_ROLE_INFO, new DData("role", guid));
+            DData result = await InnerCommand.Send(config.InnerIPPort, IMSGID.CMD_L2G_QUERY_ROLE_INFO, new DData("role", guid));
             if (ErrType.IsSuccess(result))
             {
                 // The ban flag is added only to successful results.
@@ -728,7 +728,7 @@ namespace ETHotfix
                                 // One DData is reused for every district, with "guid" overwritten
                                 // before each post.
                                 p.Set("guid", guid);
-                                InnerCommand.Post(dConfig.InnerIPPort, InnerCommandID.C7006_BLOCK_USER, p);
+                                InnerCommand.Post(dConfig.InnerIPPort, IMSGID.MSG_L2G_BLOCK_USER, p);
                             }
                         }
                     }
@@ -754,7 +754,7 @@ namespace ETHotfix
                             if (!string.IsNullOrEmpty(guid))
                             {
                                 p.Set("guid", guid);
-                                InnerCommand.Post(dConfig.InnerIPPort, InnerCommandID.C7007_BAN_CHAT, p);
+                                InnerCommand.Post(dConfig.InnerIPPort, IMSGID.MSG_L2G_BAN_CHAT, p);
                             }
                         }
                     }
@@ -778,7 +778,7 @@ namespace ETHotfix
                             string guid = target.QueryString(key);
                             if (!string.IsNullOrEmpty(guid))
                             {
-                                InnerCommand.Post(dConfig.InnerIPPort, InnerCommandID.C7008_UNBAN_CHAT, new DData("guid", guid));
+                                InnerCommand.Post(dConfig.InnerIPPort, IMSGID.MSG_L2G_UNBAN_CHAT, new DData("guid", guid));
                             }
                         }
                     }
@@ -820,7 +820,7 @@ namespace ETHotfix
             DData data = new DData();
             data.Set("account", account);
             data.Set("dist", distId);
-            DData result = await InnerCommand.Send(distId, InnerCommandID.C7001_GM_ACCOUNT_CREATE, data);
+            DData result = await InnerCommand.Send(distId, IMSGID.CMD_L2G_CREATE_ROLE, data);
             if (!ErrType.IsSuccess(result))
             {
                 return result;
@@ -832,7 +832,7 @@ namespace ETHotfix
 
         internal static async ETTask Do(DData result, int dist, DData data)
         {
-            DData sub = await InnerCommand.Send(dist, InnerCommandID.C4011_QUERY_ROLEB_INFO, data);
+            DData sub = await InnerCommand.Send(dist, IMSGID.CMD_L2G_QUERY_LOGIN_ROLE, data);
             if (ErrType.IsSuccess(sub))
             {
                 result.Set(dist.ToString(), sub);

@@ -56,7 +56,7 @@ namespace ETHotfix
 			}
 
 			string orderId = args.QueryString("orderId");
-			int state = args.QueryString("result") == "success" ? State.Success : State.Break;
+			int state = args.QueryString("result") == "success" ? OrderState.Paid : OrderState.Failed;
 			string memo = args.QueryString("payload");
 			await UpdateBill(order, orderId, Name, order.Currency, price1, state, memo);
 			return RESULT(ErrorCode.Success); //相当于开启到账流程

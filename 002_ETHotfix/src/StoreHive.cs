@@ -88,7 +88,7 @@ namespace ETHotfix
 			DData dt = new DData();
 			dt.Set("payTime", args.Query("payTime"));
 			string orderId = args.QueryString("hiveiap_transaction_id");
-			await UpdateBill(order, orderId, appId.ToString(), currency, price, State.Success, dt.ToString());
+			await UpdateBill(order, orderId, appId.ToString(), currency, price, OrderState.Paid, dt.ToString());
 
 			return RESULT(ErrorCode.Success); //相当于开启到账流程
 		}
