@@ -14,6 +14,16 @@ namespace ETModel
         public string Channel => this.Account == null ? null : ChannelHelper.GetChannel(this.Account);
 
         /// <summary>
+        /// The role's bag.
+        /// </summary>
+        public ItemContainer ItemContainer => this.Role.Items;
+
+        /// <summary>
+        /// The player's experience: its castle's (the castle's level is the player's).
+        /// </summary>
+        public long Exp => this.Castle?.Exp ?? 0;
+
+        /// <summary>
         /// The opcode of the account push (its chat ban changed): guessed, after the server pushes
         /// of MSGID (500-523).
         /// </summary>

@@ -8,7 +8,7 @@ using ETModel;
 
 namespace ETHotfix
 {
-    public static class ChargeComponentSystem
+    public static partial class ChargeComponentSystem
     {
         #region Emall 新方式, giftType = emall
         public static void BonusEmall(this ETModel.ChargeComponent self, Role role, in PayReceipt receipt)
