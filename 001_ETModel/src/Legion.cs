@@ -207,6 +207,8 @@ namespace ETModel
 
         public int Level => this.Profile.Level;
 
+        public long Exp => this.Profile.Exp;
+
         /// <summary>
         /// The server the legion was created on (its profile's "dist").
         /// </summary>

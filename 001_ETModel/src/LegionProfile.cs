@@ -16,6 +16,11 @@ namespace ETModel
 
         public string Leader => GetString("leader");
 
+        /// <summary>
+        /// When the legion was created (its "ct", as the legion system sets it at creation).
+        /// </summary>
+        public long CreateTime => GetLong("ct");
+
         public int Icon
         {
             get => GetInt("icon");
