@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class ChatCross : AChat
     {
-        public override int Channel => ChatType.Cross;
+        public override int Channel => ChatChannel.Cross;
 
         public override void Send(Chat chat, string target = null)
         {

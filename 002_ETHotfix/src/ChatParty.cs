@@ -5,7 +5,7 @@ namespace ETHotfix
 {
     public class ChatParty : AChat
     {
-        public override int Channel => ChatType.Party;
+        public override int Channel => ChatChannel.Party;
 
         public override async ETTask<string> Check(Role role, Chat chat)
         {

@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class ChatShare : AChat
     {
-        public override int Channel => ChatType.Share;
+        public override int Channel => ChatChannel.Share;
 
         public override async ETTask<string> Check(Role role, Chat chat)
         {
@@ -31,7 +31,7 @@ namespace ETHotfix
         {
             // Shares are broadcast live to all online players and are never stored in a box, so
             // they have no history.
-            SingleComponent<PlayerComponent>.Instance.Broadcast(ActorId.CMD_CHAT_PUSH, Pack(chat));
+            SingleComponent<PlayerComponent>.Instance.Broadcast(MSGID.MSG_PUSH_CHAT_MESSAGE, Pack(chat));
         }
     }
 }

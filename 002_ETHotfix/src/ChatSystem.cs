@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class ChatSystem : AChat
     {
-        public override int Channel => ChatType.System;
+        public override int Channel => ChatChannel.System;
 
         public override async ETTask<string> Check(Role role, Chat chat)
         {
@@ -22,7 +22,7 @@ namespace ETHotfix
             }
             else
             {
-                SingleComponent<PlayerComponent>.Instance.Send(target, ActorId.CMD_CHAT_PUSH, Pack(chat));
+                SingleComponent<PlayerComponent>.Instance.Send(target, MSGID.MSG_PUSH_CHAT_MESSAGE, Pack(chat));
             }
         }
 

@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class ChatWorld : AChat
     {
-        public override int Channel => ChatType.World;
+        public override int Channel => ChatChannel.World;
 
         public override void Send(Chat chat, string target = null)
         {
