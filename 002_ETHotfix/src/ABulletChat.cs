@@ -76,7 +76,7 @@ namespace ETHotfix
             switch (chat.State)
             {
                 case 1 or 2:
-                    role.SendMessage(ActorId.CMD_BULLETCHAT_PUSH, new DData { ["c"] = chat });
+                    role.SendMessage(MSGID.MSG_PUSH_BULLET_CHAT_MESSAGE, new DData { ["c"] = chat });
                     break;
                 default:
                     this.DoSend(role, chat);
@@ -84,7 +84,7 @@ namespace ETHotfix
             }
             if (chat.Type == 2)
             {
-                role.LogChat(chat);
+                DA.LogChat(role, chat);
             }
         }
 
