@@ -12,5 +12,14 @@ namespace ETHotfix
         {
             return await source.GetRedisConnection().LoadDDataAsync(name);
         }
+
+        /// <summary>
+        /// 切换服务器时间 (the GM shift, as the other components take it): the component keeps no play
+        /// of its own that runs on the clock (it only reads the domains other servers keep), so a
+        /// shift changes nothing here.
+        /// </summary>
+        public static void OnShiftTime(this GameplayComponent self, bool backward)
+        {
+        }
     }
 }
