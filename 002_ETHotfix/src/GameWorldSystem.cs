@@ -38,6 +38,14 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// One more role registered on this server (RoleSystem.CreateRole).
+        /// </summary>
+        public static void AddRegister(World self)
+        {
+            self.Misc.TotalRegister++;
+        }
+
+        /// <summary>
         /// Writes the world back to its store (in the background) when it changed since it was last saved.
         /// </summary>
         public static void Save(ServerDomain self)
