@@ -32,9 +32,9 @@ namespace ETModel
             }
         }
 
-        public IEnumerable<DEntity> Values => this.m_Entities.Values;
+        public ICollection<DEntity> Values => this.m_Entities.Values;
 
-        public IEnumerable<string> Keys => this.m_Entities.Keys;
+        public ICollection<string> Keys => this.m_Entities.Keys;
 
         public bool IsEmpty => this.m_Entities.Count == 0;
 

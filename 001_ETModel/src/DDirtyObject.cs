@@ -82,6 +82,16 @@ namespace ETModel
             return new DData(this.m_Data);
         }
 
+        /// <summary>
+        /// A copy of the bag with room for extraSize more fields (the caller adds them).
+        /// </summary>
+        public DData Dump(int extraSize)
+        {
+            DData data = new DData(this.m_Data.Count + extraSize);
+            foreach (var pair in this.m_Data) data[pair.Key] = pair.Value;
+            return data;
+        }
+
         public bool ContainsKey(string key) => this.m_Data.ContainsKey(key);
         public object Get(string key) => this.m_Data.Query(key);
         public int GetInt(string key, int defaultValue = 0) => this.m_Data.QueryInt(key, defaultValue);

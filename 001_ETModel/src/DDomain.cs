@@ -75,7 +75,7 @@ namespace ETModel
             return this.GetDObject<T>(key);
         }
 
-        public void SetDirty(DObject value)
+        public virtual void SetDirty(DObject value)
         {
             this.m_Dirties.Add(value);
         }

@@ -43,6 +43,13 @@ namespace ETModel
 
         public LegionWildRoarInfo LegionWildRoarInfo { get; private set; }
 
+        public LegionAids Aids { get; private set; }
+
+        /// <summary>
+        /// Whether the legion changed since its last save began.
+        /// </summary>
+        public bool WaitForSave { get; set; }
+
         /// <summary>
         /// Every caller builds it unchanged (isDirty false): its objects start clean, and what
         /// changes after marks them.
@@ -65,6 +72,34 @@ namespace ETModel
             this.Applicants = this.AddDContainer(new LegionApplicants(this, data, false));
             this.LegionWar = this.AddDObject(new LegionWarInfo(this, data));
             this.LegionWildRoarInfo = this.AddDObject(new LegionWildRoarInfo(this, data));
+            this.Aids = this.AddDContainer(new LegionAids(this, data, false));
+        }
+
+        /// <summary>
+        /// A change of the legion itself (not of a copy) is saved and sent on by the legions' late update.
+        /// </summary>
+        public override void SetDirty(DObject value)
+        {
+            base.SetDirty(value);
+            if (!this.IsMaster) return;
+
+            this.WaitForSave = true;
+            LegionComponent legions = SingleComponent<LegionComponent>.Instance;
+            if (legions != null) legions.Dirties[this.Guid] = this;
+        }
+
+        /// <summary>
+        /// Takes what the legion's home server sent: its objects' data by DataKey (their changes when
+        /// incremental).
+        /// </summary>
+        public void Refresh(DData data, bool incremental)
+        {
+            if (data == null) return;
+
+            foreach (var pair in data)
+            {
+                this.GetDObject<DObject>(pair.Key)?.Refresh(pair.Value as DData, incremental);
+            }
         }
 
         /// <summary>
@@ -266,6 +301,159 @@ namespace ETModel
             }
 
             return count;
+        }
+
+        public LegionPoint GetPoint(string guid)
+        {
+            return this.Points.GetPoint(guid);
+        }
+
+        /// <summary>
+        /// A stronghold of the legion war: a member's under the member's guid, a robot's under a new
+        /// guid (its robot team is drawn from it).
+        /// </summary>
+        public LegionPoint CreateNewPoint(int id, string guid, long time, long power, bool isRobot)
+        {
+            if (string.IsNullOrEmpty(guid)) guid = RadixHelper.UID(IdGenerater.GenerateId());
+
+            LegionPoint point = (LegionPoint) this.Points.New(guid, new DData());
+            point.PointId = id;
+            point.Power = power;
+            point.IsRobot = isRobot;
+            point.UpdateTime = time;
+            return point;
+        }
+
+        public LegionAid GetAid(string guid)
+        {
+            return string.IsNullOrEmpty(guid) ? null : this.Aids.Query<LegionAid>(guid);
+        }
+
+        /// <summary>
+        /// Whether the member has a call for help of the type open.
+        /// </summary>
+        public bool HasAid(string role, int type)
+        {
+            foreach (LegionAid aid in this.Aids.Values)
+            {
+                if (aid.PlayerGuid == role && aid.AidType == type) return true;
+            }
+
+            return false;
+        }
+
+        public string CreateNewAid(int id, int type, string role, long time, string name)
+        {
+            string guid = RadixHelper.UID(IdGenerater.GenerateId());
+            LegionAid aid = (LegionAid) this.Aids.New(guid, new DData());
+            aid.AidID = id;
+            aid.AidType = type;
+            aid.PlayerGuid = role;
+            aid.Name = name;
+            aid.CreateTime = time;
+            return guid;
+        }
+
+        /// <summary>
+        /// A joining member brings the calls for help it had open in its former legion (what OnQuit
+        /// gave it, by guid).
+        /// </summary>
+        public void JoinAids(DData aids)
+        {
+            if (aids == null) return;
+
+            foreach (var pair in aids)
+            {
+                if (pair.Value is DData data && !this.Aids.Contains(pair.Key)) this.Aids.New(pair.Key, new DData(data));
+            }
+        }
+
+        /// <summary>
+        /// After the member joined: what its server sent with it (its calls for help under "aid").
+        /// </summary>
+        public void OnJoin(string guid, DData payload)
+        {
+            this.JoinAids(payload?.QueryData("aid"));
+        }
+
+        /// <summary>
+        /// After the member left: its calls for help leave with it, given back under "aid" for the
+        /// role to take to its next legion.
+        /// </summary>
+        public DData OnQuit(string guid, Notice notice)
+        {
+            DData aids = new DData();
+            foreach (LegionAid aid in new List<DEntity>(this.Aids.Values))
+            {
+                if (aid.PlayerGuid != guid) continue;
+
+                aids.Set(aid.Guid, aid.Export());
+                this.Aids.Remove(aid.Guid);
+            }
+
+            return new DData { { "aid", aids } };
+        }
+
+        public LegionRedPacket GetRedPacket(string guid)
+        {
+            return string.IsNullOrEmpty(guid) ? null : this.RedPackets.Query<LegionRedPacket>(guid);
+        }
+
+        public string CreateNewRedPacket(string role, string name, int taskId, int randomId, long time)
+        {
+            string guid = RadixHelper.UID(IdGenerater.GenerateId());
+            LegionRedPacket packet = (LegionRedPacket) this.RedPackets.New(guid, new DData());
+            packet.PlayerGuid = role;
+            packet.PlayerName = name;
+            packet.TaskId = taskId;
+            packet.RandomId = randomId;
+            packet.CreateTime = (int) time;
+            packet.PlayerData = new DData();
+            return guid;
+        }
+
+        /// <summary>
+        /// The members' activity: today's adds to the total; the legion war weighs the last three days'.
+        /// </summary>
+        public void AddActive(string role, int value)
+        {
+            if (value <= 0 || !this.IsMember(role)) return;
+
+            this.Profile.TodayActive += value;
+            this.Profile.TotalActive += value;
+        }
+
+        public long GetTotalActive()
+        {
+            return this.Profile.TotalActive;
+        }
+
+        public int GetThreeDayActive()
+        {
+            return this.Profile.TodayActive + this.Profile.YesterdayActive + this.Profile.BeforeYesterdayActive;
+        }
+
+        // The cool-downs are guessed: a day between renames, an hour between slogans.
+        private const int RenameCooling = 86400;
+        private const int SloganCooling = 3600;
+
+        public bool IsRenameCooling()
+        {
+            return DateMgr.Game.Now < this.Profile.RenameTime + RenameCooling;
+        }
+
+        public bool IsSloganCooling()
+        {
+            return DateMgr.Game.Now < this.Profile.SloganTime + SloganCooling;
+        }
+
+        /// <summary>
+        /// A new name; timed when the members renamed it (not when the server set it).
+        /// </summary>
+        public void SetName(string name, bool timed)
+        {
+            this.Profile.SetString("name", name);
+            if (timed) this.Profile.RenameTime = DateMgr.Game.Now;
         }
 
         /// <summary>

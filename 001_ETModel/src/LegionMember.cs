@@ -51,6 +51,27 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The member as a legion's view lists it.
+        /// </summary>
+        public LegionMemberFigure BuildMemberFigure()
+        {
+            return new LegionMemberFigure
+            {
+                Guid = this.Guid,
+                Name = this.Name,
+                Level = this.Level,
+                Icon = GetInt(FigureType.Icon),
+                Frame = GetLong(FigureType.Frame),
+                Title = GetLong(FigureType.Title),
+                Power = this.Power,
+                Dist = this.Dist,
+                Post = this.Post,
+                JoinTime = this.JoinTime,
+                OfflineTime = this.GetOfflineTimeAgo(),
+            };
+        }
+
+        /// <summary>
         /// Seconds since the member went offline, at time (now when negative); 0 while online.
         /// </summary>
         public long GetOfflineTimeAgo(long time = -1)

@@ -94,6 +94,34 @@ namespace ETModel
             set => SetInt("ya", value);
         }
 
+        // The keys below are guessed.
+        public long RenameTime
+        {
+            get => GetLong("rt");
+            set => SetLong("rt", value);
+        }
+
+        /// <summary>
+        /// The activity of today, of the day before yesterday and of all days.
+        /// </summary>
+        public int TodayActive
+        {
+            get => GetInt("ta");
+            set => SetInt("ta", value);
+        }
+
+        public int BeforeYesterdayActive
+        {
+            get => GetInt("ba");
+            set => SetInt("ba", value);
+        }
+
+        public long TotalActive
+        {
+            get => GetLong("tac");
+            set => SetLong("tac", value);
+        }
+
         /// <summary>
         /// The profile's fields, read only.
         /// </summary>

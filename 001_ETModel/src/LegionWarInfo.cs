@@ -1,13 +1,13 @@
 namespace ETModel
 {
 	/// <summary>
-	/// 军团战: a legion's own legion war data, under "war" (the key and the field keys are guessed):
+	/// 军团战: a legion's own legion war data, under KEY_LEGION_BATTLE_INFO (the field keys are guessed):
 	/// the day's score and settlement, its bye and misses, the robots' power, the mop-up level, and
 	/// the wins the box rewards count.
 	/// </summary>
 	public class LegionWarInfo : ILegionObject
 	{
-		public override string DataKey => "war";
+		public override string DataKey => RedisConst.KEY_LEGION_BATTLE_INFO;
 
 		public LegionWarInfo(DDomain domain, DData db) : base(domain, db)
 		{

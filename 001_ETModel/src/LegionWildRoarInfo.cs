@@ -4,12 +4,12 @@ namespace ETModel
 {
 	/// <summary>
 	/// 狂啸: which of a legion's members joined its wild roar game, in the current game and in the
-	/// week, under "wr" (the keys are guessed). The lists are changed in place and set again to be
+	/// week, under KEY_LEGION_WILD_ROAR_INFO (the field keys are guessed). The lists are changed in place and set again to be
 	/// saved.
 	/// </summary>
 	public class LegionWildRoarInfo : ILegionObject
 	{
-		public override string DataKey => "wr";
+		public override string DataKey => RedisConst.KEY_LEGION_WILD_ROAR_INFO;
 
 		public LegionWildRoarInfo(DDomain domain, DData db) : base(domain, db)
 		{

@@ -13,5 +13,8 @@ namespace ETHotfix
         public const int GodFall = (int)UnlockType.GodFallShop;
         // Guessed from the caller, after FunctionUnlockId's.
         public const int Picture_Active_Unlock = 62;
+        // Guessed from the legion's checks (joining, and creating one).
+        public const int Legion = 67;
+        public const int LegionCreate = 68;
     }
 }

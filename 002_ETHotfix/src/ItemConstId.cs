@@ -20,5 +20,7 @@ namespace ETHotfix
         public const int RewardBoardPoints = 12;
         public const int ZoneCupVoteCoin = 13;
         public const int ZoneLegionCupVoteCoin = 14;
+        // 军团币, given for a legion aid; guessed after ItemId's numbers.
+        public const int UnionCoin = 19;
     }
 }

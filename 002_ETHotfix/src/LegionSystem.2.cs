@@ -698,7 +698,7 @@ namespace ETHotfix
             DA.LogLegionSlogan(role, legion);
 
             // 通知聊天广播
-            int channel = IsJoinZone(self) ? ChannelType.World : ChannelType.Subarea;
+            int channel = IsJoinZone(self) ? ChatChannel.World : ChatChannel.Cross;
             LegionChatInfo(role, legion, channel);
             return ResponseUtil.Success;
         }
@@ -708,7 +708,7 @@ namespace ETHotfix
             ChatComponentSystem.SendChat(SingleComponent<ChatComponent>.Instance, role, new Chat
             {
                 Channel = channel,
-                Type = ChatType.Legion,
+                Type = ChatType.LegionJoin,
                 Legion = legion.BuildFigure(),
             });
         }
@@ -717,8 +717,8 @@ namespace ETHotfix
         {
             ChatComponentSystem.SendChat(SingleComponent<ChatComponent>.Instance, role, new Chat
             {
-                Channel = ChannelType.Guild,
-                Type = ChatType.LegionCall,
+                Channel = ChatChannel.Party,
+                Type = ChatType.LegionAid,
             });
         }
 
@@ -829,7 +829,7 @@ namespace ETHotfix
 
             role.AddThemeProg(ThemeType.LegionDonateCountInWeek, 1);
 
-            if (item == Item.Diamond)
+            if (item == ItemConstId.Diamond)
             {
                 PlayerExtension.AddGlobalAttrRecord(role.Player, GlobalAttrRequire.LegionDonateCount, 1);
             }
@@ -873,13 +873,13 @@ namespace ETHotfix
             int[] array = config.PlayerReward;
             for (int i = 0; i < array.Length; i += 2)
                 role.GiveBonus(array[i], array[i + 1], "公会boss");
-            role.GiveBonus(Item.Diamond, RandomX.I.SelectItem(config.RandomDiamond), "公会boss");
+            role.GiveBonus(ItemConstId.Diamond, RandomX.I.SelectItem(config.RandomDiamond), "公会boss");
 
             role.AddThemeProg(ThemeType.LegionBossFinish, 1);
             role.AddRecord(RecordType.LegionBossDamage, 1);
             DA.LogLegionBossEnd(role, damage, legion.Boss.Difficulty);
             // 解锁
-            await SingleComponent<UnlockHelper>.Instance.DoUnlock(role.Player, ActivityToggleType.LegionBoss);
+            await SingleComponent<UnlockHelper>.Instance.DoUnlock(role.Player, (int)UnlockType.LegionBossTimes);
 
             return new DData { { "bonus", role.ExportBonus() } };
         }
@@ -939,10 +939,10 @@ namespace ETHotfix
             {
                 price += CommonConfig.LegionBossBuyCost[role.Legion.LegionBossBuyTimes + i];
             }
-            if (!role.CheckCost(Item.Diamond, price))
+            if (!role.CheckCost(ItemConstId.Diamond, price))
                 return ResponseUtil.CommonError("NotEnough_Diamond");
 
-            role.Cost(Item.Diamond, price, "公会boss");
+            role.Cost(ItemConstId.Diamond, price, "公会boss");
             role.Legion.LegionBossBuyTimes += num;
 
             return ResponseUtil.Success;
@@ -1049,7 +1049,7 @@ namespace ETHotfix
                 role.Legion.FreeAidTimes += 1;
             }
             role.Legion.WeeklyAidTimes += 1;
-            role.GiveBonus(Item.UnionCoin, 5, "军团互助");
+            role.GiveBonus(ItemConstId.UnionCoin, 5, "军团互助");
             role.AddThemeProg(ThemeType.LegionAidAdd, 1);
 
             DA.LogLegionAid(role.Player, info.Guid, info.AidID, LegionAid.TryLog, info.AidProgress - 1, info.AidProgress, info.PlayerGuid);
@@ -1351,7 +1351,7 @@ namespace ETHotfix
             {
                 var randomIndex = legion.RandomAndSetRedPacketReward(info, role.Guid);
                 List<int> list = LegionRedPacketRandomConfigCategory.Instance.Get(info.RandomId).GetRandomList();
-                role.GiveBonus(Item.Diamond, list[randomIndex], "军团红包");
+                role.GiveBonus(ItemConstId.Diamond, list[randomIndex], "军团红包");
                 role.Legion.DailyRedPacketDiamond += list[randomIndex];
                 num = list[randomIndex];
             }
@@ -1365,7 +1365,7 @@ namespace ETHotfix
                 }
                 int randomIndex = resp.QueryInt("index");
                 List<int> list = LegionRedPacketRandomConfigCategory.Instance.Get(info.RandomId).GetRandomList();
-                role.GiveBonus(Item.Diamond, list[randomIndex], "军团红包");
+                role.GiveBonus(ItemConstId.Diamond, list[randomIndex], "军团红包");
                 role.Legion.DailyRedPacketDiamond += list[randomIndex];
                 num = list[randomIndex];
             }
@@ -1467,7 +1467,7 @@ namespace ETHotfix
                 return ResponseUtil.CommonError("NotEnough_Diamond");
 
             role.Legion.DailyShopBuy = true;
-            role.CostItem(Item.Diamond, p1, "军团砍价", true);
+            role.CostItem(ItemConstId.Diamond, p1, "军团砍价", true);
             role.GiveBonus(config.GetBonusInfos().ToList(), "军团砍价");
             return ResponseUtil.Success;
         }
@@ -2200,7 +2200,7 @@ namespace ETHotfix
             var legion = self.GetLegion(args.QueryString("legion"));
             if (legion != null)
             {
-                ChatComponentSystem.SendToBox(SingleComponent<ChatComponent>.Instance, ChannelType.Guild, legion.Guid, args.Query<Chat>("chat"));
+                ChatComponentSystem.SendToBox(SingleComponent<ChatComponent>.Instance, ChatChannel.Party, legion.Guid, args.Query<Chat>("chat"));
             }
         }
 
@@ -2620,9 +2620,9 @@ namespace ETHotfix
         {
             if (role.Legion.IsJoin) return "Legion_Create_Joined";
             if (role.Legion.InJoinCooling()) return "Legion_Join_Span_Limit";
-            if (!role.IsUnlock(FunctionUnlockType.Legion)) return "Unlock_Function";
+            if (!role.IsUnlock(FunctionType.Legion)) return "Unlock_Function";
 
-            if (!role.IsUnlock(FunctionUnlockType.LegionCreate) && !role.Player.IsInReviewHide) return "Legion_Create_Vip_Limit";
+            if (!role.IsUnlock(FunctionType.LegionCreate) && !role.Player.IsInReviewHide) return "Legion_Create_Vip_Limit";
 
             if (!role.CheckDiamond(100)) return "NotEnough_Diamond";
 
@@ -2637,7 +2637,7 @@ namespace ETHotfix
 
         public static string CheckApply(this LegionComponent self, Role role, Legion legion = null, bool join = false)
         {
-            if (!role.IsUnlock(FunctionUnlockType.Legion)) return string.Empty;
+            if (!role.IsUnlock(FunctionType.Legion)) return string.Empty;
             if (role.Legion.InJoinCooling()) return "Legion_Join_Span_Limit";
             if (role.Legion.IsJoin) return "Legion_Joined";
 

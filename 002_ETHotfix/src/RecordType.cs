@@ -30,5 +30,7 @@ namespace ETHotfix
         // Guessed: one record per claimed hand-book task reward row (HandBookTaskConfig); kept apart
         // from the run above.
         public const int HandBookTaskReword = 1830;
+        // Guessed: one record per legion boss fight that did damage (LegionSystem's boss balance).
+        public const int LegionBossDamage = 1850;
     }
 }
