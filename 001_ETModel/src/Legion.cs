@@ -457,6 +457,15 @@ namespace ETModel
         }
 
         /// <summary>
+        /// Whether the legion was given the figure item (an icon its members may use) as a bonus; the
+        /// given ones are kept in the profile under "bi" (guessed).
+        /// </summary>
+        public bool CheckBonusIcon(int id)
+        {
+            return this.Profile.GetIntList("bi")?.Contains(id) ?? false;
+        }
+
+        /// <summary>
         /// The version of the legion's log of the type that this server last saw (0 for none).
         /// </summary>
         public long GetLogRecordVersion(string type)

@@ -1,8 +1,8 @@
 namespace ETModel
 {
 	/// <summary>
-	/// The legion's inner messages between game servers (G->G), by the MsgID of their handlers;
-	/// those whose handler the code lacks are numbered on from the others (guessed).
+	/// The legion's inner messages between game servers (G->G), by the MsgID of their handlers and
+	/// IMSGID's numbers; the others are guessed.
 	/// </summary>
 	public static class PID
 	{
@@ -23,22 +23,26 @@ namespace ETModel
 		public const ushort LegionImpeach = 7218;
 		public const ushort LegionSetNotice = 7219;
 
-		// guessed, as every one below
+		// as IMSGID's CMD_G2G_LEGION_SEND_SLOGAN to CMD_G2G_LEGION_DONATE
 		public const ushort LegionSendSlogan = 7220;
 		public const ushort LegionSetSettings = 7221;
 		public const ushort LegionQueryRecord = 7222;
 		public const ushort LegionDonate = 7223;
-		public const ushort LegionBossBalance = 7224;
-		public const ushort LegionBossRank = 7225;
-		public const ushort LegionAid = 7226;
-		public const ushort LegionProgress = 7227;
-		public const ushort LegionReward = 7228;
-		public const ushort LegionGetBox = 7229;
-		public const ushort LegionCupTeamList = 7230;
-		public const ushort LegionRedPacketSend = 7234;
-		public const ushort LegionRedPacketGet = 7235;
-		public const ushort LegionDailyShopBargain = 7236;
-		public const ushort LegionDimiss = 7237;
-		public const ushort LegionBroadFigure = 7238;
+		// as IMSGID's CMD_G2G_LEGION_BOSS_BALANCE to CMD_G2G_LEGION_WAR_GET_BOX, and
+		// CMD_G2G_ZONELEGIONCUP_SET_TEAM_LIST to CMD_G2G_LEGION_DAILYSHOP_BARGAIN
+		public const ushort LegionBossBalance = 7225;
+		public const ushort LegionBossRank = 7226;
+		public const ushort LegionAid = 7227;
+		public const ushort LegionProgress = 7228;
+		public const ushort LegionReward = 7229;
+		public const ushort LegionGetBox = 7230;
+		public const ushort LegionCupTeamList = 7234;
+		public const ushort LegionRedPacketSend = 7235;
+		public const ushort LegionRedPacketGet = 7236;
+		public const ushort LegionDailyShopBargain = 7237;
+		// guessed
+		public const ushort LegionDimiss = 7238;
+		// as IMSGID's MSG_G2CS_SYNC_LEGION_FIGURES: the server's legion figures, to the zone
+		public const ushort LegionBroadFigure = 9015;
 	}
 }
