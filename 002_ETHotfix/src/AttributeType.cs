@@ -1,7 +1,7 @@
 namespace ETHotfix
 {
     /// <summary>
-    /// Buff values a skill reads from its unit (UnitData.GetBuffValue: cooldowns, waves, buff times...) and the groups of a team's other attributes (vip, titles, hero parts, engram forge...). The numbers are a guess: buff values from 1, groups from 301, clear of BuffValueType and the other group ids.
+    /// Buff values a skill reads from its unit (UnitData.GetBuffValue: cooldowns, waves, buff times...) and the groups of a team's other attributes (vip, titles, hero parts, engram forge...). The numbers are a guess: buff values from 1, groups from 301, clear of BuffValueType and the other group ids, but for VIP (13, the group PlayerCultivateDataExtensions clears).
     /// </summary>
     public static class AttributeType
     {
@@ -30,7 +30,8 @@ namespace ETHotfix
         public const int Picture = 314;
         public const int PlayerImage = 315;
         public const int Title = 316;
-        public const int Vip = 317;
+        // 13: the VIP group PlayerCultivateDataExtensions.RefreshVipAttr clears (13L), next after AttribGlobal's kinds.
+        public const int Vip = 13;
         public const int WorldTree = 318;
     }
 }

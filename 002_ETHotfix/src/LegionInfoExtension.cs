@@ -3,57 +3,13 @@ using ETModel;
 namespace ETHotfix
 {
     /// <summary>
-    /// The role's side of its legion: joining and leaving, and its cool-downs.
+    /// 行会个人数据: the day's and the week's resets of the counts the legion commands keep.
     /// </summary>
-    public static class LegionInfoExtension
+    public static partial class LegionInfoExtension
     {
-        // Guessed: a day between leaving a legion and joining (or creating) one, five minutes between aid calls.
-        private const int JoinCooling = 86400;
-        private const int AidChatCooling = 300;
-
-        public static void OnJoin(this LegionInfo self, string guid)
-        {
-            self.Guid = guid;
-        }
-
         /// <summary>
-        /// The role left the legion (result: what the legion gave back, its calls for help under
-        /// "aid"); a role that left an active legion waits before joining another.
-        /// </summary>
-        public static void OnQuit(this LegionInfo self, string guid, long time, DData result, bool penalize)
-        {
-            if (self.Guid == guid) self.Guid = null;
-            if (penalize) self.QuitTime = time;
-            self.AidInfo = result?.QueryData("aid");
-        }
-
-        public static bool InJoinCooling(this LegionInfo self)
-        {
-            return self.QuitTime > 0 && DateMgr.Game.Now < self.QuitTime + JoinCooling;
-        }
-
-        public static bool IsAidChatCooling(this LegionInfo self)
-        {
-            return DateMgr.Game.Now < self.AidChatTime + AidChatCooling;
-        }
-
-        /// <summary>
-        /// Sends the role its red packet tasks' times (by task id).
-        /// </summary>
-        public static ETTask SyncRedPacketData(this LegionInfo self)
-        {
-            DData times = new DData();
-            foreach (int id in LegionRedPacketTaskConfigCategory.Instance.Keys)
-            {
-                times.Set(id.ToString(), self.GetRedPackTaskTimes(id));
-            }
-            Api.Player.Push(self.Domain.Guid, "PushLegionRedPacket", times);
-            return ETTask.CompletedTask;
-        }
-
-        /// <summary>
-        /// A new day: the day's boss fights and buys, calls for help, red packets, merchant and
-        /// donations start again.
+        /// The day's counts start over: boss challenges and buys, aid requests, red packets sent,
+        /// the daily shop's bargain and buy, and the donations of every kind.
         /// </summary>
         public static void UpdateDaily(this LegionInfo self)
         {
@@ -69,7 +25,7 @@ namespace ETHotfix
         }
 
         /// <summary>
-        /// A new week: the week's help and its goals' rewards start again.
+        /// The week's aid wins and the aid goals claimed on them start over.
         /// </summary>
         public static void UpdateWeekly(this LegionInfo self)
         {
