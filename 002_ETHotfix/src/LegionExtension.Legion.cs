@@ -273,17 +273,6 @@ namespace ETHotfix
         }
 
         /// <summary>
-        /// Whether the member is in the legion's wild roar game while it is played.
-        /// </summary>
-        public static bool HasPlayingWildRoar(this Legion self, string role)
-        {
-            var wildRoar = SingleComponent<WildRoarComponent>.Instance;
-            if (wildRoar?.Data == null || !WildRoarState.IsPlay(wildRoar.Data.Profile.State)) return false;
-
-            return self.LegionWildRoarInfo.Members?.Contains(role) ?? false;
-        }
-
-        /// <summary>
         /// The member's boss damage goes on the boss and on the day's boss board of the difficulty.
         /// </summary>
         public static async ETTask TryBalanceLegionBoss(this Legion self, string role, long damage, long hp)
