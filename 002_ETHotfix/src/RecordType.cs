@@ -36,5 +36,7 @@ namespace ETHotfix
         public const int RelicDrawAccuTimes = 1851;
         public const int FishingDiamondBonus = 1852;
         public const int FishingTaskBonus = 1853;
+        // Guessed: one record per legion boss fight that did damage (LegionSystem's boss balance).
+        public const int LegionBossDamage = 1860;
     }
 }
