@@ -40,6 +40,9 @@ namespace ETHotfix
 		public virtual int Num { get; protected set; }
 		public virtual long Score { get; protected set; }
 		public virtual int TeamType { get; protected set; }
+		// 档位的解锁条件（编号同主题的 CondType，见 ActivityUnlock），同 ThemeConfig
+		public virtual int UnlockType { get; protected set; }
+		public virtual int UnlockValue { get; protected set; }
 
 		public List<BonusInfo> BonusInfos => GetBonusInfos();
 
@@ -54,6 +57,19 @@ namespace ETHotfix
 		public bool IsFree()
 		{
 			return !IsCharge && Price <= 0;
+		}
+
+		public bool IsUnlock(Role role)
+		{
+			return ActivityUnlock.IsUnlock(role, UnlockType, UnlockValue);
+		}
+
+		/// <summary>
+		/// 第二个商品号的售卖期内（见 ConfigBonusExtension.IsInSale）
+		/// </summary>
+		public bool IsInSale()
+		{
+			return ConfigBonusExtension.IsInSale(this);
 		}
 	}
 }

@@ -112,6 +112,8 @@ namespace ETHotfix
 		public virtual string Desc { get; protected set; }
 		public virtual string Icon { get; protected set; }
 		public virtual string Product { get; protected set; }
+		// 第二个商品号（同 ActivityConfig.Product2）
+		public virtual string Product2 { get; protected set; }
 		public virtual int Price { get; protected set; }
 		public virtual int Worth { get; protected set; }
 		public virtual int UnlockType { get; protected set; }
@@ -120,6 +122,21 @@ namespace ETHotfix
 		public virtual int[] CostNums { get; protected set; }
 		public virtual int[] Custom { get; protected set; }
 		public virtual bool Effect { get; protected set; }
+		// 兑换需解锁的系统功能（UnlockType，0 为不限）
+		public virtual int SysUnlock { get; protected set; }
+
+		/// <summary>
+		/// Bought with a store product (real money), as ActivityConfig.IsCharge.
+		/// </summary>
+		public bool IsCharge => !string.IsNullOrEmpty(Product);
+
+		/// <summary>
+		/// 第二个商品号的售卖期内（见 ConfigBonusExtension.IsInSale）
+		/// </summary>
+		public bool IsInSale()
+		{
+			return ConfigBonusExtension.IsInSale(this);
+		}
 
 		/// <summary>
 		/// 既不是商店商品也没有价格（同 ActivityConfig.IsFree）

@@ -102,6 +102,55 @@ namespace ETHotfix
 			return self.SelectBonus.GetBitsCount();
 		}
 
+		// The first wish comes only with a charge (Theme_IceSnowWish.RoleRecordCharged picks it):
+		// it can't be picked or dropped by hand.
+		public static bool CheckBonusLock(this IceSnowWish self, int id)
+		{
+			return id == self.GetFirstConfig()?.Id;
+		}
+
+		public static bool CheckBonusLock(this SpringOutingWish self, int id)
+		{
+			return id == self.GetFirstConfig()?.Id;
+		}
+
+		// How many wishes may be picked at once. The number (3) is guessed from the callers.
+		public static int GetSelectBonusCount(this IceSnowWish self)
+		{
+			return 3;
+		}
+
+		public static int GetSelectBonusCount(this SpringOutingWish self)
+		{
+			return 3;
+		}
+
+		#endregion
+		#region 自选礼包
+
+		// The pools chosen for a tier's custom slots: SelectCustom[no][slot] = pool id (layout guessed;
+		// slots count from 1, one per entry of the tier's Custom, as GiftPack's).
+		public static int GetCustom(this ThemeCustomGift self, int no, int slot)
+		{
+			return self.SelectCustom?.QueryData(no.ToString())?.QueryInt(slot.ToString()) ?? 0;
+		}
+
+		/// <summary>
+		/// Every custom slot of tier no has its pool chosen.
+		/// </summary>
+		public static bool CheckFillCustom(this ThemeCustomGift self, int no)
+		{
+			int[] custom = self.GetConfig(no)?.Custom;
+			for (int slot = 1; custom != null && slot <= custom.Length; slot++)
+			{
+				if (self.GetCustom(no, slot) <= 0)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
 		#endregion
 		#region 金牌转盘
 
@@ -129,6 +178,49 @@ namespace ETHotfix
 			var data = self.BigRewardData ?? new DData();
 			data.Set(drawId.ToString(), data.QueryInt(drawId.ToString()) + num);
 			self.BigRewardData = data;
+		}
+
+		// The wheel rows (No = a draw row's Group: Cond the draws to the guarantee, Cond2 the times its
+		// big reward may be won, 0 for no limit; meaning of Cond2 guessed) and the draw rows.
+		public static ThemeWheelConfigCategory GetWheelConfigCategory(this ThemeWheel self)
+		{
+			return ThemeWheelConfigCategory.Instance;
+		}
+
+		public static ThemeWheelDrawConfigCategory GetWheelDrawConfigCategory(this ThemeWheel self)
+		{
+			return ThemeWheelDrawConfigCategory.Instance;
+		}
+
+		/// <summary>
+		/// The big reward the player selected (SelectedRewardId), null for none.
+		/// </summary>
+		public static ThemeWheelDrawConfig GetSelectedRewardConfig(this ThemeWheel self)
+		{
+			return self.SelectedRewardId > 0 ? self.GetWheelDrawConfigCategory()?.Get(self.SelectedRewardId) : null;
+		}
+
+		/// <summary>
+		/// The wheel of the selected big reward.
+		/// </summary>
+		public static ThemeConfig GetSelectedWheelConfig(this ThemeWheel self)
+		{
+			var reward = self.GetSelectedRewardConfig();
+			return reward == null ? null : self.GetWheelConfigCategory()?.GetConfig(reward.Group, 0);
+		}
+
+		/// <summary>
+		/// The big reward (draw row id) was won as often as its wheel allows.
+		/// </summary>
+		public static bool IsBigRewardLimited(this ThemeWheel self, int drawId)
+		{
+			var draw = self.GetWheelDrawConfigCategory()?.Get(drawId);
+			var wheel = draw == null ? null : self.GetWheelConfigCategory()?.GetConfig(draw.Group, 0);
+			if (wheel == null || wheel.Cond2 <= 0)
+			{
+				return false;
+			}
+			return (self.BigRewardData?.QueryInt(drawId.ToString()) ?? 0) >= wheel.Cond2;
 		}
 
 		#endregion
@@ -228,6 +320,69 @@ namespace ETHotfix
 		public static int GetMaxTimes(this ThemeBoss self)
 		{
 			return 3 + self.BattleBuy;
+		}
+
+		#endregion
+		#region 小游戏
+
+		/// <summary>
+		/// 小游戏的参与截止时间：活动结束前3小时（同 CMD_KUROSHIO_START_BATTLE 与中秋叠叠乐购买的截止）
+		/// </summary>
+		public static long GetJoinLimitTime(this Theme self)
+		{
+			return self.EndTime - 3 * 3600;
+		}
+
+		// 每日挑战次数：免费次数加购买次数。The free count (3) is guessed, as for the theme boss above.
+
+		public static int GetMaxTimes(this BossRelayBattle self)
+		{
+			return 3 + self.BuyTimes;
+		}
+
+		public static int GetMaxTimes(this DodgeBall self)
+		{
+			return 3 + self.BuyTimes;
+		}
+
+		public static int GetMaxTimes(this PaperKite self)
+		{
+			return 3 + self.BuyTimes;
+		}
+
+		public static int GetMaxTimes(this MidAutumnStack self)
+		{
+			return 3 + self.BuyTimes;
+		}
+
+		public static int GetMaxTimes(this ValentineQuestion self)
+		{
+			return 3 + self.BuyTimes;
+		}
+
+		public static int GetMaxTimes(this YummyFlappy self)
+		{
+			return 3 + self.BuyTimes;
+		}
+
+		public static int GetMaxTimes(this YummySynthesis self)
+		{
+			return 3 + self.BuyTimes;
+		}
+
+		public static int GetMaxTimes(this BubbleDragon self)
+		{
+			return 3 + self.BuyTimes;
+		}
+
+		public static int GetMaxTimes(this ThemeJumpMapGame self)
+		{
+			return 3 + self.BuyTimes;
+		}
+
+		public static int GetMaxTimes(this ThemeMergeBigWatermelon self)
+		{
+			return 3 + self.BuyTimes;
 		}
 
 		#endregion
