@@ -170,7 +170,7 @@ namespace ETHotfix
 			else if(cfg != null)
 			{
 				role.SendBonus(cfg.GetBonusInfos(),
-					ActivitiesConfig.GetMailTitle(cfg.Name), ActivitiesConfig.GetMailOverflow(cfg.Name), logFrom: logFrom);
+					ActivitiesConfig.GetMailTitle(cfg.Name), ActivitiesConfig.GetMailOverflow(cfg.Name), null, logFrom);
 			}
 			self.LogCharge(role, activityId, receipt.GiftId);
 		}
@@ -247,7 +247,7 @@ namespace ETHotfix
 					else if (extraBonusInfos is { Count: > 0 })
 					{
 						role.SendBonus(extraBonusInfos,
-							ActivitiesConfig.GetMailTitle(activityCategoryName), ActivitiesConfig.GetMailOverflow(activityCategoryName), logFrom: logFrom);
+							ActivitiesConfig.GetMailTitle(activityCategoryName), ActivitiesConfig.GetMailOverflow(activityCategoryName), null, logFrom);
 					}
 				}
 			}
@@ -325,7 +325,7 @@ namespace ETHotfix
 				else if (bonusInfos is { Count: > 0 })
 				{
 					role.SendBonus(bonusInfos,
-						ActivitiesConfig.GetMailTitle(config.Name), ActivitiesConfig.GetMailOverflow(config.Name), logFrom: logFrom);
+						ActivitiesConfig.GetMailTitle(config.Name), ActivitiesConfig.GetMailOverflow(config.Name), null, logFrom);
 				}
 			}
 
@@ -1274,7 +1274,7 @@ namespace ETHotfix
 				return ErrorCode.Data_Error;
 			if (activity.IsBonused(no))
 				return ErrorCode.Activity_Bonused;
-			if (mode != AdsSettlementMode.Normal && mode != AdsSettlementMode.Privilege)
+			if (mode != AdsSettlementMode.Sdk && mode != AdsSettlementMode.Privilege)
 				return ErrorCode.Data_Error;//模式不对
 			if (mode == AdsSettlementMode.Privilege)
 			{

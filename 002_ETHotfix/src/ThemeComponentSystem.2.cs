@@ -87,7 +87,7 @@ namespace ETHotfix
                     else if (bonusInfos != null && bonusInfos.Count > 0)
                     {
                         role.SendBonus(bonusInfos, ActivitiesConfig.GetMailTitle(name),
-                            ActivitiesConfig.GetMailOverflow(name), address: logFrom);
+                            ActivitiesConfig.GetMailOverflow(name), null, logFrom);
                     }
                 }
             }
@@ -144,7 +144,7 @@ namespace ETHotfix
                     else
                     {
                         role.SendBonus(bonusInfos, ActivitiesConfig.GetMailTitle(themeConfig.Name),
-                            ActivitiesConfig.GetMailOverflow(themeConfig.Name), address: logFrom);
+                            ActivitiesConfig.GetMailOverflow(themeConfig.Name), null, logFrom);
                     }
                 }
             }
@@ -390,7 +390,7 @@ namespace ETHotfix
                         {
                             var themeConfig = theme.GetConfig();
                             role.SendBonus(bonusInfos, ActivitiesConfig.GetMailTitle(themeConfig.Name),
-                                ActivitiesConfig.GetMailOverflow(themeConfig.Name), type: 1, address: logFrom);
+                                ActivitiesConfig.GetMailOverflow(themeConfig.Name), null, logFrom, 1);
                         }
 
                         // 通知客户端加载动画

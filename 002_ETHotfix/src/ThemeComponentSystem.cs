@@ -490,7 +490,7 @@ namespace ETHotfix
             var theme = role.GetTheme<ThemeLuckyCode>(themeId);            
             if (theme == null || !theme.IsOpening())
             {
-                return ResponseUtil.CommonError(PlayerErrType.IllegalityParameter);
+                return ResponseUtil.CommonError(ErrType.IllegalityParameter);
             }
             return await Api.Zone.SendZone(theme.StartTime, 12041, args);
         }
@@ -500,7 +500,7 @@ namespace ETHotfix
             var theme = role.GetTheme<ThemeLuckyCode>(themeId);
             if (theme == null || !theme.IsOpening())
             {
-                return ResponseUtil.CommonError(PlayerErrType.IllegalityParameter);
+                return ResponseUtil.CommonError(ErrType.IllegalityParameter);
             }
             return await Api.Zone.SendZone(theme.StartTime, 12042, args);
         }
