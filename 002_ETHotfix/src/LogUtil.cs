@@ -25,7 +25,7 @@ namespace ETHotfix
             Write("voucher", role, $"{Way(isAdd)} {value} now {count} from {logFrom}");
         }
 
-        public static void LogDiamond(Role role, long count, long value, string logFrom, bool isAdd)
+        public static void LogDiamond(Role role, long count, long value, string logFrom, bool isAdd = false)
         {
             Write("diamond", role, $"{Way(isAdd)} {value} now {count} from {logFrom}");
         }
@@ -68,6 +68,11 @@ namespace ETHotfix
         public static void LogEquip(Role role, EquipEns equip, long count, long amount, string logFrom, int openWay, bool isAdd)
         {
             Write("equip", role, $"{Way(isAdd)} {equip.ClassId}({equip.IID}) x{amount} now {count} from {logFrom} way {openWay}");
+        }
+
+        public static void LogEquip(Role role, EquipEns equip, long count, long amount, string logFrom, ChangeType change)
+        {
+            LogEquip(role, equip, count, amount, logFrom, (int)EasyLog.LogEquip.OpenWayType.Other, change != ChangeType.Cost);
         }
 
         public static void UnitQualityUp(Player player, UnitEns unit, int prevQuality)
