@@ -722,7 +722,7 @@ namespace ETHotfix
 		//activity,taskId
 		public static void LogCharge(this ActivityComponent self, Role role, int activityId, int taskId)
 		{
-			role.Player.LogActivity(activityId, taskId);
+			LogUtil.LogActivity(role, activityId, taskId, false, false);
 		}
 
 		#endregion

@@ -25,5 +25,10 @@ namespace ETHotfix
 	public static class EventIdType
 	{
 		public const int RecordCharged = 10009;
+
+		/// <summary>
+		/// 成员服就绪（dist）：战区把进行中的活动数据发给它（number guessed from the callers）
+		/// </summary>
+		public const int GameReady = 10010;
 	}
 }

@@ -27,6 +27,39 @@ namespace ETHotfix
 		{
 			return m_NoConfigs.TryGetValue(no, out var config) ? config : null;
 		}
+
+		/// <summary>
+		/// The chapter numbered next after no (the least number above it), or null.
+		/// </summary>
+		public ThemeChapterConfig GetNextConfig(int no)
+		{
+			ThemeChapterConfig next = null;
+			foreach (ThemeChapterConfig config in m_NoConfigs.Values)
+			{
+				if (config.No > no && (next == null || config.No < next.No))
+				{
+					next = config;
+				}
+			}
+			return next;
+		}
+
+		/// <summary>
+		/// The seconds after the theme's start before the battle chapter opens: the largest
+		/// UnlockDelay of its rows (0: open from the start).
+		/// </summary>
+		public int GetUnlockDelay(int chapter)
+		{
+			int delay = 0;
+			foreach (ThemeChapterConfig config in m_NoConfigs.Values)
+			{
+				if (config.Chapter == chapter && config.UnlockDelay > delay)
+				{
+					delay = config.UnlockDelay;
+				}
+			}
+			return delay;
+		}
 	}
 
 	/// <summary>
@@ -39,11 +72,14 @@ namespace ETHotfix
 		protected int m_Chapter;
 		protected int m_Level;
 		protected bool m_Repeat;
+		protected int m_UnlockDelay;
 
 		public int No { get { Initialize(); return m_No; } protected set { m_No = value; } }
 		public int Chapter { get { Initialize(); return m_Chapter; } protected set { m_Chapter = value; } }
 		public int Level { get { Initialize(); return m_Level; } protected set { m_Level = value; } }
 		public bool Repeat { get { Initialize(); return m_Repeat; } protected set { m_Repeat = value; } }
+		// 章节开放的延迟秒数（自活动开始；列名为推测）
+		public int UnlockDelay { get { Initialize(); return m_UnlockDelay; } protected set { m_UnlockDelay = value; } }
 
 		public override bool Initialize()
 		{
@@ -53,6 +89,7 @@ namespace ETHotfix
 			Chapter = QueryInt("Chapter");
 			Level = QueryInt("Level");
 			Repeat = QueryBoolean("Repeat");
+			UnlockDelay = QueryInt("UnlockDelay");
 			return base.Initialize();
 		}
 	}

@@ -49,6 +49,15 @@ namespace ETHotfix
 			return Theme.VipBonusFlag.TotalTrue(self, max) >= max;
 		}
 
+		/// <summary>
+		/// Nothing of the theme claimed yet (no tier's bonus nor VIP bonus).
+		/// </summary>
+		public static bool DidNotJoin(this Theme self)
+		{
+			int max = self.GetMaxNo();
+			return Theme.BonusFlag.TotalTrue(self, max) == 0 && Theme.VipBonusFlag.TotalTrue(self, max) == 0;
+		}
+
 		public static bool HasBonus(this Theme self, int no)
 		{
 			return !self.IsBonused(no) && self.IsFinish(no);

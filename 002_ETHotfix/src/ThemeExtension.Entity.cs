@@ -323,6 +323,25 @@ namespace ETHotfix
 		}
 
 		#endregion
+		#region 武魂召唤
+
+		/// <summary>
+		/// The draws the pass (tier 0) adds when bought: its Cond (column meaning guessed).
+		/// </summary>
+		public static int GetVipBonusDrawTimes(this ThemeHeroDraw self)
+		{
+			return self.GetConfig(0)?.Cond ?? 0;
+		}
+
+		/// <summary>
+		/// The draws left that diamonds may pay for: the kept count and those the pass added.
+		/// </summary>
+		public static int GetLeftDrawTimes(this ThemeHeroDraw self)
+		{
+			return self.LeftDrawTimes + self.VipDrawTimes;
+		}
+
+		#endregion
 		#region 小游戏
 
 		/// <summary>
