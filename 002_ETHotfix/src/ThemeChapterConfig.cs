@@ -27,6 +27,39 @@ namespace ETHotfix
 		{
 			return m_NoConfigs.TryGetValue(no, out var config) ? config : null;
 		}
+
+		/// <summary>
+		/// The chapter numbered next after no (the least number above it), or null.
+		/// </summary>
+		public ThemeChapterConfig GetNextConfig(int no)
+		{
+			ThemeChapterConfig next = null;
+			foreach (ThemeChapterConfig config in m_NoConfigs.Values)
+			{
+				if (config.No > no && (next == null || config.No < next.No))
+				{
+					next = config;
+				}
+			}
+			return next;
+		}
+
+		/// <summary>
+		/// The seconds after the theme's start before the battle chapter opens: the largest
+		/// UnlockDelay of its rows (0: open from the start).
+		/// </summary>
+		public int GetUnlockDelay(int chapter)
+		{
+			int delay = 0;
+			foreach (ThemeChapterConfig config in m_NoConfigs.Values)
+			{
+				if (config.Chapter == chapter && config.UnlockDelay > delay)
+				{
+					delay = config.UnlockDelay;
+				}
+			}
+			return delay;
+		}
 	}
 
 	/// <summary>
@@ -40,6 +73,7 @@ namespace ETHotfix
 		protected int m_Level;
 		protected bool m_Repeat;
 		protected int m_PvpId;
+		protected int m_UnlockDelay;
 
 		// Virtual: the theme display chapters (ThemeDisplayBaseChapterConfig) are chapters that read their own columns.
 		public virtual int No { get { Initialize(); return m_No; } protected set { m_No = value; } }
@@ -48,6 +82,8 @@ namespace ETHotfix
 		public virtual bool Repeat { get { Initialize(); return m_Repeat; } protected set { m_Repeat = value; } }
 		// 竞技场关卡: the level (of chapter 260000) a hero PVP chapter plays (column name as the member)
 		public virtual int PvpId { get { Initialize(); return m_PvpId; } protected set { m_PvpId = value; } }
+		// 章节开放的延迟秒数（自活动开始；列名为推测）
+		public int UnlockDelay { get { Initialize(); return m_UnlockDelay; } protected set { m_UnlockDelay = value; } }
 
 		public override bool Initialize()
 		{
@@ -58,6 +94,7 @@ namespace ETHotfix
 			Level = QueryInt("Level");
 			Repeat = QueryBoolean("Repeat");
 			PvpId = QueryInt("PvpId");
+			UnlockDelay = QueryInt("UnlockDelay");
 			return base.Initialize();
 		}
 	}
