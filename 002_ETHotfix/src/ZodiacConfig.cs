@@ -31,23 +31,6 @@ namespace ETHotfix
 		/// <summary>
 		/// The stars of a job, in Id order (empty for none).
 		/// </summary>
-		/// <summary>
-		/// The layer a job's zodiac has reached: the lowest level of its stars (a layer is whole
-		/// when every star has it); 0 for a job without stars.
-		/// </summary>
-		public int GetJobLevel(Player player, UnitJob job)
-		{
-			List<ZodiacConfig> stars = GetJobAttrs(job);
-			if (stars == null || stars.Count == 0)
-				return 0;
-			int level = int.MaxValue;
-			foreach (ZodiacConfig config in stars)
-			{
-				level = System.Math.Min(level, player.Zodiac.GetLevel(config.Id));
-			}
-			return level;
-		}
-
 		public List<ZodiacConfig> GetJobAttrs(UnitJob job)
 		{
 			return m_JobConfigs.TryGetValue(job, out var list) ? list : new List<ZodiacConfig>();
