@@ -5,7 +5,7 @@ namespace ETHotfix
     /// <summary>
     /// The work on a legion that reaches its members.
     /// </summary>
-    public static class LegionExtension
+    public static partial class LegionExtension
     {
         /// <summary>
         /// Sends the message to the legion's members online here, and (inner message 7231) to the

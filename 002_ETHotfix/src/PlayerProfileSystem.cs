@@ -8,6 +8,14 @@ namespace ETHotfix
     public static class PlayerProfileSystem
     {
         /// <summary>
+        /// The profile as the role loads (RoleExtension.Awake): its values are read from its data as they
+        /// are and it keeps no index, so there is nothing to build (guessed: no file shows more).
+        /// </summary>
+        public static void Awake(PlayerProfile self)
+        {
+        }
+
+        /// <summary>
         /// Moves the main line to a chapter and a level in it. What the callers' last argument
         /// (true when a chapter is entered) changes no file shows: it is taken and not used.
         /// </summary>

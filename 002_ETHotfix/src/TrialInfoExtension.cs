@@ -36,6 +36,36 @@ namespace ETHotfix
             return node;
         }
 
+        /// <summary>
+        /// The enemy of the run's battle node: a robot made from the role's own trial team, as other plays
+        /// make theirs (TeamData.CreateRefRobotTeam, seeded by the node's ActorId, kept on the node so the
+        /// node always meets the same robot), with a robot icon, the trial team type and the level row
+        /// (TrialLevelConfig) of the run's storey (guessed: the storey numbers the rows). What the event type
+        /// changes no file shows: it is taken and not used.
+        /// </summary>
+        public static DData GetRandomRobote(this TrialInfo self, int nodeId, TrialEventType eventType)
+        {
+            Role role = self.Domain;
+            string index = RadixHelper.UID(TrialNodeEns.GetIID(nodeId, self.InStorey));
+            TrialBattleNodeEns node = role.TrialNodeContainer.Query<TrialBattleNodeEns>(index);
+            long actorId = node?.ActorId ?? 0;
+            if (actorId == 0)
+            {
+                actorId = IdGenerater.GenerateId();
+                if (node != null)
+                {
+                    node.ActorId = actorId;
+                }
+            }
+
+            DData full = TeamData.CreateRefRobotTeam(actorId, role.Player.GetTeamDb(TeamType.Trial));
+            DData team = full?.QueryData("team") ?? new DData();
+            team.SetInt("TeamType", (int)TeamType.Trial);
+            team.SetInt("ConfigId", self.InStorey);
+            team.SetInt("Icon", BattleHelper.GetRobotIcon(actorId));
+            return team;
+        }
+
         private static int[] Fill(int count, int value)
         {
             int[] array = new int[count];
