@@ -341,6 +341,25 @@ namespace ETHotfix
 			return self.LeftDrawTimes + self.VipDrawTimes;
 		}
 
+		/// <summary>
+		/// 周年争夺赛一次挑战的阵营积分：每百万伤害1分（同活动BOSS的目标伤害以百万计，ZTheme_ThemeBoss；比例为推测）
+		/// </summary>
+		public static int GetAnniversaryGameScore(long damage)
+		{
+			return (int)System.Math.Min(damage / MathUtil.Pow(6), int.MaxValue);
+		}
+
+		#endregion
+		#region 一元抽奖
+
+		/// <summary>
+		/// 本服可参加战区的幸运码兑换：开服天数已满主题的 DistDays（ThemesConfig.IsDistDayLimit，错误键为 Limit）
+		/// </summary>
+		public static bool CanJoin(this ThemeLuckyCode self)
+		{
+			return !self.GetConfig().IsDistDayLimit(GameWorld.I.Game);
+		}
+
 		#endregion
 		#region 小游戏
 
