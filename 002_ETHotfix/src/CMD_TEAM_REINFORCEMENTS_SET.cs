@@ -11,7 +11,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_TEAM_REINFORCEMENTS_SET;
+            return MSGID.TEAM_REINFORCEMENTS_SET;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)

@@ -98,7 +98,7 @@ namespace ETHotfix
             }
 
             // 跨区脱敏数据
-            var dists = await Api.Zone.SendDists(Opcode.CMD_Z2Z_TOP_REQ, new DData("type", 7, "num", num));
+            var dists = await Api.Zone.SendDists(IMSGID.CMD_Z2Z_TOP_REQ, new DData("type", 7, "num", num));
 
             // Keeps the top num members by score across all servers, in descending order.
             var list = new LimitSortedList<IRankEntry>(num, v => (ulong)v.Score, false);

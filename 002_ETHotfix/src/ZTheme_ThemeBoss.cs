@@ -223,11 +223,11 @@ namespace ETHotfix
             // that just became ready.
             if (dist > 0)
             {
-                Api.Zone.PostDist(dist, Opcode.CMD_Z2G_THEME_BOSS_START, d);
+                Api.Zone.PostDist(dist, IMSGID.CMD_Z2G_THEME_BOSS_START, d);
             }
             else
             {
-                Api.Zone.PostDists(Opcode.CMD_Z2G_THEME_BOSS_START, d);
+                Api.Zone.PostDists(IMSGID.CMD_Z2G_THEME_BOSS_START, d);
             }
         }
 
