@@ -15,6 +15,15 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// Turns on the platform's chat APIs on this node (the REPL's EnableHiveChatApi): the front end
+        /// keeps the component, as Load does; the platform itself is outside this program.
+        /// </summary>
+        public static void InitializeChatApis(HiveDataComponent self)
+        {
+            component = self;
+        }
+
+        /// <summary>
         /// The legion as the records carry it (cocInfo): its guid, name, level, leader and member
         /// count, under the names DA.LogLegion gives them.
         /// </summary>
