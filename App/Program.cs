@@ -47,6 +47,8 @@ namespace App
             if (config.AppType.Is(AppType.Serv)) Game.Scene.AddSingleton<PushNotificationComponent>();
             if (config.AppType.Is(AppType.Region)) Game.Scene.AddSingleton<AreaFigureComponent>();
             if (config.AppType.Is(AppType.Login | AppType.HttpVersion | AppType.HttpDist)) Game.Scene.AddSingleton<VersionComponent>();
+            // The login channels (stubs/LoginChannel): the default channel's accounts (none:...) only.
+            if (config.AppType.Is(AppType.Login | AppType.Game)) Game.Scene.AddSingleton<ChannelComponent>().Channels.Add(ChannelHelper.Foramt(GameChannel.None), new LoginChannel.StandInLoginChannel(GameChannel.None));
             ETModel.App.IsReady = true;
             Log.Info($"{config.Name}: inner {config.InnerAddress}, outer {config.OuterAddress}");
 
