@@ -6,11 +6,14 @@ namespace ETModel
 	/// </summary>
 	public class ZoneGod : ZoneGameplayDomain
 	{
+		public ZoneGodRegions Regions { get; private set; }
+
 		public ZoneGod()
 			: base("ZoneGod") { }
 
 		protected override void Import(DData data)
 		{
+			Regions = AddDObject(new ZoneGodRegions(this, data));
 		}
 	}
 }
