@@ -85,6 +85,20 @@ namespace ETModel
         public bool IsMerged => this.MergedTime > 0 && DateMgr.Game.Now >= this.MergedTime;
 
         /// <summary>
+        /// 跨服过滤 of a zone profile sent to its dists after their merge: the key holds a time (a
+        /// version), and one from before time (the merge) was the zones' apart, so it stays out of the
+        /// profile; the same for a whole and an incremental profile (guessed from ZoneWorldSystem's
+        /// calls, as ZoneDailyBossComponentSystem.Filter keeps a boss round from before the merge out).
+        /// </summary>
+        public void FilterWorldKey(DData profile, long time, string key, bool incremental)
+        {
+            if (profile != null && profile.ContainsKey(key) && profile.QueryLong(key) < time)
+            {
+                profile.Remove(key);
+            }
+        }
+
+        /// <summary>
         /// Whether it began serving after prev and serves at now (times).
         /// </summary>
         public bool BeginOfWorking(long prev, long now)

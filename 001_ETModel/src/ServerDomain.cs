@@ -27,16 +27,25 @@ namespace ETModel
 
         /// <summary>
         /// What a copy on another server is built or refreshed from: the whole domain, or what
-        /// changed since the last Flush (null when nothing did).
+        /// changed since the last Flush (null when nothing did); each object's bag a copy, so what
+        /// the sender filters out (ZoneWorldSystem's 跨服过滤) stays in the domain.
         /// </summary>
         public DData ExportToReplica(bool incremental)
         {
-            if (!incremental)
+            if (incremental && !this.IsDirty)
             {
-                return this.ExportToDbase();
+                return null;
             }
 
-            return this.IsDirty ? this.ExportDirties() : null;
+            DData result = incremental ? this.ExportDirties() : this.ExportToDbase();
+            foreach (string key in new System.Collections.Generic.List<string>(result.Keys))
+            {
+                if (result[key] is DData data)
+                {
+                    result[key] = new DData(data);
+                }
+            }
+            return result;
         }
 
         /// <summary>

@@ -84,7 +84,7 @@ namespace ETHotfix
             }
             if (chat.Type == 2)
             {
-                role.LogChat(chat);
+                DA.LogChat(role, chat);
             }
         }
 

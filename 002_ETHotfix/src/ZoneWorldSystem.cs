@@ -133,7 +133,7 @@ namespace ETHotfix
             }
 
             // 跨服过滤
-            DData profile = result.QueryData("p2");
+            DData profile = result.QueryData("p2") ?? new DData(); // an incremental export holds no "p2" when the profile did not change
             SingleComponent<ZoneWorldComponent>.Instance.Filter(crossConfig, profile, incremental);
             TrySetData(result, "p2", profile);
 
