@@ -23,5 +23,13 @@ namespace ETModel
         {
             return this.Query<HookBattleEns>(battleType.ToString());
         }
+
+        /// <summary>
+        /// By its index (its type's number as a string, as HookBattleEns.Index keeps it).
+        /// </summary>
+        public new HookBattleEns Get(string index)
+        {
+            return this.Query<HookBattleEns>(index);
+        }
     }
 }

@@ -388,7 +388,7 @@ namespace ETHotfix
             var state = resultDb.QueryEnum<BattleState>("state");
             var isWin = state == BattleState.WinOver;
             // Settles the next race floor after the recorded best.
-            var raceLevel = role.GetRecord(ERecordNumber.RaceTower, race) + 1;
+            var raceLevel = role.GetRecord((int)RecordType.RaceTower, race) + 1;
             //挂机成功的时候记录战斗记录
             hookBattle.ProcessBattleRecord("p3", isWin, race, raceLevel, TeamType.TrialTower, temp);
             await role.Player.BalanceRaceTower(isWin, race, raceLevel);

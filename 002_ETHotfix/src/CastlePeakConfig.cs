@@ -22,6 +22,14 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// The localize key of a region's name (the key's form guessed, as the mails name it).
+        /// </summary>
+        public static string GetRegionNameKey(long region)
+        {
+            return $"CastlePeak_Region_{region}";
+        }
+
+        /// <summary>
         /// A robot's actor id is of no server (app id 0, as the ladder's robots are made).
         /// </summary>
         public static bool IsRobot(long actorId)

@@ -56,7 +56,7 @@ namespace ETHotfix
 		/// counted; the flag's meaning is read from its callers (RepairHive passes the profile's
 		/// level with true, the SoulStone check a level to have passed with false).
 		/// </summary>
-		public int GetTotalLevelCount(int chapter, int level, bool isCurrent)
+		public int GetTotalLevelCount(int chapter, int level, bool isCurrent = true) // the hook battles call it for the profile's current level, as RepairHive passes true
 		{
 			return this.GetPreLevelCount(chapter) + (isCurrent ? level - 1 : level);
 		}

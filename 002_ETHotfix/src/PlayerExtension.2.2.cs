@@ -352,7 +352,7 @@ namespace ETHotfix
         /// Losses still count toward the daily and weekly attack records and the race's attempt
         /// times. Only wins give rewards, update the rank and record the floor.
         /// </summary>
-        public static async ETTask<DData> BalanceRaceTower(Player player, bool isWin, int race, int level)
+        public static async ETTask<DData> BalanceRaceTower(this Player player, bool isWin, int race, int level)
         {
             var role = player.Role;
             var response = new DData();

@@ -242,7 +242,7 @@ namespace ETHotfix
         /// <summary>
         /// 获得单机玩法的阵容队伍
         /// </summary>
-        public static DData GetTrialTowerSingleTeamDb(DData teamData, int wave, int shape)
+        public static DData GetTrialTowerSingleTeamDb(this DData teamData, int wave, int shape)
         {
             DData dataTeam = teamData.QueryData("team");
 
