@@ -42,6 +42,31 @@ namespace ETModel
             set => CompareSetInt("p4", value, 0);
         }
 
+        /// <summary>今日已膜拜</summary>
+        public bool IsWorship
+        {
+            get => GetBoolean("p5");
+            set => SetBoolean("p5", value);
+        }
+
+        /// <summary>今日奖励已领</summary>
+        public bool IsDailyReward
+        {
+            get => GetBoolean("p6");
+            set => SetBoolean("p6", value);
+        }
+
+        /// <summary>本周名次奖励已领（按 ZoneDanRankBonusConfig 的 id）</summary>
+        public bool IsRankReward(int id)
+        {
+            return GetBoolean("r" + id);
+        }
+
+        public void SetRankReward(int id)
+        {
+            SetBoolean("r" + id, true);
+        }
+
         /// <summary>今日膜拜</summary>
         public void ClearWorship()
         {
