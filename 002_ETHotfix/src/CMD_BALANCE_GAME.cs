@@ -19,7 +19,7 @@ namespace ETHotfix
 
             if (level != player.Role.Profile.BattleLevel)
             {
-                return ResponseUtil.CommonError(TextType.Battle_NotMatch);
+                return ResponseUtil.CommonError(ErrType.Battle_NotMatch);
             }
 
             DData playerTeam = player.GetBattleTeam(battleType);

@@ -8,7 +8,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_EMBLEM_HOLYTAKEOFF;
+            return MSGID.CMD_EMBLEM_HOLYTAKEOFF;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)

@@ -12,7 +12,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_EMBLEM_ALLCOMPOSE;
+            return MSGID.CMD_EMBLEM_ALLCOMPOSE;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)

@@ -7,7 +7,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_EMBLEM_BACK;
+            return MSGID.CMD_EMBLEM_BACK;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)

@@ -9,7 +9,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_EMBLEM_STARUP;
+            return MSGID.CMD_EMBLEM_STARUP;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)

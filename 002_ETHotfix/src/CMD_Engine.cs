@@ -7,7 +7,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_ENGINE_UPGRAD;
+            return MSGID.ENGINE_UPGRAD;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -34,7 +34,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_ENGINE_CRYSTAL;
+            return MSGID.CMD_ENGINE_CRYSTAL;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)

@@ -7,7 +7,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_ENGINETALENT_UP;
+            return MSGID.CMD_ENGINETALENT_UP;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -57,7 +57,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_ENGINETALENT_OTHERATTR;
+            return MSGID.CMD_ENGINETALENT_OTHERATTR;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -87,7 +87,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_ENGINETALENT_RESET;
+            return MSGID.CMD_ENGINETALENT_RESET;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)

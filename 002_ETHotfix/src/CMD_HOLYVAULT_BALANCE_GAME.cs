@@ -22,7 +22,7 @@ public class CMD_HOLYVAULT_BALANCE_GAME : RoleCommand
         var star3 = args.QueryInt("p3");
         if (player.Role.HolyVaultInfo.Star1 >= star1 && player.Role.HolyVaultInfo.Star2 >= star2 && player.Role.HolyVaultInfo.Star3 >= star3)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+            return ResponseUtil.CommonError(ErrType.Data_Error);
         }
 
         DData db = isJump ? player.GetBattleDb(battleType) : null;

@@ -11,24 +11,24 @@ public class CMD_HOLYVAULT_BUYTIMES : RoleCommand
     {
         if (!player.IsUnlock(ModuleID.HolyVault))
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Unlock_Function));
+            return ResponseUtil.CommonError(ErrType.Unlock_Function);
         }
 
         var times = args.QueryInt("count");
         if (times <= 0)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+            return ResponseUtil.CommonError(ErrType.Data_Error);
         }
 
         if (player.Role.HolyVaultInfo.BuyDrawTimes + times > 3)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Daily_Boss_BuyLimit));
+            return ResponseUtil.CommonError(ErrType.Daily_Boss_BuyLimit);
         }
 
         var price = times * 200;
         if (!player.CheckDiamond(price))
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.NotEnough_Diamond));
+            return ResponseUtil.CommonError(ErrType.NotEnough_Diamond);
         }
 
         player.UseDiamond(price, "圣物宝库");

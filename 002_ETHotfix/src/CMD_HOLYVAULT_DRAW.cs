@@ -11,12 +11,12 @@ public class CMD_HOLYVAULT_DRAW : RoleCommand
     {
         if (!player.IsUnlock(ModuleID.HolyVault))
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Unlock_Function));
+            return ResponseUtil.CommonError(ErrType.Unlock_Function);
         }
 
         if (player.Role.HolyVaultInfo.FreeDrawTimes >= 2 + player.Role.HolyVaultInfo.BuyDrawTimes)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+            return ResponseUtil.CommonError(ErrType.Data_Error);
         }
 
         var group = HolyVaultDrawConfigCategory.Instance.GetGroupConfig(player.Role.HolyVaultInfo.DrawLevel);

@@ -15,11 +15,11 @@ public class CMD_HOLYVAULT_JUMP : RoleCommand
 
         if (!player.IsUnlock(ModuleID.HolyVault))
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Unlock_Function));
+            return ResponseUtil.CommonError(ErrType.Unlock_Function);
         }
         if (player.Role.HolyVaultInfo.Star1 >= curStar1 && player.Role.HolyVaultInfo.Star2 >= curStar2 && player.Role.HolyVaultInfo.Star3 >= curStar3)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+            return ResponseUtil.CommonError(ErrType.Data_Error);
         }
 
         var seed = args.QueryLong("seed");
@@ -31,7 +31,7 @@ public class CMD_HOLYVAULT_JUMP : RoleCommand
         var seedLocal = player.GetBattleSeed(battleType);
         if (seed != seedLocal)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Battle_NotMatch));
+            return ResponseUtil.CommonError(ErrType.Battle_NotMatch);
         }
 
         var result = await BattleHelper.StartJumpBattle(battleType, player, args, response);

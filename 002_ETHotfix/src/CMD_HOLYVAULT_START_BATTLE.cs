@@ -17,15 +17,15 @@ public class CMD_HOLYVAULT_START_BATTLE : RoleCommand
 
         if (!player.IsUnlock(ModuleID.HolyVault))
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Unlock_Function));
+            return ResponseUtil.CommonError(ErrType.Unlock_Function);
         }
         if (player.Role.HolyVaultInfo.Difficulty != diff || player.Role.HolyVaultInfo.Level != lv)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+            return ResponseUtil.CommonError(ErrType.Data_Error);
         }
         if (player.Role.HolyVaultInfo.Star1 >= curStar1 && player.Role.HolyVaultInfo.Star2 >= curStar2 && player.Role.HolyVaultInfo.Star3 >= curStar3)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+            return ResponseUtil.CommonError(ErrType.Data_Error);
         }
 
         var seed = IdGenerater.GenerateId();

@@ -16,7 +16,7 @@ public class CMD_HOLY_ITEM_ACTIVE : RoleCommand
         var unit = player.Role.GetUnit(idx);
         if (unit == null)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+            return ResponseUtil.CommonError(ErrType.Data_Error);
         }
         
         var quality = unit.GetLinkUnitQuality();
@@ -25,18 +25,18 @@ public class CMD_HOLY_ITEM_ACTIVE : RoleCommand
             var arrCou = HolyItemConfigCategory.Instance.GetUpgradeItemAndCount(unit.UnitId, 0);
             if (arrCou.Item1 == null || arrCou.Item1.Length == 0 || arrCou.Item2 == null || arrCou.Item2.Length == 0)
             {
-                return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
             for (int i = 0; i < arrCou.Item1.Length; i++)
             {
                 if (arrCou.Item1[i] == 0)
                 {
-                    return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+                    return ResponseUtil.CommonError(ErrType.Data_Error);
                 }
                 var itemNum = player.GetItemNum(arrCou.Item1[i]);
                 if (itemNum < arrCou.Item2[i])
                 {
-                    return ResponseUtil.CommonError(nameof(ErrCode.HolyItem_UpgradeItem_Deficiency));
+                    return ResponseUtil.CommonError(ErrType.HolyItem_UpgradeItem_Deficiency);
                 }
                 player.Role.CostItem(arrCou.Item1[i], arrCou.Item2[i], "圣物升级");
             }
@@ -53,7 +53,7 @@ public class CMD_HOLY_ITEM_ACTIVE : RoleCommand
         }
         else
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+            return ResponseUtil.CommonError(ErrType.Data_Error);
         }
         player.AddExtraMessage(ExtraType.Holy, unit.UnitId);
         

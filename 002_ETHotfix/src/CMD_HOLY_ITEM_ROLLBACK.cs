@@ -16,12 +16,12 @@ public class CMD_HOLY_ITEM_ROLLBACK : RoleCommand
         var holyItemEns = player.GetHolyItem(unitId);
         if ((holyItemEns?.Level ?? -1) == -1)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.HolyItem_UnLock));
+            return ResponseUtil.CommonError(ErrType.HolyItem_UnLock);
         }
 
         if (!player.Role.CheckCost(TokenID.Diamond, 200))
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.NotEnough_Diamond));
+            return ResponseUtil.CommonError(ErrType.NotEnough_Diamond);
         }
         player.Role.Cost(TokenID.Diamond, 200, "圣物回退");
         

@@ -17,34 +17,34 @@ public class CMD_HOLY_ITEM_UPGRADE : RoleCommand
         var holyItemConfig = HolyItemConfigCategory.Instance.Get(unitId);
         if (holyItemConfig == null)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+            return ResponseUtil.CommonError(ErrType.Data_Error);
         }
 
         if (holyItemEns == null)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.HolyItem_UnLock));
+            return ResponseUtil.CommonError(ErrType.HolyItem_UnLock);
         }
 
         var curLevel = holyItemEns.Level;
         if (curLevel >= holyItemConfig.MaxLevel)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.HolyItem_MaxLevel));
+            return ResponseUtil.CommonError(ErrType.HolyItem_MaxLevel);
         }
         var arrCou = HolyItemConfigCategory.Instance.GetUpgradeItemAndCount(unitId, curLevel + 1);
         if (arrCou.Item1 == null || arrCou.Item1.Length == 0 || arrCou.Item2 == null || arrCou.Item2.Length == 0)
         {
-            return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+            return ResponseUtil.CommonError(ErrType.Data_Error);
         }
         for (int i = 0; i < arrCou.Item1.Length; i++)
         {
             if (arrCou.Item1[i] == 0)
             {
-                return ResponseUtil.CommonError(nameof(ErrCode.Data_Error));
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
             var itemNum = player.GetItemNum(arrCou.Item1[i]);
             if (itemNum < arrCou.Item2[i])
             {
-                return ResponseUtil.CommonError(nameof(ErrCode.HolyItem_UpgradeItem_Deficiency));
+                return ResponseUtil.CommonError(ErrType.HolyItem_UpgradeItem_Deficiency);
             }
             player.Role.CostItem(arrCou.Item1[i], arrCou.Item2[i], "圣物升级");
         }

@@ -13,7 +13,7 @@ namespace ETHotfix
         {
             if (!player.IsUnlock((int)UnlockID.Online))
             {
-                return ResponseUtil.CommonError(TextType.Unlock_Function);
+                return ResponseUtil.CommonError(ErrType.Unlock_Function);
             }
             int onlineTime = player.Profile.OnlineRewardTotalTime + DateMgr.Game.Now - player.Profile.OnlineRewardStartTime;
             foreach (var config in OnlineRewardConfigCategory.Instance.GetValues())

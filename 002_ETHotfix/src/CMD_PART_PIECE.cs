@@ -19,7 +19,7 @@ namespace ETHotfix
         {
             if (LegacyPartCommandGuard.IsDisabled)
             {
-                return ResponseUtil.CommonError(TextType.Unlock_Function);
+                return ResponseUtil.CommonError(ErrType.Unlock_Function);
             }
             int num = args.QueryInt("num");
             int haveNum = (int)player.GetItemNum(1143);
@@ -29,7 +29,7 @@ namespace ETHotfix
             var n = 0;
             if (haveNum < OncematerNum)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
 
             if (num == 1)
@@ -51,13 +51,13 @@ namespace ETHotfix
 
             if (player.GetItemNum(1143) < count)
             {
-                return ResponseUtil.CommonError(TextType.NotEnough_Material);
+                return ResponseUtil.CommonError(ErrType.NotEnough_Material);
 
             }
             var pieceBuildConfigList = PieceBuildConfigCategory.Instance.GetConfigs();
             if (pieceBuildConfigList == null || pieceBuildConfigList.Count == 0)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
             var response = new DData();
             var partDic = new Dictionary<PieceBuildConfig, int>();

@@ -13,20 +13,20 @@ namespace ETHotfix
         {
             if (LegacyPartCommandGuard.IsDisabled)
             {
-                return ResponseUtil.CommonError(TextType.Unlock_Function);
+                return ResponseUtil.CommonError(ErrType.Unlock_Function);
             }
             int configId = args.QueryInt("configId");
             int num = args.QueryInt("num");
             var config = PartSyntgesisConfigCategory.Instance.Get(configId);
             if (config == null)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
 
             var units = player.UnitContainer.GetUnitList(config.UnitId);
             if (units == null || units.Count == 0)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
 
             int maxCount = 0;
@@ -45,13 +45,13 @@ namespace ETHotfix
 
             if (maxCount < num)
             {
-                return ResponseUtil.CommonError(TextType.NotEnough_Item);
+                return ResponseUtil.CommonError(ErrType.NotEnough_Item);
             }
 
             var team = player.Role.GetTeam(TeamType.Main);
             if (team == null)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
             player.PartSyntgesis(config, num, targetIid, team);
             player.Role.CultivateData.RefreshPartAddtionAttr();

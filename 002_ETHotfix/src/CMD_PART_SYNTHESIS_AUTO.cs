@@ -13,19 +13,19 @@ namespace ETHotfix
         {
             if (LegacyPartCommandGuard.IsDisabled)
             {
-                return ResponseUtil.CommonError(TextType.Unlock_Function);
+                return ResponseUtil.CommonError(ErrType.Unlock_Function);
             }
             int cellId = args.QueryInt("configId");
             var cell = PartSyntgesisConfigCategory.Instance.Get(cellId);
             if (cell == null)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
 
             var team = player.Role.GetTeam(TeamType.Main);
             if (team == null)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
             var queryConfigs = PartSyntgesisConfigCategory.Instance.GetConfigs(cell.UnitId);
             int maxCount = 0;

@@ -14,18 +14,18 @@ namespace ETHotfix
         {
             if (LegacyPartCommandGuard.IsDisabled)
             {
-                return ResponseUtil.CommonError(TextType.Unlock_Function);
+                return ResponseUtil.CommonError(ErrType.Unlock_Function);
             }
             int type = args.QueryInt("type");
             var unitList = PartSyntgesisConfigCategory.Instance.GetPartSynthesisCellUnits(type);
             if (unitList == null || unitList.Count == 0)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
             var team = player.Role.GetTeam(TeamType.Main);
             if (team == null)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
             var response = new DData();
             foreach (var unitId in unitList)

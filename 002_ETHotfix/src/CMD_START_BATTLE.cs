@@ -16,7 +16,7 @@ namespace ETHotfix
             var chapterCfg = ChapterConfigCategory.Instance.Get(chapter);
             if (chapterCfg == null)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
 
             int levelNum = SingleComponent<LevelHelper>.Instance.GetLevelNum(chapter);
@@ -24,21 +24,21 @@ namespace ETHotfix
             {
                 if (chapter < SingleComponent<LevelHelper>.Instance.MaxBattleChapter)
                 {
-                    return ResponseUtil.CommonError(TextType.Battle_ChapterPass);
+                    return ResponseUtil.CommonError(ErrType.Battle_ChapterPass);
                 }
-                return ResponseUtil.CommonError(TextType.Battle_MaxLevel);
+                return ResponseUtil.CommonError(ErrType.Battle_MaxLevel);
             }
 
             TeamEns team = player.Role.GetTeam(TeamType.Main);
             if (team == null)
             {
-                return ResponseUtil.CommonError(TextType.Data_Error);
+                return ResponseUtil.CommonError(ErrType.Data_Error);
             }
 
             int limitLevel = SingleComponent<LevelHelper>.Instance.GetLimitLevel(player.Role.Profile.BattleChapter, player.Role.Profile.BattleLevel);
             if (limitLevel > player.Castle.Level)
             {
-                return ResponseUtil.CommonError(TextType.Castle_LevelLimit, limitLevel.ToString());
+                return ResponseUtil.CommonError(ErrType.Castle_LevelLimit, limitLevel.ToString());
             }
 
             BattleType battleType = BattleType.Normal;

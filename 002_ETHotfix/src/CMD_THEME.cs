@@ -10,7 +10,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_BUY;
+			return MSGID.CMD_THEME_BUY;
 		}
 
 		/// <summary>
@@ -33,7 +33,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_BONUS;
+			return MSGID.CMD_THEME_BONUS;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -50,7 +50,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_BONUS_FREE;
+			return MSGID.CMD_THEME_BONUS_FREE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -67,7 +67,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_TASK;
+			return MSGID.CMD_THEME_TASK;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -84,7 +84,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_SHOP;
+			return MSGID.CMD_THEME_SHOP;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -101,7 +101,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_SET_NEW;
+			return MSGID.CMD_THEME_SET_NEW;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -118,7 +118,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_TIMEMEMORY_VIEWED;
+			return MSGID.CMD_THEME_TIMEMEMORY_VIEWED;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -135,7 +135,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_SET_FAVOR_PASS;
+			return MSGID.CMD_THEME_SET_FAVOR_PASS;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -153,7 +153,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_HERO_GRADE_FAVOR;
+			return MSGID.CMD_THEME_HERO_GRADE_FAVOR;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -170,7 +170,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_RUSH_USE;
+			return MSGID.CMD_THEME_RUSH_USE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -187,7 +187,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_HERO_DRAW;
+			return MSGID.CMD_THEME_HERO_DRAW;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -204,7 +204,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_HERO_BATTLE;
+			return MSGID.CMD_THEME_HERO_BATTLE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -222,7 +222,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_HERO_JUMP;
+			return MSGID.CMD_THEME_HERO_JUMP;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -240,7 +240,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_HERO_BALANCE;
+			return MSGID.CMD_THEME_HERO_BALANCE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -257,7 +257,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_HERO_QUICK_BATTLE;
+			return MSGID.CMD_THEME_HERO_QUICK_BATTLE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -274,7 +274,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_RANK_THUMB;
+			return MSGID.CMD_THEME_RANK_THUMB;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -294,7 +294,7 @@ namespace ETHotfix
 		/// </summary>
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_WISH_DRAW_SET;
+			return MSGID.CMD_THEME_WISH_DRAW_SET;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -311,7 +311,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_WISH_DRAW;
+			return MSGID.CMD_THEME_WISH_DRAW;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -327,7 +327,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_SHAPE_DRAW;
+			return MSGID.CMD_THEME_SHAPE_DRAW;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -344,7 +344,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_THRONE_DRAW;
+			return MSGID.CMD_THEME_THRONE_DRAW;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -360,7 +360,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_WISH_TIMES_REWARD;
+			return MSGID.CMD_THEME_WISH_TIMES_REWARD;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -380,7 +380,7 @@ namespace ETHotfix
 		/// </summary>
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_BUY_SCORE;
+			return MSGID.CMD_THEME_BUY_SCORE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -400,7 +400,7 @@ namespace ETHotfix
 		/// </summary>
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_ASSIGN_SET;
+			return MSGID.CMD_THEME_ASSIGN_SET;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -417,7 +417,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_ASSIGN_GET;
+			return MSGID.CMD_THEME_ASSIGN_GET;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -437,7 +437,7 @@ namespace ETHotfix
 		/// </summary>
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_CARNIVAL_DRAW;
+			return MSGID.CMD_CARNIVAL_DRAW;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -454,7 +454,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_CARNIVAL_CARD_START;
+			return MSGID.CMD_CARNIVAL_CARD_START;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -471,7 +471,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_CARNIVAL_CARD_VERIFY;
+			return MSGID.CMD_CARNIVAL_CARD_VERIFY;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -488,7 +488,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_CARNIVAL_CARD_BALANCE;
+			return MSGID.CMD_CARNIVAL_CARD_BALANCE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -505,7 +505,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_CARNIVAL_CARD_BUY_TIMES;
+			return MSGID.CMD_CARNIVAL_CARD_BUY_TIMES;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -523,7 +523,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_CARNIVAL_CARD_AUTO;
+			return MSGID.CMD_CARNIVAL_CARD_AUTO;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -541,7 +541,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_CARNIVAL_DUNGEON_BATTLE;
+			return MSGID.CMD_CARNIVAL_DUNGEON_BATTLE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -559,7 +559,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_CARNIVAL_DUNGEON_JUMP;
+			return MSGID.CMD_CARNIVAL_DUNGEON_JUMP;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -577,7 +577,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_CARNIVAL_DUNGEON_BALANCE;
+			return MSGID.CMD_CARNIVAL_DUNGEON_BALANCE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -597,7 +597,7 @@ namespace ETHotfix
 		/// </summary>
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_DISPLAY_BATTLE;
+			return MSGID.CMD_THEME_DISPLAY_BATTLE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -615,7 +615,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_DISPLAY_BALANCE;
+			return MSGID.CMD_THEME_DISPLAY_BALANCE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -633,7 +633,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_THEME_DISPLAY_REWARD;
+			return MSGID.CMD_THEME_DISPLAY_REWARD;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -654,7 +654,7 @@ namespace ETHotfix
 		/// </summary>
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_PUZZLE;
+			return MSGID.CMD_RALLY_PUZZLE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -672,7 +672,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_DRAW_SET_FAVOR;
+			return MSGID.CMD_RALLY_DRAW_SET_FAVOR;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -688,7 +688,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_DRAW;
+			return MSGID.CMD_RALLY_DRAW;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -705,7 +705,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_RUSH_BET;
+			return MSGID.CMD_RALLY_RUSH_BET;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -721,7 +721,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_RUSH_EASY;
+			return MSGID.CMD_RALLY_RUSH_EASY;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -737,7 +737,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_RUSH_SEED;
+			return MSGID.CMD_RALLY_RUSH_SEED;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -753,7 +753,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_BUY_PUZZLE;
+			return MSGID.CMD_RALLY_BUY_PUZZLE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -770,7 +770,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_MATCH_ROLES;
+			return MSGID.CMD_RALLY_MATCH_ROLES;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -786,7 +786,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_MATCH_WEAK;
+			return MSGID.CMD_RALLY_MATCH_WEAK;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -803,7 +803,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_MATCH_OPPONENT;
+			return MSGID.CMD_RALLY_MATCH_OPPONENT;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)
@@ -821,7 +821,7 @@ namespace ETHotfix
 	{
 		public override ushort GetMsgID()
 		{
-			return Opcode.CMD_RALLY_MATCH_CHALLENGE;
+			return MSGID.CMD_RALLY_MATCH_CHALLENGE;
 		}
 
 		public override ETTask<DData> ProcessCommand(Role role, DData args)

@@ -6,7 +6,7 @@ namespace ETHotfix
 {
     public class CMD_THRONE_COMPOSE : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_THRONE_COMPOSE;
+        public override ushort GetMsgID() => (ushort)MSGID.THRONE_COMPOSE;
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {

@@ -6,7 +6,7 @@ namespace ETHotfix
 {
     public class CMD_THRONE_DECOMPOSECHIP : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_THRONE_DECOMPOSECHIP;
+        public override ushort GetMsgID() => (ushort)MSGID.THRONE_DECOMPOSECHIP;
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {

@@ -6,7 +6,7 @@ namespace ETHotfix
 {
     public class CMD_THRONE_ENERGY : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_THRONE_ENERGY;
+        public override ushort GetMsgID() => (ushort)MSGID.THRONE_ENERGY;
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {

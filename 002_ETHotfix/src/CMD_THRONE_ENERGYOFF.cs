@@ -6,7 +6,7 @@ namespace ETHotfix
 {
     public class CMD_THRONE_ENERGYOFF : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_THRONE_ENERGYOFF;
+        public override ushort GetMsgID() => (ushort)MSGID.THRONE_ENERGYOFF;
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {

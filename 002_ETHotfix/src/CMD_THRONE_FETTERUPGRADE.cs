@@ -6,7 +6,7 @@ namespace ETHotfix
 {
     public class CMD_THRONE_FETTERUPGRADE : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_THRONE_FETTERUPGRADE;
+        public override ushort GetMsgID() => (ushort)MSGID.THRONE_FETTERUPGRADE;
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {

@@ -5,7 +5,7 @@ namespace ETHotfix
 {
     public class CMD_THRONE_REBIRTH : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_THRONE_REBIRTH;
+        public override ushort GetMsgID() => (ushort)MSGID.THRONE_REBIRTH;
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {

@@ -6,7 +6,7 @@ namespace ETHotfix
 {
     public class CMD_THRONE_STARUP : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_THRONE_STARUP;
+        public override ushort GetMsgID() => (ushort)MSGID.THRONE_STARUP;
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {

@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class CMD_TITLE_BONUS : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_TITLE_BONUS;
+        public override ushort GetMsgID() => (ushort)MSGID.CMD_TITLE_BONUS;
 
         public override async ETTask<DData> ProcessCommand(Role role, DData args)
         {

@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class CMD_TOHNO_BATTLE : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_TOHNO_BATTLE;
+        public override ushort GetMsgID() => (ushort)MSGID.TOHNO_BATTLE;
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {
             int id = args.QueryInt("id");

@@ -5,7 +5,7 @@ namespace ETHotfix
 {
     public class CMD_TOHNO_BATTLE_JUMP : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_TOHNO_BATTLE_JUMP;
+        public override ushort GetMsgID() => (ushort)MSGID.TOHNO_BATTLE_JUMP;
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {
             if (!player.IsUnlock(111))

@@ -5,7 +5,7 @@ namespace ETHotfix
 {
     public class CMD_TOHNO_BATTLE_OVER : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_TOHNO_BATTLE_OVER;
+        public override ushort GetMsgID() => (ushort)MSGID.TOHNO_BATTLE_OVER;
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {
             bool isWin = args.QueryBoolean("isWin");

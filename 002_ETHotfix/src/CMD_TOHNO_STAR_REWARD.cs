@@ -5,7 +5,7 @@ namespace ETHotfix
 {
     public class CMD_TOHNO_STAR_REWARD : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_TOHNO_STAR_REWARD;
+        public override ushort GetMsgID() => (ushort)MSGID.TOHNO_STAR_REWARD;
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {
             int chapter = args.QueryInt("chapter");

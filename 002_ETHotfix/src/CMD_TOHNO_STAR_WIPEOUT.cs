@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class CMD_TOHNO_STAR_WIPEOUT : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_TOHNO_STAR_WIPEOUT;
+        public override ushort GetMsgID() => (ushort)MSGID.TOHNO_STAR_WIPEOUT;
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {
             int lv = args.QueryInt("id");
@@ -45,7 +45,7 @@ namespace ETHotfix
 
     public class CMD_TOHNO_STAR_WIPEOUT_All : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_TOHNO_STAR_WIPEOUT_All;
+        public override ushort GetMsgID() => (ushort)MSGID.TOHNO_STAR_WIPEOUT_All;
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {
             int num = args.QueryInt("n");

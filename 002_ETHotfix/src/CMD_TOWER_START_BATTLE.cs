@@ -4,7 +4,7 @@ namespace ETHotfix
 {
     public class CMD_TOWER_START_BATTLE : RoleCommand
     {
-        public override ushort GetMsgID() => (ushort)MsgId.CS_TOWER_START_BATTLE;
+        public override ushort GetMsgID() => (ushort)MSGID.TOWER_START_BATTLE;
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {
             int level = args.QueryInt("level");//查看当前层数是否正确

@@ -36,5 +36,17 @@ namespace ETHotfix
         public const int RelicDrawAccuTimes = 1851;
         public const int FishingDiamondBonus = 1852;
         public const int FishingTaskBonus = 1853;
+        // Guessed, after the records above: the tutorial steps done (by step), the name change taken,
+        // the monsters' found rewards and hand-book rewards taken (by id), the day's gold present
+        // refreshes and buys (by tier), and the main line's draw-card task.
+        public const int Tutorial = 1870;
+        public const int NameChange = 1871;
+        public const int RecordOfFoundMonsterReward = 1872;
+        public const int HandBook2RewardMask = 1873;
+        public const int GoldPresentReTimes = 1874;
+        public const int GoldPresentBuyTimes0 = 1875;
+        public const int GoldPresentBuyTimes1 = 1876;
+        public const int GoldPresentBuyTimes2 = 1877;
+        public const int MainLine_DrawCardComp = 1878;
     }
 }
