@@ -16,6 +16,11 @@ namespace ETModel
 
         public string Leader => GetString("leader");
 
+        /// <summary>
+        /// When the legion was created (its "ct", as the legion system sets it at creation).
+        /// </summary>
+        public long CreateTime => GetLong("ct");
+
         public int Icon
         {
             get => GetInt("icon");
@@ -92,6 +97,34 @@ namespace ETModel
         {
             get => GetInt("ya");
             set => SetInt("ya", value);
+        }
+
+        // The keys below are guessed.
+        public long RenameTime
+        {
+            get => GetLong("rt");
+            set => SetLong("rt", value);
+        }
+
+        /// <summary>
+        /// The activity of today, of the day before yesterday and of all days.
+        /// </summary>
+        public int TodayActive
+        {
+            get => GetInt("ta");
+            set => SetInt("ta", value);
+        }
+
+        public int BeforeYesterdayActive
+        {
+            get => GetInt("ba");
+            set => SetInt("ba", value);
+        }
+
+        public long TotalActive
+        {
+            get => GetLong("tac");
+            set => SetLong("tac", value);
         }
 
         /// <summary>

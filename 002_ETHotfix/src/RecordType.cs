@@ -36,6 +36,8 @@ namespace ETHotfix
         public const int RelicDrawAccuTimes = 1851;
         public const int FishingDiamondBonus = 1852;
         public const int FishingTaskBonus = 1853;
+        // Guessed: one record per legion boss fight that did damage (LegionSystem's boss balance).
+        public const int LegionBossDamage = 1860;
         // Guessed, after the records above: the tutorial steps done (by step), the name change taken,
         // the monsters' found rewards and hand-book rewards taken (by id), the day's gold present
         // refreshes and buys (by tier), and the main line's draw-card task.
