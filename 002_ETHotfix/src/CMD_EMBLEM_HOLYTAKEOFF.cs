@@ -46,7 +46,7 @@ namespace ETHotfix
                 {config.Attr1,config.AttrValue1},
                 {config.Attr2,config.AttrValue2},
                 {config.Attr3,config.AttrValue3}};
-            player.LogEquipEmblem(DataLog.LogText.JobType.EQUIP_LEAVE, unit.UnitId,unit.Index, slot+1, ens.ClassId, ens.Index, val, 0, string.Empty, DData.Empty, "圣痕");
+            player.LogEquipEmblem(LogType.EquipEmblem_TakeOff, unit.UnitId,unit.Index, slot+1, ens.ClassId, ens.Index, val, 0, string.Empty, DData.Empty, "圣痕");
             return await ResponseUtil.SuccessTask();
         }
     }

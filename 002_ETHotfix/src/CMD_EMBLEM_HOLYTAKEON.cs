@@ -67,7 +67,7 @@ namespace ETHotfix
                     {comparisonConfig?.Attr1??"",comparisonConfig?.AttrValue1??0},
                     {comparisonConfig?.Attr2??"",comparisonConfig?.AttrValue2??0},
                     {comparisonConfig?.Attr3??"",comparisonConfig?.AttrValue3??0}};
-                player.LogEquipEmblem(DataLog.LogText.JobType.EQUIP_JOIN, foreigner.UnitId,foreigner.Index, idx+1, ens.ClassId, ens.Index, delta, original?.ClassId??0, original?.Index ??string.Empty, removeDelta, "圣痕");
+                player.LogEquipEmblem(LogType.EquipEmblem_TakeOn, foreigner.UnitId,foreigner.Index, idx+1, ens.ClassId, ens.Index, delta, original?.ClassId??0, original?.Index ??string.Empty, removeDelta, "圣痕");
             }
             else if (original != null)
             {

@@ -87,7 +87,7 @@ namespace ETHotfix
             foreach (var iid in cons)
             {
                 var ens = player.Emblems.Get(iid);
-                player.LogEmblem(JobType.EMBLEM_UPGRADE, ens.ClassId, ens.Index, ens.GetQuality(), 1000, ens.Level, 0, player.Profile.EmblemValue, ens.GetLogSkills(), null, "纹章一键合成", "纹章", 0);
+                player.LogEmblem(LogType.EmblemCompose_OK, ens.ClassId, ens.Index, ens.GetQuality(), 1000, ens.Level, 0, player.Profile.EmblemValue, ens.GetLogSkills(), null, "纹章一键合成", "纹章", 0);
                 player.Emblems.Remove(RadixHelper.UID(iid));
             }
             for (var i = 0; i < target; i++)

@@ -33,10 +33,10 @@ namespace ETHotfix
                     continue;
 
                 var config = ens.GetBackConfig();
-                if(!player.Role.CheckCost(CurrencyType.Diamond,config.Diamond*amount))
+                if(!player.Role.CheckCost(ItemConstId.Diamond,config.Diamond*amount))
                     continue;
 
-                player.CostItem(CurrencyType.Diamond,config.Diamond*amount,"圣痕回退");
+                player.CostItem(ItemConstId.Diamond,config.Diamond*amount,"圣痕回退");
 
                 if(config.Item>0)
                     player.GiveBonus(config.Item,config.ItemNum*amount,"圣痕回退");
@@ -54,7 +54,7 @@ namespace ETHotfix
                         player.GiveBonus(itemId, 1*amount, "圣痕回退",0,itemId);
                 }
                 (ens as ItemEns).Amount -= amount;
-                player.LogEmblem(Mirror.SmartEnum.JobType.EMBLEM_BACK, ens.ClassId,ens.Index, ens.GetQuality(), amount, ens.Level, ens.Level,player.Profile.EmblemValue,ens.GetLogSkills(),null, "圣痕回退", "圣痕", amount);
+                player.LogEmblem(LogType.EmblemBack, ens.ClassId,ens.Index, ens.GetQuality(), amount, ens.Level, ens.Level,player.Profile.EmblemValue,ens.GetLogSkills(),null, "圣痕回退", "圣痕", amount);
             }
             return await ResponseUtil.SuccessTask();
         }

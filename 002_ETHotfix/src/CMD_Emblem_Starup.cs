@@ -32,8 +32,8 @@ namespace ETHotfix
             eny.Amount -= cost.ItemNum1;
             ens.Amount -= 1;
 
-            player.LogEmblem(Mirror.SmartEnum.JobType.EMBLEM_STAR, ens.ClassId,ens.Index, ens.GetQuality(), 0, ens.Level, ens.Level,player.Profile.EmblemValue, ens.GetLogSkills(),null, "圣痕升星", "圣痕", 1); // 强化道具扣除
-            player.LogEmblem(Mirror.SmartEnum.JobType.EMBLEM_STAR, eny.ClassId,eny.Index, eny.GetQuality(), 0, eny.Level, eny.Level,player.Profile.EmblemValue, eny.GetLogSkills(),null, "圣痕升星", "圣痕", cost.ItemNum1); // 强化道具
+            player.LogEmblem(LogType.EmblemStar, ens.ClassId,ens.Index, ens.GetQuality(), 0, ens.Level, ens.Level,player.Profile.EmblemValue, ens.GetLogSkills(),null, "圣痕升星", "圣痕", 1); // 强化道具扣除
+            player.LogEmblem(LogType.EmblemStar, eny.ClassId,eny.Index, eny.GetQuality(), 0, eny.Level, eny.Level,player.Profile.EmblemValue, eny.GetLogSkills(),null, "圣痕升星", "圣痕", cost.ItemNum1); // 强化道具
 
             var newClass = EmblemEnsExtension.BuildKey(EmblemEnsExtension.GetMainKey(ens.ClassId)+1, subKey);
             player.GiveBonus(newClass,1,"圣痕升星",0,newClass);

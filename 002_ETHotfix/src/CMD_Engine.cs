@@ -23,7 +23,7 @@ namespace ETHotfix
             player.CostItem(ItemType.ENGINEAMULET, config.Cost, "堡垒引擎");
             player.Profile.EngineLevel += 1;
             player.Role.CultivateData.RefreshEngineAttr();
-            player.AddExtraMessage(MsgType.CULTIVATE, (long)SmartEnum.Cultivate.堡垒);
+            player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SmartEnum.Cultivate.堡垒);
             player.Role.AddTaskRecord(1100);                    //堡垒等级提升次数
             return ResponseUtil.Success;
         }

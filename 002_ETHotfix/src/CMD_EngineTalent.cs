@@ -46,7 +46,7 @@ namespace ETHotfix
             player.Role.CultivateData.RefreshEngineTalent();
 
             //发送客户端堡垒引擎天赋升级驱动 
-            player.AddExtraMessage(MsgType.CULTIVATE, (long)SmartEnum.Cultivate.堡垒天赋);           
+            player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SmartEnum.Cultivate.堡垒天赋);           
             return ResponseUtil.Success;
         }
     }
@@ -77,7 +77,7 @@ namespace ETHotfix
             player.Role.CultivateData.RefreshEngineTalent();
 
             //发送客户端堡垒引擎天赋多属性驱动       
-            player.AddExtraMessage(MsgType.CULTIVATE, (long)SmartEnum.Cultivate.堡垒天赋);
+            player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SmartEnum.Cultivate.堡垒天赋);
             return ResponseUtil.Success;
         }
     }
@@ -118,7 +118,7 @@ namespace ETHotfix
             player.Role.CultivateData.RefreshEngineTalent();
 
             //发送客户端堡垒引擎天赋强化驱动
-            player.AddExtraMessage(MsgType.CULTIVATE, (long)SmartEnum.Cultivate.堡垒天赋);            
+            player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SmartEnum.Cultivate.堡垒天赋);            
             player.Role.LogCastleEngine(previous);//堡垒天赋强化
             return ResponseUtil.Success;
         }

@@ -1,5 +1,6 @@
 namespace ETHotfix;
 
+using System;
 using System.Linq;
 using ETModel;
 

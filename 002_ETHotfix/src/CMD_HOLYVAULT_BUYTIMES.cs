@@ -9,7 +9,7 @@ public class CMD_HOLYVAULT_BUYTIMES : RoleCommand
 
     public override async ETTask<DData> ProcessCommand(Player player, DData args)
     {
-        if (!player.IsUnlock(ModuleID.HolyVault))
+        if (!player.IsUnlock((int)UnlockID.HolyVault))
         {
             return ResponseUtil.CommonError(ErrType.Unlock_Function);
         }

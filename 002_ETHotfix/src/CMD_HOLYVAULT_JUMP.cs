@@ -13,7 +13,7 @@ public class CMD_HOLYVAULT_JUMP : RoleCommand
         var curStar2 = args.QueryInt("p2");
         var curStar3 = args.QueryInt("p3");
 
-        if (!player.IsUnlock(ModuleID.HolyVault))
+        if (!player.IsUnlock((int)UnlockID.HolyVault))
         {
             return ResponseUtil.CommonError(ErrType.Unlock_Function);
         }

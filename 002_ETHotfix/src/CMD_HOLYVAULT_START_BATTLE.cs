@@ -15,7 +15,7 @@ public class CMD_HOLYVAULT_START_BATTLE : RoleCommand
         var diff = args.QueryInt("diff");
         var lv = args.QueryInt("lv");
 
-        if (!player.IsUnlock(ModuleID.HolyVault))
+        if (!player.IsUnlock((int)UnlockID.HolyVault))
         {
             return ResponseUtil.CommonError(ErrType.Unlock_Function);
         }

@@ -55,7 +55,7 @@ public class CMD_HOLY_ITEM_ACTIVE : RoleCommand
         {
             return ResponseUtil.CommonError(ErrType.Data_Error);
         }
-        player.AddExtraMessage(ExtraType.Holy, unit.UnitId);
+        player.AddExtraMessage(ExtraMessageType.Holy, unit.UnitId);
         
 
         return ResponseUtil.Success;

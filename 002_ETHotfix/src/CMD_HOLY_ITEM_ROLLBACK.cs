@@ -19,14 +19,14 @@ public class CMD_HOLY_ITEM_ROLLBACK : RoleCommand
             return ResponseUtil.CommonError(ErrType.HolyItem_UnLock);
         }
 
-        if (!player.Role.CheckCost(TokenID.Diamond, 200))
+        if (!player.Role.CheckCost(ItemConstId.Diamond, 200))
         {
             return ResponseUtil.CommonError(ErrType.NotEnough_Diamond);
         }
-        player.Role.Cost(TokenID.Diamond, 200, "圣物回退");
+        player.Role.Cost(ItemConstId.Diamond, 200, "圣物回退");
         
         player.RollbackHolyItem(unitId, "圣物回退");
-        player.AddExtraMessage(ExtraType.Holy, unitId);
+        player.AddExtraMessage(ExtraMessageType.Holy, unitId);
         
         return ResponseUtil.Success;
     }

@@ -58,7 +58,7 @@ public class CMD_HOLY_ITEM_UPGRADE : RoleCommand
         
         player.Role.SetTaskMaxRecord(TaskType.圣物最大等级, curLevel + 1);
 
-        player.AddExtraMessage(ExtraType.Holy, unitId);
+        player.AddExtraMessage(ExtraMessageType.Holy, unitId);
         if (player.IsUnlockResonanceHoly())
         {
             if (player.ResonanceInfo.CheckResonanceHolyItem(unitId) || curLevel + 1 >= player.ResonanceInfo.HolyLevel)

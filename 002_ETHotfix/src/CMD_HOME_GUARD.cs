@@ -181,7 +181,7 @@ namespace ETHotfix
                 else
                 {
                     //无尽是否解锁
-                    if (!player.IsUnlock((int)UnlockTypeEnum.HomeGuardAdvanced))
+                    if (!player.IsUnlock((int)UnlockID.HomeGuardAdvanced))
                     {
                         return ResponseUtil.CommonError("HomeGuard_Battle_Lock");
                     }

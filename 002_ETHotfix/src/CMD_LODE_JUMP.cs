@@ -11,7 +11,7 @@ namespace ETHotfix
 
         public override async ETTask<DData> ProcessCommand(Role role, DData args)
         {
-            if(!role.IsUnlock(UnlockFunc.Lode))
+            if(!role.IsUnlock((int)UnlockID.Lode))
             {
                 return ResponseUtil.CommonError("Data_Error");
             }
