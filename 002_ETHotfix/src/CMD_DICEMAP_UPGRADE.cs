@@ -27,7 +27,7 @@ namespace ETHotfix
             DA.LogDiceMapUp(player.Role);
 
             // 上报当前最高等级
-            Api.Zone.PostDefaultZone(ZoneOpcode.DiceMapRank, new DData("player", player.Guid, "score", player.DiceMapInfo.Level));
+            Api.Zone.PostDefaultZone(PlayerRankListType.DiceMap, new DData("player", player.Guid, "score", player.DiceMapInfo.Level));
             SingleComponent<UnlockHelper>.Instance.DoUnlock(player, 25).Coroutine();
 
             return ResponseUtil.Success;

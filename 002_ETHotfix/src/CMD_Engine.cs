@@ -17,10 +17,10 @@ namespace ETHotfix
             if(config == null)
                 return ResponseUtil.CommonError("Data_Error");
 
-            if(player.GetItemNum(ItemType.ENGINEAMULET) < config.Cost)
+            if(player.GetItemNum(ItemConfigCategory.Instance.ItemType2ID(ItemType.ENGINEAMULET)) < config.Cost)
                 return ResponseUtil.CommonError("NotEnough_Material");
 
-            player.CostItem(ItemType.ENGINEAMULET, config.Cost, "堡垒引擎");
+            player.CostItem(ItemConfigCategory.Instance.ItemType2ID(ItemType.ENGINEAMULET), config.Cost, "堡垒引擎");
             player.Profile.EngineLevel += 1;
             player.Role.CultivateData.RefreshEngineAttr();
             player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SmartEnum.Cultivate.堡垒);

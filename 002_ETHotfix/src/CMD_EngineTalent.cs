@@ -30,14 +30,14 @@ namespace ETHotfix
                     return ResponseUtil.CommonError(code);
             }
             var level = player.EngineTalentInfo.GetLevel(id);
-            var num = player.GetItemNum(ItemType.ENGINEAMULET);
+            var num = player.GetItemNum(ItemConfigCategory.Instance.ItemType2ID(ItemType.ENGINEAMULET));
             var cast = config.Cost[level];
 
             //不足已经验证了升级条件，所以这里必有物品消耗（不会出现0）
             if (num < cast)
                 return ResponseUtil.CommonError("NotEnough_Item");
 
-            player.CostItem(ItemType.ENGINEAMULET, cast, "堡垒引擎");
+            player.CostItem(ItemConfigCategory.Instance.ItemType2ID(ItemType.ENGINEAMULET), cast, "堡垒引擎");
             player.EngineTalentInfo.AddLevel(id, 1);
             player.EngineTalentInfo.Level += 1;
             

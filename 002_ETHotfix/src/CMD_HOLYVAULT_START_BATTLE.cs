@@ -32,7 +32,7 @@ public class CMD_HOLYVAULT_START_BATTLE : RoleCommand
         var response = new DData("seed", seed);
 
         var battleType = BattleType.HolyVault;
-        player.AddBattle(battleType, seed, Line.TeamExtra);
+        player.AddBattle(battleType, seed, TeamType.HolyVault);
         return response;
     }
 }

@@ -16,7 +16,7 @@ namespace ETHotfix
         public override async ETTask<DData> ProcessCommand(Player player, DData args = null)
         {
             // 检查解锁
-            if (!player.IsUnlock((int)UnlockTypeEnum.HolyVault))
+            if (!player.IsUnlock((int)UnlockID.HolyVault))
             {
                 return ResponseUtil.CommonError("Unlock_Function");
             }
