@@ -26,7 +26,7 @@ namespace ETHotfix
 				}
 				player.UseDiamond(200, "势力抽卡解锁");
 			}
-			player.SetDailyRecord(1014, race, isOverWrite: true);
+			player.SetDailyRecord(1014, race);
 			return ResponseUtil.Success;
 		}
 	}

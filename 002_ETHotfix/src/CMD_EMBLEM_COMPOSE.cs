@@ -52,12 +52,12 @@ namespace ETHotfix
 			var costs = cfg.GetCost(count);
 			foreach(var cost in costs)
 			{
-				if (!player.Role.CheckCost(cost.codeId, cost.amount))
+				if (!player.Role.CheckCost(cost.itemId, cost.count))
 					return ResponseUtil.CommonError("NotEnough_Gold");
 			}
 
 			foreach (var cost in costs)
-				player.CostItem(cost.codeId, cost.amount, "纹章合成");
+				player.CostItem(cost.itemId, cost.count, "纹章合成");
 
 
 			var forceComposeSuccess = false;

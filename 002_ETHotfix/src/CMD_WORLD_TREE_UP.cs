@@ -21,7 +21,7 @@ namespace ETHotfix
             player.Profile.WorldTreeLevel = newLevel;
             player.Role.CultivateData.RefreshWorldTreeAttr();
             player.AddExtraMessage(11, 38L);
-            player.Role.RefreshTaskProg((int)TargetType.WorldTreeLevel);
+            player.Role.RefreshTaskProg(RecordType.WorldTreeLevel);
             Api.Rank.TryInsert(player.Role, 30, newLevel);
             return ResponseUtil.Success;
         }

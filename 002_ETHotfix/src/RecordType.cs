@@ -50,5 +50,7 @@ namespace ETHotfix
         public const int GoldPresentBuyTimes1 = 1876;
         public const int GoldPresentBuyTimes2 = 1877;
         public const int MainLine_DrawCardComp = 1878;
+        // The world tree's level, as the task progress the client refreshes (CMD_WORLD_TREE_UP); guessed.
+        public const int WorldTreeLevel = 1879;
     }
 }
