@@ -38,19 +38,19 @@ namespace ETHotfix
         public const int FishingTaskBonus = 1853;
         // Guessed: one record per legion boss fight that did damage (LegionSystem's boss balance).
         public const int LegionBossDamage = 1860;
-        // Guessed, after the records above: the tutorial steps done (by step), the name change taken,
+        // Guessed, clear of the records above and RoleRecordType's (1860-1875): the tutorial steps done (by step), the name change taken,
         // the monsters' found rewards and hand-book rewards taken (by id), the day's gold present
         // refreshes and buys (by tier), and the main line's draw-card task.
-        public const int Tutorial = 1870;
-        public const int NameChange = 1871;
-        public const int RecordOfFoundMonsterReward = 1872;
-        public const int HandBook2RewardMask = 1873;
-        public const int GoldPresentReTimes = 1874;
-        public const int GoldPresentBuyTimes0 = 1875;
-        public const int GoldPresentBuyTimes1 = 1876;
-        public const int GoldPresentBuyTimes2 = 1877;
-        public const int MainLine_DrawCardComp = 1878;
+        public const int Tutorial = 1890;
+        public const int NameChange = 1891;
+        public const int RecordOfFoundMonsterReward = 1892;
+        public const int HandBook2RewardMask = 1893;
+        public const int GoldPresentReTimes = 1894;
+        public const int GoldPresentBuyTimes0 = 1895;
+        public const int GoldPresentBuyTimes1 = 1896;
+        public const int GoldPresentBuyTimes2 = 1897;
+        public const int MainLine_DrawCardComp = 1898;
         // The world tree's level, as the task progress the client refreshes (CMD_WORLD_TREE_UP); guessed.
-        public const int WorldTreeLevel = 1879;
+        public const int WorldTreeLevel = 1899;
     }
 }
