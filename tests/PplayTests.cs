@@ -1,0 +1,27 @@
+using ETHotfix;
+using ETModel;
+using Xunit;
+
+namespace Tests
+{
+    public class PplayTests
+    {
+        [Fact]
+        public void TheRefreshAddressCommandKeepsTheClientsIpAndAddressOnTheProfile()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = new Player { Id = "addr1".UID(), Guid = "addr1" };
+            player.Role = new Role(player, new DData());
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(OperatorCode.CMD_REFRESH_ADDRESS, ref command));
+
+            DData result = command.Execute(player, OperatorCode.CMD_REFRESH_ADDRESS, new DData("ip", "10.0.0.7", "address", "Lyon")).GetResult();
+            Assert.True(ErrType.IsSuccess(result));
+            Assert.Equal("10.0.0.7", player.Role.Profile.Ip);
+            Assert.Equal("Lyon", player.Role.Profile.Address);
+            commands.Dispose();
+        }
+    }
+}
