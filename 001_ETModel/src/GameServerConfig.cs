@@ -75,9 +75,10 @@ namespace ETModel
         public int GroupNo { get; private set; }
 
         /// <summary>
-        /// The time the dist opened (the entry's "OpenTime", a guessed key); 0 when none.
+        /// The time the dist opened (the entry's "OpenTime", a guessed key); 0 when none. The GM
+        /// open-day shift sets it (ServerStateComponentSystem.SetOpenTime).
         /// </summary>
-        public long OpenTime { get; private set; }
+        public long OpenTime { get; set; }
 
         /// <summary>
         /// Whether its dist is in a merge now: its cross server's merge time is set and not yet

@@ -20,7 +20,7 @@ namespace ETModel
         }
     }
 
-    public class LoginServerConfig : ADistServerConfig
+    public partial class LoginServerConfig : ADistServerConfig
     {
         /// <summary>
         /// The game servers it serves, by dist id as text.

@@ -10,6 +10,7 @@ namespace ETModel
         public const int Important = 1;                 // 重要邮件  无附件七天后删除  有附件30天后删除
         public const int Charge = 2;                    // 充值邮件
         public const int Admin = 9;                     // 管理员邮件
+        public const int ManualGrant = 10;              // 补发邮件 (GM repairs' makeup grants; number guessed)
 
         /// <summary>
         /// A negative now means use the game clock; the mail is expired once elapsed seconds reach

@@ -4,7 +4,7 @@ namespace ETModel
     /// 玩家档案: the role's resources, progress and flags, saved under "profile". Gold and diamond
     /// are under "gold" and "diamond" (as RoleSystem creates them); every other key here is guessed.
     /// </summary>
-    public class PlayerProfile : IRoleObject
+    public partial class PlayerProfile : IRoleObject
     {
         public override string DataKey => RedisConst.KEY_USER_PROFILE;
 

@@ -11,6 +11,11 @@ namespace ETModel
         public DroneContainer DroneContainer { get; private set; }
 
         /// <summary>
+        /// The role's creation time as the logs show it.
+        /// </summary>
+        public string CreateTimeDesc => DateMgr.Game.GetTimeDesc(this.CreateTime, "yyyy-MM-dd HH:mm:ss");
+
+        /// <summary>
         /// Builds the battle part's objects from the role's data (called by Import).
         /// </summary>
         private void ImportBattle(DData data)

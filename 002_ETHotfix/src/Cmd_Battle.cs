@@ -49,7 +49,7 @@ namespace ETHotfix {
                     break;
                 case BattleType.LodeBoss:
                     LodeBossConfig config = LodeBossConfigCategory.Instance.GetConfig(player.Profile.LodeBossLevel, player.Profile.LodeBossType == 1 ? 0 : 1);
-                    DA.LogMineBoss(player.Role, 2, config.Id, config.Level);
+                    DA.LogMineBoss(player.Role, 2, config.Id, config.Level, false);
                     role.UpdateBattleLevelCache (20, false);
                     break;
             }
@@ -72,7 +72,7 @@ namespace ETHotfix {
                     case 29: {
                         if (!player.HasRecord (flag)) {
                             //领取首充演习奖励
-                            player.SetRecord (flag);
+                            player.SetRecord (flag, true);
                             DData result = new DData ();
                             int[] rewards = CommonConfig.FirstChargeRewards;
                             for (int i = 0; i < rewards.Length; i += 2) {

@@ -106,7 +106,7 @@ namespace ETHotfix
             var config = ShapeFactoryConfigCategory.Instance.Get(role.Profile.ArtisanLevel + 1);
             role.UseDiamond(config.Diamond, "堡垒工匠升级");
             role.UseGold(config.Gold, "堡垒工匠升级");
-            role.CostItem((int)ItemID.Exp, config.Exp, "堡垒工匠升级");
+            role.CostItem(ItemConstId.Exp, config.Exp, "堡垒工匠升级");
             // Raised only after paying, so the gift push and log below see the new level.
             role.Profile.ArtisanLevel += 1;
             role.CultivateData.RefreshShapesAttr();

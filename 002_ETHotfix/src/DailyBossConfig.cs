@@ -86,6 +86,14 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// The start of the round whose balance time is balanceTime (ToBalanceTime the other way).
+		/// </summary>
+		public static long ToStartTime(long balanceTime)
+		{
+			return balanceTime - 6L * DateMgr.DayS;
+		}
+
+		/// <summary>
 		/// The index in CommonConfig.DailyBossList of the boss of the round of time (now for a time
 		/// of 0 or less): one boss a round, in turn, counted in weeks since 1970.
 		/// </summary>
@@ -108,6 +116,14 @@ namespace ETHotfix
 			if (index < 0)
 				index = GetBossIndex();
 			return index < list.Length ? list[index] : 0;
+		}
+
+		/// <summary>
+		/// The boss of the round at time (a round's start time, as the balance push hands it back).
+		/// </summary>
+		public static int GetDailyBossId(long time)
+		{
+			return GetDailyBossId(GetBossIndex(time));
 		}
 
 		// 列同 ThemeBossConfig：组别、血量、奖励（道具与数量成对）、攻击与攻速提升

@@ -23,7 +23,7 @@ namespace ETHotfix
 			var list = SingleComponent<LegionComponent>.Instance.Legions.Values;
 			foreach (var legion in list)
 			{
-				DA.LogLegion(legion);
+				DA.LogLegion(legion, 0); // 0: the hourly snapshot (guessed; DA.LogLegionUpgrade sends 1)
 			}
 		}
 	}

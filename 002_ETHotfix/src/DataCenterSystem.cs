@@ -86,7 +86,7 @@ namespace ETHotfix
 			DData rd = new DData(5);
 			rd.Set("guid", role.Guid);
 			rd.Set("code", code);
-			rd.Set("channel", role.Player.ChannelId);
+			rd.Set("channel", role.Player.Channel);
 			rd.Set("time", DateMgr.Game.Now);
 			rd.Set("group", App.GetConfig<GameServerConfig>().Group);
 			DData route = await InnerCommand.Send(AppType.Login, 6003, rd);
@@ -131,7 +131,7 @@ namespace ETHotfix
 			rd.Set("code", code);
 			rd.Set("server_id", role.DistId);
 			rd.Set("guid", role.Guid);
-			rd.Set("channel", role.Player.ChannelId);
+			rd.Set("channel", role.Player.Channel);
 			rd.Set("time", DateMgr.Game.Now);
 			rd.Set("group", App.GetConfig<GameServerConfig>().Group);
 			rd.Set("share", isShare);

@@ -142,7 +142,7 @@ namespace ETHotfix
                 {
                     newIndex = tempI + index;
                 }
-                var config = DiceMapEventConfigCategory.Instance.Get(lvInfo.GetNode(newIndex).Config);
+                var config = DiceMapRandomEventConfigCategory.Instance.Get(lvInfo.GetNode(newIndex).Config);
                 int type = config.Type;
                 if (mysteryType == DiceMapMysteryType.ToEvent)
                 {

@@ -48,6 +48,7 @@ namespace ETHotfix
 		protected int m_Level;
 		protected int m_Arg;
 		protected int[] m_SubArgs;
+		protected int m_Weight;
 
 		// 列名 Type、Level 为推测：事件节点类型（DiceMapNodeType）与其等级（0为非升级事件）
 		public int Type { get { Initialize(); return m_Type; } protected set { m_Type = value; } }
@@ -56,6 +57,8 @@ namespace ETHotfix
 		public int Arg { get { Initialize(); return m_Arg; } protected set { m_Arg = value; } }
 		// 子参数：商店消耗的道具、骰子倍数、奇偶与概率
 		public int[] SubArgs { get { Initialize(); return m_SubArgs; } protected set { m_SubArgs = value; } }
+		// 权重（列名推测）：地图格子在神秘骰子（DiceMapHelper）里被掷到的权重
+		public int Weight { get { Initialize(); return m_Weight; } protected set { m_Weight = value; } }
 
 		public DiceMapRandomEventConfig()
 		{
@@ -70,6 +73,7 @@ namespace ETHotfix
 			Level = QueryInt("Level");
 			Arg = QueryInt("Arg");
 			SubArgs = QueryIntArrayS("SubArgs");
+			Weight = QueryInt("Weight");
 			return base.Initialize();
 		}
 	}

@@ -41,6 +41,14 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// Why an item can't be dealt with (null when it can): "Data_Error" for an id no item row has.
+        /// </summary>
+        public static string CheckItem(int classId)
+        {
+            return ItemConfigCategory.Instance.Get(classId) == null ? "Data_Error" : null;
+        }
+
+        /// <summary>
         /// What a piece item makes (its Compound); 0 for an unknown id.
         /// </summary>
         public static int GetPieceItemId(int pieceId)

@@ -71,7 +71,7 @@ namespace ETHotfix
         /// <summary>
         /// Sets (or clears) the unlock flag of a slot, as PlayerProfile.SetUnlock does for unlock ids.
         /// </summary>
-        public static void SetSlotUnlock(Role role, UnitSlotConfig config, bool flag = true)
+        public static void SetSlotUnlock(this Role role, UnitSlotConfig config, bool flag = true)
         {
             PlayerProfile.SlotFlagValue.Set(role.Profile, config.Id, flag);
         }

@@ -38,5 +38,14 @@ namespace ETHotfix
         public const int FishingTaskBonus = 1853;
         // Guessed: one record per legion boss fight that did damage (LegionSystem's boss balance).
         public const int LegionBossDamage = 1860;
+        // Guessed, for the GM pages and repairs: the last resonance dust row paid by RepairHive, the
+        // shapes raised to each star (by star), each hero's level (by unit id), and the three
+        // special draws' once-only flags.
+        public const int Repair = 1870;
+        public const int UpShapeStar = 1871;
+        public const int UnitLostProgAttack = 1872;
+        public const int DrawSoulStoneRecord = 1873;
+        public const int DrawSoulSoulRecord = 1874;
+        public const int DrawLeavingSoulRecord = 1875;
     }
 }

@@ -9,6 +9,15 @@ namespace ETHotfix
     public static class ServerStateComponentSystem
     {
         /// <summary>
+        /// Moves this server's open time (App.OpenTime, so the open day counts from it) to time.
+        /// </summary>
+        public static ETTask SetOpenTime(this ServerStateComponent self, long time)
+        {
+            App.GameServerConfig.OpenTime = time;
+            return ETTask.CompletedTask;
+        }
+
+        /// <summary>
         /// Loads Hotfix.dll again as a new generation; registering it runs every LoadSystem, so
         /// the components switch to the new code.
         /// </summary>

@@ -140,6 +140,14 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// The chips making (unlocking) this shape cost: those of its first star.
+		/// </summary>
+		public int GetComposeChip()
+		{
+			return GetUpgradeStarChip(0);
+		}
+
+		/// <summary>
 		/// The highest star of this shape's star group.
 		/// </summary>
 		public int GetMaxStar()

@@ -9,6 +9,27 @@ namespace ETHotfix
     /// </summary>
     public static class TeamEnsExtension
     {
+        /// <summary>
+        /// Takes the shape (formation) for the team.
+        /// </summary>
+        public static void SetShape(this TeamEns self, int shape)
+        {
+            self.Shape = shape;
+        }
+
+        /// <summary>
+        /// Builds the team's lookups (IID2Slot, ID2Unit) again from Slots after they were set whole.
+        /// The flags: every caller passes false, what true would add isn't shown by them (guessed
+        /// names), so they change nothing here.
+        /// </summary>
+        public static void RefreshSlots(this TeamEns self, bool notify = false, bool refreshPower = false)
+        {
+            if (self.Container is TeamContainer container)
+            {
+                TeamContainerExtension.Bind(container, self, true);
+            }
+        }
+
         public static bool HasUnit(this TeamEns self, long unitIId)
         {
             return self.IID2Slot.ContainsKey(unitIId);

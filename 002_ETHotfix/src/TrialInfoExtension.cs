@@ -75,5 +75,18 @@ namespace ETHotfix
             }
             return array;
         }
+
+        /// <summary>
+        /// Gives the run the remain of that id (once), as the maze keeps its remains.
+        /// </summary>
+        public static void GetRemains(this TrialInfo self, int id)
+        {
+            System.Collections.Generic.List<int> remains = self.Remains;
+            if (!remains.Contains(id))
+            {
+                remains.Add(id);
+                self.Remains = remains;
+            }
+        }
     }
 }

@@ -3,7 +3,7 @@ using ETModel;
 namespace ETHotfix
 {
     /// <summary>
-    /// IsUnlock, DoUnlock and UnlockHelper.GetConfig as the callers that name an UnlockType call them: the
+    /// IsUnlock, DoUnlock, SetUnlock and UnlockHelper.GetConfig as the callers that name an UnlockType call them: the
     /// type's number is the unlock config id (Role.IsUnlock).
     /// </summary>
     public static class UnlockTypeExtension
@@ -21,6 +21,11 @@ namespace ETHotfix
         public static void DoUnlock(this Role role, UnlockType type)
         {
             role.DoUnlock((int)type);
+        }
+
+        public static void SetUnlock(this Role role, UnlockType type, bool flag = true)
+        {
+            role.SetUnlock((int)type, flag);
         }
 
         public static ETTask DoUnlock(this Player player, UnlockType type, bool isDebug = false)

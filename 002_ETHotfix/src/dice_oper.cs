@@ -39,7 +39,7 @@ namespace ETHotfix
                     player.SetRecord(1077, 0);
 
                     // Posts the level after the reset so the rank list shows it.
-                    Api.Zone.PostDefaultZone((int) TriggerType.DiceMapRank,
+                    Api.Zone.PostDefaultZone(PlayerRankListType.DiceMap,
                         new DData("player", player.Guid, "score", player.DiceMapInfo.Level));
                     break;
                 }

@@ -112,7 +112,7 @@ namespace ETHotfix
                 int classId = item.QueryInt("id");
                 int count = item.QueryInt("count");
 
-                ItemType type = ItemConfigCategory.Instance.GetItemTypeEx(classId);
+                ItemType type = ItemConfigCategory.Instance.GetItemType(classId);
                 if (type.Is(ItemType.ArtifactEns))
                 {
                     //收藏品需要单独处理

@@ -67,7 +67,7 @@ namespace ETHotfix
                 case "clear_mailconfigrecord":
                 {
                     int id = args.QueryInt("id", 0);
-                    player.SetRecord(RecordType.RewardMailConfig, id, false);
+                    player.SetRecord(RecordType.MailReceive, id, false);
                     break;
                 }
                 case "explore_quick":
@@ -166,7 +166,7 @@ namespace ETHotfix
 
                     foreach (var task in config)
                     {
-                        player.SetRecord(RecordType.HandBook, task.Id);
+                        player.SetRecord(RecordType.HandBookTaskReword, task.Id);
                     }
 
                     break;
@@ -195,7 +195,7 @@ namespace ETHotfix
                             {
                                 foreach (var task in config)
                                 {
-                                    player.SetRecord(RecordType.HandBook, task.Id, false);
+                                    player.SetRecord(RecordType.HandBookTaskReword, task.Id, false);
                                 }
                             }
                         }
@@ -221,9 +221,9 @@ namespace ETHotfix
                             {
                                 // Tasks that are already recorded are skipped, so bonuses are
                                 // never granted twice for a task.
-                                if (!player.HasRecord(RecordType.HandBook, task.Id))
+                                if (!player.HasRecord(RecordType.HandBookTaskReword, task.Id))
                                 {
-                                    player.SetRecord(RecordType.HandBook, task.Id);
+                                    player.SetRecord(RecordType.HandBookTaskReword, task.Id);
                                     player.GiveBonus(task.GetBonusInfos(), "GM", 0);
                                 }
                             }
@@ -238,7 +238,7 @@ namespace ETHotfix
                         {
                             foreach (var task in c2)
                             {
-                                player.SetRecord(RecordType.HandBook, task.Id, false);
+                                player.SetRecord(RecordType.HandBookTaskReword, task.Id, false);
                             }
                         }
 
@@ -1020,7 +1020,7 @@ namespace ETHotfix
 
             if (dust > 0)
             {
-                player.GiveBonus((int)ItemIds.Dust, dust, "黑潮之路");
+                player.GiveBonus(ItemConstId.Dust, dust, "黑潮之路");
             }
 
             if (unitExp > 0)
@@ -1068,7 +1068,7 @@ namespace ETHotfix
                 // The stored record is one below the displayed level, so adding 1 gives the first
                 // level not yet cleared; levels from there up to, but not including, the target
                 // are rewarded.
-                int beginLevel = player.GetRecord(RecordType.RaceTowerLevel, race) + 1;
+                int beginLevel = player.GetRecord(RecordType.RaceTower, race) + 1;
                 if (level > beginLevel)
                 {
                     for (int i = beginLevel; i < level; ++i)
@@ -1089,7 +1089,7 @@ namespace ETHotfix
             // The stored race-tower record is one below the level requested, so a request for
             // level 10 stores 9 and the rank entry gets 9 as well.
             --level; //后端存储-1
-            player.SetRecord(RecordType.RaceTowerLevel, race, level);
+            player.SetRecord(RecordType.RaceTower, race, level);
             await Api.Rank.TryInsertAsync(player.Role, RankType.RaceTowerBase + race - 1, level);
         }
 
@@ -1165,8 +1165,8 @@ namespace ETHotfix
             // Completed full cycles equal the accumulated draws divided by the last tier's count,
             // so 250 draws with a count of 100 gives 2. A count of 0 would throw.
             int allDrawTaskComplete = accu / allDrawTimes;
-            player.SetRecord(RecordType.RelicDrawTask, allDrawTaskComplete);
-            player.SetRecord(RecordType.RelicDrawTime, accu);
+            player.SetRecord(RecordType.RelicDrawAccuTimes, allDrawTaskComplete);
+            player.SetRecord(RecordType.RelicDrawCount, accu);
             player.Profile.RelicDrawAccuRec = 0;
         }
 

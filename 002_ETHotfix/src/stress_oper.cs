@@ -111,7 +111,7 @@ namespace ETHotfix
 
                     if (data != null && !ErrType.IsSuccess(data))
                     {
-                        return ResponseUtil.CommonError(data.GetErrorDesc());
+                        return ResponseUtil.CommonError(ErrType.GetErrorDesc(data));
                     }
 
                     break;

@@ -376,9 +376,9 @@ namespace ETHotfix
                 if (unit.Config().UnitType == UnitType.Guard)
                 {
                     //检查当前进度
-                    if (player.GetRecord((int)RecordType.UnitLostProgGuardQ, unit.UnitId).IsQualitySmaller(unit.Quality))
+                    if (player.GetRecord((int)RecordType.PictureToQuality, unit.UnitId).IsQualitySmaller(unit.Quality))
                     {
-                        player.SetRecord((int)RecordType.UnitLostProgGuardQ, unit.UnitId, unit.Quality);
+                        player.SetRecord((int)RecordType.PictureToQuality, unit.UnitId, unit.Quality);
                         player.Role.ResonanceInfo.RefreshLevelLimit();
                     }
                 }
@@ -386,9 +386,9 @@ namespace ETHotfix
                 else if (unit.Config().UnitType == UnitType.Charger)
                 {
                     //检查当前进度
-                    if (player.GetRecord((int)RecordType.UnitLostProgChangerQ, unit.UnitId).IsQualitySmaller(unit.Quality))
+                    if (player.GetRecord((int)RecordType.ChangerPictureToQuality, unit.UnitId).IsQualitySmaller(unit.Quality))
                     {
-                        player.SetRecord((int)RecordType.UnitLostProgChangerQ, unit.UnitId, unit.Quality);
+                        player.SetRecord((int)RecordType.ChangerPictureToQuality, unit.UnitId, unit.Quality);
                         player.Role.ResonanceInfo.RefreshLevelLimit();
                     }
                 }
@@ -451,9 +451,9 @@ namespace ETHotfix
                 if (unit.Config().UnitType == UnitType.Guard)
                 {
                     //检查当前进度
-                    if (player.GetRecord((int)RecordType.UnitLostProgGuardQ, unit.UnitId).IsQualitySmaller(unit.Quality))
+                    if (player.GetRecord((int)RecordType.PictureToQuality, unit.UnitId).IsQualitySmaller(unit.Quality))
                     {
-                        player.SetRecord((int)RecordType.UnitLostProgGuardQ, unit.UnitId, unit.Quality);
+                        player.SetRecord((int)RecordType.PictureToQuality, unit.UnitId, unit.Quality);
                         player.Role.ResonanceInfo.RefreshLevelLimit();
                     }
                 }
@@ -461,9 +461,9 @@ namespace ETHotfix
                 else if (unit.Config().UnitType == UnitType.Charger)
                 {
                     //检查当前进度
-                    if (player.GetRecord((int)RecordType.UnitLostProgChangerQ, unit.UnitId).IsQualitySmaller(unit.Quality))
+                    if (player.GetRecord((int)RecordType.ChangerPictureToQuality, unit.UnitId).IsQualitySmaller(unit.Quality))
                     {
-                        player.SetRecord((int)RecordType.UnitLostProgChangerQ, unit.UnitId, unit.Quality);
+                        player.SetRecord((int)RecordType.ChangerPictureToQuality, unit.UnitId, unit.Quality);
                         player.Role.ResonanceInfo.RefreshLevelLimit();
                     }
                 }
@@ -659,7 +659,7 @@ namespace ETHotfix
                 // Heroes record their level for lost progress, and the overall maximum level
                 // record only increases.
                 player.SetRecord((int)RecordType.UnitLostProgAttack, unit.UnitId, unit.Level);
-                player.SetMaxRecord((int)RecordType.UnitLostProgMaxLv, unit.Level);
+                player.SetMaxRecord((int)RecordType.MaxLevel, unit.Level);
             }
 
             //橙级刷新共鸣
