@@ -10,5 +10,10 @@ namespace ETModel
         /// 神域流程调度: null until the god region is scheduled.
         /// </summary>
         public ChainTimer GodTimer;
+
+        /// <summary>
+        /// The castle peak's data (its profile and members by region and score).
+        /// </summary>
+        public CastlePeak Data;
     }
 }

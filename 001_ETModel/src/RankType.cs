@@ -17,6 +17,8 @@ namespace ETModel
 		/// The race tower of race 1; race n is RaceTowerBase + n - 1.
 		/// </summary>
 		public const int RaceTowerBase = 12;
+		// 堡垒之巅: the castle peak members' board, the number RankingCastlePeak serves.
+		public const int CastlePeakMember = 22;
 		public const int WorldTree = 30;
 		/// <summary>
 		/// 职业试炼总榜: the job trial's overall board (RankingJobTrialAll).

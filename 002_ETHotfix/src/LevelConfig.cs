@@ -27,6 +27,7 @@ namespace ETHotfix
 		protected int m_Gold;
 		protected int m_Diamond;
 		protected int m_UnitExp;
+		protected int m_Exp;
 
 		public int Wave { get { Initialize(); return m_Wave; } protected set { m_Wave = value; } }
 		// 波次间隔（秒）
@@ -38,6 +39,8 @@ namespace ETHotfix
 		public int Gold { get { Initialize(); return m_Gold; } protected set { m_Gold = value; } }
 		public int Diamond { get { Initialize(); return m_Diamond; } protected set { m_Diamond = value; } }
 		public int UnitExp { get { Initialize(); return m_UnitExp; } protected set { m_UnitExp = value; } }
+		// 通关的主角经验（列名为推测）
+		public int Exp { get { Initialize(); return m_Exp; } protected set { m_Exp = value; } }
 		public int Chapter => LevelHelper.GetKeyChapter(this.Id);
 		public int Level => LevelHelper.GetKeyLevel(this.Id);
 
@@ -54,6 +57,7 @@ namespace ETHotfix
 			this.Gold = this.QueryInt("Gold");
 			this.Diamond = this.QueryInt("Diamond");
 			this.UnitExp = this.QueryInt("UnitExp");
+			this.Exp = this.QueryInt("Exp");
 			return base.Initialize();
 		}
 	}

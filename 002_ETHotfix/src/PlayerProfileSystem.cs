@@ -19,10 +19,18 @@ namespace ETHotfix
         /// Moves the main line to a chapter and a level in it. What the callers' last argument
         /// (true when a chapter is entered) changes no file shows: it is taken and not used.
         /// </summary>
-        public static void SetBattleChapter(PlayerProfile self, int chapter, int level, bool enter = false)
+        public static void SetBattleChapter(this PlayerProfile self, int chapter, int level, bool enter = false)
         {
             self.BattleChapter = chapter;
             self.BattleLevel = level;
+        }
+
+        /// <summary>
+        /// Puts the trial tower at the level (试炼塔层数).
+        /// </summary>
+        public static void SetTowerLevel(this PlayerProfile self, int level)
+        {
+            self.TowerLevel = level;
         }
 
         public static void SetBattleLevel(PlayerProfile self, int level)

@@ -12,6 +12,26 @@ namespace ETHotfix
 			base.EndInit();
 			Instance = this;
 		}
+
+		/// <summary>
+		/// The newest chapter the player has opened: the last, in Id order, of the chapters whose
+		/// stars and level it has (0 for none).
+		/// </summary>
+		public int GetTohnoNewChapter(Player player)
+		{
+			int stars = player.TohnoInfo.GetTohnoAllStarEx();
+			int[] keys = GetKeys();
+			System.Array.Sort(keys);
+			int chapter = 0;
+			foreach (int id in keys)
+			{
+				TohnoConfig config = dict[id];
+				if (config.NeedStar > stars || config.NeedLevel > player.Level)
+					break;
+				chapter = id;
+			}
+			return chapter;
+		}
 	}
 
 	/// <summary>

@@ -323,7 +323,7 @@ namespace ETHotfix
                 }
                 case "jump_trialTower":
                 {
-                    player.TrialTowerInfo.SetLevel(args.QueryBoolean("isSingle", false), args.QueryInt("level", 0));
+                    player.TrialTowerInfo.SetLevel(args.QueryBoolean("isSingle", false), args.QueryInt("level", 0), 0);
                     break;
                 }
                 case "castletrialcamplv":
