@@ -103,7 +103,7 @@ namespace ETHotfix
                             var key = actTheme.GetConfig().GetStepTime(actTheme.StartTime, i);
                             var handler = SingleComponent<ThemeComponent>.Instance.GetRankHandler(themeId);
                             if(handler != null)
-                                Rank.Drop(handler.RankType, themeId, key);
+                                Api.Rank.Drop(handler.RankType, themeId, key);
                         }
 
                     }
@@ -118,7 +118,7 @@ namespace ETHotfix
                     SingleComponent<ThemeComponent>.Instance.DropRank();
                 }
                 // Rank 27 with key 0 is dropped on every type 4 call, whatever id was given.
-                Rank.Drop(27, 0);
+                Api.Rank.Drop(27, 0);
             }
             else if(type == 5)
             {
@@ -142,7 +142,7 @@ namespace ETHotfix
                         {
                             // The top records come from rank 1001, up to "num" entries, 1000 by
                             // default.
-                            var topRecords = await Rank.QueryTopRecordsAsync(1001, num);
+                            var topRecords = await Api.Rank.QueryTopRecordsAsync(1001, num);
                             if (topRecords != null)
                             {
                                 foreach (var record in topRecords)
@@ -171,7 +171,7 @@ namespace ETHotfix
                         var handler = SingleComponent<ThemeComponent>.Instance.GetHandler(config.Id);
                         if (handler.IsOpening())
                         {
-                            var topRecords = await Rank.QueryTopRecordsAsync(1001, num);
+                            var topRecords = await Api.Rank.QueryTopRecordsAsync(1001, num);
                             if (topRecords != null)
                             {
                                 foreach (var record in topRecords)
