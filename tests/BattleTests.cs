@@ -174,5 +174,23 @@ namespace Tests
             Assert.True(task.IsCompleted, "timed out");
             return task.GetResult();
         }
+
+        [Fact]
+        public void TheRefreshAddressCommandKeepsTheClientsIpAndAddressOnTheProfile()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+            Player player = new Player { Id = "ra".UID(), Guid = "ra" };
+            player.Role = new Role(player, new DData());
+            ushort id = (ushort)OperatorCode.CMD_REFRESH_ADDRESS;
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(id, ref command));
+
+            Assert.True(ErrType.IsSuccess(command.Execute(player, id, new DData("ip", "10.0.0.7", "address", "Seoul")).GetResult()));
+            Assert.Equal("10.0.0.7", player.Role.Profile.Ip);
+            Assert.Equal("Seoul", player.Role.Profile.Address);
+            commands.Dispose();
+        }
     }
 }
