@@ -52,5 +52,14 @@ namespace ETHotfix
         public const int MainLine_DrawCardComp = 1898;
         // The world tree's level, as the task progress the client refreshes (CMD_WORLD_TREE_UP); guessed.
         public const int WorldTreeLevel = 1899;
+        // Guessed, for the GM pages and repairs: the last resonance dust row paid by RepairHive, the
+        // shapes raised to each star (by star), each hero's level (by unit id), and the three
+        // special draws' once-only flags (after the records above, clear of RoleRecordType's 1860-1875).
+        public const int Repair = 1900;
+        public const int UpShapeStar = 1901;
+        public const int UnitLostProgAttack = 1902;
+        public const int DrawSoulStoneRecord = 1903;
+        public const int DrawSoulSoulRecord = 1904;
+        public const int DrawLeavingSoulRecord = 1905;
     }
 }
