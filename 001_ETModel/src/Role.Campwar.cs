@@ -6,5 +6,14 @@ namespace ETModel
         {
             this.Player.SendMessage(opcode, data);
         }
+
+        /// <summary>
+        /// The account the role belongs to, as its server profile keeps it.
+        /// </summary>
+        public string Account
+        {
+            get => this.SerProfile.Account;
+            set => this.SerProfile.Account = value;
+        }
     }
 }

@@ -288,7 +288,7 @@ namespace ETHotfix
             string finalRoleId = null;
             // 由于角色账号换成了手机号
             List<ConsistencyActionProvider.ServerAccountToRole> roleIndexes = await dBProxyComponent.QueryIndexByRoleAccount(account);
-            if (roleIndexes.Count.LTZero())
+            if (roleIndexes.Count == 0)
             {
                 context.Print($"指定角色账号未查询到角色index，account:{account}");
                 return;
