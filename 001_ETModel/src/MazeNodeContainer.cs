@@ -20,5 +20,10 @@ namespace ETModel
         {
             return this.Query<MazeNodeEns>(id);
         }
+
+        public MazeNodeEns GetNode(int id)
+        {
+            return this.GetNode(id.ToString());
+        }
     }
 }

@@ -2,7 +2,7 @@ using ETModel;
 
 namespace ETHotfix
 {
-    public static class MazeInfoExtension
+    public static partial class MazeInfoExtension
     {
         /// <summary>
         /// The maze team's rule: a unit fallen in the maze (its HpP in the maze's PlayerData at 0 or
