@@ -13,5 +13,7 @@ namespace ETHotfix
         public const int GodFall = (int)UnlockType.GodFallShop;
         // Guessed from the caller, after FunctionUnlockId's.
         public const int Picture_Active_Unlock = 62;
+        // Guessed: the next free number of the guessed unlock ids (60-68).
+        public const int Maze = 64;
     }
 }

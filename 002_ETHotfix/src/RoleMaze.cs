@@ -424,7 +424,7 @@ namespace ETHotfix
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
         {
-            bool isCheck = player.IsUnlock((int)EFunctionType.Maze) 
+            bool isCheck = player.IsUnlock((int)FunctionType.Maze) 
             && player.MaxPower >= CommonConfig.MazeAssistant[0]
             && player.Role.GetTaskRecord((int)TaskType.MazeClearCount)>=CommonConfig.MazeAssistant[1];
 
@@ -436,7 +436,7 @@ namespace ETHotfix
             int dayStart = DateMgr.Game.GetDayStartTime();
             // At least two day boundaries since the last refresh means the current run is stale.
             // The maze is rebuilt and the full 3 storeys are credited without checking IsWin.
-            if(dayStart >= player.MazeInfo.RefreshTime + 2*CommonConst.ONEDAYSECOND)
+            if(dayStart >= player.MazeInfo.RefreshTime + 2*DateMgr.DayS)
             {
                 player.MazeInfo.RefreshDataEx(player);
                 isWin = true;

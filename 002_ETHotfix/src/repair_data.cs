@@ -44,7 +44,7 @@ namespace ETHotfix
                     }
                     foreach (var dailyTask in TaskPoolConfigCategory.Instance.GetDailyTasks())
                     {
-                        player.Role.SetDailyRecord(1003, dailyTask.Key, 0, noticeClient: true);
+                        player.Role.SetDailyRecord(1003, dailyTask.Key, 0, notify: true);
                     }
                     player.Role.SetDailyRecord(1004, 0);
                     player.Role.Daily.Active = 0;
@@ -141,7 +141,7 @@ namespace ETHotfix
                     // player is not left with no unlocked node. The attribute refresh runs before
                     // the node is set.
                     int nodeKey = OriginAltarMapConfigCategory.Instance.GetMapNodeKey(1, 11);
-                    player.Role.OriginAltarInfo.SetNode(nodeKey);
+                    player.Role.OriginAltarInfo.SetNode(nodeKey, true);
                     player.AddExtraMessage(11, 49);
                     break;
                 case "refreshengine":
