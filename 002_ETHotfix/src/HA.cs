@@ -5,7 +5,7 @@ namespace ETHotfix
     /// <summary>
     /// The hive data platform's front end: it keeps the component its load hands it.
     /// </summary>
-    public static class HA
+    public static partial class HA
     {
         private static HiveDataComponent component;
 
