@@ -55,5 +55,6 @@ namespace ETModel
         UnlockQuality1 = 47,
         ZoneCupShop = 48,
         CampWar = 49, // guessed: the camp war menu opened on joining (CampWarServiceProxy, as UnlockMenu.CampWar)
+        迷宫 = 64, // guessed (the maze, CMD_MAZE_START; FunctionType.Maze)
     }
 }

@@ -16,7 +16,6 @@ namespace ETHotfix
         // Guessed from the legion's checks (joining, and creating one).
         public const int Legion = 67;
         public const int LegionCreate = 68;
-        // Guessed: the next free number of the guessed unlock ids (60-68).
-        public const int Maze = 64;
+        public const int Maze = (int)UnlockType.迷宫;
     }
 }

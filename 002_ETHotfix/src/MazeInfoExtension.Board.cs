@@ -95,5 +95,16 @@ namespace ETHotfix
             bool battle = current.NodeType == (int)MazeNodeType.Battle || current.NodeType == (int)MazeNodeType.Boss;
             return !(battle && current.NodeState == (int)MazeNodeState.Active);
         }
+
+        /// <summary>
+        /// The level of the next battle met on the storey: a storey's six battles are normal (1)
+        /// and elite (2) as CMD_MAZE_ASSISTANT counts them (storey 1: six normal; 2: four and two;
+        /// 3: two and four), the normal ones first.
+        /// </summary>
+        public static int GetBattleLevel(this MazeInfo self)
+        {
+            int normal = self.InStorey <= 1 ? 6 : self.InStorey == 2 ? 4 : 2;
+            return self.BattleCount1 < normal ? 1 : 2;
+        }
     }
 }
