@@ -3,13 +3,13 @@ using ETModel;
 namespace ETHotfix
 {
     /// <summary>
-    /// The role checks of the admin's role queries.
+    /// The REPL's role check (ReplCommandProvider.fixCheckRole): it puts the role's attributes right
+    /// before they are printed.
     /// </summary>
     public static class QueryRoleSystem
     {
         /// <summary>
-        /// Recomputes the role's cultivation attributes from its sources (RefreshAllAttr replaces
-        /// each group rather than stacking it).
+        /// Recomputes every cultivation attribute of the role (RoleCultivateData.RefreshAllAttr).
         /// </summary>
         public static async ETTask modifyAttributes(Role role)
         {
