@@ -22,5 +22,22 @@ namespace Tests
             equips.CostEquip(7L, 2, "test");
             Assert.Null(equips.Get(7L));
         }
+
+        [Fact]
+        public void RefreshAddressKeepsTheClientsIpAndAddressOnTheProfile()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            ComponentFactory.Create<ConfigComponent>();
+            Player player = new Player { Id = "ra".UID(), Guid = "ra" };
+            player.Role = new Role(player, new DData());
+            CMD_REFRESH_ADDRESS command = new CMD_REFRESH_ADDRESS();
+
+            ETTask<DData> task = command.ProcessCommand(player, new DData("ip", "10.0.0.7", "address", "Osaka"));
+            Assert.True(task.IsCompleted);
+            Assert.Equal(MSGID.REFRESH_ADDRESS, command.GetMsgID());
+            Assert.Equal("10.0.0.7", player.Role.Profile.Ip);
+            Assert.Equal("Osaka", player.Role.Profile.Address);
+        }
     }
 }
