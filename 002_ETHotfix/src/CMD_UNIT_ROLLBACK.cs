@@ -37,11 +37,11 @@ namespace ETHotfix
             // is set, always pays.
             if (!quality4 && unit.Quality.IsQualityGreaterOrEqual(Quality.Red2) && unit.Quality.IsQualitySmallerOrEqual(Quality.Red4))
             {
-                player.SetRecord(24);
+                player.SetRecord(24, true);
             }
             else if (!quality5 && unit.Quality.IsQualityGreaterOrEqual(Quality.Gold) && unit.Quality.IsQualitySmallerOrEqual(Quality.Gold4))
             {
-                player.SetRecord(27);
+                player.SetRecord(27, true);
             }
             else
             {
