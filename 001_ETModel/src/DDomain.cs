@@ -75,7 +75,7 @@ namespace ETModel
             return this.GetDObject<T>(key);
         }
 
-        public void SetDirty(DObject value)
+        public virtual void SetDirty(DObject value)
         {
             this.m_Dirties.Add(value);
         }
@@ -89,6 +89,20 @@ namespace ETModel
             foreach (DObject value in this.m_Objects.Values)
             {
                 data[value.DataKey] = value.ExportToDbase();
+            }
+
+            return data;
+        }
+
+        /// <summary>
+        /// The changes since the last update by DataKey, left in place (ExportToUpdate takes them).
+        /// </summary>
+        public DData ExportDirties()
+        {
+            DData data = new DData(this.m_Dirties.Count);
+            foreach (DObject value in this.m_Dirties)
+            {
+                data[value.DataKey] = value.ExportToUpdate();
             }
 
             return data;

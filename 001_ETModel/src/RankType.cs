@@ -18,6 +18,10 @@ namespace ETModel
 		/// </summary>
 		public const int RaceTowerBase = 12;
 		public const int WorldTree = 30;
+		/// <summary>
+		/// 职业试炼总榜: the job trial's overall board (RankingJobTrialAll).
+		/// </summary>
+		public const int Job = 37;
 
 		// 狂猎: the dist's boards by their handlers (RankingDistWildRoarLegionD/PlayerD/LegionW): the
 		// legions' day, the players' day and the legions' week (the clone the week settles); the
@@ -42,6 +46,9 @@ namespace ETModel
 		public const int T1017_DailyBoss = 1017;
 		public const int T1018_ChallengeDungeon = 1018;
 		public const int T1019_HeroSpirit = 1019;
+		// 铁域争锋: the arena's board (ZoneDestinyArena ranks on 1020); its cup's board is guessed (the next number).
+		public const int DestinyArena = 1020;
+		public const int DestinyArenaCupRank = 1021;
 		public const int T1996_AnniversaryGame = 1996;
 
 		public const int AreaTrain = 2001;	// guessed: its service boards are 2002 to 2011

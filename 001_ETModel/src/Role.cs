@@ -225,6 +225,7 @@ namespace ETModel
             this.ImportCycleb(data);
             this.ImportPdata(data);
             this.ImportPcore(data);
+            this.ImportWorldplay(data);
         }
 
         /// <summary>

@@ -168,6 +168,8 @@ namespace ETHotfix
         // shares the lost one's buff config).
         HandOutWin = 65,
         HandOutLose = 66,
+        // 掠夺: number guessed; only the attack component names it (Battle.EBattleType.Plunder).
+        Plunder = 67,
 
         /////////////////非展示,都需要在下面//////////////////
         Test = 900,
@@ -183,6 +185,8 @@ namespace ETHotfix
         DpsTest = 903,
 
         HeroDrill = 904,
+        // 构造测试: number guessed, after the other test modes (BaseBattleField compares modes with it).
+        ConstructTest = 905,
         /////////////////非展示,都需要在上面//////////////////
 
         //故事模式查看英雄战斗结果

@@ -40,6 +40,8 @@ namespace ETHotfix
             ClearUnits();
             DieUnitArray?.Dispose();
             DieUnitArray = null;
+            m_CampAllUnits?.Dispose();
+            m_CampAllUnits = null;
             base.OnDisposed();
         }
 
@@ -50,6 +52,22 @@ namespace ETHotfix
             if (assert)
                 Log.Error($"battle unit {id} not found");
             return null;
+        }
+
+        /// <summary>
+        /// Whether the enemy camp has a live unit once the battle is loaded; with isLog, a battle
+        /// loaded without one is logged.
+        /// </summary>
+        public bool CheckEnemy(bool isLog)
+        {
+            foreach (LongArray units in GetUnitsByCamp(BattleCamp.Enemy).Values)
+            {
+                if (units.Length > 0)
+                    return true;
+            }
+            if (isLog)
+                Log.Error($"battle {BattleField.BattleType} loaded without an enemy unit");
+            return false;
         }
 
         public List<SubUnit> GetAll()
@@ -71,6 +89,21 @@ namespace ETHotfix
         }
 
         public Dictionary<int, LongArray> GetUnitsByCamp(int camp) => GetUnitsByCamp((BattleCamp)camp);
+
+        private LongArray m_CampAllUnits;
+
+        /// <summary>
+        /// Every unit of the camp on any site, unsorted and unchecked (the caller checks each), in
+        /// one list the next call fills again.
+        /// </summary>
+        public LongArray GetInvalidUnitsByCamp(BattleCamp camp)
+        {
+            m_CampAllUnits ??= LongArray.Create();
+            m_CampAllUnits.Clear();
+            foreach (LongArray units in GetUnitsByCamp(camp).Values)
+                m_CampAllUnits.AddRange(units, true);
+            return m_CampAllUnits;
+        }
 
         public LongArray GetSiteUnitsByCamp(BattleCamp camp, int site)
         {

@@ -13,7 +13,7 @@ namespace ETHotfix
     /// </summary>
     public static class BehaviourHelper
     {
-        private static PopupValues<int> Of<T>() where T : struct, Enum
+        internal static PopupValues<int> Of<T>() where T : struct, Enum
         {
             T[] values = (T[])Enum.GetValues(typeof(T));
             return new PopupValues<int>(values.Select(v => Convert.ToInt32(v)).ToArray(), values.Select(v => v.ToString()).ToArray());
@@ -26,6 +26,7 @@ namespace ETHotfix
         public static PopupValues<int> FeatureTargets => Of<FeatureTarget>();
         public static PopupValues<int> BuffTypes => Of<BuffType>();
         public static PopupValues<int> EffectPlaces => Of<EffectPlace>();
+        public static PopupValues<int> GetUnitAttrTypes => Of<UnitAttr>();
 
         /// <summary> the buffs a buff node picks from (its SelectType becomes its BuffId) </summary>
         public static PopupValues<int> BuffSelectTypes => BuffTypes;
@@ -41,6 +42,23 @@ namespace ETHotfix
                 FieldInfo[] fields = typeof(ETHotfix.DamageType).GetFields(BindingFlags.Public | BindingFlags.Static)
                     .Where(f => f.IsLiteral && f.FieldType == typeof(long)).ToArray();
                 return new PopupValues<int>(fields.Select(f => (int)(long)f.GetRawConstantValue()).ToArray(), fields.Select(f => f.Name).ToArray());
+            }
+        }
+
+        /// <summary> the damage type a damage node gives its damage instead of its release's (NPDamage.DamageKind): DamageType's </summary>
+        public static PopupValues<int> DamageKind => DamageType;
+
+        /// <summary> where a skill node puts its position (SkillHelper.CheckPosCheck's cases) </summary>
+        public static PopupValues<int> SkillPosCheckType => new PopupValues<int>(new[] { 0, 1, 2, 3, 4, 5 },
+            new[] { "None", "MoveX", "SelfLimit", "EnemyLimit", "SelfFieldLimit", "EnemyFieldLimit" });
+
+        /// <summary> the attributes (AttrConfig's keys) a node can name </summary>
+        public static PopupValues<string> AttrType
+        {
+            get
+            {
+                string[] keys = AttrConfigCategory.Instance.Values.Select(c => c.Key).Where(k => !string.IsNullOrEmpty(k)).ToArray();
+                return new PopupValues<string>(keys, keys);
             }
         }
 

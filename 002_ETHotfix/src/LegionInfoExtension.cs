@@ -5,7 +5,7 @@ namespace ETHotfix
     /// <summary>
     /// 行会个人数据: the day's and the week's resets of the counts the legion commands keep.
     /// </summary>
-    public static class LegionInfoExtension
+    public static partial class LegionInfoExtension
     {
         /// <summary>
         /// The day's counts start over: boss challenges and buys, aid requests, red packets sent,
