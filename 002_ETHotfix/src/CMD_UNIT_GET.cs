@@ -34,7 +34,7 @@ namespace ETHotfix
             if(tutorialType == "DollyAfter" && unitId == 14005 || tutorialType == "Narcissus" && unitId == 13009)
             {
                 player.AddUnit(unitId, "指引", 1, 0, ensType);
-                player.SetRecord(RecordType.Unit, unitId);
+                player.SetRecord(RecordType.Unit, unitId, true);
                 if(tutorialType == "Narcissus")
                 {
                     List<long> unitList = player.GetUnitList(unitId);
@@ -44,7 +44,7 @@ namespace ETHotfix
                         for (int i = 0; i < unitList.Count; i++)
                         {
                             var unit = player.GetUnit(unitList[i]);
-                            if(unit != null && unit.Type == UnitType.Hero)
+                            if(unit != null && unit.Type == (int)UnitType.Hero)
                             {
                                 if(quality > 0)
                                 {

@@ -183,7 +183,7 @@ namespace ETHotfix
                         {
                             SingleComponent<GiftPackComponent>.Instance.TryPushHeroLevelOnce(role, card, oldLv, card.Level);
 
-                            await SingleComponent<UnlockHelper>.Instance.DoUnlock(role.Player, UnlockType.Develop);
+                            await SingleComponent<UnlockHelper>.Instance.DoUnlock(role.Player, (int)UnlockType.Develop);
                         }
                         switch (card.Config().UnitType)
                         {

@@ -80,6 +80,14 @@ namespace ETHotfix
             Write("unitQuality", player.Role, $"{unit.UnitId}({unit.IID}) {prevQuality} -> {unit.Quality}");
         }
 
+        /// <summary>
+        /// A unit's level-up (breakThrough: the level-up was a break through, CMD_UNIT_LEVELUP's up type 1).
+        /// </summary>
+        public static void UnitLevelUp(Player player, UnitEns unit, int level, int add, bool breakThrough)
+        {
+            Write("unitLevel", player.Role, $"{unit.UnitId}({unit.IID}) +{add} -> {level}{(breakThrough ? " break" : "")}");
+        }
+
         public static void UnitRebirth(Player player, UnitEns unit, int oldLevel)
         {
             Write("unitRebirth", player.Role, $"{unit.UnitId}({unit.IID}) {oldLevel} -> {unit.Level}");

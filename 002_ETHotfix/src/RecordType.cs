@@ -27,6 +27,8 @@ namespace ETHotfix
         public const int MaxCollectionStar = 1808;
         public const int HaveUnitIds = 1809;
         public const int ChangerPictureToQuality = 1810;
+        // The units a tutorial gave, by unit id (CMD_UNIT_GET; the number is guessed).
+        public const int Unit = 1811;
         // Guessed: one record per claimed hand-book task reward row (HandBookTaskConfig); kept apart
         // from the run above.
         public const int HandBookTaskReword = 1830;
