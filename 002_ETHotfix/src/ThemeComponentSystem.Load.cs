@@ -35,6 +35,19 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// 模块加入：Restore 以存档名（类型名，如 RallyRushModule）登记后，再以模块名称（Name，如 "RallyRush"）
+		/// 登记，GetModule 按名称取模块
+		/// </summary>
+		private static void Add(this ThemeComponent self, ThemeModule module)
+		{
+			// Guessed from GetModule's callers, which all pass the module's Name; both keys point at the one module.
+			if (!self.Modules.ContainsKey(module.Name))
+			{
+				self.Modules.Add(module.Name, module);
+			}
+		}
+
+		/// <summary>
 		/// 释放全部处理者（任务进度的接收者随之清除，处理者初始化时重新登记）；clearModules 时也清除主题模块
 		/// </summary>
 		public static void Clear(this ThemeComponent self, bool clearModules)

@@ -38,6 +38,24 @@ namespace ETHotfix
 			return self.ProgFragValue.Get(self, no) >= upper;
 		}
 
+		/// <summary>
+		/// 充值档已售罄：按购买数售罄，或该档奖励已领（整体升级购买 GetUpgradeBonus 已把付费档记为已领，再单买即重复）
+		/// </summary>
+		public static bool IsSelloutWithBonus(this Theme self, int no)
+		{
+			// Guessed from the name and GetUpgradeBonus: a tier whose bonus is already taken counts as sold.
+			return self.IsSellout(no) || self.IsBonused(no);
+		}
+
+		/// <summary>
+		/// 扩展商店限购检测（CheckShop 在档位限购之后调用；null 为通过，否则为错误键）
+		/// </summary>
+		public static string CheckShopLimitExt(this Theme self, int no)
+		{
+			// Guessed: no theme record nor row of the first commit holds a limit beyond the tier's own (Cond, checked before), so none refuses here.
+			return null;
+		}
+
 		public static bool IsFreeBonused(this Theme self, int no)
 		{
 			return Theme.FreeBonusFlag.Check(self, no);
