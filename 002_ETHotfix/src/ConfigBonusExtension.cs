@@ -81,6 +81,15 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// The tier has no purchase limit: its Cond (the shop limit, ThemeExtension.GetShopLimit) is -1,
+		/// as ThemeExtension.IsSellout reads it.
+		/// </summary>
+		public static bool IsNoLimit(this ThemeConfig self)
+		{
+			return self.Cond == -1;
+		}
+
+		/// <summary>
 		/// The items chosen for the custom slots of tier no of a custom gift (one per pool of the
 		/// row's Custom), empty for another theme.
 		/// </summary>

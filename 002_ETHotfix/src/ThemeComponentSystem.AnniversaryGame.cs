@@ -11,5 +11,25 @@ namespace ETHotfix
 		{
 			return self.CheckThemeBossStart(theme, isSweep);
 		}
+
+		/// <summary>
+		/// 周年争夺赛阵营目标一键领取检查：阵营总分达到而未领的目标至少有一个
+		/// </summary>
+		public static string CheckAnniversaryGameTargetAll(this ThemeComponent self, AnniversaryGame theme, long totalScore)
+		{
+			var list = AnniversaryGameTargetConfigCategory.Instance.GetConfigs(theme.ID);
+			if (list != null)
+			{
+				foreach (AnniversaryGameTargetConfig config in list)
+				{
+					if (totalScore >= config.Score && !theme.IsBonused(config.No))
+					{
+						return null;
+					}
+				}
+			}
+			// Guessed from the theme's bonus checks (GetUnfinishError): nothing reached to claim.
+			return "Activity_NotFinish";
+		}
 	}
 }
