@@ -120,7 +120,7 @@ namespace ETHotfix
                         while (days > 0)
                         {
                             --days;
-                            int sendtime = dayStart - days * Const.SecInADay;
+                            int sendtime = dayStart - days * DateMgr.DayS;
                             MailComponentSystem.Post(
                                 Mail.Personal.Create(Mail_MCardTitle, Mail_MCardContent)
                                     .SetAttach(bonus.Export(), Name, false)
@@ -156,7 +156,7 @@ namespace ETHotfix
                         while (days > 0)
                         {
                             --days;
-                            int sendtime = dayStart - days * Const.SecInADay;
+                            int sendtime = dayStart - days * DateMgr.DayS;
                             MailComponentSystem.Post(
                                 Mail.Personal.Create(Mail_SCardTitle, Mail_SCardContent)
                                     .SetAttach(bonus.Export(), Name, false)
@@ -176,7 +176,7 @@ namespace ETHotfix
             if (days <= 0)
                 return 0;
 
-            days = days / Const.SecInADay;
+            days = days / DateMgr.DayS;
             if (activity.IsBonused(type))
             {
                 --days;
