@@ -325,6 +325,27 @@ namespace Tests
         }
 
         [Fact]
+        public void EveryLegionObjectIsSavedUnderAKeyTheLegionIsLoadedBy()
+        {
+            Start("Game");
+            try
+            {
+                Legion legion = new Legion("lg" + IdGenerater.GenerateId(), new DData(), false);
+                legion.Apply("a", null);
+                legion.LegionWar.WinTimes = 2;
+                // Database.LoadLegionDataAsync reads only the auto-load keys back.
+                DData saved = legion.ExportToDbase();
+                Assert.All(saved.Keys, key => Assert.Contains(key, RedisConst.LegionAutoLoadKeys));
+                Legion loaded = new Legion(legion.Guid, saved, false);
+                Assert.Equal((true, 2), (loaded.IsApplicant("a"), loaded.LegionWar.WinTimes));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
         public void LegionPostsArePermittedByRankAndActOnlyOnLowerPosts()
         {
             Start("Game");
