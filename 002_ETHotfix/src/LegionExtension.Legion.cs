@@ -206,12 +206,12 @@ namespace ETHotfix
         }
 
         /// <summary>
-        /// Whether the legion is full at its level.
+        /// Whether the legion is full at its level (a level without a member cap has none).
         /// </summary>
         public static bool IsFull(this Legion self)
         {
             var config = LegionLevelConfigCategory.Instance.Get(self.Level);
-            return config != null && self.MemberCount >= config.MaxMember;
+            return config != null && config.MaxMember > 0 && self.MemberCount >= config.MaxMember;
         }
 
         /// <summary>
