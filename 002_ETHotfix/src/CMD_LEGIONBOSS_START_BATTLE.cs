@@ -43,7 +43,7 @@ namespace ETHotfix
             var beforeBossHp = config.Hp - legion.Boss.BossHp;
             role.Legion.LegionBossTimes ++;
             var seed = IdGenerater.GenerateId();
-            role.Player.AddBattle(BattleType.LegionBoss, seed);
+            role.Player.AddBattle(BattleType.LegionBoss, seed, (DData) null);
             DA.LogLegionBossBegin(role, difficulty);
             var battleType = BattleType.LegionBoss;
             var logDb = await BattleHelper.QueryBattle(battleType, role.Player, args, BattleCheckKind.Battle);

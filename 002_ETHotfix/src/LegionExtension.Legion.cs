@@ -82,10 +82,18 @@ namespace ETHotfix
         /// </summary>
         public static void Update(this Legion self)
         {
-            int today = DateMgr.Game.GetLocalDay();
-            if (self.Daily.Day == today) return;
+            self.UpdateDaily(DateMgr.Game.Now, false);
+        }
 
-            int days = self.Daily.Day == 0 ? 1 : today - self.Daily.Day;
+        /// <summary>
+        /// The day's change at the time given; forced, even on the same day (the GM's "daily").
+        /// </summary>
+        public static void UpdateDaily(this Legion self, long time, bool force)
+        {
+            int today = DateMgr.Game.GetLocalDay(time);
+            if (self.Daily.Day == today && !force) return;
+
+            int days = self.Daily.Day == 0 ? 1 : Math.Max(1, today - self.Daily.Day);
             self.Daily.Day = today;
             if (!self.IsMaster) return;
 
