@@ -281,6 +281,15 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// Why members may not be taken out of the legion now (null when they may): not while a
+        /// battle of its legion war runs, as quitting a legion's last member (guessed).
+        /// </summary>
+        public static string CheckDismiss(this Legion self)
+        {
+            return self.HasPlayingWar() ? "Legion_War_In_Battle_Error" : null;
+        }
+
+        /// <summary>
         /// The member's boss damage goes on the boss and on the day's boss board of the difficulty.
         /// </summary>
         public static async ETTask TryBalanceLegionBoss(this Legion self, string role, long damage, long hp)
