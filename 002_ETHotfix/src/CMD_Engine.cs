@@ -7,7 +7,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_ENGINE_UPGRAD;
+            return MSGID.ENGINE_UPGRAD;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -17,13 +17,13 @@ namespace ETHotfix
             if(config == null)
                 return ResponseUtil.CommonError("Data_Error");
 
-            if(player.GetItemNum(ItemType.ENGINEAMULET) < config.Cost)
+            if(player.GetItemNum(ItemConfigCategory.Instance.ItemType2ID(ItemType.ENGINEAMULET)) < config.Cost)
                 return ResponseUtil.CommonError("NotEnough_Material");
 
-            player.CostItem(ItemType.ENGINEAMULET, config.Cost, "堡垒引擎");
+            player.CostItem(ItemConfigCategory.Instance.ItemType2ID(ItemType.ENGINEAMULET), config.Cost, "堡垒引擎");
             player.Profile.EngineLevel += 1;
             player.Role.CultivateData.RefreshEngineAttr();
-            player.AddExtraMessage(MsgType.CULTIVATE, (long)SmartEnum.Cultivate.堡垒);
+            player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SmartEnum.Cultivate.堡垒);
             player.Role.AddTaskRecord(1100);                    //堡垒等级提升次数
             return ResponseUtil.Success;
         }
@@ -34,7 +34,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_ENGINE_CRYSTAL;
+            return MSGID.CMD_ENGINE_CRYSTAL;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)

@@ -7,7 +7,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_ENGINETALENT_UP;
+            return MSGID.CMD_ENGINETALENT_UP;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -30,14 +30,14 @@ namespace ETHotfix
                     return ResponseUtil.CommonError(code);
             }
             var level = player.EngineTalentInfo.GetLevel(id);
-            var num = player.GetItemNum(ItemType.ENGINEAMULET);
+            var num = player.GetItemNum(ItemConfigCategory.Instance.ItemType2ID(ItemType.ENGINEAMULET));
             var cast = config.Cost[level];
 
             //不足已经验证了升级条件，所以这里必有物品消耗（不会出现0）
             if (num < cast)
                 return ResponseUtil.CommonError("NotEnough_Item");
 
-            player.CostItem(ItemType.ENGINEAMULET, cast, "堡垒引擎");
+            player.CostItem(ItemConfigCategory.Instance.ItemType2ID(ItemType.ENGINEAMULET), cast, "堡垒引擎");
             player.EngineTalentInfo.AddLevel(id, 1);
             player.EngineTalentInfo.Level += 1;
             
@@ -46,7 +46,7 @@ namespace ETHotfix
             player.Role.CultivateData.RefreshEngineTalent();
 
             //发送客户端堡垒引擎天赋升级驱动 
-            player.AddExtraMessage(MsgType.CULTIVATE, (long)SmartEnum.Cultivate.堡垒天赋);           
+            player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SmartEnum.Cultivate.堡垒天赋);           
             return ResponseUtil.Success;
         }
     }
@@ -57,7 +57,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_ENGINETALENT_OTHERATTR;
+            return MSGID.CMD_ENGINETALENT_OTHERATTR;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -77,7 +77,7 @@ namespace ETHotfix
             player.Role.CultivateData.RefreshEngineTalent();
 
             //发送客户端堡垒引擎天赋多属性驱动       
-            player.AddExtraMessage(MsgType.CULTIVATE, (long)SmartEnum.Cultivate.堡垒天赋);
+            player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SmartEnum.Cultivate.堡垒天赋);
             return ResponseUtil.Success;
         }
     }
@@ -87,7 +87,7 @@ namespace ETHotfix
     {
         public override ushort GetMsgID()
         {
-            return Opcode.CMD_ENGINETALENT_RESET;
+            return MSGID.CMD_ENGINETALENT_RESET;
         }
 
         public override async ETTask<DData> ProcessCommand(Player player, DData args)
@@ -118,7 +118,7 @@ namespace ETHotfix
             player.Role.CultivateData.RefreshEngineTalent();
 
             //发送客户端堡垒引擎天赋强化驱动
-            player.AddExtraMessage(MsgType.CULTIVATE, (long)SmartEnum.Cultivate.堡垒天赋);            
+            player.AddExtraMessage(ExtraMessageType.Cultivate, (long)SmartEnum.Cultivate.堡垒天赋);            
             player.Role.LogCastleEngine(previous);//堡垒天赋强化
             return ResponseUtil.Success;
         }

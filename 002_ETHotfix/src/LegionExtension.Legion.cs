@@ -82,18 +82,10 @@ namespace ETHotfix
         /// </summary>
         public static void Update(this Legion self)
         {
-            self.UpdateDaily(DateMgr.Game.Now, false);
-        }
+            int today = DateMgr.Game.GetLocalDay();
+            if (self.Daily.Day == today) return;
 
-        /// <summary>
-        /// The day's change at the time given; forced, even on the same day (the GM's "daily").
-        /// </summary>
-        public static void UpdateDaily(this Legion self, long time, bool force)
-        {
-            int today = DateMgr.Game.GetLocalDay(time);
-            if (self.Daily.Day == today && !force) return;
-
-            int days = self.Daily.Day == 0 ? 1 : Math.Max(1, today - self.Daily.Day);
+            int days = self.Daily.Day == 0 ? 1 : today - self.Daily.Day;
             self.Daily.Day = today;
             if (!self.IsMaster) return;
 
@@ -278,15 +270,6 @@ namespace ETHotfix
                 if (!battle.IsFinish && (battle.AttackLegion == self.Guid || battle.DefendLegion == self.Guid)) return true;
             }
             return false;
-        }
-
-        /// <summary>
-        /// Why members may not be taken out of the legion now (null when they may): not while a
-        /// battle of its legion war runs, as quitting a legion's last member (guessed).
-        /// </summary>
-        public static string CheckDismiss(this Legion self)
-        {
-            return self.HasPlayingWar() ? "Legion_War_In_Battle_Error" : null;
         }
 
         /// <summary>

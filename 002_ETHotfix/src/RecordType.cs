@@ -36,7 +36,30 @@ namespace ETHotfix
         public const int RelicDrawAccuTimes = 1851;
         public const int FishingDiamondBonus = 1852;
         public const int FishingTaskBonus = 1853;
-        // Guessed: one record per legion boss fight that did damage (LegionSystem's boss balance).
-        public const int LegionBossDamage = 1860;
+        // Guessed, clear of RoleRecordType's 1860-1875: one record per legion boss fight that did damage (LegionSystem's boss balance).
+        public const int LegionBossDamage = 1886;
+        // Guessed, clear of the records above and RoleRecordType's (1860-1875): the tutorial steps done (by step), the name change taken,
+        // the monsters' found rewards and hand-book rewards taken (by id), the day's gold present
+        // refreshes and buys (by tier), and the main line's draw-card task.
+        public const int Tutorial = 1890;
+        public const int NameChange = 1891;
+        public const int RecordOfFoundMonsterReward = 1892;
+        public const int HandBook2RewardMask = 1893;
+        public const int GoldPresentReTimes = 1894;
+        public const int GoldPresentBuyTimes0 = 1895;
+        public const int GoldPresentBuyTimes1 = 1896;
+        public const int GoldPresentBuyTimes2 = 1897;
+        public const int MainLine_DrawCardComp = 1898;
+        // The world tree's level, as the task progress the client refreshes (CMD_WORLD_TREE_UP); guessed.
+        public const int WorldTreeLevel = 1899;
+        // Guessed, for the GM pages and repairs: the last resonance dust row paid by RepairHive, the
+        // shapes raised to each star (by star), each hero's level (by unit id), and the three
+        // special draws' once-only flags (after the records above, clear of RoleRecordType's 1860-1875).
+        public const int Repair = 1900;
+        public const int UpShapeStar = 1901;
+        public const int UnitLostProgAttack = 1902;
+        public const int DrawSoulStoneRecord = 1903;
+        public const int DrawSoulSoulRecord = 1904;
+        public const int DrawLeavingSoulRecord = 1905;
     }
 }
