@@ -437,6 +437,7 @@ namespace Tests
             File.Delete(settings);
             Game.Scene.AddSingleton<RedisComponent>();
             ComponentFactory.Create<ConfigComponent>();
+            Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<PlayerComponent>();
             Game.Scene.AddSingleton<PushNotificationComponent>();
             string key = RedisConst.PUSH_KEY("push_noti", 1);

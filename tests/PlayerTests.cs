@@ -312,6 +312,7 @@ namespace Tests
         [Fact]
         public void ALoginParameterIsFoundByItsCookieUntilItExpires()
         {
+            StartWithUserRedis();
             LoginComponent logins = ComponentFactory.Create<LoginComponent>();
             logins.Add(new LoginParameter(new DData("cookie", 7L, "account", "a1", "guid", "k9", "reconnect", true)), 60000);
             logins.Add(new LoginParameter(new DData("cookie", 8L, "account", "a2", "guid", "k8")), 0);

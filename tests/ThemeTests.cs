@@ -189,6 +189,7 @@ namespace Tests
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
             File.Delete(settings);
             Game.Scene.AddSingleton<RedisComponent>();
+            Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<PlayerComponent>();
             try
             {
