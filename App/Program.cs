@@ -45,6 +45,10 @@ namespace App
             if (config.AppType.Is(AppType.Account)) { Game.Scene.AddSingleton<AntiAddictionComponent>(); Game.Scene.AddSingleton<AccountUserComponent>(); Game.Scene.AddSingleton<AccountServerComponent>(); }
             if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<MatchTeamComponent>(); Game.Scene.AddSingleton<LogRecordComponent>(); Game.Scene.AddSingleton<ServerAchieveComponent>(); }
             if (config.AppType.Is(AppType.Serv)) Game.Scene.AddSingleton<PushNotificationComponent>();
+            Game.Scene.AddSingleton<MessageTrackerComponent>();
+            // The play services: the game side's proxies where the GameService handlers run (Gate), the area side's on the Proxy.
+            if (config.AppType.Is(AppType.Gate)) Game.Scene.AddSingleton<PlayServiceComponent>();
+            if (config.AppType.Is(AppType.Proxy)) Game.Scene.AddSingleton<AreaPlayServiceComponent>();
             if (config.AppType.Is(AppType.Region)) Game.Scene.AddSingleton<AreaFigureComponent>();
             if (config.AppType.Is(AppType.Login | AppType.HttpVersion | AppType.HttpDist)) Game.Scene.AddSingleton<VersionComponent>();
             // The login channels (stubs/LoginChannel): the default channel's accounts (none:...) only.

@@ -176,6 +176,51 @@ namespace Tests
         }
 
         [Fact]
+        public void AGameServiceRequestForAServiceTheGateHasNotIsAnsweredWithTheServiceError()
+        {
+            Start("--appType", "Gate");
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Gate"" } ] }");
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<PlayServiceComponent>();
+            IPEndPoint endPoint = FreeEndPoint();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(endPoint);
+            ETModel.App.IsReady = true;
+
+            ETTask<IResponse> call = ETModel.App.GetSession(endPoint).Call(new GameServiceRequest { Service = 99, MsgId = 1, Data = new DData().ToBytes() });
+            UpdateUntil(() => call.IsCompleted);
+
+            InnerResponse response = Assert.IsType<InnerResponse>(call.GetResult());
+            Assert.Equal("Server_Game_Service_Error", DData.FromBytes(response.Data).QueryString(ResponseUtil.ErrorKey));
+        }
+
+        [Fact]
+        public void TheTrackerTakesBackItsUnsentMessagesAfterARestart()
+        {
+            Start("--appType", "AllServer");
+            Game.Scene.AddSingleton<TimerComponent>();
+            MessageTrackerComponent tracker = Game.Scene.AddSingleton<MessageTrackerComponent>();
+            UpdateUntil(() => !File.Exists(ETModel.App.Options.GetLogFile(MessageTrackerSystem.FileName)));
+            tracker.Record(TrackerMessage.SendMail, 5, new DData("mail", 1), false);
+            ETTask unload = tracker.Unload();
+            UpdateUntil(() => unload.IsCompleted);
+
+            Start("--appType", "AllServer");
+            Game.Scene.AddSingleton<TimerComponent>();
+            tracker = Game.Scene.AddSingleton<MessageTrackerComponent>();
+            UpdateUntil(() => tracker.Count == 1);
+
+            KeyValuePair<int, DData> item = Assert.Single(tracker.Datas[5]);
+            Assert.Equal((int)TrackerMessage.SendMail, item.Key);
+            Assert.Equal(1, item.Value.QueryInt("mail"));
+            Assert.False(item.Value.ContainsKey("_id"));
+            Assert.False(File.Exists(ETModel.App.Options.GetLogFile(MessageTrackerSystem.FileName)));
+        }
+
+        [Fact]
         public void HandlersOfAnotherAppTypeAreNotRegistered()
         {
             Start("--appType", "Zone");
