@@ -26,6 +26,22 @@ namespace ETHotfix
 			return (int)(key % SubKeySpan);
 		}
 
+		/// <summary>
+		/// The skill id of a packed slot value (BuildKey(skillId, skillPower)), as PlayerCompareConfigCategory reads a slot.
+		/// </summary>
+		public static int GetSkillId(int key)
+		{
+			return GetMainKey(key);
+		}
+
+		/// <summary>
+		/// The skill level (its power) of a packed slot value.
+		/// </summary>
+		public static int GetSkillLevel(this int key)
+		{
+			return GetSubKey(key);
+		}
+
 		public static EmblemConfig GetConfig(this EmblemEns self)
 		{
 			return EmblemConfigCategory.Instance.GetConfig(self.ClassId);
