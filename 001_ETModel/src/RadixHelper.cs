@@ -94,6 +94,15 @@ namespace ETModel
             return AppId(UID(uid));
         }
 
+        /// <summary>
+        /// The time (unix seconds) an id was made: IdGenerater counts up from the start time in
+        /// the bits above the low 16, under the app id's top 16 bits.
+        /// </summary>
+        public static long GetTime(this string uid)
+        {
+            return ((UID(uid) & 0xFFFFFFFFFFFFL) >> 16) + 1500000000L;
+        }
+
         public static bool IsRobot(string guid)
         {
             return UID(guid) <= MaxRobotId;

@@ -451,7 +451,7 @@ namespace ETHotfix
         /// <summary>
         /// 加入区域神之陨落
         /// </summary>
-        public static void JoinAreaGodFall(Player player)
+        public static void JoinAreaGodFall(this Player player)
         {
             player.SendAction(async r =>
             {

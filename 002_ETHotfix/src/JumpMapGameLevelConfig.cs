@@ -54,6 +54,13 @@ namespace ETHotfix
 
 		public int Type { get { Initialize(); return m_Type; } protected set { m_Type = value; } }
 
+		protected int m_Score;
+
+		/// <summary>
+		/// The score that reaches the level (column name Score guessed, as MergeBigWatermelonLevelConfig's).
+		/// </summary>
+		public int Score { get { Initialize(); return m_Score; } protected set { m_Score = value; } }
+
 		public JumpMapGameLevelConfig()
 		{
 			m_HasBonus = true;
@@ -64,6 +71,7 @@ namespace ETHotfix
 			if (m_Initialized)
 				return false;
 			Type = QueryInt("Type");
+			Score = QueryInt("Score");
 			return base.Initialize();
 		}
 	}
