@@ -727,6 +727,8 @@ namespace ETModel
 		public const int ShareNormalDraw = 11;
 		public const int RedPacketThanks = 12;
 		public const int WildRoar = 13;
+		// 喵喵: number guessed (next after WildRoar); ChatCross drops it where the legion has not joined the zone
+		public const int MiaoMiao = 14;
 
 		/// <summary>
 		/// These are the chat types that count as shares. IsShareChannel and GetShareType both read

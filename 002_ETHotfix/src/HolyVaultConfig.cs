@@ -86,6 +86,21 @@ namespace ETHotfix
 		public int[] Star6Bonus { get { Initialize(); return m_Star6Bonus; } protected set { m_Star6Bonus = value; } }
 		public int[] Star9Bonus { get { Initialize(); return m_Star9Bonus; } protected set { m_Star9Bonus = value; } }
 
+		/// <summary>
+		/// The attribute of a star option picked before the battle: camp 1 (enemy) reads StarBuff1 and
+		/// StarValue1, camp 2 (player) StarBuff2 and StarValue2, one entry per option (1-based). An option
+		/// out of range gives no attribute. Column names guessed from the caller and SpiritRealmLinkAttrConfig.
+		/// </summary>
+		public Dictionary<string, Fix64> GetStarBuff(int camp, int option)
+		{
+			var result = new Dictionary<string, Fix64>();
+			string[] keys = QueryStringArrayS("StarBuff" + camp);
+			Fix64[] values = QueryFix64ArrayS("StarValue" + camp);
+			if (option >= 1 && option <= keys.Length && option <= values.Length && !string.IsNullOrEmpty(keys[option - 1]))
+				result[keys[option - 1]] = values[option - 1];
+			return result;
+		}
+
 		public List<BonusInfo> GetStar3Bonus()
 		{
 			return BuildBonus(Star3Bonus);

@@ -29,6 +29,11 @@ namespace ETHotfix
 
 		long GetRankDate(long rankDate);
 
+		/// <summary>
+		/// 排行所属活动期的开始时间（按它选战区服）
+		/// </summary>
+		long GetRankStartTime(long rankDate);
+
 		ETTask<int> QueryIndexAsync(string guid, long rankDate);
 
 		ETTask TryInsertAsync(Role role, long score, long rankDate);

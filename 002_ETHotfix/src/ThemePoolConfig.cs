@@ -39,6 +39,7 @@ namespace ETHotfix
 		protected int m_DistDays;
 		protected int m_Step;
 		protected TimeUnitType m_StepUnit;
+		protected bool m_NoRankTime;
 
 		public string Name { get { Initialize(); return m_Name; } protected set => m_Name = value; }
 		public string Desc { get { Initialize(); return m_Desc; } protected set => m_Desc = value; }
@@ -60,6 +61,10 @@ namespace ETHotfix
 		public int DistDays { get { Initialize(); return m_DistDays; } protected set => m_DistDays = value; }
 		public int Step { get { Initialize(); return m_Step; } protected set => m_Step = value; }
 		public TimeUnitType StepUnit { get { Initialize(); return m_StepUnit; } protected set => m_StepUnit = value; }
+		/// <summary>
+		/// 排行分数不带时间（RankingTheme、AreaRankingTheme 存原始分数）；列名取自调用处
+		/// </summary>
+		public bool NoRankTime { get { Initialize(); return m_NoRankTime; } protected set => m_NoRankTime = value; }
 
 		public override bool Initialize()
 		{
@@ -81,6 +86,7 @@ namespace ETHotfix
 			DistDays = QueryInt("DistDays");
 			Step = QueryInt("Step");
 			StepUnit = QueryEnum<TimeUnitType>("StepUnit");
+			NoRankTime = QueryBoolean("NoRankTime");
 			return base.Initialize();
 		}
 	}

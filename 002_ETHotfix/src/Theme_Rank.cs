@@ -85,7 +85,7 @@ namespace ETHotfix
 		/// <summary>
 		/// 排行所属活动期的开始时间（向战区服发消息时按它选战区服）
 		/// </summary>
-		protected long GetRankStartTime(long rankDate)
+		public long GetRankStartTime(long rankDate)
 		{
 			return StartTime;
 		}
