@@ -49,9 +49,9 @@ namespace Tests
                 Run(Redis.GLOBAL.SetHashAsync("gift_data", type, "{\"limit\":1,\"times\":1}"));
                 Run(Redis.GLOBAL.SetHashAsync("gift_code", code, "{\"t\":\"" + type + "\"}"));
 
-                DData args = new DData("guid", "g1", "code", code, "group", 1, "channel", 1, "time", 100L);
+                DData args = new DData("guid", "g1" + code, "code", code, "group", 1, "channel", 1, "time", 100L);
                 Assert.Equal(int.Parse(type), Run(gifts.CMD_G2D_EXCHANGE_CODE(args)).QueryInt("type"));
-                DData again = Run(gifts.CMD_G2D_EXCHANGE_CODE(new DData("guid", "g2", "code", code, "group", 1, "channel", 1, "time", 100L)));
+                DData again = Run(gifts.CMD_G2D_EXCHANGE_CODE(new DData("guid", "g2" + code, "code", code, "group", 1, "channel", 1, "time", 100L)));
                 Assert.Equal("Code_Other_Used", ErrType.GetErrorDesc(again));
             }
             finally
