@@ -27,6 +27,14 @@ namespace ETModel
         }
 
         /// <summary>
+        /// Gets the url; the reply's text, or null when the request fails.
+        /// </summary>
+        public static ETTask<string> GetAsync(string url)
+        {
+            return SendAsync(new HttpRequestMessage(HttpMethod.Get, url));
+        }
+
+        /// <summary>
         /// Sends the request on the shared client; the reply's text, or null when the request fails.
         /// </summary>
         public static async ETTask<string> SendAsync(HttpRequestMessage request)

@@ -31,7 +31,7 @@ namespace ETHotfix
 			if(current == null)
 				return ResponseUtil.CommonError("Unit_NoFound");
 
-			if (!UnitEnsHelper.CheckEmblemSlot(current.Quality, slot, player.Level))
+			if (!UnitEnsExtension.CheckEmblemSlot(current.Quality, slot, player.Level))
 				return ResponseUtil.CommonError("Emblem_Locked");
 
 			var cfg = emblem.GetConfig();

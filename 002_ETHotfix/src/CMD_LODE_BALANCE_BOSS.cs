@@ -46,14 +46,14 @@ namespace ETHotfix
             if (isWin)
             {
                 List<BonusInfo> reward = battleLevelConfig.GetBonusInfos();
-                role.GiveBonus(reward, "矿脉挑战", false);
+                role.GiveBonus(reward, "矿脉挑战");
                 if (role.Profile.LodeBossType ==BossType.可挑战)
                 {
                     //首次通过
                     role.Profile.LodeBossType = BossType.小时内;
                   
                     role.Profile.LodeBossTime = DateMgr.Game.Now + 21600;
-                    role.AddTaskRecord(TaskFun.MineBoss, 1);
+                    role.AddTaskRecord(TaskType.MineBoss, 1);
                     LodeBossConfig ret = LodeBossConfigCategory.Instance.GetConfig(role.Profile.LodeBossLevel, BossType.可挑战);
                     DA.LogMineBoss(role, 0, ret.Id, ret.Level, false);
                 }
@@ -62,7 +62,7 @@ namespace ETHotfix
                     //刷新Boss
                     role.Profile.LodeBossType = BossType.自身已通关;
                     role.Profile.LodeBossLevel++;
-                    role.AddTaskRecord(TaskFun.MineBoss, 1);
+                    role.AddTaskRecord(TaskType.MineBoss, 1);
                 }
                 role.Player.AddGlobalAttrRecord(GlobalAttrRequire.PassLodeBoss, 1);
             }

@@ -32,7 +32,7 @@ namespace ETHotfix
                 //匹配战力范围
                 MazeMatchConfig config = MazeMatchConfigCategory.Instance.GetConfig(player.MazeInfo.InStorey, ens.BattleLevel, count);
                 //是否首次战斗
-                bool isFirst = player.Role.GetTaskRecord(TaskFun.MazeIsFirstFight) == 0;
+                bool isFirst = player.Role.GetTaskRecord(TaskType.MazeIsFirstFight) == 0;
                 //匹配匹配范围
                 long start = targetPower*(isFirst? config.TempStart:config.Start) / 100;
                 long end = targetPower * (isFirst ? config.TempEnd : config.End) / 100 - 1;

@@ -49,7 +49,7 @@ namespace ETHotfix
                 }
             }
 
-            player.CostItem(1298, 1, "迷宫", dispatch: true);
+            player.CostItem(1298, 1, "迷宫", true);
             TeamEns team = player.GetTeam(TeamType.Maze);
             foreach (string id in die)
             {

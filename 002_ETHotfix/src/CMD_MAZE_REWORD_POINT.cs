@@ -44,7 +44,7 @@ namespace ETHotfix
             {
                 for (int i = 0; i < reward.Count; i++)
                 {
-                    player.Role.GiveBonus(reward[i], "迷宫", false);
+                    player.Role.GiveBonus(reward[i], "迷宫");
                 }
                 player.MazeInfo.AddRewardData(reward);
             }

@@ -28,7 +28,7 @@ namespace ETHotfix
             long seed = IdGenerater.GenerateId();
 
             BattleType type = BattleType.Tohno;
-            player.AddBattle(type, seed, TeamType.Main, BattleChecker:true);
+            player.AddBattle(type, seed, TeamType.Main, true);
 
             return new DData("seed", seed);
         }

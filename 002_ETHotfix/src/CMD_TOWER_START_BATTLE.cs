@@ -16,7 +16,7 @@ namespace ETHotfix
             #region -------------------巅峰能量兜底计算
             BattleType type = BattleType.Tower;
             long seed = IdGenerater.GenerateId();
-            player.AddBattle(type, seed, TeamType.Main, BattleChecker: true);
+            player.AddBattle(type, seed, TeamType.Main, true);
 
             DData cacheDay = null;
             int dayConfigId = player.Role.GetBattleLevelWeakIndex(type, player.Profile.TowerLevel);

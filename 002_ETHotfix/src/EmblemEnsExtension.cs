@@ -32,6 +32,38 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// How many units share the emblem in their holy slots (its Equipers).
+		/// </summary>
+		public static int GetUsed(this EmblemEns self)
+		{
+			return self.Equipers?.Count ?? 0;
+		}
+
+		/// <summary>
+		/// The copies of the emblem no unit holds yet: its amount less the units that share it.
+		/// </summary>
+		public static int GetAmount(this EmblemEns self)
+		{
+			return self.Amount - self.GetUsed();
+		}
+
+		/// <summary>
+		/// Why the emblem can't be reset now (a tip key), or null: the reset row of its quality gives
+		/// the gold and the item that CMD_EMBLEM_RESET takes.
+		/// </summary>
+		public static string CheckEmblemReset(this EmblemEns self, Player player)
+		{
+			var cfg = EmblemResetConfigCategory.Instance.Get(self.GetQuality());
+			if (cfg == null)
+				return "Data_Error";
+			if (player.GetItemNum(1001) < cfg.Gold)
+				return "NotEnough_Gold";
+			if (player.GetItemNum(cfg.Item) < cfg.Amount)
+				return "NotEnough_Item";
+			return null;
+		}
+
+		/// <summary>
 		/// The quality shown: the config's quality raised by the emblem's extra quality.
 		/// </summary>
 		public static int GetQuality(this EmblemEns self)

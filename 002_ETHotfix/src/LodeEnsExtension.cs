@@ -15,5 +15,15 @@ namespace ETHotfix
 		{
 			return LodeLevelConfigCategory.Instance.GetConfig(self.ID, level);
 		}
+
+		/// <summary>
+		/// Whether the lode's next level can be challenged: false past the last level; config is
+		/// that level's row (the one the lode battle fights, as BattleArgs_Lode takes it).
+		/// </summary>
+		public static bool CheckChallenge(this LodeEns self, out LodeLevelConfig config)
+		{
+			config = self.GetLodeConfig(self.Level + 1);
+			return config != null;
+		}
 	}
 }

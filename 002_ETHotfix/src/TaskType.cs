@@ -19,5 +19,8 @@ namespace ETHotfix
         public const int Maze = 1220;
         public const int MazeClearCount = 1221;
         public const int DestinyArenaChallenge = 1222;
+        // TaskFun.MineBoss / TaskFun.MazeIsFirstFight of the lode and maze commands (guessed).
+        public const int MineBoss = 1223;
+        public const int MazeIsFirstFight = 1224;
     }
 }

@@ -10,6 +10,29 @@ namespace ETHotfix
     public static class WeekCardExtension
     {
         private const string StartDayKey = "wcs";
+        private const string ClaimedDaysKey = "wct"; // guessed, as StartDayKey
+
+        /// <summary>
+        /// The day of the card's week today is: 1 the day it was got.
+        /// </summary>
+        public static int GetWeekCardDayIndex(this ItemEns self)
+        {
+            int start = self.GetInt(StartDayKey, 0);
+            return (DateMgr.Game.GetDayStartTime() - start) / DateMgr.DayS + 1;
+        }
+
+        /// <summary>
+        /// The last day of the card's week paid (0 before the first claim).
+        /// </summary>
+        public static int GetWeekCardTimes(this ItemEns self)
+        {
+            return self.GetInt(ClaimedDaysKey, 0);
+        }
+
+        public static void SetWeekCardTimes(this ItemEns self, int day)
+        {
+            self.SetInt(ClaimedDaysKey, day);
+        }
 
         /// <summary>
         /// Puts amount week cards in the bag, each its own entry starting today.
