@@ -119,29 +119,6 @@ namespace ETHotfix
 		}
 
 		/// <summary>
-		/// The boss entries of a level (CMD_BALANCE_GAME counts their kills): the unit entries of a boss
-		/// level, none on other levels. Guessed from the caller: no row marks a single entry as a boss.
-		/// </summary>
-		public System.Collections.Generic.List<LevelDetailConfig> GetLevelBossDetails(int chapter, int level)
-		{
-			var result = new System.Collections.Generic.List<LevelDetailConfig>();
-			LevelConfig levelConfig = this.GetLevel(chapter, level);
-			if (levelConfig == null || levelConfig.EnemyType != (int)EnemyType.Boss)
-			{
-				return result;
-			}
-			foreach (int detailId in levelConfig.Detail)
-			{
-				LevelDetailConfig detail = this.GetDetail(chapter, detailId);
-				if (detail != null && !detail.IsTeam)
-				{
-					result.Add(detail);
-				}
-			}
-			return result;
-		}
-
-		/// <summary>
 		/// The chapter's last level.
 		/// </summary>
 		public bool IsLastLv(int chapter, int level)
