@@ -29,7 +29,7 @@ namespace ETHotfix
             int hour = (cooltimes - DateMgr.Game.Now) / 3600 + (((cooltimes - DateMgr.Game.Now) % 3600) > 0 ? 1 : 0);
 
             player.UseDiamond(10 * hour, "圣物共鸣槽位冷却");
-            player.ResonanceInfo.SetSlotCool(ResonateType.Holy, slot, 0);
+            player.ResonanceInfo.SetSlotCool((int)SlotType.Holy, slot, 0);
             return ResponseUtil.Success;
         }
     }

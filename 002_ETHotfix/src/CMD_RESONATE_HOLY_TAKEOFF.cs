@@ -27,7 +27,7 @@ namespace ETHotfix
 
             int oldID = player.Role.ResonanceInfo.GetHolyItem(slot);
             player.Role.ResonanceInfo.SetHolyItemSlot(slot, 0);
-            player.Role.ResonanceInfo.SetSlotCool(ResonateType.Holy, slot, DateMgr.Game.Now + 24 * 60 * 60);
+            player.Role.ResonanceInfo.SetSlotCool((int)SlotType.Holy, slot, DateMgr.Game.Now + 24 * 60 * 60);
             var arr1 = player.Role.CacheUnits.GetHeroes(oldID);
             arr1?.ForEach(v => { v?.Unit?.RefreshHoly(); });
 

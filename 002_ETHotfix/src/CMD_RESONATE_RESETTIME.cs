@@ -31,7 +31,7 @@ namespace ETHotfix
             int hour = (cooltimes - DateMgr.Game.Now) / 3600 + (((cooltimes - DateMgr.Game.Now) % 3600) > 0 ? 1 : 0);
 
             player.UseDiamond(10 * hour, "英雄共鸣槽位冷却");
-            player.ResonanceInfo.SetSlotCool(ResonateType.Unit, slot, 0);
+            player.ResonanceInfo.SetSlotCool((int)SlotType.Unit, slot, 0);
             return ResponseUtil.Success;
         }
     }

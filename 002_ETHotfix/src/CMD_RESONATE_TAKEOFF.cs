@@ -29,7 +29,7 @@ namespace ETHotfix
             // logged.
             long oldIID = player.Role.ResonanceInfo.GetUnit(slot);
             player.Role.ResonanceInfo.SetUnitSlot(slot, 0);
-            player.Role.ResonanceInfo.SetSlotCool(ResonateType.Unit, slot, DateMgr.Game.Now + 24 * 60 * 60);
+            player.Role.ResonanceInfo.SetSlotCool((int)SlotType.Unit, slot, DateMgr.Game.Now + 24 * 60 * 60);
             if (player.IsUnlockResonanceMax()) player.ResonanceInfo.RefreshEquipResonance(true);
             var unit = player.Role.GetUnit(oldIID);
             unit?.RefreshResonance();

@@ -1726,7 +1726,7 @@ namespace ETHotfix
             catch (Exception err){  Log.Error(err); }
         }
 
-        public static async ETTask<DData> SendHeroComment(int unitId, string guid, string name, int distId, string distName, int score, string comment)
+        public static async ETTask<DData> SendHeroComment(int unitId, string guid, string name, int distId, string distName, int score, string comment = null)
         {
             DData args = new DData();
             args.Set("roleId", guid);
@@ -1789,7 +1789,7 @@ namespace ETHotfix
             return result;
         }
 
-        public static async ETTask<DData> GetHeroComment(int unitId, bool isRelated, int page, int pageSize, string guid)
+        public static async ETTask<DData> GetHeroComment(int unitId, bool isRelated, int page, int pageSize, string guid = null)
         {
             DData args = new DData();
             args.Set("heroUnitId", unitId.ToString());

@@ -22,7 +22,12 @@ namespace ETHotfix
         public const string NotEnough_Diamond = nameof(NotEnough_Diamond);
         public const string NotEnough_Item = nameof(NotEnough_Item);
         public const string Unlock_Function = nameof(Unlock_Function);
-        public const string User_Login_Blocked = nameof(User_Login_Blocked);
+
+        /// <summary>
+        /// The number the login answers a blocked account with (response.Error, beside the
+        /// "User_Login_Blocked" text); the number is guessed from C2L_LoginHandler.
+        /// </summary>
+        public const int User_Login_Blocked = 102201;
 
         /// <summary>
         /// A reply succeeds when there is one and it carries no error.

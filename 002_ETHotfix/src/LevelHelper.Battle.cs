@@ -25,6 +25,15 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// 关卡等级限制: the castle level a main-line level needs before its battle starts, 0 for
+		/// none (the level row's "LimitLevel" column; the column name is guessed).
+		/// </summary>
+		public int GetLimitLevel(int chapter, int level)
+		{
+			return GetLevel(chapter, level)?.QueryInt("LimitLevel") ?? 0;
+		}
+
+		/// <summary>
 		/// The level's bonus items; empty for none.
 		/// </summary>
 		public List<ExtItem> GetExtItems(int chapter, int level)

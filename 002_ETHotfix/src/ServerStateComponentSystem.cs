@@ -18,6 +18,15 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// The text a refused login gets while the server is in maintenance: the tips the admin
+        /// set (App.MaintainTips), else "Server_Maintain".
+        /// </summary>
+        public static string GetMaintainTips(this ServerStateComponent self)
+        {
+            return string.IsNullOrEmpty(App.MaintainTips) ? "Server_Maintain" : App.MaintainTips;
+        }
+
+        /// <summary>
         /// Loads Hotfix.dll again as a new generation; registering it runs every LoadSystem, so
         /// the components switch to the new code.
         /// </summary>

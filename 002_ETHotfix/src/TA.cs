@@ -28,5 +28,13 @@ namespace ETHotfix
         {
             Track(role, "collection_stele_reset", $"map {map}");
         }
+
+        /// <summary>
+        /// 共鸣圣物上下 (the holy item put on and the one taken off; 0 for none)
+        /// </summary>
+        public static void LogResonateHolySet(Role role, int up, int down)
+        {
+            Track(role, "resonate_holy_set", $"up {up} down {down}");
+        }
     }
 }
