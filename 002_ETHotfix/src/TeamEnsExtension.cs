@@ -30,6 +30,42 @@ namespace ETHotfix
             }
         }
 
+        /// <summary>
+        /// The team follows another (LinkTeam set), so its lineup is the linked team's.
+        /// </summary>
+        public static bool IsLink(this TeamEns self)
+        {
+            return self.LinkTeam > 0;
+        }
+
+        /// <summary>
+        /// Links the team to another team number (0 for none) and binds its lookups again, so the
+        /// linked team's LinkedList holds it; setting the same number again refreshes the pair.
+        /// </summary>
+        public static void SetLinkTeam(this TeamEns self, int linkTeam)
+        {
+            if (self.Container is TeamContainer container)
+            {
+                TeamContainerExtension.Bind(container, self, false);
+                self.LinkTeam = linkTeam;
+                TeamContainerExtension.Bind(container, self, true);
+                return;
+            }
+            self.LinkTeam = linkTeam;
+        }
+
+        /// <summary>
+        /// Appoints the unit to the team's skill: SkillAppoint maps the skill id (the key, guessed
+        /// as the id's text) to the unit's IID, and IID2Appoint holds the same in memory.
+        /// </summary>
+        public static void UnitSkillUp(this TeamEns self, int skillId, UnitEns unit)
+        {
+            DData appoint = self.SkillAppoint ?? new DData();
+            appoint.Set(skillId.ToString(), unit.IID);
+            self.SkillAppoint = appoint;
+            self.IID2Appoint[skillId] = unit.IID;
+        }
+
         public static bool HasUnit(this TeamEns self, long unitIId)
         {
             return self.IID2Slot.ContainsKey(unitIId);

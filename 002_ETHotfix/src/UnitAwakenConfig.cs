@@ -16,6 +16,15 @@ namespace ETHotfix
 			base.EndInit();
 			Instance = this;
 		}
+
+		/// <summary>
+		/// The stones (item 1263) rolling back a unit at this awaken step costs: the step row's
+		/// BackStone column (the column name is guessed), 0 for none.
+		/// </summary>
+		public int GetBackStone(int awaken)
+		{
+			return Get(awaken)?.BackStone ?? 0;
+		}
 	}
 
 	public class UnitAwakenConfig : IConfig
@@ -30,6 +39,8 @@ namespace ETHotfix
 		protected int m_ItemValue4;
 		protected int m_NeedHero;
 		protected int m_HeroQuality;
+		protected int m_Quality;
+		protected int m_BackStone;
 
 		public int Item1 { get { Initialize(); return m_Item1; } protected set { m_Item1 = value; } }
 		public int ItemValue1 { get { Initialize(); return m_ItemValue1; } protected set { m_ItemValue1 = value; } }
@@ -42,6 +53,9 @@ namespace ETHotfix
 		// 需要的同名英雄数量
 		public int NeedHero { get { Initialize(); return m_NeedHero; } protected set { m_NeedHero = value; } }
 		public int HeroQuality { get { Initialize(); return m_HeroQuality; } protected set { m_HeroQuality = value; } }
+		// 觉醒需要的英雄品质; 回退消耗的觉醒石 (列名为推测)
+		public int Quality { get { Initialize(); return m_Quality; } protected set { m_Quality = value; } }
+		public int BackStone { get { Initialize(); return m_BackStone; } protected set { m_BackStone = value; } }
 
 		public override bool Initialize()
 		{
@@ -57,6 +71,8 @@ namespace ETHotfix
 			ItemValue4 = QueryInt("ItemValue4");
 			NeedHero = QueryInt("NeedHero");
 			HeroQuality = QueryInt("HeroQuality");
+			Quality = QueryInt("Quality");
+			BackStone = QueryInt("BackStone");
 			return base.Initialize();
 		}
 	}
