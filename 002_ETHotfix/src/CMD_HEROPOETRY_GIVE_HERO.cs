@@ -61,9 +61,9 @@ namespace ETHotfix
 				if (unitConfig != null)
 				{
 					long newUnitIId = 0;
-					player.Role.AddSpecialUnit(ref newUnitIId, config.UnitId, 1, "英雄诗篇",UnitEnsType.HeroPoetry, 1, config.Quality);
+					player.Role.AddSpecialUnit(ref newUnitIId, config.UnitId, 1, "英雄诗篇",(int)UnitEnsType.HeroPoetry, 1, config.Quality);
 					var ens = player.Role.GetUnit(newUnitIId);
-					if (ens != null && ens.Type == UnitEnsType.HeroPoetry)
+					if (ens != null && ens.Type == (int)UnitEnsType.HeroPoetry)
 					{
 						ens.Awaken = config.Awaken;
 						ens.Level = config.Level;
