@@ -55,6 +55,6 @@ namespace ETModel
         UnlockQuality1 = 47,
         ZoneCupShop = 48,
         CampWar = 49, // guessed: the camp war menu opened on joining (CampWarServiceProxy, as UnlockMenu.CampWar)
-        迷宫 = 64, // guessed (the maze, CMD_MAZE_START; FunctionType.Maze)
+        迷宫 = 69, // guessed (the maze, CMD_MAZE_START; FunctionType.Maze), after the other guessed unlock ids (60-68: FunctionUnlockId, FunctionType, UnLockType, FuncOpenLimit, BuildType)
     }
 }
