@@ -82,6 +82,25 @@ namespace ETModel
             component.Dispose();
         }
 
+        /// <summary>
+        /// Removes and disposes every component whose type matches (a reload drops the old Hotfix generation's).
+        /// </summary>
+        public void RemoveComponents(Predicate<Type> match)
+        {
+            foreach (Type type in new List<Type>(this.componentDict.Keys))
+            {
+                if (!match(type))
+                {
+                    continue;
+                }
+
+                Component component = this.componentDict[type];
+                this.componentDict.Remove(type);
+                this.components.Remove(component);
+                component.Dispose();
+            }
+        }
+
         public override void Dispose()
         {
             if (this.IsDisposed)

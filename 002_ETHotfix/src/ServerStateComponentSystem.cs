@@ -28,11 +28,12 @@ namespace ETHotfix
 
         /// <summary>
         /// Loads Hotfix.dll again as a new generation; registering it runs every LoadSystem, so
-        /// the components switch to the new code.
+        /// the components switch to the new code, and the new generation's single-instance parts replace the old.
         /// </summary>
         public static ETTask Reload(this ServerStateComponent self)
         {
             DllHelper.LoadAndRegisterHotfixAssembly();
+            Game.EventSystem.Run("HotfixLoad");
             Log.Info($"reloaded {DllHelper.HotfixFile}");
             return ETTask.CompletedTask;
         }
