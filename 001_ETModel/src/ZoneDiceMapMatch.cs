@@ -6,11 +6,14 @@ namespace ETModel
 	/// </summary>
 	public class ZoneDiceMapMatch : ZoneGameplayDomain
 	{
+		public ZoneDiceMapMatchPlayers Players { get; private set; }
+
 		public ZoneDiceMapMatch()
 			: base("ZoneDiceMapMatch") { }
 
 		protected override void Import(DData data)
 		{
+			Players = AddDObject(new ZoneDiceMapMatchPlayers(this, data));
 		}
 	}
 }

@@ -7,6 +7,7 @@ namespace ETModel
 	public class ZoneGod : ZoneGameplayDomain
 	{
 		public ZoneGodRegions Regions { get; private set; }
+		public ZoneGodCourts Courts { get; private set; }
 
 		public ZoneGod()
 			: base("ZoneGod") { }
@@ -14,6 +15,7 @@ namespace ETModel
 		protected override void Import(DData data)
 		{
 			Regions = AddDObject(new ZoneGodRegions(this, data));
+			Courts = AddDObject(new ZoneGodCourts(this, data));
 		}
 	}
 }

@@ -6,6 +6,7 @@ namespace ETModel
 	/// </summary>
 	public class ZoneLegionCup : ZoneGameplayDomain
 	{
+		public ZoneLegionCupProfile Profile { get; private set; }
 		public ZoneLegionCupMemberContainer Members { get; private set; }
 
 		public ZoneLegionCup()
@@ -13,6 +14,7 @@ namespace ETModel
 
 		protected override void Import(DData data)
 		{
+			Profile = AddDObject(new ZoneLegionCupProfile(this, data));
 			Members = AddDContainer(new ZoneLegionCupMemberContainer(this, data));
 		}
 	}

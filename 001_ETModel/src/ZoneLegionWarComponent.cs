@@ -18,6 +18,11 @@ namespace ETModel
 		public ChainTimer Timer = null;
 
 		/// <summary>
+		/// The strongholds held for a battle now (by guid), until it is balanced or fails.
+		/// </summary>
+		public HashSet<string> Locks = new HashSet<string>();
+
+		/// <summary>
 		/// 销毁回收
 		/// </summary>
 		protected override void OnDisposed()

@@ -6,11 +6,17 @@ namespace ETModel
 	/// </summary>
 	public class ZoneWildRoarData : ZoneGameplayDomain
 	{
+		/// <summary>
+		/// The racing legions of the zone's game servers, kept as a dist keeps its own (WildRoarData.Legions).
+		/// </summary>
+		public WildRoarLegionContainer Legions { get; private set; }
+
 		public ZoneWildRoarData()
 			: base("ZoneWildRoarData") { }
 
 		protected override void Import(DData data)
 		{
+			Legions = AddDContainer(new WildRoarLegionContainer(this, data));
 		}
 	}
 }

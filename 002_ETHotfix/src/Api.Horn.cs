@@ -26,6 +26,14 @@ namespace ETHotfix
             {
                 Zone.PostDists(IMSGID.MSG_G2G_HORN_SERVER, MsgArgs.BuildHornArgs(type, args));
             }
+
+            /// <summary>
+            /// A horn to every server of this game server's area, through the area relay (dist 0: all).
+            /// </summary>
+            public static void SendArea(HornType type, params object[] args)
+            {
+                Area.PostDistFromGame(0, IMSGID.MSG_G2G_HORN_SERVER, MsgArgs.BuildHornArgs(type, args));
+            }
         }
     }
 }

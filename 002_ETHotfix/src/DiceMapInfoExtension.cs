@@ -8,7 +8,7 @@ namespace ETHotfix
     /// 骰子地图信息扩展: the map layouts (bound by DiceMapHelper once they are loaded), where the role
     /// plays, its buffs, the upgradable events and the shop.
     /// </summary>
-    public static class DiceMapInfoExtension
+    public static partial class DiceMapInfoExtension
     {
         /// <summary>
         /// A map's layout by its key (DiceMapHelper.GetMapInfo).

@@ -11,6 +11,11 @@ namespace ETHotfix
         public int Y;
         public int Config;
 
+        /// <summary>
+        /// The tile's type (DiceMapNodeType): its event config's Type.
+        /// </summary>
+        public int Type => DiceMapRandomEventConfigCategory.Instance?.Get(Config)?.Type ?? 0;
+
         public Vector2Int Coordinate()
         {
             return new Vector2Int(X, Y);
