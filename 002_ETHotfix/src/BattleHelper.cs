@@ -50,7 +50,7 @@ namespace ETHotfix
         /// GM battles skip the server check entirely. A null result is only accepted when the check
         /// kind is None or Lazy.
         /// </summary>
-        public static async ETTask<DData> QueryBattleAuto(BattleType battleType, Player player, DData args, BattleCheckKind battleCheckKind = BattleCheckKind.Default)
+        public static async ETTask<DData> QueryBattleAuto(BattleType battleType, Player player, DData args, BattleCheckKind checkType = BattleCheckKind.Default)
         {
             bool gm = args.QueryBoolean("gm", false);
             if (gm && DebugComponentSystem.UnAvalibleGM(SingleComponent<DebugComponent>.Instance))
@@ -59,19 +59,19 @@ namespace ETHotfix
             }
             DData result = null;
             BaseBattleArgs battleArgs = BaseBattleArgs.Create(battleType, player, args);
-            if (battleCheckKind == BattleCheckKind.Default)
+            if (checkType == BattleCheckKind.Default)
             {
-                battleCheckKind = battleArgs.GetBattleCheckKind();
+                checkType = battleArgs.GetBattleCheckKind();
             }
-            if (!gm && battleCheckKind != BattleCheckKind.None)
+            if (!gm && checkType != BattleCheckKind.None)
             {
                 DData sendDb = battleArgs.GetBattleRecordDb(true);
-                var challengeResDb = await SendBattle(battleType, battleCheckKind, sendDb);
+                var challengeResDb = await SendBattle(battleType, checkType, sendDb);
                 if (challengeResDb != null && !ErrType.IsSuccess(challengeResDb))
                 {
                     // Only non-Battle kinds count as cheating, because Battle-kind results are not
                     // compared against client results.
-                    if (battleCheckKind != BattleCheckKind.Battle && ErrType.GetErrorDesc(challengeResDb) == "Battle_Check_Error")
+                    if (checkType != BattleCheckKind.Battle && ErrType.GetErrorDesc(challengeResDb) == "Battle_Check_Error")
                     {
                         player.Profile.AddCheatCount(1);
                     }
@@ -101,7 +101,7 @@ namespace ETHotfix
                 {
                     logDb = logDb.QueryData("logDb");
                 }
-                if (battleCheckKind != BattleCheckKind.Battle)
+                if (checkType != BattleCheckKind.Battle)
                 {
                     logDb.SetLong("cbv", args.QueryLong("cbv", 0));
                 }
@@ -115,7 +115,7 @@ namespace ETHotfix
                 }
             }
             // None and Lazy may legitimately yield no result. Every other kind must produce one.
-            if (result == null && !gm && battleCheckKind != BattleCheckKind.None && battleCheckKind != BattleCheckKind.Lazy)
+            if (result == null && !gm && checkType != BattleCheckKind.None && checkType != BattleCheckKind.Lazy)
             {
                 return ResponseUtil.CommonError("Battle_Error");
             }

@@ -6,7 +6,7 @@ namespace ETHotfix
     /// 家园守卫: the defence team in HomeGuardInfo.Slots (slot number -> { "iid": unit IID }; an
     /// emptied slot keeps { "iid": 0 }, as the slot swap leaves it) and the daily battle count.
     /// </summary>
-    public static class HomeGuardInfoExtension
+    public static partial class HomeGuardInfoExtension
     {
         // The battles a day gives (a guess: the reset of the play, repair_data, restarts at 5).
         private const int DailyBattleNum = 5;

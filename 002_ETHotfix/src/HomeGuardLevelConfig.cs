@@ -22,10 +22,15 @@ namespace ETHotfix
 	{
 		protected int m_LockSlot;
 		protected int[] m_AddUnit;
+		protected int m_UnitLevel;
+		protected int m_UnitQuality;
 
 		public int LockSlot { get { Initialize(); return m_LockSlot; } protected set { m_LockSlot = value; } }
 		// 通关赠送的单位
 		public int[] AddUnit { get { Initialize(); return m_AddUnit; } protected set { m_AddUnit = value; } }
+		// 列名 UnitLevel、UnitQuality 为推测：the level and quality the team's units fight the level at
+		public int UnitLevel { get { Initialize(); return m_UnitLevel; } protected set { m_UnitLevel = value; } }
+		public int UnitQuality { get { Initialize(); return m_UnitQuality; } protected set { m_UnitQuality = value; } }
 
 		public override bool Initialize()
 		{
@@ -33,6 +38,8 @@ namespace ETHotfix
 				return false;
 			LockSlot = QueryInt("LockSlot");
 			AddUnit = QueryIntArrayS("AddUnit");
+			UnitLevel = QueryInt("UnitLevel");
+			UnitQuality = QueryInt("UnitQuality");
 			return base.Initialize();
 		}
 	}
