@@ -33,6 +33,7 @@ namespace ETHotfix
 
         public static async ETTask Init(this ZoneDanComponent self)
         {
+            self.Data = await GameplayDomain.Create<ZoneDan>();
         }
 
         /// <summary>

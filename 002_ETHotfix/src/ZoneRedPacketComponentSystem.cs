@@ -33,6 +33,7 @@ namespace ETHotfix
         public static void Awake(this ZoneRedPacketComponent self)
         {
             self.Load();
+            self.Init().Coroutine();
         }
 
         public static void Load(this ZoneRedPacketComponent self)
