@@ -471,5 +471,175 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        [Fact]
+        public void ALegionCupVoteCountsOnTheLegionOnlyInTheRoundTheCupPlays()
+        {
+            Start("Zone");
+            try
+            {
+                var cup = new ZoneLegionCupComponent { Data = RunGet(GameplayDomain.Create<ZoneLegionCup>()) };
+                cup.Data.Members.Clear();
+                string[] legions = Enumerable.Range(0, 5).Select(i => IdGenerater.GenerateId().UID()).ToArray();
+                foreach (string legion in legions)
+                {
+                    cup.Data.Members.New(legion, new DData());
+                }
+                cup.Data.Profile.Round = 0;
+                Assert.Equal("ZoneLegionCup_Not_Open", ErrType.GetErrorDesc(RunGet(cup.CMD_G2CS_ZONELEGIONCUP_VOTE(new DData("target", legions[0], "num", 10, "round", 0)))));
+
+                cup.Data.Profile.Round = 2;
+                RunGet(cup.CMD_G2CS_ZONELEGIONCUP_VOTE(new DData("target", legions[0], "num", 20, "round", 2)));
+                Assert.Equal(50, RunGet(cup.CMD_G2CS_ZONELEGIONCUP_VOTE(new DData("target", legions[0], "num", 30, "round", 2))).QueryInt("vote"));
+                Assert.Equal("ZoneLegionCup_Round_Over", ErrType.GetErrorDesc(RunGet(cup.CMD_G2CS_ZONELEGIONCUP_VOTE(new DData("target", legions[1], "num", 10, "round", 1)))));
+                Assert.Equal(0, RunGet(cup.CMD_G2CS_ZONELEGIONCUP_VOTE_MATCH(new DData("target", legions[1]))).QueryInt("vote"));
+
+                // Four legions to a group, paired in their order.
+                Assert.Equal(new[] { 4, 1 }, RunGet(cup.CMD_G2CS_ZONELEGIONCUP_LOAD_GROUPS(new DData())).QueryList<List<string>>("groups").Select(g => g.Count).ToArray());
+                Assert.Equal(2, RunGet(cup.CMD_G2CS_ZONELEGIONCUP_LOAD_MATCH(new DData())).QueryDataList("list").Count);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void ALegionCupVoteTakesTheRolesCoinsOnceARoundAndOnlyWhileTheCupPlays()
+        {
+            Player player = new Player { Id = "lc1".UID(), Guid = "lc1" };
+            player.Role = new Role(player, new DData());
+            var match = new LegionCupMatchComponent();
+            Assert.Equal("ZoneLegionCup_Not_Open", ErrType.GetErrorDesc(match.CMD_ZONELEGIONCUP_VOTE(player.Role, new DData("num", 10)).GetResult()));
+
+            match.Round = 1;
+            match.Version = 5;
+            player.Role.LegionCupRoleInfo.VoteCoin = 5;
+            // A new version of the cup starts the role's vote info again.
+            Assert.Equal("ZoneCup_Lack_VoteItem", ErrType.GetErrorDesc(match.CMD_ZONELEGIONCUP_VOTE(player.Role, new DData("num", 10)).GetResult()));
+            player.Role.LegionCupRoleInfo.VoteCoin = 20;
+            player.Role.LegionCupRoleInfo.SetVote(1, 1);
+            Assert.Equal("ZoneCup_Vote_Expired", ErrType.GetErrorDesc(match.CMD_ZONELEGIONCUP_VOTE(player.Role, new DData("num", 10)).GetResult()));
+        }
+
+        [Fact]
+        public void AGodRegionSeatIsHeldByItsWinnerAndFoughtForOneBattleAtATime()
+        {
+            Start("Zone");
+            try
+            {
+                var god = new ZoneGodRegionComponent { Data = RunGet(GameplayDomain.Create<ZoneGod>()) };
+                god.Data.Regions.Clear();
+                god.Data.Courts.Clear();
+                string a = IdGenerater.GenerateId().UID(), b = IdGenerater.GenerateId().UID();
+
+                DData seat = RunGet(god.CMD_G2CS_GODREGION_CHECK_BATTLE(new DData("guid", a, "name", "A", "rank", 3)));
+                Assert.True(seat.QueryBoolean("robot"));
+                Assert.Equal("GodRegion_In_Battle", ErrType.GetErrorDesc(RunGet(god.CMD_G2CS_GODREGION_CHECK_BATTLE(new DData("guid", b, "rank", 3)))));
+                Assert.Equal(3, RunGet(god.CMD_G2CS_GODREGION_BATTLE_OVER(new DData("guid", a, "rank", 3, "win", true))).QueryInt("rank"));
+                Assert.Equal(a, RunGet(god.CMD_G2CS_GODREGION_GET_ALL(new DData())).QueryDataList("list")[2].QueryString("guid"));
+
+                // A holder fights only for a better seat; a lost battle leaves the seat to its holder.
+                Assert.Equal("GodRegion_Rank_Error", ErrType.GetErrorDesc(RunGet(god.CMD_G2CS_GODREGION_CHECK_BATTLE(new DData("guid", a, "rank", 5)))));
+                Assert.Equal(a, RunGet(god.CMD_G2CS_GODREGION_CHECK_BATTLE(new DData("guid", b, "rank", 3))).QueryString("guid"));
+                RunGet(god.CMD_G2CS_GODREGION_BATTLE_OVER(new DData("guid", b, "rank", 3, "win", false)));
+                Assert.Equal((3, 0), (god.Data.Regions.GetRank(a), god.Data.Regions.GetRank(b)));
+                RunGet(god.CMD_G2CS_GODREGION_CHECK_BATTLE(new DData("guid", b, "rank", 3)));
+                RunGet(god.CMD_G2CS_GODREGION_BATTLE_OVER(new DData("guid", b, "rank", 3, "win", true)));
+                Assert.Equal((0, 3), (god.Data.Regions.GetRank(a), god.Data.Regions.GetRank(b)));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void AGodRegionHostTakesAsksIntoItsCourtAndAGuardBlessesIt()
+        {
+            Start("Zone");
+            try
+            {
+                var god = new ZoneGodRegionComponent { Data = RunGet(GameplayDomain.Create<ZoneGod>()) };
+                god.Data.Regions.Clear();
+                god.Data.Courts.Clear();
+                string host = IdGenerater.GenerateId().UID(), guard = IdGenerater.GenerateId().UID();
+                Assert.Equal("GodRegion_Host_Error", ErrType.GetErrorDesc(RunGet(god.CMD_G2CS_GODREGION_REQUEST_GRAYER(new DData("guid", guard, "host", host, "max", 1)))));
+
+                god.Data.Regions.SetInt(host, 1);
+                RunGet(god.CMD_G2CS_GODREGION_SYNC_DATA(new DData("guid", host, "name", "H", "power", 9)));
+                Assert.False(RunGet(god.CMD_G2CS_GODREGION_REQUEST_GRAYER(new DData("guid", guard, "host", host, "max", 1))).QueryBoolean("join"));
+                Assert.Equal(new[] { guard }, RunGet(god.CMD_G2CS_GODREGION_HOST_REQUEST(new DData("guid", host))).QueryStringList("requests").ToArray());
+                Assert.True(ErrType.IsSuccess(RunGet(god.CMD_G2CS_GODREGION_REQUEST_GRAYER_ARGEE(new DData("guid", host, "target", guard)))));
+                Assert.Equal(host, RunGet(god.CMD_G2CS_GODREGION_HOST_ALL_DATA(new DData("guid", guard))).QueryString("host"));
+                Assert.Equal(1, RunGet(god.CMD_G2CS_GODREGION_OVER_BLESSING(new DData("guid", guard))).QueryInt("bless"));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void ACastlePeakWinIsAPointAndTenPointsLiftTheRoleARegion()
+        {
+            Start("Game");
+            try
+            {
+                Player player = new Player { Id = "cp1".UID(), Guid = "cp1" };
+                player.Role = new Role(player, new DData());
+                var peak = new CastlePeakComponent { Data = RunGet(GameplayDomain.Create<CastlePeak>()) };
+                peak.Data.Members.Clear();
+                // Nobody else stands in the role's region: no opponent.
+                Assert.Equal("CastlePeak_No_Enemy", ErrType.GetErrorDesc(RunGet(peak.CMD_CASTLEPEAK_MATCH(player.Role, new DData()))));
+
+                player.Role.CastlePeakInfo.SetScore(1, 9);
+                peak.AddPoint(player.Role);
+                Assert.Equal((2, 0), (player.Role.CastlePeakInfo.Region, player.Role.CastlePeakInfo.Score));
+                Assert.Equal(2, peak.Data.GetMember("cp1").Region);
+                Assert.Same(peak.Data.GetMember("cp1"), peak.Data.GetMember(2, 0));
+                peak.AddPoint(player.Role);
+                Assert.Equal(CastlePeakConfig.BuildScore(2, 1), player.Role.CastlePeakInfo.MaxScore);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void ADiceRollMovesTheRoleOnTheMapAndItsTilePaysOnLanding()
+        {
+            Start("Game");
+            try
+            {
+                ComponentFactory.Create<ConfigComponent>();
+                ComponentFactory.Create<DiceMapHelper>();
+                ComponentFactory.Create<ItemHelper>();
+                CommandComponent commands = ComponentFactory.Create<CommandComponent>();
+                DData bag = new DData();
+                bag[7L.UID()] = new DData("ClassId", 1139, "num", 3);
+                Player player = new Player { Id = "dm1".UID(), Guid = "dm1" };
+                player.Role = new Role(player, new DData(RedisConst.KEY_USER_ITEM, bag));
+                ItemContainer.BindProxy = ItemContainerExtension.Bind;
+                player.Role.Items.Bind();
+                player.DiceMapInfo.Level = 1;
+                player.DiceMapInfo.PosIndex = 1;
+                RoleCommand command = null;
+                Assert.True(commands.TryGetValue(8400, ref command));
+
+                // The first roll of a new player is the guide's: two tiles, onto a gold tile, for a die.
+                DData response = command.Execute(player, 8400, new DData()).GetResult();
+                Assert.Equal((1, 3, 2), (response.QueryInt("f"), response.QueryInt("t"), response.QueryInt("r")));
+                Assert.Equal(3, player.DiceMapInfo.PosIndex);
+                Assert.Equal(2, player.Role.GetItemNum(1139));
+                Assert.True(player.DiceMapNodeContainer.GetNode(1, 3).IsDone);
+                Assert.True(player.Role.CheckGold(100));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }

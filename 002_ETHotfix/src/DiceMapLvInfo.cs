@@ -9,7 +9,8 @@ namespace ETHotfix
     /// </summary>
     public class DiceMapLvInfo
     {
-        public Dictionary<int, DiceMapLvNode> Nodes = new Dictionary<int, DiceMapLvNode>();
+        // By the tile's index as text: the layout file's keys (its JSON reader takes text keys only).
+        public Dictionary<string, DiceMapLvNode> Nodes = new Dictionary<string, DiceMapLvNode>();
 
         /// <summary>
         /// The highest tile index.
@@ -19,8 +20,9 @@ namespace ETHotfix
             get
             {
                 int max = 0;
-                foreach (int index in Nodes.Keys)
+                foreach (string key in Nodes.Keys)
                 {
+                    int index = int.Parse(key);
                     if (index > max)
                     {
                         max = index;
@@ -32,7 +34,7 @@ namespace ETHotfix
 
         public DiceMapLvNode GetNode(int index)
         {
-            return Nodes.TryGetValue(index, out DiceMapLvNode node) ? node : null;
+            return Nodes.TryGetValue(index.ToString(), out DiceMapLvNode node) ? node : null;
         }
 
         /// <summary>
