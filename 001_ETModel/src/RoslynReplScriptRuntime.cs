@@ -2,8 +2,12 @@ using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp.Scripting;
 using Microsoft.CodeAnalysis.Scripting;
 using Microsoft.CodeAnalysis.Scripting.Hosting;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.Loader;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace ETModel
@@ -24,18 +28,17 @@ namespace ETModel
         private readonly object m_Options;
         private object m_AssemblyLoader;
         private object m_State;
+        private object[] m_Submissions = new object[16];
 
         public RoslynReplScriptRuntime(ReplContext context, object global, Assembly modelAssembly, Assembly hotfixAssembly, string hotfixFile)
         {
             m_Context = context ?? throw new System.ArgumentNullException(nameof(context));
             m_Global = global ?? throw new System.ArgumentNullException(nameof(global));
 
-            // The hotfix assembly is registered with the loader so scripts that reference its
-            // types bind to the instance already loaded in the server rather than loading a second
-            // copy from the file.
-            var assemblyLoader = new InteractiveAssemblyLoader();
-            assemblyLoader.RegisterDependency(hotfixAssembly ?? throw new System.ArgumentNullException(nameof(hotfixAssembly)));
-            m_AssemblyLoader = assemblyLoader;
+            // The scripts' assemblies load into a collectible context of their own that binds the
+            // hotfix to the instance already loaded in the server rather than loading a second
+            // copy from the file (a collectible hotfix can only be referenced from a collectible context).
+            m_AssemblyLoader = new SubmissionLoadContext(hotfixAssembly ?? throw new System.ArgumentNullException(nameof(hotfixAssembly)));
 
             m_Options = ScriptOptions.Default
                 .WithMetadataResolver(ScriptMetadataResolver.Default.WithBaseDirectory(Directory.GetCurrentDirectory()))
@@ -46,21 +49,29 @@ namespace ETModel
 
         public async ETTask Run(ReplOptions options, string script)
         {
-            // The first entry creates the script session; later entries continue from the saved
-            // state so variables and usings from earlier entries stay visible.
-            var scriptTask = m_State == null
-                ? StartScript(script, options)
-                : ContinueScript(script, options);
+            // The first entry starts the script chain; later entries continue it so variables and
+            // usings from earlier entries stay visible. A failing entry leaves the chain as it was.
+            Script<object> next = m_State == null
+                ? CSharpScript.Create<object>(script, (ScriptOptions)m_Options, m_Global.GetType())
+                : ((Script<object>)m_State).ContinueWith<object>(script, (ScriptOptions)m_Options);
+            System.Func<object[], Task<object>> submission = Load(next);
+            // Slot 0 holds the globals, slot N the Nth entry, as Roslyn lays out the submission array.
+            int count = 2;
+            for (Script previous = next.Previous; previous != null; previous = previous.Previous)
+            {
+                count++;
+            }
 
-            await scriptTask;
+            if (m_Submissions.Length < count)
+            {
+                System.Array.Resize(ref m_Submissions, count * 2);
+            }
 
-            // Result is read by reflection because the two branches return Task types that differ
-            // only by generic argument; a missing state is treated as a failure, not as an empty
-            // session.
-            m_State = scriptTask.GetType().GetProperty("Result")?.GetValue(scriptTask) ?? throw new System.InvalidOperationException("Roslyn脚本任务没有返回ScriptState。");
+            m_Submissions[0] = m_Global;
+            object returnValue = await submission(m_Submissions);
+            m_State = next;
             if (HasReturnValue)
             {
-                var returnValue = GetReturnValue();
                 // An ETTask result is awaited by the context before printing, so asynchronous
                 // snippets show their outcome instead of the task object.
                 if (returnValue is ETTask etTask)
@@ -74,58 +85,69 @@ namespace ETModel
             }
         }
 
-        private Task StartScript(string script, ReplOptions options)
+        /// <summary>
+        /// Compiles one entry, loads it into the scripts' context and returns its submission factory.
+        /// </summary>
+        private System.Func<object[], Task<object>> Load(Script<object> script)
         {
-            return CSharpScript
-                .Create<object>(script, (ScriptOptions)m_Options, globalsType: m_Global.GetType(), assemblyLoader: (InteractiveAssemblyLoader)m_AssemblyLoader)
-                .RunAsync(m_Global, options.CancellationToken);
+            Compilation compilation = script.GetCompilation();
+            using (var peStream = new MemoryStream())
+            {
+                var emitted = compilation.Emit(peStream);
+                Diagnostic error = emitted.Diagnostics.FirstOrDefault(d => d.Severity == DiagnosticSeverity.Error);
+                if (!emitted.Success)
+                {
+                    throw new CompilationErrorException(error?.ToString() ?? "compilation failed", emitted.Diagnostics);
+                }
+
+                peStream.Position = 0;
+                Assembly assembly = ((SubmissionLoadContext)m_AssemblyLoader).Add(peStream);
+                IMethodSymbol entryPoint = compilation.GetEntryPoint(CancellationToken.None);
+                MethodInfo factory = assembly.GetType(entryPoint.ContainingType.MetadataName, true).GetMethod(entryPoint.MetadataName, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                return (System.Func<object[], Task<object>>)factory.CreateDelegate(typeof(System.Func<object[], Task<object>>));
+            }
         }
 
-        private Task ContinueScript(string script, ReplOptions options)
-        {
-            // ContinueWithAsync with no type argument yields ScriptState<object>, which is why
-            // this cast holds.
-            return ((Task<ScriptState<object>>)((ScriptState)m_State).ContinueWithAsync(script, cancellationToken: options.CancellationToken));
-        }
-
-        private bool HasReturnValue => m_State != null && (bool)s_HasReturnValueMethod.Invoke(((ScriptState)m_State).Script, null);
-
-        private object GetReturnValue()
-        {
-            return ((ScriptState)m_State).ReturnValue;
-        }
+        private bool HasReturnValue => m_State != null && (bool)s_HasReturnValueMethod.Invoke(m_State, null);
 
         public void Dispose()
         {
             // Dropping the state first lets the next Run start a fresh session instead of
-            // continuing this one.
+            // continuing this one; unloading the scripts' context releases the hotfix they bound.
             m_State = null;
-            ClearAssemblyLoaderReferences(m_AssemblyLoader);
-            (m_AssemblyLoader as System.IDisposable)?.Dispose();
+            (m_AssemblyLoader as AssemblyLoadContext)?.Unload();
             m_AssemblyLoader = null;
         }
 
-        private static void ClearAssemblyLoaderReferences(object assemblyLoader)
+        /// <summary>
+        /// The collectible context of the scripts' assemblies: the hotfix resolves to the loaded
+        /// generation, an entry's reference to an earlier entry to that entry's assembly.
+        /// </summary>
+        private sealed class SubmissionLoadContext : AssemblyLoadContext
         {
-            if (assemblyLoader == null)
+            private readonly Assembly m_Hotfix;
+            private readonly Dictionary<string, Assembly> m_Submissions = new Dictionary<string, Assembly>();
+
+            public SubmissionLoadContext(Assembly hotfix) : base("Repl", true)
             {
-                return;
+                m_Hotfix = hotfix;
             }
 
-            // These private loader caches are cleared by name so loaded assemblies stop being
-            // referenced; any field not found is skipped.
-            string[] fieldNames = {
-                "_assembliesLoadedFromLocation",
-                "_assembliesLoadedFromLocationByFullPath",
-                "_loadedAssembliesBySimpleName",
-                "_dependenciesWithLocationBySimpleName"
-            };
-            var loaderType = assemblyLoader.GetType();
-            foreach (var fieldName in fieldNames)
+            public Assembly Add(Stream peStream)
             {
-                var field = loaderType.GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic);
-                var collection = field?.GetValue(assemblyLoader);
-                collection?.GetType().GetMethod("Clear", BindingFlags.Instance | BindingFlags.Public)?.Invoke(collection, null);
+                Assembly assembly = LoadFromStream(peStream);
+                m_Submissions[assembly.GetName().Name] = assembly;
+                return assembly;
+            }
+
+            protected override Assembly Load(AssemblyName assemblyName)
+            {
+                if (assemblyName.Name == m_Hotfix.GetName().Name)
+                {
+                    return m_Hotfix;
+                }
+
+                return m_Submissions.TryGetValue(assemblyName.Name, out Assembly assembly) ? assembly : null;
             }
         }
     }

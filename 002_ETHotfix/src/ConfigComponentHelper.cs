@@ -14,6 +14,18 @@ namespace ETHotfix
 	}
 
 	/// <summary>
+	/// A reload loads the tables again as the new generation's types, before the other components' loads read them.
+	/// </summary>
+	[ObjectSystem]
+	public class ConfigComponentLoadSystem : LoadSystem<ConfigComponent>
+	{
+		public override void Load(ConfigComponent self)
+		{
+			self.Load();
+		}
+	}
+
+	/// <summary>
 	/// Loads the tables marked [Config] into ConfigComponent and looks them up.
 	/// </summary>
 	public static class ConfigComponentHelper

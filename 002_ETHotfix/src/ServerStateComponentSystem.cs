@@ -34,6 +34,8 @@ namespace ETHotfix
         {
             DllHelper.LoadAndRegisterHotfixAssembly();
             Game.EventSystem.Run("HotfixLoad");
+            // The outgoing generation is unloaded one step after the switch, once this call has left its code.
+            Game.PostFrame(DllHelper.UnloadHotfixAssembly);
             Log.Info($"reloaded {DllHelper.HotfixFile}");
             return ETTask.CompletedTask;
         }
