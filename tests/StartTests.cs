@@ -15,6 +15,8 @@ namespace Tests
         {
             DllHelper.RegisterModelAssembly();
             DllHelper.LoadAndRegisterHotfixAssembly();
+            // A generation an earlier test loaded is the outgoing one now: unloaded, none is pending.
+            DllHelper.UnloadHotfixAssembly();
             Assembly first = Game.EventSystem.Get("ETHotfix");
             Assert.Equal("Hotfix", first.GetName().Name);
             Assert.Equal(DllHelper.HotfixFile, first.Location);
