@@ -56,6 +56,15 @@ namespace App
             if (config.AppType.Is(AppType.Login | AppType.HttpVersion | AppType.HttpDist)) Game.Scene.AddSingleton<VersionComponent>();
             // The login channels (stubs/LoginChannel): the default channel's accounts (none:...) only.
             if (config.AppType.Is(AppType.Login | AppType.Game)) Game.Scene.AddSingleton<ChannelComponent>().Channels.Add(ChannelHelper.Foramt(GameChannel.None), new LoginChannel.StandInLoginChannel(GameChannel.None));
+            if (config.AppType.Is(AppType.Manager | AppType.Center | AppType.Login | AppType.HttpDist | AppType.GateManager)) Game.Scene.AddSingleton<WhiteListComponent>();
+            if (config.AppType.Is(AppType.Manager | AppType.Dist | AppType.Gate | AppType.HttpDist)) Game.Scene.AddSingleton<DistAliasComponent>();
+            if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<PlayerSessionComponent>(); Game.Scene.AddSingleton<NameComponent>(); }
+            if (config.AppType.Is(AppType.Game | AppType.Manager)) Game.Scene.AddSingleton<WordFilterComponent>();
+            if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<DailyBossComponent>(); Game.Scene.AddSingleton<FriendComponent>(); Game.Scene.AddSingleton<GiftPackComponent>(); Game.Scene.AddSingleton<ActivityComponent>(); Game.Scene.AddSingleton<RelicComponent>(); Game.Scene.AddSingleton<BulletChatComponent>(); Game.Scene.AddSingleton<WildRoarComponent>(); Game.Scene.AddSingleton<LegionWarComponent>(); Game.Scene.AddSingleton<BattleRecordComponent>(); Game.Scene.AddSingleton<RedPacketComponent>(); }
+            if (config.AppType.Is(AppType.Game | AppType.Zone)) Game.Scene.AddSingleton<GameplayComponent>();
+            // The GM commands and the admin operations, on every server (each runs those of its own app type).
+            Game.Scene.AddSingleton<DebugComponent>();
+            Game.Scene.AddSingleton<AdminComponent>();
             // The Hotfix's single-instance parts (helpers, the command registry, ...), created by the loaded generation itself.
             Game.EventSystem.Run("HotfixLoad");
             ETModel.App.IsReady = true;

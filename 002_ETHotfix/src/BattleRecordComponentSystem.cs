@@ -10,6 +10,7 @@ namespace ETHotfix
 		public override void Awake(BattleRecordComponent self)
 		{
 			BattleRecordSystem.Awake(self);
+			self.Init().Coroutine();
 		}
 	}
 
@@ -26,7 +27,7 @@ namespace ETHotfix
 	{
 		public static void Awake(this BattleRecordComponent self)
 		{
-			// Awake only calls Load; the stored records are restored later by Init.
+			// Awake only calls Load; the awake system then restores the stored records by Init.
 			self.Load();
 		}
 

@@ -205,7 +205,7 @@ namespace ETHotfix
         /// </summary>
         public static void RefreshBlessAttr(this AttrGroups groups, int level)
         {
-            AttrGroup group = groups.GetGroup(AttributeType.Bless);
+            AttrGroup group = groups.GetGroup(AttributeType.Bless, true);
             group.Clear();
             group.SetAttr("Hp", level * 300);
             group.SetAttr("Atk", level * 20);
@@ -230,7 +230,7 @@ namespace ETHotfix
             ZodiacAttrConfig config = ZodiacAttrConfigCategory.Instance.GetConfig(group, level);
             if (config.Infos != null)
             {
-                AttrGroup attrGroup = attrGroups.GetGroup(attributeType);
+                AttrGroup attrGroup = attrGroups.GetGroup(attributeType, true);
                 foreach (var attr in config.Infos)
                 {
                     bool isInt = SingleComponent<GlobalAttrHelper>.Instance.GetAttrIsInt(attr.Attr);
@@ -247,7 +247,7 @@ namespace ETHotfix
             ZodiacAttrConfig config = ZodiacAttrConfigCategory.Instance.GetConfig(group, level);
             if (config.Infos != null)
             {
-                AttrGroup attrGroup = attrGroups.GetGroup(attributeType);
+                AttrGroup attrGroup = attrGroups.GetGroup(attributeType, true);
                 foreach (var attr in config.Infos)
                 {
                     bool isInt = SingleComponent<GlobalAttrHelper>.Instance.GetAttrIsInt(attr.Attr);
@@ -260,7 +260,7 @@ namespace ETHotfix
         {
             if (picture == null)
                 return;
-            AttrGroup self = attrs.GetGroup(AttributeType.Picture);
+            AttrGroup self = attrs.GetGroup(AttributeType.Picture, true);
             self.Clear();
             foreach (var pair in picture)
             {
@@ -363,7 +363,7 @@ namespace ETHotfix
             if (lv <= 0)
                 return;
 
-            AttrGroup attrGroup = attr.GetGroup(AttributeType.HeroEngine);
+            AttrGroup attrGroup = attr.GetGroup(AttributeType.HeroEngine, true);
             attrGroup.Clear();
 
             var (hp, atn, inte, def, res) = EngineLevelConfigCategory.Instance.GetAddition(lv);
@@ -387,7 +387,7 @@ namespace ETHotfix
         {
             if (dic == null)
                 return;
-            AttrGroup self = attrs.GetGroup(AttributeType.Dress);
+            AttrGroup self = attrs.GetGroup(AttributeType.Dress, true);
             self.Clear();
             foreach (var pair in dic)
             {
@@ -398,7 +398,7 @@ namespace ETHotfix
         {
             if (dic == null)
                 return;
-            AttrGroup self = attrs.GetGroup(AttributeType.Appellation);
+            AttrGroup self = attrs.GetGroup(AttributeType.Appellation, true);
             self.Clear();
             foreach (var pair in dic)
             {
@@ -410,7 +410,7 @@ namespace ETHotfix
         {
             if (dic == null)
                 return;
-            AttrGroup self = attrs.GetGroup(AttributeType.PlayerImage);
+            AttrGroup self = attrs.GetGroup(AttributeType.PlayerImage, true);
             self.Clear();
             foreach (var pair in dic)
             {
@@ -424,7 +424,7 @@ namespace ETHotfix
             if (lv <= 0)
                 return;
 
-            AttrGroup attrGroup = attr.GetGroup(AttributeType.CastlePeakFairyMountain);
+            AttrGroup attrGroup = attr.GetGroup(AttributeType.CastlePeakFairyMountain, true);
             attrGroup.Clear();
 
             var config = CastlePeakGodConfigCategory.Instance.Get(lv);
@@ -442,7 +442,7 @@ namespace ETHotfix
             if (lv <= 0)
                 return;
 
-            AttrGroup attrGroup = attr.GetGroup(AttributeType.WorldTree);
+            AttrGroup attrGroup = attr.GetGroup(AttributeType.WorldTree, true);
             attrGroup.Clear();
             var config = WorldTreeConfigCategory.Instance.Get(lv);
             if (config != null)
@@ -532,7 +532,7 @@ namespace ETHotfix
         /// </summary>
         public static void RefreshFishingAttr(this AttrGroups groups, int level, int star)
         {
-            AttrGroup group = groups.GetGroup(AttributeType.Fish);
+            AttrGroup group = groups.GetGroup(AttributeType.Fish, true);
             group.Clear();
             var config = FishLevelConfigCategory.Instance.Get(level);
             if (config == null)
@@ -548,7 +548,7 @@ namespace ETHotfix
 
         public static void RefreshFishRodAttr(this AttrGroups groups, int level, int star)
         {
-            AttrGroup group = groups.GetGroup(AttributeType.FishRod);
+            AttrGroup group = groups.GetGroup(AttributeType.FishRod, true);
             group.Clear();
             var starConfig = FishRodStarConfigCategory.Instance.Get(star + 1);
             var config = FishRodLevelConfigCategory.Instance.Get(level);
@@ -594,7 +594,7 @@ namespace ETHotfix
         /// </summary>
         public static void RefreshTitleLevelAttr(this AttrGroups groups, int level)
         {
-            AttrGroup group = groups.GetGroup(AttributeType.Title);
+            AttrGroup group = groups.GetGroup(AttributeType.Title, true);
             group.Clear();
             var config = TitleLevelConfigCategory.Instance.Get(level);
             if (config == null)
@@ -637,7 +637,7 @@ namespace ETHotfix
                 return;
             }
 
-            AttrGroup attrGroup = attr.GetGroup(AttributeType.EngramForge);
+            AttrGroup attrGroup = attr.GetGroup(AttributeType.EngramForge, true);
             attrGroup.Clear();
 
             var config = EngramForgeBattleLevelConfigCategory.Instance.Get(lv);
@@ -662,7 +662,7 @@ namespace ETHotfix
                 return;
             }
 
-            AttrGroup attrGroup = attr.GetGroup(AttributeType.EngramForgeDraw);
+            AttrGroup attrGroup = attr.GetGroup(AttributeType.EngramForgeDraw, true);
             attrGroup.Clear();
 
             var config = EngramForgeInfoExtension.GetDrawLevelConfig(lv);
@@ -680,7 +680,7 @@ namespace ETHotfix
         /// </summary>
         public static void RefreshEngramForgeItemAttr(this AttrGroups attr, List<DData> list)
         {
-            AttrGroup attrGroup = attr.GetGroup(AttributeType.EngramForgeItem);
+            AttrGroup attrGroup = attr.GetGroup(AttributeType.EngramForgeItem, true);
             attrGroup.Clear();
 
             if (list != null && list.Count > 0)
@@ -766,7 +766,7 @@ namespace ETHotfix
                 return;
             }
 
-            AttrGroup attrGroup = attr.GetGroup(AttributeType.EngramForgeCustom);
+            AttrGroup attrGroup = attr.GetGroup(AttributeType.EngramForgeCustom, true);
             attrGroup.Clear();
 
             foreach (var config in EngramForgeCustomConfigCategory.Instance.Values)

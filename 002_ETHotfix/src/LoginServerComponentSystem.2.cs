@@ -339,6 +339,8 @@ namespace ETHotfix
 
                 string result = await channel.CheckLogin(account, distId, args);
                 Tracer.Login.Sample(account, "CheckLogin");
+                // The channel's account is then registered on the dist (its chat ban copied into the user).
+                result ??= await LoginServerComponent.Instance.SyncLocalAccount(account, distId, args.QueryData("_user"));
                 if (result != null)
                 {
                     response.Message = result;

@@ -8,6 +8,7 @@ namespace ETHotfix
         public override void Awake(LoginServerComponent self)
         {
             LoginServerComponentSystem.Awake(self);
+            self.Init().Coroutine();
         }
     }
 

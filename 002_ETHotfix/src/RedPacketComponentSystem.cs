@@ -9,6 +9,7 @@ namespace ETHotfix
         public override void Awake(RedPacketComponent self)
         {
             self.Awake();
+            self.Init().Coroutine();
         }
     }
 
