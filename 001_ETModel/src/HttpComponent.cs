@@ -67,6 +67,8 @@ namespace ETModel
                     foreach (HttpMethodAttribute verb in method.GetCustomAttributes<HttpMethodAttribute>())
                     {
                         this.routes[(verb.Method, attribute.Path + verb.Path)] = (handler, method);
+                        // A method with no path of its own is also served under its name ("/Dist/LoadHistory").
+                        if (verb.Path == "") this.routes[(verb.Method, attribute.Path + method.Name)] = (handler, method);
                     }
                 }
             }

@@ -1,0 +1,178 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using ETHotfix;
+using ETModel;
+using Xunit;
+
+namespace Tests
+{
+    public class LoginTests
+    {
+        private class Pushes : IMessageDispatcher
+        {
+            public void Dispatch(Session session, ushort opcode, object message)
+            {
+            }
+        }
+
+        private static IPEndPoint FreeEndPoint()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            IPEndPoint endPoint = (IPEndPoint) listener.LocalEndpoint;
+            listener.Stop();
+            return endPoint;
+        }
+
+        /// <summary>
+        /// The program as the README starts it (App's own output, with the config rows it ships), every role in one
+        /// process on free ports, the local redis; then a client scene in this process to talk to its outer port.
+        /// </summary>
+        private static Process StartServer(IPEndPoint outer, out NetOuterComponent client)
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, $@"{{ ""DisableGooglePush"": true, ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""DistId"": 1, ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"" }} ],
+                ""Redis"": [ {string.Join(", ", new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }}"))} ] }}");
+            string app = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("App", "bin"));
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", $"App.dll --config {settings}") { WorkingDirectory = app, RedirectStandardOutput = true };
+            Process server = Process.Start(info);
+            server.OutputDataReceived += (sender, e) => { };
+            server.BeginOutputReadLine();
+
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (InnerMessageDispatcher).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appType", "Client" });
+            client = ComponentFactory.Create<NetOuterComponent>();
+            client.MessagePacker = new ProtobufPacker();
+            client.MessageDispatcher = new Pushes();
+            client.Awake(NetworkProtocol.TCP, 2);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!(Call(client, client.Create(outer), new C2G_Ping()) is G2C_Ping))
+            {
+                Assert.True(watch.ElapsedMilliseconds < 60000, "the server never answered");
+                Thread.Sleep(200);
+            }
+            File.Delete(settings);
+            return server;
+        }
+
+        /// <summary>
+        /// The answer, or null when the connection failed.
+        /// </summary>
+        private static IResponse Call(NetOuterComponent client, Session session, IRequest request)
+        {
+            ETTask<IResponse> call = session.Call(request);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!call.IsCompleted)
+            {
+                Assert.True(watch.ElapsedMilliseconds < 30000, "timed out");
+                Game.Update();
+                client.Update();
+                Thread.Sleep(1);
+            }
+            try
+            {
+                return call.GetResult();
+            }
+            catch (RpcException)
+            {
+                return null;
+            }
+        }
+
+        private static L2C_Login Login(NetOuterComponent client, Session session, string account)
+        {
+            DData data = new DData("_device", "device-" + account);
+            return (L2C_Login) Call(client, session, new C2L_Login { Account = account, DistId = 1, Version = "", Data = data.ToProtoBytes() });
+        }
+
+        /// <summary>
+        /// The login, then the gate login with the cookie it answers; the gate's data.
+        /// </summary>
+        private static DData LoginToGate(NetOuterComponent client, Session session, string account, out Session gate)
+        {
+            L2C_Login login = Login(client, session, account);
+            Assert.Equal("", login.Message ?? "");
+            gate = client.Create(IPEndPoint.Parse(login.Address));
+            long cookie = DData.FromProtoBytes(login.Data).QueryLong("cookie");
+            G2C_Login reply = (G2C_Login) Call(client, gate, new C2G_Login { Account = account, Key = cookie, Version = "" });
+            Assert.Equal("", reply.Message ?? "");
+            return DData.FromProtoBytes(reply.Data);
+        }
+
+        private static G2C_Common Command(NetOuterComponent client, Session gate, long actorId, DData args)
+        {
+            return (G2C_Common) Call(client, gate, new C2G_Common { ActorId = actorId, MsgId = new CMD_NAME_CHANGE().GetMsgID(), Data = args.ToProtoBytes(), Cookie = 1 });
+        }
+
+        /// <summary>
+        /// A new account gets a new role, renames it, finds it again (renamed) on its next login, and its logout ends
+        /// the gate session: the role's commands are no longer taken there.
+        /// </summary>
+        [Fact]
+        public void ANewAccountLogsInToItsNewRoleRenamesItAndLogsOut()
+        {
+            IPEndPoint outer = FreeEndPoint();
+            using Process server = StartServer(outer, out NetOuterComponent client);
+            try
+            {
+                string account = "none:" + Guid.NewGuid().ToString("N");
+                string name = "Al" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                Session session = client.Create(outer);
+                DData role = LoginToGate(client, session, account, out Session gate);
+                long actorId = role.QueryLong("uid");
+                Assert.NotEqual(0, actorId);
+
+                G2C_Common renamed = Command(client, gate, actorId, new DData("name", name));
+                Assert.Null(DData.FromProtoBytes(renamed.Data).QueryString(ResponseUtil.ErrorKey));
+                G2C_Common again = Command(client, gate, actorId, new DData("name", name));
+                Assert.Equal("Name_Same", DData.FromProtoBytes(again.Data).QueryString(ResponseUtil.ErrorKey));
+
+                DData relogin = LoginToGate(client, client.Create(outer), account, out gate);
+                Assert.Equal(actorId, relogin.QueryLong("uid"));
+                Assert.Equal(name, relogin.QueryData("role").QueryData("fi").QueryString("n"));
+
+                gate.Send(new C2G_Logout());
+                Thread.Sleep(500);
+                G2C_Common after = Command(client, gate, actorId, new DData("name", name + "x"));
+                Assert.True(after == null || after.Error != 0);
+                client.Dispose();
+            }
+            finally
+            {
+                server.Kill(true);
+            }
+        }
+
+        /// <summary>
+        /// An empty account, an account with no channel and a gate login with a key the login server never gave
+        /// are each answered with their own message.
+        /// </summary>
+        [Fact]
+        public void LoginMistakesAreAnsweredWithTheirOwnMessages()
+        {
+            IPEndPoint outer = FreeEndPoint();
+            using Process server = StartServer(outer, out NetOuterComponent client);
+            try
+            {
+                Session session = client.Create(outer);
+                Assert.Equal("Data_Error", Login(client, session, "").Message);
+                Assert.Equal("Server_Login_Bad_Channel", Login(client, session, "u1").Message);
+                G2C_Login gate = (G2C_Login) Call(client, session, new C2G_Login { Account = "none:u1", Key = 12345, Version = "" });
+                Assert.Equal("Server_Dist_CheckFailed", gate.Message);
+                client.Dispose();
+            }
+            finally
+            {
+                server.Kill(true);
+            }
+        }
+    }
+}
