@@ -56,6 +56,9 @@ namespace App
             if (config.AppType.Is(AppType.Login | AppType.HttpVersion | AppType.HttpDist)) Game.Scene.AddSingleton<VersionComponent>();
             // The login channels (stubs/LoginChannel): the default channel's accounts (none:...) only.
             if (config.AppType.Is(AppType.Login | AppType.Game)) Game.Scene.AddSingleton<ChannelComponent>().Channels.Add(ChannelHelper.Foramt(GameChannel.None), new LoginChannel.StandInLoginChannel(GameChannel.None));
+            if (config.AppType.Is(AppType.Charge)) Game.Scene.AddSingleton<ChargeServerComponent>();
+            if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<OrderComponent>();
+            if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<DebugComponent>();
             // The Hotfix's single-instance parts (helpers, the command registry, ...), created by the loaded generation itself.
             Game.EventSystem.Run("HotfixLoad");
             ETModel.App.IsReady = true;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -34,6 +35,16 @@ namespace ETModel
         public static bool SupportFakeStore => Options.Settings.SupportFakeStore;
 
         public static string TestIDCard => Options.Settings.TestIDCard;
+
+        /// <summary>
+        /// A payment verify service's address: its path on the settings' BillingUrl when set (the billing stand-in),
+        /// else the service's own address.
+        /// </summary>
+        public static string BillingUrl(string url)
+        {
+            string billing = Options.Settings?.BillingUrl;
+            return string.IsNullOrEmpty(billing) ? url : billing.TrimEnd('/') + new Uri(url).AbsolutePath;
+        }
 
         /// <summary>
         /// Whether the server runs in test mode (--test), where nothing reaches real players.

@@ -12,6 +12,11 @@ namespace ETModel
 
         public bool DisableGooglePush { get; set; }
 
+        /// <summary>
+        /// Where the stores' payment verify services are reached (the key is guessed; unset: their own addresses).
+        /// </summary>
+        public string BillingUrl { get; set; }
+
         public bool EnableAntiAddiction { get; set; }
 
         public bool EnableDataAcquisition { get; set; }

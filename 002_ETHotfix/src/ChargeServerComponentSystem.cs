@@ -5,6 +5,62 @@ namespace ETHotfix
     public static class ChargeServerComponentSystem
     {
         /// <summary>
+        /// The charge server keeps its orders in the Charge database and has nothing to set up at its start or reload (a
+        /// guess: no file shows what its Scanner scans, so none is started).
+        /// </summary>
+        public static void Awake(this ChargeServerComponent self)
+        {
+        }
+
+        public static void Load(this ChargeServerComponent self)
+        {
+        }
+
+        /// <summary>
+        /// 注单: a game server's new bill (CMD_G2C_REGISTER_BILL, as AStore.RegisterBillNo sends it) is kept as an OrderLog
+        /// in the Charge database, its bill number made from its id (QueryAsync reads it back so), signed as built.
+        /// </summary>
+        public static async ETTask<DData> RegisterBill(this ChargeServerComponent self, DData args)
+        {
+            OrderLog order = new OrderLog
+            {
+                Id = IdGenerater.GenerateId(),
+                Account = args.QueryString("account"),
+                Channel = args.QueryString("channel"),
+                Guid = args.QueryString("guid"),
+                Name = args.QueryString("name"),
+                OrderId = args.QueryString("orderId"),
+                Sandbox = args.QueryBoolean("sandbox"),
+                Product = args.QueryString("product"),
+                GiftType = args.QueryString("giftt"),
+                GiftId = args.QueryInt("gifti"),
+                Currency = args.QueryString("currency"),
+                Price = args.QueryInt("price"),
+                DealPrice = args.QueryInt("pay"),
+                State = OrderState.Build,
+                Time = DateMgr.Game.NowFormat,
+            };
+            order.BillNo = RadixHelper.UID(order.Id);
+            order.Checksum = self.MakeChecksum(order);
+            await Mongo.Charge.InsertAsync(order);
+            OrderOperLog.Log(OrderOperLog.Registered, order.Guid, order.BillNo, order.OrderId);
+            return new DData("billNo", order.BillNo, "price", order.Price);
+        }
+
+        /// <summary>
+        /// 回调: a payment notice (CMD_P2C_NOTIFY_CHARGED, the store's name and its data) is verified by that store; the
+        /// store's answer goes back to the notice's sender as "result".
+        /// </summary>
+        public static async ETTask<DData> NotifyCharged(this ChargeServerComponent self, DData args)
+        {
+            if (SingleComponent<StoreComponent>.Instance.Get(args.QueryString("store")) is not AStore store)
+            {
+                return ResponseUtil.CommonError("Charge_BadStore");
+            }
+            return new DData("result", await store.Verify(args.QueryData("data")));
+        }
+
+        /// <summary>
         /// 订单签名: the checksum of an order's payment, made as the game server checks the charge
         /// notice's sign (StoreComponentSystem.MakeChecksum of the role, bill, channel order, pay
         /// mode, currency and amount paid).

@@ -26,6 +26,11 @@ namespace ETHotfix
             Response = new Error("result", "result_msg", 0);
         }
 
+        protected override string GetSecret(int appId = 0) => AppSecret;
+
+        // 一个猜测：韩服的订单由回调自己创建（BuildOrderAsync(config, ...)），原样交回游戏服的应答
+        protected override DData ResolveOrder(DData data) => data;
+
         protected override DData ResolveRole(GameServerConfig config, DData data)
         {
             var role = new DData(3);
@@ -153,7 +158,7 @@ namespace ETHotfix
                     return Response.InvalidDistId;
                 }
                 
-                var verifyUrl = IsSandbox() ? VERIFY_SANDBOX_URL : VERIFY_URL;
+                var verifyUrl = App.BillingUrl(IsSandbox() ? VERIFY_SANDBOX_URL : VERIFY_URL);
                 
                 var json = new DData("purchase_bypass_info", args.QueryString("purchase_bypass_info"));
                 var result = await HttpH.PostJsonBearerAsync(verifyUrl, AppSecret, json.ToString());
@@ -236,7 +241,7 @@ namespace ETHotfix
 
         private async ETTask FinishOrderAsync(string userId, string orderId)
         {
-            var verifyUrl = IsSandbox() ? RESULT_SANDBOX_URL : RESULT_URL;
+            var verifyUrl = App.BillingUrl(IsSandbox() ? RESULT_SANDBOX_URL : RESULT_URL);
                 
             var json = new DData(4);
             json.Set("hiveiap_transaction_id", orderId);
@@ -250,7 +255,7 @@ namespace ETHotfix
                 var data = DData.RestoreJson(result);
                 if (!Response.IsSuccess(data))
                 {
-                    Log.Warning("订单({0})核销失败: {1}", orderId, result);
+                    Log.Warning($"订单({orderId})核销失败: {result}");
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace ETHotfix
 		};
 
 		private const string APP_SECRET = "YOUR_HIVE_APP_SECRET";
-		private const string VERIFY_URL = "https://hiveiap-verify.qpyou.cn/api_v4/verify";
+		public const string VERIFY_URL = "https://hiveiap-verify.qpyou.cn/api_v4/verify";
 		private const string VERIFY_SANDBOX_URL = "https://sandbox-hiveiap-verify.qpyou.cn/api_v4/verify";
 
 		protected readonly string STATE_0= new DData("result_code", 0, "msg", "OK").ToString();
@@ -164,7 +164,7 @@ namespace ETHotfix
 			string iapPayloadStr = string.Empty;
 			string trsId = string.Empty;
 			DData request = new DData("purchase_bypass_info", args.QueryString("bypassInfo"));
-			string url = App.Options.IsTestMode ? VERIFY_SANDBOX_URL : VERIFY_URL;
+			string url = App.BillingUrl(App.Options.IsTestMode ? VERIFY_SANDBOX_URL : VERIFY_URL);
 			string jsonStr = await HttpH.PostJsonBearerAsync(url, APP_SECRET, request.ToString());
 			if (!string.IsNullOrEmpty(jsonStr))
 			{
