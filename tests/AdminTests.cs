@@ -548,6 +548,97 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A Charge server (with the DB role, the MongoDB stand-in, and the billing stand-in as the settings' BillingUrl) as
+        /// the start adds it: its inner commands register a bill (5001) and verify a payment notice with the bill's store (5003).
+        /// </summary>
+        private static void WithChargeServer(Action<Func<ushort, DData, DData>, string> run)
+        {
+            string billing = BillingServer.Program.Start(0);
+            int mongo;
+            try
+            {
+                using TcpClient probe = new TcpClient();
+                probe.Connect(IPAddress.Loopback, 27017);
+                mongo = 27017;
+            }
+            catch (SocketException)
+            {
+                mongo = ((IPEndPoint) MongoServer.Program.Start(0).LocalEndpoint).Port;
+            }
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, $@"{{ ""BillingUrl"": ""{billing}"", ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""DB, Charge, Proxy"",
+                ""InnerAddress"": ""{FreeHttpAddress().Substring(7)}"", ""HttpAddress"": ""{FreeHttpAddress()}"", ""Connection"": ""mongodb://127.0.0.1:{mongo}"" }} ], ""Redis"": [ ] }}");
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            _ = Game.Scene;
+            Game.Close();
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ChargeServerComponentSystem).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "DB, Charge, Proxy" });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<InnerCommandComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
+            Game.Scene.AddSingleton<DBComponent, string>(ETModel.App.Config.MongoServer.Connection);
+            Game.Scene.AddSingleton<DBProxyComponent>();
+            Game.Scene.AddSingleton<ChargeServerComponent>();
+            Game.Scene.AddSingleton<StoreComponent>();
+            try
+            {
+                run((id, args) =>
+                {
+                    Assert.True(InnerCommandComponent.Instance.TryGetValue(id, out AInnerCommand command));
+                    return Run(command.Handle(args));
+                }, billing);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        private static string RegisterBill(Func<ushort, DData, DData> send, int price)
+        {
+            return send(IMSGID.CMD_G2C_REGISTER_BILL, new DData("guid", "r" + IdGenerater.GenerateId(), "currency", "USD", "product", "p1", "price", price)).QueryString("billNo");
+        }
+
+        [Fact]
+        public void AnUnpaidReceiptFailsItsOrderWithTheVerifysReason()
+        {
+            WithChargeServer((send, billing) =>
+            {
+                string billNo = RegisterBill(send, 499);
+                DData reply = send(IMSGID.CMD_P2C_NOTIFY_CHARGED, new DData("store", "emall", "data", new DData("billNo", billNo, "receipt", "unpaid-" + billNo)));
+                Assert.Equal("{\"code\": 8}", reply.QueryString("result"));
+                OrderLog order = Run(ChargeServerComponent.Instance.QueryAsync(billNo));
+                Assert.Equal((OrderState.Failed, "unpaid", 0), (order.State, order.Memo, order.DealPrice));
+            });
+        }
+
+        [Fact]
+        public void AnOrderIsPaidOnceAtItsPriceAndAHandledOrderIsNotVerifiedAgain()
+        {
+            WithChargeServer((send, billing) =>
+            {
+                string billNo = RegisterBill(send, 499);
+                using HttpClient client = new HttpClient();
+                // the test's own call: the billing stand-in takes this receipt as paid, at another price first
+                client.PostAsync(billing + "/paid", new StringContent("{\"purchase_bypass_info\": \"cheap\", \"hiveiap_price\": 99}")).Wait();
+                client.PostAsync(billing + "/paid", new StringContent("{\"purchase_bypass_info\": \"paid\", \"hiveiap_price\": 499}")).Wait();
+                DData Notify(string receipt) => send(IMSGID.CMD_P2C_NOTIFY_CHARGED, new DData("store", "emall", "data", new DData("billNo", billNo, "receipt", receipt)));
+
+                Assert.Equal("{\"code\": 7}", Notify("cheap").QueryString("result"));
+                Assert.Equal(OrderState.Build, Run(ChargeServerComponent.Instance.QueryAsync(billNo)).State);
+                Assert.Equal("{\"code\": 0}", Notify("paid").QueryString("result"));
+                Assert.Equal("{\"code\": 0}", Notify("unpaid").QueryString("result"));
+                OrderLog order = Run(ChargeServerComponent.Instance.QueryAsync(billNo));
+                Assert.Equal((OrderState.Paid, "paid", 499), (order.State, order.OrderId, order.DealPrice));
+                Assert.Equal("{\"code\": 4}", send(IMSGID.CMD_P2C_NOTIFY_CHARGED, new DData("store", "emall", "data", new DData("billNo", "nosuch", "receipt", "paid"))).QueryString("result"));
+            });
+        }
+
         /// <summary>A name holding one of the web admin's banned name words (RegexNames) is refused; the rest pass.</summary>
         [Fact]
         public void VerifyNameRefusesBannedNameWord()
