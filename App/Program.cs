@@ -30,6 +30,7 @@ namespace App
             if (config.OuterIPPort != null)
             {
                 Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
+                Game.Scene.AddSingleton<WebOuterComponent, IPEndPoint>(config.OuterIPPort);
                 Game.Scene.AddSingleton<ActorLocationSenderComponent>();
             }
             Game.Scene.AddSingleton<RedisComponent>();

@@ -377,6 +377,31 @@ namespace Tests
         }
 
         /// <summary>
+        /// A player's GM command (message 100) runs the named operation through the registry when the server's debug level
+        /// allows its level: unit_oper (level 0) answers, stress_oper (level 4) is refused at the start's level 0.
+        /// </summary>
+        [Fact]
+        public void TheClientsGMCommandRunsAnOperationItsLevelAllows()
+        {
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.unit_oper).Assembly);
+            DebugComponent debug = Game.Scene.AddSingleton<DebugComponent>();
+            try
+            {
+                DData Gm(string cmd, string type) => DebugComponentSystem.CMD_GM_COMMAND(debug, null, new DData("cmd", cmd, "args", new DData("type", type))).GetResult();
+                Assert.Equal("新组件Debug仅限日版渠道使用", ETHotfix.ErrType.GetErrorDesc(Gm("unit_oper", "part_ex_reset")));
+                Assert.Equal("App_Permission_Denied", ETHotfix.ErrType.GetErrorDesc(Gm("stress_oper", "init")));
+                Assert.Equal("Data_Error", ETHotfix.ErrType.GetErrorDesc(Gm("nosuch_oper", "x")));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
         /// The Manager's admin operations go to servers of the settings: an AppId or dist that isn't there is
         /// answered by name, a role no server has sends nothing.
         /// </summary>
@@ -637,6 +662,52 @@ namespace Tests
                 Assert.Equal((OrderState.Paid, "paid", 499), (order.State, order.OrderId, order.DealPrice));
                 Assert.Equal("{\"code\": 4}", send(IMSGID.CMD_P2C_NOTIFY_CHARGED, new DData("store", "emall", "data", new DData("billNo", "nosuch", "receipt", "paid"))).QueryString("result"));
             });
+        }
+
+        /// <summary>
+        /// The clients' WebSocket network as the start adds it (the outer port + 2): a client's ping, packed as on TCP in
+        /// a binary message, is answered with its pong; a message cut inside a packet closes the session.
+        /// </summary>
+        [Fact]
+        public void AClientPingsTheWebSocketPortAsOverTcp()
+        {
+            int port = new Uri(FreeHttpAddress()).Port;
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.OuterMessageDispatcher).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appType", "Gate" });
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            WebOuterComponent network = Game.Scene.AddSingleton<WebOuterComponent, IPEndPoint>(new IPEndPoint(IPAddress.Loopback, port - 2));
+            using System.Net.WebSockets.ClientWebSocket client = new System.Net.WebSockets.ClientWebSocket();
+            T Wait<T>(Task<T> task)
+            {
+                Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return task.IsCompleted; }, 10000));
+                return task.Result;
+            }
+            try
+            {
+                Wait(client.ConnectAsync(new Uri($"ws://127.0.0.1:{port}/"), CancellationToken.None).ContinueWith(t => t.IsCompletedSuccessfully));
+                ProtobufPacker packer = new ProtobufPacker();
+                byte[] ping = AChannel.Pack(2, OpcodeTypes.GetOpcode(typeof (C2G_Ping)), packer.SerializeTo(new C2G_Ping { RpcId = 7 }));
+                client.SendAsync(ping, System.Net.WebSockets.WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
+                byte[] buffer = new byte[1024];
+                int count = Wait(client.ReceiveAsync(buffer, CancellationToken.None)).Count;
+
+                byte[] pong = Assert.Single(new ProtobufMultiPacket().Split(buffer.AsSpan(0, count).ToArray(), 2));
+                Assert.Equal(OpcodeTypes.GetOpcode(typeof (G2C_Ping)), BitConverter.ToUInt16(pong, 0));
+                G2C_Ping reply = (G2C_Ping) packer.DeserializeFrom(typeof (G2C_Ping), pong, 2, pong.Length - 2);
+                Assert.Equal((7, ErrorCode.ERR_Success), (reply.RpcId, reply.Error));
+                Assert.Equal(1, network.Count);
+
+                client.SendAsync(ping.AsMemory(0, ping.Length - 1), System.Net.WebSockets.WebSocketMessageType.Binary, true, CancellationToken.None).AsTask().Wait();
+                Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return network.Count == 0; }, 10000));
+            }
+            finally
+            {
+                Game.Close();
+            }
         }
 
         /// <summary>A name holding one of the web admin's banned name words (RegexNames) is refused; the rest pass.</summary>

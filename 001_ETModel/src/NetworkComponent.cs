@@ -27,7 +27,7 @@ namespace ETModel
 
         private readonly Dictionary<long, Session> sessions = new Dictionary<long, Session>();
         private readonly ConcurrentQueue<Action> events = new ConcurrentQueue<Action>();
-        private readonly HashSet<TChannel> needFlush = new HashSet<TChannel>();
+        private readonly HashSet<AChannel> needFlush = new HashSet<AChannel>();
         private Socket acceptor;
 
         public int Count => this.sessions.Count;
@@ -84,7 +84,7 @@ namespace ETModel
             this.Add(new TChannel(this, socket));
         }
 
-        private Session Add(TChannel channel)
+        protected Session Add(AChannel channel)
         {
             Session session = ComponentFactory.CreateWithParent<Session>(this, false);
             session.Channel = channel;
@@ -130,7 +130,7 @@ namespace ETModel
             this.events.Enqueue(action);
         }
 
-        public void NeedFlush(TChannel channel)
+        public void NeedFlush(AChannel channel)
         {
             this.needFlush.Add(channel);
         }
@@ -195,7 +195,7 @@ namespace ETModel
                 return;
             }
 
-            foreach (TChannel channel in this.needFlush)
+            foreach (AChannel channel in this.needFlush)
             {
                 channel.Flush();
             }

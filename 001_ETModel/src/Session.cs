@@ -22,7 +22,7 @@ namespace ETModel
 
         private readonly Dictionary<int, ETTask<IResponse>> calls = new Dictionary<int, ETTask<IResponse>>();
 
-        public TChannel Channel { get; set; }
+        public AChannel Channel { get; set; }
 
         public NetworkComponent Network => this.Parent as NetworkComponent;
 

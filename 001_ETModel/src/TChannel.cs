@@ -7,12 +7,11 @@ using System.Threading.Tasks;
 namespace ETModel
 {
     /// <summary>
-    /// One TCP connection of a session. A packet is its size (PacketSizeLength bytes, little
-    /// endian), the opcode (2 bytes) and the body. Reading, connecting and sending run on the
+    /// One TCP connection of a session (packets as AChannel has them). Reading, connecting and sending run on the
     /// thread pool and report back through the network component's queue; everything else is
     /// called on the frame thread.
     /// </summary>
-    public sealed class TChannel : IDisposable
+    public sealed class TChannel : AChannel
     {
         private readonly NetworkComponent network;
         private readonly Socket socket;
@@ -21,9 +20,7 @@ namespace ETModel
         private bool sending;
         private bool disposed;
 
-        public long SessionId { get; set; }
-
-        public IPEndPoint RemoteAddress { get; }
+        public override IPEndPoint RemoteAddress { get; }
 
         /// <summary>
         /// An accepted connection, already connected.
@@ -47,7 +44,7 @@ namespace ETModel
             this.RemoteAddress = remoteAddress;
         }
 
-        public void Start()
+        public override void Start()
         {
             if (this.connected)
             {
@@ -119,36 +116,14 @@ namespace ETModel
             }
         }
 
-        /// <summary>
-        /// Queues a packet; with flush it goes out now, else at the network's next update.
-        /// </summary>
-        public void Send(ushort opcode, byte[] body, bool flush)
+        public override void Send(ushort opcode, byte[] body, bool flush)
         {
             if (this.disposed)
             {
                 return;
             }
 
-            int sizeLength = this.network.PacketSizeLength;
-            int size = body.Length + 2;
-            if (sizeLength == 2 && size > ushort.MaxValue)
-            {
-                throw new Exception($"packet too large for a 2-byte size: {size}, opcode {opcode}");
-            }
-
-            byte[] packet = new byte[sizeLength + size];
-            if (sizeLength == 2)
-            {
-                BitConverter.TryWriteBytes(new Span<byte>(packet, 0, 2), (ushort) size);
-            }
-            else
-            {
-                BitConverter.TryWriteBytes(new Span<byte>(packet, 0, 4), size);
-            }
-
-            BitConverter.TryWriteBytes(new Span<byte>(packet, sizeLength, 2), opcode);
-            Array.Copy(body, 0, packet, sizeLength + 2, body.Length);
-            this.pending.Add(packet);
+            this.pending.Add(Pack(this.network.PacketSizeLength, opcode, body));
 
             if (flush)
             {
@@ -160,7 +135,7 @@ namespace ETModel
             }
         }
 
-        public void Flush()
+        public override void Flush()
         {
             if (this.disposed || !this.connected || this.sending || this.pending.Count == 0)
             {
@@ -213,7 +188,7 @@ namespace ETModel
             return e is SocketException socketException ? (int) socketException.SocketErrorCode : (int) SocketError.SocketError;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             if (this.disposed)
             {
