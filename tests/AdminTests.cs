@@ -168,11 +168,11 @@ namespace Tests
         /// A fresh scene with the Model and Hotfix, as server 1 of the role given (settings: its 127.0.0.1
         /// HTTP address when given, the global redis) with its redis connections.
         /// </summary>
-        private static void StartWithRedis(string appType, string httpAddress = null)
+        private static void StartWithRedis(string appType, string httpAddress = null, string fields = "")
         {
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""HttpAddress"": {(httpAddress == null ? "null" : $@"""{httpAddress}""")} }} ],
-                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""HttpAddress"": {(httpAddress == null ? "null" : $@"""{httpAddress}""")}{fields} }} ],
+                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }}, {{ ""AppId"": 1, ""Type"": ""Dist"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
             SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             _ = Game.Scene;
             Game.Close();
@@ -184,6 +184,35 @@ namespace Tests
             Game.Scene.AddSingleton<RedisComponent>();
         }
 
+        /// <summary>
+        /// A Manager that is also the DB server (the MongoDB stand-in), as AllServer has them: web admin calls keep their
+        /// audit log in the Admin database.
+        /// </summary>
+        private static void StartManagerWithDB(string httpAddress = null)
+        {
+            StartWithRedis("Manager, DB", httpAddress, $@", ""InnerAddress"": ""{FreeHttpAddress().Substring(7)}"", ""Connection"": ""mongodb://127.0.0.1:{MongoPort()}""");
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
+            Game.Scene.AddSingleton<DBComponent, string>(ETModel.App.Config.MongoServer.Connection);
+            Game.Scene.AddSingleton<DBProxyComponent>();
+        }
+
+        /// <summary>The MongoDB stand-in that .ci/run starts, or one of our own.</summary>
+        private static int MongoPort()
+        {
+            try
+            {
+                using TcpClient probe = new TcpClient();
+                probe.Connect(IPAddress.Loopback, 27017);
+                return 27017;
+            }
+            catch (SocketException)
+            {
+                return ((IPEndPoint) MongoServer.Program.Start(0).LocalEndpoint).Port;
+            }
+        }
+
         private static ETTask Run(ETTask task)
         {
             Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return task.IsCompleted; }, 10000));
@@ -193,44 +222,75 @@ namespace Tests
         private static T Run<T>(ETTask<T> task) => ((ETTask<T>) Run((ETTask) task)).GetResult();
 
         /// <summary>
-        /// A Manager with its HttpComponent and the WebAdminComponent, as the start adds them; an admin
-        /// account is stored in redis first.
+        /// A Manager with its HttpComponent, WebAdminComponent and ManagerServerComponent, as the start adds them: the
+        /// first account is made through /admin/api/UserAdd (the admin site's agent), then it logs in for a token, runs
+        /// an API call with it, a wrong password or account answers its code, and logout ends the token.
         /// </summary>
         [Fact]
         public void AdminLoginAnswersATokenForTheStoredPasswordAndLogoutEndsIt()
         {
             string address = FreeHttpAddress();
-            StartWithRedis("Manager", address);
+            StartManagerWithDB(address);
             Game.Scene.AddSingleton<HttpComponent, string>(address);
             WebAdminComponent admin = Game.Scene.AddSingleton<WebAdminComponent>();
+            Game.Scene.AddSingleton<ManagerServerComponent>();
             using HttpClient client = new HttpClient();
-            string Send(HttpRequestMessage message)
+            DData Send(string path, string form, string token = null)
             {
+                HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, address + path) { Content = new StringContent(form) };
+                if (token != null)
+                    message.Headers.Add("Authorization", "Bearer " + token);
                 Task<HttpResponseMessage> task = Task.Run(() => client.SendAsync(message));
-                Stopwatch watch = Stopwatch.StartNew();
-                while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
-                {
-                    Game.Update();
-                    Thread.Sleep(1);
-                }
-                return task.Result.Content.ReadAsStringAsync().Result;
+                Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return task.IsCompleted; }, 10000));
+                return new DData(task.Result.Content.ReadAsStringAsync().Result);
             }
             try
             {
-                string account = "t" + IdGenerater.GenerateId();
-                Run(Redis.GLOBAL.SetHashAsync("admin", account, AdminUser.Create(account, "cHcxMjM0NTY3", 5, 1, "tester").ToRedis()));
-                DData reply = new DData(Send(new HttpRequestMessage(HttpMethod.Post, address + "/admin/login") { Content = new StringContent($"account={account}&password=cHcxMjM0NTY3") }));
+                string account = "t" + IdGenerater.GenerateId() % 10000000;
+                Assert.Equal(0, Send("/admin/api/UserAdd", $"account={account}&password=cHcxMjM0NTY3&privilege=5&name=tester").QueryInt("code", -1));
+                DData reply = Send("/admin/login", $"account={account}&password=cHcxMjM0NTY3");
                 Assert.Equal(0, reply.QueryInt("code", -1));
                 string token = reply.QueryData("data").QueryString("token");
                 Assert.Same(admin.Users[account], ETHotfix.WebAdminSystem.GetUserByToken(admin, token));
 
-                Assert.Contains("\"code\":2003", Send(new HttpRequestMessage(HttpMethod.Post, address + "/admin/login") { Content = new StringContent($"account={account}&password=bad") }));
-                Assert.Contains("\"code\":2002", Send(new HttpRequestMessage(HttpMethod.Post, address + "/admin/login") { Content = new StringContent("account=nobody&password=x") }));
+                DData servers = Send("/admin/api/GetServers", "", token);
+                Assert.True(servers.QueryInt("code", -1) == 0, servers.ToString());
+                Assert.Equal(1, Assert.Single(servers.QueryData("data").QueryDataList("list")).QueryInt("appId"));
 
-                HttpRequestMessage logout = new HttpRequestMessage(HttpMethod.Post, address + "/admin/logout");
-                logout.Headers.Add("Authorization", "Bearer " + token);
-                Assert.Equal("{\"code\":0}", Send(logout));
+                Assert.Equal(2003, Send("/admin/login", $"account={account}&password=bad").QueryInt("code"));
+                Assert.Equal(2002, Send("/admin/login", "account=nobody&password=x").QueryInt("code"));
+
+                Assert.Equal(0, Send("/admin/logout", "", token).QueryInt("code", -1));
                 Assert.Null(ETHotfix.WebAdminSystem.GetUserByToken(admin, token));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
+        /// A token lasts until its account logs in again, logs out, or has its password set by a higher admin: each
+        /// ends the token it had.
+        /// </summary>
+        [Fact]
+        public void ANewLoginOrAPasswordSetByAHigherAdminEndsTheOldToken()
+        {
+            StartManagerWithDB();
+            WebAdminComponent admin = Game.Scene.AddSingleton<WebAdminComponent>();
+            try
+            {
+                string account = "u" + IdGenerater.GenerateId() % 10000000;
+                DData added = Run(admin.Api.Execute(admin.Agent, "UserAdd", new DData("account", account, "password", "cHcxMjM0NTY3", "privilege", 5)));
+                Assert.True(AdminResult.IsSuccess(added), added.ToString());
+                string first = Run(ETHotfix.WebAdminSystem.Login(admin, account, "cHcxMjM0NTY3", "test")).QueryData("data").QueryString("token");
+                string second = Run(ETHotfix.WebAdminSystem.Login(admin, account, "cHcxMjM0NTY3", "test")).QueryData("data").QueryString("token");
+                Assert.Null(ETHotfix.WebAdminSystem.GetUserByToken(admin, first));
+                Assert.NotNull(ETHotfix.WebAdminSystem.GetUserByToken(admin, second));
+
+                Assert.True(AdminResult.IsSuccess(Run(admin.Api.Execute(admin.Agent, "UserSetPassword", new DData("account", account, "password", "bmV3cGFzczEyMw==")))));
+                Assert.Null(ETHotfix.WebAdminSystem.GetUserByToken(admin, second));
+                Assert.Equal(2003, Run(ETHotfix.WebAdminSystem.Login(admin, account, "cHcxMjM0NTY3", "test")).QueryInt("code"));
             }
             finally
             {
@@ -580,17 +640,7 @@ namespace Tests
         private static void WithChargeServer(Action<Func<ushort, DData, DData>, string> run)
         {
             string billing = BillingServer.Program.Start(0);
-            int mongo;
-            try
-            {
-                using TcpClient probe = new TcpClient();
-                probe.Connect(IPAddress.Loopback, 27017);
-                mongo = 27017;
-            }
-            catch (SocketException)
-            {
-                mongo = ((IPEndPoint) MongoServer.Program.Start(0).LocalEndpoint).Port;
-            }
+            int mongo = MongoPort();
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, $@"{{ ""BillingUrl"": ""{billing}"", ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""DB, Charge, Proxy"",
                 ""InnerAddress"": ""{FreeHttpAddress().Substring(7)}"", ""HttpAddress"": ""{FreeHttpAddress()}"", ""Connection"": ""mongodb://127.0.0.1:{mongo}"" }} ], ""Redis"": [ ] }}");
