@@ -60,6 +60,8 @@ namespace App
             if (config.AppType.Is(AppType.Charge)) Game.Scene.AddSingleton<ChargeServerComponent>();
             if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<OrderComponent>();
             if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<DebugComponent>();
+            if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<DataPlatformComponent>(); Game.Scene.AddSingleton<HiveDataComponent>(); Game.Scene.AddSingleton<BattleLogDataComponent>(); Game.Scene.AddSingleton<DataCenterComponent>(); }
+            if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<GiftCodeComponent>();
             // The Hotfix's single-instance parts (helpers, the command registry, ...), created by the loaded generation itself.
             Game.EventSystem.Run("HotfixLoad");
             ETModel.App.IsReady = true;
