@@ -689,6 +689,12 @@ namespace Tests
                 Assert.Equal("{\"code\": 8}", reply.QueryString("result"));
                 OrderLog order = Run(ChargeServerComponent.Instance.QueryAsync(billNo));
                 Assert.Equal((OrderState.Failed, "unpaid", 0), (order.State, order.Memo, order.DealPrice));
+
+                // the Hive store asks the same verify service of a client's receipt: unpaid, the client gets its code
+                Player player = new Player { Id = "hv".UID(), Guid = "hv" };
+                player.Role = new Role(player, new DData());
+                IStore hive = StoreComponent.Instance.Get("hive");
+                Assert.Equal("RECHARGE_HIVE_1", ETHotfix.ErrType.GetErrorDesc(Run(hive.ClientNotify(player.Role, new DData("bypassInfo", "r1")))));
             });
         }
 
