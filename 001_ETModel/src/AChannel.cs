@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 
 namespace ETModel
@@ -9,6 +10,15 @@ namespace ETModel
     /// </summary>
     public abstract class AChannel : IDisposable
     {
+        protected readonly NetworkComponent network;
+        protected readonly List<byte[]> pending = new List<byte[]>();
+        protected bool disposed;
+
+        protected AChannel(NetworkComponent network)
+        {
+            this.network = network;
+        }
+
         public long SessionId { get; set; }
 
         public abstract IPEndPoint RemoteAddress { get; }
@@ -18,7 +28,33 @@ namespace ETModel
         /// <summary>
         /// Queues a packet; with flush it goes out now, else at the network's next update.
         /// </summary>
-        public abstract void Send(ushort opcode, byte[] body, bool flush);
+        public void Send(ushort opcode, byte[] body, bool flush)
+        {
+            if (this.disposed)
+            {
+                return;
+            }
+
+            this.pending.Add(Pack(this.network.PacketSizeLength, opcode, body));
+            if (flush)
+            {
+                this.Flush();
+            }
+            else
+            {
+                this.network.NeedFlush(this);
+            }
+        }
+
+        protected void OnError(int error)
+        {
+            if (this.disposed)
+            {
+                return;
+            }
+
+            this.network.OnError(this.SessionId, error);
+        }
 
         public abstract void Flush();
 

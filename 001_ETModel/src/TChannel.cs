@@ -13,21 +13,17 @@ namespace ETModel
     /// </summary>
     public sealed class TChannel : AChannel
     {
-        private readonly NetworkComponent network;
         private readonly Socket socket;
-        private readonly List<byte[]> pending = new List<byte[]>();
         private bool connected;
         private bool sending;
-        private bool disposed;
 
         public override IPEndPoint RemoteAddress { get; }
 
         /// <summary>
         /// An accepted connection, already connected.
         /// </summary>
-        public TChannel(NetworkComponent network, Socket socket)
+        public TChannel(NetworkComponent network, Socket socket) : base(network)
         {
-            this.network = network;
             this.socket = socket;
             this.socket.NoDelay = true;
             this.RemoteAddress = (IPEndPoint) socket.RemoteEndPoint;
@@ -37,9 +33,8 @@ namespace ETModel
         /// <summary>
         /// A connection out to the address; what is sent before it connects waits for it.
         /// </summary>
-        public TChannel(NetworkComponent network, IPEndPoint remoteAddress)
+        public TChannel(NetworkComponent network, IPEndPoint remoteAddress) : base(network)
         {
-            this.network = network;
             this.socket = new Socket(remoteAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp) { NoDelay = true };
             this.RemoteAddress = remoteAddress;
         }
@@ -116,25 +111,6 @@ namespace ETModel
             }
         }
 
-        public override void Send(ushort opcode, byte[] body, bool flush)
-        {
-            if (this.disposed)
-            {
-                return;
-            }
-
-            this.pending.Add(Pack(this.network.PacketSizeLength, opcode, body));
-
-            if (flush)
-            {
-                this.Flush();
-            }
-            else
-            {
-                this.network.NeedFlush(this);
-            }
-        }
-
         public override void Flush()
         {
             if (this.disposed || !this.connected || this.sending || this.pending.Count == 0)
@@ -171,16 +147,6 @@ namespace ETModel
                 this.sending = false;
                 this.Flush();
             });
-        }
-
-        private void OnError(int error)
-        {
-            if (this.disposed)
-            {
-                return;
-            }
-
-            this.network.OnError(this.SessionId, error);
         }
 
         private static int ToError(Exception e)

@@ -16,15 +16,13 @@ namespace ETModel
     /// </summary>
     public sealed class WChannel : AChannel
     {
-        private readonly WebOuterComponent network;
+        private readonly WebOuterComponent web;
         private readonly WebSocket socket;
-        private readonly List<byte[]> pending = new List<byte[]>();
         private bool sending;
-        private bool disposed;
 
-        public WChannel(WebOuterComponent network, WebSocket socket, IPEndPoint remoteAddress)
+        public WChannel(WebOuterComponent network, WebSocket socket, IPEndPoint remoteAddress) : base(network)
         {
-            this.network = network;
+            this.web = network;
             this.socket = socket;
             this.RemoteAddress = remoteAddress;
         }
@@ -75,7 +73,7 @@ namespace ETModel
             List<byte[]> packets;
             try
             {
-                packets = this.network.MultiPacketHandler.Split(message, this.network.PacketSizeLength);
+                packets = this.web.MultiPacketHandler.Split(message, this.network.PacketSizeLength);
             }
             catch (Exception e)
             {
@@ -87,24 +85,6 @@ namespace ETModel
             foreach (byte[] packet in packets)
             {
                 this.network.OnRead(this.SessionId, packet);
-            }
-        }
-
-        public override void Send(ushort opcode, byte[] body, bool flush)
-        {
-            if (this.disposed)
-            {
-                return;
-            }
-
-            this.pending.Add(Pack(this.network.PacketSizeLength, opcode, body));
-            if (flush)
-            {
-                this.Flush();
-            }
-            else
-            {
-                this.network.NeedFlush(this);
             }
         }
 
@@ -146,16 +126,6 @@ namespace ETModel
                 this.sending = false;
                 this.Flush();
             });
-        }
-
-        private void OnError(int error)
-        {
-            if (this.disposed)
-            {
-                return;
-            }
-
-            this.network.OnError(this.SessionId, error);
         }
 
         public override void Dispose()
