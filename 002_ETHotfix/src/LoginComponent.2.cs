@@ -358,6 +358,8 @@ namespace ETHotfix
 
                 DData data = new DData();
                 data.Set("uid", player.ActorId);
+                // The role's guid, by which the client names its role (its actor id is the guid's number).
+                data.Set("guid", player.Guid);
                 data.Set("role", role.ExportToDbase());
                 data.Set("user", parameter.User);
                 //服务器时间信息
