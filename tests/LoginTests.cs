@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using ETHotfix;
@@ -33,10 +34,10 @@ namespace Tests
         /// The program as the README starts it (App's own output, with the config rows it ships), every role in one
         /// process on free ports, the local redis; then a client scene in this process to talk to its outer port.
         /// </summary>
-        private static Process StartServer(IPEndPoint outer, out NetOuterComponent client)
+        private static Process StartServer(IPEndPoint outer, out NetOuterComponent client, string http = null)
         {
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, $@"{{ ""DisableGooglePush"": true, ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""DistId"": 1, ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"" }} ],
+            File.WriteAllText(settings, $@"{{ ""DisableGooglePush"": true, ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""DistId"": 1, ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"", ""HttpAddress"": {(http == null ? "null" : $@"""{http}""")} }} ],
                 ""Redis"": [ {string.Join(", ", new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }}"))} ] }}");
             string app = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("App", "bin"));
             ProcessStartInfo info = new ProcessStartInfo("dotnet", $"App.dll --config {settings}") { WorkingDirectory = app, RedirectStandardOutput = true };
@@ -114,13 +115,20 @@ namespace Tests
 
         /// <summary>
         /// A new account gets a new role, renames it, finds it again (renamed) on its next login, and its logout ends
-        /// the gate session: the role's commands are no longer taken there.
+        /// the gate session: the role's commands are no longer taken there. The dists' HTTP server (/Dist/) answers the
+        /// account's login history and the open dist.
         /// </summary>
         [Fact]
         public void ANewAccountLogsInToItsNewRoleRenamesItAndLogsOut()
         {
             IPEndPoint outer = FreeEndPoint();
-            using Process server = StartServer(outer, out NetOuterComponent client);
+            string http = $"http://{FreeEndPoint()}";
+            // the dist's state as the login server saves it, not as an earlier run left it
+            using (StackExchange.Redis.ConnectionMultiplexer redis = StackExchange.Redis.ConnectionMultiplexer.Connect("127.0.0.1:6379"))
+            {
+                redis.GetDatabase().HashDelete(ETModel.App.LOGIN_DIST(), "1");
+            }
+            using Process server = StartServer(outer, out NetOuterComponent client, http);
             try
             {
                 string account = "none:" + Guid.NewGuid().ToString("N");
@@ -138,6 +146,13 @@ namespace Tests
                 DData relogin = LoginToGate(client, client.Create(outer), account, out gate);
                 Assert.Equal(actorId, relogin.QueryLong("uid"));
                 Assert.Equal(name, relogin.QueryData("role").QueryData("fi").QueryString("n"));
+
+                using (HttpClient web = new HttpClient())
+                {
+                    DData dists = DData.RestoreJson(web.GetStringAsync($"{http}/Dist/LoadHistory?account={account}").Result);
+                    Assert.True(dists.QueryData("history").ContainsKey("1"));
+                    Assert.Equal(ServerState.Normal, dists.QueryData("dists").QueryData("1").QueryInt("s"));
+                }
 
                 gate.Send(new C2G_Logout());
                 Thread.Sleep(500);

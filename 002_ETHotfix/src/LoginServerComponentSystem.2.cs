@@ -65,6 +65,9 @@ namespace ETHotfix
             {
                 dist.SetSyncable();
             }
+
+            // As after a reload (LoadDists), the game servers of the dists are told the login side is ready.
+            InnerCommand.Post(App.Config.LoginServer.EnumerateDists(list), IMSGID.MSG_L2G_SERVER_READY, DData.Empty);
         }
 
         private static void Refresh(this DistInfo self, GameServerConfig config)
