@@ -65,6 +65,9 @@ namespace ETHotfix
             {
                 dist.SetSyncable();
             }
+
+            // As after a reload (LoadDists), the game servers of the dists are told the login side is ready.
+            InnerCommand.Post(App.Config.LoginServer.EnumerateDists(list), IMSGID.MSG_L2G_SERVER_READY, DData.Empty);
         }
 
         private static void Refresh(this DistInfo self, GameServerConfig config)
@@ -339,6 +342,8 @@ namespace ETHotfix
 
                 string result = await channel.CheckLogin(account, distId, args);
                 Tracer.Login.Sample(account, "CheckLogin");
+                // The channel's account is then registered on the dist (its chat ban copied into the user).
+                result ??= await LoginServerComponent.Instance.SyncLocalAccount(account, distId, args.QueryData("_user"));
                 if (result != null)
                 {
                     response.Message = result;
