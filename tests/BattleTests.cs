@@ -192,5 +192,87 @@ namespace Tests
             Assert.Equal("Seoul", player.Role.Profile.Address);
             commands.Dispose();
         }
+
+        /// <summary>
+        /// A game server's scene on the shipped config, its redis roles on the local redis (.ci/run
+        /// starts it on 6379), with the Hotfix's single-instance parts its start creates.
+        /// </summary>
+        private static void StartGame()
+        {
+            string settings = Path.GetTempFileName();
+            string redis = string.Join(", ", Array.ConvertAll(new[] { "Common", "Dist", "User", "Global" }, type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 10 }}"));
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Game" });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<ConfigComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<RedisComponent>();
+            Game.Scene.AddSingleton<LogRecordComponent>();
+            Game.Scene.AddSingleton<ServerAchieveComponent>();
+            Game.Scene.AddSingleton<RankComponent>();
+            Game.Scene.AddSingleton<BattleRecordComponent>();
+            Game.Scene.AddSingleton<ShopComponent>();
+            Game.Scene.AddSingleton<FigureComponent>();
+            Game.EventSystem.Run(HotfixLoad_AddSingletons.Name);
+        }
+
+        private static DData Run(Player player, ushort id, DData args)
+        {
+            RoleCommand command = null;
+            Assert.True(SingleComponent<CommandComponent>.Instance.TryGetValue(id, ref command));
+            ETTask<DData> task = command.Execute(player, id, args);
+            Assert.True(Frames.Pump(task), "timed out");
+            return task.GetResult();
+        }
+
+        [Fact]
+        public void TheFirstMainLevelIsWonAndKeptAndTheTowerFloorRanksTheRole()
+        {
+            StartGame();
+            try
+            {
+                // A new role's castle and first hero in its main team, as RoleSystem.CreateRole makes them.
+                DData units = new DData(RadixHelper.UID(1L), new DData("UnitId", 90001, "Level", 1), RadixHelper.UID(2L), new DData("UnitId", 12002));
+                DData team = new DData("l", new DData("10000", 1L, "101", 2L), "s", 100, "sa", new DData());
+                long actorId = IdGenerater.GenerateId();
+                string guid = RadixHelper.UID(actorId);
+                Player player = new Player { Id = actorId, Guid = guid };
+                player.Role = new Role(player, new DData("units", units, "teams", new DData("1", team)));
+                player.Role.Castle = player.UnitContainer.GetUnit(1L);
+                player.RefreshNextExp();
+
+                // A chapter not yet passed does not open the next, and changes nothing.
+                Assert.Equal("Data_Error", Run(player, (ushort)OperatorCode.CMD_ENTER_CHAPTER, new DData()).QueryString(ResponseUtil.ErrorKey));
+                Assert.Equal(1, player.Profile.BattleChapter);
+                DData start = Run(player, 5001, new DData());
+                Assert.True(ErrType.IsSuccess(start), start.ToString());
+                DData balance = Run(player, 5003, new DData("isWin", true, "level", 1, "seed", start.QueryLong("seed")));
+                Assert.True(ErrType.IsSuccess(balance), balance.ToString());
+                // Won: the level's gold paid, the chapter's only level passed, so the next chapter opens.
+                Assert.Equal(100, player.Profile.Gold);
+                Assert.Equal(2, player.Profile.BattleLevel);
+                Assert.True(ErrType.IsSuccess(Run(player, (ushort)OperatorCode.CMD_ENTER_CHAPTER, new DData())));
+                Assert.Equal(2, player.Profile.BattleChapter);
+                Assert.Equal(1, player.Profile.BattleLevel);
+
+                DData tower = Run(player, (ushort)MSGID.TOWER_START_BATTLE, new DData("level", 1));
+                Assert.True(ErrType.IsSuccess(tower), tower.ToString());
+                balance = Run(player, MSGID.TOWER_BALANCE_GAME, new DData("isWin", true, "level", 1));
+                Assert.True(ErrType.IsSuccess(balance), balance.ToString());
+                Assert.Equal(2, player.Profile.TowerLevel);
+                DData top = Run(player, MSGID.CMD_RANK_QUERY_TOP, new DData("type", 8, "count", 100));
+                Assert.Contains((RankMember[]) top.Query("list"), member => member.Guid == guid && member.Score == 1);
+                Assert.True(Frames.Pump(Api.Rank.DeleteAsync(8, 0, guid)));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }

@@ -39,12 +39,15 @@ namespace ETModel
 
         #region 进度
 
+        // A new role fights chapter 1's level 1 and the tower's floor 1 (its passed floors are TowerLevel - 1):
+        // the starts are guessed, as no file sets them.
+
         /// <summary>
         /// 当前章节
         /// </summary>
         public int BattleChapter
         {
-            get { return GetInt("bc"); }
+            get { return GetInt("bc", 1); }
             set { SetInt("bc", value); }
         }
 
@@ -53,7 +56,7 @@ namespace ETModel
         /// </summary>
         public int BattleLevel
         {
-            get { return GetInt("bl"); }
+            get { return GetInt("bl", 1); }
             set { SetInt("bl", value); }
         }
 
@@ -62,7 +65,7 @@ namespace ETModel
         /// </summary>
         public int TowerLevel
         {
-            get { return GetInt("tl"); }
+            get { return GetInt("tl", 1); }
             set { SetInt("tl", value); }
         }
 
