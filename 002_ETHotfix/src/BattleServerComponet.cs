@@ -431,7 +431,7 @@ namespace ETHotfix
 				if (isTask)
 					m_InBattleTask++;
 
-				battleField = SingleEntity<BattleMgr>.Instance.BattleProcess.AnalyzeFullData(args);
+				battleField = SingleEntity<BattleMgr>.Instance.BattleProcess.AnalyzeFullData(args, isLogic: true);
 				battleId = battleField.BattleId;
 
 				if (args.ContainsKey("TestKey"))

@@ -39,6 +39,7 @@ namespace ETHotfix
 			if (appType.Is(AppType.Game)) Game.Scene.AddSingleton<CommandComponent>();
 			if (appType.Is(AppType.Game | AppType.Charge)) Game.Scene.AddSingleton<StoreComponent>();
 			if (appType.Is(AppType.Battle)) Game.Scene.AddSingleton<BattleServerComponent>();
+			if (appType.Is(AppType.Battle)) Game.Scene.AddSingleton<BattleMgr>();
 		}
 	}
 }
