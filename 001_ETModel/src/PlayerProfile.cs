@@ -488,7 +488,8 @@ namespace ETModel
         public static readonly BitFlagValue ExerciseRewardFlags = new BitFlagValue(encode: "exr", length: 1);
         public static readonly BitFlagValue ServerAchieveFlags = new BitFlagValue(encode: "sab", length: 1);
 
-        public bool IsUnlock(int id) => UnlockFlagValue.Check(this, id);
+        // An unlock of 0 is none, always open (a guess: the shop rows' Unlock 0, which the shop's buy check reads as none).
+        public bool IsUnlock(int id) => id <= 0 || UnlockFlagValue.Check(this, id);
 
         public void SetUnlock(int id, bool flag = true) => UnlockFlagValue.Set(this, id, flag);
 
