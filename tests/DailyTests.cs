@@ -100,5 +100,33 @@ namespace Tests
             shops.Dispose();
             commands.Dispose();
         }
+
+        [Fact]
+        public void ATutorialIsDoneTheDailyTaskAndItsActivityRewardAndTheOnlineRewardAreClaimedOnce()
+        {
+            CommandComponent commands = Start();
+            ComponentFactory.Create<TutorialMgr>();
+            Player player = NewPlayer("dtask");
+            player.Role.SetUnlock(2);
+            player.Role.SetUnlock((int) UnlockID.Online);
+
+            Assert.Equal("Data_Error", Error(Run(commands, player, OperatorCode.CMD_TUTORIAL_DONE, new DData("key", "NoSuchTutorial"))));
+            Assert.True(ErrType.IsSuccess(Run(commands, player, OperatorCode.CMD_TUTORIAL_DONE, new DData("key", "FirstBattle"))));
+            Assert.True(player.Profile.GetTutorialFinish(TutorialMgr.Instance.GetTypeKey("FirstBattle")));
+
+            player.Role.AddDailyTaskProg(3); // a shop purchase
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 6071, new DData("id", 1))));
+            Assert.Equal(20, player.Role.Daily.Active);
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 6072, new DData())));
+            Assert.Equal(10, player.Role.Profile.Diamond);
+            Assert.Equal("Data_Error", Error(Run(commands, player, 6072, new DData())));
+            Assert.Equal(10, player.Role.Profile.Diamond);
+
+            player.Profile.OnlineRewardStartTime = DateMgr.Game.Now - 60;
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 8450, new DData())));
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 8450, new DData())));
+            Assert.Equal(20, player.Role.Profile.Gold);
+            commands.Dispose();
+        }
     }
 }
