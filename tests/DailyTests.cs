@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using ETHotfix;
 using ETModel;
 using Xunit;
@@ -11,14 +13,28 @@ namespace Tests
     /// </summary>
     public class DailyTests
     {
-        private static CommandComponent Start()
+        /// <summary>
+        /// A fresh scene of a Game server (its redis roles, when given, on the local redis, db 7) with
+        /// the shipped config and the helpers the commands read.
+        /// </summary>
+        private static CommandComponent Start(params string[] redisTypes)
         {
+            string settings = Path.GetTempFileName();
+            string redis = string.Join(", ", redisTypes.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 7 }}"));
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
+            _ = Game.Scene;
+            Game.Close();
             DllHelper.RegisterModelAssembly();
             Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
-            Game.Scene.AddSingleton<OptionComponent, string[]>(new string[0]);
-            ETModel.App.Options.Settings ??= new Settings();
-            Game.Scene.AddSingleton<ConfigComponent>(); // UnlockHelper reads the scene's
-            ComponentFactory.Create<ConfigComponent>();
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Game" });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            if (redisTypes.Length > 0)
+            {
+                Game.Scene.AddSingleton<RedisComponent>();
+            }
+            Game.Scene.AddSingleton<ConfigComponent>();
             ComponentFactory.Create<PlayerHelper>();
             ComponentFactory.Create<UnlockHelper>();
             ComponentFactory.Create<ItemHelper>();
@@ -127,6 +143,48 @@ namespace Tests
             Assert.True(ErrType.IsSuccess(Run(commands, player, 8450, new DData())));
             Assert.Equal(20, player.Role.Profile.Gold);
             commands.Dispose();
+        }
+
+        [Fact]
+        public void AnOperatorsMailIsListedReadAndItsAttachmentLandsInTheBagOnce()
+        {
+            CommandComponent commands = Start("User");
+            MailComponent mails = Game.Scene.AddSingleton<MailComponent>();
+            Player player = NewPlayer("dmail" + System.Guid.NewGuid().ToString("N"));
+            // gm.SendPersonal(guid, "Welcome", "A ration", new[] { 3102, 2 }), to a list of one
+            mails.WriteMail(new[] { player.Guid }, Mail.Personal.Create("Welcome", "A ration").SetType(9).SetAttach(BonusInfos.ToBonus(new[] { 3102, 2 }), "GM").Export(), false);
+            DData list = null;
+            Assert.True(Frames.Pump(WaitMail(commands, player, result => list = result)));
+            long iid = long.Parse(list.QueryData("data").Keys.Single());
+
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 2204, new DData("iid", iid))));
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 2205, new DData("iid", iid))));
+            Assert.Equal(2, player.Role.GetItemNum(3102));
+            Assert.Equal("Mail_Attach_Readed", Run(commands, player, 2205, new DData("iid", iid)).QueryString("msg"));
+            Assert.Equal(2, player.Role.GetItemNum(3102));
+            ETTask<MailData> read = mails.GetMailAsync(player.Guid, iid);
+            Assert.True(Frames.Pump(read));
+            Assert.True(read.GetResult().IsRead);
+            commands.Dispose();
+        }
+
+        /// <summary>
+        /// Refreshes the mailbox until the mail written in the background is there.
+        /// </summary>
+        private static async ETTask WaitMail(CommandComponent commands, Player player, System.Action<DData> found)
+        {
+            RoleCommand command = null;
+            commands.TryGetValue(2202, ref command);
+            while (true)
+            {
+                DData result = await command.Execute(player, 2202, new DData("version", 0));
+                if (result.QueryData("data") != null)
+                {
+                    found(result);
+                    return;
+                }
+                await SingleComponent<TimerComponent>.Instance.WaitAsync(10);
+            }
         }
     }
 }
