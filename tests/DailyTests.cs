@@ -46,7 +46,8 @@ namespace Tests
         {
             Player player = new Player { Id = guid.UID(), Guid = guid };
             player.Role = new Role(player, new DData());
-            player.Role.Items.Awake(); // the bag's class-id index, as the login's Role.Awake binds it
+            player.Role.Items.Awake(); // the bag's and the units' indexes, as the login's Role.Awake binds them
+            player.Role.UnitContainer.Awake();
             return player;
         }
 
@@ -185,6 +186,40 @@ namespace Tests
                 }
                 await SingleComponent<TimerComponent>.Instance.WaitAsync(10);
             }
+        }
+
+        [Fact]
+        public void ATutorialHeroIsGotLockedLeveledWithGoldAndExpAndRaisedByASecondCopy()
+        {
+            CommandComponent commands = Start();
+            ComponentFactory.Create<CollectionUtil>();
+            ComponentFactory.Create<UnitHelper>();
+            Player player = NewPlayer("dhero");
+
+            DData get = new DData("type", "Tutorial", "id", 14005, "tutorialType", "DollyAfter");
+            Assert.True(ErrType.IsSuccess(Run(commands, player, OperatorCode.CMD_UNIT_GET, get)));
+            Assert.Equal("Data_Error", Error(Run(commands, player, OperatorCode.CMD_UNIT_GET, get)));
+            long iid = player.GetUnitList(14005).Single();
+            Assert.True(ErrType.IsSuccess(Run(commands, player, RoleMsg.ID_UNIT_LOCK, new DData("iid", iid))));
+            Assert.True(player.GetUnit(iid).Lock);
+
+            DData levelUp = new DData("iid", iid, "lv", 1);
+            Assert.Equal("NotEnough_Gold", Error(Run(commands, player, RoleMsg.ID_UNIT_LEVELUP, levelUp)));
+            Assert.Equal(1, player.GetUnit(iid).Level);
+            player.Role.GiveBonus(ItemType.Gold, 1, 100, "test");
+            player.Role.GiveBonus(ItemType.UnitExp, 4, 100, "test");
+            Assert.True(ErrType.IsSuccess(Run(commands, player, RoleMsg.ID_UNIT_LEVELUP, levelUp)));
+            Assert.Equal(2, player.GetUnit(iid).Level);
+            Assert.Equal(90, player.Role.Profile.Gold);
+
+            player.Role.AddUnit(14005, 1, "test");
+            long copy = player.GetUnitList(14005).Single(id => id != iid);
+            DData mat = new DData();
+            mat.Set("0list", new List<long> { copy });
+            Assert.True(ErrType.IsSuccess(Run(commands, player, RoleMsg.ID_UNIT_QUALITY, new DData("iid", iid, "mat", mat))));
+            Assert.Equal(6, player.GetUnit(iid).Quality);
+            Assert.False(player.ContainsUnit(copy));
+            commands.Dispose();
         }
     }
 }

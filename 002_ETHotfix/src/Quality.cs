@@ -28,5 +28,8 @@ namespace ETHotfix
 		Ssr = 21,
 		Legendary = 22,
 		ChipMutation = 23,
+		// The top hero qualities UnitQualityConfigCategory.GetMaxQuality gives (44 for a common force, 53 for the others); names guessed.
+		HeroTopCommon = 44,
+		HeroTop = 53,
 	}
 }
