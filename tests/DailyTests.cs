@@ -221,5 +221,31 @@ namespace Tests
             Assert.False(player.ContainsUnit(copy));
             commands.Dispose();
         }
+
+        [Fact]
+        public void ANormalDrawGivesAGreenHeroAndARelicDrawARelicForItsTicketButNotWithoutTokens()
+        {
+            CommandComponent commands = Start();
+            ComponentFactory.Create<CollectionUtil>();
+            ComponentFactory.Create<UnitHelper>();
+            ComponentFactory.Create<DrawHelper>();
+            Game.Scene.AddSingleton<PlayerComponent>(); // the server horn of a relic
+            Player player = NewPlayer("ddraw");
+            player.Role.AddItem(1071, 1, "test");
+
+            Assert.Equal("Draw_NotEnough_Token", Error(Run(commands, player, 6058, new DData("num", 10))));
+            Assert.Equal(1, player.Role.GetItemNum(1071));
+            DData result = Run(commands, player, 6058, new DData("num", 1));
+            Assert.True(ErrType.IsSuccess(result), result.ToString());
+            Assert.Equal(14001, ((UnitEns) player.Role.UnitContainer.Values.Single()).UnitId); // a first draw is green
+
+            Assert.Equal("NotEnough_Item", Error(Run(commands, player, 1771, new DData("times", 1))));
+            player.Role.AddItem(1033, 1, "test");
+            DData relic = Run(commands, player, 1771, new DData("times", 1));
+            Assert.Equal(new[] { 6634 }, relic.QueryIntArray("list")); // a first relic draw's relic
+            Assert.True(player.Role.HasRelic(6634));
+            Assert.Equal(0, player.Role.GetItemNum(1033));
+            commands.Dispose();
+        }
     }
 }

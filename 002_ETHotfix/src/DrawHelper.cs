@@ -28,8 +28,8 @@ namespace ETHotfix
             RaceConfigs.Clear();
             RaceGuardConfigs.Clear();
             m_QualityWeights.Clear();
-            // Heroes are drawn from purple to gold (the qualities TryDraw names); the range is the plainest reading of its callers.
-            for (Quality quality = Quality.Purple; quality <= Quality.Gold; quality++)
+            // Heroes are drawn from green (a role's first normal draw, TryDraw's SpecialDraw) to gold; the range is the plainest reading of its callers.
+            for (Quality quality = Quality.Green; quality <= Quality.Gold; quality++)
             {
                 Configs[(int)quality] = UnitConfigCategory.Instance.GetUnitIdList(UnitType.Hero, quality);
                 GuardConfigs[(int)quality] = new List<int>(UnitConfigCategory.Instance.GetUnitIdList(UnitType.Guard, quality));
