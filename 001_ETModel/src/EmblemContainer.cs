@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace ETModel
 {
     /// <summary>
@@ -5,6 +8,8 @@ namespace ETModel
     /// </summary>
     public class EmblemContainer : IRoleContainer
     {
+        public new IEnumerable<EmblemEns> Values => base.Values.Cast<EmblemEns>();
+
         public override string DataKey => RedisConst.KEY_USER_EMBLEM;
 
         public EmblemContainer(DDomain domain, DData db) : base(domain, db, true, true)

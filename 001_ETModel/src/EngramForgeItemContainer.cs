@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace ETModel
 {
     /// <summary>
@@ -5,6 +8,8 @@ namespace ETModel
     /// </summary>
     public class EngramForgeItemContainer : IRoleContainer
     {
+        public new IEnumerable<EngramForgeItemEns> Values => base.Values.Cast<EngramForgeItemEns>();
+
         public override string DataKey => RedisConst.KEY_UESER_ENGRAMFORGE_ITEMS;
 
         public EngramForgeItemContainer(DDomain domain, DData db) : base(domain, db, true, true)

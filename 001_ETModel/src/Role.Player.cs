@@ -19,6 +19,10 @@ namespace ETModel
 
         public ZoneCupRoleInfo ZoneCup { get; private set; }
 
+        public HeroCommentContainer HeroComments { get; private set; }
+
+        public TaskInfo Task { get; private set; }
+
         /// <summary>
         /// The start of the day the role was created on.
         /// </summary>
@@ -32,6 +36,8 @@ namespace ETModel
             this.Fishs = this.AddDContainer(new FishContainer(this, data));
             this.DiamondAdventure = this.AddDObject(new DiamondAdventure(this, data));
             this.ZoneCup = this.AddDObject(new ZoneCupRoleInfo(this, data));
+            this.HeroComments = this.AddDContainer(new HeroCommentContainer(this, data));
+            this.Task = this.AddDObject(new TaskInfo(this, data));
         }
     }
 }

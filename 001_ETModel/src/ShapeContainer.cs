@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace ETModel
 {
     /// <summary>
@@ -5,6 +8,8 @@ namespace ETModel
     /// </summary>
     public class ShapeContainer : IRoleContainer
     {
+        public new IEnumerable<ShapeEns> Values => base.Values.Cast<ShapeEns>();
+
         public override string DataKey => RedisConst.KEY_USER_SHAPES;
 
         public ShapeContainer(DDomain domain, DData db) : base(domain, db, true, true)

@@ -69,6 +69,9 @@ namespace ETModel
     {
         public DData Data { get; }
 
+        /// <summary>The snapshot layout 2 (TeamPresetEns.CurrentSchemaVersion).</summary>
+        public const int SchemaVersionV2 = TeamPresetEns.CurrentSchemaVersion;
+
         private const string SlotsKey = "l";
         private const string UnitIdsKey = "u";
         private const string ShapeKey = "s";

@@ -25,6 +25,20 @@ namespace ETModel
             set { SetInt("st", value); }
         }
 
+        /// <summary>
+        /// The node of the storey the run is on (the key is guessed).
+        /// </summary>
+        public int InNode
+        {
+            get { return GetInt("in", 0); }
+            set { SetInt("in", value); }
+        }
+
+        /// <summary>
+        /// The storeys whose reward was taken, one bit a storey from 0 (the key is guessed).
+        /// </summary>
+        public static readonly BitFlagValue s_BonusFlags = new BitFlagValue("bf", 1);
+
         public DData PlayerData
         {
             get { return GetData("pd"); }

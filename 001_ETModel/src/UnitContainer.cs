@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ETModel
 {
@@ -9,6 +10,8 @@ namespace ETModel
     /// </summary>
     public class UnitContainer : ABindContainer<UnitContainer, UnitEns>
     {
+        public new IEnumerable<UnitEns> Values => base.Values.Cast<UnitEns>();
+
         public override string DataKey => RedisConst.KEY_USER_UNIT;
 
         public Dictionary<int, List<long>> ID2List;

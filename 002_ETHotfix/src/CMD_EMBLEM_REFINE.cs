@@ -42,7 +42,7 @@ namespace ETHotfix
 
 			// On reaching the highest refine level the role is given a reward keyed on class + 1.
 			if (emblem.Level >= EmblemRefineConfigCategory.Instance.MaxId)
-				player.Role.AddReward(emblem.IID, emblem.ClassId + 1);
+				player.Role.AddReward(emblem.IID, emblem.ClassId + 1, 1);
 
 			player.LogEmblem(LogType.EmblemRefine, emblem.ClassId, emblem.Index, emblem.GetQuality(), 0, oldLv, emblem.Level, player.Profile.EmblemValue, null, emblem.GetLogSkills(), "纹章精炼");
 

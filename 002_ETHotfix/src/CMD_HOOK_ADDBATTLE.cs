@@ -29,11 +29,11 @@ namespace ETHotfix
             {
                 case BattleType.Normal:
                     int normalbattleLevel = LevelHelper.Instance.GetTotalLevelCount(player.Profile.BattleChapter, player.Profile.BattleLevel);
-                    await hookBattle.StartHookBattle(level: normalbattleLevel, dataType: TeamType.Attack, otherData: otherData);
+                    await hookBattle.StartHookBattle(BattleState.None, normalbattleLevel, TeamType.Attack, null, otherData);
                     break;
                 case BattleType.Tower:
                     int battleLevel = player.Profile.TowerLevel;
-                    await hookBattle.StartHookBattle(level: battleLevel, dataType: TeamType.Attack, otherData: otherData);
+                    await hookBattle.StartHookBattle(BattleState.None, battleLevel, TeamType.Attack, null, otherData);
                     break;
                 case BattleType.TrialTowerAll:
                 case BattleType.TrialTowerSingle:
@@ -47,7 +47,7 @@ namespace ETHotfix
 
                         otherData.Add("Shape", args.QueryInt("Shape"));
 
-                        await hookBattle.StartHookBattle(level: level, dataType: battleType == (int)BattleType.TrialTowerSingle ? TeamType.TrialTowerSingle : TeamType.TrialTowerAll, otherData: otherData);
+                        await hookBattle.StartHookBattle(BattleState.None, level, battleType == (int)BattleType.TrialTowerSingle ? TeamType.TrialTowerSingle : TeamType.TrialTowerAll, null, otherData);
                         break;
                     }
                 default:

@@ -13,7 +13,7 @@ namespace ETHotfix
         /// role's void clash exists and is open. In every other case it returns without doing
         /// anything.
         /// </summary>
-        public static void TrySaveVoidClashTeams(Player player, int teamNo)
+        public static void TrySaveVoidClashTeams(this Player player, int teamNo)
         {
             var type = TeamConfig.GetTeamType(teamNo);
             if (type != TeamType.VoidClashAtk

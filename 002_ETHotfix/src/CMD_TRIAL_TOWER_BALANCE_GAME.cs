@@ -122,7 +122,7 @@ namespace ETHotfix
 
                                 if (list != null)
                                 {
-                                    Mail mail = Mail.Personal.Create(Mail_TrialTowerRankTitle, Mail.Localize(isSingle ? Mail_TrialTowerRankContent : Mail_TrialTowerRankContent1, newStorey));
+                                    Mail.Personal mail = Mail.Personal.Create(Mail_TrialTowerRankTitle, Mail.Localize(isSingle ? Mail_TrialTowerRankContent : Mail_TrialTowerRankContent1, newStorey));
                                     mail.SetAttach(list, "试炼塔前十");
                                     mail.SetSendTime(DateMgr.Game.Now);
                                     mail.Post(player.Guid);

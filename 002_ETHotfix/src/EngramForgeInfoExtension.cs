@@ -1005,7 +1005,7 @@ namespace ETHotfix
             return clone;
         }
 
-        public static bool CanEquipEngramForgeChild(EngramForgeItemConfig parentConfig)
+        public static bool CanEquipEngramForgeChild(this EngramForgeItemConfig parentConfig)
         {
             // Only items above quality 5 can hold a child; GetEquipSkillDatas leaves out children
             // under any other parent.

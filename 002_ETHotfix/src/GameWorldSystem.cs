@@ -19,6 +19,30 @@ namespace ETHotfix
         /// </summary>
         private static readonly BitFlagValue s_YesterdayLadder = new BitFlagValue("p8", 1);
 
+        /// <summary>
+        /// 试炼塔全服: the highest storey of the single or team tower whose top ten the server has filled
+        /// (kept in TrialTowerSingle/TrialTowerAll); it never goes down.
+        /// </summary>
+        public static void SetTrialRankMaxStorey(GameWorldProfile self, int storey, bool isSingle)
+        {
+            if (isSingle)
+            {
+                self.TrialTowerSingle = System.Math.Max(self.TrialTowerSingle, storey);
+            }
+            else
+            {
+                self.TrialTowerAll = System.Math.Max(self.TrialTowerAll, storey);
+            }
+        }
+
+        /// <summary>
+        /// Whether the server has filled the top ten of the storey of the single or team tower.
+        /// </summary>
+        public static bool CheckTrialRankMaxStorey(GameWorldProfile self, int storey, bool isSingle)
+        {
+            return storey <= (isSingle ? self.TrialTowerSingle : self.TrialTowerAll);
+        }
+
         public static bool CheckPassTohne(World self, int chapter)
         {
             return s_PassTohne.Check(self.Game, chapter);

@@ -45,11 +45,16 @@ namespace ETHotfix
 		protected int m_Lode;
 		protected int m_Level;
 		protected int m_Challenge;
+		protected int m_ReceiveItem;
+		protected int m_ReceiveNum;
 
 		// 列名 Lode、Level、Challenge 为推测：矿脉、等级与挑战的战斗关卡
 		public int Lode { get { Initialize(); return m_Lode; } protected set { m_Lode = value; } }
 		public int Level { get { Initialize(); return m_Level; } protected set { m_Level = value; } }
 		public int Challenge { get { Initialize(); return m_Challenge; } protected set { m_Challenge = value; } }
+		// 该等级每次领取的产出（列名 ReceiveItem、ReceiveNum 为推测）
+		public int ReceiveItem { get { Initialize(); return m_ReceiveItem; } protected set { m_ReceiveItem = value; } }
+		public int ReceiveNum { get { Initialize(); return m_ReceiveNum; } protected set { m_ReceiveNum = value; } }
 
 		public LodeLevelConfig()
 		{
@@ -63,6 +68,8 @@ namespace ETHotfix
 			Lode = QueryInt("Lode");
 			Level = QueryInt("Level");
 			Challenge = QueryInt("Challenge");
+			ReceiveItem = QueryInt("ReceiveItem");
+			ReceiveNum = QueryInt("ReceiveNum");
 			return base.Initialize();
 		}
 	}

@@ -85,7 +85,7 @@ namespace ETHotfix
 		//临时创建战斗计算敌方战力
 		public long CalculateTowerPower(DData teamData, int save)
 		{
-			var battleField = BattleMgr.Instance.CreateBattle<TowerBattleField>();
+			var battleField = BattleMgr.Instance.CreateBattle<TowerBattleField>(0);
 			BattleMgr.Instance.BattleProcess.CreateTeam(battleField, teamData, true);
 			var power = battleField.EnemyTeam.TotalPower;
 			// After the enemy power is read, the throwaway battle is flagged to exit and moved to
@@ -126,7 +126,7 @@ namespace ETHotfix
 		//临时创建战斗计算幻境王城战力
 		public long CalculateCastlePeak(DData teamData)
 		{
-			var battleField = BattleMgr.Instance.CreateBattle<CastlePeakBattleField>();
+			var battleField = BattleMgr.Instance.CreateBattle<CastlePeakBattleField>(0);
 			BattleMgr.Instance.BattleProcess.CreateTeam(battleField, teamData, true);
 			var power = battleField.EnemyTeam.TotalPower;
 			battleField.BattleInfo.Other.SetBoolean("ReadyExit", true);
@@ -137,7 +137,7 @@ namespace ETHotfix
 		//临时创建战斗计算职业试炼战力
 		public long CalculateJobTrial(DData teamData)
 		{
-			var battleField = BattleMgr.Instance.CreateBattle<JobTrialBattleField>();
+			var battleField = BattleMgr.Instance.CreateBattle<JobTrialBattleField>(0);
 			BattleMgr.Instance.BattleProcess.CreateTeam(battleField, teamData, true);
 			var power = battleField.EnemyTeam.TotalPower;
 			battleField.BattleInfo.Other.SetBoolean("ReadyExit", true);

@@ -20,17 +20,23 @@ namespace ETHotfix
 	public class RewardBoardConfig : IConfig
 	{
 		protected Quality m_Quality;
+		protected int m_Time;
 
 		/// <summary>
 		/// The task's grade; the speed-up cost is read by it (CommonConfig.RewardBoardSpeedCost).
 		/// </summary>
 		public Quality Quality { get { Initialize(); return m_Quality; } protected set { m_Quality = value; } }
+		/// <summary>
+		/// How long the task runs once accepted (seconds; the column's name is guessed).
+		/// </summary>
+		public int Time { get { Initialize(); return m_Time; } protected set { m_Time = value; } }
 
 		public override bool Initialize()
 		{
 			if (m_Initialized)
 				return false;
 			Quality = (Quality)QueryInt("Quality");
+			Time = QueryInt("Time");
 			return base.Initialize();
 		}
 	}

@@ -11,6 +11,17 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// Every task of the board brought up to date (RewardBoardEnsExtension.UpdateTask).
+        /// </summary>
+        public static void UpdateAll(this RewardBoardContainer self)
+        {
+            foreach (DEntity entity in self.Values)
+            {
+                ((RewardBoardEns)entity).UpdateTask();
+            }
+        }
+
+        /// <summary>
         /// 悬赏任务: the board's waiting tasks (not accepted) make way for new ones until it holds the
         /// player's task count (PlayerExtension.GetRewardBoardTaskCount); tasks accepted stay. Each new task
         /// is of a row drawn at random, all rows alike (guessed: no weight is read anywhere). What first

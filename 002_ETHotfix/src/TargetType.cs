@@ -7,5 +7,7 @@ namespace ETHotfix
     {
         Victim = 0,
         Releaser = 1,
+        // The task condition of the trial runs finished (RoleExtension's 1058, read from record 1531).
+        TrialFinishCount = 1058,
     }
 }

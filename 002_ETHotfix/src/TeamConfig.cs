@@ -48,6 +48,14 @@ namespace ETHotfix
 			return RoleTeamConfigCategory.Instance?.GetConfig(teamType)?.Id ?? (int)teamType;
 		}
 
+		/// <summary>
+		/// Whether the team's last guard may leave it; no file shows a team that allows it (a guess: none).
+		/// </summary>
+		public static bool CanAllGuardDown(int teamNo)
+		{
+			return false;
+		}
+
 		// No battle caps the castle's shape skills below their number: a guess.
 		public static int GetMaxShapeSkillCount(TeamType teamType, BattleType battleType)
 		{

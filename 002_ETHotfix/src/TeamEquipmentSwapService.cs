@@ -99,7 +99,7 @@ namespace ETHotfix
                 return false;
             }
             long presetId = args.QueryLong("preset");
-            TeamPresetEns preset = player.TeamPresetContainer?.Get(presetId);
+            TeamPresetEns preset = player.Role.TeamPresets?.Get(presetId);
             bool presetIsTarget = preset != null && ContainsUnit(preset, source.IID) && ContainsUnit(preset, target.IID);
             // The gameplay-team route is used only when no preset id is given. A positive id that
             // matches no preset, or one that doesn't hold both heroes, fails the request.

@@ -363,7 +363,7 @@ namespace ETHotfix
             {
                 int slot = TeamPresetSnapshot.GetEngramForgeSkillSlot(layout[i]);
                 if (slot < 1 || slot > safeLimit ||
-                    !EngramForgeCustomConfigCategory.Instance.IsSlotActive(info, slot))
+                    !EngramForgeEquipHelper.IsSlotUnlocked(info, slot))
                     layout.RemoveAt(i);
             }
         }

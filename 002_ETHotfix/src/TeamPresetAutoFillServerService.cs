@@ -911,7 +911,7 @@ namespace ETHotfix
                         if (iid > 0)
                         {
                             engrams.Add(iid);
-                            var item = player?.EngramForgeItemContainer?.Get(iid);
+                            var item = player?.Role?.EngramForgeItems?.Get(iid);
                             if (item != null)
                             {
                                 engramClassIds.Add(item.ClassId);
@@ -1004,13 +1004,13 @@ namespace ETHotfix
                     {
                         continue;
                     }
-                    if (!EngramForgeCustomConfigCategory.Instance.IsSlotActive(player?.Role?.EngramForgeInfo, slot))
+                    if (!EngramForgeEquipHelper.IsSlotUnlocked(player?.Role?.EngramForgeInfo, slot))
                     {
                         continue;
                     }
                     result.Add(copy);
                     var iid = TeamPresetSnapshot.GetEngramForgeSkillIid(copy);
-                    var item = iid <= 0 ? null : player?.EngramForgeItemContainer?.Get(iid);
+                    var item = iid <= 0 ? null : player?.Role?.EngramForgeItems?.Get(iid);
                     if (iid > 0)
                     {
                         localOccupied.Add(iid);
@@ -1023,14 +1023,14 @@ namespace ETHotfix
             }
             // The copied entries are returned even when no fill is possible, so a zero limit still
             // keeps nothing beyond the range check.
-            if (player?.EngramForgeItemContainer == null || limit <= 0)
+            if (player?.Role?.EngramForgeItems == null || limit <= 0)
             {
                 return result;
             }
             var candidates = BuildEngramCandidates(player);
             for (var slot = 1; slot <= limit; slot++)
             {
-                if (!EngramForgeCustomConfigCategory.Instance.IsSlotActive(player.EngramForgeInfo, slot))
+                if (!EngramForgeEquipHelper.IsSlotUnlocked(player.EngramForgeInfo, slot))
                 {
                     continue;
                 }
@@ -1052,13 +1052,13 @@ namespace ETHotfix
             // config allows a child.
             for (var slot = 1; slot <= limit; slot++)
             {
-                if (!EngramForgeCustomConfigCategory.Instance.IsSlotActive(player.EngramForgeInfo, slot)
+                if (!EngramForgeEquipHelper.IsSlotUnlocked(player.EngramForgeInfo, slot)
                     || FindEngramIid(result, slot, false) <= 0)
                 {
                     continue;
                 }
                 var parentIid = FindEngramIid(result, slot, false);
-                var parent = parentIid > 0 ? player.EngramForgeItemContainer.Get(parentIid) : null;
+                var parent = parentIid > 0 ? player.Role.EngramForgeItems.Get(parentIid) : null;
                 var config = parent == null ? null : EngramForgeItemConfigCategory.Instance.Get(parent.ClassId);
                 if (parent == null || !config.CanEquipEngramForgeChild() || HasEngramSlot(result, slot, true))
                 {
@@ -1085,7 +1085,7 @@ namespace ETHotfix
         {
             var result = new List<long>();
             var items = new List<EngramForgeItemEns>();
-            foreach (var item in player.EngramForgeItemContainer.Values)
+            foreach (var item in player.Role.EngramForgeItems.Values)
             {
                 var config = item == null ? null : EngramForgeItemConfigCategory.Instance.Get(item.ClassId);
                 if (config?.Skill > 0)
@@ -1160,7 +1160,7 @@ namespace ETHotfix
         private static bool ReserveEngramCandidate(Player player, long iid, HashSet<long> used,
             HashSet<int> usedClassIds)
         {
-            var item = iid > 0 ? player?.EngramForgeItemContainer?.Get(iid) : null;
+            var item = iid > 0 ? player?.Role?.EngramForgeItems?.Get(iid) : null;
             var config = item == null ? null : EngramForgeItemConfigCategory.Instance.Get(item.ClassId);
             if (item == null || config?.Skill <= 0 || used.Contains(iid) || usedClassIds.Contains(item.ClassId))
             {
@@ -1429,7 +1429,7 @@ namespace ETHotfix
 
         private static DData Response(TeamPresetAutoFillResult result, int version, DData snapshot = null)
         {
-            var data = TeamPresetServerService.ConflictResponse(result.Conflicts);
+            var data = TeamPresetServerService.ConflictResponse(result.Conflicts, false);
             var assignments = new DData();
             foreach (var assignment in result.Assignments)
             {

@@ -66,6 +66,28 @@ namespace ETHotfix
             return team;
         }
 
+        /// <summary>
+        /// Whether the reward of the storey (from 0) was taken.
+        /// </summary>
+        public static bool GetBonusFlags(this TrialInfo self, int storey)
+        {
+            return TrialInfo.s_BonusFlags.Check(self, storey);
+        }
+
+        public static void SetBonusFlags(this TrialInfo self, int storey)
+        {
+            TrialInfo.s_BonusFlags.Set(self, storey);
+        }
+
+        /// <summary>
+        /// The reward of the run's storey: the bonus of its level row (TrialLevelConfig, the storey numbering
+        /// the rows as in GetRandomRobote; a guess).
+        /// </summary>
+        public static System.Collections.Generic.List<BonusInfo> GetStoreyReward(this TrialInfo self)
+        {
+            return TrialLevelConfigCategory.Instance.Get(self.InStorey)?.GetBonusInfos() ?? new System.Collections.Generic.List<BonusInfo>();
+        }
+
         private static int[] Fill(int count, int value)
         {
             int[] array = new int[count];

@@ -55,9 +55,14 @@ namespace ETHotfix
 	{
 		protected bool m_IsSingle;
 		protected int m_Storey;
+		protected int[] m_DaliyRewardNum;
 
 		public bool IsSingle { get { Initialize(); return m_IsSingle; } protected set { m_IsSingle = value; } }
 		public int Storey { get { Initialize(); return m_Storey; } protected set { m_Storey = value; } }
+		/// <summary>
+		/// The day's first clear of each wave pays this many of the tower's coin (one entry a wave).
+		/// </summary>
+		public int[] DaliyRewardNum { get { Initialize(); return m_DaliyRewardNum; } protected set { m_DaliyRewardNum = value; } }
 
 		public override bool Initialize()
 		{
@@ -65,6 +70,7 @@ namespace ETHotfix
 				return false;
 			IsSingle = QueryBoolean("IsSingle");
 			Storey = QueryInt("Storey");
+			DaliyRewardNum = QueryIntArrayS("DaliyRewardNum");
 			return base.Initialize();
 		}
 	}
