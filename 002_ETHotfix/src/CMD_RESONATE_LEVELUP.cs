@@ -145,7 +145,7 @@ namespace ETHotfix
                     player.CostItem(1239, dust, "单位升级");
 
                     // The cap is refreshed after leveling because the new level can change it.
-                    player.Role.SetResonateMaxLevel(nextCfg.Level);
+                    player.Role.SetResonateMaxLevel(nextCfg.Level, 0);
                     player.Role.ResonanceInfo.RefreshLevelLimit();
                     upTo++;
                     player.AddRecord(RecordType.ResonateUnitLevel, 1);

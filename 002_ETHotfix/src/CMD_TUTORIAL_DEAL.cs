@@ -56,7 +56,7 @@ namespace ETHotfix
                             for (int i = 0; i < idList.Count; i++)
                             {
                                 var unit = player.GetUnit(idList[i]);
-                                if (unit != null && unit.Type == UnitType.Hero)
+                                if (unit != null && unit.Type == (int)UnitType.Hero)
                                 {
                                     var teamEns = player.Role.GetTeam();
 
@@ -78,7 +78,7 @@ namespace ETHotfix
                             for (int i = 0; i < idList.Count; i++)
                             {
                                 var unit = player.GetUnit(idList[i]);
-                                if (unit != null && unit.Type == UnitType.Hero)
+                                if (unit != null && unit.Type == (int)UnitType.Hero)
                                 {
                                     player.RemoveUnit(idList[i], "指引");
                                     break;

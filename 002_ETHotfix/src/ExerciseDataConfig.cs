@@ -59,6 +59,22 @@ namespace ETHotfix
 		public int Type { get { Initialize(); return m_Type; } protected set { m_Type = value; } }
 		public int Level { get { Initialize(); return m_Level; } protected set { m_Level = value; } }
 
+		/// <summary>
+		/// Whether the exercise is open to the player: a beginning one always, an advanced one once every
+		/// beginning exercise of its kind is won (a guess: no file shows the rule).
+		/// </summary>
+		public bool CheckUnlock(Player player)
+		{
+			if (Level != (int)ExerciseLevelType.Advanced)
+				return true;
+			foreach (int id in ExerciseDataConfigCategory.Instance.GetConfigs((ExerciseType)Type, ExerciseLevelType.Beginning))
+			{
+				if (!player.IsExercise(id))
+					return false;
+			}
+			return true;
+		}
+
 		public override bool Initialize()
 		{
 			if (m_Initialized)

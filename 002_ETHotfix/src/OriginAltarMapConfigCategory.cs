@@ -14,6 +14,9 @@ namespace ETHotfix
 	{
 		public static OriginAltarMapConfigCategory Instance;
 
+		// 组合节点的类型（不可激活、不计费）；编号为推测
+		public const int AssembleNodeConfigId = 99;
+
 		private static int s_MaxCell = 30;
 		private Dictionary<int, OriginAltarMapInfo> m_MapInfo = new Dictionary<int, OriginAltarMapInfo>();
 

@@ -24,9 +24,12 @@ namespace ETHotfix
 	public class OriginAltarNodeConfig : IConfig, IMultiAttrConfig
 	{
 		protected bool m_Begin;
+		protected int m_CostNum;
 		protected IReadOnlyDictionary<string, Fix64> m_Attrs;
 
 		public bool Begin { get { Initialize(); return m_Begin; } protected set => m_Begin = value; }
+		// 激活所需的绘卷积分（QueueItemType.PictureScore）
+		public int CostNum { get { Initialize(); return m_CostNum; } protected set => m_CostNum = value; }
 
 		public IReadOnlyDictionary<string, Fix64> GetAttrs()
 		{
@@ -38,6 +41,7 @@ namespace ETHotfix
 		{
 			if (m_Initialized) return false;
 			Begin = QueryBoolean("Begin");
+			CostNum = QueryInt("CostNum");
 			m_Attrs = MultiAttrConfigHelper.BuildReadOnlyMulti(this);
 			return base.Initialize();
 		}

@@ -28,5 +28,7 @@ namespace ETHotfix
 		Ssr = 21,
 		Legendary = 22,
 		ChipMutation = 23,
+		// 真神: the least quality whose holy item can be activated (ResonanceInfoExtension: HolyItem_UnLock below Black).
+		真神limit = Black,
 	}
 }

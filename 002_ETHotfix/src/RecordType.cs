@@ -63,5 +63,12 @@ namespace ETHotfix
         public const int DrawSoulStoneRecord = 1903;
         public const int DrawSoulSoulRecord = 1904;
         public const int DrawLeavingSoulRecord = 1905;
+        // The heroes the atlas shows as got: the units the role has had (HaveUnitIds, a guess).
+        public const int HeroAtlas = HaveUnitIds;
+        // Guessed, after the records above: the resonance level-ups (their count and the highest level) and
+        // the last unit biography whose reward was taken.
+        public const int ResonateUnitLevel = 1906;
+        public const int ResonateUnitLevelMax = 1907;
+        public const int UnitBiography = 1908;
     }
 }
