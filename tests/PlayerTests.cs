@@ -631,5 +631,88 @@ namespace Tests
             Assert.True(category.Get(3).IsCanBattle(player));
             Assert.False(player.HeroPoetryInfo.CheckClearanceBit(1, 2, 1));
         }
+            private static Player ConfiguredPlayer(string guid, DData data)
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            // The unlock checks read the scene's tables (UnlockHelper).
+            Game.Scene.RemoveComponent<ConfigComponent>();
+            Game.Scene.AddSingleton<ConfigComponent>();
+            ComponentFactory.Create<UnlockHelper>();
+            return NewPlayer(guid, data);
+        }
+
+        private static DData Exec(RoleCommand command, Player player, DData args)
+        {
+            return command.Execute(player, command.GetMsgID(), args).GetResult();
+        }
+
+        [Fact]
+        public void AHeroGoesIntoATeamSlotAndOutAgainButTheLastGuardStays()
+        {
+            DData units = new DData();
+            units[5L.UID()] = new DData("UnitId", 1201);
+            units[6L.UID()] = new DData("UnitId", 1202);
+            Player player = ConfiguredPlayer("t1", new DData("units", units));
+            PlayerProfile.SlotFlagValue.Set(player.Profile, 101);
+            PlayerProfile.SlotFlagValue.Set(player.Profile, 102);
+            int main = TeamConfig.GetTeam(TeamType.Main);
+
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_TEAM_UNIT_UP(), player, new DData("id", main, "iid", 5L, "slot", 101))));
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_TEAM_UNIT_UP(), player, new DData("id", main, "iid", 6L, "slot", 102))));
+            TeamEns team = player.GetTeam(main);
+            Assert.Equal(101, team.GetSlot(5L));
+            Assert.Equal(6L, team.GetUnit(102).IID);
+            // A locked slot takes no one.
+            Assert.Equal("Unit_Slot_Lock", ErrType.GetErrorDesc(Exec(new CMD_TEAM_UNIT_UP(), player, new DData("id", main, "iid", 5L, "slot", 103))));
+
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_TEAM_UNIT_DOWN(), player, new DData("id", main, "iid", 6L))));
+            Assert.False(team.HasUnit(6L));
+            Assert.Equal("Unit_GuardRequire", ErrType.GetErrorDesc(Exec(new CMD_TEAM_UNIT_DOWN(), player, new DData("id", main, "iid", 5L))));
+            Assert.True(team.HasUnit(5L));
+        }
+
+        [Fact]
+        public void ABountyTaskTakesItsUnitsRunsItsTimeAndPaysOnceWhenSpedUpOrDone()
+        {
+            Player player = ConfiguredPlayer("b1", new DData("units", new DData(5L.UID(), new DData("UnitId", 1201))));
+            RewardBoardEns task = (RewardBoardEns)player.RewardBoard.New(7L.UID(), new DData("cfg", 2));
+            RewardBoardEns other = (RewardBoardEns)player.RewardBoard.New(8L.UID(), new DData("cfg", 1));
+            player.Profile.Diamond = 25;
+
+            Assert.Equal("RewardBoard_NoUnit", ErrType.GetErrorDesc(Exec(new CMD_RewardBoard_ACCEPT(), player, new DData("IID", 7L))));
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_RewardBoard_ACCEPT(), player, new DData("IID", 7L, "List", new[] { 5L }))));
+            Assert.Equal(DateMgr.Game.Now + 7200, task.FinishTime);
+            // A unit on a running task can't go on another.
+            Assert.Equal("RewardBoard_Unit_Busy", ErrType.GetErrorDesc(Exec(new CMD_RewardBoard_ACCEPT(), player, new DData("IID", 8L, "List", new[] { 5L }))));
+            // Nothing is complete yet.
+            Assert.Equal("RewardBoard_Not_Exist", ErrType.GetErrorDesc(Exec(new CMD_REWARDBOARD_FINISH(), player, new DData())));
+
+            // The speed-up costs the quality's diamonds (quality 3: 30), which the role lacks, then pays once.
+            Assert.Equal("NotEnough_Diamond", ErrType.GetErrorDesc(Exec(new CMD_REWARDBOARD_SPEEDUP(), player, new DData("IID", 7L))));
+            player.Profile.Diamond = 30;
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_REWARDBOARD_SPEEDUP(), player, new DData("IID", 7L))));
+            Assert.Equal(100, player.Profile.Diamond);
+            Assert.Null(player.RewardBoard.Get(7L));
+            Assert.Equal("RewardBoard_Not_Exist", ErrType.GetErrorDesc(Exec(new CMD_REWARDBOARD_SPEEDUP(), player, new DData("IID", 7L))));
+
+            // A task whose time has come completes free and its reward is taken by the finish.
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_RewardBoard_ACCEPT(), player, new DData("IID", 8L, "List", new[] { 5L }))));
+            other.FinishTime = DateMgr.Game.Now;
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_REWARDBOARD_FINISH(), player, new DData())));
+            Assert.Equal(150, player.Profile.Diamond);
+            Assert.Equal("RewardBoard_Not_Exist", ErrType.GetErrorDesc(Exec(new CMD_REWARDBOARD_FINISH(), player, new DData())));
+        }
+
+        [Fact]
+        public void ATrialStoreysRewardIsTakenOnce()
+        {
+            Player player = ConfiguredPlayer("tr", new DData("trial", new DData("st", 2)));
+
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_TRIAL_STOREY_REWARD(), player, new DData())));
+            Assert.Equal(40, player.Profile.Diamond);
+            Assert.Equal("Reward_Received", ErrType.GetErrorDesc(Exec(new CMD_TRIAL_STOREY_REWARD(), player, new DData())));
+            Assert.Equal(40, player.Profile.Diamond);
+        }
     }
 }

@@ -40,7 +40,8 @@ namespace ETHotfix
             {
                 if (s_TempBattle == null)
                 {
-                    s_TempBattle = BaseBattleField.Create();
+                    // A logic battle, as the server's are, so that it has the BattleInfo SetBattleInfo fills.
+                    s_TempBattle = BaseBattleField.Create(isLogic: true);
                     s_TempBattle.SetBattleInfo(1, 1);
                 }
 

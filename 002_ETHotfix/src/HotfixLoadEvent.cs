@@ -37,6 +37,7 @@ namespace ETHotfix
 			Game.Scene.AddSingleton<LadderHelper>();
 			Game.Scene.AddSingleton<ShopHelper>();
 			if (appType.Is(AppType.Game)) Game.Scene.AddSingleton<CommandComponent>();
+			if (appType.Is(AppType.Game)) Game.Scene.AddSingleton<PowerHelper>();
 			if (appType.Is(AppType.Game | AppType.Charge)) Game.Scene.AddSingleton<StoreComponent>();
 			if (appType.Is(AppType.Battle)) Game.Scene.AddSingleton<BattleServerComponent>();
 		}

@@ -89,7 +89,6 @@ namespace ETHotfix
             if (config != null)
             {
                 player.GiveBonus(config.GetBonusInfos(), "悬赏任务");
-                DA.LogRewardBoard(player, self, config.Quality);
             }
             self.Container.Remove(self.Index);
         }
