@@ -639,6 +639,8 @@ namespace Tests
             Game.Scene.RemoveComponent<ConfigComponent>();
             Game.Scene.AddSingleton<ConfigComponent>();
             ComponentFactory.Create<UnlockHelper>();
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Game" });
+            ETModel.App.Options.Settings ??= new Settings();
             return NewPlayer(guid, data);
         }
 
@@ -713,6 +715,52 @@ namespace Tests
             Assert.Equal(40, player.Profile.Diamond);
             Assert.Equal("Reward_Received", ErrType.GetErrorDesc(Exec(new CMD_TRIAL_STOREY_REWARD(), player, new DData())));
             Assert.Equal(40, player.Profile.Diamond);
+        }
+            [Fact]
+        public void ALodesReceiptsAreFreeThenPaidUpToTheDaysCount()
+        {
+            Player player = ConfiguredPlayer("l1", new DData("lode", new DData("1", new DData())));
+            player.Profile.Diamond = 30;
+
+            // One free receipt, then two paid ones at 20 diamonds; each gives the level's 100 gold.
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+            Assert.Equal(30, player.Profile.Diamond);
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+            Assert.Equal(10, player.Profile.Diamond);
+            Assert.Equal("NotEnough_Diamond", ErrType.GetErrorDesc(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+            player.Profile.Diamond = 20;
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+            Assert.Equal(300, player.Profile.Gold);
+            Assert.Equal("Lode_Challage_AmountEmpty", ErrType.GetErrorDesc(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+
+            // A new day gives the receipts again.
+            player.Lodes.UpdateDaily();
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+            Assert.Equal(400, player.Profile.Gold);
+        }
+            [Fact]
+        public void AnEmblemIsRefinedALevelAtATimeForItsRowsItemUpToTheLastRow()
+        {
+            DData emblems = new DData();
+            emblems[5L.UID()] = new DData("ClassId", 1460, "num", 1);
+            DData items = new DData();
+            items[9L.UID()] = new DData("ClassId", 2147, "num", 2);
+            DData data = new DData();
+            data[RedisConst.KEY_USER_EMBLEM] = emblems;
+            data[RedisConst.KEY_USER_ITEM] = items;
+            Player player = ConfiguredPlayer("em", data);
+            ItemContainer.BindProxy = ItemContainerExtension.Bind;
+            player.Role.Items.Awake();
+
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_EMBLEM_REFINE(), player, new DData("id", 5L))));
+            Assert.Equal(1, player.Emblems.Get(5).Level);
+            Assert.Equal(1, player.GetItemNum(2147));
+            // The second level takes two of the item.
+            Assert.Equal("NotEnough_Item", ErrType.GetErrorDesc(Exec(new CMD_EMBLEM_REFINE(), player, new DData("id", 5L))));
+            player.Role.Items.GetItem(9L).Amount = 2;
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_EMBLEM_REFINE(), player, new DData("id", 5L))));
+            Assert.Equal(2, player.Emblems.Get(5).Level);
+            Assert.Equal("Emblem_MaxLevel", ErrType.GetErrorDesc(Exec(new CMD_EMBLEM_REFINE(), player, new DData("id", 5L))));
         }
     }
 }
