@@ -762,5 +762,28 @@ namespace Tests
             Assert.Equal(2, player.Emblems.Get(5).Level);
             Assert.Equal("Emblem_MaxLevel", ErrType.GetErrorDesc(Exec(new CMD_EMBLEM_REFINE(), player, new DData("id", 5L))));
         }
+            [Fact]
+        public void AHeroCommentIsWrittenOnceLikedAndReadBackFromTheRolesOwnEntry()
+        {
+            Player player = ConfiguredPlayer("hc", new DData("units", new DData(5L.UID(), new DData("UnitId", 1201, "Q", 14))));
+            ComponentFactory.Create<PlayerHelper>();
+            ComponentFactory.Create<CollectionUtil>();
+            UnitContainer.BindProxy = UnitContainerExtension.Bind;
+            player.UnitContainer.Bind();
+
+            // The data platform is off (no URL): the comment is kept on the role all the same.
+            Assert.False(ErrType.IsSuccess(Exec(new CMD_HEROCOMMENT_COMMENT(), player, new DData("id", 1201, "p1", "nice"))));
+            Assert.Equal("nice", player.Role.HeroComments.GetHeroComment(1201).Comment);
+            Assert.Equal("Hero_Comment_Only_One", ErrType.GetErrorDesc(Exec(new CMD_HEROCOMMENT_COMMENT(), player, new DData("id", 1201, "p1", "again"))));
+
+            Exec(new CMD_HEROCOMMENT_GOOD(), player, new DData("id", 1201, "guid", "hc"));
+            Assert.Equal(new[] { "hc" }, player.Role.HeroComments.GetHeroComment(1201).GoodGuids);
+            DData page = Exec(new CMD_HEROCOMMENT_GET(), player, new DData("id", 1201, "page", 1, "p1", true));
+            Assert.Equal("nice", page.QueryData("p1").QueryData("hc").QueryString("p2"));
+            Assert.Equal(1, page.QueryData("p1").QueryData("hc").QueryInt("p3"));
+            // A second like takes the first back.
+            Exec(new CMD_HEROCOMMENT_GOOD(), player, new DData("id", 1201, "guid", "hc"));
+            Assert.Empty(player.Role.HeroComments.GetHeroComment(1201).GoodGuids);
+        }
     }
 }
