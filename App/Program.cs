@@ -30,6 +30,7 @@ namespace App
             if (config.OuterIPPort != null)
             {
                 Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
+                Game.Scene.AddSingleton<WebOuterComponent, IPEndPoint>(config.OuterIPPort);
                 Game.Scene.AddSingleton<ActorLocationSenderComponent>();
             }
             Game.Scene.AddSingleton<RedisComponent>();
@@ -47,6 +48,7 @@ namespace App
             if (config.AppType.Is(AppType.Serv)) Game.Scene.AddSingleton<PushNotificationComponent>();
             Game.Scene.AddSingleton<MessageTrackerComponent>();
             if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<PlayerComponent>(); Game.Scene.AddSingleton<LoginComponent>(); Game.Scene.AddSingleton<RoleComponent>(); Game.Scene.AddSingleton<MailComponent>(); Game.Scene.AddSingleton<ChatComponent>(); Game.Scene.AddSingleton<RankComponent>(); Game.Scene.AddSingleton<FigureComponent>(); Game.Scene.AddSingleton<ChargeComponent>(); Game.Scene.AddSingleton<ShopComponent>(); Game.Scene.AddSingleton<ThemeComponent>(); Game.Scene.AddSingleton<LadderComponent>(); Game.Scene.AddSingleton<DestinyArenaComponent>(); Game.Scene.AddSingleton<LegionComponent>(); }
+            if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<BattleRecordComponent>();
             if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<LoginServerComponent>();
             if (config.AppType.Is(AppType.Zone)) Game.Scene.AddSingleton<ZoneThemeComponent>();
             // The zone's plays (world, ranks, daily boss, destiny arena and its cup, dan, legion war and cup, zone cup, god region, red packets, wild roar, dice map match, figures, merge, cross messages), each loading its data and starting its timer.
@@ -71,6 +73,10 @@ namespace App
             // The GM commands and the admin operations, on every server (each runs those of its own app type).
             Game.Scene.AddSingleton<DebugComponent>();
             Game.Scene.AddSingleton<AdminComponent>();
+            if (config.AppType.Is(AppType.Charge)) Game.Scene.AddSingleton<ChargeServerComponent>();
+            if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<OrderComponent>();
+            if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<DataPlatformComponent>(); Game.Scene.AddSingleton<HiveDataComponent>(); Game.Scene.AddSingleton<BattleLogDataComponent>(); Game.Scene.AddSingleton<DataCenterComponent>(); }
+            if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<GiftCodeComponent>();
             // The Hotfix's single-instance parts (helpers, the command registry, ...), created by the loaded generation itself.
             Game.EventSystem.Run("HotfixLoad");
             ETModel.App.IsReady = true;

@@ -168,11 +168,11 @@ namespace Tests
         /// A fresh scene with the Model and Hotfix, as server 1 of the role given (settings: its 127.0.0.1
         /// HTTP address when given, the global redis) with its redis connections.
         /// </summary>
-        private static void StartWithRedis(string appType, string httpAddress = null)
+        private static void StartWithRedis(string appType, string httpAddress = null, string fields = "")
         {
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""HttpAddress"": {(httpAddress == null ? "null" : $@"""{httpAddress}""")} }} ],
-                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""HttpAddress"": {(httpAddress == null ? "null" : $@"""{httpAddress}""")}{fields} }} ],
+                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }}, {{ ""AppId"": 1, ""Type"": ""Dist"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
             SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             _ = Game.Scene;
             Game.Close();
@@ -184,6 +184,35 @@ namespace Tests
             Game.Scene.AddSingleton<RedisComponent>();
         }
 
+        /// <summary>
+        /// A Manager that is also the DB server (the MongoDB stand-in), as AllServer has them: web admin calls keep their
+        /// audit log in the Admin database.
+        /// </summary>
+        private static void StartManagerWithDB(string httpAddress = null)
+        {
+            StartWithRedis("Manager, DB", httpAddress, $@", ""InnerAddress"": ""{FreeHttpAddress().Substring(7)}"", ""Connection"": ""mongodb://127.0.0.1:{MongoPort()}""");
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
+            Game.Scene.AddSingleton<DBComponent, string>(ETModel.App.Config.MongoServer.Connection);
+            Game.Scene.AddSingleton<DBProxyComponent>();
+        }
+
+        /// <summary>The MongoDB stand-in that .ci/run starts, or one of our own.</summary>
+        private static int MongoPort()
+        {
+            try
+            {
+                using TcpClient probe = new TcpClient();
+                probe.Connect(IPAddress.Loopback, 27017);
+                return 27017;
+            }
+            catch (SocketException)
+            {
+                return ((IPEndPoint) MongoServer.Program.Start(0).LocalEndpoint).Port;
+            }
+        }
+
         private static ETTask Run(ETTask task)
         {
             Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return task.IsCompleted; }, 10000));
@@ -193,44 +222,75 @@ namespace Tests
         private static T Run<T>(ETTask<T> task) => ((ETTask<T>) Run((ETTask) task)).GetResult();
 
         /// <summary>
-        /// A Manager with its HttpComponent and the WebAdminComponent, as the start adds them; an admin
-        /// account is stored in redis first.
+        /// A Manager with its HttpComponent, WebAdminComponent and ManagerServerComponent, as the start adds them: the
+        /// first account is made through /admin/api/UserAdd (the admin site's agent), then it logs in for a token, runs
+        /// an API call with it, a wrong password or account answers its code, and logout ends the token.
         /// </summary>
         [Fact]
         public void AdminLoginAnswersATokenForTheStoredPasswordAndLogoutEndsIt()
         {
             string address = FreeHttpAddress();
-            StartWithRedis("Manager", address);
+            StartManagerWithDB(address);
             Game.Scene.AddSingleton<HttpComponent, string>(address);
             WebAdminComponent admin = Game.Scene.AddSingleton<WebAdminComponent>();
+            Game.Scene.AddSingleton<ManagerServerComponent>();
             using HttpClient client = new HttpClient();
-            string Send(HttpRequestMessage message)
+            DData Send(string path, string form, string token = null)
             {
+                HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, address + path) { Content = new StringContent(form) };
+                if (token != null)
+                    message.Headers.Add("Authorization", "Bearer " + token);
                 Task<HttpResponseMessage> task = Task.Run(() => client.SendAsync(message));
-                Stopwatch watch = Stopwatch.StartNew();
-                while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
-                {
-                    Game.Update();
-                    Thread.Sleep(1);
-                }
-                return task.Result.Content.ReadAsStringAsync().Result;
+                Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return task.IsCompleted; }, 10000));
+                return new DData(task.Result.Content.ReadAsStringAsync().Result);
             }
             try
             {
-                string account = "t" + IdGenerater.GenerateId();
-                Run(Redis.GLOBAL.SetHashAsync("admin", account, AdminUser.Create(account, "cHcxMjM0NTY3", 5, 1, "tester").ToRedis()));
-                DData reply = new DData(Send(new HttpRequestMessage(HttpMethod.Post, address + "/admin/login") { Content = new StringContent($"account={account}&password=cHcxMjM0NTY3") }));
+                string account = "t" + IdGenerater.GenerateId() % 10000000;
+                Assert.Equal(0, Send("/admin/api/UserAdd", $"account={account}&password=cHcxMjM0NTY3&privilege=5&name=tester").QueryInt("code", -1));
+                DData reply = Send("/admin/login", $"account={account}&password=cHcxMjM0NTY3");
                 Assert.Equal(0, reply.QueryInt("code", -1));
                 string token = reply.QueryData("data").QueryString("token");
                 Assert.Same(admin.Users[account], ETHotfix.WebAdminSystem.GetUserByToken(admin, token));
 
-                Assert.Contains("\"code\":2003", Send(new HttpRequestMessage(HttpMethod.Post, address + "/admin/login") { Content = new StringContent($"account={account}&password=bad") }));
-                Assert.Contains("\"code\":2002", Send(new HttpRequestMessage(HttpMethod.Post, address + "/admin/login") { Content = new StringContent("account=nobody&password=x") }));
+                DData servers = Send("/admin/api/GetServers", "", token);
+                Assert.True(servers.QueryInt("code", -1) == 0, servers.ToString());
+                Assert.Equal(1, Assert.Single(servers.QueryData("data").QueryDataList("list")).QueryInt("appId"));
 
-                HttpRequestMessage logout = new HttpRequestMessage(HttpMethod.Post, address + "/admin/logout");
-                logout.Headers.Add("Authorization", "Bearer " + token);
-                Assert.Equal("{\"code\":0}", Send(logout));
+                Assert.Equal(2003, Send("/admin/login", $"account={account}&password=bad").QueryInt("code"));
+                Assert.Equal(2002, Send("/admin/login", "account=nobody&password=x").QueryInt("code"));
+
+                Assert.Equal(0, Send("/admin/logout", "", token).QueryInt("code", -1));
                 Assert.Null(ETHotfix.WebAdminSystem.GetUserByToken(admin, token));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
+        /// A token lasts until its account logs in again, logs out, or has its password set by a higher admin: each
+        /// ends the token it had.
+        /// </summary>
+        [Fact]
+        public void ANewLoginOrAPasswordSetByAHigherAdminEndsTheOldToken()
+        {
+            StartManagerWithDB();
+            WebAdminComponent admin = Game.Scene.AddSingleton<WebAdminComponent>();
+            try
+            {
+                string account = "u" + IdGenerater.GenerateId() % 10000000;
+                DData added = Run(admin.Api.Execute(admin.Agent, "UserAdd", new DData("account", account, "password", "cHcxMjM0NTY3", "privilege", 5)));
+                Assert.True(AdminResult.IsSuccess(added), added.ToString());
+                string first = Run(ETHotfix.WebAdminSystem.Login(admin, account, "cHcxMjM0NTY3", "test")).QueryData("data").QueryString("token");
+                string second = Run(ETHotfix.WebAdminSystem.Login(admin, account, "cHcxMjM0NTY3", "test")).QueryData("data").QueryString("token");
+                Assert.Null(ETHotfix.WebAdminSystem.GetUserByToken(admin, first));
+                Assert.NotNull(ETHotfix.WebAdminSystem.GetUserByToken(admin, second));
+
+                Assert.True(AdminResult.IsSuccess(Run(admin.Api.Execute(admin.Agent, "UserSetPassword", new DData("account", account, "password", "bmV3cGFzczEyMw==")))));
+                Assert.Null(ETHotfix.WebAdminSystem.GetUserByToken(admin, second));
+                Assert.Equal(2003, Run(ETHotfix.WebAdminSystem.Login(admin, account, "cHcxMjM0NTY3", "test")).QueryInt("code"));
             }
             finally
             {
@@ -369,6 +429,31 @@ namespace Tests
                 ETTask<DData> task = command.Handle(null, new DData("type", "x"));
                 Assert.Contains("未支持的操作类型(x)", task.GetResult().ToString());
                 Assert.False(debug.TryGetValue("nosuch_oper", out _));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
+        /// A player's GM command (message 100) runs the named operation through the registry when the server's debug level
+        /// allows its level: unit_oper (level 0) answers, stress_oper (level 4) is refused at the start's level 0.
+        /// </summary>
+        [Fact]
+        public void TheClientsGMCommandRunsAnOperationItsLevelAllows()
+        {
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.unit_oper).Assembly);
+            DebugComponent debug = Game.Scene.AddSingleton<DebugComponent>();
+            try
+            {
+                DData Gm(string cmd, string type) => DebugComponentSystem.CMD_GM_COMMAND(debug, null, new DData("cmd", cmd, "args", new DData("type", type))).GetResult();
+                Assert.Equal("新组件Debug仅限日版渠道使用", ETHotfix.ErrType.GetErrorDesc(Gm("unit_oper", "part_ex_reset")));
+                Assert.Equal("App_Permission_Denied", ETHotfix.ErrType.GetErrorDesc(Gm("stress_oper", "init")));
+                Assert.Equal("Data_Error", ETHotfix.ErrType.GetErrorDesc(Gm("nosuch_oper", "x")));
             }
             finally
             {
@@ -541,6 +626,139 @@ namespace Tests
                 Assert.Equal(1001, Code("b=2&a=1"));
                 Assert.Equal(1001, Code("b=3&a=1&sign=" + sign));
                 Assert.Equal(2002, Code("b=2&c=&a=1&sign=" + sign));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
+        /// A Charge server (with the DB role, the MongoDB stand-in, and the billing stand-in as the settings' BillingUrl) as
+        /// the start adds it: its inner commands register a bill (5001) and verify a payment notice with the bill's store (5003).
+        /// </summary>
+        private static void WithChargeServer(Action<Func<ushort, DData, DData>, string> run)
+        {
+            string billing = BillingServer.Program.Start(0);
+            int mongo = MongoPort();
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, $@"{{ ""BillingUrl"": ""{billing}"", ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""DB, Charge, Proxy"",
+                ""InnerAddress"": ""{FreeHttpAddress().Substring(7)}"", ""HttpAddress"": ""{FreeHttpAddress()}"", ""Connection"": ""mongodb://127.0.0.1:{mongo}"" }} ], ""Redis"": [ ] }}");
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            _ = Game.Scene;
+            Game.Close();
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ChargeServerComponentSystem).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "DB, Charge, Proxy" });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<InnerCommandComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
+            Game.Scene.AddSingleton<DBComponent, string>(ETModel.App.Config.MongoServer.Connection);
+            Game.Scene.AddSingleton<DBProxyComponent>();
+            Game.Scene.AddSingleton<ChargeServerComponent>();
+            Game.Scene.AddSingleton<StoreComponent>();
+            try
+            {
+                run((id, args) =>
+                {
+                    Assert.True(InnerCommandComponent.Instance.TryGetValue(id, out AInnerCommand command));
+                    return Run(command.Handle(args));
+                }, billing);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        private static string RegisterBill(Func<ushort, DData, DData> send, int price)
+        {
+            return send(IMSGID.CMD_G2C_REGISTER_BILL, new DData("guid", "r" + IdGenerater.GenerateId(), "currency", "USD", "product", "p1", "price", price)).QueryString("billNo");
+        }
+
+        [Fact]
+        public void AnUnpaidReceiptFailsItsOrderWithTheVerifysReason()
+        {
+            WithChargeServer((send, billing) =>
+            {
+                string billNo = RegisterBill(send, 499);
+                DData reply = send(IMSGID.CMD_P2C_NOTIFY_CHARGED, new DData("store", "emall", "data", new DData("billNo", billNo, "receipt", "unpaid-" + billNo)));
+                Assert.Equal("{\"code\": 8}", reply.QueryString("result"));
+                OrderLog order = Run(ChargeServerComponent.Instance.QueryAsync(billNo));
+                Assert.Equal((OrderState.Failed, "unpaid", 0), (order.State, order.Memo, order.DealPrice));
+
+                // the Hive store asks the same verify service of a client's receipt: unpaid, the client gets its code
+                Player player = new Player { Id = "hv".UID(), Guid = "hv" };
+                player.Role = new Role(player, new DData());
+                IStore hive = StoreComponent.Instance.Get("hive");
+                Assert.Equal("RECHARGE_HIVE_1", ETHotfix.ErrType.GetErrorDesc(Run(hive.ClientNotify(player.Role, new DData("bypassInfo", "r1")))));
+            });
+        }
+
+        [Fact]
+        public void AnOrderIsPaidOnceAtItsPriceAndAHandledOrderIsNotVerifiedAgain()
+        {
+            WithChargeServer((send, billing) =>
+            {
+                string billNo = RegisterBill(send, 499);
+                using HttpClient client = new HttpClient();
+                // the test's own call: the billing stand-in takes this receipt as paid, at another price first
+                client.PostAsync(billing + "/paid", new StringContent("{\"purchase_bypass_info\": \"cheap\", \"hiveiap_price\": 99}")).Wait();
+                client.PostAsync(billing + "/paid", new StringContent("{\"purchase_bypass_info\": \"paid\", \"hiveiap_price\": 499}")).Wait();
+                DData Notify(string receipt) => send(IMSGID.CMD_P2C_NOTIFY_CHARGED, new DData("store", "emall", "data", new DData("billNo", billNo, "receipt", receipt)));
+
+                Assert.Equal("{\"code\": 7}", Notify("cheap").QueryString("result"));
+                Assert.Equal(OrderState.Build, Run(ChargeServerComponent.Instance.QueryAsync(billNo)).State);
+                Assert.Equal("{\"code\": 0}", Notify("paid").QueryString("result"));
+                Assert.Equal("{\"code\": 0}", Notify("unpaid").QueryString("result"));
+                OrderLog order = Run(ChargeServerComponent.Instance.QueryAsync(billNo));
+                Assert.Equal((OrderState.Paid, "paid", 499), (order.State, order.OrderId, order.DealPrice));
+                Assert.Equal("{\"code\": 4}", send(IMSGID.CMD_P2C_NOTIFY_CHARGED, new DData("store", "emall", "data", new DData("billNo", "nosuch", "receipt", "paid"))).QueryString("result"));
+            });
+        }
+
+        /// <summary>
+        /// The clients' WebSocket network as the start adds it (the outer port + 2): a client's ping, packed as on TCP in
+        /// a binary message, is answered with its pong; a message cut inside a packet closes the session.
+        /// </summary>
+        [Fact]
+        public void AClientPingsTheWebSocketPortAsOverTcp()
+        {
+            int port = new Uri(FreeHttpAddress()).Port;
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.OuterMessageDispatcher).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appType", "Gate" });
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            WebOuterComponent network = Game.Scene.AddSingleton<WebOuterComponent, IPEndPoint>(new IPEndPoint(IPAddress.Loopback, port - 2));
+            using System.Net.WebSockets.ClientWebSocket client = new System.Net.WebSockets.ClientWebSocket();
+            T Wait<T>(Task<T> task)
+            {
+                Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return task.IsCompleted; }, 10000));
+                return task.Result;
+            }
+            try
+            {
+                Wait(client.ConnectAsync(new Uri($"ws://127.0.0.1:{port}/"), CancellationToken.None).ContinueWith(t => t.IsCompletedSuccessfully));
+                ProtobufPacker packer = new ProtobufPacker();
+                byte[] ping = AChannel.Pack(2, OpcodeTypes.GetOpcode(typeof (C2G_Ping)), packer.SerializeTo(new C2G_Ping { RpcId = 7 }));
+                client.SendAsync(ping, System.Net.WebSockets.WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
+                byte[] buffer = new byte[1024];
+                int count = Wait(client.ReceiveAsync(buffer, CancellationToken.None)).Count;
+
+                byte[] pong = Assert.Single(new ProtobufMultiPacket().Split(buffer.AsSpan(0, count).ToArray(), 2));
+                Assert.Equal(OpcodeTypes.GetOpcode(typeof (G2C_Ping)), BitConverter.ToUInt16(pong, 0));
+                G2C_Ping reply = (G2C_Ping) packer.DeserializeFrom(typeof (G2C_Ping), pong, 2, pong.Length - 2);
+                Assert.Equal((7, ErrorCode.ERR_Success), (reply.RpcId, reply.Error));
+                Assert.Equal(1, network.Count);
+
+                client.SendAsync(ping.AsMemory(0, ping.Length - 1), System.Net.WebSockets.WebSocketMessageType.Binary, true, CancellationToken.None).AsTask().Wait();
+                Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return network.Count == 0; }, 10000));
             }
             finally
             {

@@ -631,5 +631,159 @@ namespace Tests
             Assert.True(category.Get(3).IsCanBattle(player));
             Assert.False(player.HeroPoetryInfo.CheckClearanceBit(1, 2, 1));
         }
+            private static Player ConfiguredPlayer(string guid, DData data)
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            // The unlock checks read the scene's tables (UnlockHelper).
+            Game.Scene.RemoveComponent<ConfigComponent>();
+            Game.Scene.AddSingleton<ConfigComponent>();
+            ComponentFactory.Create<UnlockHelper>();
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Game" });
+            ETModel.App.Options.Settings ??= new Settings();
+            return NewPlayer(guid, data);
+        }
+
+        private static DData Exec(RoleCommand command, Player player, DData args)
+        {
+            return command.Execute(player, command.GetMsgID(), args).GetResult();
+        }
+
+        [Fact]
+        public void AHeroGoesIntoATeamSlotAndOutAgainButTheLastGuardStays()
+        {
+            DData units = new DData();
+            units[5L.UID()] = new DData("UnitId", 1201);
+            units[6L.UID()] = new DData("UnitId", 1202);
+            Player player = ConfiguredPlayer("t1", new DData("units", units));
+            PlayerProfile.SlotFlagValue.Set(player.Profile, 101);
+            PlayerProfile.SlotFlagValue.Set(player.Profile, 102);
+            int main = TeamConfig.GetTeam(TeamType.Main);
+
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_TEAM_UNIT_UP(), player, new DData("id", main, "iid", 5L, "slot", 101))));
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_TEAM_UNIT_UP(), player, new DData("id", main, "iid", 6L, "slot", 102))));
+            TeamEns team = player.GetTeam(main);
+            Assert.Equal(101, team.GetSlot(5L));
+            Assert.Equal(6L, team.GetUnit(102).IID);
+            // A locked slot takes no one.
+            Assert.Equal("Unit_Slot_Lock", ErrType.GetErrorDesc(Exec(new CMD_TEAM_UNIT_UP(), player, new DData("id", main, "iid", 5L, "slot", 103))));
+
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_TEAM_UNIT_DOWN(), player, new DData("id", main, "iid", 6L))));
+            Assert.False(team.HasUnit(6L));
+            Assert.Equal("Unit_GuardRequire", ErrType.GetErrorDesc(Exec(new CMD_TEAM_UNIT_DOWN(), player, new DData("id", main, "iid", 5L))));
+            Assert.True(team.HasUnit(5L));
+        }
+
+        [Fact]
+        public void ABountyTaskTakesItsUnitsRunsItsTimeAndPaysOnceWhenSpedUpOrDone()
+        {
+            Player player = ConfiguredPlayer("b1", new DData("units", new DData(5L.UID(), new DData("UnitId", 1201))));
+            RewardBoardEns task = (RewardBoardEns)player.RewardBoard.New(7L.UID(), new DData("cfg", 2));
+            RewardBoardEns other = (RewardBoardEns)player.RewardBoard.New(8L.UID(), new DData("cfg", 1));
+            player.Profile.Diamond = 25;
+
+            Assert.Equal("RewardBoard_NoUnit", ErrType.GetErrorDesc(Exec(new CMD_RewardBoard_ACCEPT(), player, new DData("IID", 7L))));
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_RewardBoard_ACCEPT(), player, new DData("IID", 7L, "List", new[] { 5L }))));
+            Assert.Equal(DateMgr.Game.Now + 7200, task.FinishTime);
+            // A unit on a running task can't go on another.
+            Assert.Equal("RewardBoard_Unit_Busy", ErrType.GetErrorDesc(Exec(new CMD_RewardBoard_ACCEPT(), player, new DData("IID", 8L, "List", new[] { 5L }))));
+            // Nothing is complete yet.
+            Assert.Equal("RewardBoard_Not_Exist", ErrType.GetErrorDesc(Exec(new CMD_REWARDBOARD_FINISH(), player, new DData())));
+
+            // The speed-up costs the quality's diamonds (quality 3: 30), which the role lacks, then pays once.
+            Assert.Equal("NotEnough_Diamond", ErrType.GetErrorDesc(Exec(new CMD_REWARDBOARD_SPEEDUP(), player, new DData("IID", 7L))));
+            player.Profile.Diamond = 30;
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_REWARDBOARD_SPEEDUP(), player, new DData("IID", 7L))));
+            Assert.Equal(100, player.Profile.Diamond);
+            Assert.Null(player.RewardBoard.Get(7L));
+            Assert.Equal("RewardBoard_Not_Exist", ErrType.GetErrorDesc(Exec(new CMD_REWARDBOARD_SPEEDUP(), player, new DData("IID", 7L))));
+
+            // A task whose time has come completes free and its reward is taken by the finish.
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_RewardBoard_ACCEPT(), player, new DData("IID", 8L, "List", new[] { 5L }))));
+            other.FinishTime = DateMgr.Game.Now;
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_REWARDBOARD_FINISH(), player, new DData())));
+            Assert.Equal(150, player.Profile.Diamond);
+            Assert.Equal("RewardBoard_Not_Exist", ErrType.GetErrorDesc(Exec(new CMD_REWARDBOARD_FINISH(), player, new DData())));
+        }
+
+        [Fact]
+        public void ATrialStoreysRewardIsTakenOnce()
+        {
+            Player player = ConfiguredPlayer("tr", new DData("trial", new DData("st", 2)));
+
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_TRIAL_STOREY_REWARD(), player, new DData())));
+            Assert.Equal(40, player.Profile.Diamond);
+            Assert.Equal("Reward_Received", ErrType.GetErrorDesc(Exec(new CMD_TRIAL_STOREY_REWARD(), player, new DData())));
+            Assert.Equal(40, player.Profile.Diamond);
+        }
+            [Fact]
+        public void ALodesReceiptsAreFreeThenPaidUpToTheDaysCount()
+        {
+            Player player = ConfiguredPlayer("l1", new DData("lode", new DData("1", new DData())));
+            player.Profile.Diamond = 30;
+
+            // One free receipt, then two paid ones at 20 diamonds; each gives the level's 100 gold.
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+            Assert.Equal(30, player.Profile.Diamond);
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+            Assert.Equal(10, player.Profile.Diamond);
+            Assert.Equal("NotEnough_Diamond", ErrType.GetErrorDesc(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+            player.Profile.Diamond = 20;
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+            Assert.Equal(300, player.Profile.Gold);
+            Assert.Equal("Lode_Challage_AmountEmpty", ErrType.GetErrorDesc(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+
+            // A new day gives the receipts again.
+            player.Lodes.UpdateDaily();
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_LODE_RECEIVE(), player, new DData("id", 1))));
+            Assert.Equal(400, player.Profile.Gold);
+        }
+            [Fact]
+        public void AnEmblemIsRefinedALevelAtATimeForItsRowsItemUpToTheLastRow()
+        {
+            DData emblems = new DData();
+            emblems[5L.UID()] = new DData("ClassId", 1460, "num", 1);
+            DData items = new DData();
+            items[9L.UID()] = new DData("ClassId", 2147, "num", 2);
+            DData data = new DData();
+            data[RedisConst.KEY_USER_EMBLEM] = emblems;
+            data[RedisConst.KEY_USER_ITEM] = items;
+            Player player = ConfiguredPlayer("em", data);
+            ItemContainer.BindProxy = ItemContainerExtension.Bind;
+            player.Role.Items.Awake();
+
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_EMBLEM_REFINE(), player, new DData("id", 5L))));
+            Assert.Equal(1, player.Emblems.Get(5).Level);
+            Assert.Equal(1, player.GetItemNum(2147));
+            // The second level takes two of the item.
+            Assert.Equal("NotEnough_Item", ErrType.GetErrorDesc(Exec(new CMD_EMBLEM_REFINE(), player, new DData("id", 5L))));
+            player.Role.Items.GetItem(9L).Amount = 2;
+            Assert.True(ErrType.IsSuccess(Exec(new CMD_EMBLEM_REFINE(), player, new DData("id", 5L))));
+            Assert.Equal(2, player.Emblems.Get(5).Level);
+            Assert.Equal("Emblem_MaxLevel", ErrType.GetErrorDesc(Exec(new CMD_EMBLEM_REFINE(), player, new DData("id", 5L))));
+        }
+            [Fact]
+        public void AHeroCommentIsWrittenOnceLikedAndReadBackFromTheRolesOwnEntry()
+        {
+            Player player = ConfiguredPlayer("hc", new DData("units", new DData(5L.UID(), new DData("UnitId", 1201, "Q", 14))));
+            ComponentFactory.Create<PlayerHelper>();
+            ComponentFactory.Create<CollectionUtil>();
+            UnitContainer.BindProxy = UnitContainerExtension.Bind;
+            player.UnitContainer.Bind();
+
+            // The data platform is off (no URL): the comment is kept on the role all the same.
+            Assert.False(ErrType.IsSuccess(Exec(new CMD_HEROCOMMENT_COMMENT(), player, new DData("id", 1201, "p1", "nice"))));
+            Assert.Equal("nice", player.Role.HeroComments.GetHeroComment(1201).Comment);
+            Assert.Equal("Hero_Comment_Only_One", ErrType.GetErrorDesc(Exec(new CMD_HEROCOMMENT_COMMENT(), player, new DData("id", 1201, "p1", "again"))));
+
+            Exec(new CMD_HEROCOMMENT_GOOD(), player, new DData("id", 1201, "guid", "hc"));
+            Assert.Equal(new[] { "hc" }, player.Role.HeroComments.GetHeroComment(1201).GoodGuids);
+            DData page = Exec(new CMD_HEROCOMMENT_GET(), player, new DData("id", 1201, "page", 1, "p1", true));
+            Assert.Equal("nice", page.QueryData("p1").QueryData("hc").QueryString("p2"));
+            Assert.Equal(1, page.QueryData("p1").QueryData("hc").QueryInt("p3"));
+            // A second like takes the first back.
+            Exec(new CMD_HEROCOMMENT_GOOD(), player, new DData("id", 1201, "guid", "hc"));
+            Assert.Empty(player.Role.HeroComments.GetHeroComment(1201).GoodGuids);
+        }
     }
 }

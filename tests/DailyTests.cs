@@ -1,0 +1,251 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ETHotfix;
+using ETModel;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// A new role's first day: each group of player commands through the role's own command classes,
+    /// on the config that ships in 002_ETHotfix/Config, with one mistake of the group.
+    /// </summary>
+    public class DailyTests
+    {
+        /// <summary>
+        /// A fresh scene of a Game server (its redis roles, when given, on the local redis, db 7) with
+        /// the shipped config and the helpers the commands read.
+        /// </summary>
+        private static CommandComponent Start(params string[] redisTypes)
+        {
+            string settings = Path.GetTempFileName();
+            string redis = string.Join(", ", redisTypes.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 7 }}"));
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
+            _ = Game.Scene;
+            Game.Close();
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Game" });
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            if (redisTypes.Length > 0)
+            {
+                Game.Scene.AddSingleton<RedisComponent>();
+            }
+            Game.Scene.AddSingleton<ConfigComponent>();
+            ComponentFactory.Create<PlayerHelper>();
+            ComponentFactory.Create<UnlockHelper>();
+            ComponentFactory.Create<ItemHelper>();
+            ComponentFactory.Create<RoleComponent>();
+            return ComponentFactory.Create<CommandComponent>();
+        }
+
+        private static Player NewPlayer(string guid)
+        {
+            Player player = new Player { Id = guid.UID(), Guid = guid };
+            player.Role = new Role(player, new DData());
+            player.Role.Items.Awake(); // the bag's and the units' indexes, as the login's Role.Awake binds them
+            player.Role.UnitContainer.Awake();
+            return player;
+        }
+
+        private static DData Run(CommandComponent commands, Player player, ushort msgId, DData args)
+        {
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(msgId, ref command));
+            ETTask<DData> task = command.Execute(player, msgId, args);
+            Assert.True(Frames.Pump(task));
+            return task.GetResult();
+        }
+
+        private static string Error(DData result)
+        {
+            return result.QueryString(ResponseUtil.ErrorKey);
+        }
+
+        [Fact]
+        public void ATeamIsCreatedNamedAndSetToFightAutoButAnEmptyNameIsRefused()
+        {
+            CommandComponent commands = Start();
+            Player player = NewPlayer("dteam");
+
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 3004, new DData("teamType", (int) TeamType.Team1))));
+            int no = TeamConfig.GetTeam(TeamType.Team1);
+            Assert.NotNull(player.Role.Teams.Get(no));
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 3007, new DData("id", no, "name", "Alpha"))));
+            Assert.Equal("Alpha", player.Role.Teams.Get(no).Name);
+            Assert.Equal("Name_NotNull", Error(Run(commands, player, 3007, new DData("id", no, "name", ""))));
+            Assert.Equal("Alpha", player.Role.Teams.Get(no).Name);
+
+            DData auto = new DData();
+            auto.Set("types", new List<int> { 1 });
+            auto.Set("values", new List<bool> { true });
+            Assert.True(ErrType.IsSuccess(Run(commands, player, OperatorCode.CMD_SETFIGHTAUTO, auto)));
+            Assert.True(player.Role.Profile.GetTactics(1));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void GoldBuysFromTheDailyShopRefreshesItAndABoxOpensButNotWithoutGoldOrTheItem()
+        {
+            CommandComponent commands = Start();
+            ShopComponent shops = ComponentFactory.Create<ShopComponent>();
+            Player player = NewPlayer("dshop");
+            shops.OnEnterWorld(player.Role);
+
+            DData buy = new DData("id", 1, "goodsId", 1, "itemId", 3102, "num", 1);
+            Assert.Equal("NotEnough_Gold", Error(Run(commands, player, 4301, buy)));
+            Assert.Equal(0, player.Role.GetItemNum(3102));
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 1002, new DData("num", 100))));
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 4301, buy)));
+            Assert.Equal(1, player.Role.GetItemNum(3102));
+            Assert.Equal(90, player.Role.Profile.Gold);
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 4302, new DData("id", 1))));
+            Assert.Equal(80, player.Role.Profile.Gold);
+
+            DData use = new DData();
+            use.Set("items", new List<int> { 3101 });
+            use.Set("nums", new List<int> { 1 });
+            Assert.Equal("NotEnough_Item", Error(Run(commands, player, 4104, use)));
+            player.Role.AddItem(3101, 1, "test");
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 4104, use)));
+            Assert.Equal(0, player.Role.GetItemNum(3101));
+            Assert.Equal(3, player.Role.GetItemNum(3102));
+            Assert.Equal(180, player.Role.Profile.Gold);
+            shops.Dispose();
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void ATutorialIsDoneTheDailyTaskAndItsActivityRewardAndTheOnlineRewardAreClaimedOnce()
+        {
+            CommandComponent commands = Start();
+            ComponentFactory.Create<TutorialMgr>();
+            Player player = NewPlayer("dtask");
+            player.Role.SetUnlock(2);
+            player.Role.SetUnlock((int) UnlockID.Online);
+
+            Assert.Equal("Data_Error", Error(Run(commands, player, OperatorCode.CMD_TUTORIAL_DONE, new DData("key", "NoSuchTutorial"))));
+            Assert.True(ErrType.IsSuccess(Run(commands, player, OperatorCode.CMD_TUTORIAL_DONE, new DData("key", "FirstBattle"))));
+            Assert.True(player.Profile.GetTutorialFinish(TutorialMgr.Instance.GetTypeKey("FirstBattle")));
+
+            player.Role.AddDailyTaskProg(3); // a shop purchase
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 6071, new DData("id", 1))));
+            Assert.Equal(20, player.Role.Daily.Active);
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 6072, new DData())));
+            Assert.Equal(10, player.Role.Profile.Diamond);
+            Assert.Equal("Data_Error", Error(Run(commands, player, 6072, new DData())));
+            Assert.Equal(10, player.Role.Profile.Diamond);
+
+            player.Profile.OnlineRewardStartTime = DateMgr.Game.Now - 60;
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 8450, new DData())));
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 8450, new DData())));
+            Assert.Equal(20, player.Role.Profile.Gold);
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void AnOperatorsMailIsListedReadAndItsAttachmentLandsInTheBagOnce()
+        {
+            CommandComponent commands = Start("User");
+            MailComponent mails = Game.Scene.AddSingleton<MailComponent>();
+            Player player = NewPlayer("dmail" + System.Guid.NewGuid().ToString("N"));
+            // gm.SendPersonal(guid, "Welcome", "A ration", new[] { 3102, 2 }), to a list of one
+            mails.WriteMail(new[] { player.Guid }, Mail.Personal.Create("Welcome", "A ration").SetType(9).SetAttach(BonusInfos.ToBonus(new[] { 3102, 2 }), "GM").Export(), false);
+            DData list = null;
+            Assert.True(Frames.Pump(WaitMail(commands, player, result => list = result)));
+            long iid = long.Parse(list.QueryData("data").Keys.Single());
+
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 2204, new DData("iid", iid))));
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 2205, new DData("iid", iid))));
+            Assert.Equal(2, player.Role.GetItemNum(3102));
+            Assert.Equal("Mail_Attach_Readed", Run(commands, player, 2205, new DData("iid", iid)).QueryString("msg"));
+            Assert.Equal(2, player.Role.GetItemNum(3102));
+            ETTask<MailData> read = mails.GetMailAsync(player.Guid, iid);
+            Assert.True(Frames.Pump(read));
+            Assert.True(read.GetResult().IsRead);
+            commands.Dispose();
+        }
+
+        /// <summary>
+        /// Refreshes the mailbox until the mail written in the background is there.
+        /// </summary>
+        private static async ETTask WaitMail(CommandComponent commands, Player player, System.Action<DData> found)
+        {
+            RoleCommand command = null;
+            commands.TryGetValue(2202, ref command);
+            while (true)
+            {
+                DData result = await command.Execute(player, 2202, new DData("version", 0));
+                if (result.QueryData("data") != null)
+                {
+                    found(result);
+                    return;
+                }
+                await SingleComponent<TimerComponent>.Instance.WaitAsync(10);
+            }
+        }
+
+        [Fact]
+        public void ATutorialHeroIsGotLockedLeveledWithGoldAndExpAndRaisedByASecondCopy()
+        {
+            CommandComponent commands = Start();
+            ComponentFactory.Create<CollectionUtil>();
+            ComponentFactory.Create<UnitHelper>();
+            Player player = NewPlayer("dhero");
+
+            DData get = new DData("type", "Tutorial", "id", 14005, "tutorialType", "DollyAfter");
+            Assert.True(ErrType.IsSuccess(Run(commands, player, OperatorCode.CMD_UNIT_GET, get)));
+            Assert.Equal("Data_Error", Error(Run(commands, player, OperatorCode.CMD_UNIT_GET, get)));
+            long iid = player.GetUnitList(14005).Single();
+            Assert.True(ErrType.IsSuccess(Run(commands, player, RoleMsg.ID_UNIT_LOCK, new DData("iid", iid))));
+            Assert.True(player.GetUnit(iid).Lock);
+
+            DData levelUp = new DData("iid", iid, "lv", 1);
+            Assert.Equal("NotEnough_Gold", Error(Run(commands, player, RoleMsg.ID_UNIT_LEVELUP, levelUp)));
+            Assert.Equal(1, player.GetUnit(iid).Level);
+            player.Role.GiveBonus(ItemType.Gold, 1, 100, "test");
+            player.Role.GiveBonus(ItemType.UnitExp, 4, 100, "test");
+            Assert.True(ErrType.IsSuccess(Run(commands, player, RoleMsg.ID_UNIT_LEVELUP, levelUp)));
+            Assert.Equal(2, player.GetUnit(iid).Level);
+            Assert.Equal(90, player.Role.Profile.Gold);
+
+            player.Role.AddUnit(14005, 1, "test");
+            long copy = player.GetUnitList(14005).Single(id => id != iid);
+            DData mat = new DData();
+            mat.Set("0list", new List<long> { copy });
+            Assert.True(ErrType.IsSuccess(Run(commands, player, RoleMsg.ID_UNIT_QUALITY, new DData("iid", iid, "mat", mat))));
+            Assert.Equal(6, player.GetUnit(iid).Quality);
+            Assert.False(player.ContainsUnit(copy));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void ANormalDrawGivesAGreenHeroAndARelicDrawARelicForItsTicketButNotWithoutTokens()
+        {
+            CommandComponent commands = Start();
+            ComponentFactory.Create<CollectionUtil>();
+            ComponentFactory.Create<UnitHelper>();
+            ComponentFactory.Create<DrawHelper>();
+            Game.Scene.AddSingleton<PlayerComponent>(); // the server horn of a relic
+            Player player = NewPlayer("ddraw");
+            player.Role.AddItem(1071, 1, "test");
+
+            Assert.Equal("Draw_NotEnough_Token", Error(Run(commands, player, 6058, new DData("num", 10))));
+            Assert.Equal(1, player.Role.GetItemNum(1071));
+            DData result = Run(commands, player, 6058, new DData("num", 1));
+            Assert.True(ErrType.IsSuccess(result), result.ToString());
+            Assert.Equal(14001, ((UnitEns) player.Role.UnitContainer.Values.Single()).UnitId); // a first draw is green
+
+            Assert.Equal("NotEnough_Item", Error(Run(commands, player, 1771, new DData("times", 1))));
+            player.Role.AddItem(1033, 1, "test");
+            DData relic = Run(commands, player, 1771, new DData("times", 1));
+            Assert.Equal(new[] { 6634 }, relic.QueryIntArray("list")); // a first relic draw's relic
+            Assert.True(player.Role.HasRelic(6634));
+            Assert.Equal(0, player.Role.GetItemNum(1033));
+            commands.Dispose();
+        }
+    }
+}
