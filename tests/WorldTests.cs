@@ -641,5 +641,109 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        private static async ETTask WhenLoaded(Func<bool> loaded)
+        {
+            while (!loaded())
+            {
+                await SingleComponent<TimerComponent>.Instance.WaitAsync(1);
+            }
+        }
+
+        [Fact]
+        public void TheZonesPlaysLoadTheirDataWhenTheyStart()
+        {
+            Start("Zone");
+            try
+            {
+                var god = Game.Scene.AddSingleton<ZoneGodRegionComponent>();
+                var cup = Game.Scene.AddSingleton<ZoneLegionCupComponent>();
+                var dan = Game.Scene.AddSingleton<ZoneDanComponent>();
+                Run(WhenLoaded(() => god.Data != null && cup.Data != null && dan.Data != null));
+                // The dan's season timer runs once its data is in.
+                Run(WhenLoaded(() => dan.Timer != null));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void AZoneLegionWarAttackIsOnTheEnemysStrongholdsAndHoldsItUntilItIsBalanced()
+        {
+            Start("Zone");
+            try
+            {
+                var war = new ZoneLegionWarComponent { Data = RunGet(GameplayDomain.Create<ZoneLegionWar>()) };
+                war.Data.Teams.Clear();
+                war.Data.Points.Clear();
+                string mine = IdGenerater.GenerateId().UID(), enemy = IdGenerater.GenerateId().UID();
+                ((LegionWarTeam) war.Data.Teams.New(mine, new DData("name", "A"))).Enemy = enemy;
+                ((LegionWarTeam) war.Data.Teams.New(enemy, new DData("name", "B"))).Enemy = mine;
+                ((LegionWarPoint) war.Data.Points.New("p1", new DData())).Legion = enemy;
+                ((LegionWarPoint) war.Data.Points.New("p2", new DData())).Legion = mine;
+
+                Assert.Equal("B", RunGet(war.CMD_G2CS_ZONE_LEGIONWAR_GET_BATTLE_LIST_ZONE(new DData("guid", mine))).QueryData("enemy").QueryString("name"));
+                Assert.Equal("Data_Error", ErrType.GetErrorDesc(RunGet(war.CMD_G2CS_ZONE_LEGIONWAR_BATTLE_CHECK(new DData("guid", mine, "pointGuid", "p2")))));
+                Assert.Equal(enemy, RunGet(war.CMD_G2CS_ZONE_LEGIONWAR_BATTLE_CHECK(new DData("guid", mine, "pointGuid", "p1", "lock", true))).QueryString("p10"));
+                Assert.Equal("Legion_War_Point_Busy", ErrType.GetErrorDesc(RunGet(war.CMD_G2CS_ZONE_LEGIONWAR_BATTLE_CHECK(new DData("guid", mine, "pointGuid", "p1")))));
+
+                var battle = new LegionWarData { Attacker = "r1", AttackLegion = mine, Defender = "p1", Winner = "r1", TargetStar = 3, FinishTime = 100 };
+                Assert.Equal(3, RunGet(war.CMD_G2CS_ZONE_LEGIONWAR_BATTLE_BALANCE(new DData("data", battle))).QueryInt("score"));
+                Assert.True(ErrType.IsSuccess(RunGet(war.CMD_G2CS_ZONE_LEGIONWAR_BATTLE_CHECK(new DData("guid", mine, "pointGuid", "p1")))));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void AZoneWildRoarRacerJoinsItsLegionOnceAndLeavesIt()
+        {
+            Start("Zone");
+            try
+            {
+                var roar = new ZoneWildRoarComponent { Data = RunGet(GameplayDomain.Create<ZoneWildRoarData>()) };
+                roar.Data.Legions.Clear();
+                string legion = IdGenerater.GenerateId().UID();
+                DData join = new DData("guid", legion, "p", "r1", "n", "L", "i", 2, "d", 1);
+                Assert.True(RunGet(roar.CMD_G2CS_ZONE_WILDROAR_JOIN(join)).QueryBoolean("j"));
+                Assert.Equal("Legion_WildRoar_In_Join", ErrType.GetErrorDesc(RunGet(roar.CMD_G2CS_ZONE_WILDROAR_JOIN(join))));
+                Assert.Equal(1, roar.Data.Legions.GetLegion(legion).JoinPlayer);
+                Assert.True(RunGet(roar.CMD_G2CS_ZONE_WILDROAR_EXIT(new DData("guid", legion, "p", "r1"))).QueryBoolean("e"));
+                Assert.False(RunGet(roar.CMD_G2CS_ZONE_WILDROAR_EXIT(new DData("guid", legion, "p", "r1"))).QueryBoolean("e"));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void ADiceMapMatchPairsTwoWaitingPlayersAndOffersNeitherToOthers()
+        {
+            Start("Zone");
+            try
+            {
+                var match = new ZoneDiceMapMatchComponent { Data = RunGet(GameplayDomain.Create<ZoneDiceMapMatch>()) };
+                match.Data.Players.Clear();
+                foreach (string guid in new[] { "a", "b", "c" })
+                {
+                    Run(match.MSG_G2CS_ZONE_DICEMAP_UPDATE_PLAYER(new DData("guid", guid, "dist", 1, "data", new DData("level", 1))));
+                }
+                Assert.Equal(2, RunGet(match.CMD_G2CS_ZONE_DICEMAP_GET_MATCH(new DData("guid", "a"))).QueryDataList("list").Count);
+                Assert.Equal("b", RunGet(match.CMD_G2CS_ZONE_DICEMAP_SELECT_MATCH(new DData("guid", "a", "target", "b"))).QueryString("guid"));
+                Assert.False(ErrType.IsSuccess(RunGet(match.CMD_G2CS_ZONE_DICEMAP_SELECT_MATCH(new DData("guid", "c", "target", "b")))));
+                Assert.Empty(RunGet(match.CMD_G2CS_ZONE_DICEMAP_GET_MATCH(new DData("guid", "c"))).QueryDataList("list"));
+                Run(match.MSG_G2CS_ZONE_DICEMAP_FINISH_MATCH(new DData("guid", "a")));
+                Assert.Null(match.Data.Players.GetData("b"));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }
