@@ -4,7 +4,7 @@ using ETModel;
 namespace ETHotfix
 {
     /// <summary>
-    /// Runs AreaThemeComponentSystem.Awake when the component is created.
+    /// Runs AreaThemeComponentSystem.Awake when the component is created, then starts its themes (Ready).
     /// </summary>
     [ObjectSystem]
     public class AreaThemeComponentAwakeSystem : AwakeSystem<AreaThemeComponent>
@@ -12,6 +12,7 @@ namespace ETHotfix
         public override void Awake(AreaThemeComponent self)
         {
             AreaThemeComponentSystem.Awake(self);
+            self.Ready();
         }
     }
 

@@ -12,6 +12,16 @@ namespace ETHotfix
         public override void Awake(ZoneThemeComponent self)
         {
             ZoneThemeComponentSystem.Awake(self);
+            StartAsync(self).Coroutine();
+        }
+
+        /// <summary>
+        /// The saved theme modules come back (Init), then the themes start (Ready).
+        /// </summary>
+        private static async ETVoid StartAsync(ZoneThemeComponent self)
+        {
+            await self.Init();
+            self.Ready();
         }
     }
 
