@@ -659,9 +659,11 @@ namespace Tests
                 var god = Game.Scene.AddSingleton<ZoneGodRegionComponent>();
                 var cup = Game.Scene.AddSingleton<ZoneLegionCupComponent>();
                 var dan = Game.Scene.AddSingleton<ZoneDanComponent>();
-                Run(WhenLoaded(() => god.Data != null && cup.Data != null && dan.Data != null));
-                // The dan's season timer runs once its data is in.
+                var zoneCup = Game.Scene.AddSingleton<ZoneCupComponent>();
+                Run(WhenLoaded(() => god.Data != null && cup.Data != null && dan.Data != null && zoneCup.Timer != null));
+                // The dan's season timer runs once its data is in; the cup's gives the cup board its season.
                 Run(WhenLoaded(() => dan.Timer != null));
+                Assert.True(zoneCup.Timer.StartTime > 0);
             }
             finally
             {
