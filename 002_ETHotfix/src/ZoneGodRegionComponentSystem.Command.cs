@@ -379,17 +379,7 @@ namespace ETHotfix
         /// </summary>
         public static async ETTask<DData> CMD_G2CS_GODREGION_REQUEST_GRAYER_CANCEL(this ZoneGodRegionComponent self, DData args)
         {
-            await ETTask.CompletedTask;
-            string host = args.QueryString("host");
-            DData court = self.Data == null ? null : self.GetCourt(host);
-            List<string> requests = court?.QueryStringList("r");
-            if (requests == null || !requests.Remove(args.QueryString("guid")))
-            {
-                return ResponseUtil.CommonError("GodRegion_Request_Error");
-            }
-            court.Set("r", requests);
-            self.SaveCourt(host, court);
-            return ResponseUtil.Success;
+            return await self.Answer(args.QueryString("host"), args.QueryString("guid"), false);
         }
 
         /// <summary>
