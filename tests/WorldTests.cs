@@ -747,5 +747,28 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        [Fact]
+        public void TheZonesWorldProfileReachesItsGameServersWholeAndByItsChanges()
+        {
+            ZoneWorld world = new ZoneWorld();
+            world.Load(new DData());
+            world.Zone.ZoneFirstTime = 100;
+            world.Misc.DataVersion = 7;
+            try
+            {
+                new MSG_CS2G_WORLD_LOAD_DATA().Handle(world.ExportToReplica(false)).GetResult();
+                world.Flush();
+                world.Zone.ZoneLastTime = 200;
+                new MSG_CS2G_WORLD_SYNC_DATA().Handle(world.ExportToReplica(true)).GetResult();
+                Assert.Equal((100L, 200L), (GameWorld.I.Zone.ZoneFirstTime, GameWorld.I.Zone.ZoneLastTime));
+                // The zone's own misc profile stays on the zone.
+                Assert.NotEqual(7, GameWorld.I.Misc.GetInt("p1"));
+            }
+            finally
+            {
+                GameWorld.I.Zone.Refresh(new DData());
+            }
+        }
     }
 }
