@@ -635,6 +635,9 @@ namespace Tests
                 Assert.Equal(2, player.Role.GetItemNum(1139));
                 Assert.True(player.DiceMapNodeContainer.GetNode(1, 3).IsDone);
                 Assert.True(player.Role.CheckGold(100));
+                // A tile paid on landing has no event left to finish.
+                Assert.True(commands.TryGetValue(8401, ref command));
+                Assert.Equal(ErrType.DiceMap_Event_IsDone, ErrType.GetErrorDesc(command.Execute(player, 8401, new DData()).GetResult()));
             }
             finally
             {

@@ -64,7 +64,7 @@ namespace ETHotfix
                 self.AddBuffTimes(config.Id, config.Arg > 0 ? config.Arg : 1);
                 dramaList.Add(config.Id);
             }
-            else if (config.Type != (int)DiceMapNodeType.Start)
+            else if (config.GetBonusInfos().Count > 0)
             {
                 self.GiveBonusEvent(config.Id, response);
             }
@@ -74,18 +74,23 @@ namespace ETHotfix
 
         /// <summary>
         /// Finishes the waiting event of the tile the role stands on: its bonus, and the tile is done.
+        /// Null when the tile has no waiting event (the start and the tiles done on landing).
         /// </summary>
         public static DData TriggerFinishEvent(this DiceMapInfo self, Role role, DData args)
         {
             int index = self.GetPosIndex();
             DiceMapLvNode node = self.InMatchMap ? null : self.GetLvNode(index);
-            if (node == null)
+            DiceMapRandomEventConfig config = node == null ? null : DiceMapRandomEventConfigCategory.Instance.Get(node.Config);
+            if (config == null || s_InstantTypes.Contains(config.Type))
             {
                 return null;
             }
 
-            DData response = new DData("id", node.Config);
-            self.GiveBonusEvent(node.Config, response);
+            DData response = new DData("id", config.Id);
+            if (config.GetBonusInfos().Count > 0)
+            {
+                self.GiveBonusEvent(config.Id, response);
+            }
             role.DiceMapNodeContainer.GetNode(self.GetMapLevel(), index).SetDone(true);
             return response;
         }
