@@ -21,7 +21,7 @@ namespace Tests
         {
             string settings = Path.GetTempFileName();
             string redis = string.Join(", ", redisTypes.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 7 }}"));
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1, ""OpenTime"": {DateMgr.Game.Now} }} ], ""Redis"": [ {redis} ] }}");
             _ = Game.Scene;
             Game.Close();
             DllHelper.RegisterModelAssembly();
@@ -245,6 +245,42 @@ namespace Tests
             Assert.Equal(new[] { 6634 }, relic.QueryIntArray("list")); // a first relic draw's relic
             Assert.True(player.Role.HasRelic(6634));
             Assert.Equal(0, player.Role.GetItemNum(1033));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void ALegionIsCreatedFoundAppliedToAndJoinedByASecondRoleButNotCreatedWithoutDiamonds()
+        {
+            CommandComponent commands = Start("Common", "User");
+            Game.Scene.AddSingleton<PlayerComponent>();
+            LegionComponent legions = Game.Scene.AddSingleton<LegionComponent>();
+            string tag = IdGenerater.GenerateId().ToString();
+            Player first = NewPlayer("dleg1" + tag), second = NewPlayer("dleg2" + tag);
+            foreach (Player player in new[] { first, second })
+            {
+                player.Role.SetUnlock(FunctionType.Legion);
+                player.Role.SetUnlock(FunctionType.LegionCreate);
+            }
+
+            DData create = new DData("name", "Legion" + tag.Substring(tag.Length - 6), "icon", 1);
+            Assert.Equal("NotEnough_Diamond", Error(Run(commands, first, MSGID.CMD_LEGION_CREATE, create)));
+            Assert.False(first.Role.Legion.IsJoin);
+            first.Role.GiveBonus(ItemType.Diamond, 2, 100, "test");
+            Assert.True(ErrType.IsSuccess(Run(commands, first, MSGID.CMD_LEGION_CREATE, create)));
+            Assert.True(first.Role.Legion.IsJoin);
+            Assert.Equal(0, first.Role.Profile.Diamond);
+
+            DData found = Run(commands, second, MSGID.CMD_LEGION_SEARCH, new DData());
+            Assert.Contains(found.QueryArray<LegionFigure>("list", false), figure => figure.Guid == first.Role.Legion.Guid);
+            DData apply = new DData("dist", ETModel.App.DistId, "id", first.Role.Legion.Guid, "join", false);
+            Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_APPLY_JOIN, apply)));
+            Legion legion = legions.GetLegion(first.Role.Legion.Guid);
+            Assert.True(legion.IsApplicant(second.Guid));
+            // The master's agreement reaches the applicant's server over the zone (by hand); a legion without authorization takes a joiner at once.
+            apply.Set("join", true);
+            Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_APPLY_JOIN, apply)));
+            Assert.True(legion.IsMember(second.Guid));
+            Assert.True(second.Role.Legion.IsJoin);
             commands.Dispose();
         }
     }
