@@ -228,5 +228,110 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        // A role holding the theme of the shipped ThemesConfig row id, open from an hour ago for a week.
+        private static T OpenTheme<T>(string guid, int id) where T : Theme
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            if (SingleComponent<ConfigComponent>.Instance == null)
+            {
+                Game.Scene.AddSingleton<ConfigComponent>();
+            }
+            if (SingleComponent<ItemHelper>.Instance == null)
+            {
+                Game.Scene.AddSingleton<ItemHelper>();
+            }
+            var player = new Player { Id = guid.UID(), Guid = guid };
+            player.Role = new Role(player, new DData());
+            ThemeContainer.Creator = (container, index, db) =>
+                (Theme) System.Activator.CreateInstance(typeof (T), container, index, db);
+            var theme = (T) player.Role.Themes.New(id.ToString(), null);
+            theme.StartTime = DateMgr.Game.Now - 3600;
+            theme.EndTime = DateMgr.Game.Now + 7 * 86400;
+            return theme;
+        }
+
+        private static DData Play(System.Func<ThemeComponent, Role, DData, ETTask<DData>> command, Theme theme, DData args)
+        {
+            args.Set("id", theme.ID);
+            ETTask<DData> task = command(null, theme.Domain as Role, args);
+            Frames.Pump(task);
+            return task.GetResult();
+        }
+
+        // The reward an answer reports (the shipped rows pay item 2147).
+        private static int Paid(DData answer)
+        {
+            return answer.QueryDataArray("list")[0].QueryInt("num");
+        }
+
+        [Fact]
+        public void AJumpMapRunScoresItsModeOnceItsSeedComesBackAndItsStarRewardIsTakenOnce()
+        {
+            var theme = OpenTheme<ThemeJumpMapGame>("jump1", 9001);
+            long seed = Play(ThemeComponentSystem.CMD_JUMPMAPGAME_START, theme, new DData("level", 1)).QueryLong("seed");
+            Assert.Equal(1, theme.JoinTimes);
+            Assert.Equal("Activity_NotFinish", Play(ThemeComponentSystem.CMD_JUMPMAPGAME_STAR_REWARD, theme, new DData("level", 1)).QueryString("_err"));
+            Assert.Equal("Data_Error", Play(ThemeComponentSystem.CMD_JUMPMAPGAME_BALANCE, theme, new DData("seed", seed + 1, "level", 1, "Score", 120)).QueryString("_err"));
+            Play(ThemeComponentSystem.CMD_JUMPMAPGAME_BALANCE, theme, new DData("seed", seed, "level", 1, "Score", 120));
+            Assert.Equal((120, 120, 0L), (theme.MaxScore1, theme.DailyScore1, theme.Seed));
+            Assert.Equal("Data_Error", Play(ThemeComponentSystem.CMD_JUMPMAPGAME_BALANCE, theme, new DData("seed", seed, "level", 1, "Score", 120)).QueryString("_err"));
+
+            Assert.Equal(10, Paid(Play(ThemeComponentSystem.CMD_JUMPMAPGAME_STAR_REWARD, theme, new DData("level", 1))));
+            Assert.Equal("Activity_Bonused", Play(ThemeComponentSystem.CMD_JUMPMAPGAME_STAR_REWARD, theme, new DData("level", 1)).QueryString("_err"));
+            Assert.Equal("Activity_NotFinish", Play(ThemeComponentSystem.CMD_JUMPMAPGAME_STAR_REWARD, theme, new DData("level", 2)).QueryString("_err"));
+        }
+
+        [Fact]
+        public void AMiniGameHasThreeFreePlaysADayAndAnAutoPlayRepeatsTheBestScore()
+        {
+            var theme = OpenTheme<ThemeJumpMapGame>("jump2", 9001);
+            Assert.Equal("Data_Error", Play(ThemeComponentSystem.CMD_JUMPMAPGAME_AUTO, theme, new DData("level", 1)).QueryString("_err"));
+            theme.MaxScore1 = 80;
+            Assert.Equal(80, Play(ThemeComponentSystem.CMD_JUMPMAPGAME_AUTO, theme, new DData("level", 1)).QueryInt("Score"));
+            Play(ThemeComponentSystem.CMD_JUMPMAPGAME_START, theme, new DData("level", 1));
+            Play(ThemeComponentSystem.CMD_JUMPMAPGAME_START, theme, new DData("level", 1));
+            Assert.Equal("Activity_NoTimes", Play(ThemeComponentSystem.CMD_JUMPMAPGAME_START, theme, new DData("level", 1)).QueryString("_err"));
+            // The second and third modes open on the theme's second and fourth day.
+            theme.BuyTimes = 1;
+            Assert.Equal("Activity_OutTime", Play(ThemeComponentSystem.CMD_JUMPMAPGAME_START, theme, new DData("level", 2)).QueryString("_err"));
+        }
+
+        [Fact]
+        public void AMergeRunBuysAndUsesItsPropsOnlyWhileItRunsAndScoresItsOwnLevel()
+        {
+            var theme = OpenTheme<ThemeMergeBigWatermelon>("merge1", 9002);
+            var role = theme.Domain as Role;
+            role.Profile.Diamond = 100;
+            Assert.Equal("Data_Error", Play(ThemeComponentSystem.CMD_MERGEBIGWATERMELON_PROP_BUY, theme, new DData("type", 1, "seed", 5)).QueryString("_err"));
+            theme.RunLevel = 1;
+            theme.Seed = 5;
+            Assert.Equal("Activity_NoTimes", Play(ThemeComponentSystem.CMD_MERGEBIGWATERMELON_PROP_USE, theme, new DData("type", 1, "seed", 5)).QueryString("_err"));
+            Play(ThemeComponentSystem.CMD_MERGEBIGWATERMELON_PROP_BUY, theme, new DData("type", 1, "seed", 5));
+            Assert.Equal((50, 1, 1), (role.Profile.Diamond, theme.RunShakePropTimes, theme.RunShakePropBuyTimes));
+            Assert.Equal("Activity_NoBuyTimes", Play(ThemeComponentSystem.CMD_MERGEBIGWATERMELON_PROP_BUY, theme, new DData("type", 1, "seed", 5)).QueryString("_err"));
+            Play(ThemeComponentSystem.CMD_MERGEBIGWATERMELON_PROP_USE, theme, new DData("type", 1, "seed", 5));
+            Assert.Equal(0, theme.RunShakePropTimes);
+            Play(ThemeComponentSystem.CMD_MERGEBIGWATERMELON_BALANCE, theme, new DData("seed", 5, "Score", 300));
+            Assert.Equal((300, 0, 0, 0L), (theme.MaxScore1, theme.MaxScore2, theme.RunLevel, theme.Seed));
+        }
+
+        [Fact]
+        public void ASpringSignInPaysASignedDayOnceAndAPastDayOnlyWithARetroactiveSign()
+        {
+            var theme = OpenTheme<ThemeNewSpringSign>("sign1", 9003);
+            theme.StartTime = DateMgr.Game.GetDayStartTime() - 86400;
+            Assert.Equal("Activity_NotFinish", Play(ThemeComponentSystem.CMD_NEWSPRINGSIGN_DAILY, theme, new DData("no", 2)).QueryString("_err"));
+            theme.OnSign();
+            Assert.Equal(10, Paid(Play(ThemeComponentSystem.CMD_NEWSPRINGSIGN_DAILY, theme, new DData("no", 2))));
+            Assert.Equal("Activity_Bonused", Play(ThemeComponentSystem.CMD_NEWSPRINGSIGN_DAILY, theme, new DData("no", 2)).QueryString("_err"));
+            Assert.Equal("Activity_NotFinish", Play(ThemeComponentSystem.CMD_NEWSPRINGSIGN_DAILY, theme, new DData("no", 1)).QueryString("_err"));
+            theme.Retroactive = 1;
+            Assert.Equal((10, 0), (Paid(Play(ThemeComponentSystem.CMD_NEWSPRINGSIGN_DAILY, theme, new DData("no", 1))), theme.Retroactive));
+
+            Assert.Equal(30, Paid(Play(ThemeComponentSystem.CMD_NEWSPRINGSIGN_STEP, theme, new DData("no", 1))));
+            Assert.Equal("Activity_Bonused", Play(ThemeComponentSystem.CMD_NEWSPRINGSIGN_STEP, theme, new DData("no", 1)).QueryString("_err"));
+        }
     }
 }

@@ -3,7 +3,7 @@ namespace ETModel
 	/// <summary>
 	/// 新春兑换
 	/// </summary>
-	public class SpringExchange : Theme
+	public class SpringExchange : Theme, IShopExchangeable, IShopPurchasable
 	{
 		/// <summary>
 		/// Adds no state of its own; all data comes from Theme.
