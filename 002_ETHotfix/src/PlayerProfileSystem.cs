@@ -103,7 +103,7 @@ namespace ETHotfix
         /// <summary>
         /// The tutorial by its type name (TutorialMgr's key), as PlayerExtension.SetTutorials sets it.
         /// </summary>
-        public static bool GetTutorialFinish(PlayerProfile self, string key)
+        public static bool GetTutorialFinish(this PlayerProfile self, string key)
         {
             return self.GetTutorialFinish(TutorialMgr.Instance.GetTypeKey(key));
         }

@@ -154,6 +154,39 @@ namespace ETHotfix
 		}
 
 		/// <summary>
+		/// 领取全服伤害气泡：本活动的 BOSS 行（ThemeBossConfig，第 n 行）在全服伤害达到目标伤害的 n/行数 时可领，
+		/// 发其 Reward（道具、数量成对），已领到第 ReceiveStep 个。Guessed, as no file shows which table pays the
+		/// bubbles: the boss rows and an even split of the target; isFill (补领) claims the same way.
+		/// </summary>
+		public string ReceiveAllReward(Role role, ThemeBoss theme, bool isFill)
+		{
+			int count = 0;
+			while (ThemeBossConfigCategory.Instance.GetConfig(ID, count + 1) != null)
+			{
+				count++;
+			}
+			if (count == 0 || theme.TargetDamage <= 0)
+			{
+				return ErrorCode.Activity_NoBonus;
+			}
+			int reached = (int) System.Math.Min(count, theme.ServerDamage * count / theme.TargetDamage);
+			if (reached <= theme.ReceiveStep)
+			{
+				return ErrorCode.Activity_NoBonus;
+			}
+			for (int n = theme.ReceiveStep + 1; n <= reached; n++)
+			{
+				int[] reward = ThemeBossConfigCategory.Instance.GetConfig(ID, n).Reward;
+				for (int i = 0; i + 1 < reward.Length; i += 2)
+				{
+					role.GiveBonus(reward[i], reward[i + 1], Name);
+				}
+			}
+			theme.ReceiveStep = reached;
+			return null;
+		}
+
+		/// <summary>
 		/// 挑战（扫荡）检查：战斗中才能挑战
 		/// </summary>
 		public virtual string CheckChallenge(ThemeBoss theme, bool isSweep = false)
