@@ -43,6 +43,7 @@ namespace ETHotfix
         public static void Awake(this ThemeComponent self)
         {
             self.Load(false);
+            self.Init().Coroutine();
         }
 
         /// <summary>
