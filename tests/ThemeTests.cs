@@ -232,16 +232,7 @@ namespace Tests
         // A role holding the theme of the shipped ThemesConfig row id, open from an hour ago for a week.
         private static T OpenTheme<T>(string guid, int id) where T : Theme
         {
-            DllHelper.RegisterModelAssembly();
-            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
-            if (SingleComponent<ConfigComponent>.Instance == null)
-            {
-                Game.Scene.AddSingleton<ConfigComponent>();
-            }
-            if (SingleComponent<ItemHelper>.Instance == null)
-            {
-                Game.Scene.AddSingleton<ItemHelper>();
-            }
+            LoadConfigs();
             var player = new Player { Id = guid.UID(), Guid = guid };
             player.Role = new Role(player, new DData());
             ThemeContainer.Creator = (container, index, db) =>
@@ -252,10 +243,28 @@ namespace Tests
             return theme;
         }
 
+        private static void LoadConfigs()
+        {
+            DllHelper.RegisterModelAssembly();
+            Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
+            if (SingleComponent<ConfigComponent>.Instance == null)
+            {
+                Game.Scene.AddSingleton<ConfigComponent>();
+            }
+            if (SingleComponent<ItemHelper>.Instance == null)
+            {
+                Game.Scene.AddSingleton<ItemHelper>();
+            }
+            if (SingleComponent<TimerComponent>.Instance == null)
+            {
+                Game.Scene.AddSingleton<TimerComponent>();
+            }
+        }
+
         private static DData Play(System.Func<ThemeComponent, Role, DData, ETTask<DData>> command, Theme theme, DData args)
         {
             args.Set("id", theme.ID);
-            ETTask<DData> task = command(null, theme.Domain as Role, args);
+            ETTask<DData> task = command(SingleComponent<ThemeComponent>.Instance ?? new ThemeComponent(), theme.Domain as Role, args);
             Frames.Pump(task);
             return task.GetResult();
         }
@@ -332,6 +341,36 @@ namespace Tests
 
             Assert.Equal(30, Paid(Play(ThemeComponentSystem.CMD_NEWSPRINGSIGN_STEP, theme, new DData("no", 1))));
             Assert.Equal("Activity_Bonused", Play(ThemeComponentSystem.CMD_NEWSPRINGSIGN_STEP, theme, new DData("no", 1)).QueryString("_err"));
+        }
+
+        [Fact]
+        public void TheStartedThemeComponentOpensItsTodayThemesForARoleEnteringTheWorld()
+        {
+            LoadConfigs();
+            // What the component's awake does on the started server: its constructors, then Init (handlers by config).
+            ThemeComponent themes = SingleComponent<ThemeComponent>.Instance ?? Game.Scene.AddSingleton<ThemeComponent>();
+            themes.Load();
+            ETTask init = themes.Init();
+            Frames.Pump(init);
+            init.GetResult();
+            Assert.True(themes.Opening.ContainsKey(9001));
+            var player = new Player { Id = "open1".UID(), Guid = "open1" };
+            player.Role = new Role(player, new DData());
+            themes.OnEnterWorld(player.Role);
+            ThemeJumpMapGame theme = player.Role.GetTheme<ThemeJumpMapGame>(9001);
+            Assert.Equal(DateMgr.Game.GetDayStartTime(), theme.StartTime);
+            Assert.True(theme.IsOpening());
+        }
+
+        [Fact]
+        public void AMarketExchangeCostsItsDiamondsAndStopsAtItsRowsLimit()
+        {
+            var theme = OpenTheme<MarketDraw>("market1", 9004);
+            var role = theme.Domain as Role;
+            role.Profile.Diamond = 100;
+            Play(ThemeComponentSystem.CMD_MARKET_EXCHANGE, theme, new DData("no", 1, "num", 2));
+            Assert.Equal((60, 2), (role.Profile.Diamond, theme.GetExchangeTimes(1)));
+            Assert.Equal("Theme_MarketDraw_CountLimit", Play(ThemeComponentSystem.CMD_MARKET_EXCHANGE, theme, new DData("no", 1, "num", 1)).QueryString("_err"));
         }
     }
 }

@@ -5,9 +5,10 @@ namespace ETHotfix
     /// </summary>
     public static class ItemConstId
     {
-        // Guessed from the callers: Gold and Diamond as ItemType numbers them, the rest after them.
-        public const int Gold = 1;
-        public const int Diamond = 2;
+        // Gold and Diamond as the callers give them (1001 for 金币馈赠, 1002 for the diamond month card and
+        // the market's diamond cost); the rest are guessed.
+        public const int Gold = 1001;
+        public const int Diamond = 1002;
         public const int Exp = 3;
         public const int UnitExp = 4;
         public const int Dust = 5;
