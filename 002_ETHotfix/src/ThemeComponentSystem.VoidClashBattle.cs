@@ -365,7 +365,7 @@ namespace ETHotfix
                     int tmp = 0;
                     // The first entry is skipped (tmp > 1); only the remaining entries with MaxHp
                     // above zero are averaged.
-                    foreach (var d in ec.Values)
+                    foreach (DData d in ec.Values)
                     {
                         ++tmp;
                         if (d.QueryInt("MaxHp") > 0 && tmp > 1)
