@@ -2,24 +2,64 @@ using ETModel;
 
 namespace ETHotfix
 {
+	/// <summary>
+	/// 魔渊鏖战 (VoidClashBattle) members ThemeComponentSystem.VoidClashBattle.cs calls that no file holds.
+	/// Guessed where no file shows the rule: a stage fights its route at the route's own record (GetVoidClashNewLevel),
+	/// the score task counts the rank score (GetVoidClashMaxScore) against the task's Cond, and a shop row's limit
+	/// (Cond, none when IsNoLimit) counts this period's buys plus the buys carried in (totalBuyTime).
+	/// </summary>
 	public static partial class ThemeExtension
 	{
 		/// <summary>
-		/// Keeps the role's void clash attack, defence and help teams as they stand now (their export, by team
-		/// type) in the theme; the key "p19" and what is kept are guessed, as no file reads them.
+		/// 魔渊鏖战 12:00-14:00 不开战（游戏时间加 offset 秒）
 		/// </summary>
-		public static void SaveVoidClashTeams(this VoidClashBattle self)
+		public static bool IsVoidClashBattleForbiddenTime(int offset)
 		{
-			var teams = new DData();
-			foreach (TeamType type in new[] { TeamType.VoidClashAtk, TeamType.VoidClashDef, TeamType.VoidClashHelp })
+			long now = DateMgr.Game.Now + offset;
+			long second = now - DateMgr.Game.GetDayStartTime(now);
+			return second >= 12 * 3600 && second < 14 * 3600;
+		}
+
+		public static (int, int) GetVoidClashNewBattleLevel(this VoidClashBattle self, int stage, int index)
+		{
+			return self.GetVoidClashNewLevel(index);
+		}
+
+		public static string VoidClashCheckShop(this VoidClashBattle self, Role role, int no, int num, int totalBuyTime)
+		{
+			var config = self.GetCategory()?.Get(no);
+			if (config == null || num <= 0)
 			{
-				TeamEns team = self.Domain.GetTeam(TeamConfig.GetTeam(type));
-				if (team != null)
+				return ErrorCode.Data_Error;
+			}
+			if (!config.IsNoLimit() && self.GetQuantity(no) + totalBuyTime + num > config.Cond)
+			{
+				return "Activity_ShopLimit";
+			}
+			for (int i = 0; i < config.CostItems.Length && i < config.CostNums.Length; i++)
+			{
+				string error = role.CheckCostX(config.CostItems[i], config.CostNums[i] * num);
+				if (error != null)
 				{
-					teams.Set(((int)type).ToString(), team.ExportInfos());
+					return error;
 				}
 			}
-			self.SetData("p19", teams);
+			return null;
+		}
+
+		public static int GetTaskProgValue(this VoidClashBattle self, int taskId)
+		{
+			return self.GetTaskProgress(taskId);
+		}
+
+		public static (int, int) GetScoreTaskProg(this VoidClashBattle self)
+		{
+			return (self.GetVoidClashMaxScore(), 0);
+		}
+
+		public static int GetVoidClashTaskCond(this VoidClashBattle self, ThemeTaskConfig task)
+		{
+			return task.Cond;
 		}
 	}
 }
