@@ -113,7 +113,7 @@ namespace Tests
             Assert.True(ErrType.IsSuccess(Run(commands, player, 4104, use)));
             Assert.Equal(0, player.Role.GetItemNum(3101));
             Assert.Equal(3, player.Role.GetItemNum(3102));
-            Assert.Equal(180, player.Role.Profile.Gold);
+            Assert.Equal(1, player.Role.GetItemNum(1071));
             shops.Dispose();
             commands.Dispose();
         }
@@ -135,14 +135,14 @@ namespace Tests
             Assert.True(ErrType.IsSuccess(Run(commands, player, 6071, new DData("id", 1))));
             Assert.Equal(20, player.Role.Daily.Active);
             Assert.True(ErrType.IsSuccess(Run(commands, player, 6072, new DData())));
-            Assert.Equal(10, player.Role.Profile.Diamond);
+            Assert.Equal(1, player.Role.GetItemNum(1071));
             Assert.Equal("Data_Error", Error(Run(commands, player, 6072, new DData())));
-            Assert.Equal(10, player.Role.Profile.Diamond);
+            Assert.Equal(1, player.Role.GetItemNum(1071));
 
             player.Profile.OnlineRewardStartTime = DateMgr.Game.Now - 60;
             Assert.True(ErrType.IsSuccess(Run(commands, player, 8450, new DData())));
             Assert.True(ErrType.IsSuccess(Run(commands, player, 8450, new DData())));
-            Assert.Equal(20, player.Role.Profile.Gold);
+            Assert.Equal(1, player.Role.GetItemNum(3102));
             commands.Dispose();
         }
 
