@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using ETHotfix;
 using ETModel;
 using Xunit;
@@ -19,9 +21,17 @@ namespace Tests
         /// </summary>
         private static CommandComponent Start(params string[] redisTypes)
         {
+            return StartOn("", redisTypes);
+        }
+
+        /// <summary>
+        /// As Start, with more of the server's settings entry (its inner address).
+        /// </summary>
+        private static CommandComponent StartOn(string entry, params string[] redisTypes)
+        {
             string settings = Path.GetTempFileName();
             string redis = string.Join(", ", redisTypes.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 7 }}"));
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1, ""OpenTime"": {DateMgr.Game.Now} }} ], ""Redis"": [ {redis} ] }}");
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1, ""OpenTime"": {DateMgr.Game.Now}{entry} }} ], ""Redis"": [ {redis} ] }}");
             _ = Game.Scene;
             Game.Close();
             DllHelper.RegisterModelAssembly();
@@ -281,6 +291,34 @@ namespace Tests
             Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_APPLY_JOIN, apply)));
             Assert.True(legion.IsMember(second.Guid));
             Assert.True(second.Role.Legion.IsJoin);
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void ARoleAppliesToBeAFriendOfAnotherWhoAgreesAndSendsItAPointOnce()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string inner = probe.LocalEndpoint.ToString();
+            probe.Stop();
+            CommandComponent commands = StartOn($@", ""InnerAddress"": ""{inner}""", "Common", "User");
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
+            Game.Scene.AddSingleton<InnerCommandComponent>();
+            PlayerComponent players = Game.Scene.AddSingleton<PlayerComponent>();
+            Game.Scene.AddSingleton<FigureComponent>();
+            Game.Scene.AddSingleton<FriendComponent>();
+            Player first = NewPlayer(IdGenerater.GenerateId().UID()), second = NewPlayer(IdGenerater.GenerateId().UID());
+            players.Players[first.Id] = first;
+            players.Players[second.Id] = second;
+
+            Assert.True(ErrType.IsSuccess(Run(commands, first, 3203, new DData("guid", second.Guid))));
+            DData applicants = Run(commands, second, 3214, new DData());
+            Assert.True(applicants.ContainsKey(first.Guid));
+            Assert.True(ErrType.IsSuccess(Run(commands, second, 3205, new DData("guid", first.Guid))));
+            Assert.True(second.Role.Friends.Contains(first.Guid));
+            Assert.True(ErrType.IsSuccess(Run(commands, second, 3217, new DData("guid", first.Guid))));
+            Assert.Equal("Friend_Point_Sended", Error(Run(commands, second, 3217, new DData("guid", first.Guid))));
             commands.Dispose();
         }
     }
