@@ -295,7 +295,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ARoleAppliesToBeAFriendOfAnotherWhoAgreesAndSendsItAPointOnce()
+        public void ARoleAppliesToBeAFriendOfAnotherWhoAgreesAndSendsItAPointOnceAndAWorldChatLineOnceItMaySpeak()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -319,6 +319,19 @@ namespace Tests
             Assert.True(second.Role.Friends.Contains(first.Guid));
             Assert.True(ErrType.IsSuccess(Run(commands, second, 3217, new DData("guid", first.Guid))));
             Assert.Equal("Friend_Point_Sended", Error(Run(commands, second, 3217, new DData("guid", first.Guid))));
+
+            // The world chat: a new role may not speak there (6 charged or level 55 passed); a line of one that may goes into
+            // the world's box, which the next update pushes to every role.
+            ComponentFactory.Create<LevelHelper>();
+            ChatComponent chats = Game.Scene.AddSingleton<ChatComponent>();
+            DData chat = new DData("c", new Chat { Channel = ChatChannel.World, Type = ChatType.Normal, Message = "hello" });
+            Assert.Equal("Chat_WorldLimit", Error(Run(commands, first, 1205, chat)));
+            first.Role.Charge.TotalCharged = 6;
+            first.Login(new User("none:" + first.Guid, new DData()));
+            Assert.True(ErrType.IsSuccess(Run(commands, first, 1205, chat)));
+            List<Chat> history = new List<Chat>();
+            chats.Box["ChatWorld"].GetHistory(history);
+            Assert.Equal(new[] { "hello" }, history.Select(chat => chat.Message));
             commands.Dispose();
         }
     }
