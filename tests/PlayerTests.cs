@@ -785,5 +785,19 @@ namespace Tests
             Exec(new CMD_HEROCOMMENT_GOOD(), player, new DData("id", 1201, "guid", "hc"));
             Assert.Empty(player.Role.HeroComments.GetHeroComment(1201).GoodGuids);
         }
+            [Fact]
+        public void AHookBattleStartedLostIsFinishedAtOnceWithoutWaitingOrRunning()
+        {
+            Player player = ConfiguredPlayer("hk", new DData());
+            HookBattleEns hook = player.HookBattles.TryGet((int)BattleType.Normal);
+
+            hook.StartHookBattle(BattleState.LoseOver, 3, TeamType.Normal, null, new DData("seed", 7L)).GetResult();
+            Assert.True(hook.IsFinish);
+            Assert.Equal(3, hook.Level);
+            Assert.Equal((int)BattleState.LoseOver, hook.State);
+            // A lost battle is not settled again.
+            Assert.True(ErrType.IsSuccess(hook.ContinueHookBattle(1f).GetResult()));
+            Assert.Equal((int)BattleState.LoseOver, hook.State);
+        }
     }
 }
