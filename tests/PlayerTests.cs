@@ -665,7 +665,8 @@ namespace Tests
             TeamEns team = player.GetTeam(main);
             Assert.Equal(101, team.GetSlot(5L));
             Assert.Equal(6L, team.GetUnit(102).IID);
-            // A locked slot takes no one.
+            // A hero already in the slot can't go in again; a locked slot takes no one.
+            Assert.Equal("Unit_Up_Same", ErrType.GetErrorDesc(Exec(new CMD_TEAM_UNIT_UP(), player, new DData("id", main, "iid", 5L, "slot", 101))));
             Assert.Equal("Unit_Slot_Lock", ErrType.GetErrorDesc(Exec(new CMD_TEAM_UNIT_UP(), player, new DData("id", main, "iid", 5L, "slot", 103))));
 
             Assert.True(ErrType.IsSuccess(Exec(new CMD_TEAM_UNIT_DOWN(), player, new DData("id", main, "iid", 6L))));
