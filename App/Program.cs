@@ -51,6 +51,12 @@ namespace App
             if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<BattleRecordComponent>();
             if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<LoginServerComponent>();
             if (config.AppType.Is(AppType.Zone)) Game.Scene.AddSingleton<ZoneThemeComponent>();
+            // The zone's plays (world, ranks, daily boss, destiny arena and its cup, dan, legion war and cup, zone cup, god region, red packets, wild roar, dice map match, figures, merge, cross messages), each loading its data and starting its timer.
+            if (config.AppType.Is(AppType.Zone)) { Game.Scene.AddSingleton<ZoneWorldComponent>(); Game.Scene.AddSingleton<ZoneRankComponent>(); Game.Scene.AddSingleton<ZoneDailyBossComponent>(); Game.Scene.AddSingleton<ZoneDestinyArenaComponent>(); Game.Scene.AddSingleton<ZoneDestinyArenaCupComponent>(); Game.Scene.AddSingleton<ZoneDanComponent>(); Game.Scene.AddSingleton<ZoneLegionWarComponent>(); Game.Scene.AddSingleton<ZoneLegionCupComponent>(); Game.Scene.AddSingleton<ZoneCupComponent>(); Game.Scene.AddSingleton<ZoneGodRegionComponent>(); Game.Scene.AddSingleton<ZoneRedPacketComponent>(); Game.Scene.AddSingleton<ZoneWildRoarComponent>(); Game.Scene.AddSingleton<ZoneDiceMapMatchComponent>(); Game.Scene.AddSingleton<ZoneFigureComponent>(); Game.Scene.AddSingleton<ZoneMergeComponent>(); Game.Scene.AddSingleton<CrossServerComponent>(); Game.Scene.AddSingleton<ZoneLegionComponent>(); }
+            // The game server's side of the zone plays (castle peak and god region, zone cup and dan, destiny arena cup, legion cup).
+            if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<CastlePeakComponent>(); Game.Scene.AddSingleton<CupMatchComponent>(); Game.Scene.AddSingleton<DestinyArenaCupMatchComponent>(); Game.Scene.AddSingleton<LegionCupMatchComponent>(); }
+            // The area's themes and ranks, read by the area play services on the Proxy.
+            if (config.AppType.Is(AppType.Proxy)) { Game.Scene.AddSingleton<AreaThemeComponent>(); Game.Scene.AddSingleton<AreaRankComponent>(); }
             // The play services: the game side's proxies where the GameService handlers run (Gate), the area side's on the Proxy.
             if (config.AppType.Is(AppType.Gate)) Game.Scene.AddSingleton<PlayServiceComponent>();
             if (config.AppType.Is(AppType.Proxy)) Game.Scene.AddSingleton<AreaPlayServiceComponent>();
