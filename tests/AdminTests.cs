@@ -437,6 +437,29 @@ namespace Tests
         }
 
         /// <summary>
+        /// A game server's gift code exchange (inner command 6003, which DataCenterSystem sends to the Login role) reaches
+        /// the GiftCodeComponent there: a code no gift holds is refused by the gift code script.
+        /// </summary>
+        [Fact]
+        public void AGiftCodeExchangeIsRoutedToTheGiftCodesOfTheLoginServer()
+        {
+            StartWithRedis("Login, Center");
+            ComponentFactory.Create<ConfigComponent>();
+            Game.Scene.AddSingleton<InnerCommandComponent>();
+            Game.Scene.AddSingleton<GiftCodeComponent>();
+            try
+            {
+                Assert.True(InnerCommandComponent.Instance.TryGetValue(IMSGID.CMD_G2D_EXCHANGE_CODE, out AInnerCommand exchange));
+                DData reply = Run(exchange.Handle(new DData("guid", "g" + IdGenerater.GenerateId(), "code", "nosuchcode", "group", 1, "channel", "none", "time", (long) DateMgr.Game.Now)));
+                Assert.Equal("Code_Invalid", ETHotfix.ErrType.GetErrorDesc(reply));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
         /// A player's GM command (message 100) runs the named operation through the registry when the server's debug level
         /// allows its level: unit_oper (level 0) answers, stress_oper (level 4) is refused at the start's level 0.
         /// </summary>
