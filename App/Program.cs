@@ -30,6 +30,7 @@ namespace App
             if (config.OuterIPPort != null)
             {
                 Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(config.OuterIPPort);
+                Game.Scene.AddSingleton<WebOuterComponent, IPEndPoint>(config.OuterIPPort);
                 Game.Scene.AddSingleton<ActorLocationSenderComponent>();
             }
             Game.Scene.AddSingleton<RedisComponent>();
@@ -49,6 +50,12 @@ namespace App
             if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<PlayerComponent>(); Game.Scene.AddSingleton<LoginComponent>(); Game.Scene.AddSingleton<RoleComponent>(); Game.Scene.AddSingleton<MailComponent>(); Game.Scene.AddSingleton<ChatComponent>(); Game.Scene.AddSingleton<RankComponent>(); Game.Scene.AddSingleton<FigureComponent>(); Game.Scene.AddSingleton<ChargeComponent>(); Game.Scene.AddSingleton<ShopComponent>(); Game.Scene.AddSingleton<ThemeComponent>(); Game.Scene.AddSingleton<LadderComponent>(); Game.Scene.AddSingleton<DestinyArenaComponent>(); Game.Scene.AddSingleton<LegionComponent>(); }
             if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<LoginServerComponent>();
             if (config.AppType.Is(AppType.Zone)) Game.Scene.AddSingleton<ZoneThemeComponent>();
+            // The zone's plays (world, ranks, daily boss, destiny arena and its cup, dan, legion war and cup, zone cup, god region, red packets, wild roar, dice map match, figures, merge, cross messages), each loading its data and starting its timer.
+            if (config.AppType.Is(AppType.Zone)) { Game.Scene.AddSingleton<ZoneWorldComponent>(); Game.Scene.AddSingleton<ZoneRankComponent>(); Game.Scene.AddSingleton<ZoneDailyBossComponent>(); Game.Scene.AddSingleton<ZoneDestinyArenaComponent>(); Game.Scene.AddSingleton<ZoneDestinyArenaCupComponent>(); Game.Scene.AddSingleton<ZoneDanComponent>(); Game.Scene.AddSingleton<ZoneLegionWarComponent>(); Game.Scene.AddSingleton<ZoneLegionCupComponent>(); Game.Scene.AddSingleton<ZoneCupComponent>(); Game.Scene.AddSingleton<ZoneGodRegionComponent>(); Game.Scene.AddSingleton<ZoneRedPacketComponent>(); Game.Scene.AddSingleton<ZoneWildRoarComponent>(); Game.Scene.AddSingleton<ZoneDiceMapMatchComponent>(); Game.Scene.AddSingleton<ZoneFigureComponent>(); Game.Scene.AddSingleton<ZoneMergeComponent>(); Game.Scene.AddSingleton<CrossServerComponent>(); Game.Scene.AddSingleton<ZoneLegionComponent>(); }
+            // The game server's side of the zone plays (castle peak and god region, zone cup and dan, destiny arena cup, legion cup).
+            if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<CastlePeakComponent>(); Game.Scene.AddSingleton<CupMatchComponent>(); Game.Scene.AddSingleton<DestinyArenaCupMatchComponent>(); Game.Scene.AddSingleton<LegionCupMatchComponent>(); }
+            // The area's themes and ranks, read by the area play services on the Proxy.
+            if (config.AppType.Is(AppType.Proxy)) { Game.Scene.AddSingleton<AreaThemeComponent>(); Game.Scene.AddSingleton<AreaRankComponent>(); }
             // The play services: the game side's proxies where the GameService handlers run (Gate), the area side's on the Proxy.
             if (config.AppType.Is(AppType.Gate)) Game.Scene.AddSingleton<PlayServiceComponent>();
             if (config.AppType.Is(AppType.Proxy)) Game.Scene.AddSingleton<AreaPlayServiceComponent>();
@@ -65,6 +72,10 @@ namespace App
             // The GM commands and the admin operations, on every server (each runs those of its own app type).
             Game.Scene.AddSingleton<DebugComponent>();
             Game.Scene.AddSingleton<AdminComponent>();
+            if (config.AppType.Is(AppType.Charge)) Game.Scene.AddSingleton<ChargeServerComponent>();
+            if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<OrderComponent>();
+            if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<DataPlatformComponent>(); Game.Scene.AddSingleton<HiveDataComponent>(); Game.Scene.AddSingleton<BattleLogDataComponent>(); Game.Scene.AddSingleton<DataCenterComponent>(); }
+            if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<GiftCodeComponent>();
             // The Hotfix's single-instance parts (helpers, the command registry, ...), created by the loaded generation itself.
             Game.EventSystem.Run("HotfixLoad");
             ETModel.App.IsReady = true;

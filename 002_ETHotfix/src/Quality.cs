@@ -28,6 +28,9 @@ namespace ETHotfix
 		Ssr = 21,
 		Legendary = 22,
 		ChipMutation = 23,
+		// The top hero qualities UnitQualityConfigCategory.GetMaxQuality gives (44 for a common force, 53 for the others); names guessed.
+		HeroTopCommon = 44,
+		HeroTop = 53,
 		// 真神: the least quality whose holy item can be activated (ResonanceInfoExtension: HolyItem_UnLock below Black).
 		真神limit = Black,
 	}
