@@ -644,9 +644,21 @@ namespace Tests
             return NewPlayer(guid, data);
         }
 
+        /// <summary>
+        /// The game server's config (its dist), which the data platform's calls name.
+        /// </summary>
+        private static void LoadGameServerConfig()
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 } ] }");
+            Game.Scene.RemoveComponent<ServerConfigComponent>();
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+        }
+
         private static DData Exec(RoleCommand command, Player player, DData args)
         {
-            return command.Execute(player, command.GetMsgID(), args).GetResult();
+            return Run(command.Execute(player, command.GetMsgID(), args));
         }
 
         [Fact]
@@ -771,6 +783,7 @@ namespace Tests
             ComponentFactory.Create<CollectionUtil>();
             UnitContainer.BindProxy = UnitContainerExtension.Bind;
             player.UnitContainer.Bind();
+            LoadGameServerConfig();
 
             // The data platform is off (no URL): the comment is kept on the role all the same.
             Assert.False(ErrType.IsSuccess(Exec(new CMD_HEROCOMMENT_COMMENT(), player, new DData("id", 1201, "p1", "nice"))));
@@ -799,6 +812,37 @@ namespace Tests
             // A lost battle is not settled again.
             Assert.True(ErrType.IsSuccess(hook.ContinueHookBattle(1f).GetResult()));
             Assert.Equal((int)BattleState.LoseOver, hook.State);
+        }
+            [Fact]
+        public void HeroCommentsGoToTheDataPlatformAndComeBackRankedByTheirLikesWithTheScore()
+        {
+            Player writer = ConfiguredPlayer("hw", new DData("units", new DData(5L.UID(), new DData("UnitId", 1202, "Q", 14))));
+            Player reader = NewPlayer("hr", new DData());
+            ComponentFactory.Create<PlayerHelper>();
+            ComponentFactory.Create<CollectionUtil>();
+            UnitContainer.BindProxy = UnitContainerExtension.Bind;
+            writer.UnitContainer.Bind();
+            LoadGameServerConfig();
+            ETModel.App.Options.Settings.DataAcquisitionUrl = DataPlatform.Program.Start(0);
+            try
+            {
+                Assert.True(ErrType.IsSuccess(Exec(new CMD_HEROCOMMENT_SCORE(), writer, new DData("id", 1202, "score", 80))));
+                Assert.True(ErrType.IsSuccess(Exec(new CMD_HEROCOMMENT_COMMENT(), writer, new DData("id", 1202, "p1", "strong"))));
+                Assert.Equal(1, Exec(new CMD_HEROCOMMENT_GOOD(), reader, new DData("id", 1202, "guid", "hw")).QueryInt("p1"));
+
+                DData page = Exec(new CMD_HEROCOMMENT_GET(), reader, new DData("id", 1202, "page", 1));
+                Assert.Equal(80, page.QueryInt("score"));
+                Assert.Equal("strong", page.QueryData("p2").QueryData("hw").QueryString("p2"));
+                Assert.Equal(1, page.QueryData("p2").QueryData("hw").QueryInt("p3"));
+                // The like taken back leaves the comment with none.
+                Assert.Equal(-1, Exec(new CMD_HEROCOMMENT_GOOD(), reader, new DData("id", 1202, "guid", "hw")).QueryInt("p1"));
+                page = Exec(new CMD_HEROCOMMENT_GET(), reader, new DData("id", 1202, "page", 1));
+                Assert.Equal(0, page.QueryData("p2").QueryData("hw").QueryInt("p3"));
+            }
+            finally
+            {
+                ETModel.App.Options.Settings.DataAcquisitionUrl = null;
+            }
         }
     }
 }
