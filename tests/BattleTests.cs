@@ -200,7 +200,7 @@ namespace Tests
         private static void StartGame()
         {
             string settings = Path.GetTempFileName();
-            string redis = string.Join(", ", Array.ConvertAll(new[] { "Common", "Dist", "User", "Global" }, type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 10 }}"));
+            string redis = string.Join(", ", Array.ConvertAll(new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }, type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 10 }}"));
             File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
             _ = Game.Scene;
             Game.Close();

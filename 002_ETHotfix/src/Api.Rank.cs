@@ -9,10 +9,11 @@ namespace ETHotfix
         private static IRankApi rank;
 
         /// <summary>
-        /// The boards of a server: an area (region) server reads its AreaRankComponent, a zone server its
-        /// ZoneRankComponent, any other the game server's own RankComponent (as Api.Figure picks its profiles).
+        /// The boards of a server: a game server (an AllServer too, whose roles' inserts are the game's) its own
+        /// RankComponent, an area (region) server its AreaRankComponent, a zone server its ZoneRankComponent.
         /// </summary>
-        public static IRankApi Rank => rank ??= App.AppType.Is(AppType.Region | AppType.Area) ? new AreaRankApi()
+        public static IRankApi Rank => rank ??= App.AppType.Is(AppType.Game) ? new GameRankApi()
+                : App.AppType.Is(AppType.Region | AppType.Area) ? new AreaRankApi()
                 : App.AppType.Is(AppType.Zone) ? new ZoneRankApi() : new GameRankApi();
 
         public abstract partial class IRankApi
