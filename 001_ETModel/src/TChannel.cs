@@ -7,30 +7,23 @@ using System.Threading.Tasks;
 namespace ETModel
 {
     /// <summary>
-    /// One TCP connection of a session. A packet is its size (PacketSizeLength bytes, little
-    /// endian), the opcode (2 bytes) and the body. Reading, connecting and sending run on the
+    /// One TCP connection of a session (packets as AChannel has them). Reading, connecting and sending run on the
     /// thread pool and report back through the network component's queue; everything else is
     /// called on the frame thread.
     /// </summary>
-    public sealed class TChannel : IDisposable
+    public sealed class TChannel : AChannel
     {
-        private readonly NetworkComponent network;
         private readonly Socket socket;
-        private readonly List<byte[]> pending = new List<byte[]>();
         private bool connected;
         private bool sending;
-        private bool disposed;
 
-        public long SessionId { get; set; }
-
-        public IPEndPoint RemoteAddress { get; }
+        public override IPEndPoint RemoteAddress { get; }
 
         /// <summary>
         /// An accepted connection, already connected.
         /// </summary>
-        public TChannel(NetworkComponent network, Socket socket)
+        public TChannel(NetworkComponent network, Socket socket) : base(network)
         {
-            this.network = network;
             this.socket = socket;
             this.socket.NoDelay = true;
             this.RemoteAddress = (IPEndPoint) socket.RemoteEndPoint;
@@ -40,14 +33,13 @@ namespace ETModel
         /// <summary>
         /// A connection out to the address; what is sent before it connects waits for it.
         /// </summary>
-        public TChannel(NetworkComponent network, IPEndPoint remoteAddress)
+        public TChannel(NetworkComponent network, IPEndPoint remoteAddress) : base(network)
         {
-            this.network = network;
             this.socket = new Socket(remoteAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp) { NoDelay = true };
             this.RemoteAddress = remoteAddress;
         }
 
-        public void Start()
+        public override void Start()
         {
             if (this.connected)
             {
@@ -119,48 +111,7 @@ namespace ETModel
             }
         }
 
-        /// <summary>
-        /// Queues a packet; with flush it goes out now, else at the network's next update.
-        /// </summary>
-        public void Send(ushort opcode, byte[] body, bool flush)
-        {
-            if (this.disposed)
-            {
-                return;
-            }
-
-            int sizeLength = this.network.PacketSizeLength;
-            int size = body.Length + 2;
-            if (sizeLength == 2 && size > ushort.MaxValue)
-            {
-                throw new Exception($"packet too large for a 2-byte size: {size}, opcode {opcode}");
-            }
-
-            byte[] packet = new byte[sizeLength + size];
-            if (sizeLength == 2)
-            {
-                BitConverter.TryWriteBytes(new Span<byte>(packet, 0, 2), (ushort) size);
-            }
-            else
-            {
-                BitConverter.TryWriteBytes(new Span<byte>(packet, 0, 4), size);
-            }
-
-            BitConverter.TryWriteBytes(new Span<byte>(packet, sizeLength, 2), opcode);
-            Array.Copy(body, 0, packet, sizeLength + 2, body.Length);
-            this.pending.Add(packet);
-
-            if (flush)
-            {
-                this.Flush();
-            }
-            else
-            {
-                this.network.NeedFlush(this);
-            }
-        }
-
-        public void Flush()
+        public override void Flush()
         {
             if (this.disposed || !this.connected || this.sending || this.pending.Count == 0)
             {
@@ -198,22 +149,12 @@ namespace ETModel
             });
         }
 
-        private void OnError(int error)
-        {
-            if (this.disposed)
-            {
-                return;
-            }
-
-            this.network.OnError(this.SessionId, error);
-        }
-
         private static int ToError(Exception e)
         {
             return e is SocketException socketException ? (int) socketException.SocketErrorCode : (int) SocketError.SocketError;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             if (this.disposed)
             {
