@@ -197,20 +197,21 @@ namespace Tests
         /// A game server's scene on the shipped config, its redis roles on the local redis (.ci/run
         /// starts it on 6379), with the Hotfix's single-instance parts its start creates.
         /// </summary>
-        private static void StartGame()
+        private static void StartGame(string appType = "Game")
         {
             string settings = Path.GetTempFileName();
             string redis = string.Join(", ", Array.ConvertAll(new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }, type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 10 }}"));
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
             Game.EventSystem.Add("ETHotfix", typeof (CommandComponent).Assembly);
-            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Game" });
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", appType });
             Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<ConfigComponent>();
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
             File.Delete(settings);
+            Game.Scene.AddSingleton<InnerCommandComponent>();
             Game.Scene.AddSingleton<RedisComponent>();
             Game.Scene.AddSingleton<LogRecordComponent>();
             Game.Scene.AddSingleton<ServerAchieveComponent>();
@@ -268,6 +269,26 @@ namespace Tests
                 DData top = Run(player, MSGID.CMD_RANK_QUERY_TOP, new DData("type", 8, "count", 100));
                 Assert.Contains((RankMember[]) top.Query("list"), member => member.Guid == guid && member.Score == 1);
                 Assert.True(Frames.Pump(Api.Rank.DeleteAsync(8, 0, guid)));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void TheBattleRoleAnswersACheckFromItsQueueAndABattleItCannotBuildIsAnError()
+        {
+            StartGame("Battle");
+            try
+            {
+                AInnerCommand command;
+                Assert.True(SingleComponent<InnerCommandComponent>.Instance.TryGetValue(IMSGID.CMD_G2B_BATTLE_CHECK, out command));
+                // A record without its teams: the re-run cannot build the battle.
+                ETTask<DData> task = command.Handle(new DData("type", (int)BattleType.Normal, "checkKind", (int)BattleCheckKind.Direct));
+                Assert.True(Frames.Pump(task), "timed out");
+                Assert.Equal("Battle_Error", task.GetResult().QueryString(ResponseUtil.ErrorKey));
+                Assert.Equal(0, SingleComponent<BattleServerComponent>.Instance.GetDiagnostics().QueryInt("WaitingBattleCount"));
             }
             finally
             {
