@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
@@ -27,7 +29,13 @@ namespace ETHotfix
         private async ETTask Restore()
         {
             this.records.Clear();
-            this.records.Restore(await Redis.COMMON.LoadDDataAsync(this.RecordKey), Capacity);
+            DData data = await Redis.COMMON.LoadDDataAsync(this.RecordKey);
+            // A group's records come back as a JSON array (object[]); BattleRecords.Restore reads DData[].
+            foreach (string group in data == null ? new List<string>() : new List<string>(data.Keys))
+            {
+                data[group] = Array.ConvertAll((object[]) data[group], record => (DData) record);
+            }
+            this.records.Restore(data, Capacity);
         }
 
         public void Save(MultiTask task)
