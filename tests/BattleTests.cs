@@ -267,6 +267,8 @@ namespace Tests
                 Assert.True(ErrType.IsSuccess(balance), balance.ToString());
                 Assert.Equal(2, player.Profile.TowerLevel);
                 DData top = Run(player, MSGID.CMD_RANK_QUERY_TOP, new DData("type", 8, "count", 100));
+                // The reply as the client gets it, in the binary form.
+                top = DData.FromBytes(top.ToBytes());
                 Assert.Contains((RankMember[]) top.Query("list"), member => member.Guid == guid && member.Score == 1);
                 Assert.True(Frames.Pump(Api.Rank.DeleteAsync(8, 0, guid)));
             }

@@ -7,10 +7,11 @@ namespace ETHotfix
         private static IFigureApi figure;
 
         /// <summary>
-        /// The player profiles of a server: an area (region) server reads its AreaFigureComponent, a zone
-        /// server its ZoneFigureComponent, any other the game-wide FigureComponent.
+        /// The player profiles of a server: a game server (an AllServer too, whose players are the game's) the
+        /// game-wide FigureComponent, an area (region) server its AreaFigureComponent, a zone server its ZoneFigureComponent.
         /// </summary>
-        public static IFigureApi Figure => figure ??= App.AppType.Is(AppType.Region | AppType.Area) ? new AreaFigureApi()
+        public static IFigureApi Figure => figure ??= App.AppType.Is(AppType.Game) ? new GameFigureApi()
+                : App.AppType.Is(AppType.Region | AppType.Area) ? new AreaFigureApi()
                 : App.AppType.Is(AppType.Zone) ? new ZoneFigureApi() : new GameFigureApi();
     }
 }
