@@ -259,7 +259,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ALegionIsCreatedFoundAppliedToAndJoinedByASecondRoleButNotCreatedWithoutDiamonds()
+        public void ALegionIsCreatedFoundAppliedToJoinedAndQuitByASecondRoleButNotCreatedWithoutDiamonds()
         {
             CommandComponent commands = Start("Common", "User");
             Game.Scene.AddSingleton<PlayerComponent>();
@@ -291,6 +291,11 @@ namespace Tests
             Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_APPLY_JOIN, apply)));
             Assert.True(legion.IsMember(second.Guid));
             Assert.True(second.Role.Legion.IsJoin);
+            Game.Scene.AddSingleton<InnerCommandComponent>();
+            Game.Scene.AddSingleton<WildRoarComponent>(); // a quitter leaves the legion's wild roar
+            Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_QUIT, new DData())));
+            Assert.False(legion.IsMember(second.Guid));
+            Assert.Equal("Legion_NotJoin", Error(Run(commands, second, MSGID.CMD_LEGION_QUIT, new DData())));
             commands.Dispose();
         }
 
