@@ -17,6 +17,7 @@ namespace ETHotfix
 			foreach (ThemeChapterConfig config in dict.Values)
 			{
 				m_NoConfigs[config.No] = config;
+				config.Category = this;
 			}
 		}
 
@@ -75,6 +76,9 @@ namespace ETHotfix
 		protected int m_PvpId;
 		protected int m_UnlockDelay;
 
+		// 所属的章节表（GetNext 按它找下一章）
+		public ThemeChapterConfigCategory Category { get; set; }
+
 		// Virtual: the theme display chapters (ThemeDisplayBaseChapterConfig) are chapters that read their own columns.
 		public virtual int No { get { Initialize(); return m_No; } protected set { m_No = value; } }
 		public virtual int Chapter { get { Initialize(); return m_Chapter; } protected set { m_Chapter = value; } }
@@ -84,6 +88,14 @@ namespace ETHotfix
 		public virtual int PvpId { get { Initialize(); return m_PvpId; } protected set { m_PvpId = value; } }
 		// 章节开放的延迟秒数（自活动开始；列名为推测）
 		public int UnlockDelay { get { Initialize(); return m_UnlockDelay; } protected set { m_UnlockDelay = value; } }
+
+		/// <summary>
+		/// 下一章：同一章节表中编号紧随其后的一章（没有时为 null）
+		/// </summary>
+		public ThemeChapterConfig GetNext()
+		{
+			return Category?.GetNextConfig(No);
+		}
 
 		public override bool Initialize()
 		{

@@ -264,9 +264,9 @@ namespace ETHotfix
 					foreach (var unitNo in heroList)
 					{
 						long id = 0;
-						role.AddSpecialUnit(ref id, unitNo, 1, "新英雄活动", DbSetManager.TableNo.SpecialHero, 1, nextHero.Quality);
+						role.AddSpecialUnit(ref id, unitNo, 1, "新英雄活动", (int)UnitEnsType.ThemeHero, 1, nextHero.Quality);
 						var heroUnit = role.GetUnit(id);
-						if (heroUnit != null && heroUnit.Type == DbSetManager.TableNo.SpecialHero)
+						if (heroUnit != null && heroUnit.Type == (int)UnitEnsType.ThemeHero)
 						{
 							heroUnit.Level = nextHero.Level;
 						}
@@ -310,7 +310,7 @@ namespace ETHotfix
 				role.GiveBonus(tmp.ClassId, tmp.Amount * num, config.Name);
 			}
 
-			num = RandomX.I.SelectTimes(GetDropItemProp(theme), num);
+			num = RandomX.I.SelectTimes(GetDropItemProp(theme) / 100f, num);
 			if (num > 0)
 			{
 				var tmp = chapter.GetFirstBonus(); 

@@ -76,6 +76,19 @@ namespace ETHotfix
             return null;
         }
 
+        /// <summary>
+        /// 活动处于可挑战的阶段（排行调度器的规则）
+        /// </summary>
+        public static string CheckJoinTime(this ThemeComponent self, int id)
+        {
+            var handler = self.GetRankHandler(id);
+            if (handler == null || !handler.CheckRule())
+            {
+                return ErrorCode.Activity_NoOpen;
+            }
+            return null;
+        }
+
         public static string CheckLuckyCodeExchange(this ThemeComponent self, Role role, ThemeLuckyCode theme, int index)
         {
             if (theme == null || theme.IsExpired())

@@ -311,6 +311,49 @@ namespace ETHotfix
 		}
 
 		#endregion
+		#region 房间装饰
+
+		/// <summary>
+		/// 刷新钻石任务：换下 task 所在的任务栏（0 到 DailyTaskCount - 1），随机一个不在任务栏中的任务（栏位，新任务）；
+		/// task 不在任务栏时用第一栏（guessed）
+		/// </summary>
+		public static (int, int) GetRandomTask(this IceSnowHouse self, int task)
+		{
+			int slot = 0;
+			var current = new List<int>();
+			for (int i = 0; i < IceSnowHouse.DailyTaskCount; i++)
+			{
+				int id = IceSnowHouse.DiamondTaskFlag.Get(self, i);
+				current.Add(id);
+				if (id == task)
+				{
+					slot = i;
+				}
+			}
+			var candidates = new List<int>();
+			var tasks = self.GetTasks();
+			if (tasks != null)
+			{
+				foreach (var id in tasks.Keys)
+				{
+					if (id != task && !current.Contains(id))
+					{
+						candidates.Add(id);
+					}
+				}
+			}
+			return (slot, candidates.Count == 0 ? task : candidates[RandomX.I.Next(candidates.Count)]);
+		}
+
+		/// <summary>
+		/// 任务进度归 0
+		/// </summary>
+		public static void ClearDiamondTasskProg(this IceSnowHouse self, int task)
+		{
+			Theme.TaskProgValue.Set(self, task, 0);
+		}
+
+		#endregion
 		#region 活动BOSS
 
 		/// <summary>
@@ -376,6 +419,15 @@ namespace ETHotfix
 		public static int GetMaxTimes(this BossRelayBattle self)
 		{
 			return 3 + self.BuyTimes;
+		}
+
+		/// <summary>
+		/// 跨服清剿某阶段的 BOSS 与等级：主题表中 No 为该阶段的一行，Cond 为 BOSS、Cond2 为等级（列的含义为推测）
+		/// </summary>
+		public static (int, int) GetBossRiseBattleData(this BossRelayBattle self, int stage)
+		{
+			var config = self.GetConfig(stage);
+			return config == null ? (0, 0) : (config.Cond, config.Cond2);
 		}
 
 		public static int GetMaxTimes(this DodgeBall self)

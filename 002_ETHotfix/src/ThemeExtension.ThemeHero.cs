@@ -12,5 +12,13 @@ namespace ETHotfix
 		{
 			return self.GetInt("hl", 0);
 		}
+
+		/// <summary>
+		/// 英雄活动战斗掉落坐标物品的概率（百分比）。The 30% is guessed: no table names it.
+		/// </summary>
+		public static int GetDropItemProp(ThemeHeroPlay self)
+		{
+			return 30;
+		}
 	}
 }

@@ -59,10 +59,15 @@ namespace ETHotfix
 		protected int m_Group;
 		protected int m_No;
 		protected int[] m_Units;
+		protected int m_Quality;
+		protected int m_Level;
 
 		public int Group { get { Initialize(); return m_Group; } protected set { m_Group = value; } }
 		public int No { get { Initialize(); return m_No; } protected set { m_No = value; } }
 		public int[] Units { get { Initialize(); return m_Units; } protected set { m_Units = value; } }
+		// 借出英雄的品质与等级（列名为推测）
+		public int Quality { get { Initialize(); return m_Quality; } protected set { m_Quality = value; } }
+		public int Level { get { Initialize(); return m_Level; } protected set { m_Level = value; } }
 
 		public override bool Initialize()
 		{
@@ -71,6 +76,8 @@ namespace ETHotfix
 			Group = QueryInt("Group");
 			No = QueryInt("No");
 			Units = QueryIntArrayS("Units");
+			Quality = QueryInt("Quality");
+			Level = QueryInt("Level");
 			return base.Initialize();
 		}
 	}
