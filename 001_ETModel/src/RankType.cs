@@ -52,6 +52,8 @@ namespace ETModel
 		public const int DestinyArena = 1020;
 		public const int DestinyArenaCupRank = 1021;
 		public const int T1996_AnniversaryGame = 1996;
+		// 许愿抽卡积分榜 (CMD_RALLY_DRAW): guessed, a number no board here uses.
+		public const int ActivityWillDrawScore = 1998;
 
 		public const int AreaTrain = 2001;	// guessed: its service boards are 2002 to 2011
 		public const int AreaThemeRank = 2021;	// guessed: between the train and god fall boards

@@ -64,6 +64,8 @@ namespace ETHotfix
 		public static int[] MarketDrawExtraItems => Row.QueryIntArrayS(nameof (MarketDrawExtraItems));
 		public static int[] MarketStarDrawExtraItems => Row.QueryIntArrayS(nameof (MarketStarDrawExtraItems));
 		public static int[] RallyDrawExtraItems => Row.QueryIntArrayS(nameof (RallyDrawExtraItems));
+		// 拼图翻牌：再翻一格的概率（百分比）
+		public static RallyPuzzleRule RallyPuzzleRule => new RallyPuzzleRule(Row.QueryInt(nameof (RallyPuzzleRule)));
 		public static int[] SpringOutingDrawExtraItems => Row.QueryIntArrayS(nameof (SpringOutingDrawExtraItems));
 		public static int[] MarketDrawScore => Row.QueryIntArrayS(nameof (MarketDrawScore));
 

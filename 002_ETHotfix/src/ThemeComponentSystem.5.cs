@@ -91,7 +91,7 @@ namespace ETHotfix
 
 			// 抽卡积分
 			int no = theme.ProgValue3;
-			TryIncrementRankScore(self, GoldRankType.ActivityWillDrawScore, theme.ID, RankConfig.ToRankGuid(no, 1000), num * 10, theme.StartTime);
+			TryIncrementRankScore(self, RankType.ActivityWillDrawScore, theme.ID, RankConfig.ToRankGuid(no, 1000), num * 10, theme.StartTime);
 
 			return role.ExportBonus();
 		}
