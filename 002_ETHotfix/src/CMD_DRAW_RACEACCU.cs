@@ -52,7 +52,7 @@ namespace ETHotfix
 				role.DrawInfo.SetAccuRaceNormal(!giveFixedBonus);
 			}
 			player.GiveBonus(bonusId, 1, "晶核招募", 0);
-			DA.LogDraw(player, RadixHelper.UID(IdGenerater.GenerateId()), 10 + race, 1, null, role.DrawInfo.AccuRace, bonusId, auto: false, 0, 0);
+			DA.LogDraw(player, RadixHelper.UID(IdGenerater.GenerateId()), 10 + race, 1, null, role.DrawInfo.AccuRace, bonusId, false, 0, 0);
 			role.CostItem(1070, raceDrawAccuCost, "晶核招募");
 			role.DrawInfo.AccuRace++;
 			DData result = new DData();

@@ -72,7 +72,7 @@ namespace ETHotfix
 				{
 					drawParam.SpecialCard = 12005;
 					drawParam.SpecialGuard = 1;
-					role.SetRecord(4, value: true);
+					role.SetRecord(4, true);
 					isFirstSingleDraw = true;
 				}
 				int totalNormalTimes = role.DrawInfo.TotalNormalTimes;
@@ -84,7 +84,7 @@ namespace ETHotfix
 					{
 						drawParam.SpecialCard = 14003;
 						drawParam.SpecialGuard = RandomX.I.Next(count) + 1;
-						role.SetRecord(10, value: true);
+						role.SetRecord(10, true);
 					}
 				}
 				drawParam.DimmingTimes = role.DrawInfo.DimmingNormalTimes;
@@ -154,7 +154,7 @@ namespace ETHotfix
 						8,
 						9
 					}, 4).ToArray();
-					player.SetRecord(20, value: true);
+					player.SetRecord(20, true);
 					player.DrawInfo.TenDrawFourOrangeTotalTimes++;
 					int baseTimes = player.DrawInfo.TenDrawFourOrangeTotalTimes * 3000;
 					player.DrawInfo.TenDrawFourOrangeRandomTimes = RandomX.I.Select(baseTimes + 700, baseTimes + 3000);

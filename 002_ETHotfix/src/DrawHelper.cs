@@ -86,6 +86,33 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// 晶核招募一次的晶核数（guessed: 100 for every race）
+        /// </summary>
+        public int GetRaceDrawAccuCost(int race)
+        {
+            return 100;
+        }
+
+        /// <summary>
+        /// 晶核招募：该种族最高品质的英雄中随机一个，金色只在超级槽位解锁后出（否则最高橙色；guessed），0 为没有
+        /// </summary>
+        public int RaceDrawAccu(Player player, int race, bool isHyperUnlock, RandomX random)
+        {
+            if (!RaceConfigs.TryGetValue(race, out var byQuality))
+            {
+                return 0;
+            }
+            for (int quality = (int)(isHyperUnlock ? Quality.Gold : Quality.Orange); quality >= (int)Quality.Green; quality--)
+            {
+                if (byQuality.TryGetValue(quality, out var ids) && ids.Count > 0)
+                {
+                    return ids[random.Next(ids.Count)];
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
         /// One token per draw: the plainest reading of CMD_DRAW_RACE_START, which spends count tokens for count draws.
         /// </summary>
         public int GetNeedToken(DrawType drawType, int num)

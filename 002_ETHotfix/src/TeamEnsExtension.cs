@@ -138,6 +138,21 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// The first empty slot (in ascending Id) that takes the unit type, 0 for none.
+        /// </summary>
+        public static int GetAvailableSlot(this TeamEns self, UnitType unitType)
+        {
+            foreach (UnitSlotConfig config in UnitSlotConfigCategory.Instance.GetSortConfigs())
+            {
+                if (config.UnitType == unitType && self.GetUnit(config.Id) == null)
+                {
+                    return config.Id;
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
         /// Takes the unit out of the team; nothing when it isn't in it.
         /// </summary>
         public static void UnitDown(this TeamEns self, UnitEns unit)
