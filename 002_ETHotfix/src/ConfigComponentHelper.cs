@@ -77,11 +77,11 @@ namespace ETHotfix
 		}
 
 		/// <summary>
-		/// The table named by its row class's name, or null.
+		/// The table named by its row class's name, or null (also for no name).
 		/// </summary>
 		public static T GetCategory<T>(this ConfigComponent self, string name) where T : ACategory
 		{
-			return self.Name2Config.TryGetValue(name, out ACategory category) ? category as T : null;
+			return name != null && self.Name2Config.TryGetValue(name, out ACategory category) ? category as T : null;
 		}
 	}
 }
