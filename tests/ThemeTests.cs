@@ -235,6 +235,7 @@ namespace Tests
             LoadConfigs();
             var player = new Player { Id = guid.UID(), Guid = guid };
             player.Role = new Role(player, new DData());
+            player.Role.Items.Awake();
             ThemeContainer.Creator = (container, index, db) =>
                 (Theme) System.Activator.CreateInstance(typeof (T), container, index, db);
             var theme = (T) player.Role.Themes.New(id.ToString(), null);
@@ -258,6 +259,14 @@ namespace Tests
             if (SingleComponent<TimerComponent>.Instance == null)
             {
                 Game.Scene.AddSingleton<TimerComponent>();
+            }
+            if (SingleComponent<RoleComponent>.Instance == null)
+            {
+                ComponentFactory.Create<RoleComponent>(); // the bag's index, as the started server binds it
+            }
+            if (SingleComponent<UnlockHelper>.Instance == null)
+            {
+                ComponentFactory.Create<UnlockHelper>();
             }
         }
 
@@ -343,21 +352,29 @@ namespace Tests
             Assert.Equal("Activity_Bonused", Play(ThemeComponentSystem.CMD_NEWSPRINGSIGN_STEP, theme, new DData("no", 1)).QueryString("_err"));
         }
 
-        [Fact]
-        public void TheStartedThemeComponentOpensItsTodayThemesForARoleEnteringTheWorld()
+        // What the component's awake does on the started server: its constructors, then Init (handlers by config);
+        // then a new role enters the world.
+        private static Role EnterStartedThemes(string guid)
         {
             LoadConfigs();
-            // What the component's awake does on the started server: its constructors, then Init (handlers by config).
             ThemeComponent themes = SingleComponent<ThemeComponent>.Instance ?? Game.Scene.AddSingleton<ThemeComponent>();
             themes.Load();
             ETTask init = themes.Init();
             Frames.Pump(init);
             init.GetResult();
-            Assert.True(themes.Opening.ContainsKey(9001));
-            var player = new Player { Id = "open1".UID(), Guid = "open1" };
+            var player = new Player { Id = guid.UID(), Guid = guid };
             player.Role = new Role(player, new DData());
+            player.Role.Items.Awake();
             themes.OnEnterWorld(player.Role);
-            ThemeJumpMapGame theme = player.Role.GetTheme<ThemeJumpMapGame>(9001);
+            return player.Role;
+        }
+
+        [Fact]
+        public void TheStartedThemeComponentOpensItsTodayThemesForARoleEnteringTheWorld()
+        {
+            Role role = EnterStartedThemes("open1");
+            Assert.True(SingleComponent<ThemeComponent>.Instance.Opening.ContainsKey(9001));
+            ThemeJumpMapGame theme = role.GetTheme<ThemeJumpMapGame>(9001);
             Assert.Equal(DateMgr.Game.GetDayStartTime(), theme.StartTime);
             Assert.True(theme.IsOpening());
         }
@@ -371,6 +388,83 @@ namespace Tests
             Play(ThemeComponentSystem.CMD_MARKET_EXCHANGE, theme, new DData("no", 1, "num", 2));
             Assert.Equal((60, 2), (role.Profile.Diamond, theme.GetExchangeTimes(1)));
             Assert.Equal("Theme_MarketDraw_CountLimit", Play(ThemeComponentSystem.CMD_MARKET_EXCHANGE, theme, new DData("no", 1, "num", 1)).QueryString("_err"));
+        }
+
+        [Fact]
+        public void AMarketDrawSpendsItsChosenTokenPaysItsPoolAndScoreAndTakesTheNextTokenHeld()
+        {
+            var theme = OpenTheme<MarketDraw>("market2", 9004);
+            var role = theme.Domain as Role;
+            Assert.Equal("Theme_MarketDraw_Empty", Play(ThemeComponentSystem.CMD_MARKET_DRAW, theme, new DData("num", 1)).QueryString("_err"));
+            role.AddItem(2147, 1, "t");
+            role.AddItem(2148, 1, "t");
+            Play(ThemeComponentSystem.CMD_MARKET_CHANGETOKEN, theme, new DData("item", 2147));
+            Assert.Equal(2147, theme.DrawToken);
+            Play(ThemeComponentSystem.CMD_MARKET_DRAW, theme, new DData("num", 1));
+            // The shipped pool pays 100 gold or one item 2149, and the first token scores 10.
+            Assert.Equal((0, 10, 2148), (role.GetItemNum(2147), theme.ProgValue2, theme.DrawToken));
+            Assert.True(role.Profile.Gold == 100 || role.GetItemNum(2149) == 1);
+        }
+
+        [Fact]
+        public void AWheelDrawNeedsAChosenBigPrizeCountsItsLuckTowardsItAndStopsOnceItIsWon()
+        {
+            var theme = OpenTheme<ThemeWheel>("wheel1", 9006);
+            var role = theme.Domain as Role;
+            role.AddItem(2148, 11, "t");
+            Assert.Equal("Theme_Bonus_NoSelected", Play(ThemeComponentSystem.CMD_THEME_WHEEL_DRAW, theme, new DData("num", 1)).QueryString("_err"));
+            Assert.Equal("Data_Error", Play(ThemeComponentSystem.CMD_THEME_WHEEL_SELECT, theme, new DData("drawId", 2)).QueryString("_err"));
+            Play(ThemeComponentSystem.CMD_THEME_WHEEL_SELECT, theme, new DData("drawId", 1));
+            // After a guaranteed win only the guarantee (the shipped wheel's 10th draw) gives the big prize.
+            theme.LastNotTriggeredGuarantee = true;
+            Assert.Equal(9, Play(ThemeComponentSystem.CMD_THEME_WHEEL_DRAW, theme, new DData("num", 9)).QueryIntArray("cards").Length);
+            Assert.Equal((9, 0, 2L), (theme.GetWheelLuck(1), theme.TotalBigRewardTimes, role.GetItemNum(2148)));
+            theme.AddBigRewardTimes(1, 1);
+            Assert.Equal("Activity_AllBonused", Play(ThemeComponentSystem.CMD_THEME_WHEEL_DRAW, theme, new DData("num", 1)).QueryString("_err"));
+        }
+
+        [Fact]
+        public void ASpringExchangeCostsItsItemsAndStopsAtItsRowsLimit()
+        {
+            Role role = EnterStartedThemes("spring1");
+            Theme theme = role.GetTheme<SpringExchange>(9005);
+            role.AddItem(2147, 12, "t");
+            Play(ThemeComponentSystem.CMD_SPRING_EXCHANGE, theme, new DData("no", 2, "num", 2));
+            Assert.Equal((2L, 200L), (role.GetItemNum(2147), role.Profile.Gold));
+            Assert.Equal("Activity_Shopout", Play(ThemeComponentSystem.CMD_SPRING_EXCHANGE, theme, new DData("no", 2, "num", 1)).QueryString("_err"));
+        }
+
+        [Fact]
+        public void AVoidClashBattleStartsOnOneOfItsThreeRoutesOutsideItsNoonBreak()
+        {
+            Role role = EnterStartedThemes("void1");
+            Theme theme = role.GetTheme<VoidClashBattle>(9008);
+            if (ThemeExtension.IsVoidClashBattleForbiddenTime(0))
+            {
+                Assert.Equal("VoidClash_Time", Play(ThemeComponentSystem.CMD_VOIDCLASH_START_BATTLE, theme, new DData("index", 1)).QueryString("_err"));
+                return;
+            }
+            Assert.Equal("Data_Error", Play(ThemeComponentSystem.CMD_VOIDCLASH_START_BATTLE, theme, new DData("index", 4)).QueryString("_err"));
+            long seed = Play(ThemeComponentSystem.CMD_VOIDCLASH_START_BATTLE, theme, new DData("index", 2)).QueryLong("seed");
+            Assert.Equal(seed, role.Player.GetBattleSeed(BattleType.VoidClash));
+        }
+
+        [Fact]
+        public void ARiftBalanceTakesOnlyTheLevelItsPlayStartedAndALossKeepsTheBest()
+        {
+            var rift = OpenTheme<ThemeCommon>("rift1", 9007);
+            var role = rift.Domain as Role;
+            rift.ProgValue = 3;
+            rift.ProgValue2 = 5;
+            DData Balance(int level)
+            {
+                ETTask<DData> task = new CMD_RIFT_BALANCE_GAME().ProcessCommand(role, new DData("riftlv", level, "isWin", false));
+                Frames.Pump(task);
+                return task.GetResult();
+            }
+            Assert.Equal("Data_Error", Balance(4).QueryString("_err"));
+            Assert.Null(Balance(5).QueryString("_err"));
+            Assert.Equal((3, DateMgr.Game.GetDayStartTime()), (rift.ProgValue, (long) rift.ProgValue3));
         }
     }
 }
