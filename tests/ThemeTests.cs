@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using ETHotfix;
 using ETModel;
@@ -465,6 +466,46 @@ namespace Tests
             Assert.Equal("Data_Error", Balance(4).QueryString("_err"));
             Assert.Null(Balance(5).QueryString("_err"));
             Assert.Equal((3, DateMgr.Game.GetDayStartTime()), (rift.ProgValue, (long) rift.ProgValue3));
+        }
+        [Fact]
+        public void ARegionSurveySendsFourFreeHeroesOnAReadyTaskAndPaysItsFinishedTaskOnce()
+        {
+            var theme = OpenTheme<ThemeRegionSurvey>("survey1", 9009);
+            var role = theme.Domain as Role;
+            role.UnitContainer.Awake();
+            if (SingleComponent<CollectionUtil>.Instance == null)
+            {
+                ComponentFactory.Create<CollectionUtil>(); // the quality rules a new unit is made by
+            }
+            role.AddUnit(14001, 4, "t");
+            long[] heroes = role.UnitContainer.Values.Cast<UnitEns>().Select(u => u.IID).ToArray();
+            DData Survey(RoleCommand command, int region, DData args = null)
+            {
+                args ??= new DData();
+                args.Set("id", 9009);
+                args.Set("region", region);
+                args.Set("instance", theme.GetSurveyTask(region)?.InstanceId ?? 0);
+                ETTask<DData> task = command.ProcessCommand(role, args);
+                Frames.Pump(task);
+                return task.GetResult();
+            }
+            Survey(new CMD_THEME_REGION_SURVEY_SYNC(), 0);
+            Assert.Equal(6, theme.GetSurveyTasks().Count(t => t.StoredState == RegionSurveyTaskState.Ready));
+
+            Assert.Null(Survey(new CMD_THEME_REGION_SURVEY_START(), 1, new DData("heroes", heroes, "shape", 0)).QueryString("_err"));
+            Assert.Equal(RegionSurveyTaskState.Running, theme.GetSurveyTask(1).StoredState);
+            Assert.Equal("Data_Error", Survey(new CMD_THEME_REGION_SURVEY_START(), 2, new DData("heroes", heroes, "shape", 0)).QueryString("_err"));
+            Assert.Equal("Data_Error", Survey(new CMD_THEME_REGION_SURVEY_CLAIM(), 1).QueryString("_err"));
+
+            // The task as it stands an hour after it started.
+            DData finished = theme.GetSurveyTask(1).ToData();
+            finished.Set("start", DateMgr.Game.Now - RegionSurveyTaskData.DurationSeconds);
+            finished.Set("finish", DateMgr.Game.Now);
+            theme.SaveSurveyTask(RegionSurveyTaskData.FromData(finished), theme.GetSurveyTask(1).InstanceId);
+            long gold = theme.GetSurveyTask(1).Reward.FinalAmounts[0];
+            Assert.Null(Survey(new CMD_THEME_REGION_SURVEY_CLAIM(), 1).QueryString("_err"));
+            Assert.Equal(gold, role.Profile.Gold);
+            Assert.Equal("Data_Error", Survey(new CMD_THEME_REGION_SURVEY_CLAIM(), 1).QueryString("_err"));
         }
     }
 }

@@ -301,7 +301,7 @@ namespace ETModel
                 {
                     result[i] = generate(regionIds[i], nextInstance, currentDay);
                     // Checks that the generator returned the requested region, instance and day,
-                    // in the Available state.
+                    // in the Ready state.
                     ValidateSurveyCandidate(result[i], regionIds[i], nextInstance, currentDay);
                     // Each newly generated task takes the next id in turn, so ids stay unique
                     // within one run.
@@ -352,8 +352,8 @@ namespace ETModel
             {
                 if (tasks[i].RegionId == replacement.RegionId)
                 {
-                    // Only an unchanged task in the Available state can be refreshed.
-                    if (tasks[i].InstanceId != expectedInstanceId || tasks[i].StoredState != RegionSurveyTaskState.Available)
+                    // Only an unchanged task in the Ready state can be refreshed.
+                    if (tasks[i].InstanceId != expectedInstanceId || tasks[i].StoredState != RegionSurveyTaskState.Ready)
                     {
                         throw new InvalidOperationException("调查任务已变化或不能刷新。");
                     }
@@ -387,7 +387,7 @@ namespace ETModel
         private static void ValidateSurveyCandidate(RegionSurveyTaskData task, int region, long instance, int day)
         {
             if (task == null || task.RegionId != region || task.InstanceId != instance ||
-                task.GenerationDay != day || task.StoredState != RegionSurveyTaskState.Available)
+                task.GenerationDay != day || task.StoredState != RegionSurveyTaskState.Ready)
             {
                 throw new InvalidOperationException("调查生成器返回了错误的任务实例。");
             }

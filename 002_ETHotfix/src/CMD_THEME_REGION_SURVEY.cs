@@ -30,9 +30,9 @@ namespace ETHotfix
             var now = DateMgr.Game.Now;
             if (msgId == 8760)
             {
-                // Only a running task may be rerolled; the price is checked before anything is
+                // Only a task not started yet may be rerolled; the price is checked before anything is
                 // written.
-                if (old.StoredState != RegionSurveyTaskState.Running) return ResponseUtil.CommonError("Data_Error");
+                if (old.StoredState != RegionSurveyTaskState.Ready) return ResponseUtil.CommonError("Data_Error");
                 var day = ThemeExtension.GetRegionSurveyDay();
                 var price = theme.GetRegionSurveyRefreshPrice(day);
                 if (role.GetItemNum(1002) < price) return ResponseUtil.CommonError("Data_Error");
@@ -44,7 +44,7 @@ namespace ETHotfix
             }
             else if (msgId == 8761)
             {
-                if (old.StoredState != RegionSurveyTaskState.Running) return ResponseUtil.CommonError("Data_Error");
+                if (old.StoredState != RegionSurveyTaskState.Ready) return ResponseUtil.CommonError("Data_Error");
                 var heroes = args.QueryLongArray("heroes", false);
                 var shapeIndex = args.QueryInt("shape");
                 RegionSurveyTaskData started;
@@ -67,12 +67,12 @@ namespace ETHotfix
             }
             else
             {
-                // Claim-all takes every completed task; single claim takes the named one and fails
-                // unless it is completed.
+                // Claim-all takes every claimable task; single claim takes the named one and fails
+                // unless it is claimable.
                 var selected = msgId == 8763
-                    ? theme.GetSurveyTasks().Where(x => x.GetState(now) == RegionSurveyTaskState.Completed).ToArray()
+                    ? theme.GetSurveyTasks().Where(x => x.GetState(now) == RegionSurveyTaskState.Claimable).ToArray()
                     : new[] { old };
-                if (selected.Length == 0 || selected.Any(x => x.GetState(now) != RegionSurveyTaskState.Completed)) return ResponseUtil.CommonError("Data_Error");
+                if (selected.Length == 0 || selected.Any(x => x.GetState(now) != RegionSurveyTaskState.Claimable)) return ResponseUtil.CommonError("Data_Error");
                 // The payout is a flat array of id, count pairs, so pairs[0..1] is the first
                 // bonus.
                 var pairs = ThemeExtension.BuildRegionSurveyPayout(selected, now);
