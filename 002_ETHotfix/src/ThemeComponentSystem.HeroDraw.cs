@@ -38,15 +38,15 @@ namespace ETHotfix
 		}
 
 		/// <summary>
-		/// 付费（免费单抽、道具，道具不足时在剩余次数内每抽 270 钻，同 CheckHeroDraw）后抽卡
+		/// 付费（免费单抽：FreeDraw 记下已用，同 CheckHeroDraw 放行未用时的单抽；道具，道具不足时在剩余次数内每抽 270 钻）后抽卡
 		/// </summary>
 		private static DData DrawThemeHeroes(Role role, ThemeHeroDraw theme, int times, int specialCard)
 		{
 			var config = theme.GetConfig();
-			bool free = times == 1 && theme.FreeDraw;
+			bool free = times == 1 && !theme.FreeDraw;
 			if (free)
 			{
-				theme.FreeDraw = false;
+				theme.FreeDraw = true;
 			}
 			else if (role.CheckCostX(config.GetItem(), times) == null)
 			{
