@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using ETHotfix;
 using ETModel;
 using Xunit;
@@ -19,9 +21,17 @@ namespace Tests
         /// </summary>
         private static CommandComponent Start(params string[] redisTypes)
         {
+            return StartOn("", redisTypes);
+        }
+
+        /// <summary>
+        /// As Start, with more of the server's settings entry (its inner address).
+        /// </summary>
+        private static CommandComponent StartOn(string entry, params string[] redisTypes)
+        {
             string settings = Path.GetTempFileName();
             string redis = string.Join(", ", redisTypes.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 7 }}"));
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1, ""OpenTime"": {DateMgr.Game.Now}{entry} }} ], ""Redis"": [ {redis} ] }}");
             _ = Game.Scene;
             Game.Close();
             DllHelper.RegisterModelAssembly();
@@ -113,7 +123,7 @@ namespace Tests
             Assert.True(ErrType.IsSuccess(Run(commands, player, 4104, use)));
             Assert.Equal(0, player.Role.GetItemNum(3101));
             Assert.Equal(3, player.Role.GetItemNum(3102));
-            Assert.Equal(180, player.Role.Profile.Gold);
+            Assert.Equal(1, player.Role.GetItemNum(1071));
             shops.Dispose();
             commands.Dispose();
         }
@@ -135,14 +145,14 @@ namespace Tests
             Assert.True(ErrType.IsSuccess(Run(commands, player, 6071, new DData("id", 1))));
             Assert.Equal(20, player.Role.Daily.Active);
             Assert.True(ErrType.IsSuccess(Run(commands, player, 6072, new DData())));
-            Assert.Equal(10, player.Role.Profile.Diamond);
+            Assert.Equal(1, player.Role.GetItemNum(1071));
             Assert.Equal("Data_Error", Error(Run(commands, player, 6072, new DData())));
-            Assert.Equal(10, player.Role.Profile.Diamond);
+            Assert.Equal(1, player.Role.GetItemNum(1071));
 
             player.Profile.OnlineRewardStartTime = DateMgr.Game.Now - 60;
             Assert.True(ErrType.IsSuccess(Run(commands, player, 8450, new DData())));
             Assert.True(ErrType.IsSuccess(Run(commands, player, 8450, new DData())));
-            Assert.Equal(20, player.Role.Profile.Gold);
+            Assert.Equal(1, player.Role.GetItemNum(3102));
             commands.Dispose();
         }
 
@@ -245,6 +255,88 @@ namespace Tests
             Assert.Equal(new[] { 6634 }, relic.QueryIntArray("list")); // a first relic draw's relic
             Assert.True(player.Role.HasRelic(6634));
             Assert.Equal(0, player.Role.GetItemNum(1033));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void ALegionIsCreatedFoundAppliedToJoinedAndQuitByASecondRoleButNotCreatedWithoutDiamonds()
+        {
+            CommandComponent commands = Start("Common", "User");
+            Game.Scene.AddSingleton<PlayerComponent>();
+            LegionComponent legions = Game.Scene.AddSingleton<LegionComponent>();
+            string tag = IdGenerater.GenerateId().ToString();
+            Player first = NewPlayer("dleg1" + tag), second = NewPlayer("dleg2" + tag);
+            foreach (Player player in new[] { first, second })
+            {
+                player.Role.SetUnlock(FunctionType.Legion);
+                player.Role.SetUnlock(FunctionType.LegionCreate);
+            }
+
+            DData create = new DData("name", "Legion" + tag.Substring(tag.Length - 6), "icon", 1);
+            Assert.Equal("NotEnough_Diamond", Error(Run(commands, first, MSGID.CMD_LEGION_CREATE, create)));
+            Assert.False(first.Role.Legion.IsJoin);
+            first.Role.GiveBonus(ItemType.Diamond, 2, 100, "test");
+            Assert.True(ErrType.IsSuccess(Run(commands, first, MSGID.CMD_LEGION_CREATE, create)));
+            Assert.True(first.Role.Legion.IsJoin);
+            Assert.Equal(0, first.Role.Profile.Diamond);
+
+            DData found = Run(commands, second, MSGID.CMD_LEGION_SEARCH, new DData());
+            Assert.Contains(found.QueryArray<LegionFigure>("list", false), figure => figure.Guid == first.Role.Legion.Guid);
+            DData apply = new DData("dist", ETModel.App.DistId, "id", first.Role.Legion.Guid, "join", false);
+            Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_APPLY_JOIN, apply)));
+            Legion legion = legions.GetLegion(first.Role.Legion.Guid);
+            Assert.True(legion.IsApplicant(second.Guid));
+            // The master's agreement reaches the applicant's server over the zone (by hand); a legion without authorization takes a joiner at once.
+            apply.Set("join", true);
+            Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_APPLY_JOIN, apply)));
+            Assert.True(legion.IsMember(second.Guid));
+            Assert.True(second.Role.Legion.IsJoin);
+            Game.Scene.AddSingleton<InnerCommandComponent>();
+            Game.Scene.AddSingleton<WildRoarComponent>(); // a quitter leaves the legion's wild roar
+            Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_QUIT, new DData())));
+            Assert.False(legion.IsMember(second.Guid));
+            Assert.Equal("Legion_NotJoin", Error(Run(commands, second, MSGID.CMD_LEGION_QUIT, new DData())));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void ARoleAppliesToBeAFriendOfAnotherWhoAgreesAndSendsItAPointOnceAndAWorldChatLineOnceItMaySpeak()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string inner = probe.LocalEndpoint.ToString();
+            probe.Stop();
+            CommandComponent commands = StartOn($@", ""InnerAddress"": ""{inner}""", "Common", "User");
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
+            Game.Scene.AddSingleton<InnerCommandComponent>();
+            PlayerComponent players = Game.Scene.AddSingleton<PlayerComponent>();
+            Game.Scene.AddSingleton<FigureComponent>();
+            Game.Scene.AddSingleton<FriendComponent>();
+            Player first = NewPlayer(IdGenerater.GenerateId().UID()), second = NewPlayer(IdGenerater.GenerateId().UID());
+            players.Players[first.Id] = first;
+            players.Players[second.Id] = second;
+
+            Assert.True(ErrType.IsSuccess(Run(commands, first, 3203, new DData("guid", second.Guid))));
+            DData applicants = Run(commands, second, 3214, new DData());
+            Assert.True(applicants.ContainsKey(first.Guid));
+            Assert.True(ErrType.IsSuccess(Run(commands, second, 3205, new DData("guid", first.Guid))));
+            Assert.True(second.Role.Friends.Contains(first.Guid));
+            Assert.True(ErrType.IsSuccess(Run(commands, second, 3217, new DData("guid", first.Guid))));
+            Assert.Equal("Friend_Point_Sended", Error(Run(commands, second, 3217, new DData("guid", first.Guid))));
+
+            // The world chat: a new role may not speak there (6 charged or level 55 passed); a line of one that may goes into
+            // the world's box, which the next update pushes to every role.
+            ComponentFactory.Create<LevelHelper>();
+            ChatComponent chats = Game.Scene.AddSingleton<ChatComponent>();
+            DData chat = new DData("c", new Chat { Channel = ChatChannel.World, Type = ChatType.Normal, Message = "hello" });
+            Assert.Equal("Chat_WorldLimit", Error(Run(commands, first, 1205, chat)));
+            first.Role.Charge.TotalCharged = 6;
+            first.Login(new User("none:" + first.Guid, new DData()));
+            Assert.True(ErrType.IsSuccess(Run(commands, first, 1205, chat)));
+            List<Chat> history = new List<Chat>();
+            chats.Box["ChatWorld"].GetHistory(history);
+            Assert.Equal(new[] { "hello" }, history.Select(chat => chat.Message));
             commands.Dispose();
         }
     }
