@@ -196,5 +196,21 @@ namespace ETHotfix
             ZoneLegionCupMember member = self.Data.Members.Query<ZoneLegionCupMember>(args.QueryString("legion") ?? "");
             return member == null ? ResponseUtil.CommonError("Data_Error") : new DData("list", member.TeamList ?? new List<string>());
         }
+
+        /// <summary>
+        /// GM "resetcup": the cup starts again, empty and not open, and its game servers hear of it.
+        /// </summary>
+        public static async ETTask Reset(this ZoneLegionCupComponent self)
+        {
+            if (self.Data == null)
+            {
+                return;
+            }
+            long version = self.Data.Profile.Version;
+            self.Data.Members.Clear();
+            self.Data.Profile.Clear();
+            Api.Zone.PostDists(IMSGID.MSG_CS2G_ZONELEGIONCUP_RESET, new DData("version", version));
+            await self.Data.SaveAsync();
+        }
     }
 }

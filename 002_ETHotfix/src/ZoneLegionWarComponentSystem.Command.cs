@@ -139,5 +139,21 @@ namespace ETHotfix
             self.Locks.Clear();
             self.Data.SaveAsync().Coroutine();
         }
+
+        /// <summary>
+        /// GM "setscore": every team's score goes onto the war board (20) of the war's week.
+        /// </summary>
+        public static async ETTask SetWarRank(this ZoneLegionWarComponent self)
+        {
+            if (self.Data == null)
+            {
+                return;
+            }
+            long date = self.Timer?.StartTime ?? DateMgr.Game.GetWeekStartTime();
+            foreach (LegionWarTeam team in self.Data.Teams.Values)
+            {
+                await Api.Rank.TryInsertAsync(20, 0, team.Guid, team.Score, date, team.ScoreTime);
+            }
+        }
     }
 }
