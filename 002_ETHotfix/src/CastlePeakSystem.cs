@@ -217,5 +217,29 @@ namespace ETHotfix
             }
             return list;
         }
+
+        /// <summary>
+        /// The GM's reset of the peak (repair_data): every player back to the first region's start, or
+        /// with clear, every player off the peak (what a season's reset keeps is in no file: guessed).
+        /// </summary>
+        public static void Reset(this CastlePeakComponent self, bool clear)
+        {
+            if (self.Data == null)
+            {
+                return;
+            }
+            if (clear)
+            {
+                self.Data.Members.Clear();
+            }
+            else
+            {
+                foreach (CastlePeakMember member in self.GetMembers(member => true))
+                {
+                    self.SetPlace(member, 1, 0);
+                }
+            }
+            self.Data.SaveAsync().Coroutine();
+        }
     }
 }

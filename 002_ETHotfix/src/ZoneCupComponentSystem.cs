@@ -30,6 +30,11 @@ namespace ETHotfix
         public static async ETTask Init(this ZoneCupComponent self)
         {
             self.Data = await GameplayDomain.Create<ZoneCup>();
+            self.StartTimer();
+        }
+
+        private static void StartTimer(this ZoneCupComponent self)
+        {
             self.Timer?.Dispose();
             self.Timer = ZoneCupConfig.CreateTimer();
             self.Timer.SetHandler(OnTimer).Start();
@@ -45,6 +50,15 @@ namespace ETHotfix
 
         private static void OnTimer(ChainTimer timer)
         {
+        }
+
+        /// <summary>
+        /// The GM's reset of the zone cup (repair_data): its season timer starts again (its data holds nothing yet).
+        /// </summary>
+        public static async ETTask Reset(this ZoneCupComponent self)
+        {
+            self.StartTimer();
+            await ETTask.CompletedTask;
         }
     }
 }

@@ -461,5 +461,20 @@ namespace ETHotfix
             self.SaveCourt(guid, self.GetOrAddCourt(args));
             return new DData("rank", self.Data.Regions.GetRank(guid));
         }
+
+        /// <summary>
+        /// The GM's reset of the god region (repair_data): no seat held, no court, no battle.
+        /// </summary>
+        public static void Reset(this ZoneGodRegionComponent self)
+        {
+            self.BusyList.Clear();
+            self.Battles.Clear();
+            if (self.Data != null)
+            {
+                self.Data.Regions.Clear();
+                self.Data.Courts.Clear();
+                self.Data.SaveAsync().Coroutine();
+            }
+        }
     }
 }
