@@ -231,21 +231,48 @@ namespace Tests
             return task.GetResult();
         }
 
+        /// <summary>
+        /// A new role's castle and first hero in its main team, as RoleSystem.CreateRole makes them.
+        /// </summary>
+        private static Player NewRole()
+        {
+            DData units = new DData(RadixHelper.UID(1L), new DData("UnitId", 90001, "Level", 1), RadixHelper.UID(2L), new DData("UnitId", 12002));
+            DData team = new DData("l", new DData("10000", 1L, "101", 2L), "s", 100, "sa", new DData());
+            long actorId = IdGenerater.GenerateId();
+            Player player = new Player { Id = actorId, Guid = RadixHelper.UID(actorId) };
+            player.Role = new Role(player, new DData("units", units, "teams", new DData("1", team)));
+            player.Role.Castle = player.UnitContainer.GetUnit(1L);
+            player.RefreshNextExp();
+            return player;
+        }
+
+        // The tests' own rows of these tables (other tests' cases) take the place of the shipped
+        // ones in the tests' Config folder; a battle reads the shipped rows.
+        private const string ShippedConfig = "../../../../../002_ETHotfix/Config/";
+
+        private class ShippedAttrs : AttrConfigCategory
+        {
+            public override string ConfigFile => ShippedConfig + base.ConfigFile;
+        }
+
+        private class ShippedUnits : UnitConfigCategory
+        {
+            public override string ConfigFile => ShippedConfig + base.ConfigFile;
+        }
+
+        private class ShippedShapes : ShapesConfigCategory
+        {
+            public override string ConfigFile => ShippedConfig + base.ConfigFile;
+        }
+
         [Fact]
         public void TheFirstMainLevelIsWonAndKeptAndTheTowerFloorRanksTheRole()
         {
             StartGame();
             try
             {
-                // A new role's castle and first hero in its main team, as RoleSystem.CreateRole makes them.
-                DData units = new DData(RadixHelper.UID(1L), new DData("UnitId", 90001, "Level", 1), RadixHelper.UID(2L), new DData("UnitId", 12002));
-                DData team = new DData("l", new DData("10000", 1L, "101", 2L), "s", 100, "sa", new DData());
-                long actorId = IdGenerater.GenerateId();
-                string guid = RadixHelper.UID(actorId);
-                Player player = new Player { Id = actorId, Guid = guid };
-                player.Role = new Role(player, new DData("units", units, "teams", new DData("1", team)));
-                player.Role.Castle = player.UnitContainer.GetUnit(1L);
-                player.RefreshNextExp();
+                Player player = NewRole();
+                string guid = player.Guid;
 
                 // A chapter not yet passed does not open the next, and changes nothing.
                 Assert.Equal("Data_Error", Run(player, (ushort)OperatorCode.CMD_ENTER_CHAPTER, new DData()).QueryString(ResponseUtil.ErrorKey));
@@ -291,6 +318,26 @@ namespace Tests
                 Assert.True(Frames.Pump(task), "timed out");
                 Assert.Equal("Battle_Error", task.GetResult().QueryString(ResponseUtil.ErrorKey));
                 Assert.Equal(0, SingleComponent<BattleServerComponent>.Instance.GetDiagnostics().QueryInt("WaitingBattleCount"));
+
+                // A new role's main team against the first main level, checked: the re-run builds
+                // the battle from the record and runs it to its end, answering its log.
+                foreach (ACategory category in new ACategory[] { new ShippedAttrs(), new ShippedUnits(), new ShippedShapes() })
+                {
+                    category.BeginInit();
+                    category.EndInit();
+                }
+                Player player = NewRole();
+                player.AddBattle(BattleType.Normal, 7L, TeamType.Main);
+                DData record = BaseBattleArgs.Create(BattleType.Normal, player, new DData("isWin", true, "level", 1)).GetBattleRecordDb(true);
+                record.SetInt("checkKind", (int)BattleCheckKind.Direct);
+                task = command.Handle(record);
+                Assert.True(Frames.Pump(task, 30000), "timed out");
+                DData log = task.GetResult();
+                Assert.True(ErrType.IsSuccess(log), log.ToString());
+                Assert.Equal(1, log.QueryInt("checklv"));
+                Assert.Equal(7L, log.QueryLong("seed"));
+                Assert.True(log.ContainsKey("iswin"));
+                Assert.Contains((System.Collections.Generic.List<DamageInfo>) log.QueryData("stat").Query("self"), unit => unit.UnitId == 12002);
             }
             finally
             {

@@ -10,7 +10,8 @@ namespace ETHotfix
 	{
 		/// <summary>
 		/// The enemy team of a level whose entry is a team (IsTeam: a TeamConfig row), in the shape
-		/// CreateTeamByConfig builds: a Cemetery team with the row's slots at the entry's level.
+		/// CreateTeamByConfig builds: a Cemetery team with the row's slots at the entry's level, under
+		/// "team" as every team db the battle's CreateTeam reads (BaseBattleField.GetTeamDb).
 		/// Null when the level or such an entry is missing.
 		/// </summary>
 		public DData GetLevelTeam(LevelConfig levelConfig)
@@ -34,7 +35,7 @@ namespace ETHotfix
 				DData teamData = new DData();
 				teamData.Set("TeamType", TeamType.Cemetery);
 				teamData.Set("SlotInfos", BattleHelper.ExchangeDb(teamConfig, detail.Level));
-				return teamData;
+				return new DData("team", teamData);
 			}
 			return null;
 		}
