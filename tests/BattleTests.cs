@@ -232,12 +232,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// A new role's castle and first hero in its main team, as RoleSystem.CreateRole makes them.
+        /// A new role's castle, channel part and first hero in its main team, as RoleSystem.CreateRole makes them.
         /// </summary>
         private static Player NewRole()
         {
-            DData units = new DData(RadixHelper.UID(1L), new DData("UnitId", 90001, "Level", 1), RadixHelper.UID(2L), new DData("UnitId", 12002));
-            DData team = new DData("l", new DData("10000", 1L, "101", 2L), "s", 100, "sa", new DData());
+            DData units = new DData(RadixHelper.UID(1L), new DData("UnitId", 90001, "Level", 1), RadixHelper.UID(2L), new DData("UnitId", 12002), RadixHelper.UID(3L), new DData("UnitId", 91011));
+            DData team = new DData("l", new DData("10000", 1L, "101", 2L, "301", 3L), "s", 100, "sa", new DData());
             long actorId = IdGenerater.GenerateId();
             Player player = new Player { Id = actorId, Guid = RadixHelper.UID(actorId) };
             player.Role = new Role(player, new DData("units", units, "teams", new DData("1", team)));

@@ -78,6 +78,48 @@ namespace ETModel
             return task;
         }
 
+        /// <summary>
+        /// An async action (BattleHelper.RunBattle's battle run): the caller resumes on the frame thread
+        /// once the task it returns has ended, with the exception it ended with.
+        /// </summary>
+        public ETTask Wait(Func<ETTask> action, string key)
+        {
+            ETTask task = ETTask.Create(true);
+            void End(Exception e) => OneThreadSynchronizationContext.Instance.Post(_ =>
+            {
+                if (e == null)
+                    task.SetResult();
+                else
+                    task.SetException(e);
+            }, null);
+            this.Enqueue(() =>
+            {
+                ETTask run = null;
+                try
+                {
+                    run = action();
+                }
+                catch (Exception e)
+                {
+                    End(e);
+                    return;
+                }
+                run.OnCompleted(() =>
+                {
+                    try
+                    {
+                        run.GetResult();
+                        End(null);
+                    }
+                    catch (Exception e)
+                    {
+                        End(e);
+                    }
+                });
+            }, key);
+            return task;
+        }
+
         private Task Enqueue(Action action, string key)
         {
             lock (this.tails)
