@@ -339,5 +339,25 @@ namespace Tests
             Assert.Equal(new[] { "hello" }, history.Select(chat => chat.Message));
             commands.Dispose();
         }
+        [Fact]
+        public void ANewRoleSignsInOnceADayAndTheNextDayTheDayAfter()
+        {
+            CommandComponent commands = Start();
+            Game.Scene.AddSingleton<ActivityComponent>();
+            Player player = NewPlayer("dsign");
+            ActivityComponent.Instance.OnEnterWorld(player.Role); // the login's EnterWorld_Activity
+
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 1505, new DData("no", 1))));
+            Assert.Equal(2, player.Role.GetItemNum(3102));
+            // A second sign of the day needs a charge that day.
+            Assert.Equal("Activity_NotFinish", Error(Run(commands, player, 1505, new DData("no", 1))));
+            Assert.Equal(2, player.Role.GetItemNum(3102));
+
+            player.Role.Activities.UpdateDaily(); // the next day (the role's daily reset)
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 1505, new DData("no", 2))));
+            Assert.Equal(1, player.Role.GetItemNum(1071));
+            Assert.Equal("Activity_Bonused", Error(Run(commands, player, 1505, new DData("no", 1))));
+            commands.Dispose();
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace ETHotfix
         public const int ActivityMingYu = 2;
         public const int Ads = 3;
         public const int DailyChargeShop = 4;
-        public const int DailySign = 5;
+        public const int DailySign = 14; // as repair_data's GetActivity<ActivityDailySign>(14) and ActivitiesConfig.DailySign
         public const int Day = 6;
         public const int DiamondMonthlyCard = 7;
         public const int MazeAssist = 8;
