@@ -300,7 +300,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ARoleAppliesToBeAFriendOfAnotherWhoAgreesAndSendsItAPointOnceAndAWorldChatLineOnceItMaySpeak()
+        public void ARoleFindsAnotherOfflineAppliesToBeItsFriendWhoAgreesAndSendsItAPointOnceAndAWorldChatLineOnceItMaySpeak()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -315,6 +315,9 @@ namespace Tests
             Game.Scene.AddSingleton<FriendComponent>();
             Player first = NewPlayer(IdGenerater.GenerateId().UID()), second = NewPlayer(IdGenerater.GenerateId().UID());
             players.Players[first.Id] = first;
+            // The search finds a role that is not online by its figure as the role's save keeps it.
+            Assert.True(Frames.Pump(Redis.USER.SaveDDataAsync(RedisConst.GenerateKey(second.Guid, "fi"), new DData("n", "Bert"))));
+            Assert.Equal("Bert", Run(commands, first, 3201, new DData("target", second.Guid)).QueryData("data").QueryString("n"));
             players.Players[second.Id] = second;
 
             Assert.True(ErrType.IsSuccess(Run(commands, first, 3203, new DData("guid", second.Guid))));

@@ -449,6 +449,10 @@ namespace ETModel
                         }
 
                         return;
+                    case IEnumerable items when GetGeneric(type, typeof (IList<>)) != null:
+                        // A list only as IList<T> (a LINQ grouping): its items, as WriteType announced.
+                        WriteBody(writer, type, new List<object>(items.Cast<object>()));
+                        return;
                     case IBufferFormatter formatter:
                         formatter.Serialize(writer);
                         return;

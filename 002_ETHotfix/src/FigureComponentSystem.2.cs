@@ -753,7 +753,8 @@ namespace ETHotfix
 				Sync(self, player);
 				return;
 			}
-			await self.Task.Wait(guid);
+			// Routed as the batch is: this server's from its own store, the others' by the shared load (LoadFigures).
+			await self.AssureLoaded(new[] { guid });
 		}
 
 		private static void LoadFigures(this FigureComponent self, List<string> guids)
