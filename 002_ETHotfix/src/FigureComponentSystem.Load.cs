@@ -30,11 +30,11 @@ namespace ETHotfix
 		}
 
 		/// <summary>
-		/// Adds the load of a local figure to the batch being run: the online player's, else the stored one (Refresh).
+		/// Adds the load of a local figure to the batch being run: the stored one (LoadFigureAsync reads this server's from redis).
 		/// </summary>
 		private static void AssureLocalLoaded(this FigureComponent self, string guid, MultiTask task)
 		{
-			task.Add(self.Refresh(guid));
+			task.Add(self.LoadFigureAsync(guid));
 		}
 	}
 }
