@@ -31,6 +31,8 @@ namespace Tests
             {
                 Console.SetOut(console);
                 context.Dispose();
+                // The other tests run on the Hotfix they reference: it is the registered one again.
+                Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.Repl).Assembly);
             }
             return output.ToString();
         }

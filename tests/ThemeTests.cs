@@ -249,9 +249,10 @@ namespace Tests
         {
             DllHelper.RegisterModelAssembly();
             Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
-            if (SingleComponent<ConfigComponent>.Instance == null)
+            // A table set an earlier test loaded from another Hotfix generation is not this one's.
+            if (SingleComponent<ConfigComponent>.Instance == null || !SingleComponent<ConfigComponent>.Instance.AllConfig.ContainsKey(typeof (UnlockConfig)))
             {
-                Game.Scene.AddSingleton<ConfigComponent>();
+                ComponentFactory.Create<ConfigComponent>();
             }
             if (SingleComponent<ItemHelper>.Instance == null)
             {
