@@ -250,9 +250,10 @@ namespace Tests
             DllHelper.RegisterModelAssembly();
             Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
             // A table set an earlier test loaded from another Hotfix generation is not this one's.
-            if (SingleComponent<ConfigComponent>.Instance == null || !SingleComponent<ConfigComponent>.Instance.AllConfig.ContainsKey(typeof (UnlockConfig)))
+            if (Game.Scene.GetComponent<ConfigComponent>()?.AllConfig.ContainsKey(typeof (UnlockConfig)) != true)
             {
-                ComponentFactory.Create<ConfigComponent>();
+                Game.Scene.RemoveComponent<ConfigComponent>();
+                Game.Scene.AddSingleton<ConfigComponent>();
             }
             if (SingleComponent<ItemHelper>.Instance == null)
             {
