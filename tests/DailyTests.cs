@@ -300,7 +300,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ARoleAppliesToBeAFriendOfAnotherWhoAgreesAndSendsItAPointOnceAndAWorldChatLineOnceItMaySpeak()
+        public void ARoleFindsAnotherOfflineAppliesToBeItsFriendWhoAgreesAndSendsItAPointOnceAndAWorldChatLineOnceItMaySpeak()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -315,6 +315,9 @@ namespace Tests
             Game.Scene.AddSingleton<FriendComponent>();
             Player first = NewPlayer(IdGenerater.GenerateId().UID()), second = NewPlayer(IdGenerater.GenerateId().UID());
             players.Players[first.Id] = first;
+            // The search finds a role that is not online by its figure as the role's save keeps it.
+            Assert.True(Frames.Pump(Redis.USER.SaveDDataAsync(RedisConst.GenerateKey(second.Guid, "fi"), new DData("n", "Bert"))));
+            Assert.Equal("Bert", Run(commands, first, 3201, new DData("target", second.Guid)).QueryData("data").QueryString("n"));
             players.Players[second.Id] = second;
 
             Assert.True(ErrType.IsSuccess(Run(commands, first, 3203, new DData("guid", second.Guid))));
@@ -337,6 +340,26 @@ namespace Tests
             List<Chat> history = new List<Chat>();
             chats.Box["ChatWorld"].GetHistory(history);
             Assert.Equal(new[] { "hello" }, history.Select(chat => chat.Message));
+            commands.Dispose();
+        }
+        [Fact]
+        public void ANewRoleSignsInOnceADayAndTheNextDayTheDayAfter()
+        {
+            CommandComponent commands = Start();
+            Game.Scene.AddSingleton<ActivityComponent>();
+            Player player = NewPlayer("dsign");
+            ActivityComponent.Instance.OnEnterWorld(player.Role); // the login's EnterWorld_Activity
+
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 1505, new DData("no", 1))));
+            Assert.Equal(2, player.Role.GetItemNum(3102));
+            // A second sign of the day needs a charge that day.
+            Assert.Equal("Activity_NotFinish", Error(Run(commands, player, 1505, new DData("no", 1))));
+            Assert.Equal(2, player.Role.GetItemNum(3102));
+
+            player.Role.Activities.UpdateDaily(); // the next day (the role's daily reset)
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 1505, new DData("no", 2))));
+            Assert.Equal(1, player.Role.GetItemNum(1071));
+            Assert.Equal("Activity_Bonused", Error(Run(commands, player, 1505, new DData("no", 1))));
             commands.Dispose();
         }
     }

@@ -249,8 +249,10 @@ namespace Tests
         {
             DllHelper.RegisterModelAssembly();
             Game.EventSystem.Add("ETHotfix", typeof (ConfigComponentHelper).Assembly);
-            if (SingleComponent<ConfigComponent>.Instance == null)
+            // A table set an earlier test loaded from another Hotfix generation is not this one's.
+            if (Game.Scene.GetComponent<ConfigComponent>()?.AllConfig.ContainsKey(typeof (UnlockConfig)) != true)
             {
+                Game.Scene.RemoveComponent<ConfigComponent>();
                 Game.Scene.AddSingleton<ConfigComponent>();
             }
             if (SingleComponent<ItemHelper>.Instance == null)
