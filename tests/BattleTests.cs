@@ -210,6 +210,8 @@ namespace Tests
             Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<ConfigComponent>();
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            // Api.Rank keeps the rank API of the app type it first met: an earlier test's is not this server's.
+            typeof (Api).GetField("rank", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             File.Delete(settings);
             Game.Scene.AddSingleton<InnerCommandComponent>();
             Game.Scene.AddSingleton<RedisComponent>();
