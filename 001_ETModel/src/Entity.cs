@@ -71,15 +71,7 @@ namespace ETModel
 
         public void RemoveComponent<K>() where K : Component
         {
-            Type type = typeof (K);
-            if (!this.componentDict.TryGetValue(type, out Component component))
-            {
-                return;
-            }
-
-            this.componentDict.Remove(type);
-            this.components.Remove(component);
-            component.Dispose();
+            this.RemoveComponent(typeof (K));
         }
 
         /// <summary>
@@ -89,16 +81,23 @@ namespace ETModel
         {
             foreach (Type type in new List<Type>(this.componentDict.Keys))
             {
-                if (!match(type))
+                if (match(type))
                 {
-                    continue;
+                    this.RemoveComponent(type);
                 }
-
-                Component component = this.componentDict[type];
-                this.componentDict.Remove(type);
-                this.components.Remove(component);
-                component.Dispose();
             }
+        }
+
+        private void RemoveComponent(Type type)
+        {
+            if (!this.componentDict.TryGetValue(type, out Component component))
+            {
+                return;
+            }
+
+            this.componentDict.Remove(type);
+            this.components.Remove(component);
+            component.Dispose();
         }
 
         public override void Dispose()
