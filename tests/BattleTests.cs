@@ -236,10 +236,11 @@ namespace Tests
         /// <summary>
         /// A new role's castle, channel part and first hero in its main team, as RoleSystem.CreateRole makes them.
         /// </summary>
-        private static Player NewRole()
+        private static Player NewRole(bool withHero = true)
         {
             DData units = new DData(RadixHelper.UID(1L), new DData("UnitId", 90001, "Level", 1), RadixHelper.UID(2L), new DData("UnitId", 12002), RadixHelper.UID(3L), new DData("UnitId", 91011));
-            DData team = new DData("l", new DData("10000", 1L, "101", 2L, "301", 3L), "s", 100, "sa", new DData());
+            DData slots = withHero ? new DData("10000", 1L, "101", 2L, "301", 3L) : new DData("10000", 1L, "301", 3L);
+            DData team = new DData("l", slots, "s", 100, "sa", new DData());
             long actorId = IdGenerater.GenerateId();
             Player player = new Player { Id = actorId, Guid = RadixHelper.UID(actorId) };
             player.Role = new Role(player, new DData("units", units, "teams", new DData("1", team)));
@@ -307,6 +308,17 @@ namespace Tests
             }
         }
 
+        /// <summary> the Battle role's re-run of the role's claimed win of the first main level </summary>
+        private static DData Check(AInnerCommand command, Player player)
+        {
+            player.AddBattle(BattleType.Normal, 7L, TeamType.Main);
+            DData record = BaseBattleArgs.Create(BattleType.Normal, player, new DData("isWin", true, "level", 1)).GetBattleRecordDb(true);
+            record.SetInt("checkKind", (int)BattleCheckKind.Direct);
+            ETTask<DData> task = command.Handle(record);
+            Assert.True(Frames.Pump(task, 30000), "timed out");
+            return task.GetResult();
+        }
+
         [Fact]
         public void TheBattleRoleAnswersACheckFromItsQueueAndABattleItCannotBuildIsAnError()
         {
@@ -322,24 +334,26 @@ namespace Tests
                 Assert.Equal(0, SingleComponent<BattleServerComponent>.Instance.GetDiagnostics().QueryInt("WaitingBattleCount"));
 
                 // A new role's main team against the first main level, checked: the re-run builds
-                // the battle from the record and runs it to its end, answering its log.
+                // the battle from the record and runs it to its end, answering its log: the hero's
+                // normal attack kills the level's monsters, a win.
                 foreach (ACategory category in new ACategory[] { new ShippedAttrs(), new ShippedUnits(), new ShippedShapes() })
                 {
                     category.BeginInit();
                     category.EndInit();
                 }
-                Player player = NewRole();
-                player.AddBattle(BattleType.Normal, 7L, TeamType.Main);
-                DData record = BaseBattleArgs.Create(BattleType.Normal, player, new DData("isWin", true, "level", 1)).GetBattleRecordDb(true);
-                record.SetInt("checkKind", (int)BattleCheckKind.Direct);
-                task = command.Handle(record);
-                Assert.True(Frames.Pump(task, 30000), "timed out");
-                DData log = task.GetResult();
+                DData log = Check(command, NewRole());
                 Assert.True(ErrType.IsSuccess(log), log.ToString());
                 Assert.Equal(1, log.QueryInt("checklv"));
                 Assert.Equal(7L, log.QueryLong("seed"));
-                Assert.True(log.ContainsKey("iswin"));
+                Assert.True(log.QueryBoolean("iswin"), log.ToString());
+                Assert.Equal(3, log.QueryInt("killenemy"));
                 Assert.Contains((System.Collections.Generic.List<DamageInfo>) log.QueryData("stat").Query("self"), unit => unit.UnitId == 12002);
+
+                // Without its hero nobody attacks: the time runs out, a loss.
+                log = Check(command, NewRole(false));
+                Assert.True(ErrType.IsSuccess(log), log.ToString());
+                Assert.False(log.QueryBoolean("iswin"));
+                Assert.Equal(0, log.QueryInt("killenemy"));
             }
             finally
             {

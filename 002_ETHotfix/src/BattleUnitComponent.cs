@@ -10,8 +10,11 @@ namespace ETHotfix
     /// </summary>
     public class BattleUnitComponent : BattleComponent
     {
-        /// <summary> the sites units stand on (BattleSite) </summary>
-        public static readonly int[] UnitSites = { (int)BattleSite.Land, (int)BattleSite.Air, (int)BattleSite.Mid, (int)BattleSite.Right };
+        /// <summary>
+        /// the sites units stand on (BattleSite), and site 0: a unit whose config names no site, which
+        /// UnitHelper's SkillSite_ lookups read with the land and the air sites
+        /// </summary>
+        public static readonly int[] UnitSites = { 0, (int)BattleSite.Land, (int)BattleSite.Air, (int)BattleSite.Mid, (int)BattleSite.Right };
 
         private Dictionary<long, SubUnit> m_Units;
         private Dictionary<BattleCamp, Dictionary<int, LongArray>> m_CampUnits;
@@ -55,8 +58,9 @@ namespace ETHotfix
         }
 
         /// <summary>
-        /// Whether the enemy camp has a live unit once the battle is loaded; with isLog, a battle
-        /// loaded without one is logged.
+        /// Whether the enemy camp has a live unit. Once the battle has brought in all its enemies
+        /// (IsLoadDone, checked again at each death) and none is left, it is won (a guess: no file
+        /// shows where a level whose enemies have no castle ends); with isLog, that is logged.
         /// </summary>
         public bool CheckEnemy(bool isLog)
         {
@@ -65,8 +69,12 @@ namespace ETHotfix
                 if (units.Length > 0)
                     return true;
             }
-            if (isLog)
-                Log.Error($"battle {BattleField.BattleType} loaded without an enemy unit");
+            if (BattleField.IsLoadDone && BattleField.InBattle)
+            {
+                if (isLog)
+                    Log.Info($"battle {BattleField.BattleType}: no enemy left once loaded, won");
+                BattleField.MsgManager.Publish("BattleOverEvent", true, false);
+            }
             return false;
         }
 
@@ -199,8 +207,8 @@ namespace ETHotfix
         }
 
         /// <summary>
-        /// A unit leaves its site: when it dies it waits among the dead (it may be relived); when it
-        /// is disposed it is gone.
+        /// A unit leaves its site: when it dies it waits among the dead (it may be relived), and the
+        /// battle may be won (CheckEnemy); when it is disposed it is gone.
         /// </summary>
         public void RemoveBattleUnit(long id, bool isDispose = true)
         {
@@ -211,9 +219,11 @@ namespace ETHotfix
                 m_Units.Remove(id);
                 DieUnitArray.Remove(id);
             }
-            else if (!DieUnitArray.Contains(id))
+            else
             {
-                DieUnitArray.Add(id);
+                if (!DieUnitArray.Contains(id))
+                    DieUnitArray.Add(id);
+                CheckEnemy(false);
             }
         }
 

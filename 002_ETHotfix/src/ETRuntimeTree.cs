@@ -14,6 +14,8 @@ namespace ETHotfix
         private static long s_Id;
 
         private readonly Blackboard m_Blackboard = new Blackboard();
+        /// <summary> the running nodes, from StartRoot until the tree ends </summary>
+        private NPBehave.Root m_Root;
 
         public long Id { get; }
         /// <summary> the behaviour id the tree was made from </summary>
@@ -81,21 +83,33 @@ namespace ETHotfix
         public Blackboard GetBlackboard() => m_Blackboard;
 
         /// <summary>
-        /// Starts the tree from its root. The tree data (the NPBehave stand-in) holds no nodes to
-        /// step, so the tree ends at once (RequestStop).
+        /// Starts the tree from its root: the nodes of its data (NPBehaveData.root) run on the
+        /// battle's clock, and the tree ends (RequestStop) when they have; a tree without nodes ends
+        /// at once.
         /// </summary>
         public void StartRoot()
         {
             if (IsDisposed)
                 return;
-            RequestStop();
+            NPBehave.Node node = (Data?.root as ANPNodeDataBase)?.CreateNode(this);
+            if (node == null)
+            {
+                RequestStop();
+                return;
+            }
+            m_Root = new NPBehave.Root(m_Blackboard, Clock, node, success => RequestStop());
+            m_Root.Start();
         }
 
         /// <summary>
-        /// Ends the tree: the release waiting on it (its ReleaseTask) goes on, once.
+        /// Ends the tree: nodes still running are stopped, and the release waiting on it (its
+        /// ReleaseTask) goes on, once.
         /// </summary>
         public void RequestStop()
         {
+            NPBehave.Root root = m_Root;
+            m_Root = null;
+            root?.Stop();
             if (IsDisposed || DData == null)
                 return;
             ETTask task = DData.Query<ETTask>("ReleaseTask");
@@ -147,6 +161,9 @@ namespace ETHotfix
             if (IsDisposed)
                 return;
             IsDisposed = true;
+            NPBehave.Root root = m_Root;
+            m_Root = null;
+            root?.Stop();
             ArrayX<ETRuntimeTree> trees = BattleField?.RuntimeTrees;
             if (trees != null)
             {

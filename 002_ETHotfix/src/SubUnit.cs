@@ -2495,6 +2495,8 @@ namespace ETHotfix
             UnitState = UnitState.Idle;
 
             this.IsDie = false;
+            // A unit set on the field (new or relived) takes part until it is cleared.
+            this.Enable = true;
             this.InRelive = false;
             HatredCount = 0;
 

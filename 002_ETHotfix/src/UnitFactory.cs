@@ -6,7 +6,8 @@ namespace ETHotfix
     /// <summary>
     /// Makes the battle's units: a unit of the data at a place (an army as a PartUnit with its
     /// children), with the parts its type fights with; a summon bare (its skill adds those parts
-    /// once it appears); a relived unit gets its parts again.
+    /// once it appears); a relived unit gets its parts again. A unit made or relived here is active
+    /// at once (selectable).
     /// </summary>
     public static class UnitFactory
     {
@@ -23,6 +24,9 @@ namespace ETHotfix
             unit.Awake(data, pos);
             AddComponents(unit, unitType);
             unit.OnInited();
+            // Active now: the unselectable count its Init adds is given back, as a summon's is
+            // once it has appeared (SkillHelper.OnLoadSummon).
+            unit.ReleaseCanSelect();
             return unit as T;
         }
 
@@ -32,6 +36,7 @@ namespace ETHotfix
         public static T Create<T>(T unit, UnitType unitType) where T : SubUnit
         {
             AddComponents(unit, unitType);
+            unit.ReleaseCanSelect();
             return unit;
         }
 

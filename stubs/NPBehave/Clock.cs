@@ -1,12 +1,15 @@
 // Stand-in for the NPBehave library's Clock (no registry serves the library): the time source of
-// behaviour trees. Only what the server calls: it is made with a random source and advanced by Update.
+// behaviour trees. It is made with a random source and advanced by Update, which steps each node
+// that waits on the clock (an action that has not answered yet).
 using System;
+using System.Collections.Generic;
 
 namespace NPBehave
 {
     public class Clock
     {
         private readonly Func<float> m_Random;
+        private readonly List<System.Action> m_UpdateObservers = new List<System.Action>();
 
         public double ElapsedTime { get; private set; }
 
@@ -18,9 +21,31 @@ namespace NPBehave
             m_Random = random;
         }
 
+        public void AddUpdateObserver(System.Action action)
+        {
+            if (!m_UpdateObservers.Contains(action))
+            {
+                m_UpdateObservers.Add(action);
+            }
+        }
+
+        public void RemoveUpdateObserver(System.Action action)
+        {
+            m_UpdateObservers.Remove(action);
+        }
+
         public void Update(float deltaTime)
         {
             ElapsedTime += deltaTime;
+            // A node that starts during the pass is stepped from the next update on; one that
+            // stops is not stepped again.
+            foreach (System.Action action in m_UpdateObservers.ToArray())
+            {
+                if (m_UpdateObservers.Contains(action))
+                {
+                    action();
+                }
+            }
         }
     }
 }
