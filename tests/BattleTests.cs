@@ -308,6 +308,61 @@ namespace Tests
             }
         }
 
+        /// <summary> an action of a tree file that answers Progress until its last step, then its answer </summary>
+        private class Steps : ANPActionData
+        {
+            private readonly int steps;
+            private readonly NPBehave.Action.Result answer;
+            public int Calls;
+
+            public Steps(int steps, NPBehave.Action.Result answer = NPBehave.Action.Result.Success)
+            {
+                this.steps = steps;
+                this.answer = answer;
+            }
+
+            public override Func<bool, NPBehave.Action.Result> GetFunc2ToBeDone()
+            {
+                return isStop => ++Calls < steps ? NPBehave.Action.Result.Progress : answer;
+            }
+        }
+
+        private static (ETRuntimeTree, ETTask) Tree(NPBehave.Clock clock, params ANPActionData[] actions)
+        {
+            NPSequenceNodeData sequence = new NPSequenceNodeData();
+            foreach (ANPActionData action in actions)
+                sequence.Children.Add(new NPActionNodeData { Action = action });
+            ETRuntimeTree tree = new ETRuntimeTree("t", new NPBehave.NPBehaveData { root = sequence }, clock);
+            ETTask release = ETTask.Create();
+            tree.DData.Set("ReleaseTask", release);
+            return (tree, release);
+        }
+
+        [Fact]
+        public void ASkillsTreeStepsOnTheBattleClockUntilItsActionsAnswerAndAFailureEndsIt()
+        {
+            NPBehave.Clock clock = new NPBehave.Clock(() => 0f);
+            Steps first = new Steps(3), second = new Steps(1);
+            (ETRuntimeTree tree, ETTask release) = Tree(clock, first, second);
+            tree.StartRoot();
+            clock.Update(0.2f);
+            // The first action still goes on: the release waits.
+            Assert.False(release.IsCompleted);
+            clock.Update(0.2f);
+            // Its third step answered, the next ran at once, the tree ended: the release goes on.
+            Assert.True(release.IsCompleted);
+            Assert.Equal((3, 1), (first.Calls, second.Calls));
+            clock.Update(0.2f);
+            Assert.Equal(3, first.Calls);
+
+            // A failed action ends the tree there: the actions after it never run.
+            Steps failing = new Steps(1, NPBehave.Action.Result.Failed), after = new Steps(1);
+            (tree, release) = Tree(clock, failing, after);
+            tree.StartRoot();
+            Assert.True(release.IsCompleted);
+            Assert.Equal(0, after.Calls);
+        }
+
         /// <summary> the Battle role's re-run of the role's claimed win of the first main level </summary>
         private static DData Check(AInnerCommand command, Player player)
         {
