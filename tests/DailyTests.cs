@@ -319,6 +319,7 @@ namespace Tests
             Assert.True(Frames.Pump(Redis.USER.SaveDDataAsync(RedisConst.GenerateKey(second.Guid, "fi"), new DData("n", "Bert"))));
             Assert.Equal("Bert", Run(commands, first, 3201, new DData("target", second.Guid)).QueryData("data").QueryString("n"));
             players.Players[second.Id] = second;
+            Assert.Empty(Run(commands, second, 3214, new DData())); // no applicant yet
 
             Assert.True(ErrType.IsSuccess(Run(commands, first, 3203, new DData("guid", second.Guid))));
             DData applicants = Run(commands, second, 3214, new DData());

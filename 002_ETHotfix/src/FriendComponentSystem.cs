@@ -491,7 +491,7 @@ namespace ETHotfix
 
         public static async ETTask<DData> CMD_FRIEND_LOAD_APPLY(this FriendComponent self, Role role, DData args)
         {
-            var data = await RedisLoadApplicants(role.Guid);
+            var data = await RedisLoadApplicants(role.Guid) ?? new DData(); // redis keeps no empty hash
             if (data.Count > 0)
             {
                 // Each stored entry is filled in place with the applicant's current figure, so the
@@ -508,7 +508,7 @@ namespace ETHotfix
 
         public static async ETTask<DData> CMD_FRIEND_LOAD_BLACK(this FriendComponent self, Role role, DData args)
         {
-            var data = await RedisLoadBlack(role.Guid);
+            var data = await RedisLoadBlack(role.Guid) ?? new DData();
             if (data.Count > 0)
             {
                 await Api.Figure.ResolveAsync<DData>(data.Keys, (a, target, figure) =>
