@@ -235,7 +235,7 @@ namespace Tests
         [Fact]
         public void ANormalDrawGivesAGreenHeroAndARelicDrawARelicForItsTicketButNotWithoutTokens()
         {
-            CommandComponent commands = Start();
+            CommandComponent commands = Start("User"); // the relic's reminder
             ComponentFactory.Create<CollectionUtil>();
             ComponentFactory.Create<UnitHelper>();
             ComponentFactory.Create<DrawHelper>();
@@ -254,6 +254,7 @@ namespace Tests
             DData relic = Run(commands, player, 1771, new DData("times", 1));
             Assert.Equal(new[] { 6634 }, relic.QueryIntArray("list")); // a first relic draw's relic
             Assert.True(player.Role.HasRelic(6634));
+            player.UpdateRelic(); // the next login's reminders (Player.Awake) read the relic's level
             Assert.Equal(0, player.Role.GetItemNum(1033));
             commands.Dispose();
         }
