@@ -292,11 +292,17 @@ namespace Tests
             Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_APPLY_JOIN, apply)));
             Assert.True(legion.IsMember(second.Guid));
             Assert.True(second.Role.Legion.IsJoin);
+            Assert.True(Frames.Pump(second.Role.FlushAsync())); // saved as a member
             Game.Scene.AddSingleton<InnerCommandComponent>();
             Game.Scene.AddSingleton<WildRoarComponent>(); // a quitter leaves the legion's wild roar
             Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_QUIT, new DData())));
             Assert.False(legion.IsMember(second.Guid));
             Assert.Equal("Legion_NotJoin", Error(Run(commands, second, MSGID.CMD_LEGION_QUIT, new DData())));
+            // Saved again, the stored role has left too (what the next login reads).
+            Assert.True(Frames.Pump(second.Role.FlushAsync()));
+            ETTask<DData> stored = Redis.USER.LoadDDataAsync(RedisConst.GenerateKey(second.Guid, "leg"));
+            Assert.True(Frames.Pump(stored));
+            Assert.Null(stored.GetResult().QueryString("id"));
             commands.Dispose();
         }
 

@@ -93,7 +93,7 @@ namespace ETModel
 
             this.OnAddEntity(entity, true);
             this.m_Entities.Remove(index);
-            this.m_Data.Remove(index);
+            this.TryRemove(index);
             this.SetDirty(index);
             return true;
         }

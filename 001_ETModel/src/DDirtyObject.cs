@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ETModel
 {
@@ -11,6 +12,7 @@ namespace ETModel
     {
         protected string m_Index;
         protected DData m_Data;
+        private HashSet<string> m_Removed;
 
         public string Index => this.m_Index;
 
@@ -208,8 +210,20 @@ namespace ETModel
                 return false;
             }
 
+            (this.m_Removed ??= new HashSet<string>()).Add(key);
             this.SetDirty();
             return true;
+        }
+
+        /// <summary>
+        /// The keys removed since the last call and not set again (a save merges the bag into its
+        /// stored hash, so the saver deletes these apart); null when none was removed.
+        /// </summary>
+        public List<string> TakeRemoved()
+        {
+            List<string> keys = this.m_Removed?.Where(key => !this.m_Data.ContainsKey(key)).ToList();
+            this.m_Removed = null;
+            return keys;
         }
     }
 }

@@ -81,6 +81,24 @@ namespace ETModel
         }
 
         /// <summary>
+        /// The keys each object removed since the last call, by DataKey (objects without any left out).
+        /// </summary>
+        public Dictionary<string, List<string>> TakeRemoved()
+        {
+            Dictionary<string, List<string>> removed = new Dictionary<string, List<string>>();
+            foreach (DObject value in this.m_Objects.Values)
+            {
+                List<string> keys = value.TakeRemoved();
+                if (keys?.Count > 0)
+                {
+                    removed[value.DataKey] = keys;
+                }
+            }
+
+            return removed;
+        }
+
+        /// <summary>
         /// Every object's data by DataKey, to save whole.
         /// </summary>
         public DData ExportToDbase()
