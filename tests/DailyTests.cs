@@ -293,6 +293,7 @@ namespace Tests
             Assert.True(legion.IsMember(second.Guid));
             Assert.True(second.Role.Legion.IsJoin);
             Assert.True(Frames.Pump(second.Role.FlushAsync())); // saved as a member
+            Game.LateUpdate(); // the legion too
             Game.Scene.AddSingleton<InnerCommandComponent>();
             Game.Scene.AddSingleton<WildRoarComponent>(); // a quitter leaves the legion's wild roar
             Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_QUIT, new DData())));
@@ -303,6 +304,12 @@ namespace Tests
             ETTask<DData> stored = Redis.USER.LoadDDataAsync(RedisConst.GenerateKey(second.Guid, "leg"));
             Assert.True(Frames.Pump(stored));
             Assert.Null(stored.GetResult().QueryString("id"));
+            // The frame's end saves the legion (what the next start reads back), its member gone.
+            Game.LateUpdate();
+            Assert.True(Frames.Pump(SingleComponent<TimerComponent>.Instance.WaitAsync(100))); // the save's deletes, then its writes
+            ETTask<DData> saved = Database.Instance.LoadLegionDataAsync(legion.Guid);
+            Assert.True(Frames.Pump(saved));
+            Assert.Equal(new[] { first.Guid }, saved.GetResult().QueryData(RedisConst.KEY_LEGION_MEMBERS).Keys);
             commands.Dispose();
         }
 

@@ -29,6 +29,21 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// Deletes from a domain's stored hashes the fields its objects removed since its last save
+        /// (a save merges each object into its hash, so they would come back at the next load).
+        /// </summary>
+        public async ETTask RemoveFieldsAsync(RedisProxyComponent redis, string guid, DDomain domain)
+        {
+            foreach (var pair in domain.TakeRemoved())
+            {
+                foreach (string field in pair.Value)
+                {
+                    await redis.RemoveHashAsync(RedisConst.GenerateKey(guid, pair.Key), field);
+                }
+            }
+        }
+
+        /// <summary>
         /// 导入玩家数据, 清理所有数据后导入
         /// </summary>
         public async ETTask ImportRoleDataAsync(string guid, DData data)

@@ -62,6 +62,7 @@ namespace ETHotfix
         public static async ETTask FlushAsync(this Legion self)
         {
             self.WaitForSave = false;
+            await Database.Instance.RemoveFieldsAsync(Redis.COMMON, self.Guid, self); // a member gone
             DData data = self.ExportToDbase();
             var keys = new string[data.Count];
             var vals = new DData[data.Count];

@@ -11,14 +11,7 @@ namespace ETHotfix
         /// </summary>
         public static async ETTask FlushAsync(this Role self)
         {
-            foreach (var pair in self.TakeRemoved())
-            {
-                foreach (string field in pair.Value)
-                {
-                    await Redis.USER.RemoveHashAsync(RedisConst.GenerateKey(self.DomainKey, pair.Key), field);
-                }
-            }
-
+            await Database.Instance.RemoveFieldsAsync(Redis.USER, self.DomainKey, self);
             await Database.Instance.SetRoleDataAsync(self.DomainKey, self.ExportToDbase());
         }
     }
