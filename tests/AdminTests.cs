@@ -222,8 +222,8 @@ namespace Tests
         private static T Run<T>(ETTask<T> task) => ((ETTask<T>) Run((ETTask) task)).GetResult();
 
         /// <summary>
-        /// A Manager with its HttpComponent, WebAdminComponent and ManagerServerComponent, as the start adds them: the
-        /// first account is made through /admin/api/UserAdd (the admin site's agent), then it logs in for a token, runs
+        /// A Manager with its HttpComponent, WebAdminComponent and ManagerServerComponent, as the start adds them: an API
+        /// call without a token is refused, the first account is made at the console (as root), then it logs in for a token, runs
         /// an API call with it, a wrong password or account answers its code, and logout ends the token.
         /// </summary>
         [Fact]
@@ -247,7 +247,8 @@ namespace Tests
             try
             {
                 string account = "t" + IdGenerater.GenerateId() % 10000000;
-                Assert.Equal(0, Send("/admin/api/UserAdd", $"account={account}&password=cHcxMjM0NTY3&privilege=5&name=tester").QueryInt("code", -1));
+                Assert.Equal(2002, Send("/admin/api/UserAdd", $"account={account}&password=cHcxMjM0NTY3&privilege=5").QueryInt("code", -1));
+                Assert.Equal(0, Run(admin.Api.Execute("UserAdd", new DData("account", account, "password", "cHcxMjM0NTY3", "privilege", 5, "name", "tester"))).QueryInt("code", -1));
                 DData reply = Send("/admin/login", $"account={account}&password=cHcxMjM0NTY3");
                 Assert.Equal(0, reply.QueryInt("code", -1));
                 string token = reply.QueryData("data").QueryString("token");
@@ -437,6 +438,34 @@ namespace Tests
         }
 
         /// <summary>
+        /// The client's GM command runs repair_data through the registry: the lode module puts a lode back at level 1,
+        /// the trial module starts the trial again.
+        /// </summary>
+        [Fact]
+        public void RepairDataResetsTheModuleItNames()
+        {
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.repair_data).Assembly);
+            DebugComponent debug = Game.Scene.AddSingleton<DebugComponent>();
+            try
+            {
+                Player player = new Player { Id = "rd".UID(), Guid = "rd" };
+                player.Role = new Role(player, new DData("lode", new DData("1", new DData("lv", 3)), "trial", new DData("st", 2)));
+                DData Repair(string module) => DebugComponentSystem.CMD_GM_COMMAND(debug, player, new DData("cmd", "repair_data", "args", new DData("module", module))).GetResult();
+                Assert.True(ETHotfix.ErrType.IsSuccess(Repair("lode")));
+                Assert.Equal(1, player.Lodes.Get(1).Level);
+                Assert.True(ETHotfix.ErrType.IsSuccess(Repair("trial")));
+                Assert.Equal(0, player.Trial.InStorey);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        /// <summary>
         /// A game server's gift code exchange (inner command 6003, which DataCenterSystem sends to the Login role) reaches
         /// the GiftCodeComponent there: a code no gift holds is refused by the gift code script.
         /// </summary>
@@ -477,6 +506,14 @@ namespace Tests
                 Assert.Equal("新组件Debug仅限日版渠道使用", ETHotfix.ErrType.GetErrorDesc(Gm("unit_oper", "part_ex_reset")));
                 Assert.Equal("App_Permission_Denied", ETHotfix.ErrType.GetErrorDesc(Gm("stress_oper", "init")));
                 Assert.Equal("Data_Error", ETHotfix.ErrType.GetErrorDesc(Gm("nosuch_oper", "x")));
+
+                // a test server (--test) runs every level: gmb_oper (level 2) answers for itself
+                Game.Close();
+                Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+                Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.unit_oper).Assembly);
+                Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--test" });
+                debug = Game.Scene.AddSingleton<DebugComponent>();
+                Assert.Equal("未支持的操作类型(x)", ETHotfix.ErrType.GetErrorDesc(Gm("gmb_oper", "x")));
             }
             finally
             {

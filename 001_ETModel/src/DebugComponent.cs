@@ -8,6 +8,9 @@ namespace ETModel
     {
         public override void Awake(DebugComponent self)
         {
+            // A test server (--test, App.DebugTrue) runs every GM command, any other none above level 0 (guessed: no
+            // file sets the level).
+            self.DebugLevel = App.Options?.IsTestMode == true ? byte.MaxValue : (byte) 0;
             self.Load();
         }
     }

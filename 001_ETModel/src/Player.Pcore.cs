@@ -4,6 +4,8 @@ namespace ETModel
     {
         public TrialInfo Trial => this.Role.Trial;
 
+        public TaskInfo TaskInfo => this.Role.Task;
+
         public TrialNodeContainer TrialNodeContainer => this.Role.TrialNodeContainer;
     }
 }

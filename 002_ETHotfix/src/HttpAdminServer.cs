@@ -42,8 +42,14 @@ namespace ETHotfix
 		[Post("api/")]
 		public async ETTask<DData> Dispatch(string api, HttpListenerRequest request, HttpListenerResponse response, CpuProfiler profiler)
 		{
-			AdminUser agent = SingleComponent<WebAdminComponent>.Instance.Agent; 
-			return await WebAdminSystem.Execute(SingleComponent<WebAdminComponent>.Instance, agent, api, GetRequestData(request));
+			string token = GetToken(request);
+			AdminUser user = string.IsNullOrEmpty(token) ? null : WebAdminSystem.GetUserByToken(SingleComponent<WebAdminComponent>.Instance, token);
+			if (user == null)
+			{
+				// No logged-in user has this token (guessed code: the user is not found).
+				return AdminResult.Error(AdminResult.Code.UserNotFound);
+			}
+			return await WebAdminSystem.Execute(SingleComponent<WebAdminComponent>.Instance, user, api, GetRequestData(request));
 		}
 		
 		protected string GetToken(HttpListenerRequest request)

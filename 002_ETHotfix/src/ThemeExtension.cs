@@ -241,6 +241,14 @@ namespace ETHotfix
 			Theme.BonusFlag.Set(self, no, flag);
 		}
 
+		/// <summary>
+		/// 清领取标记（同 ActivityExtension.ClearBonused）
+		/// </summary>
+		public static void ClearBonused(this Theme self)
+		{
+			Theme.BonusFlag.Clear(self, self.GetMaxNo());
+		}
+
 		public static bool IsVipBonused(this Theme self, int no)
 		{
 			return Theme.VipBonusFlag.Check(self, no);

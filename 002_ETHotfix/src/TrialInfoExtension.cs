@@ -88,6 +88,16 @@ namespace ETHotfix
             return TrialLevelConfigCategory.Instance.Get(self.InStorey)?.GetBonusInfos() ?? new System.Collections.Generic.List<BonusInfo>();
         }
 
+        /// <summary>
+        /// A new run, as a new role starts it: the trial's storey, node, rewards taken, team state,
+        /// equipment and remains cleared and the run's nodes dropped.
+        /// </summary>
+        public static void RefreshData(this TrialInfo self, Player player)
+        {
+            self.Clear();
+            player.TrialNodeContainer.Clear();
+        }
+
         private static int[] Fill(int count, int value)
         {
             int[] array = new int[count];
