@@ -490,7 +490,8 @@ namespace Tests
 
         /// <summary>
         /// A player's GM command (message 100) runs the named operation through the registry when the server's debug level
-        /// allows its level: unit_oper (level 0) answers, stress_oper (level 4) is refused at the start's level 0.
+        /// allows its level: unit_oper (level 0) answers, stress_oper (level 4) is refused at the start's level 0; a test
+        /// server (--test) allows every level.
         /// </summary>
         [Fact]
         public void TheClientsGMCommandRunsAnOperationItsLevelAllows()
