@@ -415,14 +415,22 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void GMCommandsAreRegisteredByClassNameAndRunThroughTheRegistry()
+        /// <summary>A fresh scene with the Model and Hotfix and the GM registry, started with the options given.</summary>
+        private static DebugComponent StartGM(params string[] options)
         {
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
             Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.gma_oper).Assembly);
-            DebugComponent debug = Game.Scene.AddSingleton<DebugComponent>();
+            if (options.Length > 0)
+                Game.Scene.AddSingleton<OptionComponent, string[]>(options);
+            return Game.Scene.AddSingleton<DebugComponent>();
+        }
+
+        [Fact]
+        public void GMCommandsAreRegisteredByClassNameAndRunThroughTheRegistry()
+        {
+            DebugComponent debug = StartGM();
             try
             {
                 Assert.True(debug.TryGetValue("gmb_oper", out IGMCommand command));
@@ -444,11 +452,7 @@ namespace Tests
         [Fact]
         public void RepairDataResetsTheModuleItNames()
         {
-            _ = Game.Scene;
-            Game.Close();
-            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
-            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.repair_data).Assembly);
-            DebugComponent debug = Game.Scene.AddSingleton<DebugComponent>();
+            DebugComponent debug = StartGM();
             try
             {
                 Player player = new Player { Id = "rd".UID(), Guid = "rd" };
@@ -496,11 +500,7 @@ namespace Tests
         [Fact]
         public void TheClientsGMCommandRunsAnOperationItsLevelAllows()
         {
-            _ = Game.Scene;
-            Game.Close();
-            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
-            Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.unit_oper).Assembly);
-            DebugComponent debug = Game.Scene.AddSingleton<DebugComponent>();
+            DebugComponent debug = StartGM();
             try
             {
                 DData Gm(string cmd, string type) => DebugComponentSystem.CMD_GM_COMMAND(debug, null, new DData("cmd", cmd, "args", new DData("type", type))).GetResult();
@@ -509,11 +509,7 @@ namespace Tests
                 Assert.Equal("Data_Error", ETHotfix.ErrType.GetErrorDesc(Gm("nosuch_oper", "x")));
 
                 // a test server (--test) runs every level: gmb_oper (level 2) answers for itself
-                Game.Close();
-                Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
-                Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.unit_oper).Assembly);
-                Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--test" });
-                debug = Game.Scene.AddSingleton<DebugComponent>();
+                debug = StartGM("--test");
                 Assert.Equal("未支持的操作类型(x)", ETHotfix.ErrType.GetErrorDesc(Gm("gmb_oper", "x")));
             }
             finally
