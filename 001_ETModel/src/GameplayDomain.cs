@@ -41,6 +41,7 @@ namespace ETModel
             }
 
             this.ExportToUpdate();
+            this.TakeRemoved(); // each object is saved whole, its removed keys with it
             await this.DB.SaveDDataAsync(this.Key, this.ExportToDbase());
         }
 

@@ -73,6 +73,7 @@ namespace ETModel
             }
 
             this.m_Unsaved = false;
+            this.TakeRemoved(); // each object is saved whole, its removed keys with it
             await this.DB.SaveDDataAsync(this.Name, this.ExportToDbase());
         }
     }
