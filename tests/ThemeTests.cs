@@ -284,7 +284,7 @@ namespace Tests
         // The reward an answer reports (the shipped rows pay item 2147).
         private static int Paid(DData answer)
         {
-            return answer.QueryDataArray("list")[0].QueryInt("num");
+            return answer.QueryData("0").QueryInt("Num");
         }
 
         [Fact]

@@ -54,15 +54,15 @@ namespace ETModel
         }
 
         /// <summary>
-        /// {"id", "num"} as BonusInfo gives a bonus, and the made item's "iid", "star", "lv" and the
-        /// "magic" where they are set (those keys are ours).
+        /// {"ID", "Num"} as the draws read them, and the made item's "IID" (as the engram draw's
+        /// entries), "star", "lv" and the "magic" where they are set (those keys are ours).
         /// </summary>
         public DData Export()
         {
-            DData data = new DData("id", this.Id, "num", this.Num);
+            DData data = new DData("ID", this.Id, "Num", this.Num);
             if (this.IID != 0)
             {
-                data.Set("iid", this.IID);
+                data.Set("IID", this.IID);
             }
 
             if (this.Star != 0)

@@ -69,8 +69,8 @@ namespace ETModel
         }
 
         /// <summary>
-        /// Every reward as data ("list", in the order got; the key is ours); cleared after unless
-        /// told to keep them.
+        /// Every reward as data, one entry per reward under its order number (the draws read the
+        /// entries' values; the keys are ours); cleared after unless told to keep them.
         /// </summary>
         public DData Export(bool clear = true)
         {
@@ -84,23 +84,21 @@ namespace ETModel
         /// </summary>
         public void Export(DData output, bool clear = true)
         {
-            List<DData> list = new List<DData>(this.Count);
+            int n = 0;
             foreach (RewardInfo info in this.Rewards.Values)
             {
-                list.Add(info.Export());
+                output.Set((n++).ToString(), info.Export());
             }
 
             foreach (RewardInfo info in this.ExtRewards.Values)
             {
-                list.Add(info.Export());
+                output.Set((n++).ToString(), info.Export());
             }
 
             if (clear)
             {
                 this.Clear();
             }
-
-            output.Set("list", list.ToArray());
         }
 
         /// <summary>
