@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ETModel;
 
 namespace ETHotfix
@@ -45,6 +46,19 @@ namespace ETHotfix
 			{
 				Balance(RankDate);
 			}
+		}
+
+		/// <summary>
+		/// 角色的本期开启：九个 BOSS（3 轮 × 3 条路线，bossIndex 1-9）的推荐关卡、推荐失败次数、推荐备份与士气各一格，从 0 开始
+		/// （guessed: no file fills them; the battle over and the GM reset read them by boss index）
+		/// </summary>
+		protected override void OnOpen(Role role, Theme theme)
+		{
+			VoidClashBattle voidClash = (VoidClashBattle)theme;
+			voidClash.Recommend = new List<int>(new int[9]);
+			voidClash.Failure = new List<int>(new int[9]);
+			voidClash.RecommendEx = new List<int>(new int[9]);
+			voidClash.AutoLevel = new List<int>(new int[9]);
 		}
 
 		protected override void OnDispose()
