@@ -453,6 +453,17 @@ namespace Tests
         }
 
         [Fact]
+        public void AVoidClashThemeOpensWithItsNineBossSlotsAndALossBeforeAnyWaveScoresNothingAndEndsTheRun()
+        {
+            Role role = EnterStartedThemes("void2");
+            var theme = role.GetTheme<VoidClashBattle>(9008);
+            Assert.Equal(new int[9], theme.Recommend);
+            ETTask<(int, int, int, bool)> over = SingleComponent<ThemeComponent>.Instance.VoidClashBattleOver(false, role, theme, 1, 0, 9008, new DData(), 1);
+            Frames.Pump(over);
+            Assert.Equal((0, 1, 1, true), over.GetResult());
+        }
+
+        [Fact]
         public void ARiftBalanceTakesOnlyTheLevelItsPlayStartedAndALossKeepsTheBest()
         {
             var rift = OpenTheme<ThemeCommon>("rift1", 9007);
