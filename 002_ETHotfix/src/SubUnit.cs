@@ -2479,6 +2479,8 @@ namespace ETHotfix
             // TeamData through it.
             data.SubUnit = this;
             UnitData = data;
+            // The unit goes by its data's id: the battle looks units up by it (a slot's data, the damage count).
+            this.Id = data.Id;
 
             this.BattleData = UnitData.BattleData;
 
