@@ -284,7 +284,7 @@ namespace Tests
         // The reward an answer reports (the shipped rows pay item 2147).
         private static int Paid(DData answer)
         {
-            return answer.QueryDataArray("list")[0].QueryInt("num");
+            return answer.QueryData("0").QueryInt("Num");
         }
 
         [Fact]
@@ -450,6 +450,17 @@ namespace Tests
             Assert.Equal("Data_Error", Play(ThemeComponentSystem.CMD_VOIDCLASH_START_BATTLE, theme, new DData("index", 4)).QueryString("_err"));
             long seed = Play(ThemeComponentSystem.CMD_VOIDCLASH_START_BATTLE, theme, new DData("index", 2)).QueryLong("seed");
             Assert.Equal(seed, role.Player.GetBattleSeed(BattleType.VoidClash));
+        }
+
+        [Fact]
+        public void AVoidClashThemeOpensWithItsNineBossSlotsAndALossBeforeAnyWaveScoresNothingAndEndsTheRun()
+        {
+            Role role = EnterStartedThemes("void2");
+            var theme = role.GetTheme<VoidClashBattle>(9008);
+            Assert.Equal(new int[9], theme.Recommend);
+            ETTask<(int, int, int, bool)> over = SingleComponent<ThemeComponent>.Instance.VoidClashBattleOver(false, role, theme, 1, 0, 9008, new DData(), 1);
+            Frames.Pump(over);
+            Assert.Equal((0, 1, 1, true), over.GetResult());
         }
 
         [Fact]
