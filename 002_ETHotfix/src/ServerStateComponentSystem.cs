@@ -47,6 +47,9 @@ namespace ETHotfix
         public static async ETTask Shutdown(this ServerStateComponent self)
         {
             await self.SetState(ServerState.Maintain);
+            // the shifted game time is kept for the next start
+            if (SingleComponent<DebugComponent>.Instance != null)
+                await SingleComponent<DebugComponent>.Instance.Unload();
             Log.Info($"{App.Name} shutting down");
             Game.PostFrame(() =>
             {
