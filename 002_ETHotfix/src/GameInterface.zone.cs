@@ -79,4 +79,33 @@ namespace ETHotfix
 			return ZoneDestinyArenaComponentSystem.CMD_G2CS_ZONE_DESTINYARENA_GET_PLAYER_INFO(SingleComponent<ZoneDestinyArenaComponent>.Instance, args);
 		}
 	}
+
+	/// <summary>
+	/// The arena's battle list, a battle's info and the challenge's check (CMD_DESTINYARENA_GET_BATTLE_LIST,
+	/// CMD_DESTINYARENA_STARTBATTLE) go to the same component.
+	/// </summary>
+	public class CMD_G2CS_ZONE_DESTINYARENA_BATTLE_LIST : AInnerCommand {
+		public override ushort MsgID { get => 17201; }
+
+		public override ETTask<DData> Handle(DData args)
+		{
+			return ZoneDestinyArenaComponentSystem.CMD_G2CS_ZONE_DESTINYARENA_BATTLE_LIST(SingleComponent<ZoneDestinyArenaComponent>.Instance, args);
+		}
+	}
+	public class CMD_G2CS_ZONE_DESTINYARENA_BATTLE_INFO : AInnerCommand {
+		public override ushort MsgID { get => 17202; }
+
+		public override ETTask<DData> Handle(DData args)
+		{
+			return ZoneDestinyArenaComponentSystem.CMD_G2CS_ZONE_DESTINYARENA_BATTLE_INFO(SingleComponent<ZoneDestinyArenaComponent>.Instance, args);
+		}
+	}
+	public class CMD_G2CS_ZONE_DESTINYARENA_BATTLE_CHECK : AInnerCommand {
+		public override ushort MsgID { get => 17203; }
+
+		public override ETTask<DData> Handle(DData args)
+		{
+			return ZoneDestinyArenaComponentSystem.CMD_G2CS_ZONE_DESTINYARENA_BATTLE_CHECK(SingleComponent<ZoneDestinyArenaComponent>.Instance, args);
+		}
+	}
 }

@@ -1,0 +1,22 @@
+using ETModel;
+
+namespace ETHotfix {
+	/// <summary>
+	/// The zone dan's commands from the dists (CupMatchSystem.ZoneDan) go to the single ZoneDanComponent.
+	/// </summary>
+	public class CMD_G2CS_ZONEDAN_JOIN : AInnerCommand {
+		public override ushort MsgID => IMSGID.CMD_G2CS_ZONEDAN_JOIN;
+
+		public override ETTask<DData> Handle(DData args) {
+			return ZoneDanComponentSystem.CMD_G2CS_ZONEDAN_JOIN(SingleComponent<ZoneDanComponent>.Instance, args);
+		}
+	}
+
+	public class CMD_G2CS_ZONEDAN_MATE : AInnerCommand {
+		public override ushort MsgID => IMSGID.CMD_G2CS_ZONEDAN_MATE;
+
+		public override ETTask<DData> Handle(DData args) {
+			return ZoneDanComponentSystem.CMD_G2CS_ZONEDAN_MATE(SingleComponent<ZoneDanComponent>.Instance, args);
+		}
+	}
+}
