@@ -7,9 +7,8 @@ namespace ETHotfix
     public partial class Api
     {
         /// <summary>
-        /// The game server's own boards, kept by its RankComponent. The dist (cross-server) forms have no route
-        /// on a game server in the files (RankComponentSystem holds none and no relay sends them): they stay unsupported, as
-        /// AreaRankApi leaves its inserts.
+        /// The game server's own boards, kept by its RankComponent. The dist (cross-server) forms are called by the
+        /// zone's plays; on an AllServer, whose zone serves this one dist, they go to this server's own boards.
         /// </summary>
         public sealed class GameRankApi : IRankApi
         {
@@ -28,14 +27,17 @@ namespace ETHotfix
             [MethodImpl(MethodImplOptions.AggressiveInlining)]
             public override ETTask<bool> TryInsertAsync(int type, int subType, IList<string> guids, IList<int> scores, IList<int> joinTimes = null, long rankDate = 0) => SingleComponent<RankComponent>.Instance.TryInsertAsync(type, subType, guids, scores, joinTimes, rankDate);
 
-            public override ETTask TryInsertDistAsync(int type, int subType, string guid, long score, long rankDate = 0, long joinTime = 0)
+            public override async ETTask TryInsertDistAsync(int type, int subType, string guid, long score, long rankDate = 0, long joinTime = 0)
             {
-                throw new System.NotSupportedException();
+                await this.TryInsertAsync(type, subType, guid, score, rankDate, joinTime);
             }
 
-            public override ETTask TryInsertDistAsync(int type, int subType, Dictionary<int, Dictionary<string, int>> datas, long rankDate = 0, long joinTime = 0)
+            public override async ETTask TryInsertDistAsync(int type, int subType, Dictionary<int, Dictionary<string, int>> datas, long rankDate = 0, long joinTime = 0)
             {
-                throw new System.NotSupportedException();
+                foreach (Dictionary<string, int> scores in datas.Values)
+                {
+                    await this.TryInsertAsync(type, subType, scores, rankDate, joinTime);
+                }
             }
 
             [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -25,6 +25,7 @@ namespace ETHotfix
         public static async ETTask Init(this ZoneGodRegionComponent self)
         {
             self.Data = await GameplayDomain.Create<ZoneGod>();
+            self.StartTimer();
         }
 
         private static DData GetCourt(this ZoneGodRegionComponent self, string guid)

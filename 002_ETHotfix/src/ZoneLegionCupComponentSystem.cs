@@ -12,19 +12,70 @@ namespace ETHotfix
         }
     }
 
+    [ObjectSystem]
+    public class ZoneLegionCupComponentLoadSystem : LoadSystem<ZoneLegionCupComponent>
+    {
+        public override void Load(ZoneLegionCupComponent self)
+        {
+            self.Timer?.SetHandler(t => self.SetRound(t.StartTime, t.State));
+        }
+    }
+
     /// <summary>
     /// 军团杯赛 on the zone: the legions in the cup (Members, in the order they came in), drawn into
     /// groups of GroupSize and paired in that order for the matches; the players' votes on a legion
-    /// count per round (kept on the legion as "v{round}"). No file lays out the cup's schedule, so the
-    /// round is what the profile holds (0: not open); the group size is guessed.
+    /// count per round (kept on the legion as "v{round}"). The round is what the profile holds (0: not
+    /// open), set by the cup's weekly timer and sent to the dists. No file lays out the schedule or who
+    /// plays: guessed, the cup's week is the legion war's, one round a day for Rounds days, closed on the
+    /// rest, and a new season takes the legions of the zone's legion war; the group size is guessed too.
     /// </summary>
     public static class ZoneLegionCupComponentSystem
     {
         private const int GroupSize = 4;
 
+        private const int Rounds = 6;
+
         public static async ETTask Init(this ZoneLegionCupComponent self)
         {
             self.Data = await GameplayDomain.Create<ZoneLegionCup>();
+            self.Timer?.Dispose();
+            self.Timer = CreateTimer();
+            self.Timer.SetHandler(t => self.SetRound(t.StartTime, t.State)).ConfigSkipLoop(true).ConfigSkipNode().Start();
+            self.SetRound(self.Timer.StartTime, self.Timer.State);
+        }
+
+        public static ChainTimer CreateTimer()
+        {
+            ChainTimer timer = ChainTimer.Create("ZoneLegionCup").SetTime(LegionWarConfig.StartTime).SetInterval(1, TimeUnitType.Weekly);
+            for (int round = 1; round <= Rounds; round++)
+            {
+                timer.AddNode((round - 1) * DateMgr.DayS, round);
+            }
+            return timer.AddNode(Rounds * DateMgr.DayS, 0);
+        }
+
+        /// <summary>
+        /// The cup plays the round of its season (version), and its dists hear of it; a new season
+        /// starts with the legions of the zone's legion war.
+        /// </summary>
+        public static void SetRound(this ZoneLegionCupComponent self, long version, int round)
+        {
+            if (self.Data == null)
+            {
+                return;
+            }
+            if (self.Data.Profile.Version != version)
+            {
+                self.Data.Members.Clear();
+                foreach (string legion in SingleComponent<ZoneLegionWarComponent>.Instance?.Data?.Teams.Keys ?? new List<string>())
+                {
+                    self.Data.Members.New(legion, null);
+                }
+                self.Data.Profile.Version = version;
+            }
+            self.Data.Profile.Round = round;
+            self.Data.SaveAsync().Coroutine();
+            self.MSG_G2CS_ZONELEGIONCUP_SYNC_REMOTE(new DData()).Coroutine();
         }
 
         private static string VoteKey(int round)

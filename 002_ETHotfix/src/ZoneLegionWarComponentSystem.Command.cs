@@ -22,6 +22,7 @@ namespace ETHotfix
         public static async ETTask Init(this ZoneLegionWarComponent self)
         {
             self.Data = await GameplayDomain.Create<ZoneLegionWar>();
+            self.StartTimer();
         }
 
         /// <summary>
