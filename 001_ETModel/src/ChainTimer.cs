@@ -200,7 +200,11 @@ namespace ETModel
 
                 try
                 {
-                    await this.handler(this);
+                    // A timer without a handler only keeps its state (its owner reads it).
+                    if (this.handler != null)
+                    {
+                        await this.handler(this);
+                    }
                 }
                 catch (Exception e)
                 {

@@ -8,6 +8,16 @@ namespace ETHotfix
     /// </summary>
     public static class DailyBossComponentSystem
     {
+        [Event("Daily")]
+        public class Event_DailyBoss_Day : AEvent
+        {
+            public override void Run()
+            {
+                // The daily event fires in every app; the boss's round is kept on the game servers.
+                SingleComponent<DailyBossComponent>.Instance?.OnDailyEvent();
+            }
+        }
+
         public static void Awake(this DailyBossComponent self)
         {
             self.Version = DailyBossConfig.GetBossStartTime(-1);

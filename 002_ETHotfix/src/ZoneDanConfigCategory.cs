@@ -311,9 +311,10 @@ namespace ETHotfix
             ChainTimer timer = ChainTimer.Create("ZoneDan");
 
 			// The week opens at offset 0 and closes 5 days 23 hours 50 minutes later, at 23:50 on
-			// the sixth day.
+			// the sixth day; a new one opens each week, whose start is the season the dists send
+			// (GetTimeVersion).
 			timer.SetTime(StartTime)
-				.SetInterval(1, TimeUnitType.Day)
+				.SetInterval(1, TimeUnitType.Weekly)
                 .AddNode(0, ZoneDanState.Begin) // 开始
                 .AddNode(5 * 24 * 3600 + 23 * 3600 + 50 * 60, ZoneDanState.Finish) // 结束
                 ;
