@@ -773,5 +773,100 @@ namespace Tests
                 GameWorld.I.Zone.Refresh(new DData());
             }
         }
+
+        /// <summary>
+        /// A timer standing at the state given (its one node already passed).
+        /// </summary>
+        private static ChainTimer AtState(int state)
+        {
+            ChainTimer timer = ChainTimer.Create("test").SetTime(DateMgr.Game.Now - 10).AddNode(0, state).ConfigSkipNode();
+            timer.Start();
+            return timer;
+        }
+
+        [Fact]
+        public void AZoneCupVoteCountsOnItsMemberOnceARoundWhileTheRoundVotes()
+        {
+            Start("Zone");
+            var cup = new ZoneCupComponent();
+            try
+            {
+                cup.Data = RunGet(GameplayDomain.Create<ZoneCup>());
+                cup.TryBegin(IdGenerater.GenerateId());
+                string a = IdGenerater.GenerateId().UID(), b = IdGenerater.GenerateId().UID();
+                // A role joins the cup when it sends its team, numbered as it comes in.
+                Assert.Equal(1, RunGet(cup.CMD_G2CS_ZONECUP_UPDATE_TEAM(new DData("guid", a, "name", "A", "dist", 1, "team", new DData()))).QueryInt("no"));
+                Assert.Equal(2, RunGet(cup.CMD_G2CS_ZONECUP_UPDATE_TEAM(new DData("guid", b, "name", "B", "dist", 1))).QueryInt("no"));
+
+                cup.Timer = AtState(ZoneCupState.ScorePlay1);
+                Assert.Equal("ZoneCup_Vote_Expired", ErrType.GetErrorDesc(RunGet(cup.CMD_G2CS_ZONECUP_VOTE(new DData("guid", a, "round", 1, "target", 2, "num", 10)))));
+                cup.Timer = AtState(ZoneCupState.ScoreVote1);
+                Assert.Equal("Data_Error", ErrType.GetErrorDesc(RunGet(cup.CMD_G2CS_ZONECUP_VOTE(new DData("guid", a, "round", 1, "target", 3, "num", 10)))));
+                Assert.Equal(30, RunGet(cup.CMD_G2CS_ZONECUP_VOTE(new DData("guid", a, "round", 1, "target", 2, "num", 30))).QueryInt("voteCount"));
+                Assert.Equal("ZoneCup_Vote_Expired", ErrType.GetErrorDesc(RunGet(cup.CMD_G2CS_ZONECUP_VOTE(new DData("guid", a, "round", 1, "target", 1, "num", 10)))));
+                RunGet(cup.CMD_G2CS_ZONECUP_VOTE(new DData("guid", b, "round", 1, "target", 2, "num", 20)));
+                Assert.Equal(new[] { 0, 50 }, RunGet(cup.CMD_G2CS_ZONECUP_VOTE_MATCH(new DData())).QueryDataList("roles").OrderBy(r => r.QueryInt("no")).Select(r => r.QueryInt("voteCount")).ToArray());
+                Assert.Equal(2, RunGet(cup.CMD_G2CS_ZONECUP_VOTE_LIST(new DData("guid", a))).QueryDataList("list")[0].QueryInt("target"));
+
+                // A new season starts from no members.
+                cup.TryBegin(IdGenerater.GenerateId());
+                Assert.Empty(RunGet(cup.CMD_G2CS_ZONECUP_VOTE_MATCH(new DData())).QueryDataList("roles"));
+            }
+            finally
+            {
+                cup.Dispose();
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void TheLegionCupPlaysARoundADayOfTheLegionWarsWeekAndANewSeasonTakesItsLegions()
+        {
+            ChainTimer timer = ZoneLegionCupComponentSystem.CreateTimer();
+            Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 0 }, Enumerable.Range(0, 7).Select(day => timer.GetTimeState(timer.StartTime + day * DateMgr.DayS + 3600)).ToArray());
+
+            Start("Zone");
+            var cup = new ZoneLegionCupComponent();
+            try
+            {
+                var war = Game.Scene.AddSingleton<ZoneLegionWarComponent>();
+                Run(WhenLoaded(() => war.Data != null));
+                war.Data.Teams.Clear();
+                string first = IdGenerater.GenerateId().UID(), second = IdGenerater.GenerateId().UID();
+                war.Data.Teams.New(first, new DData());
+                cup.Data = RunGet(GameplayDomain.Create<ZoneLegionCup>());
+                long version = IdGenerater.GenerateId();
+
+                cup.SetRound(version, 1);
+                war.Data.Teams.New(second, new DData());
+                cup.SetRound(version, 2);
+                Assert.Equal(2, cup.Data.Profile.Round);
+                Assert.Equal(new[] { first }, cup.Data.Members.Keys);
+                cup.SetRound(version + 1, 1);
+                Assert.Equal(new[] { first, second }, cup.Data.Members.Keys.OrderBy(k => k == second).ToArray());
+            }
+            finally
+            {
+                cup.Dispose();
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void TheZoneDansSeasonIsTheWeekTheDistsSendAsItsVersion()
+        {
+            Start("Zone");
+            ChainTimer timer = ZoneDanConfig.CreateTimer().ConfigSkipLoop(true);
+            try
+            {
+                timer.Start();
+                Assert.Equal(ZoneDanConfig.GetTimeVersion(), timer.StartTime);
+            }
+            finally
+            {
+                timer.Dispose();
+                Game.Close();
+            }
+        }
     }
 }
