@@ -31,7 +31,7 @@ namespace ETModel
         Box2 = 22,
         DIAMOND = 23,
         Collection = 24,
-        EMBLEM = 25,
+        EMBLEM = Emblem, // the emblems CMD_Emblem_Allcompose composes, the type AddEmblem takes (was guessed 25; a row's "Emblem" read as EMBLEM)
         ENGINEAMULET = 26,
         CRYSTAL = 27,
         Unit = 28,

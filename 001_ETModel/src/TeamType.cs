@@ -77,7 +77,7 @@ namespace ETModel
         NewbiePVE = 64,
         NguardChallenge = 65,
         NguardFight = 66,
-        Normal = 67,
+        Normal = Main, // the main line's team: the hook battles fight the main level with it and unit_oper keeps the units "in the normal team" by team number (was guessed 67)
         Null = 68,
         PVE = 69,
         PVE1 = 70,

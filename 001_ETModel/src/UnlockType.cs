@@ -1,21 +1,23 @@
 namespace ETModel
 {
     /// <summary>
-    /// What opens a feature or posts a mail (UnlockConfig, MailConfig unlock type). The numbers are guessed.
+    /// What opens a feature or posts a mail (UnlockConfig, MailConfig unlock type). The numbers are guessed, but for
+    /// those the callers name literally: a main-line win re-checks 5, 4 and 3 (CMD_BALANCE_GAME: the map's chapter,
+    /// passed levels and reached levels, in UnlockHelper.CheckUnlock's order) and a dice map upgrade 25 (CMD_DICEMAP_UPGRADE).
     /// </summary>
     public enum UnlockType
     {
         None = 0,
         AdActivity = 1,
         AdventureLv = 2,
-        ArtifactChip = 3,
-        BookIndex = 4,
-        Chip = 5,
+        ArtifactChip = 10,
+        BookIndex = 28,
+        Chip = 24,
         CollectionSite = 6,
         DemigodUnitAll = 7,
         Develop = 8,
         Diamond = 9,
-        DiceMapLv = 10,
+        DiceMapLv = 25,
         EquipResonance = 11,
         Gem = 12,
         GloryJourney = 13,
@@ -29,11 +31,11 @@ namespace ETModel
         LadderGrade = 21,
         LegionBossTimes = 22,
         Level = 23,
-        MapChapter = 24,
-        MapLevel = 25,
+        MapChapter = 5,
+        MapLevel = 3,
         MaxCollectionStar = 26,
         MaxHeroLevel = 27,
-        PassLevel = 28,
+        PassLevel = 4,
         PictureScore = 29,
         Puppet = 30,
         RaceShop = 31,
