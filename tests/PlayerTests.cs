@@ -662,6 +662,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewRolesLocksOpenWithItsFirstPassedLevelAndCastleLevelTwo()
+        {
+            Player player = ConfiguredPlayer("lk", new DData());
+            ComponentFactory.Create<LevelHelper>();
+            ComponentFactory.Create<SlotHelper>();
+            // As PlayerComponent's load binds it.
+            Role.TotalLevelCounter = (chapter, level, isCurrent) => SingleComponent<LevelHelper>.Instance.GetTotalLevelCount(chapter, level, isCurrent);
+            PlayerProfileSystem.SetBattleChapter(player.Profile, 1, 1);
+
+            // A win re-checks unlock type 4 (CMD_BALANCE_GAME): nothing opens before a level is passed.
+            Assert.Null(SingleComponent<UnlockHelper>.Instance.GetUnlockList(player, 4));
+            PlayerProfileSystem.SetBattleLevel(player.Profile, 2);
+            Assert.Equal(new[] { 1, 13, 120, 166 }, SingleComponent<UnlockHelper>.Instance.GetUnlockList(player, 4).OrderBy(id => id));
+
+            // Castle level 1 to 2 opens the team's first slots, not the third.
+            player.RefreshSlotUnlock(1, 2);
+            Assert.True(player.IsSlotUnlock(101) && player.IsSlotUnlock(102) && player.IsSlotUnlock(10000));
+            Assert.False(player.IsSlotUnlock(103));
+        }
+
+        [Fact]
         public void AHeroGoesIntoATeamSlotAndOutAgainButTheLastGuardStays()
         {
             DData units = new DData();
@@ -838,6 +859,9 @@ namespace Tests
                 Assert.Equal(-1, Exec(new CMD_HEROCOMMENT_GOOD(), reader, new DData("id", 1202, "guid", "hw")).QueryInt("p1"));
                 page = Exec(new CMD_HEROCOMMENT_GET(), reader, new DData("id", 1202, "page", 1));
                 Assert.Equal(0, page.QueryData("p2").QueryData("hw").QueryInt("p3"));
+                // The writer's own entry, read first, is on the page too.
+                page = Exec(new CMD_HEROCOMMENT_GET(), writer, new DData("id", 1202, "page", 1, "p1", true));
+                Assert.Equal("strong", page.QueryData("p1").QueryData("hw").QueryString("p2"));
             }
             finally
             {

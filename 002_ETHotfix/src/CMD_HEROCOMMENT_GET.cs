@@ -131,8 +131,8 @@ namespace ETHotfix
 					}
 
 					son.Set("p3", item.QueryInt("relatedCount"));
-					// Keys are guids; a guid already added above would be added twice here.
-					comments.Add(guid, son);
+					// Keys are guids; the page also holds the role's own comment, put first above, which is set again.
+					comments.Set(guid, son);
 				}
 			}
 
