@@ -5,8 +5,9 @@ namespace ETHotfix
     /// </summary>
     public static class FunctionUnlockId
     {
-        // Guessed from the callers, after the numbers UnlockType and UnlockCondition use.
-        public const int EXPLORE = 60;
+        // The explore is unlock 5, as CMD_Explore checks it and Player.DoUnlock sets it up; the others are guessed from
+        // the callers, after the numbers UnlockType and UnlockCondition use.
+        public const int EXPLORE = 5;
         public const int BAIT_BUY = 61;
         public const int VIP = 66;
     }
