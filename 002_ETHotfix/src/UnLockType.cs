@@ -5,7 +5,7 @@ namespace ETHotfix
     /// </summary>
     public static class UnLockType
     {
-        // Guessed from the callers, after FunctionType's.
-        public const int ChallengeDungeon = 63;
+        // Unlock 148, which Player.DoUnlock sets up (the dungeon's daily state).
+        public const int ChallengeDungeon = 148;
     }
 }
