@@ -3,7 +3,8 @@ namespace ETModel
     /// <summary>
     /// What opens a feature or posts a mail (UnlockConfig, MailConfig unlock type). The numbers are guessed, but for
     /// those the callers name literally: a main-line win re-checks 5, 4 and 3 (CMD_BALANCE_GAME: the map's chapter,
-    /// passed levels and reached levels, in UnlockHelper.CheckUnlock's order) and a dice map upgrade 25 (CMD_DICEMAP_UPGRADE).
+    /// passed levels and reached levels, which is which guessed from UnlockHelper.CheckUnlock's order) and a dice map
+    /// upgrade 25 (CMD_DICEMAP_UPGRADE).
     /// </summary>
     public enum UnlockType
     {
