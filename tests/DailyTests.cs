@@ -235,7 +235,7 @@ namespace Tests
         [Fact]
         public void ANormalDrawGivesAGreenHeroAndARelicDrawARelicForItsTicketButNotWithoutTokens()
         {
-            CommandComponent commands = Start();
+            CommandComponent commands = Start("User"); // the relic's reminder
             ComponentFactory.Create<CollectionUtil>();
             ComponentFactory.Create<UnitHelper>();
             ComponentFactory.Create<DrawHelper>();
@@ -254,6 +254,7 @@ namespace Tests
             DData relic = Run(commands, player, 1771, new DData("times", 1));
             Assert.Equal(new[] { 6634 }, relic.QueryIntArray("list")); // a first relic draw's relic
             Assert.True(player.Role.HasRelic(6634));
+            player.UpdateRelic(); // the next login's reminders (Player.Awake) read the relic's level
             Assert.Equal(0, player.Role.GetItemNum(1033));
             commands.Dispose();
         }
@@ -291,11 +292,24 @@ namespace Tests
             Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_APPLY_JOIN, apply)));
             Assert.True(legion.IsMember(second.Guid));
             Assert.True(second.Role.Legion.IsJoin);
+            Assert.True(Frames.Pump(second.Role.FlushAsync())); // saved as a member
+            Game.LateUpdate(); // the legion too
             Game.Scene.AddSingleton<InnerCommandComponent>();
             Game.Scene.AddSingleton<WildRoarComponent>(); // a quitter leaves the legion's wild roar
             Assert.True(ErrType.IsSuccess(Run(commands, second, MSGID.CMD_LEGION_QUIT, new DData())));
             Assert.False(legion.IsMember(second.Guid));
             Assert.Equal("Legion_NotJoin", Error(Run(commands, second, MSGID.CMD_LEGION_QUIT, new DData())));
+            // Saved again, the stored role has left too (what the next login reads).
+            Assert.True(Frames.Pump(second.Role.FlushAsync()));
+            ETTask<DData> stored = Redis.USER.LoadDDataAsync(RedisConst.GenerateKey(second.Guid, "leg"));
+            Assert.True(Frames.Pump(stored));
+            Assert.Null(stored.GetResult().QueryString("id"));
+            // The frame's end saves the legion (what the next start reads back), its member gone.
+            Game.LateUpdate();
+            Assert.True(Frames.Pump(SingleComponent<TimerComponent>.Instance.WaitAsync(100))); // the save's deletes, then its writes
+            ETTask<DData> saved = Database.Instance.LoadLegionDataAsync(legion.Guid);
+            Assert.True(Frames.Pump(saved));
+            Assert.Equal(new[] { first.Guid }, saved.GetResult().QueryData(RedisConst.KEY_LEGION_MEMBERS).Keys);
             commands.Dispose();
         }
 
@@ -319,6 +333,7 @@ namespace Tests
             Assert.True(Frames.Pump(Redis.USER.SaveDDataAsync(RedisConst.GenerateKey(second.Guid, "fi"), new DData("n", "Bert"))));
             Assert.Equal("Bert", Run(commands, first, 3201, new DData("target", second.Guid)).QueryData("data").QueryString("n"));
             players.Players[second.Id] = second;
+            Assert.Empty(Run(commands, second, 3214, new DData())); // no applicant yet
 
             Assert.True(ErrType.IsSuccess(Run(commands, first, 3203, new DData("guid", second.Guid))));
             DData applicants = Run(commands, second, 3214, new DData());

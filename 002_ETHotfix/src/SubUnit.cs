@@ -2479,6 +2479,8 @@ namespace ETHotfix
             // TeamData through it.
             data.SubUnit = this;
             UnitData = data;
+            // The unit goes by its data's id: the battle looks units up by it (a slot's data, the damage count).
+            this.Id = data.Id;
 
             this.BattleData = UnitData.BattleData;
 
@@ -2495,6 +2497,8 @@ namespace ETHotfix
             UnitState = UnitState.Idle;
 
             this.IsDie = false;
+            // A unit set on the field (new or relived) takes part until it is cleared.
+            this.Enable = true;
             this.InRelive = false;
             HatredCount = 0;
 
