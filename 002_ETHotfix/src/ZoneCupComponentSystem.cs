@@ -41,7 +41,7 @@ namespace ETHotfix
         {
             self.Timer?.Dispose();
             self.Timer = ZoneCupConfig.CreateTimer();
-            self.Timer.SetHandler(OnTimer).Start();
+            self.Timer.SetHandler(OnTimer).ConfigSkipLoop(true).Start();
         }
 
         /// <summary>
