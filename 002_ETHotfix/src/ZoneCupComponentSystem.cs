@@ -259,10 +259,12 @@ namespace ETHotfix
         }
 
         /// <summary>
-        /// The GM's reset of the zone cup (repair_data): its season timer starts again (its data holds nothing yet).
+        /// The GM's reset of the zone cup (repair_data): its season starts again, from no members and votes,
+        /// with its timer.
         /// </summary>
         public static async ETTask Reset(this ZoneCupComponent self)
         {
+            self.Data?.Profile.Clear();
             self.StartTimer();
             await ETTask.CompletedTask;
         }
