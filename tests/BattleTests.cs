@@ -375,6 +375,37 @@ namespace Tests
         }
 
         [Fact]
+        public void ATeamsUnitsStandAtTheirSlotsOfTheCastlePanel()
+        {
+            StartGame("Battle");
+            try
+            {
+                foreach (ACategory category in new ACategory[] { new ShippedAttrs(), new ShippedUnits(), new ShippedShapes() })
+                {
+                    category.BeginInit();
+                    category.EndInit();
+                }
+                Player player = NewRole();
+                player.AddBattle(BattleType.Normal, 7L, TeamType.Main);
+                DData record = BaseBattleArgs.Create(BattleType.Normal, player, new DData("isWin", true, "level", 1)).GetBattleRecordDb(true);
+                BaseBattleField field = SingleEntity<BattleMgr>.Instance.BattleProcess.AnalyzeFullData(record, isLogic: true);
+                Assert.True(Frames.Pump(field.EnterBattle(1, true)), "timed out");
+                SubUnit castle = field.GetCastle(false);
+                CastleComponent panel = castle.Logic.GetComponent<CastleComponent>();
+                // The shipped panel puts slot 101 (the hero) 1.5 in front of the castle, 301 (the part) 1 above it.
+                SubUnit hero = field.GetUnit(panel.GetAllUnits()[101]), part = field.GetUnit(panel.GetAllUnits()[301]);
+                Assert.Equal(12002, hero.UnitId);
+                Assert.Equal((castle.Position.x + Fix64.New(1.5f) * castle.Forward, castle.Position.y), (hero.Position.x, hero.Position.y));
+                Assert.Equal((castle.Position.x, castle.Position.y + Fix64.one), (part.Position.x, part.Position.y));
+                SingleEntity<BattleMgr>.Instance.RemoveBattle(field.BattleId);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
         public void TheBattleRoleAnswersACheckFromItsQueueAndABattleItCannotBuildIsAnError()
         {
             StartGame("Battle");
