@@ -1466,6 +1466,16 @@ namespace ETHotfix
                 campwar.AddToken(role, classId, amount, logFrom, magicType);
                 return 0;
             }
+            if (classId == ItemConstId.ZoneCupVoteCoin)
+            {
+                role.AddZoneCupVoteCoin(amount, logFrom);
+                return 0;
+            }
+            if (classId == ItemConstId.ZoneLegionCupVoteCoin)
+            {
+                role.AddZoneLegionCupVoteCoin(amount, logFrom);
+                return 0;
+            }
 
             if (classId == ItemConstId.Activity)
             {
