@@ -320,7 +320,7 @@ namespace ETModel
                     WriteType(writer, pair[0]);
                     WriteType(writer, pair[1]);
                 }
-                else if (GetGeneric(type, typeof (IList<>)) is Type[] item)
+                else if (GetListItem(type) is Type[] item)
                 {
                     writer.WriteByte(ListOf);
                     WriteType(writer, item[0]);
@@ -441,7 +441,7 @@ namespace ETModel
 
                         return;
                     case IList list:
-                        Type itemType = type.IsArray ? type.GetElementType() : GetGeneric(type, typeof (IList<>))?[0] ?? typeof (object);
+                        Type itemType = type.IsArray ? type.GetElementType() : GetListItem(type)?[0] ?? typeof (object);
                         writer.WriteVarLenInt32(list.Count);
                         foreach (object item in list)
                         {
@@ -449,8 +449,8 @@ namespace ETModel
                         }
 
                         return;
-                    case IEnumerable items when GetGeneric(type, typeof (IList<>)) != null:
-                        // A list only as IList<T> (a LINQ grouping): its items, as WriteType announced.
+                    case IEnumerable items when GetListItem(type) != null:
+                        // A list only as IList<T> or ICollection<T> (a LINQ grouping, a set, a dictionary's keys): its items, as WriteType announced.
                         WriteBody(writer, type, new List<object>(items.Cast<object>()));
                         return;
                     case IBufferFormatter formatter:
@@ -566,6 +566,12 @@ namespace ETModel
             private static object ReadItem(BufferReader reader, Type itemType)
             {
                 return s_Plain.ContainsKey(itemType) ? ReadBody(reader, itemType) : DData.Convert(Read(reader), itemType, null);
+            }
+
+            /// <summary>The item type of a list, or of a collection (a set, a dictionary's keys) written as one.</summary>
+            private static Type[] GetListItem(Type type)
+            {
+                return GetGeneric(type, typeof (IList<>)) ?? GetGeneric(type, typeof (ICollection<>));
             }
 
             private static Type[] GetGeneric(Type type, Type definition)

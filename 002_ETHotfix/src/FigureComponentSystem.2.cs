@@ -107,11 +107,12 @@ namespace ETHotfix
 		}
 
 		/// <summary>
-		/// Overwrites any cached entry with the online player's current figure.
+		/// Overwrites any cached entry with the online player's current figure; the sides listening to it get it at the next scan.
 		/// </summary>
 		public static void Sync(this FigureComponent self, Player player)
 		{
 			self.Datas[player.Guid] = player.Figure.GetDData();
+			self.SetSyncDirty(player.Guid);
 		}
 
 		/// <summary>

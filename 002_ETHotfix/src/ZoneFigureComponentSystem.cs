@@ -12,6 +12,20 @@ namespace ETHotfix
     public static class ZoneFigureComponentSystem
     {
         /// <summary>
+        /// The figures not cached yet are loaded in batches from their dists: every wait for them shares one load
+        /// (LoadFigures); on a hotfix reload later ones load with the reloaded code.
+        /// </summary>
+        public static void Awake(this ZoneFigureComponent self)
+        {
+            self.Task = ShareTask.Create(self.LoadFigures);
+        }
+
+        public static void Load(this ZoneFigureComponent self)
+        {
+            self.Task.Rebind(self.LoadFigures);
+        }
+
+        /// <summary>
         /// Waits on the component's Task for every guid at once. Unlike the single-guid overload,
         /// this one waits even when the guids are already in Datas.
         /// </summary>
