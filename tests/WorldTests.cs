@@ -868,5 +868,74 @@ namespace Tests
                 Game.Close();
             }
         }
+
+        [Fact]
+        public void TheDestinyArenasBoardStandsByPlaceWithPlaceOneFirst()
+        {
+            Start("Zone");
+            try
+            {
+                ZoneRankComponent ranks = Game.Scene.AddSingleton<ZoneRankComponent>();
+                long rankDate = DateMgr.Game.Now + new Random().Next(1000, 100000) * 86400L;
+                Run(ranks.TryInsertAsync(RankType.DestinyArena, new Dictionary<string, int> { { "third", 3 }, { "first", 1 }, { "second", 2 } }, rankDate));
+                // The arena reads a place as the board's index and the entry at a place by its index.
+                Assert.Equal(1, RunGet(ranks.QueryIndexAsync(RankType.DestinyArena, "first", rankDate)));
+                Assert.Equal(3, RunGet(ranks.QueryIndexAsync(RankType.DestinyArena, "third", rankDate)));
+                IRankEntry second = RunGet(ranks.QueryAsync(RankType.DestinyArena, 2, rankDate));
+                Assert.Equal("second", second.Guid);
+                Assert.Equal(2, second.Score);
+                Run(ranks.DropAsync(RankType.DestinyArena, rankDate));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void VoteCoinsGivenAsItemsCountOnTheRolesCupInfo()
+        {
+            Start("Game");
+            try
+            {
+                Game.Scene.AddSingleton<ConfigComponent>();
+                ComponentFactory.Create<ItemHelper>();
+                Player player = new Player { Id = "vc1".UID(), Guid = "vc1" };
+                player.Role = new Role(player, new DData());
+                player.Role.Items.Awake();
+                player.Role.GiveBonus(ItemConstId.ZoneCupVoteCoin, 50, "test");
+                player.Role.GiveBonus(ItemConstId.ZoneLegionCupVoteCoin, 30, "test");
+                Assert.Equal(50, player.Role.ZoneCup.VoteCoin);
+                Assert.Equal(30, player.Role.LegionCupRoleInfo.VoteCoin);
+                Assert.Equal(0, player.Role.GetItemNum(ItemConstId.ZoneCupVoteCoin));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void ZoneFiguresWaitOnAMissingOneEndsAfterOneLoadAndTheZonesListsGoOutAsLists()
+        {
+            Start("Cross");
+            try
+            {
+                ZoneFigureComponent component = Game.Scene.AddSingleton<ZoneFigureComponent>();
+                string missing = ((7L << 48) + 1).UID();
+                ETTask<DData> first = component.GetAsync(missing);
+                ETTask<DData> second = component.GetAsync(missing);
+                Assert.Null(RunGet(first));
+                Assert.Null(RunGet(second));
+                // The zone posts a set (7014) and a dictionary's keys (7015); the dists read both as lists.
+                DData keys = new DData("a", 1, "b", 2);
+                Assert.Equal(new[] { "a", "b" }, DData.FromBytes(new DData("list", keys.Keys).ToBytes()).QueryStringList("list"));
+                Assert.Equal(new[] { "c" }, DData.FromBytes(new DData("list", new HashSet<string> { "c" }).ToBytes()).QueryStringList("list"));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }
