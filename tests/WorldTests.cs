@@ -916,7 +916,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ZoneFiguresWaitOnAMissingOneEndsAfterOneLoadAndTheZonesListsGoOutAsLists()
+        public void ZoneFiguresLoadOnceGoOutAsListsAndAListenedFigureIsSyncedToTheZone()
         {
             Start("Cross");
             try
@@ -931,6 +931,15 @@ namespace Tests
                 DData keys = new DData("a", 1, "b", 2);
                 Assert.Equal(new[] { "a", "b" }, DData.FromBytes(new DData("list", keys.Keys).ToBytes()).QueryStringList("list"));
                 Assert.Equal(new[] { "c" }, DData.FromBytes(new DData("list", new HashSet<string> { "c" }).ToBytes()).QueryStringList("list"));
+                // A dist's figure synced again (a login, a logout) goes to the zone only when the zone listens to it.
+                FigureComponent figures = Game.Scene.AddSingleton<FigureComponent>();
+                Player player = new Player { Id = "zf1".UID(), Guid = "zf1" };
+                player.Role = new Role(player, new DData());
+                figures.Sync(player);
+                Assert.Empty(figures.Sync2ZoneDirty);
+                figures.Sync2Zone.Add("zf1");
+                figures.Sync(player);
+                Assert.Equal(new[] { "zf1" }, figures.Sync2ZoneDirty);
             }
             finally
             {
