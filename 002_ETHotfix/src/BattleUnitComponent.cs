@@ -223,6 +223,11 @@ namespace ETHotfix
             {
                 if (!DieUnitArray.Contains(id))
                     DieUnitArray.Add(id);
+                // A castle's hp is its guards': once its team has lost (TeamData.IsLose) it falls
+                // (CastleComponent's CastleDie; a guess: no file shows what publishes it).
+                SubUnit castle = Get(id, false)?.TeamData?.Castle?.SubUnit;
+                if (castle != null && castle.Id != id && !castle.IsDie && castle.TeamData.IsLose())
+                    BattleField.MsgManager.Publish("CastleDie", castle.Id);
                 CheckEnemy(false);
             }
         }
