@@ -453,7 +453,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AVoidClashThemeOpensWithItsNineBossSlotsAndALossBeforeAnyWaveScoresNothingAndEndsTheRun()
+        public void AVoidClashThemeOpensWithItsNineBossSlotsAndALossBeforeAnyWaveScoresNothingAndAWinScoresItsLevelAndOpensTheNext()
         {
             Role role = EnterStartedThemes("void2");
             var theme = role.GetTheme<VoidClashBattle>(9008);
@@ -461,6 +461,14 @@ namespace Tests
             ETTask<(int, int, int, bool)> over = SingleComponent<ThemeComponent>.Instance.VoidClashBattleOver(false, role, theme, 1, 0, 9008, new DData(), 1);
             Frames.Pump(over);
             Assert.Equal((0, 1, 1, true), over.GetResult());
+
+            // A won battle (its five waves) scores its level and the route's next battle is the next level
+            // (the route's best already as high: no rank to write).
+            theme.NewScore1 = 15000;
+            over = SingleComponent<ThemeComponent>.Instance.VoidClashBattleOver(true, role, theme, 1, 0, 9008, new DData(), 1);
+            Frames.Pump(over);
+            Assert.Equal((15000, 1, 5, false), over.GetResult());
+            Assert.Equal((2, 0), theme.GetVoidClashNewBattleLevel(1, 1));
         }
 
         [Fact]

@@ -322,7 +322,8 @@ namespace ETHotfix
 		#region 魔渊鏖战
 
 		/// <summary>
-		/// 路线（1 到 3）的关卡记录为 等级 * 100 + 已过波数（role_oper 重置路线时写 100：1 级、0 波）；没有记录时同重置后
+		/// 路线（1 到 3）的关卡记录为 等级 * 100 + 已过波数（role_oper 重置路线时写 100：1 级、0 波）；没有记录时同重置后。
+		/// 已通关（5 波）的等级读作下一级、0 波（通关记 等级 * 15000 分，同下一级 0 波；猜测）
 		/// </summary>
 		public static (int, int) GetVoidClashNewLevel(this VoidClashBattle self, int index)
 		{
@@ -330,6 +331,10 @@ namespace ETHotfix
 			if (value <= 0)
 			{
 				value = 100;
+			}
+			if (value % 100 >= 5)
+			{
+				value = value / 100 * 100 + 100;
 			}
 			return (value / 100, value % 100);
 		}
