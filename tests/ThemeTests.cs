@@ -472,6 +472,56 @@ namespace Tests
         }
 
         [Fact]
+        public void AVoidClashBattleOfANewRolesTeamIsWonWhenEachWavesCastleLosesItsGuardsAndRunsItsFiveWaves()
+        {
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Battle"", ""DistId"": 1 } ] }");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Battle" });
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
+            try
+            {
+                LoadConfigs();
+                foreach (ACategory category in new ACategory[] { new ShippedAttrs(), new ShippedUnits(), new ShippedShapes() })
+                {
+                    category.BeginInit();
+                    category.EndInit();
+                }
+                Game.EventSystem.Run(HotfixLoad_AddSingletons.Name);
+                BattleMgr battles = SingleEntity<BattleMgr>.Instance;
+                // A new role's castle, channel part and first hero in the route's team (98).
+                DData units = new DData(RadixHelper.UID(1L), new DData("UnitId", 90001, "Level", 2), RadixHelper.UID(2L), new DData("UnitId", 12002), RadixHelper.UID(3L), new DData("UnitId", 91011));
+                DData team = new DData("l", new DData("10000", 1L, "101", 2L, "301", 3L), "s", 100, "sa", new DData());
+                var player = new Player { Id = "void3".UID(), Guid = "void3" };
+                player.Role = new Role(player, new DData("units", units, "teams", new DData("98", team)));
+                player.Role.Castle = player.UnitContainer.GetUnit(1L);
+                player.AddBattle(BattleType.VoidClash, 7L, TeamType.VoidClashA);
+                DData args = new DData("chapter", 380000, "lv", 1, "bossIndex", 1, "Theme", 9008, "baseIndex", 1, "seed", 7L);
+                DData record = BaseBattleArgs.Create(BattleType.VoidClash, player, args).GetBattleRecordDb(true);
+                (bool, int, int) last = default;
+                ETTask<bool> run = BattleHelper.RunBattle(battles.BattleProcess.AnalyzeFullData(record, isLogic: true), 1,
+                    field => last = (field.IsWin, field.BattleInfo.Wave, field.BattleInfo.EnemyDieNum));
+                Assert.True(Frames.Pump(run, 30000), "timed out");
+                Assert.True(run.GetResult());
+                // Each wave's castle 90001 stands on its two guards 14001: the hero kills them, the castle falls, the next wave comes.
+                Assert.Equal((true, 5, 2), last);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        // The tests' own rows of these tables take the place of the shipped ones; the battle reads the shipped rows.
+        private const string ShippedConfig = "../../../../../002_ETHotfix/Config/";
+        private class ShippedAttrs : AttrConfigCategory { public override string ConfigFile => ShippedConfig + base.ConfigFile; }
+        private class ShippedUnits : UnitConfigCategory { public override string ConfigFile => ShippedConfig + base.ConfigFile; }
+        private class ShippedShapes : ShapesConfigCategory { public override string ConfigFile => ShippedConfig + base.ConfigFile; }
+
+        [Fact]
         public void ARiftBalanceTakesOnlyTheLevelItsPlayStartedAndALossKeepsTheBest()
         {
             var rift = OpenTheme<ThemeCommon>("rift1", 9007);
