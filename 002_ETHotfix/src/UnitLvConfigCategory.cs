@@ -366,8 +366,8 @@ namespace ETHotfix
         }
 
         /// <summary>
-        /// SpiritRealm units have a fixed count of 5. A quality outside 0..2 falls back to purple
-        /// for Common units and to green otherwise, both of which exist.
+        /// SpiritRealm units have a fixed count of 5. A quality outside 0..2 falls back to the
+        /// purple column's slot (2) for Common units and to the green one's (1) otherwise.
         /// </summary>
         public int GetMaxSkillNum(int quality, UnitForce force)
         {
@@ -377,9 +377,9 @@ namespace ETHotfix
             if (!m_MaxSkillNum.ContainsKey(quality))
             {
                 if (force == UnitForce.Common)
-                    quality = (int)Quality.Purple;
+                    quality = 2;
                 else
-                    quality = (int)Quality.Green;
+                    quality = 1;
             }
             return m_MaxSkillNum[quality];
         }
