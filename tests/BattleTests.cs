@@ -197,11 +197,11 @@ namespace Tests
         /// A game server's scene on the shipped config, its redis roles on the local redis (.ci/run
         /// starts it on 6379), with the Hotfix's single-instance parts its start creates.
         /// </summary>
-        private static void StartGame(string appType = "Game")
+        private static void StartGame(string appType = "Game", string inner = "")
         {
             string settings = Path.GetTempFileName();
             string redis = string.Join(", ", Array.ConvertAll(new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }, type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 10 }}"));
-            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""DistId"": 1 }} ], ""Redis"": [ {redis} ] }}");
+            File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""DistId"": 1{(inner == "" ? "" : $@", ""InnerAddress"": ""{inner}""")} }} ], ""Redis"": [ {redis} ] }}");
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
@@ -440,6 +440,93 @@ namespace Tests
                 Assert.True(ErrType.IsSuccess(log), log.ToString());
                 Assert.False(log.QueryBoolean("iswin"));
                 Assert.Equal(0, log.QueryInt("killenemy"));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+            [Fact]
+        public void ADailyBossFightOnTheBattleRoleDamagesTheBossAndItsBalanceRanksTheRole()
+        {
+            // The balance posts the damage to the zone (this server) over the inner network.
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string inner = probe.LocalEndpoint.ToString();
+            probe.Stop();
+            StartGame("AllServer", inner);
+            try
+            {
+                Game.Scene.AddSingleton<DailyBossComponent>();
+                Game.Scene.AddSingleton<MessageDispatcherComponent>();
+                Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
+                foreach (ACategory category in new ACategory[] { new ShippedAttrs(), new ShippedUnits(), new ShippedShapes() })
+                {
+                    category.BeginInit();
+                    category.EndInit();
+                }
+                AInnerCommand command;
+                Assert.True(SingleComponent<InnerCommandComponent>.Instance.TryGetValue(IMSGID.CMD_G2B_BATTLE_CHECK, out command));
+                // The main team against the round's boss (60001, one step of 1000 hp): the hero hits
+                // it for the fight's 90 seconds, a won fight (the boss fight always is) with its damage.
+                Player player = NewRole();
+                player.Role.SerProfile.DailyBossID = 60001;
+                player.AddBattle(BattleType.DailyBoss, 7L, TeamType.Main);
+                DData record = BaseBattleArgs.Create(BattleType.DailyBoss, player, new DData()).GetBattleRecordDb(true);
+                record.SetInt("checkKind", (int)BattleCheckKind.Direct);
+                ETTask<DData> task = command.Handle(record);
+                Assert.True(Frames.Pump(task, 30000), "timed out");
+                DData log = task.GetResult();
+                Assert.True(ErrType.IsSuccess(log), log.ToString());
+                Assert.True(log.QueryBoolean("iswin"));
+                BattleHelper.DealCheckData(log);
+                long damage = log.QueryLong("checkDamage");
+                Assert.InRange(damage, 1, 999);
+
+                // The balance counts the fight and keeps the role's best damage on the boss board.
+                ETTask balance = CMD_DAILYBOSS_BALANCE_GAME.BalanceBattle(player.Role, log.QueryInt("checkStep"), damage, BattleType.DailyBoss);
+                Assert.True(Frames.Pump(balance), "timed out");
+                balance.GetResult();
+                Assert.Equal((1, damage), (player.Role.DailyBossInfo.BattleUse, player.Role.DailyBossInfo.BossDamage));
+                ETTask<IRankEntry> entry = Api.Rank.QueryAsync(RankKey.DailyBossFirst, player.Guid, player.Role.DailyBossInfo.StartTime, false);
+                Assert.True(Frames.Pump(entry), "timed out");
+                Assert.Equal(damage, entry.GetResult().Score);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void ADestinyArenaWinTakesTheBeatenPlaceOnTheBoardWhichPutsPlaceOneFirst()
+        {
+            StartGame("Zone");
+            try
+            {
+                Game.Scene.AddSingleton<ZoneRankComponent>();
+                ETTask<ZoneDestinyArena> load = GameplayDomain.Create<ZoneDestinyArena>();
+                Assert.True(Frames.Pump(load), "timed out");
+                var arena = new ZoneDestinyArenaComponent { Data = load.GetResult() };
+                // A season's start (2026-12-28), its board kept apart from others' by the test's redis db.
+                long version = 1798416000L;
+                arena.Data.Profile.Version = version;
+                Assert.True(Frames.Pump(Api.Rank.DropAsync(RankType.DestinyArena, version)), "timed out");
+                Assert.True(Frames.Pump(Api.Rank.TryInsertAsync(RankType.DestinyArena, new System.Collections.Generic.Dictionary<string, int> { { "robot_3", 3 }, { "robot_1", 1 }, { "robot_2", 2 } }, version)), "timed out");
+                string guid = IdGenerater.GenerateId().UID();
+
+                // A lost fight changes no place: the role stays off the board (257).
+                ETTask<DData> task = arena.CMD_G2CS_ZONE_DESTINYARENA_BATTLE_BALANCE(new DData("guid", guid, "enemy", "robot_2", "myRank", 257, "enemyRank", 2, "win", false, "log", new DData()));
+                Assert.True(Frames.Pump(task), "timed out");
+                Assert.Equal(257, task.GetResult().QueryInt("rank"));
+                // A won one takes the robot's place 2; place 1 stays on top.
+                task = arena.CMD_G2CS_ZONE_DESTINYARENA_BATTLE_BALANCE(new DData("guid", guid, "enemy", "robot_2", "myRank", 257, "enemyRank", 2, "win", true, "log", new DData()));
+                Assert.True(Frames.Pump(task), "timed out");
+                Assert.Equal(2, task.GetResult().QueryInt("rank"));
+                ETTask<RankRecord[]> board = Api.Rank.QueryRecordsAsync(RankType.DestinyArena, 1, 3, version);
+                Assert.True(Frames.Pump(board), "timed out");
+                Assert.Equal(new[] { ("robot_1", 1L), (guid, 2L), ("robot_3", 3L) }, Array.ConvertAll(board.GetResult(), e => (e.Guid, e.Score)));
+                Assert.True(Frames.Pump(Api.Rank.DropAsync(RankType.DestinyArena, version)), "timed out");
             }
             finally
             {
