@@ -19,6 +19,16 @@ namespace ETHotfix
         }
 
         /// <summary>
+        /// A game server's fight dealt damage to the boss (DailyBossComponentSystem.TryAddDamageAsync):
+        /// it adds to the damage all the zone's servers dealt (ZoneWorldProfile.DailyBossDamage).
+        /// </summary>
+        public static async ETTask MSG_G2CS_ZONE_DAILYBOSS_ADD_DAMAGE(this ZoneDailyBossComponent self, DData args)
+        {
+            await ETTask.CompletedTask;
+            SingleComponent<ZoneWorldComponent>.Instance.World.Zone.DailyBossDamage += args.QueryLong("damage");
+        }
+
+        /// <summary>
         /// 跨服过滤 of the zone profile sent to a merged zone's game servers: a boss round that began before
         /// the merge was fought by the zones apart, so its target and damage (ZoneWorldProfile's
         /// DailyBossTargetId and DailyBossDamage) stay out (guessed from the filter's merge time).
