@@ -3,19 +3,16 @@ using ETModel;
 namespace ETHotfix
 {
     /// <summary>
-    /// 铁域争锋: the zone arena's board of a season (its version); a member's score is its place, 1 to 256.
+    /// 铁域争锋排行: the destiny arena's board of 256 places on the zone. A member's score is its
+    /// place (1 the best), so the board sorts by the place ascending; dated by the arena's season
+    /// version, which its callers pass as the rank date.
     /// </summary>
     class ZoneRankingDestinyArena : AZoneRankHandler
     {
         public override int Type => RankType.DestinyArena;
-        protected override int Period => 98;
+        protected override int Period => TimePeriod.Limited;
 
-        protected override long GetLimitedStartTime(int subType, long time)
-        {
-            return time;
-        }
-
-        // Guessed: place 1 stands first on the board (the arena reads a place as its index), so the sort value is the place negated.
+        // The store sorts high first, so a place is kept negated (place 1 on top).
         protected override long BuildSortValue(int subType, long score, long joinTime)
         {
             return -score;
@@ -24,6 +21,17 @@ namespace ETHotfix
         protected override void ResolveScore(IRankEntry entry, int subType, double sortValue)
         {
             entry.Score = -(long) sortValue;
+        }
+
+        protected override long GetLimitedStartTime(int subType, long time)
+        {
+            return time;
+        }
+
+        protected override long GetDefaultRankDate()
+        {
+            // A caller with no date (the cup's) means the arena's current season.
+            return SingleComponent<ZoneDestinyArenaComponent>.Instance?.Data?.Profile.Version ?? 0;
         }
     }
 }
