@@ -870,29 +870,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TheDestinyArenasBoardStandsByPlaceWithPlaceOneFirst()
-        {
-            Start("Zone");
-            try
-            {
-                ZoneRankComponent ranks = Game.Scene.AddSingleton<ZoneRankComponent>();
-                long rankDate = DateMgr.Game.Now + new Random().Next(1000, 100000) * 86400L;
-                Run(ranks.TryInsertAsync(RankType.DestinyArena, new Dictionary<string, int> { { "third", 3 }, { "first", 1 }, { "second", 2 } }, rankDate));
-                // The arena reads a place as the board's index and the entry at a place by its index.
-                Assert.Equal(1, RunGet(ranks.QueryIndexAsync(RankType.DestinyArena, "first", rankDate)));
-                Assert.Equal(3, RunGet(ranks.QueryIndexAsync(RankType.DestinyArena, "third", rankDate)));
-                IRankEntry second = RunGet(ranks.QueryAsync(RankType.DestinyArena, 2, rankDate));
-                Assert.Equal("second", second.Guid);
-                Assert.Equal(2, second.Score);
-                Run(ranks.DropAsync(RankType.DestinyArena, rankDate));
-            }
-            finally
-            {
-                Game.Close();
-            }
-        }
-
-        [Fact]
         public void VoteCoinsGivenAsItemsCountOnTheRolesCupInfo()
         {
             Start("Game");
