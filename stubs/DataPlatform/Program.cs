@@ -9,11 +9,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace DataPlatform
 {
@@ -32,28 +30,7 @@ namespace DataPlatform
         }
 
         /// <summary>Listens on 127.0.0.1 (port 0 picks a free one); answers its address.</summary>
-        public static string Start(int port)
-        {
-            if (port == 0)
-            {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint) probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            string address = $"http://127.0.0.1:{port}";
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add(address + "/");
-            listener.Start();
-            _ = Task.Run(async () =>
-            {
-                while (true)
-                {
-                    Serve(await listener.GetContextAsync());
-                }
-            });
-            return address;
-        }
+        public static string Start(int port) => StandInListener.Start(port, Serve);
 
         private static void Serve(HttpListenerContext context)
         {
