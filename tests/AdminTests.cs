@@ -172,7 +172,7 @@ namespace Tests
         {
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""HttpAddress"": {(httpAddress == null ? "null" : $@"""{httpAddress}""")}{fields} }} ],
-                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }}, {{ ""AppId"": 1, ""Type"": ""Dist"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }} ] }}");
+                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6380 }}, {{ ""AppId"": 1, ""Type"": ""Dist"", ""Host"": ""127.0.0.1"", ""Port"": 6380 }} ] }}");
             SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             _ = Game.Scene;
             Game.Close();
@@ -204,8 +204,8 @@ namespace Tests
             try
             {
                 using TcpClient probe = new TcpClient();
-                probe.Connect(IPAddress.Loopback, 27017);
-                return 27017;
+                probe.Connect(IPAddress.Loopback, 27018);
+                return 27018;
             }
             catch (SocketException)
             {
@@ -568,7 +568,7 @@ namespace Tests
         {
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, @"{ ""DisableGooglePush"": true, ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Serv"" } ],
-                ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
+                ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6380 } ] }");
             SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             _ = Game.Scene;
             Game.Close();

@@ -16,7 +16,7 @@ namespace Tests
         {
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Center"" } ],
-                ""Redis"": [ { ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 11 } ] }");
+                ""Redis"": [ { ""AppId"": 1, ""Type"": ""Global"", ""Host"": ""127.0.0.1"", ""Port"": 6380, ""DbNo"": 11 } ] }");
             SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             _ = Game.Scene;
             Game.Close();

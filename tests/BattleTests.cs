@@ -118,8 +118,8 @@ namespace Tests
             try
             {
                 using TcpClient client = new TcpClient();
-                client.Connect(IPAddress.Loopback, 27017);
-                mongoPort = 27017;
+                client.Connect(IPAddress.Loopback, 27018);
+                mongoPort = 27018;
             }
             catch (SocketException)
             {
@@ -195,12 +195,12 @@ namespace Tests
 
         /// <summary>
         /// A game server's scene on the shipped config, its redis roles on the local redis (.ci/run
-        /// starts it on 6379), with the Hotfix's single-instance parts its start creates.
+        /// starts it on 6380), with the Hotfix's single-instance parts its start creates.
         /// </summary>
         private static void StartGame(string appType = "Game", string inner = "")
         {
             string settings = Path.GetTempFileName();
-            string redis = string.Join(", ", Array.ConvertAll(new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }, type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 10 }}"));
+            string redis = string.Join(", ", Array.ConvertAll(new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }, type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6380, ""DbNo"": 10 }}"));
             File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""DistId"": 1{(inner == "" ? "" : $@", ""InnerAddress"": ""{inner}""")} }} ], ""Redis"": [ {redis} ] }}");
             _ = Game.Scene;
             Game.Close();

@@ -32,7 +32,7 @@ namespace Tests
             // The parts' awake loads go on on this thread, as the frame loop runs them (not on redis's threads beside the test).
             System.Threading.SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             string settings = Path.GetTempFileName();
-            string redis = string.Join(", ", redisTypes.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 7 }}"));
+            string redis = string.Join(", ", redisTypes.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6380, ""DbNo"": 7 }}"));
             File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1, ""OpenTime"": {DateMgr.Game.Now}{entry} }} ], ""Redis"": [ {redis} ] }}");
             _ = Game.Scene;
             Game.Close();

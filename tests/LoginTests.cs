@@ -38,7 +38,7 @@ namespace Tests
         {
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, $@"{{ ""DisableGooglePush"": true, ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""DistId"": 1, ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"", ""HttpAddress"": {(http == null ? "null" : $@"""{http}""")} }} ],
-                ""Redis"": [ {string.Join(", ", new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }}"))} ] }}");
+                ""Redis"": [ {string.Join(", ", new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6380 }}"))} ] }}");
             string app = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("App", "bin"));
             ProcessStartInfo info = new ProcessStartInfo("dotnet", $"App.dll --config {settings}") { WorkingDirectory = app, RedirectStandardOutput = true };
             Process server = Process.Start(info);
@@ -124,7 +124,7 @@ namespace Tests
             IPEndPoint outer = FreeEndPoint();
             string http = $"http://{FreeEndPoint()}";
             // the dist's state as the login server saves it, not as an earlier run left it
-            using (StackExchange.Redis.ConnectionMultiplexer redis = StackExchange.Redis.ConnectionMultiplexer.Connect("127.0.0.1:6379"))
+            using (StackExchange.Redis.ConnectionMultiplexer redis = StackExchange.Redis.ConnectionMultiplexer.Connect("127.0.0.1:6380"))
             {
                 redis.GetDatabase().HashDelete(ETModel.App.LOGIN_DIST(), "1");
             }

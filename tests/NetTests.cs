@@ -79,7 +79,7 @@ namespace Tests
             IPEndPoint outer = FreeEndPoint();
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, $@"{{ ""DisableGooglePush"": true, ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"" }} ],
-                ""Redis"": [ {string.Join(", ", new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379 }}"))} ] }}");
+                ""Redis"": [ {string.Join(", ", new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6380 }}"))} ] }}");
             ProcessStartInfo info = new ProcessStartInfo("dotnet", $"App.dll --config {settings}") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true };
             using Process server = Process.Start(info);
             server.OutputDataReceived += (sender, e) => { };
@@ -290,7 +290,7 @@ namespace Tests
                 {{ ""AppId"": 1, ""AppType"": ""Manager"", ""InnerAddress"": ""{manager}"" }},
                 {{ ""AppId"": 2, ""AppType"": ""Game"", ""DistId"": 7, ""Name"": ""S7"", ""InnerAddress"": ""{game}"" }},
                 {{ ""AppId"": 3, ""AppType"": ""Gate"", ""InnerAddress"": ""{gate}"" }} ],
-                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Dist"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 12 }} ] }}");
+                ""Redis"": [ {{ ""AppId"": 1, ""Type"": ""Dist"", ""Host"": ""127.0.0.1"", ""Port"": 6380, ""DbNo"": 12 }} ] }}");
             Start("--appId", "1", "--appType", "Manager");
             Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
@@ -374,7 +374,7 @@ namespace Tests
         public void KeysMatchingThePatternAreRemovedAndTheOthersKept()
         {
             Start();
-            RedisProxyComponent redis = ComponentFactory.Create<RedisProxyComponent, RedisConfig>(new RedisConfig { Host = "127.0.0.1", Port = 6379, DbNo = 14 });
+            RedisProxyComponent redis = ComponentFactory.Create<RedisProxyComponent, RedisConfig>(new RedisConfig { Host = "127.0.0.1", Port = 6380, DbNo = 14 });
             try
             {
                 ETTask set = SetAll(redis, "L1:boss:1", "L1:boss:2", "L1:name");

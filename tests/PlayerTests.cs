@@ -395,7 +395,7 @@ namespace Tests
         private static void StartWithUserRedis()
         {
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6380 } ] }");
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
@@ -560,7 +560,7 @@ namespace Tests
         public void AnAccountIsRegisteredOnceLogsInWithATokenAndGivesItsRealNameWithThatToken()
         {
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Account"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""Account"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Account"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""Account"", ""Host"": ""127.0.0.1"", ""Port"": 6380 } ] }");
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);

@@ -15,11 +15,11 @@ namespace Tests
     public class StorageTests
     {
         /// <summary>
-        /// The servers .ci/run starts (redis-server on 6379, the MongoDB stand-in on 27017); when one
+        /// The servers .ci/run starts (redis-server on 6380, the MongoDB stand-in on 27018); when one
         /// does not answer, the tests start their own on a free port.
         /// </summary>
-        private static readonly Lazy<int> redisPort = new Lazy<int>(() => Answers(6379) ? 6379 : StartRedis());
-        private static readonly Lazy<int> mongoPort = new Lazy<int>(() => Answers(27017) ? 27017 : ((IPEndPoint) MongoServer.Program.Start(0).LocalEndpoint).Port);
+        private static readonly Lazy<int> redisPort = new Lazy<int>(() => Answers(6380) ? 6380 : StartRedis());
+        private static readonly Lazy<int> mongoPort = new Lazy<int>(() => Answers(27018) ? 27018 : ((IPEndPoint) MongoServer.Program.Start(0).LocalEndpoint).Port);
 
         private static bool Answers(int port)
         {

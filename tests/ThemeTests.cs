@@ -138,7 +138,7 @@ namespace Tests
         public void AZoneThemePlayLoadsOnceFromItsRedisHashAndDrawnCodesLeaveTheTable()
         {
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""Cross"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 1 } ] }");
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""Cross"", ""Host"": ""127.0.0.1"", ""Port"": 6380, ""DbNo"": 1 } ] }");
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
@@ -181,7 +181,7 @@ namespace Tests
         public void ADrawRecordGoesToTheDrawHandlerAndReadsBackByItsRoleWithItsArgumentsInPlace()
         {
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6379 } ] }");
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6380 } ] }");
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);

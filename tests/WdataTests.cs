@@ -11,7 +11,7 @@ namespace Tests
         public void TheServerAchievementsComeBackFromTheirRedisHashOnAwake()
         {
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""Common"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 14 } ] }");
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""Common"", ""Host"": ""127.0.0.1"", ""Port"": 6380, ""DbNo"": 14 } ] }");
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);

@@ -14,13 +14,13 @@ namespace Tests
     {
         /// <summary>
         /// A fresh scene with the Model and Hotfix registered, as server 1 of the role given, with
-        /// every redis role on the local redis (.ci/run starts it on 6379); with other servers
+        /// every redis role on the local redis (.ci/run starts it on 6380); with other servers
         /// given, redis goes to the region server 100 among them and is not started.
         /// </summary>
         private static void Start(string appType, string servers = "", string services = "")
         {
             string settings = Path.GetTempFileName();
-            string redis = string.Join(", ", Array.ConvertAll(new[] { "Common", "Dist", "Region", "Cross" }, type => $@"{{ ""AppId"": {(servers == "" ? 1 : 100)}, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6379, ""DbNo"": 9 }}"));
+            string redis = string.Join(", ", Array.ConvertAll(new[] { "Common", "Dist", "Region", "Cross" }, type => $@"{{ ""AppId"": {(servers == "" ? 1 : 100)}, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6380, ""DbNo"": 9 }}"));
             File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""DistId"": 1 }}{servers} ], ""Redis"": [ {redis} ], ""Services"": [ {services} ] }}");
             _ = Game.Scene;
             Game.Close();
