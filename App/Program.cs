@@ -60,7 +60,7 @@ namespace App
             if (config.AppType.Is(AppType.Gate)) Game.Scene.AddSingleton<PlayServiceComponent>();
             if (config.AppType.Is(AppType.Proxy)) Game.Scene.AddSingleton<AreaPlayServiceComponent>();
             if (config.AppType.Is(AppType.Region)) Game.Scene.AddSingleton<AreaFigureComponent>();
-            if (config.AppType.Is(AppType.Login | AppType.HttpVersion | AppType.HttpDist)) Game.Scene.AddSingleton<VersionComponent>();
+            if (config.AppType.Is(AppType.Login | AppType.HttpVersion | AppType.HttpDist | AppType.Game)) Game.Scene.AddSingleton<VersionComponent>();
             // The login channels (stubs/LoginChannel): the default channel's accounts (none:...) only.
             if (config.AppType.Is(AppType.Login | AppType.Game)) Game.Scene.AddSingleton<ChannelComponent>().Channels.Add(ChannelHelper.Foramt(GameChannel.None), new LoginChannel.StandInLoginChannel(GameChannel.None));
             if (config.AppType.Is(AppType.Manager | AppType.Center | AppType.Login | AppType.HttpDist | AppType.GateManager)) Game.Scene.AddSingleton<WhiteListComponent>();

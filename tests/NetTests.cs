@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class NetTests
+    public partial class NetTests
     {
         private class ThrowingPingHandler : AMRpcHandler<M2A_Ping, A2M_Ping>
         {

@@ -7,11 +7,24 @@ namespace ETModel
     /// dists apart).
     /// </summary>
     [BsonIgnoreExtraElements]
-    public class DistAlias
+    [JsonBinary(100)]
+    public class DistAlias : AJsonBinary<DistAlias>
     {
         [BsonId]
         public int Id { get; set; }
 
         public string Name { get; set; }
+
+        public override void Serialize(BufferWriter writer)
+        {
+            writer.WriteVarLenInt32(this.Id);
+            writer.WriteString(this.Name);
+        }
+
+        public override void Deserialize(BufferReader reader)
+        {
+            this.Id = reader.ReadVarLenInt32();
+            this.Name = reader.ReadString();
+        }
     }
 }

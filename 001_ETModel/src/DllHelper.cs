@@ -242,12 +242,24 @@ namespace ETModel
 
 			foreach (string directory in directories)
 			{
-				// Every directory under the parent except this process's own is deleted. Delete
-				// failures are ignored, so directories with files in use stay in place.
-				if (!string.Equals(directory, hotfixShadowProcessDirectory, StringComparison.OrdinalIgnoreCase))
+				// Every directory under the parent except this process's own and those of processes
+				// still running (named by their process id) is deleted. Delete failures are ignored.
+				if (!string.Equals(directory, hotfixShadowProcessDirectory, StringComparison.OrdinalIgnoreCase) && !IsOfRunningProcess(directory))
 				{
 					TryDeleteShadowDirectory(directory);
 				}
+			}
+		}
+
+		private static bool IsOfRunningProcess(string directory)
+		{
+			try
+			{
+				return int.TryParse(Path.GetFileName(directory).Split('-')[0], out int pid) && !Process.GetProcessById(pid).HasExited;
+			}
+			catch (ArgumentException)
+			{
+				return false;
 			}
 		}
 

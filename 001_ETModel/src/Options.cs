@@ -12,7 +12,10 @@ namespace ETModel
         [Option("appId", Required = false, Default = 1)]
         public int AppId { get; set; }
 
-        [Option("appType", Required = false, Default = AppType.AllServer)]
+        /// <summary>
+        /// None: the type of the process's entry in the settings file (ServerConfigComponent.Load sets it).
+        /// </summary>
+        [Option("appType", Required = false, Default = AppType.None)]
         public AppType AppType { get; set; }
 
         /// <summary>

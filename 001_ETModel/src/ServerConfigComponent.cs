@@ -21,7 +21,7 @@ namespace ETModel
         private readonly Dictionary<Type, IServerConfigCategory> categories = new Dictionary<Type, IServerConfigCategory>();
         private readonly Dictionary<int, AServerConfig> servers = new Dictionary<int, AServerConfig>();
         private readonly List<RedisConfig> redis = new List<RedisConfig>();
-        private readonly Dictionary<RedisConfig, int> redisAppIds = new Dictionary<RedisConfig, int>();
+        private readonly List<(RedisConfig Config, int AppId)> redisAppIds = new List<(RedisConfig Config, int AppId)>();
 
         public void Load(string file)
         {
@@ -32,7 +32,7 @@ namespace ETModel
             {
                 RedisConfig config = entry.ToObject<RedisConfig>();
                 this.redis.Add(config);
-                this.redisAppIds[config] = (int) entry["AppId"];
+                this.redisAppIds.Add((config, (int) entry["AppId"]));
             }
 
             // Game first and the plain configs last, so a server of several roles is known by its
@@ -74,6 +74,7 @@ namespace ETModel
                 config.Validate();
             }
 
+            if (App.Options.AppType == AppType.None) App.Options.AppType = this.Get(App.AppId).AppType;
             this.Services = new PlayServiceCategory(settings["Services"]?.Select(entry => new DData(entry.ToString())).ToArray());
         }
 
@@ -123,7 +124,7 @@ namespace ETModel
 
         public IEnumerable<RedisConfig> GetRedisOf(int appId)
         {
-            return this.redis.Where(r => this.redisAppIds[r] == appId);
+            return this.redisAppIds.Where(r => r.AppId == appId).Select(r => r.Config);
         }
 
         /// <summary>
