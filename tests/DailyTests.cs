@@ -316,6 +316,50 @@ namespace Tests
         }
 
         [Fact]
+        public void ALegionIsRenamedAndAMemberKickedOutByItsMasterButNotRenamedByTheMemberAndItsFiguresReachTheZoneByInnerId()
+        {
+            CommandComponent commands = Start("Common", "User");
+            PlayerComponent players = Game.Scene.AddSingleton<PlayerComponent>();
+            Game.Scene.AddSingleton<InnerCommandComponent>();
+            Game.Scene.AddSingleton<WildRoarComponent>(); // a kicked member leaves the legion's wild roar
+            LegionComponent legions = Game.Scene.AddSingleton<LegionComponent>();
+            string tag = IdGenerater.GenerateId().ToString();
+            // The member's guid names this server, where the kick's push to it is kept.
+            Player master = NewPlayer("dlgm1" + tag), member = NewPlayer(RadixHelper.UID(IdGenerater.GenerateId()));
+            foreach (Player player in new[] { master, member })
+            {
+                player.Role.SetUnlock(FunctionType.Legion);
+                player.Role.SetUnlock(FunctionType.LegionCreate);
+            }
+            master.Role.GiveBonus(ItemType.Diamond, 2, 600, "test");
+            Assert.True(ErrType.IsSuccess(Run(commands, master, MSGID.CMD_LEGION_CREATE, new DData("name", "Lm" + tag.Substring(tag.Length - 6), "icon", 1))));
+            Legion legion = legions.GetLegion(master.Role.Legion.Guid);
+            Assert.True(ErrType.IsSuccess(Run(commands, member, MSGID.CMD_LEGION_APPLY_JOIN, new DData("dist", ETModel.App.DistId, "id", legion.Guid, "join", true))));
+
+            string name = "Ln" + tag.Substring(tag.Length - 6);
+            Assert.Equal("Legion_Privilege_Limit", Error(Run(commands, member, MSGID.CMD_LEGION_RENAME, new DData("name", name))));
+            Assert.True(ErrType.IsSuccess(Run(commands, master, MSGID.CMD_LEGION_RENAME, new DData("name", name))));
+            Assert.Equal(name, legion.Name);
+            Assert.Equal(0, master.Role.Profile.Diamond); // 100 for the legion, 500 for its new name
+
+            Assert.True(ErrType.IsSuccess(Run(commands, master, MSGID.CMD_LEGION_KICKOUT, new DData("target", member.Guid))));
+            Assert.False(legion.IsMember(member.Guid));
+            Assert.True(Frames.Pump(SingleComponent<TimerComponent>.Instance.WaitAsync(100))); // the push is kept
+            Assert.True(Frames.Pump(players.ProcessPush(member.Role))); // as the member's next login runs it
+            Assert.False(member.Role.Legion.IsJoin);
+            Assert.Equal("Legion_OtherNotJoin", Error(Run(commands, master, MSGID.CMD_LEGION_KICKOUT, new DData("target", member.Guid))));
+
+            // The zone loads this server's legion figures through inner command 7018.
+            Assert.True(InnerCommandComponent.Instance.TryGetValue(IMSGID.CMD_CS2G_LOAD_LEGION_FIGURES, out AInnerCommand load));
+            ETTask<DData> figures = load.Handle(new DData());
+            Assert.True(Frames.Pump(figures));
+            DData figure = figures.GetResult().QueryData(legion.Guid);
+            Assert.Equal(name, figure.QueryString("name"));
+            Assert.Equal(1, figure.QueryInt("count"));
+            commands.Dispose();
+        }
+
+        [Fact]
         public void ARoleFindsAnotherOfflineAppliesToBeItsFriendWhoAgreesAndSendsItAPointOnceAndAWorldChatLineOnceItMaySpeak()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);

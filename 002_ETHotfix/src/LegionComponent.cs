@@ -148,4 +148,28 @@ namespace ETHotfix
 		protected override bool ReturnWithDirty => false;
 		protected override bool ReturnErrorIfNoExist => false;
 	}
+
+	// Zone->G 加载本服军团的排行信息
+	[MessageHandler]
+	public class CMD_CS2G_LOAD_LEGION_FIGURES: AInnerCommand
+	{
+		public override ushort MsgID { get; } = IMSGID.CMD_CS2G_LOAD_LEGION_FIGURES;
+
+		public override ETTask<DData> Handle(DData args)
+		{
+			return LegionSystem.CMD_CS2G_LOAD_LEGION_FIGURES(ETModel.SingleComponent<ETModel.LegionComponent>.Instance, args);
+		}
+	}
+
+	// Zone->G 军团日志记录 (ZoneLegionComponentSystem.Record)
+	[MessageHandler]
+	public class MSG_CS2G_LEGION_LOG_RECORD: AInnerMessage
+	{
+		public override ushort MsgID { get; } = IMSGID.MSG_CS2G_LEGION_LOG_RECORD;
+
+		protected override ETTask Process(DData args)
+		{
+			return LegionSystem.MSG_CS2G_LEGION_LOG_RECORD(ETModel.SingleComponent<ETModel.LegionComponent>.Instance, args);
+		}
+	}
 }

@@ -1183,11 +1183,8 @@ namespace ETHotfix
 
             DData result;
             if (legion.IsMaster) result = TryGetLegionWarBox(legion, role.Guid, args.QueryInt("index"));
-            else
-            {
-                result = await legion.SendMaster(PID.LegionGetBox, new DData { { "role", role.Guid }, { "index", args.Query("index") } });
-                if (!result.IsSuccess()) return result;
-            }
+            else result = await legion.SendMaster(PID.LegionGetBox, new DData { { "role", role.Guid }, { "index", args.Query("index") } });
+            if (!result.IsSuccess()) return result;
 
             role.GiveBonus(result.QueryInt("id"), result.QueryInt("count"), "军团战");
             return ResponseUtil.Success;
