@@ -791,6 +791,7 @@ namespace Tests
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
             Game.EventSystem.Add("ETHotfix", typeof (ETHotfix.OuterMessageDispatcher).Assembly);
             Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appType", "Gate" });
+            Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<MessageDispatcherComponent>();
             WebOuterComponent network = Game.Scene.AddSingleton<WebOuterComponent, IPEndPoint>(new IPEndPoint(IPAddress.Loopback, port - 2));
             using System.Net.WebSockets.ClientWebSocket client = new System.Net.WebSockets.ClientWebSocket();
@@ -803,6 +804,8 @@ namespace Tests
             {
                 Wait(client.ConnectAsync(new Uri($"ws://127.0.0.1:{port}/"), CancellationToken.None).ContinueWith(t => t.IsCompletedSuccessfully));
                 ProtobufPacker packer = new ProtobufPacker();
+                byte[] auth = AChannel.Pack(2, OpcodeTypes.GetOpcode(typeof (OuterAuth)), packer.SerializeTo(new OuterAuth { Id = 0, Time = 1, Checksum = NetworkComponent.Checksum(0, 1) }));
+                client.SendAsync(auth, System.Net.WebSockets.WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
                 byte[] ping = AChannel.Pack(2, OpcodeTypes.GetOpcode(typeof (C2G_Ping)), packer.SerializeTo(new C2G_Ping { RpcId = 7 }));
                 client.SendAsync(ping, System.Net.WebSockets.WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
                 byte[] buffer = new byte[1024];

@@ -55,13 +55,23 @@ namespace Tests
             client.MessageDispatcher = new Pushes();
             client.Awake(NetworkProtocol.TCP, 2);
             Stopwatch watch = Stopwatch.StartNew();
-            while (!(Call(client, client.Create(outer), new C2G_Ping()) is G2C_Ping))
+            while (!(Call(client, Connect(client, outer), new C2G_Ping()) is G2C_Ping))
             {
                 Assert.True(watch.ElapsedMilliseconds < 60000, "the server never answered");
                 Thread.Sleep(200);
             }
             File.Delete(settings);
             return server;
+        }
+
+        /// <summary>
+        /// A session to the address that first sends its OuterAuth, as the player's client does.
+        /// </summary>
+        private static Session Connect(NetOuterComponent client, IPEndPoint address)
+        {
+            Session session = client.Create(address);
+            session.Send(new OuterAuth { Id = 0, Time = 1, Checksum = NetworkComponent.Checksum(0, 1) });
+            return session;
         }
 
         /// <summary>
@@ -101,7 +111,7 @@ namespace Tests
         {
             L2C_Login login = Login(client, session, account);
             Assert.Equal("", login.Message ?? "");
-            gate = client.Create(IPEndPoint.Parse(login.Address));
+            gate = Connect(client, IPEndPoint.Parse(login.Address));
             long cookie = DData.FromProtoBytes(login.Data).QueryLong("cookie");
             G2C_Login reply = (G2C_Login) Call(client, gate, new C2G_Login { Account = account, Key = cookie, Version = "" });
             Assert.Equal("", reply.Message ?? "");
@@ -133,7 +143,7 @@ namespace Tests
             {
                 string account = "none:" + Guid.NewGuid().ToString("N");
                 string name = "Al" + Guid.NewGuid().ToString("N").Substring(0, 8);
-                Session session = client.Create(outer);
+                Session session = Connect(client, outer);
                 DData role = LoginToGate(client, session, account, out Session gate);
                 long actorId = role.QueryLong("uid");
                 Assert.NotEqual(0, actorId);
@@ -143,7 +153,7 @@ namespace Tests
                 G2C_Common again = Command(client, gate, actorId, new DData("name", name));
                 Assert.Equal("Name_Same", DData.FromProtoBytes(again.Data).QueryString(ResponseUtil.ErrorKey));
 
-                DData relogin = LoginToGate(client, client.Create(outer), account, out gate);
+                DData relogin = LoginToGate(client, Connect(client, outer), account, out gate);
                 Assert.Equal(actorId, relogin.QueryLong("uid"));
                 Assert.Equal(name, relogin.QueryData("role").QueryData("fi").QueryString("n"));
 
@@ -177,7 +187,7 @@ namespace Tests
             using Process server = StartServer(outer, out NetOuterComponent client);
             try
             {
-                Session session = client.Create(outer);
+                Session session = Connect(client, outer);
                 Assert.Equal("Data_Error", Login(client, session, "").Message);
                 Assert.Equal("Server_Login_Bad_Channel", Login(client, session, "u1").Message);
                 G2C_Login gate = (G2C_Login) Call(client, session, new C2G_Login { Account = "none:u1", Key = 12345, Version = "" });

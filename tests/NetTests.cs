@@ -33,8 +33,15 @@ namespace Tests
         private class Recorder : IMessageDispatcher
         {
             public readonly List<object> Messages = new List<object>();
+            public readonly List<Session> Sessions = new List<Session>();
+            public IMessageDispatcher Next;
 
-            public void Dispatch(Session session, ushort opcode, object message) => this.Messages.Add(message);
+            public void Dispatch(Session session, ushort opcode, object message)
+            {
+                this.Messages.Add(message);
+                this.Sessions.Add(session);
+                this.Next?.Dispatch(session, opcode, message);
+            }
         }
 
         /// <summary>
@@ -95,7 +102,9 @@ namespace Tests
                 while (response == null)
                 {
                     Assert.True(watch.ElapsedMilliseconds < 60000, "the server never answered");
-                    ETTask<IResponse> call = client.Create(outer).Call(new C2G_Ping());
+                    Session session = client.Create(outer);
+                    session.Send(new OuterAuth { Id = 0, Time = 1, Checksum = NetworkComponent.Checksum(0, 1) });
+                    ETTask<IResponse> call = session.Call(new C2G_Ping());
                     UpdateUntil(() =>
                     {
                         client.Update();
@@ -123,11 +132,74 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// An accepted session that sends no auth is closed at the timeout with 102014, one with a wrong checksum at
+        /// once with 102013, one with the MD5 of id, time and AuthKey stays; a server's own inner session sends its
+        /// InnerAuth and is answered InnerAuthed, and both ends stay open.
+        /// </summary>
+        [Fact]
+        public void SessionsThatDoNotAuthenticateAreClosedAndTheInnerHandshakeKeepsBothEnds()
+        {
+            Start("--appType", "AllServer");
+            ETModel.App.Options.Settings = new Settings { AuthKey = "k" };
+            Game.Scene.AddSingleton<TimerComponent>();
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            IPEndPoint outer = FreeEndPoint(), other = FreeEndPoint();
+            NetOuterComponent server = Game.Scene.AddSingleton<NetOuterComponent, IPEndPoint>(outer);
+            Recorder recorder = new Recorder { Next = server.MessageDispatcher };
+            server.MessageDispatcher = recorder;
+            NetOuterComponent client = ComponentFactory.Create<NetOuterComponent>();
+            client.MessagePacker = new ProtobufPacker();
+            client.Awake(NetworkProtocol.TCP, 2);
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(FreeEndPoint());
+            NetInnerComponent peer = ComponentFactory.Create<NetInnerComponent, IPEndPoint>(other);
+            try
+            {
+                client.Create(outer).Send(new C2G_Ping());
+                client.Create(outer).Send(new OuterAuth { Id = 0, Time = 5, Checksum = "0" });
+                string checksum = Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes("05k")));
+                client.Create(outer).Send(new OuterAuth { Id = 0, Time = 5, Checksum = checksum });
+                Session connecting = ETModel.App.GetSession(other);
+                UpdateUntil(() =>
+                {
+                    client.Update();
+                    peer.Update();
+                    return recorder.Sessions.Count == 3 && connecting.GetComponent<AuthComponent>() == null;
+                });
+                Session silent = recorder.Sessions[recorder.Messages.FindIndex(m => m is C2G_Ping)];
+                Session wrong = recorder.Sessions[recorder.Messages.FindIndex(m => m is OuterAuth auth && auth.Checksum == "0")];
+                Session right = recorder.Sessions[recorder.Messages.FindIndex(m => m is OuterAuth auth && auth.Checksum == checksum)];
+                Assert.Equal((true, 102013), (wrong.IsDisposed, wrong.Error));
+                Assert.False(silent.IsDisposed);
+
+                DateMgr.Game.AddShiftTimeValue(AuthComponentSystem.Timeout + 1000);
+                UpdateUntil(() =>
+                {
+                    client.Update();
+                    peer.Update();
+                    return silent.IsDisposed;
+                });
+                Assert.Equal(102014, silent.Error);
+                Assert.False(right.IsDisposed);
+                Assert.Equal(1, server.Count);
+                Assert.False(connecting.IsDisposed);
+                Assert.Equal(1, peer.Count);
+            }
+            finally
+            {
+                DateMgr.Game.SetShiftTimeValue(0);
+                client.Dispose();
+                peer.Dispose();
+                Game.Close();
+            }
+        }
+
         [Fact]
         public void RpcWhoseHandlerThrowsComesBackAsAnErrorReply()
         {
             Start("--appType", "Gate");
             MessageDispatcherComponent dispatcher = Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<TimerComponent>();
             dispatcher.Handlers[OpcodeTypes.GetOpcode(typeof (M2A_Ping))] = new List<IMHandler> { new ThrowingPingHandler() };
             IPEndPoint endPoint = FreeEndPoint();
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(endPoint);
@@ -147,6 +219,7 @@ namespace Tests
             Start("--appType", "AllServer");
             Game.Scene.AddSingleton<MessageDispatcherComponent>();
             IPEndPoint endPoint = FreeEndPoint();
+            Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(endPoint);
             Session session = ETModel.App.GetSession(endPoint);
             PingInnerComponent ping = session.AddComponent<PingInnerComponent>();
@@ -162,6 +235,7 @@ namespace Tests
         {
             Start("--appType", "AllServer");
             Game.EventSystem.Add("Tests", typeof (NetTests).Assembly);
+            Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<MessageDispatcherComponent>();
             Game.Scene.AddSingleton<InnerCommandComponent>();
             IPEndPoint endPoint = FreeEndPoint();
@@ -255,6 +329,7 @@ namespace Tests
                 {{ ""AppId"": 1, ""AppType"": ""XLRelayer"", ""InnerAddress"": ""{relayer}"" }},
                 {{ ""AppId"": 2, ""AppType"": ""Game"", ""DistId"": 7, ""InnerAddress"": ""{game}"" }} ] }}");
             Start("--appId", "1", "--appType", "XLRelayer");
+            Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
             Game.Scene.AddSingleton<MessageDispatcherComponent>();
             Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
@@ -266,10 +341,10 @@ namespace Tests
             UpdateUntil(() =>
             {
                 gameServer.Update();
-                return recorder.Messages.Count > 0;
+                return recorder.Messages.OfType<InnerMessage>().Any();
             });
 
-            InnerMessage forwarded = Assert.IsType<InnerMessage>(Assert.Single(recorder.Messages));
+            InnerMessage forwarded = Assert.Single(recorder.Messages.OfType<InnerMessage>());
             Assert.Equal(5, forwarded.MsgId);
             Assert.Equal(new byte[] { 1, 2, 3 }, forwarded.Data);
             gameServer.Dispose();

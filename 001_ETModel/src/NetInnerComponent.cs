@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Net;
 
@@ -13,7 +14,8 @@ namespace ETModel
         private readonly Dictionary<IPEndPoint, Session> addressSessions = new Dictionary<IPEndPoint, Session>();
 
         /// <summary>
-        /// The session to the address, opened on first use and again after it closed.
+        /// The session to the address, opened on first use and again after it closed; it sends its
+        /// InnerAuth first and holds an AuthComponent until the peer answers InnerAuthed.
         /// </summary>
         public Session Get(IPEndPoint ipEndPoint)
         {
@@ -23,6 +25,9 @@ namespace ETModel
             }
 
             session = this.Create(ipEndPoint);
+            session.AddComponent<AuthComponent>();
+            long time = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            session.Send(new InnerAuth { Id = App.AppId, Time = time, Checksum = Checksum(App.AppId, time) });
             this.addressSessions.Add(ipEndPoint, session);
             return session;
         }

@@ -81,7 +81,7 @@ namespace ETModel
                 return;
             }
 
-            this.Add(new TChannel(this, socket));
+            this.Add(new TChannel(this, socket)).AddComponent<AuthComponent>();
         }
 
         protected Session Add(AChannel channel)
@@ -171,8 +171,12 @@ namespace ETModel
         /// </summary>
         public bool Auth(int id, long time, string checksum)
         {
-            byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes($"{id}{time}{App.Options.Settings?.AuthKey}"));
-            return string.Equals(Convert.ToHexStringLower(hash), checksum, StringComparison.Ordinal);
+            return string.Equals(Checksum(id, time), checksum, StringComparison.Ordinal);
+        }
+
+        public static string Checksum(int id, long time)
+        {
+            return Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes($"{id}{time}{App.Options.Settings?.AuthKey}")));
         }
 
         public void Update()

@@ -137,6 +137,11 @@ namespace ETModel
             base.Dispose();
             network?.Remove(id);
 
+            if (this.Error != 0)
+            {
+                Log.Info($"session {id} of {this.Channel?.RemoteAddress} closed, error {this.Error}");
+            }
+
             int error = this.Error != 0 ? this.Error : ErrorCode.ERR_SessionDisposed;
             foreach (ETTask<IResponse> call in new List<ETTask<IResponse>>(this.calls.Values))
             {

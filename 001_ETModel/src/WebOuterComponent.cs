@@ -66,7 +66,7 @@ namespace ETModel
                 return;
             }
 
-            this.Add(channel);
+            this.Add(channel).AddComponent<AuthComponent>();
         }
 
         public override void Dispose()
