@@ -48,6 +48,7 @@ namespace App
             if (config.AppType.Is(AppType.Serv)) Game.Scene.AddSingleton<PushNotificationComponent>();
             Game.Scene.AddSingleton<MessageTrackerComponent>();
             if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<PlayerComponent>(); Game.Scene.AddSingleton<LoginComponent>(); Game.Scene.AddSingleton<RoleComponent>(); Game.Scene.AddSingleton<MailComponent>(); Game.Scene.AddSingleton<ChatComponent>(); Game.Scene.AddSingleton<RankComponent>(); Game.Scene.AddSingleton<FigureComponent>(); Game.Scene.AddSingleton<ChargeComponent>(); Game.Scene.AddSingleton<ShopComponent>(); Game.Scene.AddSingleton<ThemeComponent>(); Game.Scene.AddSingleton<LadderComponent>(); Game.Scene.AddSingleton<DestinyArenaComponent>(); Game.Scene.AddSingleton<LegionComponent>(); }
+            if (config.AppType.Is(AppType.Game)) Game.Scene.AddSingleton<PowerComponent>();
             if (config.AppType.Is(AppType.Login)) Game.Scene.AddSingleton<LoginServerComponent>();
             if (config.AppType.Is(AppType.Zone)) Game.Scene.AddSingleton<ZoneThemeComponent>();
             // The zone's plays (world, ranks, daily boss, destiny arena and its cup, dan, legion war and cup, zone cup, god region, red packets, wild roar, dice map match, figures, merge, cross messages), each loading its data and starting its timer.

@@ -708,6 +708,33 @@ namespace Tests
             Assert.True(team.HasUnit(5L));
         }
 
+        /// <summary>
+        /// With the PowerComponent the start adds on a game server, a change of the power of the role's team (bound as
+        /// the player's awake binds it) reaches the role's max power, which only rises.
+        /// </summary>
+        [Fact]
+        public void ARolesMaxPowerFollowsItsTeamsPower()
+        {
+            Player player = ConfiguredPlayer("pw", new DData());
+            ComponentFactory.Create<PowerComponent>();
+            try
+            {
+                player.Role.Team.Awake(player.GetTeam(TeamType.STARTEAM));
+                PropertyValue part = PropertyValue.Create(120);
+                IModifier modifier = Modifier.IntegerPlus(part);
+                player.Role.Team.TotalPower.Modifiers.Add(modifier);
+                Assert.Equal(120, player.Role.MaxPower);
+
+                player.Role.Team.TotalPower.Modifiers.Remove(modifier);
+                Assert.Equal((0L, 120L), (player.Role.Team.TotalPower.Power, player.Role.MaxPower));
+            }
+            finally
+            {
+                PowerModifiableValue.s_ChangeAction = null;
+                PowerModifiableValue.s_ChangeUnitAction = null;
+            }
+        }
+
         [Fact]
         public void ABountyTaskTakesItsUnitsRunsItsTimeAndPaysOnceWhenSpedUpOrDone()
         {
