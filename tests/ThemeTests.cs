@@ -359,6 +359,15 @@ namespace Tests
         // then a new role enters the world.
         private static Role EnterStartedThemes(string guid)
         {
+            // A game server of dist 1 with no zone (the theme boss's zone sync finds none and says so).
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Game"", ""DistId"": 1 } ] }");
+            _ = Game.Scene;
+            Game.Close();
+            Game.EventSystem.Add("ETModel", typeof (Game).Assembly);
+            Game.Scene.AddSingleton<OptionComponent, string[]>(new[] { "--appId", "1", "--appType", "Game" });
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(settings);
+            File.Delete(settings);
             LoadConfigs();
             ThemeComponent themes = SingleComponent<ThemeComponent>.Instance ?? Game.Scene.AddSingleton<ThemeComponent>();
             themes.Load();

@@ -831,4 +831,479 @@ namespace ETHotfix
 		}
 	}	
 	
+	/// <summary>
+	/// Ice and snow: selects or clears a wish-list reward.
+	/// </summary>
+	public class CMD_ICESNOW_WISH_SELECT : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_ICESNOW_WISH_SELECT;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_ICESNOW_WISH_SELECT(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Ice and snow dodgeball: starts a run (a new seed) with the chosen hero.
+	/// </summary>
+	public class CMD_ICESNOW_DODGEBALL_START : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_ICESNOW_DODGEBALL_START;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_ICESNOW_DODGEBALL_START(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Ice and snow dodgeball: scores the run of its seed.
+	/// </summary>
+	public class CMD_ICESNOW_DODGEBALL_BALANCE : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_ICESNOW_DODGEBALL_BALANCE;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_ICESNOW_DODGEBALL_BALANCE(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Ice and snow dodgeball: buys more runs with diamonds.
+	/// </summary>
+	public class CMD_ICESNOW_DODGEBALL_BUY : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_ICESNOW_DODGEBALL_BUY;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_ICESNOW_DODGEBALL_BUY(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Ice and snow draw: one or ten draws.
+	/// </summary>
+	public class CMD_ICESNOW_DRAW : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_ICESNOW_DRAW;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_ICESNOW_DRAW(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Ice and snow draw: switches the draw pool.
+	/// </summary>
+	public class CMD_ICESNOW_DRAW_CHANGE : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_ICESNOW_DRAW_CHANGE;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_ICESNOW_DRAW_CHANGE(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Ice and snow house: refreshes a diamond task.
+	/// </summary>
+	public class CMD_ICESNOW_HOUSE_REFRESH : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_ICESNOW_HOUSE_REFRESH;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_ICESNOW_HOUSE_REFRESH(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Ice and snow house: takes the stored diamonds.
+	/// </summary>
+	public class CMD_ICESNOW_HOUSE_BOX : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_ICESNOW_HOUSE_BOX;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_ICESNOW_HOUSE_BOX(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Ice and snow VIP: takes the collected reward.
+	/// </summary>
+	public class CMD_ICESNOW_VIP_REC : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_ICESNOW_VIP_REC;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_ICESNOW_VIP_REC(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Spring outing VIP: takes the collected reward.
+	/// </summary>
+	public class CMD_SPRINGOUTING_VIP_REC : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_SPRINGOUTING_VIP_REC;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_SPRINGOUTING_VIP_REC(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Spring outing draw: one or ten draws.
+	/// </summary>
+	public class CMD_SPRINGOUTING_DRAW : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_SPRINGOUTING_DRAW;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_SPRINGOUTING_DRAW(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Spring outing draw: switches the draw pool.
+	/// </summary>
+	public class CMD_SPRINGOUTING_DRAW_CHANGE : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_SPRINGOUTING_DRAW_CHANGE;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_SPRINGOUTING_DRAW_CHANGE(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Spring outing: selects or clears a wish-list reward.
+	/// </summary>
+	public class CMD_SPRINGOUTING_WISH_SELECT : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_SPRINGOUTING_WISH_SELECT;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_SPRINGOUTING_WISH_SELECT(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Spring outing paper kite: starts a run (a new seed).
+	/// </summary>
+	public class CMD_SPRINGOUTING_PAPERKITE_START : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_SPRINGOUTING_PAPERKITE_START;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_SPRINGOUTING_PAPERKITE_START(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Spring outing paper kite: scores the run of its seed.
+	/// </summary>
+	public class CMD_SPRINGOUTING_PAPERKITE_BALANCE : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_SPRINGOUTING_PAPERKITE_BALANCE;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_SPRINGOUTING_PAPERKITE_BALANCE(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Spring outing paper kite: buys more runs with diamonds.
+	/// </summary>
+	public class CMD_SPRINGOUTING_PAPERKITE_BUY : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_SPRINGOUTING_PAPERKITE_BUY;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_SPRINGOUTING_PAPERKITE_BUY(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Spring outing paper kite: plays a run automatically.
+	/// </summary>
+	public class CMD_SPRINGOUTING_PAPERKITE_AUTO : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_SPRINGOUTING_PAPERKITE_AUTO;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_SPRINGOUTING_PAPERKITE_AUTO(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Theme boss: fights the boss.
+	/// </summary>
+	public class CMD_THEME_BOSS_BATTLE : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_THEME_BOSS_BATTLE;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_THEME_BOSS_BATTLE(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Theme boss: sweeps with the best damage.
+	/// </summary>
+	public class CMD_THEME_BOSS_SWEEP : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_THEME_BOSS_SWEEP;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_THEME_BOSS_SWEEP(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Theme boss: takes the server damage rewards reached.
+	/// </summary>
+	public class CMD_THEME_BOSS_RECEIVE : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_THEME_BOSS_RECEIVE;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_THEME_BOSS_RECEIVE(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Theme boss: copies the server's boss figures into the role's theme.
+	/// </summary>
+	public class CMD_THEME_BOSS_SYNC : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_THEME_BOSS_SYNC;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_THEME_BOSS_SYNC(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Valentine questions: starts a round.
+	/// </summary>
+	public class CMD_VALENTINE_QUESTION_START : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_VALENTINE_QUESTION_START;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_VALENTINE_QUESTION_START(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Valentine questions: answers the current question.
+	/// </summary>
+	public class CMD_VALENTINE_QUESTION_VERIFY : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_VALENTINE_QUESTION_VERIFY;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_VALENTINE_QUESTION_VERIFY(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Valentine questions: settles the round.
+	/// </summary>
+	public class CMD_VALENTINE_QUESTION_BALANCE : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_VALENTINE_QUESTION_BALANCE;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_VALENTINE_QUESTION_BALANCE(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Valentine questions: buys more rounds with diamonds.
+	/// </summary>
+	public class CMD_VALENTINE_QUESTION_BUY_TIMES : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_VALENTINE_QUESTION_BUY_TIMES;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_VALENTINE_QUESTION_BUY_TIMES(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Rally match: takes a round's star boxes.
+	/// </summary>
+	public class CMD_RALLY_MATCH_STARBOX : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_RALLY_MATCH_STARBOX;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_RALLY_MATCH_STARBOX(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Rally match: the role's own rank.
+	/// </summary>
+	public class CMD_RALLY_MATCH_SELFRANK : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_RALLY_MATCH_SELFRANK;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_RALLY_MATCH_SELFRANK(self, role, args);
+		}
+	}
+
+	/// <summary>
+	/// Rally match: the first place's figure.
+	/// </summary>
+	public class CMD_RALLY_MATCH_MODEL : RoleCommand
+	{
+		public override ushort GetMsgID()
+		{
+			return MSGID.CMD_RALLY_MATCH_MODEL;
+		}
+
+		public override ETTask<DData> ProcessCommand(Role role, DData args)
+		{
+			ThemeComponent self = ETModel.SingleComponent<ETModel.ThemeComponent>.Instance;
+			return ThemeComponentSystem.CMD_RALLY_MATCH_MODEL(self, role, args);
+		}
+	}
 }

@@ -505,8 +505,9 @@ namespace ETHotfix
         #endregion
         public const ushort MSG_G2CS_THEME_BOSS_SYNC_REMOTE = 12010;
         public const ushort CMD_G2CS_THEME_BOSS_SYNC_DAMAGE = 12011;
-        // The zone's theme boss start to the dists and its top-players query (ZTheme_ThemeBoss, ZTheme_RallyMatch): numbers guessed.
-        public const ushort CMD_Z2G_THEME_BOSS_START = 12012;
+        // The zone's theme boss start to the dists is the dists' boss sync (MSG_CS2G_THEME_BOSS_SYNC, which imports it);
+        // its top-players query (ZTheme_RallyMatch): number guessed.
+        public const ushort CMD_Z2G_THEME_BOSS_START = MSG_CS2G_THEME_BOSS_SYNC;
         public const ushort CMD_Z2Z_TOP_REQ = 12013;
 
         public const ushort CMD_G2CS_THEME_VOIDCLASH_SCORE = 12020;

@@ -48,4 +48,16 @@ namespace ETHotfix
 			return ThemeComponentSystem.CMD_CS2G_ANNIVERSARY_CAKE_DIVIDEND(ETModel.SingleComponent<ETModel.ThemeComponent>.Instance, args);
 		}
 	}
+
+	// 活动Boss - 战区服同步来的全服BOSS数据
+	[MessageHandler]
+	public class MSG_CS2G_THEME_BOSS_SYNC: AInnerMessage
+	{
+		public override ushort MsgID { get; } = IMSGID.MSG_CS2G_THEME_BOSS_SYNC;
+
+		protected override ETTask Process(DData args)
+		{
+			return ThemeComponentSystem.MSG_CS2G_THEME_BOSS_SYNC(ETModel.SingleComponent<ETModel.ThemeComponent>.Instance, args);
+		}
+	}
 }

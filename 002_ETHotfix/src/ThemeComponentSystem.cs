@@ -554,6 +554,19 @@ namespace ETHotfix
                     await module.Read(msg);
                 }
             }
+
+            // A module with no saved file yet (a new server) starts empty, as the zone's modules do,
+            // so the handlers find it (GetModule).
+            foreach (var pair in systems)
+            {
+                if (!self.Modules.ContainsKey(pair.Key))
+                {
+                    ThemeModule module = Activator.CreateInstance(pair.Value) as ThemeModule;
+                    self.Modules.Add(pair.Key, module);
+                    self.Add(module);
+                    module.Type = pair.Key;
+                }
+            }
         }
 
         private static void Scan(this ThemeComponent self)

@@ -27,11 +27,12 @@ namespace ETHotfix
 			self.Score = 0;
 			self.IsBalanced = false;
 			self.PlayTime = DateMgr.Game.Now;
-			self.ShowQuestion(1);
+			self.QuestionIndex = 1;
+			self.ShowQuestion();
 		}
 
 		/// <summary>
-		/// 答完第 index 题后接着出下一题（题库还有题时）；没有下一题为 false
+		/// 答完第 index 题后接着出下一题（题库还有题时；题号由 CMD_VALENTINE_QUESTION_VERIFY 随后加一）；没有下一题为 false
 		/// </summary>
 		public static bool TryContinue(this ValentineQuestion self, int index, int maxIndex)
 		{
@@ -39,7 +40,7 @@ namespace ETHotfix
 			{
 				return false;
 			}
-			self.ShowQuestion(index + 1);
+			self.ShowQuestion();
 			return true;
 		}
 
@@ -88,9 +89,9 @@ namespace ETHotfix
 		}
 
 		/// <summary>
-		/// 出第 index 题：四个选项顺序打乱（RandomList 第 1..4 位放选项号），开始该题计时
+		/// 出一题：四个选项顺序打乱（RandomList 第 1..4 位放选项号），开始该题计时
 		/// </summary>
-		private static void ShowQuestion(this ValentineQuestion self, int index)
+		private static void ShowQuestion(this ValentineQuestion self)
 		{
 			var options = new List<int> { 1, 2, 3, 4 };
 			for (int place = 1; place <= 4; place++)
@@ -99,7 +100,6 @@ namespace ETHotfix
 				ValentineQuestion.RandomList.Set(self, place, options[pick]);
 				options.RemoveAt(pick);
 			}
-			self.QuestionIndex = index;
 			self.OverTime = DateMgr.Game.Now + ValentineQuestionSeconds;
 		}
 	}
