@@ -529,6 +529,7 @@ namespace Tests
         private class ShippedAttrs : AttrConfigCategory { public override string ConfigFile => ShippedConfig + base.ConfigFile; }
         private class ShippedUnits : UnitConfigCategory { public override string ConfigFile => ShippedConfig + base.ConfigFile; }
         private class ShippedShapes : ShapesConfigCategory { public override string ConfigFile => ShippedConfig + base.ConfigFile; }
+        private class ShippedQuestions : ThemeQuestionPoolConfigCategory { public override string ConfigFile => ShippedConfig + base.ConfigFile; }
 
         [Fact]
         public void ARiftBalanceTakesOnlyTheLevelItsPlayStartedAndALossKeepsTheBest()
@@ -586,6 +587,95 @@ namespace Tests
             Assert.Null(Survey(new CMD_THEME_REGION_SURVEY_CLAIM(), 1).QueryString("_err"));
             Assert.Equal(gold, role.Profile.Gold);
             Assert.Equal("Data_Error", Survey(new CMD_THEME_REGION_SURVEY_CLAIM(), 1).QueryString("_err"));
+        }
+
+        // A player command by its id, as the started server's CommandComponent routes it.
+        private static DData Command(Role role, ushort id, DData args)
+        {
+            CommandComponent commands = SingleComponent<CommandComponent>.Instance ?? ComponentFactory.Create<CommandComponent>();
+            RoleCommand command = null;
+            Assert.True(commands.TryGetValue(id, ref command));
+            ETTask<DData> task = command.Execute(role.Player, id, args);
+            Assert.True(Frames.Pump(task), "timed out");
+            return task.GetResult();
+        }
+
+        // An inner command or message by its id, as InnerCommandComponent routes it.
+        private static DData Inner(ushort id, DData args)
+        {
+            InnerCommandComponent inner = SingleComponent<InnerCommandComponent>.Instance ?? Game.Scene.AddSingleton<InnerCommandComponent>();
+            Assert.True(inner.TryGetValue(id, out AInnerCommand command));
+            ETTask<DData> task = command.Handle(args);
+            Assert.True(Frames.Pump(task), "timed out");
+            return task.GetResult();
+        }
+
+        [Fact]
+        public void EachOfTheFiveThemeKindsTakesAStepThroughTheRolesCommandsAndRefusesItsMistake()
+        {
+            Role role = EnterStartedThemes("kinds1");
+            ComponentFactory.Create<TutorialMgr>(); // the runs' tutorial check, as the started server has it
+
+            // Ice and snow: a dodgeball run needs one of the shipped heroes (no 0 only).
+            Assert.Equal("Theme_IceSnow_Game_Select", Command(role, MSGID.CMD_ICESNOW_DODGEBALL_START, new DData("id", 9011, "no", 1)).QueryString("_err"));
+            Assert.Null(Command(role, MSGID.CMD_ICESNOW_DODGEBALL_START, new DData("id", 9011, "no", 0)).QueryString("_err"));
+            Assert.NotEqual(0L, role.GetTheme<DodgeBall>(9011).Seed);
+
+            // Spring outing: a paper kite run is scored only under its own seed (the first, a tutorial run, scores nothing).
+            Command(role, MSGID.CMD_SPRINGOUTING_PAPERKITE_START, new DData("id", 9012));
+            long seed = role.GetTheme<PaperKite>(9012).Seed;
+            Assert.Equal("Data_Error", Command(role, MSGID.CMD_SPRINGOUTING_PAPERKITE_BALANCE, new DData("id", 9012, "seed", seed + 1)).QueryString("_err"));
+            Assert.True(ErrType.IsSuccess(Command(role, MSGID.CMD_SPRINGOUTING_PAPERKITE_BALANCE, new DData("id", 9012, "seed", seed))));
+            Assert.Equal(0L, role.GetTheme<PaperKite>(9012).Seed);
+
+            // Valentine questions (the shipped pool of 9014): a wrong first answer scores 5 and goes on, the right last one 15 less its seconds and ends the round.
+            var questions = new ShippedQuestions();
+            questions.BeginInit();
+            questions.EndInit();
+            Command(role, MSGID.CMD_VALENTINE_QUESTION_START, new DData("id", 9014));
+            var valentine = role.GetTheme<ValentineQuestion>(9014);
+            int wrong = System.Linq.Enumerable.First(System.Linq.Enumerable.Range(1, 4), place => valentine.GetRandomList(place) != 1);
+            Assert.True(Command(role, MSGID.CMD_VALENTINE_QUESTION_VERIFY, new DData("id", 9014, "p1", wrong)).QueryBoolean("continue"));
+            int right = System.Linq.Enumerable.First(System.Linq.Enumerable.Range(1, 4), place => valentine.GetRandomList(place) == 1);
+            DData last = Command(role, MSGID.CMD_VALENTINE_QUESTION_VERIFY, new DData("id", 9014, "p1", right));
+            Assert.True(last.QueryBoolean("finish") && last.QueryBoolean("p1"));
+            Assert.True(valentine.MaxScore >= 10 && valentine.MaxScore <= 20);
+            Assert.Equal("NotEnough_Diamond", Command(role, MSGID.CMD_VALENTINE_QUESTION_BUY_TIMES, new DData("id", 9014, "num", 1)).QueryString("_err"));
+
+            // Rally match: a role off the board has no rank; another kind's theme id is no rally match.
+            Assert.Equal(0, Command(role, MSGID.CMD_RALLY_MATCH_SELFRANK, new DData("id", 9015)).QueryInt("rank", -1));
+            Assert.Equal("Activity_Over", Command(role, MSGID.CMD_RALLY_MATCH_SELFRANK, new DData("id", 9011)).QueryString("_err"));
+        }
+
+        [Fact]
+        public void TheZonesBossSyncReachesTheGameByItsIdAndTheRolesBossSyncTakesItButAFillBeforeAnyClaimIsRefused()
+        {
+            Role role = EnterStartedThemes("kinds2");
+            var boss = role.GetTheme<ThemeBoss>(9013);
+            Inner(IMSGID.MSG_CS2G_THEME_BOSS_SYNC, new DData("id", 9013, "version", boss.StartTime, "step", 1, "time", boss.StartTime, "damage", 0L, "target", 100000000L));
+            Assert.True(ErrType.IsSuccess(Command(role, MSGID.CMD_THEME_BOSS_SYNC, new DData("id", 9013))));
+            Assert.Equal((100000000L, boss.StartTime), (boss.TargetDamage, boss.ServerTime));
+            Assert.Equal("Data_Error", Command(role, MSGID.CMD_THEME_BOSS_RECEIVE, new DData("id", 9013, "isFill", true)).QueryString("_err"));
+            Assert.Equal("Activity_NoBonus", Command(role, MSGID.CMD_THEME_BOSS_RECEIVE, new DData("id", 9013)).QueryString("_err"));
+        }
+
+        [Fact]
+        public void TheZonesRallyMatchGivesADefeatedPlaceByItsIdOnlyWhileTheOpponentStillHoldsIt()
+        {
+            EnterStartedThemes("kinds3");
+            ZoneThemeComponent zone = Game.Scene.AddSingleton<ZoneThemeComponent>();
+            // The zone's rally match of theme 9015 (the shipped row keeps the match on the dist).
+            var rally = new ZTheme_RallyMatch();
+            zone.Handlers.Add(9015, rally);
+            rally.Initialize(ThemesConfigCategory.Instance.Get(9015));
+            rally.Start(false);
+            long first = IdGenerater.GenerateId();
+            rally.Module.GetWorking(9015).SetRank(1, first.UID());
+
+            DData replace = new DData("id", 9015, "guid", "me", "rank", 1, "opponent", first);
+            Assert.True(ErrType.IsSuccess(Inner(IMSGID.CMD_G2CS_THEME_RALLYMATCH_REPLACE, replace)));
+            Assert.Equal("me", rally.Module.GetWorking(9015).GetRank(1));
+            Assert.Equal("Rally_Match_Defeated", Inner(IMSGID.CMD_G2CS_THEME_RALLYMATCH_REPLACE, replace).QueryString("_err"));
         }
     }
 }
