@@ -19,6 +19,8 @@ namespace Tests
         /// </summary>
         private static void Start(string appType, string servers = "", string services = "")
         {
+            // the parts' awake loads go on on the test's thread, whose continuations the frames pump
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             string settings = Path.GetTempFileName();
             string redis = string.Join(", ", Array.ConvertAll(new[] { "Common", "Dist", "Region", "Cross" }, type => $@"{{ ""AppId"": {(servers == "" ? 1 : 100)}, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6380, ""DbNo"": 9 }}"));
             File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""DistId"": 1 }}{servers} ], ""Redis"": [ {redis} ], ""Services"": [ {services} ] }}");
