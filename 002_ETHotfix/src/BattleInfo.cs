@@ -1530,7 +1530,9 @@ namespace ETHotfix
 
         public async ETTask<BattleState> RunBattleServer(Action<BaseBattleField> overAction = null)
         {
-            if (!m_UpdateFrame)
+            // A battle already over when it is run (won as it loaded: an enemy team with no unit) still
+            // ends below, with its over action.
+            if (!m_UpdateFrame && FinalState != BattleState.Finish)
             {
                 return BattleState.None;
             }

@@ -28,7 +28,8 @@ namespace ETHotfix
         /// <summary>
         /// Takes a seat ("rank") to fight for on the zone, a free battle or one paid in diamonds, and
         /// loads its holder's team: a holder of this server fights with its own Pvp3 team; an empty
-        /// seat, or a holder out of reach, is guarded by the role's own team (guessed).
+        /// (robot) seat with its robot's team, the same each time for that seat, as the destiny arena's
+        /// robots (their guessed strength); a holder out of reach is guarded by the role's own team (guessed).
         /// </summary>
         public static async ETTask<DData> CMD_GODREGION_LOAD_ENEMY(this CastlePeakComponent self, Role role, DData args)
         {
@@ -49,7 +50,9 @@ namespace ETHotfix
             }
             string holder = seat.QueryString("guid");
             Player other = holder == null ? null : await SingleComponent<PlayerComponent>.Instance.GetOrLoad(holder.UID());
-            DData team = (other?.Role ?? role).GetTeamDb(TeamType.Pvp3);
+            DData team = seat.QueryBoolean("robot")
+                    ? SingleComponent<SlotHelper>.Instance.BuildRobotTeam(seat.QueryInt("rank"), (int)TeamType.Pvp3, 80, 255, 5, null)
+                    : (other?.Role ?? role).GetTeamDb(TeamType.Pvp3);
             long seed = RandomX.I.Next(1, int.MaxValue);
             role.Player.AddBattle(BattleType.GodRegion, seed, team);
             role.Player.AddBattleFills(BattleType.GodRegion, new DData("rank", seat.QueryInt("rank")));

@@ -73,33 +73,23 @@ namespace ETHotfix
             [MethodImpl(MethodImplOptions.AggressiveInlining)]
             public override ETTask BalanceRankAsync(int type, int subType, long rankDate, long time, int balanceType = 0) => SingleComponent<RankComponent>.Instance.BalanceRankAsync(type, subType, rankDate, time, balanceType);
 
-            public override ETTask BalanceRankToAsync(int distId, int type, int subType, long rankDate, long time, int balanceType = 0)
-            {
-                throw new System.NotSupportedException();
-            }
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask BalanceRankToAsync(int distId, int type, int subType, long rankDate, long time, int balanceType = 0) => SingleComponent<RankComponent>.Instance.BalanceRankAsync(type, subType, rankDate, time, balanceType);
 
-            public override ETTask BalanceDistsRankAsync(int type, int subType, long rankDate, long bonusTime, int balanceType = 0)
-            {
-                throw new System.NotSupportedException();
-            }
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask BalanceDistsRankAsync(int type, int subType, long rankDate, long bonusTime, int balanceType = 0) => SingleComponent<RankComponent>.Instance.BalanceRankAsync(type, subType, rankDate, bonusTime, balanceType);
 
-            public override ETTask BalanceDistRankAsync(int distId, int type, int subType, long rankDate, long bonusTime, int balanceType = 0)
-            {
-                throw new System.NotSupportedException();
-            }
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask BalanceDistRankAsync(int distId, int type, int subType, long rankDate, long bonusTime, int balanceType = 0) => SingleComponent<RankComponent>.Instance.BalanceRankAsync(type, subType, rankDate, bonusTime, balanceType);
 
             [MethodImpl(MethodImplOptions.AggressiveInlining)]
             public override ETTask<int> TryCopyAsync(int fromType, int fromSubType, long fromRankDate, int toType, int toSubType, long toRankDate, int count) => SingleComponent<RankComponent>.Instance.TryCopyAsync(fromType, fromSubType, fromRankDate, toType, toSubType, toRankDate, count);
 
-            public override ETTask<int> TryCopyDistAsync(int distId, int fromType, int fromSubType, long fromRankDate, int toType, int toSubType, long toRankDate, int count)
-            {
-                throw new System.NotSupportedException();
-            }
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<int> TryCopyDistAsync(int distId, int fromType, int fromSubType, long fromRankDate, int toType, int toSubType, long toRankDate, int count) => SingleComponent<RankComponent>.Instance.TryCopyAsync(fromType, fromSubType, fromRankDate, toType, toSubType, toRankDate, count);
 
-            public override ETTask<int> TryCopyDistsAsync(int fromType, int fromSubType, long fromRankDate, int toType, int toSubType, long toRankDate, int count)
-            {
-                throw new System.NotSupportedException();
-            }
+            [MethodImpl(MethodImplOptions.AggressiveInlining)]
+            public override ETTask<int> TryCopyDistsAsync(int fromType, int fromSubType, long fromRankDate, int toType, int toSubType, long toRankDate, int count) => SingleComponent<RankComponent>.Instance.TryCopyAsync(fromType, fromSubType, fromRankDate, toType, toSubType, toRankDate, count);
         }
     }
 }
