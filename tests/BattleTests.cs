@@ -533,5 +533,132 @@ namespace Tests
                 Game.Close();
             }
         }
+    
+
+        /// <summary> pumps the frame loop until the condition holds (10 s at most) </summary>
+        private static bool Until(Func<bool> condition)
+        {
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < 10000)
+            {
+                Thread.Sleep(1);
+                Game.Update();
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// An AllServer whose zone plays reach its own zone role over the inner network, as the started server's.
+        /// </summary>
+        private static void StartZone()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string inner = probe.LocalEndpoint.ToString();
+            probe.Stop();
+            StartGame("AllServer", inner);
+            Game.Scene.AddSingleton<MessageDispatcherComponent>();
+            Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
+            Game.Scene.AddSingleton<CupMatchComponent>();
+            Game.Scene.AddSingleton<ZoneRankComponent>();
+        }
+
+        [Fact]
+        public void AZoneDanSeasonEndOnAnAllServerBalancesTheDistBoardAndWritesItsState()
+        {
+            StartZone();
+            try
+            {
+                // The clock past the season's close (23:50 of its sixth day): the dan's timer, started
+                // in the season, runs its finish, which balances the zone board and the dist board 23 on
+                // this server's own boards, then keeps the finished state.
+                long week = ZoneDanConfig.GetTimeVersion();
+                DateMgr.Game.SetShiftTimeValue((week + 5 * 86400 + 23 * 3600 + 55 * 60 - DateMgr.Local.Now) * 1000L);
+                var dan = new ZoneDanComponent { Data = Pump(GameplayDomain.Create<ZoneDan>()) };
+                dan.Data.Members.Clear();
+                dan.Data.Members.AddMember(IdGenerater.GenerateId().UID(), 1200);
+                dan.Data.Profile.Version = week;
+                dan.Data.Profile.State = ZoneDanState.Begin;
+                dan.Ready();
+                Assert.True(Until(() => dan.Data.Profile.State == ZoneDanState.Finish), "the season's finish did not end");
+                dan.Unload();
+            }
+            finally
+            {
+                DateMgr.Game.SetShiftTimeValue(0);
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void TheDanBoardWrittenUnderItsSeasonsStartShowsTheRoleMidWeek()
+        {
+            StartZone();
+            try
+            {
+                // Wednesday noon: a role joins the season begun on Monday; the board read today shows it.
+                long week = ZoneDanConfig.GetTimeVersion();
+                DateMgr.Game.SetShiftTimeValue((week + 2 * 86400 + 12 * 3600 - DateMgr.Local.Now) * 1000L);
+                var dan = new ZoneDanComponent { Data = Pump(GameplayDomain.Create<ZoneDan>()) };
+                dan.Data.Members.Clear();
+                dan.Timer = ZoneDanConfig.CreateTimer();
+                dan.Timer.Start(week, ZoneDanState.Begin);
+                long iid = IdGenerater.GenerateId();
+                Assert.True(Pump(dan.CMD_G2CS_ZONEDAN_JOIN(new DData("iid", iid, "version", week))).QueryBoolean("sign"));
+                Assert.Equal(1, Pump(dan.CMD_G2CS_ZONEDAN_JOIN(new DData("iid", iid, "version", week))).QueryInt("rank"));
+                Assert.True(Frames.Pump(Api.Rank.DropAsync(RankType.T1003_Dan, 0, week)) && Frames.Pump(Api.Rank.DropAsync(23, 0, week)), "timed out");
+                dan.Timer.Dispose();
+            }
+            finally
+            {
+                DateMgr.Game.SetShiftTimeValue(0);
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void ADestinyArenaBattlesRecordIsKeptAndListed()
+        {
+            StartGame("AllServer");
+            try
+            {
+                BattleRecordComponent records = SingleComponent<BattleRecordComponent>.Instance;
+                Assert.True(Frames.Pump(records.Clear()), "timed out");
+                // The arena's record of a fight (p25), its battle log in the sixth place, as the arena sends it.
+                string guid = IdGenerater.GenerateId().UID();
+                Api.LogRecord.Send("p25", guid, "robot", 242, DateMgr.Game.Now, true, "robot_242", new DData("seed", 7L));
+                DData list = Pump(records.CMD_LOAD_BATTLE_RECORD(new DData("type", (int)BattleType.ZoneDestinyArena)));
+                DData record = Assert.Single(list.QueryDataList("list"));
+                Assert.Equal(guid, record.QueryString("guid"));
+                DData log = Pump(records.CMD_QUERY_BATTLE_RECORD(null, new DData("type", (int)BattleType.ZoneDestinyArena, "group", 1L, "id", record.QueryString("id"))));
+                Assert.Equal(7L, DData.FromBytes((byte[])log.Query("b")).QueryLong("seed"));
+                Assert.True(Frames.Pump(records.Clear()), "timed out");
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
+        [Fact]
+        public void TheZoneDansBattleRemovalReachesTheZoneThroughItsInnerId()
+        {
+            StartGame("AllServer");
+            try
+            {
+                var dan = Game.Scene.AddSingleton<ZoneDanComponent>();
+                dan.Battles.Add(5L, new ZoneDanBattle { ID = 5L, Attacker = "a", Defender = "d" });
+                dan.BusyList.UnionWith(new[] { "a", "d" });
+                Assert.True(SingleComponent<InnerCommandComponent>.Instance.TryGetValue(IMSGID.MSG_G2CS_ZONEDAN_REMOVE_BATTLE, out AInnerCommand command));
+                Assert.True(Frames.Pump(command.Handle(new DData("id", 5L))), "timed out");
+                Assert.Empty(dan.Battles);
+                Assert.Empty(dan.BusyList);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
     }
 }
