@@ -268,6 +268,11 @@ namespace Tests
             public override string ConfigFile => ShippedConfig + base.ConfigFile;
         }
 
+        private class ShippedCommon : CommonConfigCategory
+        {
+            public override string ConfigFile => ShippedConfig + base.ConfigFile;
+        }
+
         [Fact]
         public void TheFirstMainLevelIsWonAndKeptAndTheTowerFloorRanksTheRole()
         {
@@ -654,6 +659,37 @@ namespace Tests
                 Assert.True(Frames.Pump(command.Handle(new DData("id", 5L))), "timed out");
                 Assert.Empty(dan.Battles);
                 Assert.Empty(dan.BusyList);
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+    
+
+        [Fact]
+        public void AGodRegionRobotSeatIsFoughtAgainstItsRobotsTeam()
+        {
+            StartZone();
+            try
+            {
+                var god = Game.Scene.AddSingleton<ZoneGodRegionComponent>();
+                Assert.True(Until(() => god.Data != null), "the god region did not load");
+                god.Data.Regions.Clear();
+                god.Data.Courts.Clear();
+                foreach (ACategory category in new ACategory[] { new ShippedUnits(), new ShippedCommon() })
+                {
+                    category.BeginInit();
+                    category.EndInit();
+                }
+                Player player = NewRole();
+                player.Role.CastlePeakInfo.Region = 6;
+                // An empty seat is a robot's: the battle is loaded against the robot's team (its castle
+                // at the robots' level 80), not the role's own.
+                DData seat = Run(player, 8009, new DData("rank", 3));
+                Assert.True(seat.QueryBoolean("robot"), seat.ToString());
+                DData castle = player.GetBattleEnemy(BattleType.GodRegion).QueryData("team").QueryDataList("SlotInfos").Find(slot => slot.QueryInt("Slot") == 10000);
+                Assert.Equal((90001, 80), (castle.QueryInt("UnitId"), castle.QueryInt("Level")));
             }
             finally
             {
