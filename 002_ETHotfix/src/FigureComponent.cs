@@ -32,4 +32,19 @@ namespace ETHotfix
 			return FigureComponentSystem.CMD_AS2G_REFRESH_LATEST_FIGURES(ETModel.SingleComponent<ETModel.FigureComponent>.Instance, args);
 		}
 	}
+
+	// AS->G 监听外观变更
+	[MessageHandler]
+	public class MSG_AS2G_LISTEN_FIGURES: AInnerMessage
+	{
+		/// <summary>
+		/// The area's guids whose changed figures this dist sends it (Sync2Area), as MSG_CS2G_LISTEN_FIGURES does for the zone.
+		/// </summary>
+		public override ushort MsgID { get; } = IMSGID.MSG_AS2G_LISTEN_FIGURES;
+
+		protected override ETTask Process(DData args)
+		{
+			return FigureComponentSystem.MSG_AS2G_LISTEN_FIGURES(ETModel.SingleComponent<ETModel.FigureComponent>.Instance, args);
+		}
+	}
 }

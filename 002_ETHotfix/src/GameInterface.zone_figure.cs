@@ -60,4 +60,15 @@ namespace ETHotfix {
 			return FigureComponentSystem.CMD_CS2G_REFRESH_LATEST_FIGURES(SingleComponent<FigureComponent>.Instance, args);
 		}
 	}
+
+	/// <summary>
+	/// A dist's role's new pvp power, for the zone's legion war points.
+	/// </summary>
+	public class MSG_G2CS_UPDATE_PVP_POWER : AInnerMessage {
+		public override ushort MsgID => IMSGID.MSG_G2CS_UPDATE_PVP_POWER;
+
+		protected override ETTask Process(DData args) {
+			return ZoneFigureComponentSystem.MSG_G2CS_UPDATE_PVP_POWER(SingleComponent<ZoneFigureComponent>.Instance, args);
+		}
+	}
 }

@@ -379,7 +379,7 @@ namespace ETHotfix
         #region 奖励第阿森
         /// <summary>
         /// The block from 10001 mirrors the rank and figure operations of the 9001 block. It runs
-        /// without gaps up to 10029.
+        /// without gaps up to 10030.
         /// </summary>
         public const ushort CMD_AS2AS_LOAD_FIGURES = 10001;
         public const ushort MSG_AS2AS_FIGURES_DIRTY = 10002;
@@ -412,6 +412,8 @@ namespace ETHotfix
         public const ushort CMD_AS2AS_REFRESH_LATEST_FIGURES = 10027;
         public const ushort CMD_AS2G_REFRESH_LATEST_FIGURES = 10028;
         public const ushort CMD_G2AS_REFRESH_LATEST_FIGURES = 10029;
+        // The area's listen to a dist's figures, as MSG_CS2G_LISTEN_FIGURES (7014) is the zone's; no file names its id: guessed, the block's next.
+        public const ushort MSG_AS2G_LISTEN_FIGURES = 10030;
         #endregion
         #region 外服竞训
         /// <summary>

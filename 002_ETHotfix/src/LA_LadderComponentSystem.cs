@@ -10,6 +10,8 @@ namespace ETHotfix
             // Awake and Load go through the static LadderComponentSystem, while Update calls the
             // component's own Update method.
             LadderComponentSystem.Awake(self);
+            // Its season and teams from Redis, then its timers (Init), which no file ran.
+            LadderComponentSystem.Init(self).Coroutine();
         }
     }
 

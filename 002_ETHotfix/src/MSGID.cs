@@ -256,9 +256,12 @@ namespace ETHotfix
         public const ushort LADDER_CHECKVERSION = 1620;
         public const ushort LADDER_REFRESH = 1621;
         public const ushort LADDER_MATCHBATTLE = 1622;
+        // The view and the team copy have no id in any file: guessed, the block's two gaps in their methods' order.
+        public const ushort LADDER_VIEW_TEAM = 1623;
         public const ushort LADDER_LOAD_OPPONENT = 1624;
         public const ushort LADDER_CHECKBATTLE = 1625;
         public const ushort LADDER_BALANCEBATTLE = 1626;
+        public const ushort LADDER_TEAM_COPY = 1627;
         public const ushort LADDER_STARTBATTLE = 1628;
         public const ushort LADDER_CHALLENGE_BUY = 1629;
         public const ushort LADDER_JUMP_BATTLE = 1630;

@@ -15,7 +15,7 @@ namespace ETHotfix
 
         private readonly BattleRecords records = new BattleRecords();
 
-        public int Type => (int)BattleType.Normal;
+        public virtual int Type => (int)BattleType.Normal;
 
         private string RecordKey => $"battlerecord:{this.Type}";
 
