@@ -221,6 +221,8 @@ namespace Tests
             Game.Scene.AddSingleton<BattleRecordComponent>();
             Game.Scene.AddSingleton<ShopComponent>();
             Game.Scene.AddSingleton<FigureComponent>();
+            // The ladder a first win opens (unlock 16 joins it), as the start creates it on a Game server.
+            Game.Scene.AddSingleton<LadderComponent>();
             Game.EventSystem.Run(HotfixLoad_AddSingletons.Name);
         }
 
