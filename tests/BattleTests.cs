@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -221,8 +222,6 @@ namespace Tests
             Game.Scene.AddSingleton<BattleRecordComponent>();
             Game.Scene.AddSingleton<ShopComponent>();
             Game.Scene.AddSingleton<FigureComponent>();
-            // The ladder a first win opens (unlock 16 joins it), as the start creates it on a Game server.
-            Game.Scene.AddSingleton<LadderComponent>();
             Game.EventSystem.Run(HotfixLoad_AddSingletons.Name);
         }
 
@@ -276,6 +275,8 @@ namespace Tests
             StartGame();
             try
             {
+                // The ladder the first win opens (unlock 16 joins the role), with no teams yet.
+                LadderComponent.Instance = new LadderComponent { Teams = new List<LadderTeamData>(), TeamDict = new Dictionary<long, LadderTeamData>() };
                 Player player = NewRole();
                 string guid = player.Guid;
 
@@ -306,6 +307,7 @@ namespace Tests
             }
             finally
             {
+                LadderComponent.Instance = null;
                 Game.Close();
             }
         }
