@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -279,6 +280,8 @@ namespace Tests
             StartGame();
             try
             {
+                // The ladder the first win opens (unlock 16 joins the role), with no teams yet.
+                LadderComponent.Instance = new LadderComponent { Teams = new List<LadderTeamData>(), TeamDict = new Dictionary<long, LadderTeamData>() };
                 Player player = NewRole();
                 string guid = player.Guid;
 
@@ -309,6 +312,7 @@ namespace Tests
             }
             finally
             {
+                LadderComponent.Instance = null;
                 Game.Close();
             }
         }
