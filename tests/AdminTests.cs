@@ -566,6 +566,59 @@ namespace Tests
         [Fact]
         public void TheHourlyEventTakesDuePushSubscriptionsOff()
         {
+            StartServ();
+            string key = RedisConst.PUSH_KEY("push_noti", 1);
+            Run(Redis.USER.SetHashAsync(key, "due", (DateMgr.Game.Now - 10).ToString()));
+            Run(Redis.USER.SetHashAsync(key, "later", (DateMgr.Game.Now + 3600).ToString()));
+
+            Game.EventSystem.Run("Hourly", (long) DateMgr.Game.Now, 5);
+
+            Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return Run(Redis.USER.GetHashAsync(key, "due")) == null; }, 10000));
+            Assert.NotNull(Run(Redis.USER.GetHashAsync(key, "later")));
+            Run(Redis.USER.RemoveHashAsync(key, "later"));
+        }
+
+        private class SentPushes : IPushNotification
+        {
+            public readonly List<string> Tokens = new List<string>();
+
+            public void Push(List<string> targets, string title, string content) => this.Tokens.AddRange(targets);
+
+            public void Push(string target, string title, string content) => this.Tokens.Add(target);
+        }
+
+        /// <summary>
+        /// CMD_UPLOAD_FIREBASETOKEN keeps the client's token on the role and for the push timer: a due
+        /// hourly subscription of the offline role, and a push to the role, go to that token.
+        /// </summary>
+        [Fact]
+        public void ARolesUploadedPushTokenIsTheOneItsPushesTake()
+        {
+            StartServ();
+            SentPushes sent = new SentPushes();
+            SingleComponent<PushNotificationComponent>.Instance.PN = sent;
+            string guid = RadixHelper.UID(IdGenerater.GenerateId());
+            Player player = new Player { Id = guid.UID(), Guid = guid };
+            player.Role = new Role(player, new DData());
+            RoleCommand command = null;
+            Assert.True(ComponentFactory.Create<CommandComponent>().TryGetValue(MSGID.CMD_UPLOAD_FIREBASETOKEN, ref command));
+            Assert.True(ErrType.IsSuccess(Run(command.Execute(player, MSGID.CMD_UPLOAD_FIREBASETOKEN, new DData("token", "t1")))));
+            string key = RedisConst.PUSH_KEY("push_noti", 1);
+            Run(Redis.USER.SetHashAsync(key, guid, (DateMgr.Game.Now - 10).ToString()));
+
+            Game.EventSystem.Run("Hourly", (long) DateMgr.Game.Now, 5);
+
+            Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return sent.Tokens.Count > 0; }, 10000));
+            SingleComponent<PushNotificationComponent>.Instance.PushToRole(player.Role, "t", "c");
+            Assert.Equal(new[] { "t1", "t1" }, sent.Tokens);
+            Run(Redis.USER.RemoveHashAsync(PushNotificationSystem.RolePushToken, guid));
+        }
+
+        /// <summary>
+        /// A Serv scene with pushes off and its User redis the local one (db 0), as the start adds its parts.
+        /// </summary>
+        private static void StartServ()
+        {
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, @"{ ""DisableGooglePush"": true, ""Servers"": [ { ""AppId"": 1, ""AppType"": ""Serv"" } ],
                 ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6380 } ] }");
@@ -582,15 +635,6 @@ namespace Tests
             Game.Scene.AddSingleton<TimerComponent>();
             Game.Scene.AddSingleton<PlayerComponent>();
             Game.Scene.AddSingleton<PushNotificationComponent>();
-            string key = RedisConst.PUSH_KEY("push_noti", 1);
-            Run(Redis.USER.SetHashAsync(key, "due", (DateMgr.Game.Now - 10).ToString()));
-            Run(Redis.USER.SetHashAsync(key, "later", (DateMgr.Game.Now + 3600).ToString()));
-
-            Game.EventSystem.Run("Hourly", (long) DateMgr.Game.Now, 5);
-
-            Assert.True(SpinWait.SpinUntil(() => { Game.Update(); return Run(Redis.USER.GetHashAsync(key, "due")) == null; }, 10000));
-            Assert.NotNull(Run(Redis.USER.GetHashAsync(key, "later")));
-            Run(Redis.USER.RemoveHashAsync(key, "later"));
         }
 
         /// <summary>
