@@ -308,6 +308,47 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// The first win leaves the role at chapter 1 level 2 until CMD_ENTER_CHAPTER: its idle battle there
+        /// is fought on the Battle role (the level's row) and, once its play time has passed, won and balanced.
+        /// </summary>
+        [Fact]
+        public void TheIdleBattleAfterTheFirstWinFightsTheLevelTheWinLeadsTo()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string inner = probe.LocalEndpoint.ToString();
+            probe.Stop();
+            StartGame("AllServer", inner);
+            try
+            {
+                Game.Scene.AddSingleton<MessageDispatcherComponent>();
+                Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
+                foreach (ACategory category in new ACategory[] { new ShippedAttrs(), new ShippedUnits(), new ShippedShapes() })
+                {
+                    category.BeginInit();
+                    category.EndInit();
+                }
+                Player player = NewRole();
+                (SingleComponent<PlayerComponent>.Instance ?? Game.Scene.AddSingleton<PlayerComponent>()).Players[player.Id] = player;
+                player.AddComponent<RoleActionComponent, Player>(player);
+                Game.Scene.AddSingleton<CoroutineLockComponent>();
+                player.Role.UnitContainer.Awake(); // its indexes, which the win's new hero joins
+                DData start = Run(player, 5001, new DData());
+                Assert.True(ErrType.IsSuccess(Run(player, 5003, new DData("isWin", true, "level", 1, "seed", start.QueryLong("seed")))));
+                Assert.Equal((1, 2), (player.Profile.BattleChapter, player.Profile.BattleLevel));
+
+                Assert.True(ErrType.IsSuccess(Run(player, MSGID.HOOK_ADDBATTLE, new DData("battleType", 1, "time", 0))));
+                Assert.True(ErrType.IsSuccess(Run(player, MSGID.HOOK_BATTLE, new DData("battleType", 1))));
+                player.HookBattles.Get(1).BeginTime -= 3600; // its play time is over: the result is balanced at once
+                Assert.True(SpinWait.SpinUntil(() => { Thread.Sleep(1); Game.Update(); return player.Profile.BattleLevel == 3; }, 30000), "the idle battle was not won");
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
         /// <summary> an action of a tree file that answers Progress until its last step, then its answer </summary>
         private class Steps : ANPActionData
         {
