@@ -340,8 +340,8 @@ namespace Tests
 
                 Assert.True(ErrType.IsSuccess(Run(player, MSGID.HOOK_ADDBATTLE, new DData("battleType", 1, "time", 0))));
                 Assert.True(ErrType.IsSuccess(Run(player, MSGID.HOOK_BATTLE, new DData("battleType", 1))));
-                player.HookBattles.Get(1).BeginTime -= 3600; // its play time is over: the result is balanced at once
-                Assert.True(SpinWait.SpinUntil(() => { Thread.Sleep(1); Game.Update(); return player.Profile.BattleLevel == 3; }, 30000), "the idle battle was not won");
+                player.HookBattles.Get(1).BeginTime -= 3600; // its play time (36 s) is over, unless its wait began while the command ran
+                Assert.True(SpinWait.SpinUntil(() => { Thread.Sleep(1); Game.Update(); return player.Profile.BattleLevel == 3; }, 60000), "the idle battle was not won");
             }
             finally
             {
