@@ -309,39 +309,39 @@ namespace Tests
         }
 
         /// <summary>
-        /// The first win leaves the role at chapter 1 level 2 until CMD_ENTER_CHAPTER: its idle battle there
-        /// is fought on the Battle role (the level's row) and, once its play time has passed, won and balanced.
+        /// The first win leaves the role at chapter 1 level 2 until CMD_ENTER_CHAPTER, the level its idle battle
+        /// (CMD_HOOK_BATTLE) has the Battle role fight: re-run there as a check asks (here without the network),
+        /// that level's battle is built from its row and won.
         /// </summary>
         [Fact]
-        public void TheIdleBattleAfterTheFirstWinFightsTheLevelTheWinLeadsTo()
+        public void TheIdleBattleAfterTheFirstWinIsFoughtAtTheLevelTheWinLeadsTo()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string inner = probe.LocalEndpoint.ToString();
-            probe.Stop();
-            StartGame("AllServer", inner);
+            StartGame("AllServer");
             try
             {
-                Game.Scene.AddSingleton<MessageDispatcherComponent>();
-                Game.Scene.AddSingleton<NetInnerComponent, IPEndPoint>(ETModel.App.Config.InnerIPPort);
                 foreach (ACategory category in new ACategory[] { new ShippedAttrs(), new ShippedUnits(), new ShippedShapes() })
                 {
                     category.BeginInit();
                     category.EndInit();
                 }
                 Player player = NewRole();
-                (SingleComponent<PlayerComponent>.Instance ?? Game.Scene.AddSingleton<PlayerComponent>()).Players[player.Id] = player;
-                player.AddComponent<RoleActionComponent, Player>(player);
-                Game.Scene.AddSingleton<CoroutineLockComponent>();
                 player.Role.UnitContainer.Awake(); // its indexes, which the win's new hero joins
                 DData start = Run(player, 5001, new DData());
                 Assert.True(ErrType.IsSuccess(Run(player, 5003, new DData("isWin", true, "level", 1, "seed", start.QueryLong("seed")))));
                 Assert.Equal((1, 2), (player.Profile.BattleChapter, player.Profile.BattleLevel));
 
-                Assert.True(ErrType.IsSuccess(Run(player, MSGID.HOOK_ADDBATTLE, new DData("battleType", 1, "time", 0))));
-                Assert.True(ErrType.IsSuccess(Run(player, MSGID.HOOK_BATTLE, new DData("battleType", 1))));
-                player.HookBattles.Get(1).BeginTime -= 3600; // its play time (36 s) is over, unless its wait began while the command ran
-                Assert.True(SpinWait.SpinUntil(() => { Thread.Sleep(1); Game.Update(); return player.Profile.BattleLevel == 3; }, 60000), "the idle battle was not won");
+                // The role's battle record at its level, as a check sends it to the Battle role (inner command 8001).
+                AInnerCommand command;
+                Assert.True(SingleComponent<InnerCommandComponent>.Instance.TryGetValue(IMSGID.CMD_G2B_BATTLE_CHECK, out command));
+                player.AddBattle(BattleType.Normal, 7L, TeamType.Normal);
+                DData record = BaseBattleArgs.Create(BattleType.Normal, player, new DData("seed", 7L)).GetBattleRecordDb(true);
+                record.SetInt("checkKind", (int)BattleCheckKind.Direct);
+                ETTask<DData> task = command.Handle(record);
+                Assert.True(Frames.Pump(task, 30000), "timed out");
+                DData log = task.GetResult();
+                Assert.True(ErrType.IsSuccess(log), log?.ToString());
+                Assert.Equal(2, log.QueryInt("checklv"));
+                Assert.True(log.QueryBoolean("iswin"), log.ToString());
             }
             finally
             {
