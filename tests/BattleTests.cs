@@ -317,6 +317,47 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// The first win leaves the role at chapter 1 level 2 until CMD_ENTER_CHAPTER, the level its idle battle
+        /// (CMD_HOOK_BATTLE) has the Battle role fight: re-run there as a check asks (here without the network),
+        /// that level's battle is built from its row and won.
+        /// </summary>
+        [Fact]
+        public void TheIdleBattleAfterTheFirstWinIsFoughtAtTheLevelTheWinLeadsTo()
+        {
+            StartGame("AllServer");
+            try
+            {
+                foreach (ACategory category in new ACategory[] { new ShippedAttrs(), new ShippedUnits(), new ShippedShapes() })
+                {
+                    category.BeginInit();
+                    category.EndInit();
+                }
+                Player player = NewRole();
+                player.Role.UnitContainer.Awake(); // its indexes, which the win's new hero joins
+                DData start = Run(player, 5001, new DData());
+                Assert.True(ErrType.IsSuccess(Run(player, 5003, new DData("isWin", true, "level", 1, "seed", start.QueryLong("seed")))));
+                Assert.Equal((1, 2), (player.Profile.BattleChapter, player.Profile.BattleLevel));
+
+                // The role's battle record at its level, as a check sends it to the Battle role (inner command 8001).
+                AInnerCommand command;
+                Assert.True(SingleComponent<InnerCommandComponent>.Instance.TryGetValue(IMSGID.CMD_G2B_BATTLE_CHECK, out command));
+                player.AddBattle(BattleType.Normal, 7L, TeamType.Normal);
+                DData record = BaseBattleArgs.Create(BattleType.Normal, player, new DData("seed", 7L)).GetBattleRecordDb(true);
+                record.SetInt("checkKind", (int)BattleCheckKind.Direct);
+                ETTask<DData> task = command.Handle(record);
+                Assert.True(Frames.Pump(task, 30000), "timed out");
+                DData log = task.GetResult();
+                Assert.True(ErrType.IsSuccess(log), log?.ToString());
+                Assert.Equal(2, log.QueryInt("checklv"));
+                Assert.True(log.QueryBoolean("iswin"), log.ToString());
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
         /// <summary> an action of a tree file that answers Progress until its last step, then its answer </summary>
         private class Steps : ANPActionData
         {
