@@ -333,6 +333,8 @@ namespace Tests
                     category.BeginInit();
                     category.EndInit();
                 }
+                // The ladder the first win opens (unlock 16 joins the role), with no teams yet.
+                LadderComponent.Instance = new LadderComponent { Teams = new List<LadderTeamData>(), TeamDict = new Dictionary<long, LadderTeamData>() };
                 Player player = NewRole();
                 player.Role.UnitContainer.Awake(); // its indexes, which the win's new hero joins
                 DData start = Run(player, 5001, new DData());
@@ -354,6 +356,7 @@ namespace Tests
             }
             finally
             {
+                LadderComponent.Instance = null;
                 Game.Close();
             }
         }
