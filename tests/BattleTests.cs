@@ -668,7 +668,7 @@ namespace Tests
     
 
         [Fact]
-        public void AGodRegionRobotSeatIsFoughtAgainstItsRobotsTeam()
+        public void AGodRegionRobotSeatIsWonByAStrongTeam()
         {
             StartZone();
             try
@@ -677,19 +677,28 @@ namespace Tests
                 Assert.True(Until(() => god.Data != null), "the god region did not load");
                 god.Data.Regions.Clear();
                 god.Data.Courts.Clear();
-                foreach (ACategory category in new ACategory[] { new ShippedUnits(), new ShippedCommon() })
+                foreach (ACategory category in new ACategory[] { new ShippedAttrs(), new ShippedUnits(), new ShippedShapes(), new ShippedCommon() })
                 {
                     category.BeginInit();
                     category.EndInit();
                 }
+                // A role of region 6 whose peak team (75) has its hero at the robots' unit level 255.
                 Player player = NewRole();
                 player.Role.CastlePeakInfo.Region = 6;
+                player.UnitContainer.GetUnit(2L).Level = 255;
+                player.Role.Teams.Create(75).Slots = new DData("10000", 1L, "101", 2L, "301", 3L);
                 // An empty seat is a robot's: the battle is loaded against the robot's team (its castle
                 // at the robots' level 80), not the role's own.
                 DData seat = Run(player, 8009, new DData("rank", 3));
                 Assert.True(seat.QueryBoolean("robot"), seat.ToString());
                 DData castle = player.GetBattleEnemy(BattleType.GodRegion).QueryData("team").QueryDataList("SlotInfos").Find(slot => slot.QueryInt("Slot") == 10000);
                 Assert.Equal((90001, 80), (castle.QueryInt("UnitId"), castle.QueryInt("Level")));
+                // The hero's normal attack passes the robot's invincible parts by, breaks its armour,
+                // then its guard: the castle falls, the fight is won and the seat is the role's.
+                DData result = Run(player, 8010, new DData());
+                Assert.True(result.QueryBoolean("win"), result.ToString());
+                Assert.Equal(3, result.QueryInt("rank"));
+                Assert.Equal(3, Run(player, 8008, new DData()).QueryInt("rank"));
             }
             finally
             {
