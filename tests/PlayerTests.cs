@@ -709,24 +709,39 @@ namespace Tests
         }
 
         /// <summary>
-        /// With the PowerComponent the start adds on a game server, a change of the power of the role's team (bound as
-        /// the player's awake binds it) reaches the role's max power, which only rises.
+        /// With the PowerComponent the start adds on a game server, a hero put up in the role's team (the team the
+        /// player's awake binds) raises the role's max power; taken down, it lowers the team's power, and the max stays.
         /// </summary>
         [Fact]
-        public void ARolesMaxPowerFollowsItsTeamsPower()
+        public void AHeroPutUpInTheTeamRaisesTheRolesMaxPowerAndTakenDownLowersTheTeamsPower()
         {
-            Player player = ConfiguredPlayer("pw", new DData());
+            DData units = new DData();
+            units[5L.UID()] = new DData("UnitId", 14005);
+            units[6L.UID()] = new DData("UnitId", 14001);
+            Player player = ConfiguredPlayer("pw", new DData("units", units));
+            PlayerProfile.SlotFlagValue.Set(player.Profile, 101);
+            PlayerProfile.SlotFlagValue.Set(player.Profile, 102);
+            ShippedAttrs attrs = new ShippedAttrs();
+            attrs.BeginInit();
+            attrs.EndInit();
+            ComponentFactory.Create<UnitHelper>();
             ComponentFactory.Create<PowerComponent>();
             try
             {
+                // As the start's load binds the heroes' attributes and the player's awake the role's team.
+                CharacterAttrLogic.Bind();
+                player.Role.CultivateData.InitGroups(player.Role.CacheUnits.OnGroupChange, false);
                 player.Role.Team.Awake(player.GetTeam(TeamType.STARTEAM));
-                PropertyValue part = PropertyValue.Create(120);
-                IModifier modifier = Modifier.IntegerPlus(part);
-                player.Role.Team.TotalPower.Modifiers.Add(modifier);
-                Assert.Equal(120, player.Role.MaxPower);
 
-                player.Role.Team.TotalPower.Modifiers.Remove(modifier);
-                Assert.Equal((0L, 120L), (player.Role.Team.TotalPower.Power, player.Role.MaxPower));
+                Assert.True(ErrType.IsSuccess(Exec(new CMD_TEAM_UNIT_UP(), player, new DData("id", 1, "iid", 5L, "slot", 101))));
+                long first = player.Role.MaxPower;
+                Assert.True(first > 0);
+                Assert.True(ErrType.IsSuccess(Exec(new CMD_TEAM_UNIT_UP(), player, new DData("id", 1, "iid", 6L, "slot", 102))));
+                long raised = player.Role.MaxPower;
+                Assert.True(raised > first);
+
+                Assert.True(ErrType.IsSuccess(Exec(new CMD_TEAM_UNIT_DOWN(), player, new DData("id", 1, "iid", 6L))));
+                Assert.Equal((first, raised), (player.Role.Team.TotalPower.Power, player.Role.MaxPower));
             }
             finally
             {
@@ -734,6 +749,9 @@ namespace Tests
                 PowerModifiableValue.s_ChangeUnitAction = null;
             }
         }
+
+        // The heroes' attributes as the server ships them (the tests' own AttrConfig rows are another test's case).
+        private class ShippedAttrs : AttrConfigCategory { public override string ConfigFile => "../../../../../002_ETHotfix/Config/" + base.ConfigFile; }
 
         [Fact]
         public void ABountyTaskTakesItsUnitsRunsItsTimeAndPaysOnceWhenSpedUpOrDone()

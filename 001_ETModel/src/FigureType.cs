@@ -15,7 +15,7 @@ namespace ETModel
         public const string Icon = "ic";
         public const string Frame = "fr";
         public const string Title = "tt";
-        public const string MaxPower = "mp";
+        public const string MaxPower = "mpw"; // the key the figure's readers (ranks, legions, friends, the arena) read
 
         /// <summary>
         /// What a legion shows of a member.

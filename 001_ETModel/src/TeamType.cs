@@ -3,7 +3,8 @@ namespace ETModel
     /// <summary>
     /// 阵容类型: the kind of a role's team (its key among the role's teams and in battles).
     /// The code shows only TeamType_109; battle fields also cast 1, 101, 104, 105, 111 and 128
-    /// (1 is taken as Main; 128 as DestinyArena1, the destiny arena's battle fields' type, whose
+    /// (1 is taken as Main, and as STARTEAM, the role's power team: team 1 is the team whose power CacheUnitsExtensions
+    /// always keeps; 128 as DestinyArena1, the destiny arena's battle fields' type, whose
     /// robots' three teams are 128 to 130; the others left unnamed). The other numbers are a guess, given in
     /// order, with the types a client may create (CMD_TEAM_CREATE refuses any below Guard) last.
     /// </summary>
@@ -89,7 +90,7 @@ namespace ETModel
         RaceTower = 76,
         RacingTower = 77,
         Rank = 78,
-        STARTEAM = 79,
+        STARTEAM = Main,
         SecretMap = 80,
         ShapeTypeMaze = 81,
         Stage = 82,

@@ -42,7 +42,8 @@ namespace ETHotfix
 
 		/// <summary>
 		/// The attributes and their powers that count for a unit type (the row's Armor, Army,
-		/// Turret or Hero flag), in Id order.
+		/// Turret or Hero flag; Hero for the hero kinds, Guard and Charger, as UnitConfigCategory
+		/// joins them under UnitType.Hero), in Id order.
 		/// </summary>
 		public List<(string, Fix64)> GetAttrs(UnitType unitType)
 		{
@@ -55,7 +56,7 @@ namespace ETHotfix
 				bool counts = unitType == UnitType.Armor ? config.Armor
 						: unitType == UnitType.Army ? config.Army
 						: unitType == UnitType.Turret ? config.Turret
-						: unitType == UnitType.Hero && config.Hero;
+						: (unitType == UnitType.Hero || unitType.IsHero()) && config.Hero;
 				if (counts)
 				{
 					attrs.Add((config.Attr, config.Power));

@@ -71,7 +71,7 @@ namespace ETHotfix
             foreach (var item in teamUnits)
             {
                 UnitEns unitEns = self.Team.Domain.GetUnit(item.Key);
-                if (unitEns != null && unitEns.Type == (int)UnitType.Hero)
+                if (unitEns != null && unitEns.IsHero())
                 {
                     self.AddHeroData(item.Value, unitEns);
                 }
@@ -88,7 +88,8 @@ namespace ETHotfix
         {
             UnitEns unitEns = self.Team.Domain.GetUnit(unitIID);
             // GetUnit is dereferenced without a null check, so unitIID must belong to the role.
-            if (unitEns.Type != (int)UnitType.Hero)
+            // The stored Type is the unit's UnitEnsType (0 for a role's own unit), so the hero is told by its config.
+            if (!unitEns.IsHero())
             {
                 return;
             }
@@ -132,7 +133,7 @@ namespace ETHotfix
         /// <param name="isUpdatePower">慎用此属性 true 强制让当前队伍的战力数据和缓存的战力数据一致， false 如果当前队伍未使用过该英雄 则重新读取缓存的战力数据</param>
         private static void AddHeroData(this RoleTeam self, int slot, UnitEns unit, bool isUpdatePower = false)
         {
-            switch ((UnitType)unit.Type)
+            switch (unit.IsHero() ? UnitType.Hero : unit.Config().UnitType)
             {
                 case UnitType.Castle:
                     break;

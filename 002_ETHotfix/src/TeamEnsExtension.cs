@@ -122,10 +122,11 @@ namespace ETHotfix
                 slots.Remove(UnitSlotConfig.KEY(oldSlot));
             }
             long oldIId = slots.QueryLong(UnitSlotConfig.KEY(slot), 0);
+            UnitEns oldUnit = null;
             if (oldIId > 0 && oldIId != unit.IID)
             {
                 self.IID2Slot.Remove(oldIId);
-                UnitEns oldUnit = self.Domain.GetUnit(oldIId);
+                oldUnit = self.Domain.GetUnit(oldIId);
                 if (oldUnit != null)
                 {
                     self.ID2Unit.Remove(oldUnit.UnitId);
@@ -135,6 +136,17 @@ namespace ETHotfix
             self.IID2Slot[unit.IID] = slot;
             self.ID2Unit[unit.UnitId] = unit.IID;
             self.Slots = slots;
+            if (oldUnit != null) self.RefreshPower(slot, oldUnit.IID);
+            self.RefreshPower(slot, unit.IID);
+        }
+
+        /// <summary>
+        /// A unit that joined, moved in or left the team reaches the role's team power (RoleTeam), as the presets'
+        /// refresh does; a role whose power team isn't bound yet (while it is built) has none to reach.
+        /// </summary>
+        static void RefreshPower(this TeamEns self, int slot, long iid)
+        {
+            if (self.Domain?.Team.Team != null) self.Domain.Team.RefreshSlotChange(self.No, slot, iid);
         }
 
         /// <summary>
@@ -167,6 +179,7 @@ namespace ETHotfix
             self.IID2Slot.Remove(unit.IID);
             self.ID2Unit.Remove(unit.UnitId);
             self.Slots = slots;
+            self.RefreshPower(slot, unit.IID);
         }
 
         /// <summary>
