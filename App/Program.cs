@@ -61,8 +61,8 @@ namespace App
             if (config.AppType.Is(AppType.Proxy)) Game.Scene.AddSingleton<AreaPlayServiceComponent>();
             if (config.AppType.Is(AppType.Region)) Game.Scene.AddSingleton<AreaFigureComponent>();
             if (config.AppType.Is(AppType.Login | AppType.HttpVersion | AppType.HttpDist)) Game.Scene.AddSingleton<VersionComponent>();
-            // The login channels (stubs/LoginChannel): the default channel's accounts (none:...) only.
-            if (config.AppType.Is(AppType.Login | AppType.Game)) Game.Scene.AddSingleton<ChannelComponent>().Channels.Add(ChannelHelper.Foramt(GameChannel.None), new LoginChannel.StandInLoginChannel(GameChannel.None));
+            // The login channels (stubs/LoginChannel): one for each GameChannel (none:..., zk:..., jp:..., ...).
+            if (config.AppType.Is(AppType.Login | AppType.Game)) { var channels = Game.Scene.AddSingleton<ChannelComponent>().Channels; foreach (GameChannel c in Enum.GetValues<GameChannel>()) channels.Add(ChannelHelper.Foramt(c), new LoginChannel.StandInLoginChannel(c)); }
             if (config.AppType.Is(AppType.Manager | AppType.Center | AppType.Login | AppType.HttpDist | AppType.GateManager)) Game.Scene.AddSingleton<WhiteListComponent>();
             if (config.AppType.Is(AppType.Manager | AppType.Dist | AppType.Gate | AppType.HttpDist)) Game.Scene.AddSingleton<DistAliasComponent>();
             if (config.AppType.Is(AppType.Game)) { Game.Scene.AddSingleton<PlayerSessionComponent>(); Game.Scene.AddSingleton<NameComponent>(); }

@@ -778,6 +778,27 @@ namespace Tests
         }
 
         /// <summary>
+        /// A game server's refund notice (5007) reaches the Charge server's handler: it refunds a paid order once; an
+        /// unpaid order or a second notice is refused by the order's state.
+        /// </summary>
+        [Fact]
+        public void ARefundNoticeRefundsAPaidOrderOnce()
+        {
+            WithChargeServer((send, billing) =>
+            {
+                string billNo = RegisterBill(send, 499);
+                string Refund() => ETHotfix.ErrType.GetErrorDesc(send(IMSGID.CMD_G2C_NOTIFY_REFUND, new DData("role", "r", "billNo", billNo)));
+                Assert.Equal("Charge_OrderBadState", Refund());
+                using HttpClient client = new HttpClient();
+                client.PostAsync(billing + "/paid", new StringContent($"{{\"purchase_bypass_info\": \"paid-{billNo}\", \"hiveiap_price\": 499}}")).Wait();
+                send(IMSGID.CMD_P2C_NOTIFY_CHARGED, new DData("store", "emall", "data", new DData("billNo", billNo, "receipt", "paid-" + billNo)));
+                Assert.True(string.IsNullOrEmpty(Refund()));
+                Assert.Equal(OrderState.Refund, Run(ChargeServerComponent.Instance.QueryAsync(billNo)).State);
+                Assert.Equal("Charge_OrderBadState", Refund());
+            });
+        }
+
+        /// <summary>
         /// The clients' WebSocket network as the start adds it (the outer port + 2): a client's ping, packed as on TCP in
         /// a binary message, is answered with its pong; a message cut inside a packet closes the session.
         /// </summary>

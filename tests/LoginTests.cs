@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class LoginTests
+    public partial class LoginTests
     {
         private class Pushes : IMessageDispatcher
         {
@@ -34,10 +34,10 @@ namespace Tests
         /// The program as the README starts it (App's own output, with the config rows it ships), every role in one
         /// process on free ports, the local redis; then a client scene in this process to talk to its outer port.
         /// </summary>
-        private static Process StartServer(IPEndPoint outer, out NetOuterComponent client, string http = null)
+        private static Process StartServer(IPEndPoint outer, out NetOuterComponent client, string http = null, string fields = "")
         {
             string settings = Path.GetTempFileName();
-            File.WriteAllText(settings, $@"{{ ""DisableGooglePush"": true, ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""DistId"": 1, ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"", ""HttpAddress"": {(http == null ? "null" : $@"""{http}""")} }} ],
+            File.WriteAllText(settings, $@"{{ ""DisableGooglePush"": true, ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""AllServer"", ""DistId"": 1, ""InnerAddress"": ""{FreeEndPoint()}"", ""OuterAddress"": ""{outer}"", ""HttpAddress"": {(http == null ? "null" : $@"""{http}""")}{fields} }} ],
                 ""Redis"": [ {string.Join(", ", new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }.Select(type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6380 }}"))} ] }}");
             string app = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("App", "bin"));
             ProcessStartInfo info = new ProcessStartInfo("dotnet", $"App.dll --config {settings}") { WorkingDirectory = app, RedirectStandardOutput = true };

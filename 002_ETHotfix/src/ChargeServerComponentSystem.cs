@@ -1,4 +1,5 @@
 using ETModel;
+using MongoDB.Driver;
 
 namespace ETHotfix
 {
@@ -58,6 +59,56 @@ namespace ETHotfix
                 return ResponseUtil.CommonError("Charge_BadStore");
             }
             return new DData("result", await store.Verify(args.QueryData("data")));
+        }
+
+        /// <summary>
+        /// 返利申请: a role's claim of its account's rebate (the rebate row's id, RebateLog's) is recorded once; "succ"
+        /// answers whether this claim took it (a guess: no file shows the charge server's rebate table).
+        /// </summary>
+        public static async ETTask<DData> ApplyRebate(this ChargeServerComponent self, DData args)
+        {
+            long id = args.QueryLong("id");
+            if (await Mongo.Charge.FindAsync<RebateLog>(x => x.Id == id) != null)
+            {
+                return new DData("succ", false);
+            }
+            await Mongo.Charge.InsertAsync(new RebateLog { Id = id, Role = args.QueryString("role"), State = RebateLog.StateApply, Time = DateMgr.Game.NowFormat });
+            return new DData("succ", true);
+        }
+
+        /// <summary>
+        /// 消费/退单/补单通知: the order of the notice (by bill number, else the role's channel order id) is set to the
+        /// notice's state. A refund takes a paid or consumed order; a repay pays an order that is not refunded or consumed
+        /// (by hand, "manual") and ships it again; a consume takes a paid order.
+        /// </summary>
+        public static async ETTask<DData> NotifyOrder(this ChargeServerComponent self, DData args, int state)
+        {
+            string billNo = args.QueryString("billNo");
+            OrderLog order = !string.IsNullOrEmpty(billNo) ? await self.QueryAsync(billNo) : await self.QueryAsync(args.QueryString("role"), args.QueryString("orderId"));
+            if (order == null)
+            {
+                return ResponseUtil.CommonError("Charge_OrderNoExist");
+            }
+            bool paid = order.State == OrderState.Paid || order.State == OrderState.Shipped;
+            bool ok = state == OrderState.Refund ? paid || order.State == OrderState.Consumed : state == OrderState.Consumed ? paid : order.State != OrderState.Refund && order.State != OrderState.Consumed;
+            if (!ok)
+            {
+                return ResponseUtil.CommonError("Charge_OrderBadState");
+            }
+            order.State = state;
+            order.OpTime = DateMgr.Game.NowFormat;
+            if (state == OrderState.Paid && !paid)
+            {
+                order.PayMode = "manual";
+                order.Checksum = self.MakeChecksum(order);
+            }
+            await Mongo.Charge.UpdateAsync<OrderLog>(x => x.Id == order.Id, OrderLog.Updater.Set(x => x.State, order.State).Set(x => x.OpTime, order.OpTime)
+                .Set(x => x.PayMode, order.PayMode).Set(x => x.Checksum, order.Checksum));
+            if (state == OrderState.Paid)
+            {
+                self.Delivery(order);
+            }
+            return ResponseUtil.Success;
         }
 
         /// <summary>

@@ -25,4 +25,51 @@ namespace ETHotfix
 			return ChargeServerComponentSystem.NotifyCharged(ChargeServerComponent.Instance, args);
 		}
 	}
+	// [G->C]返利申请
+	[MessageHandler]
+	public class CMD_G2C_APPLY_REBATE: AInnerCommand
+	{
+		public override ushort MsgID { get; } = IMSGID.CMD_G2C_APPLY_REBATE;
+
+		public override ETTask<DData> Handle(DData args)
+		{
+			return ChargeServerComponentSystem.ApplyRebate(ChargeServerComponent.Instance, args);
+		}
+	}
+
+	// [G->C]消费通知
+	[MessageHandler]
+	public class CMD_G2C_NOTIFY_CONSUME: AInnerCommand
+	{
+		public override ushort MsgID { get; } = IMSGID.CMD_G2C_NOTIFY_CONSUME;
+
+		public override ETTask<DData> Handle(DData args)
+		{
+			return ChargeServerComponentSystem.NotifyOrder(ChargeServerComponent.Instance, args, OrderState.Consumed);
+		}
+	}
+
+	// [G->C]退单通知
+	[MessageHandler]
+	public class CMD_G2C_NOTIFY_REFUND: AInnerCommand
+	{
+		public override ushort MsgID { get; } = IMSGID.CMD_G2C_NOTIFY_REFUND;
+
+		public override ETTask<DData> Handle(DData args)
+		{
+			return ChargeServerComponentSystem.NotifyOrder(ChargeServerComponent.Instance, args, OrderState.Refund);
+		}
+	}
+
+	// [G->C]补单通知
+	[MessageHandler]
+	public class CMD_G2C_NOTIFY_REPAY: AInnerCommand
+	{
+		public override ushort MsgID { get; } = IMSGID.CMD_G2C_NOTIFY_REPAY;
+
+		public override ETTask<DData> Handle(DData args)
+		{
+			return ChargeServerComponentSystem.NotifyOrder(ChargeServerComponent.Instance, args, OrderState.Paid);
+		}
+	}
 }

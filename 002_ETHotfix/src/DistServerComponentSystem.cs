@@ -22,8 +22,9 @@ namespace ETHotfix
 
         public static async ETTask<DData> CMD_P2D_QUERY_LOGIN_HISTORY(this DistServerComponent self, DData args)
         {
+            // An account without a history answers an empty one (its readers take it as "no role").
             DData result = await Redis.GetHistory(args.QueryString("account"));
-            return result;
+            return result ?? new DData();
         }
     }
 }
