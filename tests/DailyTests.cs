@@ -360,6 +360,34 @@ namespace Tests
         }
 
         [Fact]
+        public void AMemberCannotImpeachAMasterWhoIsOnline()
+        {
+            CommandComponent commands = Start("Common", "User");
+            Game.Scene.AddSingleton<PlayerComponent>();
+            Game.Scene.AddSingleton<FigureComponent>();
+            Game.Scene.AddSingleton<ChannelComponent>();
+            Game.Scene.AddSingleton<PlayerSessionComponent>();
+            Game.Scene.AddSingleton<DailyBossComponent>();
+            LegionComponent legions = Game.Scene.AddSingleton<LegionComponent>();
+            string tag = IdGenerater.GenerateId().ToString();
+            Player master = NewPlayer("dlim1" + tag), member = NewPlayer("dlim2" + tag);
+            foreach (Player player in new[] { master, member })
+            {
+                player.Role.SetUnlock(FunctionType.Legion);
+                player.Role.SetUnlock(FunctionType.LegionCreate);
+            }
+            master.Role.GiveBonus(ItemType.Diamond, 2, 100, "test");
+            Assert.True(ErrType.IsSuccess(Run(commands, master, MSGID.CMD_LEGION_CREATE, new DData("name", "Li" + tag.Substring(tag.Length - 6), "icon", 1))));
+            Assert.True(ErrType.IsSuccess(Run(commands, member, MSGID.CMD_LEGION_APPLY_JOIN, new DData("dist", ETModel.App.DistId, "id", master.Role.Legion.Guid, "join", true))));
+
+            // The master logs in (its session's login, as the gate's runs it).
+            ComponentFactory.Create<PlayerSession, Player, Session, LoginParameter>(master, ComponentFactory.Create<Session>(), new LoginParameter(new DData())).Login(false);
+            Assert.Equal("Legion_Impeach_Limit", Error(Run(commands, member, MSGID.CMD_LEGION_IMPEACH, new DData())));
+            Assert.True(legions.GetLegion(master.Role.Legion.Guid).IsLeader(master.Guid));
+            commands.Dispose();
+        }
+
+        [Fact]
         public void ARoleFindsAnotherOfflineAppliesToBeItsFriendWhoAgreesAndSendsItAPointOnceAndAWorldChatLineOnceItMaySpeak()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);

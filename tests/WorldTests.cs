@@ -872,13 +872,16 @@ namespace Tests
         }
 
         [Fact]
-        public void VoteCoinsGivenAsItemsCountOnTheRolesCupInfo()
+        public void VoteCoinsGivenAsItemsCountOnTheRolesCupInfoAndTheLegionCupsStayForItsVote()
         {
             Start("Game");
             try
             {
                 Game.Scene.AddSingleton<ConfigComponent>();
                 ComponentFactory.Create<ItemHelper>();
+                LegionCupMatchComponent match = Game.Scene.AddSingleton<LegionCupMatchComponent>();
+                match.Round = 1; // the cup's week, as the zone syncs it
+                match.Version = 5;
                 Player player = new Player { Id = "vc1".UID(), Guid = "vc1" };
                 player.Role = new Role(player, new DData());
                 player.Role.Items.Awake();
@@ -887,6 +890,9 @@ namespace Tests
                 Assert.Equal(50, player.Role.ZoneCup.VoteCoin);
                 Assert.Equal(30, player.Role.LegionCupRoleInfo.VoteCoin);
                 Assert.Equal(0, player.Role.GetItemNum(ItemConstId.ZoneCupVoteCoin));
+                // The vote goes past the coins to the zone (none here), the coins still the role's.
+                Assert.Equal("Server_Zone_Error", ErrType.GetErrorDesc(RunGet(match.CMD_ZONELEGIONCUP_VOTE(player.Role, new DData("num", 10)))));
+                Assert.Equal(30, player.Role.LegionCupRoleInfo.VoteCoin);
             }
             finally
             {

@@ -15,12 +15,14 @@ namespace ETModel
         public const string Icon = "ic";
         public const string Frame = "fr";
         public const string Title = "tt";
+        public const string LastOnlineTime = "lon"; // FigureInfo's
+        public const string LastOfflineTime = "loff";
         public const string MaxPower = "mpw"; // the key the figure's readers (ranks, legions, friends, the arena) read
 
         /// <summary>
         /// What a legion shows of a member.
         /// </summary>
-        public static readonly IReadOnlyList<string> LegionMemberFigures = new[] { Name, Level, Icon, Frame, Title, MaxPower };
+        public static readonly IReadOnlyList<string> LegionMemberFigures = new[] { Name, Level, Icon, Frame, Title, MaxPower, LastOnlineTime, LastOfflineTime };
 
         /// <summary>
         /// The hero (or its power) a role ranks with in a race.

@@ -40,14 +40,14 @@ namespace ETModel
 
         public long LastOnlineTime
         {
-            get => GetLong("lot");	// key guessed
-            set => SetLong("lot", value);
+            get => GetLong(FigureType.LastOnlineTime);
+            set => SetLong(FigureType.LastOnlineTime, value);
         }
 
         public long LastOfflineTime
         {
-            get => GetLong("lft");	// key guessed
-            set => SetLong("lft", value);
+            get => GetLong(FigureType.LastOfflineTime);
+            set => SetLong(FigureType.LastOfflineTime, value);
         }
 
         /// <summary>

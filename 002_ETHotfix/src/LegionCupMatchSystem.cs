@@ -33,9 +33,10 @@ namespace ETHotfix
         }
 
         /// <summary>
-        /// The role's vote info belongs to the cup's version: a new season starts it again.
+        /// The role's vote info belongs to the cup's version: a new season starts it again (coins given
+        /// in the cup's week are given to it, so they stay for its votes).
         /// </summary>
-        private static LegionCupRoleInfo GetInfo(this LegionCupMatchComponent self, Role role)
+        public static LegionCupRoleInfo GetInfo(this LegionCupMatchComponent self, Role role)
         {
             LegionCupRoleInfo info = role.LegionCupRoleInfo;
             if (info.Version != self.Version)

@@ -86,6 +86,7 @@ namespace ETHotfix
 					// 顺序上需要先Login再下线记录时间,否则登录过程中的时间会挪到logout时的时间而算进了离线时间.
 					int now = DateMgr.Game.Now;
 					self.Player.Figure.LastOfflineTime = now;
+					self.Player.Role.SyncLegionTimes();
 					self.Player.Figure.Balance(now);
 					SingleComponent<FigureComponent>.Instance.Sync(self.Player);
 					try
@@ -189,6 +190,7 @@ namespace ETHotfix
 			// Login records the online time at this point, and Logout records the offline time on
 			// its own, so the time spent logging in is never counted as time offline.
 			role.Figure.LastOnlineTime = DateMgr.Game.Now;
+			role.SyncLegionTimes();
 			SingleComponent<FigureComponent>.Instance.Sync(self.Player);
 
 			role.Update();

@@ -3061,7 +3061,7 @@ namespace ETHotfix
         /// <param name="logFrom"></param>
         public static void AddZoneLegionCupVoteCoin(this Role role, int num, string logFrom)
         {
-            role.LegionCupRoleInfo.VoteCoin += num;
+            SingleComponent<LegionCupMatchComponent>.Instance.GetInfo(role).VoteCoin += num;
             LogUtil.LogItem(role, ItemConstId.ZoneLegionCupVoteCoin, role.LegionCupRoleInfo.VoteCoin, num, logFrom, true);
         }
 

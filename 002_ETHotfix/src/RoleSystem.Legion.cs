@@ -21,5 +21,17 @@ namespace ETHotfix
             }
             Api.Legion.PostZoneDist(guid, IMSGID.CMD_G2G_LEGION_ACTIVE, new DData { { "legion", guid }, { "role", self.Guid }, { "value", amount } });
         }
+
+        /// <summary>
+        /// The role came online or went offline: its member in its legion of this server takes the
+        /// figure's online and offline times, which the legion's offline checks read.
+        /// </summary>
+        public static void SyncLegionTimes(this Role self)
+        {
+            LegionMember member = SingleComponent<LegionComponent>.Instance?.GetLegion(self.Legion.Guid)?.GetMember(self.Guid);
+            if (member == null) return;
+            member.LastOnlineTime = self.Figure.LastOnlineTime;
+            member.LastOfflineTime = self.Figure.LastOfflineTime;
+        }
     }
 }
