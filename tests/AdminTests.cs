@@ -446,13 +446,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// The client's GM command runs repair_data through the registry: the lode module puts a lode back at level 1,
+        /// On a test server (--test) the client's GM command runs repair_data through the registry: the lode module puts a lode back at level 1,
         /// the trial module starts the trial again.
         /// </summary>
         [Fact]
         public void RepairDataResetsTheModuleItNames()
         {
-            DebugComponent debug = StartGM();
+            DebugComponent debug = StartGM("--test");
             try
             {
                 Player player = new Player { Id = "rd".UID(), Guid = "rd" };
@@ -494,8 +494,8 @@ namespace Tests
 
         /// <summary>
         /// A player's GM command (message 100) runs the named operation through the registry when the server's debug level
-        /// allows its level: unit_oper (level 0) answers, stress_oper (level 4) is refused at the start's level 0; a test
-        /// server (--test) allows every level.
+        /// allows its level: at the start's level 0 item_oper (no level of its own: the players') and stress_oper (level 4)
+        /// are refused; a test server (--test) allows every level: item_oper gives the role its vouchers, gmb_oper (level 2) answers for itself.
         /// </summary>
         [Fact]
         public void TheClientsGMCommandRunsAnOperationItsLevelAllows()
@@ -503,13 +503,17 @@ namespace Tests
             DebugComponent debug = StartGM();
             try
             {
-                DData Gm(string cmd, string type) => DebugComponentSystem.CMD_GM_COMMAND(debug, null, new DData("cmd", cmd, "args", new DData("type", type))).GetResult();
-                Assert.Equal("新组件Debug仅限日版渠道使用", ETHotfix.ErrType.GetErrorDesc(Gm("unit_oper", "part_ex_reset")));
+                Player player = new Player { Id = "gm".UID(), Guid = "gm" };
+                player.Role = new Role(player, new DData());
+                DData Gm(string cmd, string type) => DebugComponentSystem.CMD_GM_COMMAND(debug, player, new DData("cmd", cmd, "args", new DData("type", type, "num", 5))).GetResult();
+                Assert.Equal("App_Permission_Denied", ETHotfix.ErrType.GetErrorDesc(Gm("item_oper", "voucher")));
                 Assert.Equal("App_Permission_Denied", ETHotfix.ErrType.GetErrorDesc(Gm("stress_oper", "init")));
                 Assert.Equal("Data_Error", ETHotfix.ErrType.GetErrorDesc(Gm("nosuch_oper", "x")));
+                Assert.Equal(0, player.Role.Charge.Voucher);
 
-                // a test server (--test) runs every level: gmb_oper (level 2) answers for itself
                 debug = StartGM("--test");
+                Assert.True(ETHotfix.ErrType.IsSuccess(Gm("item_oper", "voucher")));
+                Assert.Equal(5, player.Role.Charge.Voucher);
                 Assert.Equal("未支持的操作类型(x)", ETHotfix.ErrType.GetErrorDesc(Gm("gmb_oper", "x")));
             }
             finally

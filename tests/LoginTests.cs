@@ -177,6 +177,38 @@ namespace Tests
         }
 
         /// <summary>
+        /// The audit platform's login ban of a role (a signed POST to /audit/punish: the web admin's AddBlackUserByRole) puts
+        /// the role's stored account, its channel first, on the login's blacklist: the account's next login is blocked.
+        /// </summary>
+        [Fact]
+        public void ABanByRoleBlocksTheNextLoginOfTheRolesAccount()
+        {
+            IPEndPoint outer = FreeEndPoint();
+            string http = $"http://{FreeEndPoint()}";
+            using Process server = StartServer(outer, out NetOuterComponent client, http, @", ""Connection"": ""mongodb://127.0.0.1:27018""");
+            try
+            {
+                string account = "none:" + Guid.NewGuid().ToString("N");
+                string guid = LoginToGate(client, Connect(client, outer), account, out _).QueryString("guid");
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                string sign = Security.MD5($"{HttpAuditServer.AppSecret}playerId={guid}remarks=spamtime=10timestamp={now}");
+                using (HttpClient web = new HttpClient())
+                {
+                    string form = $"serverId=1&playerId={guid}&leixing=1&time=10&remarks=spam&timestamp={now}&sign={sign}";
+                    string reply = web.PostAsync($"{http}/audit/punish", new StringContent(form)).Result.Content.ReadAsStringAsync().Result;
+                    Assert.True(DData.RestoreJson(reply).QueryBoolean("success"), reply);
+                }
+
+                Assert.Equal("User_Login_Blocked", Login(client, Connect(client, outer), account).Message);
+                client.Dispose();
+            }
+            finally
+            {
+                server.Kill(true);
+            }
+        }
+
+        /// <summary>
         /// An empty account, an account with no channel and a gate login with a key the login server never gave
         /// are each answered with their own message.
         /// </summary>

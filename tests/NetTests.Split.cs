@@ -32,6 +32,21 @@ namespace Tests
         }
 
         /// <summary>
+        /// The split's pushes read the players (the hourly and daily reminders, gm.SendPushNotification): its Serv role is
+        /// held by the process that holds them, the Game.
+        /// </summary>
+        [Fact]
+        public void TheSplitsServRoleIsHeldByTheProcessOfThePlayers()
+        {
+            Start("--appId", "1");
+            Game.Scene.AddSingleton<ServerConfigComponent>().Load(Path.Combine(System.AppContext.BaseDirectory, "..", "..", "..", "..", "App", "Settings.Split.json"));
+
+            Assert.NotEmpty(ServerConfigComponent.Instance.GetServers(AppType.Serv));
+            Assert.All(ServerConfigComponent.Instance.GetServers(AppType.Serv), server => Assert.True(server.AppType.Is(AppType.Game)));
+            Game.Close();
+        }
+
+        /// <summary>
         /// The Manager's dist aliases and the Center's lists reach the server that asks for them (here the same
         /// process, through its inner session) as copies read from the binary form.
         /// </summary>

@@ -97,6 +97,12 @@ namespace ETModel
             string path = context.Request.Url.AbsolutePath;
             string method = context.Request.HttpMethod;
             string rest = null;
+            // A POST or PUT that gives no body length is answered 411 and closed by the listener itself.
+            if ((method == "POST" || method == "PUT") && context.Request.Headers["Content-Length"] == null && !context.Request.HasEntityBody)
+            {
+                return;
+            }
+
             if (!this.routes.TryGetValue((method, path), out var route))
             {
                 // the longest "dir/" route the path starts with

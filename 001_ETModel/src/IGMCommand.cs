@@ -10,9 +10,10 @@ namespace ETModel
     public abstract class IGMCommand
     {
         /// <summary>
-        /// The debug level the server needs to run the command.
+        /// The debug level the server needs to run the command; one that names none needs the
+        /// players' level, above a server's without debugging.
         /// </summary>
-        public virtual int Level => 0;
+        public virtual int Level => (int) App.Permission.Player;
 
         /// <summary>
         /// True when the player may not run it.

@@ -164,11 +164,11 @@ namespace ETHotfix
             string account = result.QueryString("account");
             if (time == 0)
             {
-                return await self.Request("DelBlackUser", new DData("account", account));
+                return await self.Request("DelBlackUser", new DData("account", ChannelHelper.GetAccount(account), "channel", ChannelHelper.GetChannel(account)));
             }
             else
             {
-                return await self.Request("AddBlackUser", new DData("account", account, "time", time, "reason", reason));
+                return await self.Request("AddBlackUser", new DData("account", ChannelHelper.GetAccount(account), "channel", ChannelHelper.GetChannel(account), "time", time, "reason", reason));
             }
         }
 
@@ -187,11 +187,11 @@ namespace ETHotfix
             string account = result.QueryString("account");
             if (time == 0)
             {
-                return await self.Request("DelBlackChat", new DData("account", account));
+                return await self.Request("DelBlackChat", new DData("account", ChannelHelper.GetAccount(account), "channel", ChannelHelper.GetChannel(account)));
             }
             else
             {
-                return await self.Request("AddBlackChat", new DData("account", account, "time", time, "reason", reason));
+                return await self.Request("AddBlackChat", new DData("account", ChannelHelper.GetAccount(account), "channel", ChannelHelper.GetChannel(account), "time", time, "reason", reason));
             }
         }
 
