@@ -160,6 +160,36 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A role's raised max power goes, at its command's end (EndProcess), onto the commander power board (7,
+        /// whose first 7 the rally match takes), not onto a hero board.
+        /// </summary>
+        [Fact]
+        public void ARolesRaisedMaxPowerStandsOnThePowerBoardAtItsCommandsEnd()
+        {
+            Start();
+            try
+            {
+                Game.Scene.AddSingleton<RankComponent>();
+                Game.Scene.AddSingleton<FigureComponent>();
+                Player player = NewPlayer();
+                player.Role.SetUnlock((int)OptionUnlockType.Rank);
+                player.Role.Team.Awake(player.GetTeam(TeamType.STARTEAM)); // as the player's awake binds it
+                player.Role.SetMaxPower(4321);
+                player.Role.EndProcess(new DData());
+
+                DData board = Run(player, MSGID.CMD_RANK_QUERY_BOARD, new DData("type", RankType.Power, "from", 1, "count", 100, "me", player.Guid));
+                Assert.Equal(4321L, board.Query<RankMember>("mine")?.Score);
+                DData hero = Run(player, MSGID.CMD_RANK_QUERY_BOARD, new DData("type", 1, "from", 1, "count", 100, "me", player.Guid));
+                Assert.DoesNotContain((RankMember[]) hero.Query("list") ?? new RankMember[0], member => member.Guid == player.Guid);
+                Assert.True(Frames.Pump(SingleComponent<RankComponent>.Instance.DeleteAsync(RankType.Power, player.Guid)));
+            }
+            finally
+            {
+                Game.Close();
+            }
+        }
+
         [Fact]
         public void TheAreaTakesADirtyFigureByItsIdOnlyForAGuidItHolds()
         {

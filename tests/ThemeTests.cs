@@ -320,6 +320,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AMiniGamesPlaysComeBackOnTheRolesNextDay()
+        {
+            var theme = OpenTheme<ThemeJumpMapGame>("jump3", 9001);
+            for (int i = 0; i < 3; i++)
+                Play(ThemeComponentSystem.CMD_JUMPMAPGAME_START, theme, new DData("level", 1));
+            Assert.Equal("Activity_NoTimes", Play(ThemeComponentSystem.CMD_JUMPMAPGAME_START, theme, new DData("level", 1)).QueryString("_err"));
+            ((Role) theme.Domain).Themes.UpdateDaily(); // the next day (the role's daily reset)
+            Assert.Null(Play(ThemeComponentSystem.CMD_JUMPMAPGAME_START, theme, new DData("level", 1)).QueryString("_err"));
+            Assert.Equal((1, 4), (theme.JoinTimes, theme.JoinTimesAll));
+        }
+
+        [Fact]
         public void AMergeRunBuysAndUsesItsPropsOnlyWhileItRunsAndScoresItsOwnLevel()
         {
             var theme = OpenTheme<ThemeMergeBigWatermelon>("merge1", 9002);

@@ -163,13 +163,18 @@ namespace ETHotfix
 
         /// <summary>
         /// The ids of the camp's units a skill of that site reaches from fromUnit (UnitHelper's
-        /// SkillSite_ method of the site), the dead too with containDead; the caller owns the array.
+        /// SkillSite_ method of the site) and the site names (SkillHelper.IsSatisfySite: no invincible
+        /// castle, turret or army for All, Land or Air), the dead too with containDead; the caller
+        /// owns the array.
         /// </summary>
         public LongArray GetUnitBySkillSite(BattleCamp camp, SkillSite site, SubUnit fromUnit, bool containDead = false)
         {
             LongArray units = LongArray.Create();
             if (fromUnit != null)
+            {
                 SingleComponent<UnitHelper>.Instance.InvokeSkillSite(site, units, (int)BattleField.BattleType, (int)camp, fromUnit, containDead);
+                units.Filter(id => SingleComponent<SkillHelper>.Instance.IsSatisfySite(fromUnit, site, BattleField.GetUnit(id)));
+            }
             return units;
         }
 

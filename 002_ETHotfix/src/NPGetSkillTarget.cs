@@ -234,14 +234,6 @@ namespace ETHotfix
             }
             //获取目标
             LongArray viewArray = runtimeTree.BattleField.BattleUnit.GetUnitBySkillSite(battleCamp, skillSite, subUnit, this.IsSelectDie);
-            // Only the units the site names (IsSatisfySite: no invincible castle, turret or army for
-            // All, Land or Air) are targets, as this node's re-check (IsUnitDisable) has them.
-            for (int i = viewArray.Length - 1; i >= 0; i--)
-            {
-                if (!SingleComponent<SkillHelper>.Instance.IsSatisfySite(subUnit, skillSite, battleField.GetUnit(viewArray[i])))
-                    viewArray.RemoveAt(i);
-            }
-            viewArray.Refresh();
             if (skillSite == ETHotfix.SkillSite.SkillBindUnit && skillConfig != null)
             {
               subUnit.BattleData.SetOther("TempSkillBindId", 0);
