@@ -159,6 +159,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ALadderTicketBoughtForDiamondsIsAnItemTheRoleHolds()
+        {
+            CommandComponent commands = Start();
+            Player player = NewPlayer("dladder");
+            player.Role.GiveBonus(ItemType.Diamond, 2, 50, "test");
+
+            Assert.True(ErrType.IsSuccess(Run(commands, player, MSGID.LADDER_CHALLENGE_BUY, new DData("Amount", 1))));
+            Assert.Equal(1, player.Role.GetItemNum(1217));
+            Assert.Equal(0, player.Role.Profile.Diamond);
+            commands.Dispose();
+        }
+
+        [Fact]
         public void AnOperatorsMailIsListedReadAndItsAttachmentLandsInTheBagOnce()
         {
             CommandComponent commands = Start("User");
@@ -316,6 +329,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ActivityPointsGivenToAMemberCountOnItsLegion()
+        {
+            CommandComponent commands = Start("Common", "User");
+            Game.Scene.AddSingleton<PlayerComponent>();
+            LegionComponent legions = Game.Scene.AddSingleton<LegionComponent>();
+            string tag = IdGenerater.GenerateId().ToString();
+            Player player = NewPlayer("dlga" + tag);
+            player.Role.SetUnlock(FunctionType.Legion);
+            player.Role.SetUnlock(FunctionType.LegionCreate);
+            player.Role.GiveBonus(ItemType.Diamond, 2, 100, "test");
+            Assert.True(ErrType.IsSuccess(Run(commands, player, MSGID.CMD_LEGION_CREATE, new DData("name", "La" + tag.Substring(tag.Length - 6), "icon", 1))));
+
+            player.Role.GiveBonus(ItemConstId.Activity, 101, "GM"); // as gm.GiveBonus("<guid>", 6, 101)
+            Assert.Equal(101, legions.GetLegion(player.Role.Legion.Guid).Profile.TodayActive);
+            commands.Dispose();
+        }
+
+        [Fact]
         public void ALegionIsRenamedAndAMemberKickedOutByItsMasterButNotRenamedByTheMemberAndItsFiguresReachTheZoneByInnerId()
         {
             CommandComponent commands = Start("Common", "User");
@@ -421,6 +452,26 @@ namespace Tests
             Assert.True(ErrType.IsSuccess(Run(commands, player, 1505, new DData("no", 2))));
             Assert.Equal(1, player.Role.GetItemNum(1071));
             Assert.Equal("Activity_Bonused", Error(Run(commands, player, 1505, new DData("no", 1))));
+            commands.Dispose();
+        }
+
+        [Fact]
+        public void ARoleThatChargedTodaySignsItsNumberASecondTimeAndIsPaidAgain()
+        {
+            CommandComponent commands = Start();
+            Game.Scene.AddSingleton<ActivityComponent>();
+            Player player = NewPlayer("dsign2");
+            ActivityComponent.Instance.OnEnterWorld(player.Role);
+
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 1505, new DData("no", 1))));
+            player.Role.Daily.Charge = 6; // charged today
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 1505, new DData("no", 1))));
+            Assert.Equal(4, player.Role.GetItemNum(3102));
+            Assert.Equal("Activity_Bonused", Error(Run(commands, player, 1505, new DData("no", 1))));
+
+            player.Role.Activities.UpdateDaily(); // the next day's number is the next one
+            Assert.True(ErrType.IsSuccess(Run(commands, player, 1505, new DData("no", 2))));
+            Assert.Equal(1, player.Role.GetItemNum(1071));
             commands.Dispose();
         }
     }

@@ -252,7 +252,8 @@ namespace ETHotfix
 				return Activity.Message.NoBonus;
 			}
 
-			if (activity.IsBonused(no))
+			// The daily sign's second sign of a claimed number is CheckDailySign's to allow.
+			if (activity.IsBonused(no) && !(activity is ActivityDailySign))
 			{
 				return Activity.Message.Bonused;
 			}

@@ -20,7 +20,8 @@ namespace ETHotfix
 		{
 			base.DoBonus(role, activity, config, payload);
 			ActivityDailySign sign = (ActivityDailySign) activity;
-			sign.Times++;
+			// A second sign of the day (CheckDailySign) pays the same number again: the day counts once.
+			if (sign.DailyTimes == 0) sign.Times++;
 			sign.DailyTimes++;
 		}
 	}

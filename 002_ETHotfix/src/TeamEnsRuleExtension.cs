@@ -128,8 +128,8 @@ namespace ETHotfix
         }
 
         /// <summary>
-        /// The void clash teams (A, B and C) hold each unit in one of them only: a unit of this team
-        /// that stands in another gives VoidClash_UnitEx. Other teams have no such rule (null).
+        /// The void clash teams (A, B and C) hold each unit but the castle in one of them only: a unit of
+        /// this team that stands in another gives VoidClash_UnitEx. Other teams have no such rule (null).
         /// </summary>
         public static string CheckVoidClashRule(this TeamEns self, bool isUp)
         {
@@ -151,7 +151,8 @@ namespace ETHotfix
                 }
                 foreach (long iid in self.IID2Slot.Keys)
                 {
-                    if (other.IID2Slot.ContainsKey(iid))
+                    // Not the castle: a role has one, and each team's battle needs it (VoidClashBattleField).
+                    if (other.IID2Slot.ContainsKey(iid) && self.Domain.GetUnit(iid)?.IsCastle() != true)
                     {
                         return "VoidClash_UnitEx";
                     }
