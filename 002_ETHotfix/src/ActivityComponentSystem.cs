@@ -859,11 +859,14 @@ namespace ETHotfix
 			if (checkResult != null)
 				return ResponseUtil.CommonError(checkResult);
 			// Weekly interact progress is added on the day's first sign or on a make-up of an
-			// earlier number, not on a repeat sign.
-			if (activity.DailyTimes == 0 || no < activity.ProgValue)
-				role.AddWeeklyTaskProg(WeeklyTaskType.Interact);
+			// earlier number, not on a repeat sign (nor on a sign the handler refuses).
+			bool interact = activity.DailyTimes == 0 || no < activity.ProgValue;
 			var handler = self.GetHandler((int)ActivityType.DailySign);
-			handler.DoBonus(role, no);
+			checkResult = handler.DoBonus(role, no);
+			if (checkResult != null)
+				return ResponseUtil.CommonError(checkResult);
+			if (interact)
+				role.AddWeeklyTaskProg(WeeklyTaskType.Interact);
 			await ETTask.CompletedTask;
 			return ResponseUtil.Success;
 		}
