@@ -200,6 +200,7 @@ namespace Tests
         /// </summary>
         private static void StartGame(string appType = "Game", string inner = "")
         {
+            SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             string settings = Path.GetTempFileName();
             string redis = string.Join(", ", Array.ConvertAll(new[] { "Global", "Dist", "Account", "Login", "Cross", "Region", "Common", "User" }, type => $@"{{ ""AppId"": 1, ""Type"": ""{type}"", ""Host"": ""127.0.0.1"", ""Port"": 6380, ""DbNo"": 10 }}"));
             File.WriteAllText(settings, $@"{{ ""Servers"": [ {{ ""AppId"": 1, ""AppType"": ""{appType}"", ""DistId"": 1{(inner == "" ? "" : $@", ""InnerAddress"": ""{inner}""")} }} ], ""Redis"": [ {redis} ] }}");

@@ -49,6 +49,7 @@ namespace Tests
         /// </summary>
         private static void Start(params string[] args)
         {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             _ = Game.Scene;
             Game.Close();
             Game.EventSystem.Add("ETModel", typeof (Game).Assembly);

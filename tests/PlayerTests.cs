@@ -394,6 +394,7 @@ namespace Tests
         /// </summary>
         private static void StartWithUserRedis()
         {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, @"{ ""Servers"": [ { ""AppId"": 1, ""AppType"": ""DB"" } ], ""Redis"": [ { ""AppId"": 1, ""Type"": ""User"", ""Host"": ""127.0.0.1"", ""Port"": 6380 } ] }");
             _ = Game.Scene;

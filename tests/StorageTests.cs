@@ -53,6 +53,7 @@ namespace Tests
         /// </summary>
         private static void Start(string servers, string redis = "")
         {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, $"{{ \"Servers\": [ {servers} ], \"Redis\": [ {redis} ] }}");
             _ = Game.Scene;
