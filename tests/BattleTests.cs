@@ -318,6 +318,29 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void TheFirstWinPutsTheMaxPowerTheRoleWasCreatedWithOnThePowerBoard()
+        {
+            StartGame();
+            try
+            {
+                LadderComponent.Instance = new LadderComponent { Teams = new List<LadderTeamData>(), TeamDict = new Dictionary<long, LadderTeamData>() };
+                Player player = NewRole();
+                player.Role.SetMaxPower(110); // as the role's creation writes it, while the ranks are shut
+                player.Role.EndProcess(new DData());
+                DData start = Run(player, 5001, new DData());
+                Assert.True(ErrType.IsSuccess(Run(player, 5003, new DData("isWin", true, "level", 1, "seed", start.QueryLong("seed")))));
+                DData top = Run(player, MSGID.CMD_RANK_QUERY_TOP, new DData("type", RankId.Power, "count", 100));
+                Assert.Contains((RankMember[]) top.Query("list"), member => member.Guid == player.Guid && member.Score == 110);
+                Assert.True(Frames.Pump(Api.Rank.DeleteAsync(RankId.Power, 0, player.Guid)));
+            }
+            finally
+            {
+                LadderComponent.Instance = null;
+                Game.Close();
+            }
+        }
+
         /// <summary>
         /// The first win leaves the role at chapter 1 level 2 until CMD_ENTER_CHAPTER, the level its idle battle
         /// (CMD_HOOK_BATTLE) has the Battle role fight: re-run there as a check asks (here without the network),

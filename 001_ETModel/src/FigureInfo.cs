@@ -76,8 +76,8 @@ namespace ETModel
         //遗物: 形象值
         public int[] Relics
         {
-            get { return GetIntArray("rl"); }
-            set { Set("rl", value); }
+            get { return GetIntArray("re"); }
+            set { Set("re", value); }
         }
 
         public int Shape

@@ -5,8 +5,8 @@ namespace ETHotfix
     /// </summary>
     public enum OptionUnlockType
     {
-        // Guessed from the one caller (ARankHandler.CheckRule): the UnlockConfig id of the
-        // ranking boards; the number is not known (one no literal IsUnlock call uses).
-        Rank = 3,
+        // The server's ranking boards (ARankHandler.CheckRule), opened by DoUnlock's case 11 (its
+        // case 12 opens the zone's boards, which AZoneRankHandler.CheckRule checks).
+        Rank = 11,
     }
 }
