@@ -396,6 +396,34 @@ namespace Tests
         }
 
         [Fact]
+        public void TheMembersOfADissolvedLegionAreOutOfItAtTheirNextLoad()
+        {
+            CommandComponent commands = Start("Common", "User");
+            PlayerComponent players = Game.Scene.AddSingleton<PlayerComponent>();
+            LegionComponent legions = Game.Scene.AddSingleton<LegionComponent>();
+            string tag = IdGenerater.GenerateId().ToString();
+            // Their guids name this server, where the dissolve's pushes to them are kept.
+            Player master = NewPlayer(RadixHelper.UID(IdGenerater.GenerateId())), member = NewPlayer(RadixHelper.UID(IdGenerater.GenerateId()));
+            foreach (Player player in new[] { master, member })
+            {
+                player.Role.SetUnlock(FunctionType.Legion);
+                player.Role.SetUnlock(FunctionType.LegionCreate);
+            }
+            master.Role.GiveBonus(ItemType.Diamond, 2, 100, "test");
+            Assert.True(ErrType.IsSuccess(Run(commands, master, MSGID.CMD_LEGION_CREATE, new DData("name", "Ld" + tag.Substring(tag.Length - 6), "icon", 1))));
+            Legion legion = legions.GetLegion(master.Role.Legion.Guid);
+            Assert.True(ErrType.IsSuccess(Run(commands, member, MSGID.CMD_LEGION_APPLY_JOIN, new DData("dist", ETModel.App.DistId, "id", legion.Guid, "join", true))));
+
+            // The dissolve, as LegionSystem.Scan's of an abandoned legion runs it.
+            object dismiss = typeof (LegionSystem).GetMethod("Dismiss", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { legions, legion });
+            Assert.True(Frames.Pump((ETTask) dismiss));
+            Assert.True(Frames.Pump(SingleComponent<TimerComponent>.Instance.WaitAsync(100))); // the push is kept
+            Assert.True(Frames.Pump(players.ProcessPush(member.Role))); // as the member's next login runs it
+            Assert.False(member.Role.Legion.IsJoin);
+            commands.Dispose();
+        }
+
+        [Fact]
         public void AMemberCannotImpeachAMasterWhoIsOnline()
         {
             CommandComponent commands = Start("Common", "User");
@@ -450,7 +478,13 @@ namespace Tests
             Assert.True(applicants.ContainsKey(first.Guid));
             Assert.True(ErrType.IsSuccess(Run(commands, second, 3205, new DData("guid", first.Guid))));
             Assert.True(second.Role.Friends.Contains(first.Guid));
+            FriendExtension.AddFriend(first.Role, second.Guid, new DData()); // as the bind's action does in the role's turn
+            players.Players.Remove(first.Id); // the point goes to a role that is not loaded: it gets it at its next load
             Assert.True(ErrType.IsSuccess(Run(commands, second, 3217, new DData("guid", first.Guid))));
+            Assert.True(Frames.Pump(SingleComponent<TimerComponent>.Instance.WaitAsync(100))); // the push is kept
+            Assert.True(Frames.Pump(players.ProcessPush(first.Role)));
+            Assert.True(FriendExtension.HasPoint(FriendExtension.GetFriend(first.Role, second.Guid)));
+            players.Players[first.Id] = first;
             Assert.Equal("Friend_Point_Sended", Error(Run(commands, second, 3217, new DData("guid", first.Guid))));
 
             // The world chat: a new role may not speak there (6 charged or level 55 passed); a line of one that may goes into

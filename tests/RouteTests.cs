@@ -79,7 +79,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ALadderMatchGivesFiveRobotsAndItsBalanceScoresTheWinButNotAnotherOpponent()
+        public void ALadderMatchGivesFiveRobotsAndItsBalanceScoresTheWinButNotAnotherOpponentAndANewSeasonResetsTheRolesScore()
         {
             // The zone whose figures the balance's records resolve the robots' names from.
             Start("Game", @", { ""AppId"": 2, ""AppType"": ""Cross"", ""InnerAddress"": ""127.0.0.1:2"" }");
@@ -128,6 +128,14 @@ namespace Tests
                 Assert.True(result.WinScore > 0);
                 Assert.Equal(1000 + result.WinScore, ladder.GetTeam(player.ActorId).Score);
                 Assert.Equal(1, player.Role.LadderInfo.BattleCount);
+
+                // A new season (the debug reset's, as the weekly turn's) for a role that joined in last week's: its team's score and the role's are 1000.
+                player.Role.LadderInfo.Version -= 604800;
+                ladder.Reset();
+                Assert.True(Frames.Pump(SingleComponent<TimerComponent>.Instance.WaitAsync(100))); // the push is kept
+                Assert.True(Frames.Pump(SingleComponent<PlayerComponent>.Instance.ProcessPush(player.Role))); // as the role's next login runs it
+                Assert.Equal(1000, player.Role.LadderInfo.Score);
+                Assert.True(Frames.Pump(Redis.COMMON.SafeRemoveKeyAsync(ladder.TEAM_HASH_KEY))); // the reset saved the team, whom a later run's match would meet
             }
             finally
             {
