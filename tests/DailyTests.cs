@@ -63,6 +63,21 @@ namespace Tests
             return player;
         }
 
+        /// <summary>
+        /// The master's new legion of that name, which the member joins, each by its command (the master holds its price).
+        /// </summary>
+        private static string NewLegion(CommandComponent commands, Player master, Player member, string name)
+        {
+            foreach (Player player in new[] { master, member })
+            {
+                player.Role.SetUnlock(FunctionType.Legion);
+                player.Role.SetUnlock(FunctionType.LegionCreate);
+            }
+            Assert.True(ErrType.IsSuccess(Run(commands, master, MSGID.CMD_LEGION_CREATE, new DData("name", name, "icon", 1))));
+            Assert.True(ErrType.IsSuccess(Run(commands, member, MSGID.CMD_LEGION_APPLY_JOIN, new DData("dist", ETModel.App.DistId, "id", master.Role.Legion.Guid, "join", true))));
+            return master.Role.Legion.Guid;
+        }
+
         private static DData Run(CommandComponent commands, Player player, ushort msgId, DData args)
         {
             RoleCommand command = null;
@@ -362,15 +377,8 @@ namespace Tests
             string tag = IdGenerater.GenerateId().ToString();
             // The member's guid names this server, where the kick's push to it is kept.
             Player master = NewPlayer("dlgm1" + tag), member = NewPlayer(RadixHelper.UID(IdGenerater.GenerateId()));
-            foreach (Player player in new[] { master, member })
-            {
-                player.Role.SetUnlock(FunctionType.Legion);
-                player.Role.SetUnlock(FunctionType.LegionCreate);
-            }
             master.Role.GiveBonus(ItemType.Diamond, 2, 600, "test");
-            Assert.True(ErrType.IsSuccess(Run(commands, master, MSGID.CMD_LEGION_CREATE, new DData("name", "Lm" + tag.Substring(tag.Length - 6), "icon", 1))));
-            Legion legion = legions.GetLegion(master.Role.Legion.Guid);
-            Assert.True(ErrType.IsSuccess(Run(commands, member, MSGID.CMD_LEGION_APPLY_JOIN, new DData("dist", ETModel.App.DistId, "id", legion.Guid, "join", true))));
+            Legion legion = legions.GetLegion(NewLegion(commands, master, member, "Lm" + tag.Substring(tag.Length - 6)));
 
             string name = "Ln" + tag.Substring(tag.Length - 6);
             Assert.Equal("Legion_Privilege_Limit", Error(Run(commands, member, MSGID.CMD_LEGION_RENAME, new DData("name", name))));
@@ -404,15 +412,8 @@ namespace Tests
             string tag = IdGenerater.GenerateId().ToString();
             // Their guids name this server, where the dissolve's pushes to them are kept.
             Player master = NewPlayer(RadixHelper.UID(IdGenerater.GenerateId())), member = NewPlayer(RadixHelper.UID(IdGenerater.GenerateId()));
-            foreach (Player player in new[] { master, member })
-            {
-                player.Role.SetUnlock(FunctionType.Legion);
-                player.Role.SetUnlock(FunctionType.LegionCreate);
-            }
             master.Role.GiveBonus(ItemType.Diamond, 2, 100, "test");
-            Assert.True(ErrType.IsSuccess(Run(commands, master, MSGID.CMD_LEGION_CREATE, new DData("name", "Ld" + tag.Substring(tag.Length - 6), "icon", 1))));
-            Legion legion = legions.GetLegion(master.Role.Legion.Guid);
-            Assert.True(ErrType.IsSuccess(Run(commands, member, MSGID.CMD_LEGION_APPLY_JOIN, new DData("dist", ETModel.App.DistId, "id", legion.Guid, "join", true))));
+            Legion legion = legions.GetLegion(NewLegion(commands, master, member, "Ld" + tag.Substring(tag.Length - 6)));
 
             // The dissolve, as LegionSystem.Scan's of an abandoned legion runs it.
             object dismiss = typeof (LegionSystem).GetMethod("Dismiss", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { legions, legion });
@@ -435,14 +436,8 @@ namespace Tests
             LegionComponent legions = Game.Scene.AddSingleton<LegionComponent>();
             string tag = IdGenerater.GenerateId().ToString();
             Player master = NewPlayer("dlim1" + tag), member = NewPlayer("dlim2" + tag);
-            foreach (Player player in new[] { master, member })
-            {
-                player.Role.SetUnlock(FunctionType.Legion);
-                player.Role.SetUnlock(FunctionType.LegionCreate);
-            }
             master.Role.GiveBonus(ItemType.Diamond, 2, 100, "test");
-            Assert.True(ErrType.IsSuccess(Run(commands, master, MSGID.CMD_LEGION_CREATE, new DData("name", "Li" + tag.Substring(tag.Length - 6), "icon", 1))));
-            Assert.True(ErrType.IsSuccess(Run(commands, member, MSGID.CMD_LEGION_APPLY_JOIN, new DData("dist", ETModel.App.DistId, "id", master.Role.Legion.Guid, "join", true))));
+            NewLegion(commands, master, member, "Li" + tag.Substring(tag.Length - 6));
 
             // The master logs in (its session's login, as the gate's runs it).
             ComponentFactory.Create<PlayerSession, Player, Session, LoginParameter>(master, ComponentFactory.Create<Session>(), new LoginParameter(new DData())).Login(false);
